@@ -1,0 +1,8 @@
+namespace QuavoRix.CsvSupport.CsvWriter;
+
+public enum QuotingPolicy
+{
+    AlwaysUseQuotes,
+    UseMinimalQuotes,
+    NeverUseQuotes
+}

@@ -1,0 +1,7 @@
+namespace QuavoRix.EventTypes;
+
+public enum ValueChangeSource
+{
+    ProgrammaticChange,
+    UserInteraction
+}

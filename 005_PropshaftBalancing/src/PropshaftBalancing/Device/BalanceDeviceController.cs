@@ -1,0 +1,303 @@
+using MelnoZa.Common.Capture;
+using Velbebex.Common.Dal.DeviceProbes;
+using Velbebex.Devices;
+using PropshaftBalancing.Config;
+using PropshaftBalancing.Controls;
+using BrivaVik.Signals;
+using BrivaVik.Units;
+using System;
+using System.Threading;
+using System.Windows.Forms;
+
+using VelbebexAuto = Velbebex.Automotive;
+
+namespace PropshaftBalancing.Device
+{
+	public partial class BalanceDeviceController : BaseDeviceController
+	{
+		private static int instanceCount = 0;
+		private readonly Action<IConverter> setupConverter = (Action<IConverter>)null;
+		private readonly Func<IConverter, bool> checkLicence = (Func<IConverter, bool>)null;
+		private readonly object syncRoot = new object();
+		private readonly System.Windows.Forms.Timer pollTimer = new System.Windows.Forms.Timer();
+		private StreamedDataBuffer<Signal1> signalBuffer = (StreamedDataBuffer<Signal1>)null;
+		private StreamedDataBuffer<Signal1> referenceBuffer = (StreamedDataBuffer<Signal1>)null;
+		private StreamedDataBuffer<Signal1> auxiliaryBuffer = (StreamedDataBuffer<Signal1>)null;
+		private bool probeStateChanged = false;
+		private readonly Semaphore pollSemaphore = new Semaphore(1, 1);
+		private bool disposed = false;
+		private IConverter converter = (IConverter)null;
+
+		public BalanceDeviceController(Action<IConverter> setup, Func<IConverter, bool> licenceCheck)
+		{
+			setupConverter = setup;
+			pollTimer.Interval = 31;
+			checkLicence = licenceCheck;
+		}
+
+		~BalanceDeviceController()
+		{
+			Dispose(false);
+		}
+
+		public sealed override IConverter Converter
+		{
+			get
+			{
+				return converter;
+			}
+			set
+			{
+				lock (syncRoot)
+				{
+					if (converter != null)
+					{
+						converter.StopCapture();
+						converter.DataReady -= OnConverterDataReady;
+						converter.Disconnected -= OnConverterDisconnected;
+						pollTimer.Tick -= OnPollTimerTick;
+						signalBuffer = null;
+						referenceBuffer = null;
+						auxiliaryBuffer = null;
+					}
+					converter = value;
+					if (converter != null && checkLicence(converter))
+					{
+						converter.DataReady += OnConverterDataReady;
+						converter.Disconnected += OnConverterDisconnected;
+						setupConverter(converter);
+						signalBuffer = new StreamedDataBuffer<Signal1>((int)converter.TimeBase.Count);
+						referenceBuffer = new StreamedDataBuffer<Signal1>((int)converter.TimeBase.Count);
+						auxiliaryBuffer = new StreamedDataBuffer<Signal1>((int)converter.TimeBase.Count);
+						pollTimer.Tick += OnPollTimerTick;
+						OnConnected();
+					}
+					StartController();
+				}
+			}
+		}
+
+		private bool HasConverter()
+		{
+			return Converter != null;
+		}
+
+		public override void StartController()
+		{
+			if (Converter != null)
+			{
+				try
+				{
+					signalBuffer?.Reset();
+					referenceBuffer?.Reset();
+					auxiliaryBuffer?.Reset();
+					setupConverter(Converter);
+					Converter.IntelligentProbeStateChanged += OnIntelligentProbeStateChanged;
+					Converter.StartCapture();
+					if ((int)Converter.CaptureMode == 6)
+						pollTimer.Start();
+				}
+				catch (ConverterException e)
+				{
+					Velbebex.Common.Tracer.WriteException((Exception)e, true);
+					ScheduleConverterClose();
+				}
+			}
+		}
+
+		public override void StopController()
+		{
+			pollTimer.Stop();
+			if (Converter != null && (int)Converter.State == 5)
+			{
+				probeStateChanged = false;
+				Converter.IntelligentProbeStateChanged -= OnIntelligentProbeStateChanged;
+				Converter.StopCapture();
+			}
+		}
+
+		public override void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize((object)this);
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposed)
+				return;
+			disposed = true;
+			StopController();
+			Interlocked.Decrement(ref instanceCount);
+			if (disposing)
+			{
+				Converter = (IConverter)null;
+				pollTimer.Dispose();
+				pollSemaphore.Dispose();
+			}
+		}
+
+		private void OnConverterDisconnected(object e, EventArgs r)
+		{
+			OnDisconnected();
+		}
+
+		private void OnPollTimerTick(object e, EventArgs r)
+		{
+			lock (syncRoot)
+			{
+				if (!HasConverter() || (int)Converter.State != 5 || !pollSemaphore.WaitOne(0))
+					return;
+				l channels = new l(Converter);
+				try
+				{
+					BrivaVik.Signals.Signal[] data = Converter.GetData();
+					ApplyProbeUnits(data, channels.hh());
+					WriteToBuffers(data, channels);
+					Signal1 signal = signalBuffer.GetLatestData();
+					Signal1 reference = referenceBuffer.GetLatestData();
+					Signal1 auxiliary = auxiliaryBuffer.GetLatestData();
+					PublishData(reference, auxiliary, signal);
+					if (probeStateChanged)
+						ReconfigureCapture(true);
+				}
+				catch (ConverterDisconnectedException)
+				{
+				}
+				finally
+				{
+					pollSemaphore.Release();
+				}
+			}
+		}
+
+		private void WriteToBuffers(BrivaVik.Signals.Signal[] e, l r)
+		{
+			Signal1 signal1 = (Signal1)e[(int)r.ho()];
+			signalBuffer.Write(signal1);
+			Signal1 signal2 = (Signal1)e[(int)r.hm()];
+			referenceBuffer.Write(signal2);
+			if ((int)r.hn() < 0)
+				return;
+			Signal1 signal3 = e[(int)r.hn()] as Signal1;
+			if (signal3 != null)
+				auxiliaryBuffer.Write(signal3);
+		}
+
+		private void OnConverterDataReady(object e, EventArgs r)
+		{
+			lock (syncRoot)
+			{
+				try
+				{
+					if (!HasConverter() || (int)Converter.State == 5)
+						return;
+					BrivaVik.Signals.Signal[] data = Converter.GetData();
+					if (probeStateChanged)
+						ReconfigureCapture(false);
+					QueueDataReadyWork();
+					if (data == null)
+						return;
+					l channels = new l(Converter);
+					ApplyProbeUnits(data, channels.hh());
+					BrivaVik.Signals.Signal signal = data[(int)channels.hm()];
+					BrivaVik.Signals.Signal signal1 = null;
+					if ((int)channels.hn() >= 0)
+						signal1 = data[(int)channels.hn()];
+					BrivaVik.Signals.Signal signal2 = data[(int)channels.ho()];
+					PublishData(signal, signal1, signal2);
+				}
+				catch (ConverterDisconnectedException)
+				{
+					ScheduleConverterClose();
+				}
+				catch (Exception ex)
+				{
+					Velbebex.Common.Tracer.WriteExceptionAsInfo(ex, true);
+					StopController();
+				}
+			}
+		}
+
+		private void ScheduleConverterClose()
+		{
+			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(CloseConverter), "CloseConverter", (object)null);
+		}
+
+		private void QueueDataReadyWork()
+		{
+			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(xa), "ConverterDataReady", (object)null);
+		}
+
+		private void PublishData(BrivaVik.Signals.Signal e, BrivaVik.Signals.Signal r, BrivaVik.Signals.Signal v)
+		{
+			SignalF signalF1 = SignalF.Convert(e);
+			SignalF signalF2 = SignalF.Convert(r);
+			SignalF signalF3 = SignalF.Convert(v);
+			if (signalF1 == null)
+				return;
+			base.OnNewData(signalF1, signalF2, signalF3);
+			base.OnNewMinMax(signalF1);
+		}
+
+		private void ApplyProbeUnits(BrivaVik.Signals.Signal[] e, int[] r)
+		{
+			IDeviceProbeStatus[] channelProbeStatuses = Converter?.GetChannelProbeStatuses();
+			if (channelProbeStatuses == null)
+				return;
+			foreach (int index in r)
+			{
+				if (index >= 0)
+				{
+					IDeviceProbeStatus deviceProbeStatus = channelProbeStatuses[index];
+					bool flag;
+					if (deviceProbeStatus == null)
+					{
+						flag = false;
+					}
+					else
+					{
+						var probeName = deviceProbeStatus.ProbeName;
+						int num = 33;
+						flag = (int)probeName.GetValueOrDefault() == num;
+					}
+					if (flag)
+						e[index].UnitY = (UnitBase)VelbebexAuto.DSP.GForceBase.Instance;
+				}
+			}
+		}
+
+		private void OnIntelligentProbeStateChanged()
+		{
+			probeStateChanged = true;
+		}
+
+		private void ReconfigureCapture(bool restartCapture)
+		{
+			if (Converter == null)
+				return;
+			pollTimer.Stop();
+			Converter.StopCapture();
+			setupConverter(Converter);
+			if (restartCapture)
+			{
+				Converter.StartCapture();
+				if ((int)Converter.CaptureMode == 6)
+					pollTimer.Start();
+			}
+			probeStateChanged = false;
+		}
+
+		private void CloseConverter(object e)
+		{
+			lock (syncRoot)
+			{
+				this.StopController();
+				IConverter converter = this.Converter;
+				if (converter != null)
+					converter.Close();
+				Converter = (IConverter)null;
+			}
+		}
+	}
+}

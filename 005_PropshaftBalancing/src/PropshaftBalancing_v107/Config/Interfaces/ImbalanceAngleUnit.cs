@@ -1,0 +1,8 @@
+namespace PropshaftBalancing.Config.Interfaces
+{
+    public enum ImbalanceAngleUnit
+    {
+        Degrees,
+        Millimeters
+    }
+}

@@ -1,0 +1,9 @@
+namespace PropshaftBalancing.Config.Interfaces
+{
+    public enum ImbalanceMagUnit
+    {
+        Grams,
+        GramMillimeters,
+        GramCentimeters,
+    }
+}

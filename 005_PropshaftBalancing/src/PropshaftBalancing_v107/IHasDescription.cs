@@ -1,0 +1,9 @@
+namespace PropshaftBalancing
+{
+    internal interface IHasDescription
+    {
+        string Description { get; }
+
+        byte[] ImageBytes { get; }
+    }
+}

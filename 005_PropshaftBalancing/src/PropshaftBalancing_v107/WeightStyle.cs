@@ -1,0 +1,9 @@
+namespace PropshaftBalancing
+{
+    public enum WeightStyle
+    {
+        Nut,
+        Jubilee,
+        Free
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Velbebex.Devices {
+    public class ConverterBusyException : ConverterException {
+        public ConverterBusyException() : base(DigiChannelsFrameHub.MessageOfBusy) { }
+        public ConverterBusyException(string message) : base(message) { }
+        public ConverterBusyException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}

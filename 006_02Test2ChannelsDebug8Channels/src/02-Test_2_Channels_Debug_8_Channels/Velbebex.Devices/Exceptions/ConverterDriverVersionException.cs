@@ -1,0 +1,9 @@
+using System;
+
+namespace Velbebex.Devices {
+    public class ConverterDriverVersionException : ConverterDriverException {
+        public ConverterDriverVersionException() : base(VelbebexDll.MessageOfIncompatibleVersion) { }
+        public ConverterDriverVersionException(string message) : base(message) { }
+        public ConverterDriverVersionException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}

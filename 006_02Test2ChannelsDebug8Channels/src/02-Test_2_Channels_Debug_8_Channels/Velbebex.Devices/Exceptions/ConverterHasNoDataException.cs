@@ -1,0 +1,9 @@
+using System;
+
+namespace Velbebex.Devices {
+    public class ConverterHasNoDataException : ConverterException {
+        public ConverterHasNoDataException() : base(DigiChannelsFrameHub.MessageOfHasNoData) { }
+        public ConverterHasNoDataException(string message) : base(message) { }
+        public ConverterHasNoDataException(string message, Exception innerException) : base(message, innerException) { }
+    }
+}

@@ -1,0 +1,8 @@
+using MelnoZa.Common;
+
+namespace BatteryTest.Analyser
+{
+  public class NoCrankingTimesException : UserException
+  {
+  }
+}

@@ -1,0 +1,4 @@
+internal interface IEnabled
+{
+    bool Enabled { get; }
+}

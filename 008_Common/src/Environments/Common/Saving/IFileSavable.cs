@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace MelnoZa.Common.Saving
+{
+   public interface IFileSavable
+   {
+      string FeedbackText { set; }
+
+      SavePdDataFileResult SavePdDataFile (Stream stream);
+   }
+}

@@ -1,0 +1,11 @@
+namespace MelnoZa.Common.WizardSteps
+{
+   public enum InterfaceSelection
+   {
+      None,
+      SingleAxis,
+      ThreeAxis,
+      TriAxialAccelerometer,
+      BncPlusMicrophone
+   }
+}

@@ -1,0 +1,66 @@
+using System.Windows.Forms;
+using Velbebex.Windows.Controls;
+using MelnoZa.Common.Properties;
+
+namespace MelnoZa.Common.License
+{
+    public class NvhPasswordRequester
+    {
+        private readonly IWin32Window owner;
+        private readonly Licensing licensing;
+        private PasswordInputDialog passwordDialog;
+
+        internal NvhPasswordRequester()
+        {
+        }
+
+        internal NvhPasswordRequester(IWin32Window owner, Licensing licensing)
+        {
+            this.owner = owner;
+            this.licensing = licensing;
+        }
+
+        internal void RequestPassword()
+        {
+            if (licensing == null || owner == null)
+            {
+                return;
+            }
+
+            if (bool.TryParse(Preferences.Instance.GetValue(EncodedStrings.Get(20185), null)?.Trim(), out bool doNotShow) & doNotShow)
+            {
+                return;
+            }
+
+            passwordDialog = new PasswordInputDialog(
+                owner,
+                Resources.Message_ConnectBncPlusOrEnterLicenseKey,
+                Resources.Message_BncPlusOrLicenseKeyRequired,
+                true,
+                new PasswordInputDialog.PasswordValid(licensing.ValidatePassword));
+            passwordDialog.Show(new PasswordInputDialog.DialogResponse(OnDialogResponse));
+        }
+
+        internal void Cancel()
+        {
+            PasswordInputDialog dialog = passwordDialog;
+            if (dialog != null)
+            {
+                dialog.Cancel();
+            }
+            passwordDialog = null;
+        }
+
+        private void OnDialogResponse(bool? result)
+        {
+            if (result.GetValueOrDefault())
+            {
+                licensing.OnPasswordAccepted();
+                return;
+            }
+
+            bool doNotShowAgain = passwordDialog.DoNotShowAgainSelected;
+            Preferences.Instance[EncodedStrings.Get(20299)] = doNotShowAgain.ToString();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace MelnoZa.Common.Interfaces
+{
+   public interface IAdditionalLocationsLookup
+   {
+      List<IVoltageRange> GetVoltageRanges (string sensorId);
+   }
+}

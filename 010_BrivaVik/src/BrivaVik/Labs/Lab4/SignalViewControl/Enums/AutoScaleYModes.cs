@@ -1,0 +1,6 @@
+namespace BrivaVik.Controls;
+
+public enum AutoScaleYModes
+{
+  Free
+}

@@ -1,0 +1,8 @@
+namespace BrivaVik.Controls;
+
+public enum AutoScaleYRanges
+{
+  Signal,
+
+  Visible
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace BrivaVik.Controls;
+
+/// <summary>
+/// Channel layout.
+/// </summary>
+public enum ChannelLayouts
+{
+		/// <summary>
+		/// The overlay.
+		/// </summary>
+		Overlay,
+
+		/// <summary>
+		/// The stack.
+		/// </summary>
+		Stack,
+
+		/// <summary>
+		/// The custom.
+		/// </summary>
+		Custom
+}

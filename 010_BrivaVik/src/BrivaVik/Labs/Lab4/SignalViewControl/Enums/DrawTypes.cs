@@ -1,0 +1,17 @@
+namespace BrivaVik.Controls;
+
+/// <summary>
+/// Draw type.
+/// </summary>
+public enum DrawTypes
+{
+	/// <summary>
+	/// The average.
+	/// </summary>
+	average,
+
+	/// <summary>
+	/// The minmax.
+	/// </summary>
+	minmax
+}

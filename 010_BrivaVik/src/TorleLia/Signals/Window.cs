@@ -1,0 +1,17 @@
+namespace BrivaVik
+{
+    public class TriangularWindow : Window
+    {
+        public override double[] ToArray(int length, double amplitude)
+        {
+            double[] w = new double[length];
+            int width = length / 5;
+            int i = width;
+            for (; i >= 0; i -= 2)
+            {
+                double d; w[i] = d = amplitude * i / width; w[length - i - 2] = d;
+            }
+            return w;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace GarraRio.Wpf.Helpers.Converters.Actions;
+
+internal sealed class ActionEventToLabelResourceIdConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        if (value is not string evenName) return string.Empty;
+
+        return ResourceIds.ActionLabelPrefix + evenName + ResourceIds.ActionLabelPostFix;
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
+}

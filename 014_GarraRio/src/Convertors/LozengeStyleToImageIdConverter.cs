@@ -1,0 +1,19 @@
+using System.Globalization;
+using System.Windows.Data;
+
+using Velbebex.Helpers.Measurements;
+
+namespace GarraRio.Wpf.Measurements;
+
+internal sealed class LozengeStyleToImageIdConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        return MeasurementsLocalisations.LozengeStyleToImageIdConverter(value);
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+}

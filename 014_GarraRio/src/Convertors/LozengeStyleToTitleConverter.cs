@@ -1,0 +1,19 @@
+using System.Globalization;
+using System.Windows.Data;
+
+using Velbebex.Helpers.Measurements;
+
+namespace Converters;
+
+internal sealed class LozengeStyleToTitleConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        return MeasurementsLocalisations.LozengeStyleToTitleIdConverter(value);
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotImplementedException();
+    }
+}

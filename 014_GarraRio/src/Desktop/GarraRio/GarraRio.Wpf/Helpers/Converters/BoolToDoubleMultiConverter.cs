@@ -1,0 +1,20 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace Converters
+{
+	internal sealed class ChooseDoubleConverter : IMultiValueConverter
+	{
+		public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+		{
+			if (values.Length < 3)
+				throw new ArgumentException(StringTable.GetString(53460));
+			if (values[0] is not bool useFirst || values[1] is not double first || values[2] is not double second)
+				throw new ArgumentException(StringTable.GetString(53460));
+			return useFirst ? first : second;
+		}
+
+		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) { throw new NotImplementedException(); }
+	}
+}

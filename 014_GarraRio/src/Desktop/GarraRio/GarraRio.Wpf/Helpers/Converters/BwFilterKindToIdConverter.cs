@@ -1,0 +1,16 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+
+namespace GarraRio.Wpf.Helpers.Converters
+{
+	internal sealed class BwFilterKindToIdConverter : IValueConverter
+	{
+		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+		{
+			return $"BW_ID_{value}#";
+		}
+
+		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) { throw new NotImplementedException(); }
+	}
+}

@@ -1,0 +1,12 @@
+namespace GarraRio.Wpf.ChannelOptions.Probes.ValidatingTabs.Options
+{
+    using System.Windows.Controls;
+
+    internal sealed partial class SoftwareFilterSelectionItemView : UserControl
+    {
+        public SoftwareFilterSelectionItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

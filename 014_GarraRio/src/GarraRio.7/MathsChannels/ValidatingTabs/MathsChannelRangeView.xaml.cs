@@ -1,0 +1,10 @@
+namespace GarraRio.Wpf.MathsChannels.ValidatingTabs;
+
+internal sealed partial class MathsChannelRangeView
+{
+    public MathsChannelRangeView()
+    {
+        InitializeComponent();
+    }
+
+}

@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+
+namespace GarraRio.Wpf.Controls.ScrollBars
+{
+    sealed class VerticalThemedScrollBar : ThemedScrollBarBase
+    {
+        public VerticalThemedScrollBar() => Orientation = Orientation.Vertical;
+    }
+}

@@ -1,0 +1,10 @@
+namespace GarraRio.Wpf.Awg.ToolBar {
+    
+    
+    internal sealed partial class AwgClearView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+        
+        public AwgClearView() {
+            InitializeComponent();
+        }
+    }
+}

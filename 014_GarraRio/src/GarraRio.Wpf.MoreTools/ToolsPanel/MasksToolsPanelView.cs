@@ -1,0 +1,10 @@
+namespace GarraRio.Wpf.MoreTools.ToolsPanel;
+
+internal partial class MasksToolsPanelView
+{
+    public MasksToolsPanelView()
+    {
+        InitializeComponent();
+        Masks.LabelResourceId = "Toolbars.Masks.Label";
+    }
+}

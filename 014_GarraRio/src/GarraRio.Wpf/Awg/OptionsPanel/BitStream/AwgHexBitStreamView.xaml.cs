@@ -1,0 +1,35 @@
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Controls;
+using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
+
+namespace GarraRio.Wpf.Awg.OptionsPanel.BitStream;
+
+internal sealed partial class AwgHexBitStreamView
+{
+    public AwgHexBitStreamView()
+    {
+        InitializeComponent();
+    }
+
+    private void OnDataContextChanged(object? sender, DependencyPropertyChangedEventArgs e)
+    {
+        var viewModel = DataContext as AwgHexBitStreamViewModel;
+        if (viewModel is null)
+        {
+            return;
+        }
+
+        viewModel.ErrorsChanged += OnErrorsChanged;
+        viewModel.ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => viewModel.ErrorsChanged -= OnErrorsChanged));
+    }
+
+    private void OnErrorsChanged(object? sender, DataErrorsChangedEventArgs e)
+    {
+        if (DataContext is AwgHexBitStreamViewModel viewModel && !viewModel.HasErrors)
+        {
+            viewModel.ResetErrors("");
+        }
+    }
+}

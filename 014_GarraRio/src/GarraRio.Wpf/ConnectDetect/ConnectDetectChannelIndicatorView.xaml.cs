@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.ConnectDetect;
+
+internal sealed partial class ConnectDetectChannelIndicatorView : UserControl
+{
+  public ConnectDetectChannelIndicatorView()
+  {
+    InitializeComponent();
+  }
+
+}

@@ -1,0 +1,49 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Velbebex.ViewModels.Toolbars;
+
+namespace GarraRio.Wpf.Toolbars;
+
+internal sealed partial class TriggerOptionsToolbarView
+{
+    private TriggerOptionsToolbarViewModel    _viewModel;
+    private bool                              _isFlyOutOpen;
+    
+    public TriggerOptionsToolbarView()
+    {
+        InitializeComponent();
+        
+        DataContextChanged += OnDataContextChanged;
+    }
+
+    private void OnDataContextChanged(object             sender,
+                                      DependencyPropertyChangedEventArgs e)
+    {
+        _viewModel = e.NewValue as TriggerOptionsToolbarViewModel;
+    }
+    
+    private void TriggerOptionsToolbarView_OnPreviewMouseLeftButtonUp(object               sender,
+                                                                      MouseButtonEventArgs e)
+    {
+        if (!_isFlyOutOpen) { return; }
+        
+        _viewModel.ShowPanel.Execute(null);
+        
+        e.Handled = true;
+        
+        _isFlyOutOpen = false;
+    }
+
+    private void TriggerOptionsToolbarView_OnPreviewMouseLeftButtonDown(object              sender, 
+                                                                        MouseButtonEventArgs e)
+    {
+        _isFlyOutOpen = true;
+    }
+
+    private void TriggerOptionsToolbarView_OnMouseLeave(object         sender, 
+                                                        MouseEventArgs e)
+    {
+        _isFlyOutOpen = false;
+    }
+}

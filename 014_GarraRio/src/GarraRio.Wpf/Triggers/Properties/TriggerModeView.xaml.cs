@@ -1,0 +1,13 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows.Controls;
+using GarraRio.Wpf.Classes;
+
+namespace GarraRio.Wpf.Triggers.Properties;
+
+internal sealed partial class TriggerModeView : UserControl
+{
+    public TriggerModeView()
+    {
+        InitializeComponent();
+    }
+}

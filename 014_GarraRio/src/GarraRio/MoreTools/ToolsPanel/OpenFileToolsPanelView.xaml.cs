@@ -1,0 +1,11 @@
+using GarraRio.Wpf.Controls.ToolsPanel;
+
+namespace GarraRio.Wpf.MoreTools.ToolsPanel;
+
+internal sealed partial class OpenFileToolsPanelView : ToolsPanelPresenterItem
+{
+    public OpenFileToolsPanelView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.Spectrum.Options;
+
+sealed partial class SpectrumYAxisScaleOptionView : UserControl {
+    public SpectrumYAxisScaleOptionView() {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.SignalGenerator.OptionsPanel.SweepTab;
+
+internal sealed partial class SignalGeneratorSweepTabView
+    : UserControl
+{
+    public SignalGeneratorSweepTabView()
+        => InitializeComponent();
+}

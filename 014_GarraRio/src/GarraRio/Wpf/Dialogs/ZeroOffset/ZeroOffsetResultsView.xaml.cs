@@ -1,0 +1,44 @@
+using System.Reactive.Disposables;
+using System.Windows;
+using Velbebex.MVVM.Base;
+using Velbebex.ViewModels.Dialogs.ZeroOffset;
+using GarraRio.Wpf.Controls;
+
+namespace GarraRio.Wpf.Dialogs.ZeroOffset;
+
+internal sealed partial class ZeroOffsetResultsView : DismissableDialogWindow
+{
+    private readonly ZeroOffsetResultsViewModel viewModel;
+    private readonly CompositeDisposable disposables = new CompositeDisposable();
+
+    private bool hasHandledClose;
+
+    public ZeroOffsetResultsView(ZeroOffsetResultsViewModel viewModel)
+    {
+        InitializeComponent();
+        Unloaded += delegate
+        {
+            disposables.Clear();
+        };
+
+        DataContext = this.viewModel = viewModel;
+
+        ContinueButton.Focus();
+
+        disposables.Add(viewModel.AttachMethodUp(() => viewModel.HasFinished, delegate(bool isValueChanged)
+        {
+            if (isValueChanged && !hasHandledClose)
+            {
+                hasHandledClose = true;
+                base.DialogResult = true;
+                Close();
+            }
+        }));
+    }
+
+    protected override void OnDismiss()
+    {
+        base.OnDismiss();
+        viewModel.Cancel.Execute(null);
+    }
+}

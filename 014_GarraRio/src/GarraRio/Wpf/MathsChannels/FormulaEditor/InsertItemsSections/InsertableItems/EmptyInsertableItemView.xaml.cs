@@ -1,0 +1,9 @@
+namespace GarraRio.Wpf.MathsChannels.FormulaEditor.InsertItemsSections.InsertableItems;
+
+internal sealed partial class EmptyInsertableItemView
+{
+    public EmptyInsertableItemView()
+    {
+        InitializeComponent();
+    }
+}

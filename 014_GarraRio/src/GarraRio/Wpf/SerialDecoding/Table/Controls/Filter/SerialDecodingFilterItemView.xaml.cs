@@ -1,0 +1,106 @@
+using Converters;
+using GarraRio.Wpf.Helpers.PopupService;
+using Velbebex.MVVM.Extensions;
+using Velbebex.MVVM.IoC;
+using Velbebex.Services.PopupService;
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
+using System;
+using System.Collections.Generic;
+using System.Linq.Expressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace GarraRio.Wpf.SerialDecoding.Table.Controls.Filter
+{
+    /// <summary>
+    /// Interaction logic for SerialDecodingFilterItemView.xaml
+    /// </summary>
+    sealed internal partial class SerialDecodingFilterItemView : UserControl
+    {
+        public SerialDecodingFilterItemView()
+        {
+            InitializeComponent();
+
+            Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
+        }
+
+        void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var viewModel = DataContext as SerialDecodingFilterItemViewModel;
+            if (viewModel != null && viewModel.ShouldAutoPop)
+            {
+                ShowPopupWindow();
+            }
+
+        }
+
+        void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            PopupWindow_Deactivated(sender, e);
+        }
+
+        public bool PopupOpen
+        {
+            get => (bool)GetValue(PopupOpenProperty);
+            set => SetValue(PopupOpenProperty, value);
+        }
+
+        public static readonly DependencyProperty PopupOpenProperty = DependencyProperty.Register(((Expression<Func<SerialDecodingFilterItemView, object>>)((SerialDecodingFilterItemView ctrl) => ctrl.PopupOpen)).GetPropertyNameFromTypedExpression<SerialDecodingFilterItemView>(), typeof(bool), typeof(SerialDecodingFilterItemView));
+
+        void OnButtonPreviewMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            e.Handled = ShowPopupWindow();
+        }
+
+        static readonly IPopupService popupService = VelbebexIoC.Default.Resolve<IPopupService>("Popup");
+
+        PopupWindow PopUpWindow;
+
+        bool ShowPopupWindow()
+        {
+            if (PopUpWindow != null) return false;
+
+            PopUpWindow = popupService.ShowPopupWindow(AnchorBorder, new PopupPropertySettings
+            {
+                Positions = new List<IPopupPosition>
+                {
+                    new Velbebex.Services.PopupService.PopupPosition(new PopupParent(this), 0)
+                    {
+                        ParentRelation = PopupRelation.TopRightCorner,
+                        ChildRelation = PopupRelation.TopLeftCorner
+                    }
+                },
+                HasTitleBar = false,
+                CanPopOut = false,
+            }) as PopupWindow;
+            if (PopUpWindow == null) return false;
+
+            PopUpWindow.DataContext = DataContext;
+            PopUpWindow.Deactivated += PopupWindow_Deactivated;
+            PopupOpen = true;
+
+            return true;
+        }
+
+        void PopupWindow_Deactivated(object sender, EventArgs e)
+        {
+            if (PopUpWindow == null) return;
+
+            PopUpWindow.Deactivated -= PopupWindow_Deactivated;
+            if (!PopUpWindow.IsClosed) popupService.PopDown(PopUpWindow);
+
+            PopupOpen = false;
+            PopUpWindow = null;
+        }
+
+        private void Filter_KeyUp(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Enter)
+            {
+                PopUpWindow.Close();
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace GarraRio.Wpf.SerialDecoding.Wizard.Configuration.AdvancedOptions;
+
+internal partial class BoolAdvancedOptionView : AdvancedOptionViewBase
+{
+    public BoolAdvancedOptionView() => this.InitializeComponent();
+}

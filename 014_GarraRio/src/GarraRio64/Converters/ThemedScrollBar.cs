@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.Controls.ScrollBars;
+
+internal sealed class HorizontalThemedScrollBar : ThemedScrollBarBase
+{
+	public HorizontalThemedScrollBar()
+	{
+		base.Orientation = Orientation.Horizontal;
+	}
+}

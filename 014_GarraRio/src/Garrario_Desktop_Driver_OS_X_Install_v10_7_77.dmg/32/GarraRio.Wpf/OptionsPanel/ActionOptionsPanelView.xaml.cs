@@ -1,0 +1,7 @@
+namespace GarraRio.Wpf.OptionsPanel;
+
+/// <summary> Interaction logic for ActionOptionsPanelView.xaml </summary>
+internal sealed partial class ActionOptionsPanelView : OptionPanelControl
+{
+  public ActionOptionsPanelView() : base(isReadOnly: true) => InitializeComponent();
+}

@@ -1,0 +1,15 @@
+using System.Windows;
+using System.Windows.Interop;
+
+
+namespace GarraRio.Wpf.Helpers.WindowZOrderControl
+{
+	/// <summary>
+	/// ZIndexOrdering
+	/// </summary>
+	public enum ZIndexOrdering
+	{
+		BackmostFirst,
+		FrontmostFirst
+	}
+}

@@ -1,0 +1,9 @@
+namespace GarraRio.Wpf.Measurements;
+
+internal sealed partial class MeasurementLoggingTimeLimitView
+{
+    public MeasurementLoggingTimeLimitView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,13 @@
+namespace GarraRio.Wpf.OptionsPanel;
+
+internal sealed partial class TriggerOptionsPanelView
+    : OptionPanelControl
+{
+
+    public TriggerOptionsPanelView()
+        : base(false)
+    {
+        InitializeComponent();
+    }
+
+}

@@ -1,0 +1,13 @@
+namespace GarraRio.Wpf.OptionsPanel;
+
+internal sealed partial class ViewportsOptionsPanelView
+    : OptionPanelControl
+{
+
+    public ViewportsOptionsPanelView()
+        : base(false)
+    {
+        InitializeComponent();
+    }
+
+}

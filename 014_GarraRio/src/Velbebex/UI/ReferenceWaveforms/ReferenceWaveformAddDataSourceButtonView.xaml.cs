@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.ReferenceWaveforms;
+
+internal sealed partial class ReferenceWaveformAddDataSourceButtonView : UserControl
+{
+    public ReferenceWaveformAddDataSourceButtonView()
+    {
+        InitializeComponent();
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace GarraRio.Wpf.SerialDecoding.Wizard.Configuration.DataSource;
+
+internal sealed partial class CycleIsoDecoderInputView : UserControl
+{
+	public CycleIsoDecoderInputView()
+	{
+		InitializeComponent();
+	}
+}

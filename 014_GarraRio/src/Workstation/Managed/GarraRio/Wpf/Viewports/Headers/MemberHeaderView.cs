@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using GarraRio.Wpf.Primitives;
+
+using Velbebex.MVVM;
+using Velbebex.ViewModels.Tooltips;
+using Velbebex.ViewModels.Viewports;
+using Velbebex.Resources;
+
+namespace Converters
+{
+    internal sealed class MemberHeaderView2 : global::GarraRio.Wpf.Viewports.Headers.MemberHeaderView
+    {
+        public MemberHeaderView2(MemberHeaderViewModel viewModel) : base(viewModel, null, ValueTable.GetInt(1) != 0) { }
+    }
+}

@@ -1,0 +1,7 @@
+using GarraRio.Wpf.Controls.MultiState;
+
+namespace Converters;
+
+internal class MultiStateRowItem2 : MultiStateRowItemBase
+{
+}

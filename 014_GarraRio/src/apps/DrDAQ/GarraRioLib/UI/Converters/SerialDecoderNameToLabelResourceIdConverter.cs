@@ -1,0 +1,21 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using Velbebex.Helpers.SerialDecoding;
+
+namespace GarraRio.Wpf.SerialDecoding.Converter;
+
+internal sealed class SerialDecoderNameToLabelResourceIdConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        return value is string s
+            ? "SerialDecoding_" + s
+            : "SerialDecoding_";
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}

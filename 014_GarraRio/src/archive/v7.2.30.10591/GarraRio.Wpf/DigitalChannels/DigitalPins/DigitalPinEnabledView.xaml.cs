@@ -1,0 +1,7 @@
+namespace GarraRio.Wpf.DigitalChannels.DigitalPins {
+    sealed partial class DigitalPinEnabledView : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
+        public DigitalPinEnabledView() {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Windows;
+using System.Windows.Controls;
+
+// ReSharper disable once CheckNamespace
+namespace GarraRio.Wpf.Spectrum.Options;
+
+internal sealed partial class SpectrumYAxisDisplayModeOptionView : UserControl
+{
+    public SpectrumYAxisDisplayModeOptionView()
+    {
+        InitializeComponent();
+    }
+}

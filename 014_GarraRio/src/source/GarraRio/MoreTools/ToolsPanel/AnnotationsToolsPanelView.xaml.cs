@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+using GarraRio.Wpf.Controls.ToolsPanel;
+
+namespace GarraRio.Wpf.MoreTools.ToolsPanel;
+
+internal sealed partial class AnnotationsToolsPanelView : ToolsPanelPresenterItem
+{
+	public AnnotationsToolsPanelView()
+	{
+		InitializeComponent();
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using Velbebex.Helpers.Triggers;
+
+namespace Converters;
+
+internal sealed class TriggerDirectionToImageIdConverter2 : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => TriggerLocalisations.TriggerDirectionToImageIdConverter(value);
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using Velbebex.Helpers.Triggers;
+
+namespace GarraRio.Wpf.Triggers.Properties.Converters;
+
+internal sealed class TriggerTypeToImageIdConverter : IValueConverter
+{
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => TriggerLocalisations.TriggerTypeToImageIdConverter(value);
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        throw new NotSupportedException();
+    }
+}

@@ -1,0 +1,21 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+
+using GarraRio.Wpf.Controls.ToolsPanel;
+
+namespace GarraRio.Wpf.MoreTools.ToolsPanel
+{
+    /// <summary>
+    /// Interaction logic for CopyAsTextToolsPanelView.xaml
+    /// </summary>
+    [SuppressMessage("Design", "CA1001:Types that own disposable fields should be disposable", Justification = "IDE generated code.")]
+    internal sealed partial class CopyAsTextToolsPanelView : ToolsPanelPresenterItem
+    {
+        public CopyAsTextToolsPanelView()
+        {
+            this.InitializeComponent();
+
+            this.CopyAsText.LabelResourceId = "MenuSelectionToolSelectionCopyButtonAsTable";
+        }
+    }
+}

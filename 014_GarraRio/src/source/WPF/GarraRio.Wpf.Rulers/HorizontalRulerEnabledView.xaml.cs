@@ -1,0 +1,11 @@
+namespace GarraRio.Wpf.Rulers;
+
+using System.Windows.Controls;
+
+internal sealed partial class HorizontalRulerEnabledView : UserControl
+{
+    public HorizontalRulerEnabledView()
+    {
+        this.InitializeComponent();
+    }
+}

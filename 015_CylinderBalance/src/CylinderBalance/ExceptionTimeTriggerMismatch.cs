@@ -1,0 +1,10 @@
+namespace CylinderBalance
+{
+	public class ExceptionTimeTriggerMismatch : System.Exception
+	{
+		public ExceptionTimeTriggerMismatch()
+			: base(global::CylinderBalance.Properties.Resources.ResourceText62())
+		{
+		}
+	}
+}

@@ -1,0 +1,103 @@
+using System;
+
+internal sealed class ConverterController
+{
+	private static readonly BrivaVik.Ranges.RangeD InputRange = new BrivaVik.Ranges.RangeD(-0.3, 0.7);
+
+	private Velbebex.Devices.IConverter converter;
+
+	private Velbebex.Devices.IConverter GetConverter()
+	{
+		if (converter == null)
+		{
+			throw new Velbebex.Devices.ConverterNotFoundException();
+		}
+		return converter;
+	}
+
+	public void SetConverter(Velbebex.Devices.IConverter value)
+	{
+		converter = value;
+	}
+
+	public bool HasConverter()
+	{
+		return converter != null;
+	}
+
+	public void ConfigureCapture(double duration)
+	{
+		Velbebex.Devices.IConverter e = GetConverter();
+		e.StopCapture();
+		e.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		if (s != null)
+		{
+			s.Probe = null;
+		}
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
+		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.TimeBase.Rate = ConstantTables.GetDouble(45);
+		double count = Math.Ceiling(e.TimeBase.Rate * duration);
+		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
+		if (count <= countLimits.High)
+		{
+			e.TimeBase.Count = (long)Math.Ceiling(e.TimeBase.Rate * duration);
+		}
+		else
+		{
+			Velbebex.Devices.ITimeBase timeBase = e.TimeBase;
+			countLimits = e.TimeBase.CountLimits;
+			timeBase.Count = countLimits.High;
+			e.TimeBase.Rate = e.TimeBase.Count / duration;
+		}
+		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+	}
+
+	public void ConfigureStreamingCapture(double duration)
+	{
+		Velbebex.Devices.IConverter e = GetConverter();
+		e.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		if (s != null)
+		{
+			s.Probe = null;
+		}
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
+		e.CaptureMode = (Velbebex.Devices.CaptureMode)2;
+		e.TimeBase.Rate = ConstantTables.GetDouble(45);
+		double count = Math.Ceiling(e.TimeBase.Rate * duration);
+		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
+		if (count <= countLimits.High)
+		{
+			e.TimeBase.Count = (long)Math.Ceiling(e.TimeBase.Rate * duration);
+		}
+		else
+		{
+			Velbebex.Devices.ITimeBase timeBase = e.TimeBase;
+			countLimits = e.TimeBase.CountLimits;
+			timeBase.Count = countLimits.High;
+			e.TimeBase.Rate = e.TimeBase.Count / duration;
+		}
+		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+	}
+
+	public void ConfigureProbeCheck()
+	{
+		Velbebex.Devices.IConverter e = GetConverter();
+		e.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		if (s != null)
+		{
+			s.Probe = null;
+		}
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Devices.ChannelCouplings)1);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
+		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.TimeBase.Rate = 2E+06;
+		e.TimeBase.Count = 50L;
+		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+	}
+}

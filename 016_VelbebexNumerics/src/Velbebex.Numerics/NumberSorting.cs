@@ -1,0 +1,11 @@
+namespace Velbebex.Numerics
+{
+    public class NumberSorting
+    {
+
+        public NumberSorting()
+        {
+        }
+
+    }
+}

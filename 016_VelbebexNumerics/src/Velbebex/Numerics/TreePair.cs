@@ -1,0 +1,7 @@
+#nullable disable
+
+internal sealed class TreePair
+{
+    internal TreeNode LiteralTree;
+    internal TreeNode DistanceTree;
+}

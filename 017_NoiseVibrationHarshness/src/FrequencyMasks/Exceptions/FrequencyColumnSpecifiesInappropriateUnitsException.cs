@@ -1,0 +1,6 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyColumnSpecifiesInappropriateUnitsException : FrequencyMaskImportException
+{
+    public int FrequencyColumnIndex { get; }
+}

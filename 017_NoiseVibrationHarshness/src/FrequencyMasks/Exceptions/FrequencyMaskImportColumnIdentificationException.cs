@@ -1,0 +1,3 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyMaskImportColumnIdentificationException(string message) : FrequencyMaskImportException(message);

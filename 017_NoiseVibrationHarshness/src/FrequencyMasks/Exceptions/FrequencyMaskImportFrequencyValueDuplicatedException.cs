@@ -1,0 +1,6 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyMaskImportFrequencyValueDuplicatedException : FrequencyMaskImportException
+{
+    public int FrequencyColumnIndex { get; }
+}

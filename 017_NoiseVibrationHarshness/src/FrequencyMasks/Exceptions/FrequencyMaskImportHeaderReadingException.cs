@@ -1,0 +1,3 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyMaskImportHeaderReadingException(string message) : FrequencyMaskImportException(message);

@@ -1,0 +1,6 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyMaskImportMissingValueException : FrequencyMaskImportException
+{
+    public int RowIndex { get; }
+}

@@ -1,0 +1,6 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class FrequencyValueIsLessThanZeroException : FrequencyMaskImportException
+{
+    public int RowIndex { get; }
+}

@@ -1,0 +1,3 @@
+namespace NoiseVibrationHarshness.FrequencyMasks.Exceptions;
+
+public class MaskMustHaveAtLeastTwoMaskPointsException(string message) : FrequencyMaskImportException(message);

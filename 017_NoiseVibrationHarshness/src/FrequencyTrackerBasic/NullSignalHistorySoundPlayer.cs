@@ -1,0 +1,12 @@
+namespace NoiseVibrationHarshness.Gui.FrequencyTrackerBasic;
+
+public sealed class NullSignalHistorySoundPlayer : ISignalHistorySoundPlayer
+{
+    #region IDisposable Support
+
+    public void Dispose()
+    {
+    }
+
+    #endregion IDisposable Support
+}

@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze;
+
+public sealed class NullSignalHistorySoundPlayer : ISignalHistorySoundPlayer
+{
+    public void Dispose()
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph;
+
+public enum InactivePosition
+{
+    LowerLimit,
+    UpperLimit
+}

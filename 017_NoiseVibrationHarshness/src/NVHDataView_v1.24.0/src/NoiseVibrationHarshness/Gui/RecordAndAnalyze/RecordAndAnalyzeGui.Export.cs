@@ -1,0 +1,6 @@
+internal sealed class EmptyFeatureInitializer : ISettingsSource
+{
+    public void Initialize()
+    {
+    }
+}

@@ -1,0 +1,4 @@
+namespace NoiseVibrationHarshness.Gui.NVHDatabase
+{
+    public record ResolutionDialogTextItem(string Text, bool Bold, int GapAbove);
+}

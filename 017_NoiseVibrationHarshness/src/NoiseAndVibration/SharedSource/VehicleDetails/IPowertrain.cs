@@ -1,0 +1,5 @@
+using System;
+
+namespace NoiseVibrationHarshness.VehicleDetails;
+
+public class InvalidPowertrainException(string errorMsg) : Exception(errorMsg);

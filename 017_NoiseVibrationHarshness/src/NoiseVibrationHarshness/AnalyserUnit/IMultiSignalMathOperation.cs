@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using BrivaVik.Signals;
+
+namespace NoiseVibrationHarshness.AnalyserUnit;
+
+public interface IMultiSignalMathOperation
+{
+    Signal PerformMath(IEnumerable<Signal> signals);
+}

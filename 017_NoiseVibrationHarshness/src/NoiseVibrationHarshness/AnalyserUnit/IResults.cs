@@ -1,0 +1,8 @@
+using MelnoZa.Common;
+
+namespace NoiseVibrationHarshness.AnalyserUnit;
+
+public interface IResults
+{
+    ScopeChannelIndex ChannelIndex { get; }
+}

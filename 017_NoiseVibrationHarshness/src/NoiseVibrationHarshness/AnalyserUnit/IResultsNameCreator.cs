@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.AnalyserUnit;
+
+public interface IResultsNameCreator
+{
+    string CreateListViewTitle();
+
+    string CreateTooltipHeader();
+}

@@ -1,0 +1,10 @@
+using BrivaVik.Signals;
+
+namespace NoiseVibrationHarshness.AnalyserUnit;
+
+public interface ITimeDomainResults : IResults
+{
+    string Label { get; }
+
+    Signal Data { get; }
+}

@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness;
+
+public enum TriaxialVoltageOverRangeState
+{
+    NotOverRange,
+    OverRange
+}

@@ -1,0 +1,3 @@
+namespace NoiseVibrationHarshness.AtfxExport;
+
+public record TimestampedValue<T>(double TimeInSeconds, T Value);

@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness;
+
+public enum FileSavingDestination
+{
+    SavingToCustomSettingsFile,
+    SavingToPddataFile
+}

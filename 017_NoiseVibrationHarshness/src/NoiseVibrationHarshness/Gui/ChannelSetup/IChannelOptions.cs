@@ -1,0 +1,10 @@
+using QuavoRix.EventTypes;
+
+namespace NoiseVibrationHarshness.Gui.ChannelSetup;
+
+public interface IChannelOptions
+{
+    void UpdateEachNvhBoxControlsIsLessThanThreeChannelsProperty();
+
+    void InitializeSensorModeList();
+}

@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.Gui.FunctionGenerator;
+
+public enum SweepDirection
+{
+    Up,
+    Down
+}

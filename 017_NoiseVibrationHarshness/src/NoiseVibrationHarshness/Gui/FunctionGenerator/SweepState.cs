@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.Gui.FunctionGenerator;
+
+public enum SweepState
+{
+    NoSweepStarted,
+    SweepInProgress,
+    SweepPaused
+}

@@ -1,0 +1,10 @@
+namespace NoiseVibrationHarshness.Gui.NVHDatabase;
+
+public enum ConflictDialogResponse
+{
+    Cancel,
+    Yes,
+    No,
+    YesToAll,
+    NoToAll
+}

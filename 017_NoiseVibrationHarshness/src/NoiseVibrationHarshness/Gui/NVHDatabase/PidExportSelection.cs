@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.Gui.NVHDatabase;
+
+public enum PidExportSelection
+{
+    AllPids,
+    SelectedPids
+}

@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.Gui;
+
+public enum NumberingDirection
+{
+    Down,
+
+    Right
+}

@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph;
+
+public enum InactivePosition
+{
+    LowerLimit,
+
+    UpperLimit
+}

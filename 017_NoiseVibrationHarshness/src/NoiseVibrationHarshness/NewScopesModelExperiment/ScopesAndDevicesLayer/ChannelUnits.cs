@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.NewScopesModelExperiment.ScopesAndDevicesLayer;
+
+public enum ChannelUnits
+{
+    Volts,
+    Pascals
+}

@@ -1,0 +1,10 @@
+namespace NoiseVibrationHarshness.Oem;
+
+public interface IMaxChannelBehavior
+{
+    bool SupportThreePlusOne { get; }
+
+    bool IsTachChannelSeparate { get; }
+
+    int GetMaximumNumberOfAvailableChannels();
+}

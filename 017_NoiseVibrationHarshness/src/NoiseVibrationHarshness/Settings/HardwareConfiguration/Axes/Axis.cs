@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
+
+public enum Axis
+{
+    X,
+    Y,
+    Z
+}

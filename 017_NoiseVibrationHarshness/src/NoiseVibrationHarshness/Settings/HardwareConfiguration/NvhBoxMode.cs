@@ -1,0 +1,10 @@
+namespace NoiseVibrationHarshness.Settings.HardwareConfiguration;
+
+public enum NvhBoxMode
+{
+    SingleAxis,
+    ThreeAxis,
+    TriAxial,
+
+    BncPlusMicrophone
+}

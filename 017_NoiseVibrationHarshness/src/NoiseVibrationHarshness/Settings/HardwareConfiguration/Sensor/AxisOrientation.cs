@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.Settings;
+
+public enum AxisOrientation
+{
+    Positive,
+    Negative
+}

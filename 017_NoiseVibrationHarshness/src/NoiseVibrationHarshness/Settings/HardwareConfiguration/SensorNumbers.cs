@@ -1,0 +1,12 @@
+namespace NoiseVibrationHarshness.Settings.HardwareConfiguration;
+
+public enum SensorNumbers
+{
+    ThreeAxisAccelerometer,
+    Microphone,
+    IEPEMicrophone,
+    SingleAxisAccelerometer,
+    IEPEAccelerometer,
+    TriAxialAccelerometer,
+    BncPlusMicrophone
+}

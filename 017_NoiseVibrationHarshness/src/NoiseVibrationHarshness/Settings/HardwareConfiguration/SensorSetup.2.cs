@@ -1,0 +1,14 @@
+namespace NoiseVibrationHarshness.Settings.HardwareConfiguration;
+
+public enum SensorSetup
+{
+    SingleAxis,
+    ThreeAxis,
+    Multiple,
+    ThreeAxisPlusSingle,
+    BncPlusTriaxial,
+    BncPlusTriaxialPlusSingle,
+    BncPlusMicrophone,
+    TriaxialPlusBncPlusMicrophone,
+    BncPlus
+}

@@ -1,0 +1,7 @@
+namespace NoiseVibrationHarshness.Settings;
+
+public enum VoltageRangeUnits
+{
+    Volts,
+    Pascals
+}

@@ -1,0 +1,9 @@
+namespace NoiseVibrationHarshness.Tach;
+
+public enum TachInputType
+{
+    OBDScan,
+    Square,
+    Static,
+    ElectricVehicleViaObd
+}

@@ -1,0 +1,9 @@
+namespace NoiseVibrationHarshness.Tach;
+
+public enum VciConnectedState
+{
+    Disconnected,
+    Connecting,
+    Connected,
+    Unknown
+}

@@ -1,0 +1,6 @@
+internal enum ToggleState
+{
+    Off,
+
+    On,
+}

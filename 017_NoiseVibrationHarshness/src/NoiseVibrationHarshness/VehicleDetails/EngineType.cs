@@ -1,0 +1,12 @@
+namespace NoiseVibrationHarshness.VehicleDetails;
+
+public enum EngineType
+{
+    Petrol,
+
+    Diesel,
+
+    Hybrid,
+
+    LPG
+}

@@ -1,0 +1,10 @@
+namespace NoiseVibrationHarshness.VehicleDetails;
+
+public enum PowertrainType
+{
+    Standard,
+
+    CVT,
+
+    Hybrid
+}

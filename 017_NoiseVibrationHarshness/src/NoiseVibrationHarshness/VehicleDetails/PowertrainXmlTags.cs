@@ -1,0 +1,57 @@
+namespace NoiseVibrationHarshness.VehicleDetails;
+
+public static class PowertrainXmlTags
+{
+    public const string XmlElementRootNode = "//CarDatabase";
+    public const string XmlElementPowertrainDatabase = "CarDatabase";
+    public const string XmlElementContainsDatabase = "ContainingDatabase";
+    public const string XmlElementContainsHash = "HASH";
+    public const string XmlElementPowertrain = "Car";
+    public const string XmlAttributeHash = "HashCode";
+    public const string XmlElementMake = "Make";
+    public const string XmlElementModel = "Model";
+    public const string XmlElementModelCode = "ModelCode";
+    public const string XmlElementCvt = "CVT";
+    public const string XmlElementCvtLow = "CVTLow";
+    public const string XmlElementCvtHigh = "CVTHigh";
+    public const string XmlElementEngine = "Engine";
+    public const string XmlElementEngineCode = "EngineCode";
+    public const string XmlElementEngineType = "EngineType";
+    public const string XmlElementEngineCylinders = "Cylinders";
+    public const string XmlElementEngineConfiguration = "EngineConfiguration";
+    public const string XmlElementEnginePosition = "EnginePosition";
+    public const string XmlElementTransmission = "Transmition";
+    public const string XmlElementTransmissionCode = "TransmitionCode";
+    public const string XmlElementTransmissionType = "TransmitionType";
+    public const string XmlElementTransmissionGearType = "TransmissionGearType";
+    public const string XmlElementTransmissionGears = "Gears";
+    public const string XmlElementTransmissionGear = "Gear";
+    public const string XmlElementTransmissionTransferGearing = "TransferGearing";
+    public const string XmlElementTransmissionTransferGears = "TransferGears";
+    public const string XmlElementDatabaseSettingsRoot = "UserDatabaseControls";
+    public const string XmlElementDatabaseCarMakeSelected = "CarMake";
+    public const string XmlElementDatabaseCarModelSelected = "CarModel";
+    public const string XmlElementDatabaseCarCodeSelected = "CarCode";
+    public const string XmlElementDatabaseCarBaseMode = "BasicModeSelected";
+    public const string XmlElementDatabaseCarSelectedGear = "SelectedGear";
+    public const string XmlEngineConfiguration = "EngineConfiguration";
+    public const string XmlCylinderCount = "NoOfCylinders";
+    public const string XmlRearDifferentialRatio = "RearDiffRatio";
+    public const string XmlFinalDriveRatio = "FinalDriveRatio";
+    public const string XmlDrivetrain = "Drivetrain";
+    public const string XmlElementDatabasePulleyParameterRoot = "PullyParameter";
+    public const string XmlElementDatabasePulleyParameterCrankshaft = "Crank";
+    public const string XmlElementDatabasePulleyParameterWaterPump = "WaterPump";
+    public const string XmlElementDatabasePulleyParameterAlternator = "Alternator";
+    public const string XmlElementDatabasePulleyParameterPowerSteeringPump = "PowerSteeringPump";
+    public const string XmlElementDatabasePulleyParameterAirCompressor = "ACPump";
+    public const string XmlElementDatabasePulleyParameterCustom = "Custom";
+    public const string XmlAttributeDatabasePulleyParameterCustomName = "Name";
+    public const string XmlAttributeDatabasePulleyParameterCustomShortName = "ShortName";
+    public const string XmlAttributeDatabasePulleyParameterMeasurementType = "MeasurementType";
+    public const string XmlElementDatabaseTire = "Tyre";
+    public const string XmlElementDatabaseTireWidth = "TyreWidth";
+    public const string XmlElementDatabaseTireProfile = "TyreProfile";
+    public const string XmlElementDatabaseTireSize = "TyreSize";
+    public const string XmlElementDatabaseTireDiameter = "TyreDiameter";
+}

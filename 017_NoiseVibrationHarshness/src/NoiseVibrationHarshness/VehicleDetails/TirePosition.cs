@@ -1,0 +1,8 @@
+namespace NoiseVibrationHarshness.VehicleDetails;
+
+public enum TirePosition
+{
+    Front,
+
+    Rear
+}

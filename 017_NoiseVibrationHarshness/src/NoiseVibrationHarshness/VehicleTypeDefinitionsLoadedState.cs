@@ -1,0 +1,9 @@
+namespace NoiseVibrationHarshness;
+
+public enum VehicleTypeDefinitionsLoadedState
+{
+    NotYetLoaded,
+    NoVehicleTypeDefinitionsPresent,
+    Loaded,
+    LastLoadFailed
+}

@@ -1,0 +1,22 @@
+namespace NoiseVibrationHarshness.Vibrations
+{
+    /// <summary>
+    /// Small tool to handle EngineConfiguration and its localization.
+    /// </summary>
+    public static class EngineConfigurationHelper
+    {
+        private static readonly NvhEnumLocalizationConverter NvhEnumLocalizationConverter = new NvhEnumLocalizationConverter(typeof(EngineConfiguration));
+        public static object[] GetEngineConfigurations()
+        {
+            var configurations = new object[3];
+            configurations[0] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VSIEST, typeof(string));
+            configurations[1] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VVRESM, typeof(string));
+            configurations[2] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VQ2EST, typeof(string));
+            return configurations;
+        }
+        public static EngineConfiguration? FindKey(string resourceString)
+        {
+            return (EngineConfiguration?)NvhEnumLocalizationConverter.ConvertFrom(resourceString);
+        }
+    }
+}

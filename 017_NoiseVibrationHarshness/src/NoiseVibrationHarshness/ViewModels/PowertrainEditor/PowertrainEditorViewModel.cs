@@ -1,0 +1,164 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using MelnoZa.Common.Settings;
+using NoiseVibrationHarshness.DataTypes;
+using NoiseVibrationHarshness.Settings;
+using NoiseVibrationHarshness.Tach;
+using NoiseVibrationHarshness.VehicleDetails;
+using NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard;
+using NoiseVibrationHarshness.Vibrations;
+using System;
+
+namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor;
+
+public sealed partial class PowertrainEditorViewModel : ObservableObject, IDisposable
+{
+    private readonly VibrationSettings _settings;
+    private readonly AdvancedOptions _advancedOptions;
+
+    public PowertrainEditorViewModel(
+        IOemFeatures oemFeatures,
+        IPowertrain powertrain,
+        VibrationSettings vibrationSettings,
+        AdvancedOptions advancedOptions)
+    {
+        ActivePowertrain = powertrain;
+        EngineEditorViewModel = new EngineEditorViewModel(oemFeatures, ActivePowertrain);
+
+        TireStageViewModel = new TireStageViewModel(ActivePowertrain, FrontTireEditorViewModel, RearTireEditorViewModel);
+        DrivetrainStageViewModel = new DrivetrainInformationStageViewModel(ActivePowertrain);
+        GearingStageViewModel = new GearingStageViewModel(ActivePowertrain, _settings, _advancedOptions);
+
+        _settings = vibrationSettings;
+        _settings.SettingChanged += AnalysisSettingsSettingChanged;
+
+        _advancedOptions = advancedOptions;
+
+        powertrain.Transmission.TransmissionChangedLegacy += OnTransmissionChanged;
+
+        DifferentialStageViewModel = new DifferentialStageViewModel(ActivePowertrain, _settings, _advancedOptions);
+
+        FrontTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRearTire: false);
+        RearTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRearTire: true);
+
+        powertrain.Engine.EngineChangedLegacy += OnEngineChanged;
+
+        OnEngineChanged(this, EventArgs.Empty);
+    }
+
+    public IPowertrain ActivePowertrain { get; }
+
+    [ObservableProperty]
+    public partial double DifferentialRatio { get; set; }
+
+    [ObservableProperty]
+    public partial double FinalDriveRatio { get; set; }
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(TireCorrectionFactor))]
+    [NotifyPropertyChangedFor(nameof(RearDifferentialRatioVisible))]
+    [NotifyPropertyChangedFor(nameof(FinalDriveRatio))]
+    [NotifyPropertyChangedFor(nameof(FinalDriveRatioVisible))]
+    public partial TransmissionDriveType TransmissionDriveType { get; set; }
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(FinalDriveRatio))]
+    [NotifyPropertyChangedFor(nameof(FinalDriveRatioVisible))]
+    public partial TachInputType TachometerInputType { get; set; }
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(RearDifferentialRatioVisible))]
+    public partial EnginePosition EnginePosition { get; set; }
+
+    public EngineEditorViewModel EngineEditorViewModel { get; }
+
+    public TireStageViewModel TireStageViewModel { get; }
+
+    public TireEditorViewModel FrontTireEditorViewModel { get; }
+
+    public TireEditorViewModel RearTireEditorViewModel { get; }
+
+    public DrivetrainInformationStageViewModel DrivetrainStageViewModel { get; }
+
+    public DifferentialStageViewModel DifferentialStageViewModel { get; }
+
+    public GearingStageViewModel GearingStageViewModel { get; }
+
+    public TireCorrectionFactorsLookup TireCorrectionFactorsLookup => _settings.TireCorrectionFactorLookup;
+
+    public bool RearDifferentialRatioVisible =>
+        EnginePosition != EnginePosition.FrontTransverse ||
+        TransmissionDriveType != TransmissionDriveType.AllWheelDrive;
+
+    public decimal TireCorrectionFactor
+    {
+        get => TransmissionDriveType.RearWheelsAreDriven()
+            ? (decimal)ActivePowertrain.RearTire.TireCorrection
+            : (decimal)ActivePowertrain.FrontTire.TireCorrection;
+        set
+        {
+            if (TransmissionDriveType.RearWheelsAreDriven())
+            {
+                if (ActivePowertrain.RearTire.TireCorrection != (double)value)
+                {
+                    ActivePowertrain.RearTire.TireCorrection = (double)value;
+                }
+            }
+            else
+            {
+                if (ActivePowertrain.FrontTire.TireCorrection != (double)value)
+                {
+                    ActivePowertrain.FrontTire.TireCorrection = (double)value;
+                }
+            }
+
+            OnPropertyChanged(nameof(TireCorrectionFactor));
+        }
+    }
+
+    public void Dispose()
+    {
+        _settings.SettingChanged -= AnalysisSettingsSettingChanged;
+        ActivePowertrain.Transmission.TransmissionChangedLegacy -= OnTransmissionChanged;
+        ActivePowertrain.Engine.EngineChangedLegacy -= OnEngineChanged;
+    }
+
+    public void LoadPowertrain(IPowertrain newPowertrain)
+    {
+        ActivePowertrain.CopyFrom(newPowertrain);
+    }
+
+    private void OnEngineChanged(object? sender, EventArgs e)
+    {
+        EnginePosition = ActivePowertrain.Engine.Position;
+    }
+
+    private void OnTransmissionChanged(object? sender, EventArgs e)
+    {
+        TransmissionDriveType = ActivePowertrain.Transmission.DriveType;
+        DifferentialRatio = ActivePowertrain.Transmission.DifferentialRatio;
+        FinalDriveRatio = ActivePowertrain.Transmission.FinalDriveRatio1to4;
+    }
+
+    private void AnalysisSettingsSettingChanged(object? sender, SettingChangedEventArgs e)
+    {
+        if (e.SettingName is nameof(AdvancedOptions.AirTemperatureSensorPosition))
+        {
+            OnPropertyChanged(nameof(FrontTireEditorViewModel));
+        }
+    }
+
+    partial void OnDifferentialRatioChanged(double value)
+    {
+        ActivePowertrain.Transmission.DifferentialRatio = value;
+    }
+
+    partial void OnFinalDriveRatioChanged(double value)
+    {
+        ActivePowertrain.Transmission.FinalDriveRatio1to4 = value;
+    }
+
+    partial void OnTransmissionDriveTypeChanged(TransmissionDriveType value)
+    {
+        ActivePowertrain.Transmission.DriveType = value;
+    }
+}

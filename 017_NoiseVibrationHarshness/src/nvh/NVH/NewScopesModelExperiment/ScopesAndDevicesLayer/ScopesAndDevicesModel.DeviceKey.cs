@@ -1,0 +1,2 @@
+internal abstract class DeviceSlot : ScopeSlot;
+internal sealed class SimpleDeviceSlot : DeviceSlot;

@@ -1,0 +1,6 @@
+namespace Velbebex.Automotive.OBD.Commands;
+
+public interface IDuplicateCheck
+{
+    bool IsDuplicate(IObdiiPidLowerRequest pid);
+}

@@ -1,0 +1,12 @@
+namespace Velbebex.Automotive.OBD.Commands;
+
+public enum ObdiiCustomResultState
+{
+    NoResultRetrievedYet,
+    ValueRetrievedSuccessfully,
+    PidNotSupportedByDevice,
+    TooFewBytesInResponse,
+    EmptyFormula,
+    ArithmeticError,
+    Error
+}

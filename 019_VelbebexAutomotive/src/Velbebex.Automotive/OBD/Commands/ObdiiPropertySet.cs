@@ -1,0 +1,8 @@
+namespace Velbebex.Automotive.OBD.Commands;
+
+public enum ObdiiPropertySet
+{
+    ApplicationSettings,
+    ImportAndExport,
+    PddataFile
+}

@@ -1,0 +1,6 @@
+namespace Velbebex.Automotive.OBD;
+
+public interface ISupportsShouldSkipVehicleBatteryCheck
+{
+    bool ShouldSkipVehicleBatteryCheck { get; }
+}

@@ -1,0 +1,6 @@
+namespace Velbebex.Automotive.OBD;
+
+public interface IVciCommunicationHandlerListener
+{
+    void CapturingListUpdated();
+}

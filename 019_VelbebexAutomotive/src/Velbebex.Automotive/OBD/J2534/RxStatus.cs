@@ -1,0 +1,17 @@
+using System;
+
+namespace Velbebex.Automotive.OBD.J2534;
+
+[Flags]
+public enum RxStatus : uint
+{
+    Can29BitId = 0x00000100,
+
+    RxBreak = 0x00000004,
+
+    ISO15765FirstFrame = 0x00000002,
+
+    TxMsgType = 0x00000001,
+
+    Iso15765AddrType = 0x00000080
+}

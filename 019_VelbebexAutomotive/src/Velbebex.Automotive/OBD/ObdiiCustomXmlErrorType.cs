@@ -1,0 +1,10 @@
+namespace Velbebex.Automotive.OBD;
+
+public enum ObdiiCustomXmlErrorType
+{
+    NoError,
+    PidValueInvalid,
+    PidOutOfRange,
+    MissingData,
+    InvalidFormula
+}

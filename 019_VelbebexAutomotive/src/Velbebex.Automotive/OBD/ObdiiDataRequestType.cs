@@ -1,0 +1,6 @@
+namespace Velbebex.Automotive.OBD;
+public enum ObdiiDataRequestType
+{
+    Normal,
+    LiveFeedbackDuringEditing
+}

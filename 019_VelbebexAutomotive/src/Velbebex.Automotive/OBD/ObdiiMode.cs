@@ -1,0 +1,15 @@
+namespace Velbebex.Automotive.OBD;
+
+public enum ObdiiMode : byte
+{
+    Mode1 = 0x01,
+    Mode2,
+    Mode3,
+    Mode4,
+    Mode5,
+    Mode6,
+    Mode7,
+    Mode8,
+    Mode9,
+    ModeA
+}

@@ -1,0 +1,8 @@
+namespace Velbebex.Automotive.OBD;
+
+public enum PidSupportStatus
+{
+    Unchecked,
+    NotSupported,
+    Supported
+}

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velbebex.Automotive.Configuration;
+using Velbebex.Automotive.OBD;
+using Velbebex.Automotive.OBD.J2534;
+using Velbebex.Automotive.OBD.J2534.Protocols;
+using Velbebex.Automotive.OBD.J2534.WwhObd;
+using Velbebex.Automotive.VehicleTypeDefinitions.General;
+
+internal sealed partial class Iso14230Protocol : J2534Protocol
+{
+    private Iso14230Protocol(
+        IPassThruApi passThruApi,
+        uint channelId,
+        J2534MessageSendingThrottle messageSendingThrottle)
+        : base(passThruApi, channelId, messageSendingThrottle)
+    {
+    }
+
+    public override ObdiiProtocol ObdiiProtocol =>
+        ObdiiProtocol.Iso14230;
+
+    protected override uint ProtocolId => (uint)Protocol.ISO14230;
+
+    public static J2534VciProtocolConnection Connect(
+        IPassThruApi passThruApi,
+        uint deviceId,
+        bool electricVehicleTachInputSelected,
+        AdvancedConfiguration advancedConfiguration,
+        J2534MessageSendingThrottle messageSendingThrottle,
+        VciAndProtocol vciAndProtocol,
+        Connection vehicleTypeConnection)
+    {
+        var error = passThruApi.Connect(
+            (uint)deviceId,
+            (uint)Protocol.ISO14230,
+            (uint)0,
+            (uint)0U, out uint channelId);
+
+        if ((int)error != 0)
+            return new J2534VciProtocolConnection(null, error);
+
+        var protocol = new Iso14230Protocol(passThruApi, channelId, messageSendingThrottle);
+
+        try
+        {
+            error = protocol.Initialize();
+            return new J2534VciProtocolConnection(protocol, error);
+        }
+        catch (VehicleMessagingException ex)
+        {
+            VciCommunicationHandler.TraceException(StringTable.Lookup(24022), (Exception)ex);
+        }
+        catch (Exception ex)
+        {
+            VciCommunicationHandler.TraceException(StringTable.Lookup(24022), ex);
+            protocol.Dispose();
+            throw;
+        }
+
+        protocol.Dispose();
+        return (J2534VciProtocolConnection)null;
+    }
+
+    internal override bool ResponseMessageMatchesRequestMessage(
+        ObdiiMode mode,
+        byte parameterId,
+        PassThruMessage receivedMessage)
+    {
+        return receivedMessage.ExtraDataIndex != 0U && ((int)receivedMessage.Data[2] & 192) == (int)mode && (int)receivedMessage.Data[14] == (int)parameterId || false;
+    }
+
+    internal override byte[] ExtractPayload(PassThruMessage message)
+    {
+        List<byte> byteList = new List<byte>();
+        for (int index = 2; (long)index < (long)message.ExtraDataIndex; ++index)
+            byteList.Add(message.Data[index]);
+        return byteList.ToArray();
+    }
+}

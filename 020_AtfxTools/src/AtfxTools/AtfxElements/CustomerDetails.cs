@@ -1,0 +1,56 @@
+using AtfxTools;
+using AtfxTools.AtfxElements;
+using AtfxTools.RelationsAndAttributes;
+using AtfxTools.WriterInput;
+using System.Xml.Linq;
+
+internal sealed class CustomerDetailsElement : ElementBase
+{
+
+    string Name;
+
+    private AtfxTools.WriterInput.CustomerDetails InputProject;
+
+    public const string ElementName = "CustomerDetails";
+    public const string BaseType = "AoAny";
+    private readonly int _id;
+    private int _common;
+
+    public CustomerDetailsElement(string name, AtfxTools.WriterInput.CustomerDetails inputProject, IdTracker idTracker)
+    {
+        this.Name = name;
+        InputProject = inputProject;
+        this._id = idTracker.GetNextId(ElementNames.CustomerDetails);
+    }
+
+    public override int Id => _id;
+    public int GetLevel() => _common;
+    public void SetLevel(int value) => _common = value;
+
+    public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
+    {
+        return NewXElement(ElementName,
+                NewXElement(Attributes.Name, ElementNames.CustomerDetails),
+                NewXElement(Attributes.InstanceName, Attributes.nvalue),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Address, Attributes.sval, ObligatoryStatus.Obligatory),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.PhoneNumber, Attributes.sval, ObligatoryStatus.Obligatory),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Name, Attributes.sval, ObligatoryStatus.Obligatory),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Specification, null, null, null, OdsDataType.DT_STRING),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Description, null, null, null, OdsDataType.DT_STRING),
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.NullifyNonNullable, null, null, null, OdsDataType.DT_STRING),
+                GetRelationAttribute(Attributes.AoUnit_relation, Attributes.AoUnit_relation, null, 1, Attributes.AoUnit, ElementNames.CustomerDetails, ElementNames.CustomerDetails, ac));
+    }
+
+    protected override XElement GetXmlForInstance()
+    {
+        return NewXElement(Attributes.ElementInstance,
+                    NewXElement(Attributes.id, Id),
+                    NewXElement(Attributes.Name, Name),
+                    NewXElement(Attributes.aggregates, $"{Attributes.AggregatesPrefix}{Attributes.AoAny.ToLowerInvariant()}{Attributes.ModelAccess}{Attributes.CustomerDetails.ToLowerInvariant()}"),
+                    NewXElement(Attributes.Name, InputProject.Name),
+                    NewXElement(Attributes.PhoneNumber, InputProject.PhoneNumber),
+                    NewXElement(Attributes.Address, InputProject.Address),
+                    NewXElement(Attributes.Common, GetLevel())
+            );
+    }
+}

@@ -1,0 +1,8 @@
+namespace AtfxTools.AtfxElements
+{
+    public enum IndependentFlag
+    {
+        Dependent=0,
+        Independent=1
+    }
+}

@@ -1,0 +1,13 @@
+namespace AtfxTools.AtfxEnums
+{
+    [AtfxName("EngineConfiguration")]
+    public enum EngineConfiguration
+    {
+        [AtfxName("inline")]
+        Inline,
+        [AtfxName("vtype")]
+        VType,
+        [AtfxName("flat")]
+        Flat
+    }
+}

@@ -1,0 +1,15 @@
+namespace AtfxTools.AtfxEnums
+{
+    [AtfxName("TransmissionType")]
+    public enum TransmissionType
+    {
+        [AtfxName("automatic")]
+        Automatic,
+        [AtfxName("manual")]
+        Manual,
+        [AtfxName("CVT")]
+        Cvt,
+        [AtfxName("hybrid")]
+        Hybrid
+    }
+}

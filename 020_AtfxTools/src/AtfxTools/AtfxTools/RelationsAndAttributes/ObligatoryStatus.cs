@@ -1,0 +1,8 @@
+namespace AtfxTools.RelationsAndAttributes
+{
+    public enum ObligatoryStatus
+    {
+        Obligatory,
+        Optional
+    }
+}

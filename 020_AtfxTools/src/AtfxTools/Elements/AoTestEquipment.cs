@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
+using AtfxTools;
+using AtfxTools.AtfxElements;
+using AtfxTools.RelationsAndAttributes;
+
+internal sealed class TestEquipmentElement : ElementBase
+{
+    private string name;
+
+    private readonly int id;
+    private IEnumerable<int> testDevices;
+
+    private int owner;
+    private int responsible;
+    private int department;
+    private int? derivedFrom;
+
+    public const string ElementName = "TestEquipment";
+    public const string BaseType = "AoTestEquipment";
+
+    public TestEquipmentElement(string name, IdTracker tracker)
+    {
+        this.name = name;
+
+        id = tracker.GetNextId(BaseType);
+        testDevices = [];
+    }
+
+    public override int Id
+    {
+        get { return id; }
+    }
+
+    public IEnumerable<int> GetDeviceIds()
+    {
+        return testDevices;
+    }
+
+    public void SetDeviceIds(IEnumerable<int> ids)
+    {
+        testDevices = ids;
+    }
+
+    public int GetChannel()
+    {
+        return owner;
+    }
+
+    public void SetChannel(int owner)
+    {
+        this.owner = owner;
+    }
+
+    public int GetPosition()
+    {
+        return responsible;
+    }
+
+    public void SetPosition(int p)
+    {
+        responsible = p;
+    }
+
+    public int GetOrder()
+    {
+        return department;
+    }
+
+    public void SetOrder(int d)
+    {
+        department = d;
+    }
+
+    public int? GetReference() => derivedFrom;
+
+    public void SetReference(int? id) => derivedFrom = id;
+
+    public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
+    {
+        return NewXElement(
+            "element",
+            new object[]
+            {
+                NewXElement("name", "TestEquipment"),
+                NewXElement("type", "AoTestEquipment"),
+                GetApplicationAttribute("TestEquipment", dm, ac, "Creatimestamp", "20161201170020.000000000"),
+                GetApplicationAttribute("TestEquipment", dm, ac, "Description", ""),
+                GetApplicationAttribute("TestEquipment", dm, ac, "Name", "TestEquipment"),
+                GetRelationAttribute("AoUser.AoTestEquipment[1]", "AoUser", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoUser.AoTestEquipment[2]", "AoUser", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoLocalColumn", "AoLocalColumn", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("Owner.AoTestEquipment", "AoUser", "AsamBaseElements", 0, "Addressee", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoTestEquipment", "AoTestEquipment", null, 1, "TestEquipment", "TestEquipment", "TestEquipment", ac)
+            });
+    }
+
+    protected override XElement GetXmlForInstance()
+    {
+        const string underlyingBaseType = "AoTestEquipment";
+        XElement result = NewXElement(underlyingBaseType,
+            new object[]
+            {
+                NewXElement("AoTestEquipment", id),
+                NewXElement("Name", name),
+                NewXElement("MimeType", string.Concat("application/x-asam.", ElementName.ToLowerInvariant(), ".", underlyingBaseType.ToLowerInvariant())),
+                NewXElement("i_AoTestEquipment_r_Owner", owner),
+                NewXElement("i_AoTestEquipment_r_Responsible", responsible),
+                NewXElement("i_AoTestEquipment_r_Department", department),
+                NewXElement("i_AoTestEquipment_r_Part", GetSpaceDelimitedIdList(GetDeviceIds()))
+            });
+        if (GetReference().HasValue)
+            result.Add(NewXElement("i_AoTestEquipment_r_DerivedFrom", GetReference()));
+        return result;
+    }
+
+    internal static int MapStateToValue(int state)
+    {
+        switch (state)
+        {
+            case 103:
+                return -23;
+            case 104:
+                return -26;
+            case 110:
+                return -31;
+            case 113:
+                return -27;
+            case 116:
+                return -28;
+            default:
+                return -1;
+        }
+    }
+}

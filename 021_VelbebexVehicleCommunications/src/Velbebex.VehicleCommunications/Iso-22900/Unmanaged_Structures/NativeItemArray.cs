@@ -1,0 +1,28 @@
+using System;
+using QuavoRix;
+
+internal struct NativeItemArray : IIoCtlSource
+{
+    private readonly PduIoCtlId _ItemHandle;
+    private uint _NumEntries;
+    private nint _pEntries;
+
+    public NativeItemArray()
+    {
+        this._NumEntries = 0;
+        this._pEntries = 0;
+        this._ItemHandle = PduIoCtlId.ItemArray;
+    }
+
+    public readonly PduIoCtlId ItemHandle => this._ItemHandle;
+
+    internal readonly uint Count() => this._NumEntries;
+
+    internal readonly RangePair[] GetItems() => this._pEntries.ToArray<RangePair>(this.Count());
+
+    internal void SetItems(RangePair[] value)
+    {
+        this._pEntries = value.ToPtr();
+        this._NumEntries = (uint)value.Length;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Xml.Serialization;
+
+namespace Velbebex.VehicleCommunications.Iso22900.Files.RootDescriptionFile;
+
+public record MvciFile
+{
+    [XmlAttribute("URI")]
+    public required string Uri { get; init; }
+}

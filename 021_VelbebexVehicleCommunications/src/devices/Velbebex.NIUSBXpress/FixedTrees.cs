@@ -1,0 +1,9 @@
+internal sealed class FixedTrees
+{
+    internal HuffmanNode LiteralTree;
+    internal HuffmanNode DistanceTree;
+
+    public FixedTrees()
+    {
+    }
+}
