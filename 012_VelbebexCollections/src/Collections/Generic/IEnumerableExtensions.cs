@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 
-using Velbebex.Extensions;
 
 namespace Velbebex.Collections.Generic
 {

@@ -271,7 +271,7 @@ public class SparseArray<T> : IList<T>, ICloneable
 	public override string ToString()
 	{
 		StringBuilder SB = new();
-		foreach(ArrayIndexAndValue<T> indexAndValue in NonSparseValuesWithIndexes) { SB.Append(CultureInfo.InvariantCulture, $"{indexAndValue.Index}]{indexAndValue.Value?.ToString()}, "); }
+		foreach(ArrayIndexAndValue<T> indexAndValue in NonSparseValuesWithIndexes) { SB.Append(FormattableString.Invariant($"{indexAndValue.Index}]{indexAndValue.Value?.ToString()}, ")); }
 		return SB.ToString();
 	}
 
