@@ -8,7 +8,7 @@ namespace Velbebex.Numerics
     public static partial class IBinaryIntegerExtensions
     {
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static T SetBitValue<T>(this T value, int bitPosition, bool bitValue) where T : IBinaryInteger<T>
+        public static T SetBitValue<T>(this T value, int bitPosition, bool bitValue) where T : struct, IConvertible
         {
             // if bitValue is true, set the bit to 1
             if (bitValue)
@@ -21,12 +21,12 @@ namespace Velbebex.Numerics
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static bool BitIsNotSet<T>(this T value, int bitPosition) where T : IBinaryInteger<T>
+        public static bool BitIsNotSet<T>(this T value, int bitPosition) where T : struct, IConvertible
         {
             return BitIsSet(value, bitPosition) == false;
         }
 
-        public static T ParseHexOrDecimalOrDefault<T>(this string value, T defaultValue) where T : IBinaryInteger<T>
+        public static T ParseHexOrDecimalOrDefault<T>(this string value, T defaultValue) where T : struct, IConvertible
         {
             if (TryParseHexOrDecimal(value, out T parsedValue))
             {
@@ -36,7 +36,7 @@ namespace Velbebex.Numerics
             return defaultValue;
         }
 
-        public static T ParseHexOrDecimalOrDefault<T>(this ReadOnlySpan<char> value, T defaultValue) where T : IBinaryInteger<T>
+        public static T ParseHexOrDecimalOrDefault<T>(this ReadOnlySpan<char> value, T defaultValue) where T : struct, IConvertible
         {
             if (TryParseHexOrDecimal(value, out T parsedValue))
             {
@@ -47,13 +47,13 @@ namespace Velbebex.Numerics
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static int BitCount<T>(this T[] values) where T : IBinaryInteger<T>
+        public static int BitCount<T>(this T[] values) where T : struct, IConvertible
         {
             return values.Length * Marshal.SizeOf<T>() * 8;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static int BitCount<T>(this ReadOnlySpan<T> values) where T : IBinaryInteger<T>
+        public static int BitCount<T>(this ReadOnlySpan<T> values) where T : struct, IConvertible
         {
             return values.Length * Marshal.SizeOf<T>() * 8;
         }
@@ -61,13 +61,13 @@ namespace Velbebex.Numerics
 
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static int HighestValidBitIndex<T>(this T[] values) where T : IBinaryInteger<T>
+        public static int HighestValidBitIndex<T>(this T[] values) where T : struct, IConvertible
         {
             return BitCount(values) - 1;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static int HighestValidBitIndex<T>(this ReadOnlySpan<T> values) where T : IBinaryInteger<T>
+        public static int HighestValidBitIndex<T>(this ReadOnlySpan<T> values) where T : struct, IConvertible
         {
             return BitCount(values) - 1;
         }

@@ -11,7 +11,7 @@ public readonly partial struct NumericRange<T>
 IEqualityOperators<NumericRange<T>, NumericRange<T>, bool>, IAdditionOperators<NumericRange<T>, T, NumericRange<T>>,
 ISubtractionOperators<NumericRange<T>, T, NumericRange<T>>, IDivisionOperators<NumericRange<T>, T, NumericRange<T>>,
 IMultiplyOperators<NumericRange<T>, T, NumericRange<T>>, IParsable<NumericRange<T>>, IFormattable
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     private readonly T _start;
     private readonly T _end;
@@ -100,7 +100,7 @@ where T : struct, INumber<T>
 }
 
 public class NumericRangeEndComparer<T> : IComparer<NumericRange<T>>
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     public int Compare(NumericRange<T> left, NumericRange<T> right)
     {
@@ -109,7 +109,7 @@ where T : struct, INumber<T>
 }
 
 public class NumericRangeLengthComparer<T> : IComparer<NumericRange<T>>
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     public int Compare(NumericRange<T> left, NumericRange<T> right)
     {
@@ -118,7 +118,7 @@ where T : struct, INumber<T>
 }
 
 public class NumericRangeStartComparer<T> : IComparer<NumericRange<T>>
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     public int Compare(NumericRange<T> left, NumericRange<T> right)
     {

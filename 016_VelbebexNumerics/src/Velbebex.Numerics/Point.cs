@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
-using System.Formats.Asn1;
 using System.Globalization;
 using System.Numerics;
 using System.Runtime.Versioning;
@@ -15,7 +13,7 @@ public readonly partial struct Point<T>
 : IEquatable<Point<T>>,
 IEqualityOperators<Point<T>, Point<T>, bool>, IAdditionOperators<Point<T>, T, Point<T>>, ISubtractionOperators<Point<T>, T, Point<T>>,
 IDivisionOperators<Point<T>, T, Point<T>>, IMultiplyOperators<Point<T>, T, Point<T>>, IParsable<Point<T>>, IFormattable
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     private readonly T _x;
     private readonly T _y;
@@ -122,7 +120,7 @@ where T : struct, INumber<T>
 }
 
 public class PointXComparer<T> : IComparer<Point<T>>
-where T:struct, INumber<T>
+where T:struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     public int Compare(Point<T> left, Point<T> right)
     { 
@@ -130,7 +128,7 @@ where T:struct, INumber<T>
     }
 }
 public class PointYComparer<T> : IComparer<Point<T>>
-where T : struct, INumber<T>
+where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
 {
     public int Compare(Point<T> left, Point<T> right)
     {

@@ -40,7 +40,7 @@ public readonly struct Speed
 
         get
         {
-            return PicometersPerTick * 0.000000003280839895013123 * Clock.TickTimer.TicksInOneSecondDecimal;
+            return PicometersPerTick * 0.000000000003280839895013123 * Clock.TickTimer.TicksInOneSecondDecimal;
         }
     }
 
@@ -58,7 +58,7 @@ public readonly struct Speed
 
         get
         {
-            return PicometersPerTick * 0.000000000000001 * 3600.0;
+            return PicometersPerTick * 0.000000000000001 * Clock.TickTimer.TicksInOneSecondDecimal * 3600.0;
         }
     }
 
@@ -67,7 +67,7 @@ public readonly struct Speed
 
         get
         {
-            return PicometersPerTick * 0.000000000000621371192 * 3600.0;
+            return PicometersPerTick * 0.000000000000000621371192 * Clock.TickTimer.TicksInOneSecondDecimal * 3600.0;
         }
     }
 
@@ -144,7 +144,7 @@ public readonly struct Speed
         ArgumentOutOfRangeException.ThrowIfLessThan(value, 0.0, nameof(value));
 
         // 1 kilometer is 1,000 meters. 1 meter is 1,000 millimeters. 1 millimeter is equal to 1,000,000,000 picometers.
-        return new Speed((value / 0.000000000000001) / 3600.0);
+        return new Speed((value / 0.000000000000001) / 3600.0 / Clock.TickTimer.TicksInOneSecondDecimal);
     }
 
     /// <summary>
@@ -163,7 +163,7 @@ public readonly struct Speed
         ArgumentOutOfRangeException.ThrowIfLessThan(value, 0.0, nameof(value));
                 
         // 1 mile is 1.609344 kilometer, 1 meter is 1,000 millimeters. 1 millimeter is equal to 1,000,000,000 picometers.
-        return new Speed((value / 0.000000000000621371192) / 3600.0);
+        return new Speed((value / 0.000000000000000621371192) / 3600.0 / Clock.TickTimer.TicksInOneSecondDecimal);
     }
 
     public static Speed FromMetersPerSecond(double value)
@@ -189,7 +189,7 @@ public readonly struct Speed
         ArgumentOutOfRangeException.ThrowIfLessThan(value, 0.0, nameof(value));
 
         // 1 meter is 1,000 millimeters. 1 millimeter is equal to 1,000,000,000 picometers.
-        return new Speed((value / 0.000000003280839895013123) / Clock.TickTimer.TicksInOneSecondDecimal);
+        return new Speed((value / 0.000000000003280839895013123) / Clock.TickTimer.TicksInOneSecondDecimal);
     }
 
     public int CompareTo(object? obj)

@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 
 namespace Velbebex.Numerics.RollingWindow
 {
-    public sealed partial class RollingWindowAverage<T> where T : INumber<T>
+    public sealed partial class RollingWindowAverage<T> where T : IComparable<T>, IEquatable<T>, IFormattable, IConvertible
     {
         private readonly T[] buffer; private int position; private long count; private double sum; private readonly long length; private bool zeroIfNotMature; private T current;
         public long Length => length;

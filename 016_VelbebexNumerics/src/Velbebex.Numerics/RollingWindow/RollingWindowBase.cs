@@ -5,7 +5,7 @@ using System.Numerics;
 
 namespace Velbebex.Numerics.RollingWindow
 {
-    public abstract class RollingWindowBase<T> where T : struct, INumber<T>
+    public abstract class RollingWindowBase<T> where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
     {
         private readonly Deque<IndexedValue> queue = new Deque<IndexedValue>(); private readonly long length; private int index;
         protected readonly record struct IndexedValue(long RemoveIndex, T Value);
