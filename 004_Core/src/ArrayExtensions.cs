@@ -83,7 +83,7 @@ public static class ArrayExtensions
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public static void Fill<T>(this T[] array, T value)
 	{
-		Array.Fill(array, value);
+		array.AsSpan().Fill(value);
 	}
 
 	/// <summary>
@@ -94,7 +94,7 @@ public static class ArrayExtensions
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 	public static void Clear<T>(this T[] array)
 	{
-		Array.Clear(array);
+		Array.Clear(array, 0, array.Length);
 	}
 
 	/// <summary>

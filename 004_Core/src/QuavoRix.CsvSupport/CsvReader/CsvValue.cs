@@ -2,6 +2,9 @@ namespace QuavoRix.CsvSupport.CsvReader;
 
 public class CsvValue : BaseCsvValue
 {
+  /// <summary>The quote character of CSV values.</summary>
+  public const char Quote = '"';
+
   private bool wasQuoted;
   private string text;
   private readonly int columnIndex;

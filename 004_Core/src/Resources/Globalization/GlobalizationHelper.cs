@@ -190,6 +190,16 @@ public class MissingResourceNameAttributeException : Exception
     public MissingResourceNameAttributeException(string message, Exception innerException)
         : base(message, innerException)
     { }
+
+    /// <summary>Reports that the enum value <paramref name="value"/> has no <see cref="ResourceNameAttribute"/>.</summary>
+    public MissingResourceNameAttributeException(Enum value)
+        : base($"The value {value.GetType().Name}.{value} has no {nameof(ResourceNameAttribute)}.")
+    { }
+
+    /// <summary>Reports that a member of <paramref name="type"/> has no <see cref="ResourceNameAttribute"/>.</summary>
+    public MissingResourceNameAttributeException(Type type)
+        : base($"A member of {type.Name} has no {nameof(ResourceNameAttribute)}.")
+    { }
 }
 
 /// <summary>

@@ -40,7 +40,7 @@ public static class IntPtrExtensions
         if (fixedArraySize <= 0)
         {
             if (values.Length == 0)
-                return nint.Zero;
+                return IntPtr.Zero;
 
             fixedArraySize = values.Length;   
         }
@@ -50,7 +50,7 @@ public static class IntPtrExtensions
 
         for (int x = 0; x < fixedArraySize && x < values.Length; x++)
         {
-            nint item = Environment.Is64BitProcess ? new nint(ptr.ToInt64() + x * size) : new nint(ptr.ToInt32() + x * size);
+            nint item = ptr + x * size;
             Marshal.StructureToPtr(values[x], item, false);
         }
 
@@ -84,7 +84,7 @@ public static class IntPtrExtensions
 
         for (long x = 0; x < length; x++)
         {
-            nint item = Environment.Is64BitProcess ? new nint(pData.ToInt64() + x * size) : new nint(pData.ToInt32() + x * size);
+            nint item = pData + (nint)(x * size);
             array[x] = Marshal.PtrToStructure<T>(item);
         }
 

@@ -168,7 +168,7 @@ public class CsvWriter : IDisposable
         foreach (var ch in value)
         {
             if (ch == CsvReader.CsvValue.Quote)
-                builder.Append($"\\{CsvReader.CsvValue.Quote}");
+                builder.Append(CsvReader.CsvValue.Quote).Append(CsvReader.CsvValue.Quote);
             else
                 builder.Append(ch);
         }
