@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Velbebex.Collections.Generic;
+using Xunit;
+
+namespace Velbebex.Collections.Tests;
+
+public class IEnumerableExtensionsTests
+{
+    [Fact]
+    public void Catch_ReportsAnElementThatThrowsAndGoesOnWithTheRest()
+    {
+        var caught = new List<Exception>();
+
+        var values = new[] { "1", "x", "3" }.Select(int.Parse).Catch(caught.Add).ToList();
+
+        Assert.Equal(new[] { 1, 3 }, values);
+        Assert.IsType<FormatException>(Assert.Single(caught));
+    }
+
+    [Fact]
+    public void Catch_OfOtherExceptionTypes_LetsTheExceptionThrough()
+    {
+        var values = new[] { "x" }.Select(int.Parse).Catch(null, typeof(ArgumentException));
+
+        Assert.Throws<FormatException>(() => values.ToList());
+    }
+}
