@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Drawing;
 using ICSharpCode.SharpZipLib;
-using Extensions;
 
 using BrivaVik.Ranges;
 using BrivaVik.Units;

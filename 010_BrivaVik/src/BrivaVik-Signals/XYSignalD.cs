@@ -309,6 +309,11 @@ namespace BrivaVik.Signals
 			throw new Exception("The method or operation is not implemented.");
 		}
 
+		public override void Scale( double scale )
+		{
+			throw new Exception("The method or operation is not implemented.");
+		}
+
 		public override void ExtendLeft( int numSamples, double value )
 		{
 			throw new Exception("The method or operation is not implemented.");

@@ -2,7 +2,6 @@ using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Velbebex.Numerics;
 using BrivaVik.Units;
-using Vec2 = Velbebex.Numerics.Vector2<double>;
 
 namespace BrivaVik.Signals
 {

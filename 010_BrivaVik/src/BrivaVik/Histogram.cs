@@ -13,13 +13,15 @@ namespace BrivaVik
         {
             Real,               // b unit scaled as a
             PercentageOfTotal,  // b unit scaled to percentage of total
-            PercentageOfRange   // b unit scaled to percentage of range
+            PercentageOfRange,  // b unit scaled to percentage of range
+            Normalized = PercentageOfTotal
         }
 
         public enum CalculationModes
         {
             Normal,             // 1 b unit to every bin inside range
-            OverlappingBins     // 2 b unit to a bin or 1b to 2 adjecent depending on position
+            OverlappingBins,    // 2 b unit to a bin or 1b to 2 adjecent depending on position
+            Samples = Normal
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using ICSharpCode.SharpZipLib.GZip;
-using BrivaVik.Graphics;
 using BrivaVik.Ranges;
 
 namespace BrivaVik.Signals
@@ -696,6 +695,11 @@ namespace BrivaVik.Signals
         public override void Scale(double scale)
         {
             ScaleY = ScaleY * scale;
+        }
+
+        public override void Stretch(double scale, double center)
+        {
+            throw new NotImplementedException();
         }
 
         public SignalI Resample(int newNs)

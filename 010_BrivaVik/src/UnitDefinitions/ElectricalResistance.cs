@@ -103,7 +103,7 @@ namespace BrivaVik.Units
 	[System.Serializable]
 	sealed class ResistanceBase : SIDerivedUnitBase
 	{
-		public ResistanceBase() : base('ǋ',"R","Ω","Resistance")
+		public ResistanceBase() : base('ǈ',"R","Ω","Resistance")
 		{
       mulBaseUnit = new SIBaseUnitBase[3]{  StaticUnits.Length,
                                             StaticUnits.Length,

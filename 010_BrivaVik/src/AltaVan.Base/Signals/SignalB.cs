@@ -229,6 +229,32 @@ namespace BrivaVik.Signals
 			updated = false;
 		}
 
+		public SignalB(SignalSB s) : base(s)
+		{
+			y.Offset = s.OffsetY - 128*s.ScaleY;
+
+			data = new byte[s.Data.Length];
+			dataArray = data;
+
+			for (int i = 0; i < s.Data.Length; i++)
+				data[i] = (byte) (s.Data[i] + 128);
+
+			updated = false;
+		}
+
+		public SignalB(SignalUS s) : base(s)
+		{
+			y.Scale = s.ScaleY * 256;
+
+			data = new byte[s.Data.Length];
+			dataArray = data;
+
+			for (int i = 0; i < s.Data.Length; i++)
+				data[i] = (byte)(s.Data[i] >> 8);
+
+			updated = false;
+		}
+
 		public SignalB(SignalI s) : base(s)
 		{
 			y.Scale = s.ScaleY * 16;
@@ -311,7 +337,7 @@ namespace BrivaVik.Signals
 			x.Scale = scaleX;
 			y.Scale = scaleY;
 
-			this.data = dataArray = data;
+			dataArray = this.data = data;
 		}
 
 		public SignalB(BinaryReader br) : this()
@@ -662,6 +688,11 @@ namespace BrivaVik.Signals
 		public override void Scale(double scale)
 		{
 			y.Scale *= scale;
+		}
+
+		public override void Stretch(double scale, double center)
+		{
+			throw new NotImplementedException();
 		}
 
 		public SignalB Resample(int numSamples)

@@ -7,10 +7,6 @@ using BrivaVik.Signals;
 
 namespace BrivaVik
 {
-    public interface IChangeable
-    {
-        event EventHandler Changed;
-    }
     public class ChangeableList<T> : IList<T>, IChangeable
     {
         protected List<T> list = new List<T>();

@@ -44,7 +44,7 @@ public sealed class YAxisCollection : IList<SignalViewAxis>
         axis.TextAlign = textAlign;
         axis.VisibleChange += signalView.OnLayoutInvalidated;
         axis.ValuesChanged += signalView.UpdateGridHorizontal;
-        signalView.yAxis.Add(new SignalViewAxis(signalView, yField: false, axis, position, AxisMouseModes.Normal));
+        signalView.yAxis.Add(new SignalViewAxis(signalView, isCsAxis: false, axis, position, AxisMouseModes.Normal));
         axis.Parent.InvalidateLayout();
     }
 
@@ -59,7 +59,7 @@ public sealed class YAxisCollection : IList<SignalViewAxis>
         axis.VisibleChange += signalView.OnLayoutInvalidated;
         axis.ValuesChanged += signalView.UpdateGridHorizontal;
         axis.UsePrefix = autoPrefix;
-        signalView.yAxis.Add(new SignalViewAxis(signalView, yField: false, axis, position, AxisMouseModes.Normal));
+        signalView.yAxis.Add(new SignalViewAxis(signalView, isCsAxis: false, axis, position, AxisMouseModes.Normal));
         axis.Parent.InvalidateLayout();
     }
 

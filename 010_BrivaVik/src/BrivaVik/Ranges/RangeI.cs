@@ -12,7 +12,7 @@ namespace BrivaVik.Ranges
     /// <summary>
     /// An integer range. 
     /// </summary>
-    [TypeConverter(typeof(IntRangeConverter))]
+    [TypeConverter(typeof(RangeIConverter))]
     public struct RangeI : IRange, IChangeable
     {
         private int lowLimit;

@@ -17,7 +17,7 @@ namespace BrivaVik.Units
 		{
 		}
 
-		public Frequency(Frequency unit):base(unit)
+		public Frequency(Frequency unit):base((SIDerivedUnit)unit)
 		{
 			_unitBase = unit._unitBase;
 		}

@@ -17,15 +17,6 @@ namespace BrivaVik
             return new PointD(p);
         }
 
-        public static explicit operator System.Drawing.PointF(PointD p)
-        {
-            return new System.Drawing.PointF((float)p.X, (float)p.Y);
-        }
-        public static explicit operator PointD(System.Drawing.PointF p)
-        {
-            return new PointD((PointF)p);
-        }
-
         public static explicit operator PointD(Point p)
         {
             return new PointD(p);

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using BrivaVik.Signals;
 
 [StructLayout(LayoutKind.Sequential, Pack = 4)]
-struct Header
+struct Mat4Header
 {
     uint version;
     uint size;
@@ -50,7 +50,12 @@ struct Header
         set { noOfArrays = (uint)value; }
     }
 
-    public Header(BinaryReader r)
+    public MachineFormat GetM() => Mode;
+    public SampleType GetP() => Protocol;
+    public uint GetRows() => size;
+    public int GetNamelen() => NoOfArrays;
+
+    public Mat4Header(BinaryReader r)
     {
         this.version = r.ReadUInt32();
         this.size = r.ReadUInt32();

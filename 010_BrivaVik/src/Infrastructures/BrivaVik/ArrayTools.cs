@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace BrivaVik;
 
-public static class ArrayTools
+public static partial class ArrayTools
 {
     [System.Flags]
     public enum CrossingTypes
@@ -10,11 +10,14 @@ public static class ArrayTools
         Positive = 0x1,
         Negative = 0x2,
         Both = Positive | Negative,
+        // Crossings(float[]) tests Up where the samples fall below the value and Down where they rise above it.
+        Up = Negative,
+        Down = Positive,
     }
 
     public delegate T ForEachProcessFunction<T>(T value);
 
-    public class ArrayToolsImpl
+    public partial class ArrayToolsImpl
     {
         public virtual Ranges.RangeI[] InRange(ushort[] a, Ranges.RangeUS range)
         {

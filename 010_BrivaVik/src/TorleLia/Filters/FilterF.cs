@@ -188,7 +188,7 @@ double CornerFrequency, double SamplingFrequency)
     {
         float[] pData = new float[tapCount];
 
-        Array.Fill(pData, value);
+        pData.AsSpan().Fill(value);
 
         pState.SetDelayLine(pData);
     }

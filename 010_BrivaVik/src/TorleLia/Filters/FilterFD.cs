@@ -180,7 +180,7 @@ public class FilterFD
     {
         float[] pData = new float[tapCount];
 
-        Array.Fill(pData, value);
+        pData.AsSpan().Fill(value);
 
         _pSpec.SetDelayLine(pData);
     }

@@ -13,5 +13,10 @@ namespace BrivaVik
             }
             return w;
         }
+
+        public override double[] ToArray(int length, double amplitude, int center, int width)
+        {
+            throw new System.Exception("Triangular windows cannot be centered.");
+        }
     }
 }

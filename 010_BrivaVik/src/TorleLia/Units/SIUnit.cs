@@ -9,7 +9,11 @@ namespace BrivaVik.Units
 	public class SIUnit : Unit {
 		public enum PrefixTypes {
 			Short,
-			Long
+			Long,
+			none = Short,
+			ShortPrefix = Short,
+			LongPrefix = Long,
+			longPrefix = Long
 		}
 
 		public static       SIUnit       operator *(SIUnit u0, SIUnit u1) {

@@ -6,8 +6,6 @@ using ICSharpCode.SharpZipLib.GZip;
 using BrivaVik.Ranges;
 using Velbebex.Interfaces;
 using Velbebex.Interfaces.Performance;
-using Velbebex.Types.ArrayT;
-using Velbebex.Types.IO;
 using System.IO;
 using System.Runtime.Serialization;
 

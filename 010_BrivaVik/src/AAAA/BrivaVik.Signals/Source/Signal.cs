@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Xml;
 using ICSharpCode.SharpZipLib.GZip;
 using BrivaVik.Ranges;
-using BrivaVik.Signals.Measurements;
 using BrivaVik.Units;
 
 namespace BrivaVik.Signals
@@ -582,16 +581,18 @@ namespace BrivaVik.Signals
 			br.BaseStream.Position = pos;
 			if(typeName == "NULLSIG")
 				return null;
-			if(typeName == "1")
+			if(typeName == "TorleLia0" || typeName == "SignalS")
 				return new SignalS(br);
-			else if(typeName == "1u")
+			else if(typeName == typeof(SignalUS).FullName)
 				return new SignalUS(br);
-			else if(typeName == "2")
+			else if(typeName == "Spike & Slope")
 				return new SignalI(br);
-			else if(typeName == "3")
+			else if(typeName == "SignalF")
 				return new SignalF(br);
-			else if(typeName == "4")
+			else if(typeName == "SignalD")
 				return new SignalD(br);
+			else if(typeName == "SignalRS")
+				return new SignalRS(br);
 			throw new Exception("file contains data of unknown type " + typeName);
 		}
 

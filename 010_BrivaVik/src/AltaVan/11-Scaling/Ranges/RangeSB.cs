@@ -7,9 +7,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 
-using ExtensionMethods;
-using BrivaVik.Numerics;
-using BrivaVik.Numerics.Univariate;
 using BrivaVik.Signals;
 
 namespace BrivaVik.Ranges;

@@ -927,7 +927,9 @@ namespace BrivaVik.Controls
             /// <summary>An axis is positioned horizontally.</summary>
             Horizontal,
             /// <summary>An axis is positioned vertically.</summary>
-            Vertical
+            Vertical,
+            /// <summary>The x axis, drawn along the bottom.</summary>
+            BottomToTop = Horizontal
         }
         /// <summary>Defines the direction of an axis.</summary>
         public enum AxisDirection

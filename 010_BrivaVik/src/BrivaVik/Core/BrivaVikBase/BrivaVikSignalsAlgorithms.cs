@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BrivaVik.Numerics;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
 namespace BrivaVik {

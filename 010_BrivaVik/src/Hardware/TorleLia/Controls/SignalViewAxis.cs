@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Drawing;
 using Rct = System.Drawing.Rectangle;
+using static BrivaVik.Controls.Axis;
 
 namespace BrivaVik.Controls
 {

@@ -11,7 +11,8 @@ namespace BrivaVik.Units
 		public enum Style
 		{
 			CAD360 = 360,
-			CAD720 = 720
+			CAD720 = 720,
+			Decimillionth = 10000000
 		}
 		
 		private Style style;

@@ -19,6 +19,10 @@ public static class RoadSpeedUnits
     /// Kilometres per hour unit.
     /// </summary>
     public static readonly UnitBase Kph = new RoadSpeedKphBase();
+
+    public const string MphName = RoadSpeedMph.Name;
+
+    public const string KphName = RoadSpeedKph.Name;
 }
 
 /// <summary>
@@ -129,8 +133,8 @@ public abstract class RoadSpeedBase : Unit, ISupportsLegacyFormat
 
 public static partial class UnitTools
 {
-    [GeneratedRegex(@"([+-]?(?:\d*[.,])?\d+)?(\D+)")]
-    private static partial Regex UnitRegex();
+    private static readonly Regex unitRegex = new(@"([+-]?(?:\d*[.,])?\d+)?(\D+)");
+    private static Regex UnitRegex() => unitRegex;
 
     /// <summary>
     /// Attempts to parse the specified input string value into a unit object.
@@ -142,7 +146,7 @@ public static partial class UnitTools
     public static bool FastParse(string input, out Unit? output)
     {
         if (string.IsNullOrWhiteSpace(input)||
-            UnitRegex().Matches(input).LastOrDefault() is not { } m||
+            UnitRegex().Matches(input).Cast<Match>().LastOrDefault() is not { } m||
             !m.Success)
         {
             output=null;

@@ -96,6 +96,7 @@ namespace BrivaVik.Signals
             this.updated = false;
         }
 
+        public override RangeD RangeY { get { throw new Exception("Range is undefined"); } }
         public override double ScaleY { get { return 2.0; } }
         public ComplexDouble[] Data { set { if (value == null) throw new ArgumentNullException(); dataArray = data = value; updated = false; } get { return data; } }
         public override void Update()
@@ -117,6 +118,11 @@ namespace BrivaVik.Signals
         public override void Stretch(double scale, double center)
         {
             throw new Exception("Range is undefined - signal may not be stretched");
+        }
+        public override void Scale(double scale)
+        {
+            for (int i = 0; i < data.Length; i++)
+                data[i] *= scale;
         }
         public override void ExtendLeft(int numSamples, double value)
         {
@@ -279,6 +285,11 @@ namespace BrivaVik.Signals
         public override void Stretch(double scale, double center)
         {
             throw new Exception("Range is undefined - signal may not be stretched");
+        }
+        public override void Scale(double scale)
+        {
+            for (int i = 0; i < data.Length; i++)
+                data[i] = new ComplexSingle(data[i].Re * (float)scale, data[i].Im * (float)scale);
         }
         public override void ExtendLeft(int numSamples, double value)
         {

@@ -1,5 +1,6 @@
 using System;
 using BrivaVik.Ranges;
+using Range = BrivaVik.Ranges.Range;
 
 /// <summary>
 /// Max/Min of Low/High

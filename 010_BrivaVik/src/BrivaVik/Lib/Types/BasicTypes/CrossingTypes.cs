@@ -20,5 +20,9 @@ public enum CrossingTypes
 	/// <summary>
 	/// Zero crossings that has a transition in both directions.
 	/// </summary>
-	Both
+	Both,
+
+	Falling = Negative,
+
+	Descending = Negative
 }

@@ -28,5 +28,10 @@ internal enum MachineFormat
 	/// <summary>
 	/// The cray.
 	/// </summary>
-	Cray
+	Cray,
+
+	/// <summary>
+	/// The numbers as this machine reads them (IEEE little endian), the only format MAT-4 import reads.
+	/// </summary>
+	Numeric = LittleEndian
 }

@@ -13,5 +13,9 @@ public enum TurningPointType
 	/// <summary>
 	/// The maximum.
 	/// </summary>
-	Max
+	Max,
+
+	Minimum = Min,
+
+	Maximum = Max
 }

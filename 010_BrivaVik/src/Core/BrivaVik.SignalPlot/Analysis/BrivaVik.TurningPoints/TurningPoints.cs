@@ -252,7 +252,21 @@ namespace BrivaVik.Measurements
 
         public static void FindMaximum<T>(IList<IRange<T>> a, out T min, out int i) where T : IComparable, IComparable<T>, IEquatable<T>
         {
-            FindMinimum(a, 0, a.Count - 1, out min, out i);
+            FindMaximum(a, 0, a.Count - 1, out min, out i);
+        }
+
+        public static void FindMaximum<T>(IList<IRange<T>> a, int start, int end, out T max, out int i) where T : IComparable, IComparable<T>, IEquatable<T>
+        {
+            max = a[start].High;
+            i = start;
+            for (var j = start; j <= end; j++)
+            {
+                if (max.CompareTo(a[j].High) < 0)
+                {
+                    max = a[j].High;
+                    i = j;
+                }
+            }
         }
 
         public static PointD FindMinimum(Signal s)
@@ -425,6 +439,20 @@ namespace BrivaVik.Measurements
         public static void FindMinimum<T>(IList<IRange<T>> a, out T min, out int i) where T : IComparable, IComparable<T>, IEquatable<T>
         {
             FindMinimum(a, 0, a.Count - 1, out min, out i);
+        }
+
+        public static void FindMinimum<T>(IList<IRange<T>> a, int start, int end, out T min, out int i) where T : IComparable, IComparable<T>, IEquatable<T>
+        {
+            min = a[start].Low;
+            i = start;
+            for (var j = start; j <= end; j++)
+            {
+                if (min.CompareTo(a[j].Low) > 0)
+                {
+                    min = a[j].Low;
+                    i = j;
+                }
+            }
         }
 
         public static PointD[] FindMaxima(Signal s)

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.Runtime.Serialization;
 
-using BrivaVik.Interfaces;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
 
@@ -736,6 +735,11 @@ namespace BrivaVik.Signals
         public override void Scale(double scale)
         {
             y.Scale *= scale;
+        }
+
+        public override void Stretch(double scale, double center)
+        {
+            throw new NotImplementedException();
         }
 
         public SignalUS Resample(int numSamples)

@@ -148,19 +148,19 @@ public static partial class ArrayTools
     #endregion
 
     #region Abs
-    public static void AbsI(short[] a)
+    public static void AbsI(this short[] a)
     {
         implementation.AbsI(a);
     }
-    public static void AbsI(int[] a)
+    public static void AbsI(this int[] a)
     {
         implementation.AbsI(a);
     }
-    public static void AbsI(float[] a)
+    public static void AbsI(this float[] a)
     {
         implementation.AbsI(a);
     }
-    public static void AbsI(double[] a)
+    public static void AbsI(this double[] a)
     {
         implementation.AbsI(a);
     }

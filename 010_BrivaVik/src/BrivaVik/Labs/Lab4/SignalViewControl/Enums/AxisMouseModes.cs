@@ -13,5 +13,7 @@ public enum AxisMouseModes
 	/// <summary>
 	/// Mode to move an x or y axis by dragging.
 	/// </summary>
-	Pan
+	Pan,
+
+	Normal = None
 }

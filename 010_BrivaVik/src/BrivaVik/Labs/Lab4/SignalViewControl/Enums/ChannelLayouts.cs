@@ -20,5 +20,12 @@ public enum ChannelLayouts
 		/// <summary>
 		/// The custom.
 		/// </summary>
-		Custom
+		Custom,
+
+		// The names the views' users give these layouts.
+		Stacked = Stack,
+		Seperate = Stack,
+		Overlapped = Overlay,
+		ChannelsOverlaid = Overlay,
+		One = Overlay
 }

@@ -23,5 +23,17 @@ public enum MouseModes
 	/// <summary>
 	/// The user.
 	/// </summary>
-	User
+	User,
+
+	// The names SignalView and its users give these modes.
+	DrawMarker = Cursor,
+	DrawRectangle = Zoom,
+	DrawPosition = User,
+	Normal = None,
+	Information = Cursor,
+	Select = Cursor,
+	Zooming = Zoom,
+	RectAndPoint = Zoom,
+	PanX_PanY_ZoomAnywhere = Zoom,
+	MeasureDistance = User
 }

@@ -19,5 +19,17 @@ public enum DrawingMethods
   /// <summary>
   /// Draws every datapoint with a separate straight line.
   /// </summary>
-  Literal
+  Literal,
+
+  // The names the signals' Draw methods and the views use: min/max bars per pixel, or the average line.
+  MaxMin = MinMax,
+  Min_Max = MinMax,
+  Basic = MinMax,
+  Interlaced = MinMax,
+  Line = MinMax,
+  LinesAndStems = MinMax,
+  Averages = Average,
+  Fast = Average,
+  Plot = Average,
+  XOver = Average
 }

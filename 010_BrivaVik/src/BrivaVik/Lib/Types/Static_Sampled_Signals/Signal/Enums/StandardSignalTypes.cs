@@ -18,5 +18,7 @@ public enum StandardSignalTypes
   /// <summary>
   /// The square wave.
   /// </summary>
-  SquareWave
+  SquareWave,
+
+  Sine = SineWave
 }
