@@ -10,10 +10,12 @@
  * NVH licence (ApplyFixEx, fix 0x4E5648): value 0xFFFF asks (OK = enabled), any other value sets it
  * (0 clears it); it starts not enabled.
  */
+#define _POSIX_C_SOURCE 200809L
 #include "scope_sim.h"
 
 #include <stdlib.h>
 #include <string.h>
+#include <time.h>
 
 #define EXPORT __attribute__((visibility("default")))
 #define MAX_RATE 80e6
@@ -181,15 +183,37 @@ EXPORT uint32_t ps4000aSetBandwidthFilter(int16_t handle, int32_t channel, int32
     return status;
 }
 
-/* Reports the probe on each channel, as named by SCOPE_STUB_PROBES ("A:33,C:2"). */
+typedef struct {
+    probe_interactions_t callback;
+    int16_t handle;
+    probe_interaction probes[CHANNELS];
+} probe_report;
+
+static void *report_probes(void *arg)
+{
+    probe_report *report = arg;
+    struct timespec delay = { 0, 20 * 1000 * 1000 };
+    nanosleep(&delay, NULL);
+    if (sim_check(&unit, report->handle) == SIM_OK)
+        report->callback(report->handle, SIM_OK, report->probes, CHANNELS);
+    free(report);
+    return NULL;
+}
+
+/* Reports (on the driver's own thread, shortly after) the probe on each channel, as named by
+   SCOPE_STUB_PROBES ("A:33,C:2"). */
 EXPORT uint32_t ps4000aSetProbeInteractionCallback(int16_t handle, probe_interactions_t callback)
 {
     uint32_t status = sim_check(&unit, handle);
     if (status != SIM_OK || callback == NULL)
         return status;
 
-    probe_interaction probes[CHANNELS];
-    memset(probes, 0, sizeof probes);
+    probe_report *report = calloc(1, sizeof *report);
+    if (report == NULL)
+        return SIM_NOT_USED;
+    report->callback = callback;
+    report->handle = handle;
+    probe_interaction *probes = report->probes;
     for (int c = 0; c < CHANNELS; c++) {
         probes[c].channel = c;
         probes[c].enabled = (uint16_t)unit.enabled[c];
@@ -213,7 +237,12 @@ EXPORT uint32_t ps4000aSetProbeInteractionCallback(int16_t handle, probe_interac
         if (spec)
             spec++;
     }
-    callback(handle, SIM_OK, probes, CHANNELS);
+    pthread_t thread;
+    if (pthread_create(&thread, NULL, report_probes, report) != 0) {
+        free(report);
+        return SIM_NOT_USED;
+    }
+    pthread_detach(thread);
     return SIM_OK;
 }
 

@@ -86,7 +86,7 @@ namespace Velbebex.Devices
 							{
 								if (channel.Probe is PS4000Channel.BuiltInProbe probe)
 								{
-									if (probe.GetProbeKind() == PS4000Channel.PS4000Probes.One)
+									if (probe.GetProbeKind() == PS4000Channel.PS4000Probes.OpticalSensor)
 									{
 										status = CheckStatus(DriverApi.SetProbe(Handle,
 											TimebaseIndex.BuiltIn,

@@ -7,7 +7,7 @@ namespace Velbebex.Devices.Triggers
     /// <summary>
     /// Trigger source that means "no trigger at all."
     /// </summary>
-    public class NoTrigger : ITriggerSource
+    public class NoTriggerTriggerSource : ITriggerSource
     {
         public string Name => "None";
     }

@@ -37,6 +37,10 @@ namespace Velbebex.Devices
 
         public override IReadOnlyList<IChannel> Channel => _channel;
 
+        public override Triggers.ITrigger Trigger => null;
+
+        public override ITimeBase TimeBase => null;
+
         public override CaptureMode CaptureMode
         {
             get => _captureMode;

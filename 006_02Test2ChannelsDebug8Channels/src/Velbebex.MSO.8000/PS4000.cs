@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Velbebex.Common;
 using Velbebex.Common.Dal;
+using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices.Triggers;
 using DeviceSeries = Velbebex.Interfaces.DalDefinitions.DeviceSeries;
 using BrivaVik.Ranges;

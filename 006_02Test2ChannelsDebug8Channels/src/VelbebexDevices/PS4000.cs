@@ -10,10 +10,8 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Triggers;
-using static BaseDevices;
 using static Common.DalDefinitions.Definitions;
-using static Definitions.Definitions;
-using static Definitions.Drivers.Enums;
+using static Common.DalDefinitions.StandardDriverStatusCode;
 
 public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 {
@@ -31,7 +29,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
             this.name = aChannelName;
             availableRanges = voltageRanges;
             SetChannelRange((ChannelRange)IntegerLookup.GetInt(111));
-            thresholdDirection = owner.ActualTriggerSettings!.TriggerThresholdDirection;
+            thresholdDirection = owner.TriggerSettings!.TriggerThresholdDirection;
             rangeLow = Range.High / 3;
             lowerThreshold = Range.Low / 3;
             fullScaleValue =

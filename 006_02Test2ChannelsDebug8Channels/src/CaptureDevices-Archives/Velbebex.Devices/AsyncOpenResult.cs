@@ -101,6 +101,11 @@ public abstract class AsyncOpenResult<T> : IAsyncOpenResult, IAsyncResult, IDisp
         /// The operation has terminated unsuccessfully (without exception).
         /// </summary>
         Failed,
+        Success = Complete,
+        Busy = Pending,
+        InProgress = Pending,
+        Failure = Failed,
+        Error = Failed,
     }
 
     /// <summary>
@@ -120,6 +125,11 @@ public abstract class AsyncOpenResult<T> : IAsyncOpenResult, IAsyncResult, IDisp
         /// Unable to invoke the operation due to driver error.
         /// </summary>
         DriverError,
+        Complete = Success,
+        Started = Success,
+        PendingCall = Success,
+        Busy = DeviceNotFound,
+        Error = DriverError,
     }
 
     /// <summary>
@@ -155,6 +165,14 @@ public abstract class AsyncOpenResult<T> : IAsyncOpenResult, IAsyncResult, IDisp
         /// Disposed.
         /// </summary>
         Disposed = DriverError + 1,
+        NotFound = Failed,
+        Timeout = Failed,
+        Error = Failed,
+        PowerError = DriverError,
+        Locked = DriverError,
+        Connected = Success,
+        Opened = Success,
+        OspDone = Success,
     }
 
     /// <summary>
@@ -280,7 +298,7 @@ public abstract class AsyncOpenResult<T> : IAsyncOpenResult, IAsyncResult, IDisp
             return;
         }
         try {
-            if (Device is null || (Device.State != ConverterState.Connected && io_eState == States.Success)) {
+            if (Device is null || (Device.State != DeviceStates.Connected && io_eState == States.Success)) {
                 SetConnectionState(States.Failed);
             }
 

@@ -6,9 +6,8 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Threading;
 using Velbebex.Common;
-using Velbebex.Common.Controllers;
 using Velbebex.Common.Dal.Adc;
-using Velbebex.Common.Dal.Adc.PS4000AProbeLeds;
+using static Velbebex.Common.Dal.Adc.PS4000AProbeLeds;
 using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices.Probes;
@@ -257,15 +256,15 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
         }
 
         this.ApplyChannelSettings();
-        this.UpdateState();
+        this.dataReady = false;
 
         switch (this.captureMode)
         {
-            case CaptureMode.Run:
-                this.dataReady = false;
+            case CaptureMode.Block:
+                this.UpdateState();
                 break;
 
-            case CaptureMode.Block:
+            case CaptureMode.Streaming:
                 if (State == DeviceStates.Disconnected)
                 {
                     throw new ConverterDisconnectedException();
@@ -318,12 +317,12 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
         Signal[] signals;
         switch (this.captureMode)
         {
-            case CaptureMode.Run:
+            case CaptureMode.Block:
                 signals = this.ReadPinnedSignals();
 
                 break;
 
-            case CaptureMode.Block:
+            case CaptureMode.Streaming:
                 signals = this.ReadSignals();
                 break;
 

@@ -1,8 +1,7 @@
-using Velbebex.Structs;
 
 namespace Velbebex.Devices
 {
-    public readonly record struct VelbebexDeviceCapabilities(long MemoryLength, double MaxSamplingRateBlock)
+    public sealed record VelbebexDeviceCapabilities(long MemoryLength, double MaxSamplingRateBlock)
     {
     }
 }

@@ -1,8 +1,7 @@
-using Velbebex.Structs;
 
 namespace Velbebex.Devices
 {
-    public readonly record struct VelbebexDeviceInformation( string ProductFamily, string ProductType, string ProductVariant, string Batch, string Serial, string DisplayName)
+    public sealed record VelbebexDeviceInformation( string ProductFamily, string ProductType, string ProductVariant, string Batch, string Serial, string DisplayName)
     {
         
 

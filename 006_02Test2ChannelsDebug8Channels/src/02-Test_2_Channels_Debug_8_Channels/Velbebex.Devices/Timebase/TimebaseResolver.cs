@@ -94,7 +94,7 @@ internal sealed class TimebaseResolver {
     }
 
     public TimebaseOption FindOption(double interval) {
-        if (interval <= ConstantProvider.GetDouble(1) || !double.IsFinite(interval)) {
+        if (interval <= ConstantProvider.GetDouble(1) || double.IsNaN(interval) || double.IsInfinity(interval)) {
             return null;
         }
         TimebaseOption option = FindOptionForInterval(interval);
@@ -118,7 +118,7 @@ internal sealed class TimebaseResolver {
     }
 
     public TimebaseOption ResolveOptionForFrequency(double frequency) {
-        if (frequency < ConstantProvider.GetDouble(1) || !double.IsFinite(frequency)) {
+        if (frequency < ConstantProvider.GetDouble(1) || double.IsNaN(frequency) || double.IsInfinity(frequency)) {
             return null;
         }
         using (_lock.EnterScope()) {

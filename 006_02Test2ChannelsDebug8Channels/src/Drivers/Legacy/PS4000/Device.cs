@@ -9,10 +9,6 @@ namespace Velbebex.Devices;
 
 public sealed unsafe partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 {
-    private readonly ushort DriverParameter;
-    private readonly ChannelConfig channelSettings;
-    private PS4000TimeBase timeBase;
-
     private void OpenDevice()
     {
         EnsureHandleValid();

@@ -384,7 +384,7 @@ namespace Velbebex.Devices {
         public void Close() {
             if (State == DeviceStates.Closed) {
                 throw new System.InvalidOperationException(
-                    $"Device [{Information.VelbebexDeviceInfo.DeviceName}] already closed.");
+                    $"Device [{Information.DisplayName}] already closed.");
             }
 
             if (State == default(DeviceStates)) {

@@ -6,9 +6,8 @@ using Velbebex.Common.Dal.Adc;
 using Velbebex.Common.Dal.Adc.Handles;
 using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Common.Dal.Management;
-using Velbebex.Common.Dal.Settings.Transform;
 using Velbebex.Common.DalDefinitions;
-using Velbebex.Common.DalDefinitions.Definitions;
+using static Velbebex.Common.DalDefinitions.Definitions;
 using Velbebex.Devices.Triggers;
 using Velbebex.Interfaces.DalDefinitions;
 

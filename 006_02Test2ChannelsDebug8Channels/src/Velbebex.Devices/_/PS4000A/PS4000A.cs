@@ -7,11 +7,8 @@ using System.Runtime.InteropServices;
 using QuavoRix;
 using Velbebex.Common;
 using Velbebex.Common.Dal;
-using Velbebex.Common.Dal.Devices;
-using Velbebex.Common.Dal.Devices.Channel;
 using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Common.DalDefinitions;
-using Velbebex.Common.DalDefinitions.DynamicEnumerations;
 using Velbebex.Devices.Probes;
 using Velbebex.Devices.Triggers;
 using BrivaVik.Ranges;
@@ -110,7 +107,7 @@ namespace Velbebex.Devices
                 {
                     sampleInterval =
                         (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale * ActiveMicroSeconds);
-                    unit = ReportedTimeUnits.MicroSeconds;
+                    unit = ReportedTimeUnits.NanoSeconds;
                 }
                 else if (range.Prefix == SIPrefix.Nano)
                     unit = ReportedTimeUnits.NanoSeconds;
@@ -445,7 +442,7 @@ namespace Velbebex.Devices
         {
             lock (DriverLock)
             {
-                CheckDriverStatus(GetDriverInfo(Handle, out var code1, InfoType.DriverVersion));
+                CheckDriverStatus(GetDriverInfo(Handle, out var code1, InfoType.BatchAndSerial));
                 var split = code1.Split(ArrayOfOne[0], StringSplitOptions.None).ToList();
                 while (split.Count < 2)
                     split.Add(string.Empty);

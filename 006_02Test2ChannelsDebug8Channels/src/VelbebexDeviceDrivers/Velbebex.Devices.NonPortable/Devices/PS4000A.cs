@@ -12,7 +12,7 @@ namespace Velbebex.Devices
     using Velbebex.Devices.Drivers;
     using Velbebex.Devices.Probes;
     using Velbebex.Devices.Triggers;
-    using Velbebex.Common.DalDefinitions.Definitions;
+    using static Velbebex.Common.DalDefinitions.Definitions;
     using Velbebex.Interfaces.DalDefinitions;
 
     public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteractionDevice

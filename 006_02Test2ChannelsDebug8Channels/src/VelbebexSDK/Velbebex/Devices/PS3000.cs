@@ -8,7 +8,6 @@ using System.Threading;
 using Velbebex.Common;
 using Velbebex.Common.Dal;
 using Velbebex.Common.Dal.Adc.Handles;
-using Velbebex.Common.Dal.Diagnostic;
 using Velbebex.Common.Dal.Settings;
 using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices.Drivers;
@@ -17,7 +16,6 @@ using Velbebex.Devices.Triggers;
 using BrivaVik.Ranges;
 using BrivaVik.Signals;
 using BrivaVik.Units;
-using Velbebex.Common.Diagnostic;
 
 namespace Velbebex.Devices
 {

@@ -3,21 +3,10 @@ using System.Runtime.InteropServices;
 using Velbebex.Common;
 using Velbebex.Common.Dal;
 using Velbebex.Common.Dal.Adc;
-using Velbebex.Common.Dal.Analog;
-using Velbebex.Common.Dal.Capturing.ConditionalCapturing;
-using Velbebex.Common.Dal.Device;
 using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Common.Dal.Management;
 using Velbebex.Common.Dal.Settings;
-using Velbebex.Common.Dal.TimeDomain;
 using Velbebex.Common.DalDefinitions;
-using Velbebex.Common.DalDefinitions.ConditionalCapturing;
-using Velbebex.Common.DalDefinitions.TimeDomain;
-using Velbebex.Common.DalExceptions;
-using Velbebex.Common.Device;
-using Velbebex.Common.Device.Settings;
-using Velbebex.Common.Exceptions;
-using Velbebex.Common.Settings;
 using Velbebex.Devices.Drivers;
 using Velbebex.Devices.Triggers;
 using BrivaVik.Ranges;
@@ -312,13 +301,13 @@ namespace Velbebex.Devices
 
         private enum ConditionKind
         {
-            Dc = 1,
-            Ac = 2
+            ClearTrigger = 1,
+            AddTrigger = 2
         }
     }
 }
 
-internal abstract class PS4000ADeviceHandle : DeviceHandle
+internal class PS4000ADeviceHandle : DeviceHandle
 {
     private readonly string driverName = LocalizedStrings.GetString(37572);
     private readonly string kernelDriverName = LocalizedStrings.GetString(37572);

@@ -26,9 +26,12 @@ namespace Velbebex.Devices {
         /// <summary>Установить Диапазон входа-Input Range (V)</summary>
         void SetInputRangeAndCoupling(RangeD range, ChannelCouplings coupling);
 
+    }
+
+    public static class ChannelExtensions {
         /// <summary>Установить Диапазон входа-Input Range</summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        void SetInputRangeAndCoupling(NumericRange<double> inputRange, ChannelCouplings channelCouplings)
-            => SetInputRangeAndCoupling(inputRange.ToBrivaVikRange(), channelCouplings);
+        public static void SetInputRangeAndCoupling(this IChannel channel, NumericRange<double> inputRange, ChannelCouplings channelCouplings)
+            => channel.SetInputRangeAndCoupling(inputRange.ToBrivaVikRange(), channelCouplings);
     }
 }
