@@ -68,7 +68,16 @@ namespace Velbebex.Devices
         SelrozoRst = 10,
         SelrozoTmc = 15,
         SelrozoTms = 17,
-        TorlaRia = 19
+        TorlaRia = 19,
+        TorlaRiaLLC = TorlaRia,
+        Generic = 3,
+        Ford = 4,
+        Gm = 6,
+        VGOFA = 7,
+        PlenX = 8,
+        CNH = 9,
+        Unknown = -1,
+        Invalid = -2
     }
 
     public interface IDeviceSeriesSupportsIEPE
