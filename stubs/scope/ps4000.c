@@ -11,47 +11,23 @@
 #include "scope_sim.h"
 
 #include <stddef.h>
-#include <string.h>
 
 #define EXPORT __attribute__((visibility("default")))
 #define MAX_RATE 80e6
+#define MEMORY (32 * 1024 * 1024)
 #define NVH_FIX 0x4E5648u
 
-static sim_unit unit = { .n_channels = 4, .lock = PTHREAD_MUTEX_INITIALIZER };
+static sim_unit unit = { .n_channels = 4, .trig_source = -1, .lock = PTHREAD_MUTEX_INITIALIZER };
 
-#pragma pack(push, 1)
-typedef struct {
-    int16_t threshold_upper;
-    uint16_t hysteresis_upper;
-    int16_t threshold_lower;
-    uint16_t hysteresis_lower;
-    int32_t channel;
-    int32_t threshold_mode;
-} trigger_properties;
+static const char *const info_texts[] = { "1.5.2.0", "2.0", "1", "4424", "STB42 0001", "01Jan25" };
 
 typedef struct {
     int32_t state[7];             /* A, B, C, D, external, aux, pulse width: 0 don't care, 1 true */
 } trigger_conditions;
-#pragma pack(pop)
-
-static trigger_properties props[4];
-static int32_t directions[4];
-static int trigger_source = -1;
-static int32_t auto_trigger_ms;
 
 static double interval_of(uint32_t timebase)
 {
     return timebase >= 4 ? 8.0 * (timebase - 2) / MAX_RATE : (timebase + 1.0) / MAX_RATE;
-}
-
-static void apply_trigger(void)
-{
-    if (trigger_source < 0) {
-        sim_set_trigger(&unit, 0, 0, 0, 1, 0);
-        return;
-    }
-    double level = sim_counts_to_volts(&unit, trigger_source, props[trigger_source].threshold_upper);
-    sim_set_trigger(&unit, 1, trigger_source, level, directions[trigger_source] != 3, auto_trigger_ms);
 }
 
 EXPORT uint32_t ps4000ApplyFix(int32_t fix, int16_t value)
@@ -63,13 +39,7 @@ EXPORT uint32_t ps4000ApplyFix(int32_t fix, int16_t value)
 
 EXPORT uint32_t ps4000ApplyFixEx(int16_t handle, uint32_t fix, uint16_t value)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK || fix != NVH_FIX)
-        return status;
-    if (value == 0xFFFF)
-        return unit.nvh ? SIM_OK : SIM_LICENCE_NOT_ENABLED;
-    unit.nvh = value != 0;
-    return SIM_OK;
+    return sim_apply_nvh(&unit, handle, fix, NVH_FIX, value);
 }
 
 EXPORT uint32_t ps4000HasCurrentSource(int16_t handle, int32_t channel, int16_t *has_source)
@@ -84,24 +54,7 @@ EXPORT uint32_t ps4000HasCurrentSource(int16_t handle, int32_t channel, int16_t 
 
 EXPORT uint32_t ps4000GetUnitInfo(int16_t handle, char *text, int16_t length, int16_t *required, uint32_t info)
 {
-    const char *value;
-    if (info == 0)
-        value = "1.5.2.0";
-    else if (sim_check(&unit, handle) != SIM_OK)
-        return SIM_INVALID_HANDLE;
-    else if (info == 1)
-        value = "2.0";
-    else if (info == 2)
-        value = "1";
-    else if (info == 3)
-        value = "4424";
-    else if (info == 4)
-        value = "STB42 0001";
-    else if (info == 5)
-        value = "01Jan25";
-    else
-        return SIM_INFO_UNAVAILABLE;
-    return sim_unit_info(value, text, length, required);
+    return sim_info_of(&unit, handle, info_texts, 6, info, text, length, required);
 }
 
 EXPORT uint32_t ps4000FlashLed(int16_t handle, int16_t start)
@@ -112,26 +65,17 @@ EXPORT uint32_t ps4000FlashLed(int16_t handle, int16_t start)
 
 EXPORT uint32_t ps4000OpenUnitAsync(int16_t *status)
 {
-    uint32_t result = sim_open_start(&unit);
-    if (status)
-        *status = result == SIM_OK ? 1 : 0;
-    return result;
+    return sim_open_async(&unit, status);
 }
 
 EXPORT uint32_t ps4000OpenUnitProgress(int16_t *handle, int16_t *progress, int16_t *complete)
 {
-    int done = sim_open_progress(&unit, handle, progress);
-    if (complete)
-        *complete = (int16_t)done;
-    return SIM_OK;
+    return sim_open_poll(&unit, handle, progress, complete);
 }
 
 EXPORT uint32_t ps4000CloseUnit(int16_t handle)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status == SIM_OK)
-        sim_close(&unit);
-    return status;
+    return sim_close_handle(&unit, handle);
 }
 
 EXPORT uint32_t ps4000SetChannel(int16_t handle, int32_t channel, int16_t enabled, int16_t dc, int32_t range)
@@ -148,34 +92,29 @@ EXPORT uint32_t ps4000SetProbe(int16_t handle, int32_t probe, int32_t range)
     return sim_check(&unit, handle);
 }
 
+/* The channel whose condition is true becomes the trigger source; no conditions: no trigger. */
 EXPORT uint32_t ps4000SetTriggerChannelConditions(int16_t handle, const trigger_conditions *conditions, int32_t count)
 {
     uint32_t status = sim_check(&unit, handle);
     if (status != SIM_OK)
         return status;
-    trigger_source = -1;
+    int source = -1;
     for (int32_t i = 0; conditions != NULL && i < count; i++)
         for (int c = 0; c < 4; c++)
             if (conditions[i].state[c] == 1)
-                trigger_source = c;
-    apply_trigger();
+                source = c;
+    sim_trigger_source(&unit, source);
     return SIM_OK;
 }
 
-EXPORT uint32_t ps4000SetTriggerChannelProperties(int16_t handle, const trigger_properties *properties, int16_t count,
-                                                  int16_t aux_output, int32_t auto_trigger)
+EXPORT uint32_t ps4000SetTriggerChannelProperties(int16_t handle, const sim_trigger_properties *properties,
+                                                  int16_t count, int16_t aux_output, int32_t auto_trigger_ms)
 {
     (void)aux_output;
     uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    memset(props, 0, sizeof props);
-    for (int16_t i = 0; properties != NULL && i < count; i++)
-        if (properties[i].channel >= 0 && properties[i].channel < 4)
-            props[properties[i].channel] = properties[i];
-    auto_trigger_ms = auto_trigger;
-    apply_trigger();
-    return SIM_OK;
+    if (status == SIM_OK)
+        sim_trigger_properties_set(&unit, properties, count, auto_trigger_ms);
+    return status;
 }
 
 EXPORT uint32_t ps4000SetTriggerChannelDirections(int16_t handle, int32_t a, int32_t b, int32_t c, int32_t d,
@@ -186,11 +125,9 @@ EXPORT uint32_t ps4000SetTriggerChannelDirections(int16_t handle, int32_t a, int
     uint32_t status = sim_check(&unit, handle);
     if (status != SIM_OK)
         return status;
-    directions[0] = a;
-    directions[1] = b;
-    directions[2] = c;
-    directions[3] = d;
-    apply_trigger();
+    int32_t directions[4] = { a, b, c, d };
+    for (int ch = 0; ch < 4; ch++)
+        sim_trigger_direction(&unit, ch, directions[ch]);
     return SIM_OK;
 }
 
@@ -205,22 +142,14 @@ EXPORT uint32_t ps4000GetTimebase(int16_t handle, uint32_t timebase, int32_t sam
 {
     (void)oversample;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (interval_ns)
-        *interval_ns = (int32_t)(interval_of(timebase) * 1e9 + 0.5);
-    if (max_samples)
-        *max_samples = 32 * 1024 * 1024;
-    return samples < 0 ? SIM_INVALID_PARAMETER : SIM_OK;
+    return sim_timebase(&unit, handle, interval_of(timebase), samples, MEMORY, interval_ns, NULL, max_samples);
 }
 
 EXPORT uint32_t ps4000MemorySegments(int16_t handle, uint16_t segments, int32_t *max_samples)
 {
-    uint32_t status = sim_check(&unit, handle);
     if (max_samples)
-        *max_samples = segments ? 32 * 1024 * 1024 / segments : 0;
-    return status;
+        *max_samples = segments ? MEMORY / segments : 0;
+    return sim_check(&unit, handle);
 }
 
 EXPORT uint32_t ps4000SetDataBuffer(int16_t handle, int32_t channel, int16_t *buffer, int32_t length)
@@ -240,15 +169,7 @@ EXPORT uint32_t ps4000RunBlock(int16_t handle, int32_t pre, int32_t post, uint32
 {
     (void)oversample;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (pre < 0 || post < 0)
-        return SIM_INVALID_PARAMETER;
-    double dt = interval_of(timebase);
-    if (time_indisposed_ms)
-        *time_indisposed_ms = (int32_t)((pre + post) * dt * 1e3);
-    return sim_run_block(&unit, (uint64_t)pre, (uint64_t)post, dt, ready, param);
+    return sim_block(&unit, handle, pre, post, interval_of(timebase), time_indisposed_ms, ready, param);
 }
 
 EXPORT uint32_t ps4000GetValues(int16_t handle, uint32_t start, uint32_t *samples, uint32_t ratio, int32_t mode,
@@ -256,8 +177,7 @@ EXPORT uint32_t ps4000GetValues(int16_t handle, uint32_t start, uint32_t *sample
 {
     (void)mode;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    return status != SIM_OK ? status : sim_get_values(&unit, start, samples, ratio, overflow);
+    return sim_values(&unit, handle, start, samples, ratio, overflow);
 }
 
 EXPORT uint32_t ps4000GetValuesAsync(int16_t handle, uint32_t start, uint32_t samples, uint32_t ratio, int32_t mode,
@@ -265,48 +185,28 @@ EXPORT uint32_t ps4000GetValuesAsync(int16_t handle, uint32_t start, uint32_t sa
 {
     (void)mode;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    int16_t overflow = 0;
-    status = sim_get_values(&unit, start, &samples, ratio, &overflow);
-    if (status == SIM_OK && ready)
-        ready(handle, (int32_t)samples, 0, overflow, 0, 0, 0, param);
-    return status;
+    return sim_values_async(&unit, handle, start, samples, ratio, ready, param);
 }
 
 EXPORT uint32_t ps4000GetTriggerTimeOffset64(int16_t handle, int64_t *time, int32_t *units, uint16_t segment)
 {
     (void)segment;
-    if (time)
-        *time = 0;
-    if (units)
-        *units = 2;
-    return sim_check(&unit, handle);
+    return sim_trigger_offset(&unit, handle, time, units);
 }
 
 EXPORT uint32_t ps4000RunStreaming(int16_t handle, uint32_t *interval, int32_t units, uint32_t pre, uint32_t post,
                                    int16_t auto_stop, uint32_t ratio, uint32_t overview_size)
 {
     (void)overview_size;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (interval == NULL)
-        return SIM_NULL_PARAMETER;
-    return sim_run_streaming(&unit, *interval * sim_time_unit(units), pre, post, auto_stop, ratio);
+    return sim_streaming(&unit, handle, interval, units, pre, post, auto_stop, ratio);
 }
 
 EXPORT uint32_t ps4000GetStreamingLatestValues(int16_t handle, sim_data_ready_t ready, void *param)
 {
-    uint32_t status = sim_check(&unit, handle);
-    return status != SIM_OK ? status : sim_streaming_latest(&unit, ready, param, NULL);
+    return sim_latest(&unit, handle, ready, param);
 }
 
 EXPORT uint32_t ps4000Stop(int16_t handle)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status == SIM_OK)
-        sim_stop(&unit);
-    return status;
+    return sim_stop_handle(&unit, handle);
 }

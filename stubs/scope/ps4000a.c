@@ -19,21 +19,17 @@
 
 #define EXPORT __attribute__((visibility("default")))
 #define MAX_RATE 80e6
+#define MEMORY (256 * 1024 * 1024)
 #define NVH_FIX 0x4E5648u
 #define CHANNELS 4
 
-static sim_unit unit = { .n_channels = CHANNELS, .lock = PTHREAD_MUTEX_INITIALIZER };
+static sim_unit unit = { .n_channels = CHANNELS, .trig_source = -1, .lock = PTHREAD_MUTEX_INITIALIZER };
+
+static const char *const info_texts[] = {
+    "2.2.8.0", "2.0", "1", "4425A", "STA42 0002", "01Jan25", NULL, NULL, NULL, NULL, NULL, NULL, NULL, NULL, "libps4000a.so"
+};
 
 #pragma pack(push, 1)
-typedef struct {
-    int16_t threshold_upper;
-    uint16_t hysteresis_upper;
-    int16_t threshold_lower;
-    uint16_t hysteresis_lower;
-    int32_t channel;
-    int32_t threshold_mode;
-} trigger_properties;
-
 typedef struct {
     int32_t source;
     int32_t state;                /* 1 true */
@@ -67,24 +63,9 @@ typedef struct {
 
 typedef void (*probe_interactions_t)(int16_t handle, uint32_t status, probe_interaction *probes, uint32_t count);
 
-static trigger_properties props[CHANNELS];
-static int32_t directions[CHANNELS];
-static int trigger_source = -1;
-static int32_t auto_trigger_ms;
-
 static double interval_of(uint32_t timebase)
 {
     return timebase >= 4 ? 8.0 * (timebase - 2) / MAX_RATE : (timebase + 1.0) / MAX_RATE;
-}
-
-static void apply_trigger(void)
-{
-    if (trigger_source < 0) {
-        sim_set_trigger(&unit, 0, 0, 0, 1, 0);
-        return;
-    }
-    double level = sim_counts_to_volts(&unit, trigger_source, props[trigger_source].threshold_upper);
-    sim_set_trigger(&unit, 1, trigger_source, level, directions[trigger_source] != 3, auto_trigger_ms);
 }
 
 EXPORT uint32_t ps4000aApplyFix(int32_t fix, int16_t value)
@@ -96,37 +77,12 @@ EXPORT uint32_t ps4000aApplyFix(int32_t fix, int16_t value)
 
 EXPORT uint32_t ps4000aApplyFixEx(int16_t handle, uint32_t fix, uint16_t value)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK || fix != NVH_FIX)
-        return status;
-    if (value == 0xFFFF)
-        return unit.nvh ? SIM_OK : SIM_LICENCE_NOT_ENABLED;
-    unit.nvh = value != 0;
-    return SIM_OK;
+    return sim_apply_nvh(&unit, handle, fix, NVH_FIX, value);
 }
 
 EXPORT uint32_t ps4000aGetUnitInfo(int16_t handle, char *text, int16_t length, int16_t *required, uint32_t info)
 {
-    const char *value;
-    if (info == 0)
-        value = "2.2.8.0";
-    else if (info == 14)
-        value = "libps4000a.so";
-    else if (sim_check(&unit, handle) != SIM_OK)
-        return SIM_INVALID_HANDLE;
-    else if (info == 1)
-        value = "2.0";
-    else if (info == 2)
-        value = "1";
-    else if (info == 3)
-        value = "4425A";
-    else if (info == 4)
-        value = "STA42 0002";
-    else if (info == 5)
-        value = "01Jan25";
-    else
-        return SIM_INFO_UNAVAILABLE;
-    return sim_unit_info(value, text, length, required);
+    return sim_info_of(&unit, handle, info_texts, 15, info, text, length, required);
 }
 
 EXPORT uint32_t ps4000aFlashLed(int16_t handle, int16_t start)
@@ -138,18 +94,12 @@ EXPORT uint32_t ps4000aFlashLed(int16_t handle, int16_t start)
 EXPORT uint32_t ps4000aOpenUnitAsync(int16_t *status, const char *serial)
 {
     (void)serial;
-    uint32_t result = sim_open_start(&unit);
-    if (status)
-        *status = result == SIM_OK ? 1 : 0;
-    return result;
+    return sim_open_async(&unit, status);
 }
 
 EXPORT uint32_t ps4000aOpenUnitProgress(int16_t *handle, int16_t *progress, int16_t *complete)
 {
-    int done = sim_open_progress(&unit, handle, progress);
-    if (complete)
-        *complete = (int16_t)done;
-    return SIM_OK;
+    return sim_open_poll(&unit, handle, progress, complete);
 }
 
 EXPORT uint32_t ps4000aChangePowerSource(int16_t handle, uint32_t power)
@@ -160,10 +110,7 @@ EXPORT uint32_t ps4000aChangePowerSource(int16_t handle, uint32_t power)
 
 EXPORT uint32_t ps4000aCloseUnit(int16_t handle)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status == SIM_OK)
-        sim_close(&unit);
-    return status;
+    return sim_close_handle(&unit, handle);
 }
 
 EXPORT uint32_t ps4000aSetChannel(int16_t handle, int32_t channel, int16_t enabled, int16_t type, int32_t range,
@@ -279,47 +226,37 @@ EXPORT uint32_t ps4000aSetProbeLedDefaults(int16_t handle, int16_t enabled)
     return sim_check(&unit, handle);
 }
 
+/* Clears (info bit 1) and adds (bit 2) trigger conditions; a true condition makes its channel the source. */
 EXPORT uint32_t ps4000aSetTriggerChannelConditions(int16_t handle, const trigger_condition *conditions, int16_t count,
                                                    int32_t info)
 {
     uint32_t status = sim_check(&unit, handle);
     if (status != SIM_OK)
         return status;
-    if (info & 1)                 /* clear */
-        trigger_source = -1;
+    int source = info & 1 ? -1 : unit.trig_source;
     for (int16_t i = 0; conditions != NULL && i < count; i++)
         if (conditions[i].state == 1 && conditions[i].source >= 0 && conditions[i].source < CHANNELS)
-            trigger_source = conditions[i].source;
-    apply_trigger();
+            source = conditions[i].source;
+    sim_trigger_source(&unit, source);
     return SIM_OK;
 }
 
-EXPORT uint32_t ps4000aSetTriggerChannelProperties(int16_t handle, const trigger_properties *properties, int16_t count,
-                                                   int16_t aux_output, int32_t auto_trigger)
+EXPORT uint32_t ps4000aSetTriggerChannelProperties(int16_t handle, const sim_trigger_properties *properties,
+                                                   int16_t count, int16_t aux_output, int32_t auto_trigger_ms)
 {
     (void)aux_output;
     uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    memset(props, 0, sizeof props);
-    for (int16_t i = 0; properties != NULL && i < count; i++)
-        if (properties[i].channel >= 0 && properties[i].channel < CHANNELS)
-            props[properties[i].channel] = properties[i];
-    auto_trigger_ms = auto_trigger;
-    apply_trigger();
-    return SIM_OK;
+    if (status == SIM_OK)
+        sim_trigger_properties_set(&unit, properties, count, auto_trigger_ms);
+    return status;
 }
 
 EXPORT uint32_t ps4000aSetTriggerChannelDirections(int16_t handle, const trigger_direction *dirs, int16_t count)
 {
     uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    for (int16_t i = 0; dirs != NULL && i < count; i++)
-        if (dirs[i].channel >= 0 && dirs[i].channel < CHANNELS)
-            directions[dirs[i].channel] = dirs[i].direction;
-    apply_trigger();
-    return SIM_OK;
+    for (int16_t i = 0; status == SIM_OK && dirs != NULL && i < count; i++)
+        sim_trigger_direction(&unit, dirs[i].channel, dirs[i].direction);
+    return status;
 }
 
 EXPORT uint32_t ps4000aSetTriggerDelay(int16_t handle, uint32_t delay)
@@ -332,36 +269,21 @@ EXPORT uint32_t ps4000aGetTimebase(int16_t handle, uint32_t timebase, int32_t sa
                                    int32_t *max_samples, uint32_t segment)
 {
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (interval_ns)
-        *interval_ns = (int32_t)(interval_of(timebase) * 1e9 + 0.5);
-    if (max_samples)
-        *max_samples = 256 * 1024 * 1024;
-    return samples < 0 ? SIM_INVALID_PARAMETER : SIM_OK;
+    return sim_timebase(&unit, handle, interval_of(timebase), samples, MEMORY, interval_ns, NULL, max_samples);
 }
 
 EXPORT uint32_t ps4000aGetTimebase2(int16_t handle, uint32_t timebase, int32_t samples, float *interval_ns,
                                     int32_t *max_samples, uint32_t segment)
 {
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (interval_ns)
-        *interval_ns = (float)(interval_of(timebase) * 1e9);
-    if (max_samples)
-        *max_samples = 256 * 1024 * 1024;
-    return samples < 0 ? SIM_INVALID_PARAMETER : SIM_OK;
+    return sim_timebase(&unit, handle, interval_of(timebase), samples, MEMORY, NULL, interval_ns, max_samples);
 }
 
 EXPORT uint32_t ps4000aMemorySegments(int16_t handle, uint32_t segments, int32_t *max_samples)
 {
-    uint32_t status = sim_check(&unit, handle);
     if (max_samples)
-        *max_samples = segments ? 256 * 1024 * 1024 / (int32_t)segments : 0;
-    return status;
+        *max_samples = segments ? MEMORY / (int32_t)segments : 0;
+    return sim_check(&unit, handle);
 }
 
 EXPORT uint32_t ps4000aSetDataBuffer(int16_t handle, int32_t channel, int16_t *buffer, int32_t length,
@@ -386,15 +308,7 @@ EXPORT uint32_t ps4000aRunBlock(int16_t handle, int32_t pre, int32_t post, uint3
                                 int32_t *time_indisposed_ms, uint32_t segment, sim_block_ready_t ready, void *param)
 {
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (pre < 0 || post < 0)
-        return SIM_INVALID_PARAMETER;
-    double dt = interval_of(timebase);
-    if (time_indisposed_ms)
-        *time_indisposed_ms = (int32_t)((pre + post) * dt * 1e3);
-    return sim_run_block(&unit, (uint64_t)pre, (uint64_t)post, dt, ready, param);
+    return sim_block(&unit, handle, pre, post, interval_of(timebase), time_indisposed_ms, ready, param);
 }
 
 EXPORT uint32_t ps4000aGetValues(int16_t handle, uint32_t start, uint32_t *samples, uint32_t ratio, int32_t mode,
@@ -402,8 +316,7 @@ EXPORT uint32_t ps4000aGetValues(int16_t handle, uint32_t start, uint32_t *sampl
 {
     (void)mode;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    return status != SIM_OK ? status : sim_get_values(&unit, start, samples, ratio, overflow);
+    return sim_values(&unit, handle, start, samples, ratio, overflow);
 }
 
 EXPORT uint32_t ps4000aGetValuesAsync(int16_t handle, uint32_t start, uint32_t samples, uint32_t ratio, int32_t mode,
@@ -411,24 +324,13 @@ EXPORT uint32_t ps4000aGetValuesAsync(int16_t handle, uint32_t start, uint32_t s
 {
     (void)mode;
     (void)segment;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    int16_t overflow = 0;
-    status = sim_get_values(&unit, start, &samples, ratio, &overflow);
-    if (status == SIM_OK && ready)
-        ready(handle, (int32_t)samples, 0, overflow, 0, 0, 0, param);
-    return status;
+    return sim_values_async(&unit, handle, start, samples, ratio, ready, param);
 }
 
 EXPORT uint32_t ps4000aGetTriggerTimeOffset64(int16_t handle, int64_t *time, int32_t *units, uint32_t segment)
 {
     (void)segment;
-    if (time)
-        *time = 0;
-    if (units)
-        *units = 2;
-    return sim_check(&unit, handle);
+    return sim_trigger_offset(&unit, handle, time, units);
 }
 
 EXPORT uint32_t ps4000aRunStreaming(int16_t handle, uint32_t *interval, int32_t units, uint32_t pre, uint32_t post,
@@ -436,24 +338,15 @@ EXPORT uint32_t ps4000aRunStreaming(int16_t handle, uint32_t *interval, int32_t 
 {
     (void)mode;
     (void)overview_size;
-    uint32_t status = sim_check(&unit, handle);
-    if (status != SIM_OK)
-        return status;
-    if (interval == NULL)
-        return SIM_NULL_PARAMETER;
-    return sim_run_streaming(&unit, *interval * sim_time_unit(units), pre, post, auto_stop, ratio);
+    return sim_streaming(&unit, handle, interval, units, pre, post, auto_stop, ratio);
 }
 
 EXPORT uint32_t ps4000aGetStreamingLatestValues(int16_t handle, sim_data_ready_t ready, void *param)
 {
-    uint32_t status = sim_check(&unit, handle);
-    return status != SIM_OK ? status : sim_streaming_latest(&unit, ready, param, NULL);
+    return sim_latest(&unit, handle, ready, param);
 }
 
 EXPORT uint32_t ps4000aStop(int16_t handle)
 {
-    uint32_t status = sim_check(&unit, handle);
-    if (status == SIM_OK)
-        sim_stop(&unit);
-    return status;
+    return sim_stop_handle(&unit, handle);
 }

@@ -230,6 +230,7 @@ int sim_open_progress(sim_unit *u, int16_t *handle, int16_t *progress)
                 u->buf_len[c] = 0;
             }
             u->trig_on = 0;
+            u->trig_source = -1;
             u->mode = 0;
             u->running = u->ready = 0;
         }
@@ -542,4 +543,169 @@ uint32_t sim_streaming_latest(sim_unit *u, sim_data_ready_t cb, void *param, int
     if (cb && (avail > 0 || auto_stopped))
         cb(handle, (int32_t)avail, start, overflow, 0, 0, auto_stopped, param);
     return SIM_OK;
+}
+
+/* ---- trigger as the ps4000 drivers set it: conditions, properties, directions -------------- */
+
+static void trigger_apply(sim_unit *u)
+{
+    int src = u->trig_source;
+    if (src < 0 || src >= u->n_channels) {
+        sim_set_trigger(u, 0, 0, 0, 1, 0);
+        return;
+    }
+    double level = sim_counts_to_volts(u, src, u->trig_props[src].threshold_upper);
+    sim_set_trigger(u, 1, src, level, u->trig_directions[src] != 3, u->auto_trigger_ms);
+}
+
+void sim_trigger_source(sim_unit *u, int ch)
+{
+    u->trig_source = ch;
+    trigger_apply(u);
+}
+
+void sim_trigger_properties_set(sim_unit *u, const sim_trigger_properties *props, int count, int32_t auto_ms)
+{
+    memset(u->trig_props, 0, sizeof u->trig_props);
+    for (int i = 0; props != NULL && i < count; i++)
+        if (props[i].channel >= 0 && props[i].channel < u->n_channels)
+            u->trig_props[props[i].channel] = props[i];
+    u->auto_trigger_ms = auto_ms;
+    trigger_apply(u);
+}
+
+void sim_trigger_direction(sim_unit *u, int ch, int32_t direction)
+{
+    if (ch >= 0 && ch < u->n_channels)
+        u->trig_directions[ch] = direction;
+    trigger_apply(u);
+}
+
+/* ---- driver calls shared by the libraries (handle checked first) ----------------------------- */
+
+/* Information text number info of the table; the driver version (0) also without an open unit. */
+uint32_t sim_info_of(sim_unit *u, int16_t handle, const char *const *texts, uint32_t count, uint32_t info,
+                     char *out, int16_t len, int16_t *required)
+{
+    if (info != 0 && sim_check(u, handle) != SIM_OK)
+        return SIM_INVALID_HANDLE;
+    if (info >= count || texts[info] == NULL)
+        return SIM_INFO_UNAVAILABLE;
+    return sim_unit_info(texts[info], out, len, required);
+}
+
+/* The NVH licence fix: 0xFFFF asks (OK = enabled), another value sets it (0 clears it). */
+uint32_t sim_apply_nvh(sim_unit *u, int16_t handle, uint32_t fix, uint32_t nvh_fix, uint16_t value)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status != SIM_OK || fix != nvh_fix)
+        return status;
+    if (value == 0xFFFF)
+        return u->nvh ? SIM_OK : SIM_LICENCE_NOT_ENABLED;
+    u->nvh = value != 0;
+    return SIM_OK;
+}
+
+uint32_t sim_open_async(sim_unit *u, int16_t *status)
+{
+    uint32_t result = sim_open_start(u);
+    if (status)
+        *status = result == SIM_OK ? 1 : 0;
+    return result;
+}
+
+uint32_t sim_open_poll(sim_unit *u, int16_t *handle, int16_t *progress, int16_t *complete)
+{
+    int done = sim_open_progress(u, handle, progress);
+    if (complete)
+        *complete = (int16_t)done;
+    return SIM_OK;
+}
+
+uint32_t sim_close_handle(sim_unit *u, int16_t handle)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status == SIM_OK)
+        sim_close(u);
+    return status;
+}
+
+uint32_t sim_stop_handle(sim_unit *u, int16_t handle)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status == SIM_OK)
+        sim_stop(u);
+    return status;
+}
+
+uint32_t sim_block(sim_unit *u, int16_t handle, int32_t pre, int32_t post, double dt, int32_t *time_ms,
+                   sim_block_ready_t cb, void *param)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status != SIM_OK)
+        return status;
+    if (pre < 0 || post < 0)
+        return SIM_INVALID_PARAMETER;
+    if (time_ms)
+        *time_ms = (int32_t)((pre + post) * dt * 1e3);
+    return sim_run_block(u, (uint64_t)pre, (uint64_t)post, dt, cb, param);
+}
+
+uint32_t sim_values(sim_unit *u, int16_t handle, uint32_t start, uint32_t *n, uint32_t ratio, int16_t *overflow)
+{
+    uint32_t status = sim_check(u, handle);
+    return status != SIM_OK ? status : sim_get_values(u, start, n, ratio, overflow);
+}
+
+/* Reads the values like sim_values and hands them to the callback before returning. */
+uint32_t sim_values_async(sim_unit *u, int16_t handle, uint32_t start, uint32_t n, uint32_t ratio,
+                          sim_data_ready_t cb, void *param)
+{
+    int16_t overflow = 0;
+    uint32_t status = sim_values(u, handle, start, &n, ratio, &overflow);
+    if (status == SIM_OK && cb)
+        cb(handle, (int32_t)n, 0, overflow, 0, 0, 0, param);
+    return status;
+}
+
+/* The trigger is at the pre-trigger sample exactly: offset 0 ns. */
+uint32_t sim_trigger_offset(sim_unit *u, int16_t handle, int64_t *time, int32_t *units)
+{
+    if (time)
+        *time = 0;
+    if (units)
+        *units = 2;
+    return sim_check(u, handle);
+}
+
+uint32_t sim_streaming(sim_unit *u, int16_t handle, uint32_t *interval, int32_t units, uint32_t pre, uint32_t post,
+                       int16_t auto_stop, uint32_t ratio)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status != SIM_OK)
+        return status;
+    if (interval == NULL)
+        return SIM_NULL_PARAMETER;
+    return sim_run_streaming(u, *interval * sim_time_unit(units), pre, post, auto_stop, ratio);
+}
+
+uint32_t sim_latest(sim_unit *u, int16_t handle, sim_data_ready_t cb, void *param)
+{
+    uint32_t status = sim_check(u, handle);
+    return status != SIM_OK ? status : sim_streaming_latest(u, cb, param, NULL);
+}
+
+uint32_t sim_timebase(sim_unit *u, int16_t handle, double dt, int32_t samples, int32_t max, int32_t *interval_ns,
+                      float *interval_ns_f, int32_t *max_samples)
+{
+    uint32_t status = sim_check(u, handle);
+    if (status != SIM_OK)
+        return status;
+    if (interval_ns)
+        *interval_ns = (int32_t)(dt * 1e9 + 0.5);
+    if (interval_ns_f)
+        *interval_ns_f = (float)(dt * 1e9);
+    if (max_samples)
+        *max_samples = max;
+    return samples < 0 ? SIM_INVALID_PARAMETER : SIM_OK;
 }

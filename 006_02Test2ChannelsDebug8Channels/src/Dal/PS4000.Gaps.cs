@@ -10,6 +10,15 @@ public sealed partial class PS4000
 {
     private readonly DeviceSettings Settings = new();
 
+    /// <summary>Channel A, B, C of the unit (null when it has fewer channels).</summary>
+    public PS4000Channel ChannelA => ChannelOrNull(0);
+
+    public PS4000Channel ChannelB => ChannelOrNull(1);
+
+    public PS4000Channel ChannelC => ChannelOrNull(2);
+
+    private PS4000Channel ChannelOrNull(int index) => channels != null && index < channels.Length ? channels[index] : null;
+
     private static DeviceVariant ParseVariant(string variantInfo) => DeviceVariantExtensions.FromVariantInfo(variantInfo);
 
     /// <summary>

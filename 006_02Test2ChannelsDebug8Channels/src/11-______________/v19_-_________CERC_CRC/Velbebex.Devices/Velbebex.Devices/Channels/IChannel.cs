@@ -7,7 +7,7 @@ using BrivaVik.Ranges;
 using ChannelCouplings = Velbebex.Common.DalDefinitions.ChannelCouplings;
 
 namespace Velbebex.Devices {
-    public interface IChannel : ITriggerSource {
+    public interface IChannel : ITriggerSource, Probes.IProbeSource {
         /// <summary>Available Ranges (V)</summary>
         RangeD[] AvailableRanges { get; }
 
