@@ -269,8 +269,8 @@ namespace SimpleControls
             GraphicsState state = default;
             if (visible)
             {
-                args.Graphics.SetClip(this.rectangle, CombineMode.Intersect);
                 state = args.Graphics.Save();
+                args.Graphics.SetClip(this.rectangle, CombineMode.Intersect);
 
                 if (opaque)
                 {

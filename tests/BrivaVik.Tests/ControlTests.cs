@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using BrivaVik.Controls;
+using BrivaVik.Signals;
+using BrivaVik.Units;
+using SimpleControls;
+using Xunit;
+
+namespace BrivaVik.Tests
+{
+    // Job L5: the plot controls draw a signal (run under Xvfb).
+    public class ControlTests
+    {
+        public ControlTests() => Ipp.Register();
+
+        private static int CountPixels(Bitmap bmp, Color color)
+        {
+            int n = 0;
+            for (int x = 0; x < bmp.Width; x++)
+                for (int y = 0; y < bmp.Height; y++)
+                    if (bmp.GetPixel(x, y).ToArgb() == color.ToArgb())
+                        n++;
+            return n;
+        }
+
+        [Fact]
+        public void SignalViewDrawsItsChannel()
+        {
+            var data = new float[500];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = (float)Math.Sin(i / 20.0);
+            var signal = new SignalF(data.Length, 0.001, data) { UnitX = StaticUnits.Time, UnitY = StaticUnits.Voltage };
+
+            using var form = new Form { Size = new Size(500, 400) };
+            var view = new SignalView { Dock = DockStyle.Fill };
+            form.Controls.Add(view);
+            view.AxesY.Add(visible: true, LeftRightAlignment.Left, SystemFonts.DefaultFont, Color.Blue, ContentAlignment.MiddleLeft);
+            view.ChannelCount = 1;
+            view.Channel[0].Signal = signal;
+            view.Channel[0].Visible = true;
+            view.Channel[0].AxisYIndex = 0;
+            view.Channel[0].Pen.Color = Color.Red;
+            view.AutoScale = true;
+            form.Show();
+            Application.DoEvents();
+
+            using var bmp = new Bitmap(view.Width, view.Height);
+            view.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+            form.Close();
+
+            Assert.True(CountPixels(bmp, Color.Red) > 100, "the channel's signal was not drawn");
+        }
+
+        [Fact]
+        public void SimpleControlsLayOutAndDrawALabel()
+        {
+            using var bmp = new Bitmap(200, 60);
+            using var g = Graphics.FromImage(bmp);
+            g.Clear(Color.White);
+            var root = new RootControl(g, new Rectangle(0, 0, 200, 60));
+            var label = new SimpleLabel(root, "Engine speed", new Font(FontFamily.GenericSansSerif, 14), new Rectangle(0, 0, 200, 60));
+
+            root.Paint();
+
+            Assert.Same(root, label.Parent);
+            Assert.Contains(label, root.Controls);
+            Assert.True(CountPixels(bmp, Color.White) < 200 * 60, "the label was not drawn");
+        }
+    }
+}
