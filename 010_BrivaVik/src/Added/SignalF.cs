@@ -1101,6 +1101,11 @@ namespace BrivaVik.Signals
 			}
 
 			bw.Write( data.Length );
+			if (data.Length == 0)
+			{
+				return;		// an empty signal (new SignalF(0)) is read back by its length alone
+			}
+
 			bool flag = true;
 			bw.Write( flag );
 			if (flag)
