@@ -1,3 +1,4 @@
+using System.Configuration;
 using System.Globalization;
 using System.Reflection;
 using Velbebex.Resources;
@@ -13,7 +14,7 @@ namespace CrashReporter.Common;
 public class CrashReporterResourceManager
 {
     // The service URL and upload path
-    public const string Url = "https://crashreport.vendor.example";
+    public static readonly string Url = ConfigurationManager.AppSettings["CrashReportUrl"] ?? "https://crashreport.vendor.example";
     public const string UploadPath = "/api/upload";
 
     // Defines the existing string resource keys that are then localised in different langages via Oem.dll.

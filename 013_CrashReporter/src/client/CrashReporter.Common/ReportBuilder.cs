@@ -157,7 +157,7 @@ namespace CrashReporter.Common
             {
                 processedZip = RemoveConfidentialFile(hangZipPath);
 
-                var reportJson = string.Concat(uniqueId, "\",\"message_url\":\"", presignedUrl);
+                var reportJson = string.Concat("{\"device_id\":\"", uniqueId, "\",\"message_url\":\"", presignedUrl, "\"}");
 
                 using var formData = new MultipartFormDataContent();
                 formData.Add(new StreamContent(File.OpenRead(processedZip)), "attachments[0]file", Path.GetFileName(processedZip));
@@ -193,7 +193,7 @@ namespace CrashReporter.Common
                 return content;
             }
 
-            var tempPath = userName.Substring(Directory.GetParent(userName).FullName.Length + 1);
+            var tempPath = Path.GetFileName(userName);
             var currentIndex = 0;
             var tempUsername = content;
             var length = tempPath.Length;
