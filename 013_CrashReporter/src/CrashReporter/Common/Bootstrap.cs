@@ -1,5 +1,5 @@
 using Velbebex.Common.Preferences;
-using Velbebex.Common.Types.Oem;
+using Velbebex.Common;
 
 namespace CrashReporter.Common;
 

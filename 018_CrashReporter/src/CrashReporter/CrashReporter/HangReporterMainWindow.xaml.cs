@@ -89,14 +89,14 @@ namespace CrashReporter.WPF
 			logPath = commandLineArgs.Length > 1 ? commandLineArgs[1] : "";
 			processId = commandLineArgs.Length > 5 ? commandLineArgs[5] : "";
 			var cultureInfo = commandLineArgs.Length > 3 ? new CultureInfo(commandLineArgs[3]) : CultureInfo.CurrentCulture;
-			resources = new CrashReporterResourceManager(cultureInfo, "CrashReporter.Resources.CrashReporter", null);
-			UnexpectedClosureMessage = (string)resources.GetLocalisedObject("CrashUnexpected");
-			ReportCreatedMessage = (string)resources.GetLocalisedObject("CrashReport");
-			HyperlinkMessage = (string)resources.GetLocalisedObject("CrashHyperlink");
-			SendButtonText = (string)resources.GetLocalisedObject("SendButtonText");
-			DontSendButtonText = (string)resources.GetLocalisedObject("DontSendButtonText");
-			HyperlinkButtonText = (string)resources.GetLocalisedObject("HyperlinkButtonText");
-			Title = (string)resources.GetLocalisedObject("CrashApplicationCrashed");
+			resources = new CrashReporterResourceManager(cultureInfo, "Oem.dll", null);
+			UnexpectedClosureMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppHangDetectedMsg);
+			ReportCreatedMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppCrashedReportMsg);
+			HyperlinkMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppCrashedHyperlinkMsg);
+			SendButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdSendNow);
+			DontSendButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdDontSend);
+			HyperlinkButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdClickHere);
+			Title = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdCrashReporterTitle);
 			WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
 			InitializeComponent();
@@ -139,7 +139,7 @@ namespace CrashReporter.WPF
 		{
 			try
 			{
-				ReportBuilder.HandleHangReport(logPath, processId, shouldSend);
+				ReportBuilder.HandleHangReport(logPath, CrashReporterResourceManager.Url, shouldSend);
 			}
 			// Don't propagate errors to the user for the hang reporter parent process could still be running and may
 			// finish the report sending when we ignore that the child process was unable to finish its own job.

@@ -111,15 +111,15 @@ namespace CrashReporter.WPF
 			logPath = commandLineArgs.Length > 1 ? commandLineArgs[1] : "";
 			dotNetTraceRestart = (commandLineArgs.Length > 2) ? Path.ChangeExtension(commandLineArgs[2], ".exe") : @"C:\Program Files\Sellalin\DotNetTrace\DotNetTrace.exe";
 			var cultureInfo = commandLineArgs.Length > 3 ? new CultureInfo(commandLineArgs[3]) : CultureInfo.CurrentCulture;
-			resources = new CrashReporterResourceManager(cultureInfo, "CrashReporter.Resources.CrashReporter", null);
-			ApplicationCrashedMessage = (string)resources.GetLocalisedObject("CrashConfusion");
-			ApplicationCrashedReportMessage = (string)resources.GetLocalisedObject("CrashReport");
-			HyperlinkMessage = (string)resources.GetLocalisedObject("CrashHyperlink");
-			ResetApplicationMessage = (string)resources.GetLocalisedObject("CrashReset");
-			SendButtonText = (string)resources.GetLocalisedObject("SendButtonText");
-			DontSendButtonText = (string)resources.GetLocalisedObject("DontSendButtonText");
-			HyperlinkButtonText = (string)resources.GetLocalisedObject("HyperlinkButtonText");
-			Title = (string)resources.GetLocalisedObject("CrashApplicationCrashed");
+			resources = new CrashReporterResourceManager(cultureInfo, "Oem.dll", null);
+			ApplicationCrashedMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppCrashedMsg);
+			ApplicationCrashedReportMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppCrashedReportMsg);
+			HyperlinkMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdAppCrashedHyperlinkMsg);
+			ResetApplicationMessage = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdRestartMsg);
+			SendButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdSendNow);
+			DontSendButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdDontSend);
+			HyperlinkButtonText = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdClickHere);
+			Title = (string)resources.GetLocalisedObject(CrashReporterResourceManager.ResIdCrashReporterTitle);
 			WindowStartupLocation = WindowStartupLocation.CenterScreen;
 
 			InitializeComponent();
@@ -172,7 +172,7 @@ namespace CrashReporter.WPF
 		/// <param name="shouldSend">If set to <c>true</c> should send.</param>
 		void SendReport(bool restartApp, bool shouldSend)
 		{
-			ReportBuilder.HandleReport(logPath, "Error Report File Extension", "Report Application Name", shouldSend);
+			ReportBuilder.HandleReport(logPath, CrashReporterResourceManager.Url, CrashReporterResourceManager.UploadPath, shouldSend);
 			preferences.SavePreferences();
 			if (restartApp)
 			{
