@@ -1,0 +1,70 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Runtime.CompilerServices;
+
+namespace Velbebex.MVVM.Base
+{
+    /// <summary>
+    ///     Base of every view-model: property change notification (also as an observable of property
+    ///     names), validation errors per property, and disposal.
+    /// </summary>
+    public abstract class ViewModelBase : Disposable, INotifyPropertyChanged, INotifyDataErrorInfo
+    {
+        private readonly Subject<string> propertyChanged = new Subject<string>();
+        private readonly Subject<string> errorsChanged = new Subject<string>();
+        private readonly Dictionary<string, List<string>> errors = new Dictionary<string, List<string>>();
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public event EventHandler<DataErrorsChangedEventArgs> ErrorsChanged;
+
+        public IObservable<string> WhenPropertyChanged => propertyChanged.AsObservable();
+
+        public IObservable<string> WhenErrorsChanged => errorsChanged.AsObservable();
+
+        public bool HasErrors => errors.Values.Any(list => list.Count > 0);
+
+        public IEnumerable GetErrors(string propertyName)
+        {
+            return errors.TryGetValue(propertyName ?? string.Empty, out var list) ? list.ToArray() : Array.Empty<string>();
+        }
+
+        protected void SetErrors(string propertyName, params string[] messages)
+        {
+            errors[propertyName] = messages.ToList();
+            ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
+            errorsChanged.OnNext(propertyName);
+        }
+
+        protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value))
+                return false;
+
+            field = value;
+            RaisePropertyChanged(propertyName);
+            return true;
+        }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            if (IsDisposed)
+                return;
+
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            propertyChanged.OnNext(propertyName);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            propertyChanged.OnCompleted();
+            errorsChanged.OnCompleted();
+            base.Dispose(disposing);
+        }
+    }
+}
