@@ -38,7 +38,28 @@ public partial class BreadcrumbGuidSelector : UserControl
     private set => SetValue(SelectedItemHasChildrenProperty, value);
   }
 
-  public IdItem? SelectedItem => _selectedItem;
+  public IdItem? SelectedItem
+  {
+    get => _selectedItem;
+    set
+    {
+      _selectedItem = value;
+      var items = ItemsSource ?? Enumerable.Empty<IdItem>();
+      SelectedItemHasChildren = value is not null && items.Any(_ => _.Parent == value.Id);
+
+      // The breadcrumb moves down to the children of the selected item; a leaf stays among its siblings.
+      var parentId = value is null ? Guid.Empty : SelectedItemHasChildren ? value.Id : value.Parent;
+      _displayedItems.Clear();
+      _displayedItems.AddRange(items.Where(_ => _.Parent == parentId));
+
+      var path = new List<string>();
+      for (var item = value; item is not null; item = items.FirstOrDefault(_ => _.Id == item.Parent))
+        path.Insert(0, item.Name);
+      Breadcrumb.Text = string.Join(" > ", path);
+
+      SelectedItemChanged?.Invoke(this, EventArgs.Empty);
+    }
+  }
 
   public ReadOnlyObservableCollection<IdItem> DisplayedItems => _readonlyDisplayedItems;
 
@@ -61,7 +82,7 @@ public partial class BreadcrumbGuidSelector : UserControl
     {
       if (control.Tag is IdItem item)
       {
-        _selectedItem = item;
+        SelectedItem = item;
       }
     }
   }

@@ -68,8 +68,18 @@ public partial class PasswordInputDialog : Window
 
     private void OK_Click(object sender, RoutedEventArgs e)
     {
+        if (!this.passwordValidator(this.Input.Text))
+        {
+            return;
+        }
+
         this.dialogResponse?.Invoke(true);
         this.Close();
+    }
+
+    private void Input_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
+    {
+        this.OK.IsEnabled = this.passwordValidator(this.Input.Text);
     }
 
     private void Cancel_Click(object sender, RoutedEventArgs e)

@@ -43,7 +43,7 @@ public static class ControlExtensions {
             return;
         }
 
-        var task = control.InvokeAsync(action, cancellationToken);
+        var task = Task.Factory.FromAsync(control.BeginInvoke(action), control.EndInvoke).WaitAsync(cancellationToken); // net48 has no Control.InvokeAsync
         await task;
     }
 

@@ -46,7 +46,7 @@ public class RadioButtonGroupManager<T>
         {
             drpValidateRunningTheInitializationFormula();
             if (value != null && _radioButtons.Contains(value))
-                drpHandleRadioButtonCheckedChangeEvent(value, ValueChangeSource.MethodCalled);
+                drpHandleRadioButtonCheckedChangeEvent(value, ValueChangeSource.ProgrammaticChange);
             else
                 UncheckAllRadioButtons();
         }
@@ -107,7 +107,7 @@ public class RadioButtonGroupManager<T>
     public bool SetToChecked(RadioButton radioButton)
     {
         ArgumentNullException.ThrowIfNull(radioButton);
-        return drpHandleRadioButtonCheckedChangeEvent(radioButton, ValueChangeSource.MethodCalled);
+        return drpHandleRadioButtonCheckedChangeEvent(radioButton, ValueChangeSource.ProgrammaticChange);
     }
 
     public void UncheckAllRadioButtons()
@@ -118,7 +118,7 @@ public class RadioButtonGroupManager<T>
     private void drpHandleRadioButtonClickEvent(object? sender, EventArgs e)
     {
         if (sender is RadioButton radioButton)
-            drpHandleRadioButtonCheckedChangeEvent(radioButton, ValueChangeSource.InputFromTrustedSource);
+            drpHandleRadioButtonCheckedChangeEvent(radioButton, ValueChangeSource.UserInteraction);
     }
 
     private bool drpHandleRadioButtonCheckedChangeEvent(RadioButton radioButton, ValueChangeSource valueChangeSource)
