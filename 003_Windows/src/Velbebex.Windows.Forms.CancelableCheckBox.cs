@@ -57,7 +57,7 @@ namespace Velbebex.Windows.Forms
                 {
                     if (lastCheckState != this.CheckState)
                     {
-                        if (!checkingStateReentrancyPrevention)
+                        if (checkingStateReentrancyPrevention)
                             base.OnCheckedChanged(EventArgs.Empty);
 
                         base.OnCheckStateChanged(e);
@@ -85,7 +85,7 @@ namespace Velbebex.Windows.Forms
                         }
                         else
                         {
-                            if (!checkingStateReentrancyPrevention)
+                            if (checkingStateReentrancyPrevention)
                                 base.OnCheckedChanged(EventArgs.Empty);
 
                             base.OnCheckStateChanged(e);

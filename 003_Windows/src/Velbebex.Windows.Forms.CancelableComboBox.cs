@@ -23,7 +23,7 @@ namespace Velbebex.Windows.Forms
 
         protected override void OnSelectionChangeCommitted(EventArgs e)
         {
-            if (this.DropDownStyle == ComboBoxStyle.DropDown)
+            if (this.DropDownStyle == ComboBoxStyle.DropDownList)
             {
                 if (lastSelectedIndexValueByUser != this.SelectedIndex)
                 {
@@ -55,7 +55,7 @@ namespace Velbebex.Windows.Forms
 
         protected override void OnSelectedIndexChanged(EventArgs e)
         {
-            if (this.DropDownStyle == ComboBoxStyle.DropDown)
+            if (this.DropDownStyle == ComboBoxStyle.DropDownList)
             {
                 if (changingSelectedIndexProgrammatically)
                     return;
