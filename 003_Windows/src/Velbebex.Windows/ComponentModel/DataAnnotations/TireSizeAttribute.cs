@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
-using Velbebex.Windows.Properties;
 
 namespace Velbebex.Windows.ComponentModel.DataAnnotations;
 
@@ -15,8 +14,8 @@ public sealed class TireSizeAttribute : ValidationAttribute
 
     public TireSizeAttribute()
     {
-        ErrorMessageResourceType = typeof(Resources);
-        ErrorMessageResourceName = nameof(Resources.TireValidationError);
+        ErrorMessageResourceType = typeof(Properties.Resources);
+        ErrorMessageResourceName = nameof(Properties.Resources.TireValidationError);
     }
 
     public override bool IsValid(object? value)
