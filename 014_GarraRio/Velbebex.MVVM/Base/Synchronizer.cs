@@ -5,6 +5,7 @@ using System.Reactive.Threading.Tasks;
 using System.Threading;
 using System.Threading.Tasks;
 
+using Velbebex.Interfaces.Diagnostics;
 using Velbebex.MVVM.Interfaces;
 
 namespace Velbebex.MVVM.Base

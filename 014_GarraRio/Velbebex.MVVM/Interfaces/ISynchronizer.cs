@@ -26,9 +26,4 @@ namespace Velbebex.MVVM.Interfaces
         Task<T> InvokeInBackgroundAsync<T>(Func<T> function);
     }
 
-    /// <summary>Handles an exception thrown by work the synchronizer ran; true when it is dealt with.</summary>
-    public interface ISynchronizedExceptionHandler
-    {
-        bool Handle(Exception exception);
-    }
 }

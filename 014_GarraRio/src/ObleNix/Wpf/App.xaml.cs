@@ -18,7 +18,6 @@ using Velbebex.MVVM.Interfaces;
 using System.Diagnostics;
 using Velbebex.Helpers.Files;
 using Velbebex.GarraRio.Reactive.SaveLoad;
-using Velbebex.GarraRio.Reactive.SaveLoad.Interfaces;
 using Converters;
 
 namespace GarraRio.Wpf

@@ -1,0 +1,227 @@
+// Stand-in for the GarraRio back end (device, binding and MCP controllers, firmware manager, file types,
+// load and save settings, analytics), which is not part of this source. Each piece does only what the
+// presentation layer asks of it: the demo machine of PPS.Application, files loaded and saved through it.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+
+using Velbebex.Common.Types.Tracer;
+using Velbebex.GarraRio.Bindings;
+using Velbebex.Helpers.Files;
+
+namespace Velbebex.Helpers.Files
+{
+    public enum GarraRioFileType
+    {
+        Unknown,
+        PsData,
+        PsSettings,
+        Csv,
+        Txt,
+        Mat
+    }
+
+    public static class FileTypes
+    {
+        public static GarraRioFileType FromPath(string path)
+        {
+            return Path.GetExtension(path ?? string.Empty).ToLowerInvariant() switch
+            {
+                ".psdata" => GarraRioFileType.PsData,
+                ".pssettings" => GarraRioFileType.PsSettings,
+                ".csv" => GarraRioFileType.Csv,
+                ".txt" => GarraRioFileType.Txt,
+                ".mat" => GarraRioFileType.Mat,
+                _ => GarraRioFileType.Unknown
+            };
+        }
+    }
+}
+
+namespace Velbebex.Common.BinaryData
+{
+    public enum CompressionAlgorithm
+    {
+        None,
+        Deflate
+    }
+
+    /// <summary>Compression of saved data files.</summary>
+    public static class CompressionSettings
+    {
+        public static CompressionAlgorithm AlgorithmForMaximumCompression => CompressionAlgorithm.Deflate;
+
+        public static int LevelForMaximumCompression => 9;
+
+        public static CompressionAlgorithm SaveCompressionAlgorithm => CompressionAlgorithm.Deflate;
+
+        public static int SaveCompressionLevel => 1;
+
+        public static CompressionLevel ToLevel(int level) => level >= 9 ? CompressionLevel.SmallestSize : CompressionLevel.Fastest;
+    }
+}
+
+namespace Velbebex.GarraRio.Reactive.SaveLoad
+{
+    /// <summary>What to load and how.</summary>
+    public sealed class LoadFileSettings
+    {
+        private LoadFileSettings(string filePath, bool showProgress, bool useUserPaths)
+        {
+            FilePath = filePath;
+            ShowProgress = showProgress;
+            UseUserPaths = useUserPaths;
+        }
+
+        public string FilePath { get; }
+
+        public bool ShowProgress { get; }
+
+        public bool UseUserPaths { get; }
+
+        public static LoadFileSettings CreateFromProgress(string filePath, bool showProgress) => new LoadFileSettings(filePath, showProgress, true);
+
+        public static LoadFileSettings CreateFromProgressAndUserPaths(string filePath, bool showProgress, bool useUserPaths) => new LoadFileSettings(filePath, showProgress, useUserPaths);
+    }
+}
+
+namespace Velbebex.GarraRio.Reactive.SaveProcess
+{
+    using Velbebex.Common.BinaryData;
+
+    /// <summary>What to save and how.</summary>
+    public sealed class FileSaveOptions
+    {
+        public Guid FileGuid { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        public bool SetLastFilePath { get; set; }
+
+        public bool PushToRecentFiles { get; set; }
+
+        public PPS.BufferIdRange RequestedBuffers { get; set; }
+
+        public Action<bool> SavedCallback { get; set; }
+
+        public bool ReportProgress { get; set; }
+
+        public CompressionAlgorithm CompressionType { get; set; }
+
+        public int CompressionLevel { get; set; }
+    }
+}
+
+namespace Velbebex.GarraRio
+{
+    /// <summary>Stops files being loaded too quickly one after another.</summary>
+    public abstract class RapidLoadingAnticrashHackBase
+    {
+        public abstract bool LoadingEnabled { get; }
+
+        public abstract void DisallowLoadingUntilNextIdlePeriod();
+    }
+
+    /// <summary>Creates the back end's controllers.</summary>
+    public static class Bootstrap
+    {
+        private static BindingManager bindingManager;
+
+        public static void CreateDeviceController()
+        {
+            ReactiveTracer.WriteLine(TraceLevel.Info, "Device controller: demo device only");
+        }
+
+        public static void CreateMcpController()
+        {
+            ReactiveTracer.WriteLine(TraceLevel.Info, "MCP controller: not available");
+        }
+
+        public static BindingManager CreateBindingManager()
+        {
+            return bindingManager ??= new BindingManager(new PPS.Application());
+        }
+    }
+}
+
+namespace Velbebex.GarraRio.Bindings
+{
+    /// <summary>Joins the application model to the devices.</summary>
+    public sealed class BindingManager
+    {
+        internal BindingManager(PPS.Application setupDevices)
+        {
+            SetupDevices = setupDevices;
+        }
+
+        public PPS.Application SetupDevices { get; }
+    }
+}
+
+namespace Velbebex.GarraRio.Statics
+{
+    public static class StartupGate
+    {
+        public static RapidLoadingAnticrashHackBase Current { get; set; }
+    }
+
+    /// <summary>Files of other programs that the application hands to the system to open.</summary>
+    public static class ExternalFiles
+    {
+        private static readonly string[] Extensions = { ".pdf", ".htm", ".html" };
+
+        public static bool IsExternalFile(string path)
+        {
+            return Extensions.Contains(Path.GetExtension(path ?? string.Empty).ToLowerInvariant());
+        }
+
+        public static void OpenExternalFile(string path)
+        {
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
+        }
+    }
+}
+
+namespace Velbebex.GarraRio.Firmware
+{
+    /// <summary>Offers a firmware update when a connected device needs one; the demo device never does.</summary>
+    public static class FirmwareManager
+    {
+        public static void OpenFirmwareDialog(string[] args, object setupDialogs, PPS.DeviceSetup deviceSetup)
+        {
+            ReactiveTracer.WriteLine(TraceLevel.Info, "Firmware: no connected device needs an update");
+        }
+    }
+}
+
+namespace Velbebex.Mcp.GarraRio.ViewModelAutomation
+{
+    /// <summary>The MCP automation server is not part of this source: nothing is registered or served.</summary>
+    public static class McpViewModelBootstrap
+    {
+        public static object MainWindowViewModel { get; private set; }
+
+        public static void RegisterTypes()
+        {
+        }
+
+        public static void SetMainWindowViewModel(object mainWindowViewModel)
+        {
+            MainWindowViewModel = mainWindowViewModel;
+        }
+    }
+}
+
+namespace Velbebex.Services.Analytics
+{
+    /// <summary>Analytics are not sent anywhere: events go to the log.</summary>
+    public static class AnalyticsReporter
+    {
+        public static void PostTimedEvent(string name, TimeSpan duration, string description)
+        {
+            ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {duration.TotalMilliseconds:F0} ms ({description})");
+        }
+    }
+}
