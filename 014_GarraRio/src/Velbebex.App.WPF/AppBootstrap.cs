@@ -52,6 +52,8 @@ using Velbebex.ViewModels.VehicleDetails;
 
 using PPS;
 
+using Bootstrap = Velbebex.ViewModels.Bootstrap;
+
 namespace Converters
 {
     internal static class AppBootstrap

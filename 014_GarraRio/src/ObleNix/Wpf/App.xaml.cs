@@ -177,13 +177,13 @@ namespace GarraRio.Wpf
             if (window == null)
                 return;
 
-            if (WindowExtensions.GetShowState(window) == ShowWindowCommand.ShowMinimized)
+            if (WindowExtensions.GetShowState(window) == WindowShowState.ShowMinimized)
             {
                 if (window.WindowState == WindowState.Normal)
-                    WindowExtensions.ShowWindow(window, ShowWindowCommand.ShowNormal);
+                    WindowExtensions.ShowWindow(window, WindowShowState.ShowNormal);
 
                 if (window.WindowState == WindowState.Maximized)
-                    WindowExtensions.ShowWindow(window, ShowWindowCommand.ShowMaximized);
+                    WindowExtensions.ShowWindow(window, WindowShowState.ShowMaximized);
 
                 if (window.WindowState == WindowState.Minimized)
                     window.WindowState = WindowState.Normal;
