@@ -72,8 +72,8 @@ namespace AtfxTools
             var elements = GenerateElementsXml(inputData, compDataFile, idTracker, fileMetaData.ExporterVersion).Select(x => x.BuildElement(declarationsManager, attributeChecker, referencedFilenames));
 
             var xmlFileRoot = CreateXElement("atfx_file",
-                                                  new XAttribute("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance"),
-                                                  new XAttribute("xsi:schemaLocation", "http://www.asam.net/xml/ATFX1.3.1 ATFX1.3.1.xsd"),
+                                                  new XAttribute(XNamespace.Xmlns + "xsi", "http://www.w3.org/2001/XMLSchema-instance"),
+                                                  new XAttribute(XNamespace.Get("http://www.w3.org/2001/XMLSchema-instance") + "schemaLocation", "http://www.asam.net/xml/ATFX1.3.1 ATFX1.3.1.xsd"),
                                                   xmlFile,
                                                   atfxVersionElement,
                                                   atfxFileElement,
@@ -279,6 +279,8 @@ namespace AtfxTools
                     measurementQuantity.SetRevision(measurement.Id);
                     measurementQuantity.SetMaximumValue(recordedSensor.Id);
                 }
+
+                recordedSensor.SetReferencedIds(dataSetMeasurementQuantities.Select(x => x.Id));
 
                 measurementQuantities.AddRange(dataSetMeasurementQuantities);
 

@@ -38,7 +38,7 @@ internal sealed class EngineRpmElement : ElementBase
                                                     GetApplicationAttribute(ElementName, dm, ac, "Name", "name"),
                                                     GetApplicationAttribute(ElementName, dm, ac, "eventType", AoTestDeviceElement.Attributes.EventType),
                                                     GetApplicationAttribute(ElementName, dm, ac, "tachInputType", null, ObligatoryStatus.Mandatory, null, OdsDataType.Enumeration, typeof(AtfxTachInputType)),
-                                                    GetRelationAttribute(AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef + "_", 1, CardinalityStrings.Unlimited, ElementName, ElementName, ac));
+                                                    GetRelationAttribute(AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef, null, 1, CardinalityStrings.Unlimited, ElementName, ElementName, ac));
 
         return engineRpmElementDef;
     }

@@ -87,7 +87,7 @@ internal sealed class ParameterElement(string iname, OdsDataType dataType, strin
             GetApplicationAttribute(ElementName, dm, ac, "DATA_TYPE", AIF_DATA_TYPE),
             GetApplicationAttribute(ElementName, dm, ac, "UNIT_NAME", AIF_UNIT),
             GetApplicationAttribute(ElementName, dm, ac, "GUID", "GID"),
-            GetRelationAttribute("ParameterSetID", "ParameterSetID", null, 1, ParameterSetElement.ElementName, ElementName,
+            GetRelationAttribute("ParameterSetID", "ParameterSetID", null, 1, "1", ElementName,
                 ElementName, ac),
             GetRelationAttribute("PhysicalDimensionID", "PhysicalDimensionID", PHYS_DIM_ELEMENT__NAME, 0, PhysicalDimensionElement.ElementName, ElementName,
                 ElementName, ac)
@@ -104,7 +104,7 @@ internal sealed class ParameterElement(string iname, OdsDataType dataType, strin
             NewXElement("DATA_TYPE", AtfxTypeConversion.ConvertOdsDataTypeToString(_dataType)),
             NewXElement("UNIT_NAME", _unit),
             NewXElement("ssl", BaseType.ToLowerInvariant() + "." + instanceTag.ToLowerInvariant()),
-            NewXElement("PARAMETER_SET_ID", GetListPosition().ToString(CultureInfo.InvariantCulture))
+            NewXElement("ParameterSetID", GetListPosition().ToString(CultureInfo.InvariantCulture))
 
         ]);
         if (GetSubIndex() != 0)
@@ -259,7 +259,7 @@ internal sealed class PhysicalDimensionElement(string name, IdTracker ifa,
             GetApplicationAttribute(ElementName, dm, ac, "LUM_INTNS_EXP{@DATATYPE='SINT16'}", "LUMELX"),
             GetApplicationAttribute(ElementName, dm, ac, "FORCE_EXP{@DATATYPE='SINT16'}", "FORELX"),
             GetApplicationAttribute(ElementName, dm, ac, "GUID", null, null, null, OdsDataType.ODS_AIDT_STRING , null),
-            GetRelationAttribute("PhysicalUnitIDs", null, null, 1, AoUnitElement.ElementName, ElementName,
+            GetRelationAttribute("AO_UNIT", "AO_UNIT", null, 1, CardinalityStrings.Unlimited, ElementName,
                 ElementName, ac)
         ]);
     }

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using System.Xml.Linq;
-using AtfxTools.ApplicationModel;
 using AtfxTools.AtfxElements;
 using AtfxTools.RelationsAndAttributes;
 
@@ -50,7 +49,7 @@ public class AtfxDeclarationsManager
     {
         if (this.generatedApplicationElementDeclarations.Contains(elementType))
         {
-            return true;
+            return false;
         }
 
         if (AtfxDeclarationsManager.declarationInformation.TryGetValue(elementType, out var matchingDeclarationInformation))
@@ -118,7 +117,7 @@ assembly to build up declaration information correctly using {nameof(AtfxDeclara
             foreach (var elementType in elementTypes)
             {
                 var elementNameField = AtfxDeclarationsManager.FindConstantField(elementType, "ElementName");
-                var baseNameField = AtfxDeclarationsManager.FindConstantField(elementType, "BaseName");
+                var baseNameField = AtfxDeclarationsManager.FindConstantField(elementType, "BaseType");
                 var declarationMethod = AtfxDeclarationsManager.FindDeclarationMethod(elementType);
 
                 if (elementNameField == null || baseNameField == null || declarationMethod == null)
@@ -148,7 +147,7 @@ assembly to build up declaration information correctly using {nameof(AtfxDeclara
 
     private static MethodInfo FindDeclarationMethod(Type elementType)
     {
-        string methodName = "GetDeclaration";
+        string methodName = "GetElementDefinition";
         MethodInfo methodInfo = elementType.GetMethod(methodName);
 
         if (methodInfo != null && !methodInfo.IsStatic)

@@ -1,6 +1,5 @@
 // ReSharper disable InconsistentNaming
 
-using AtfxTools.Exceptions;
 using System;
 
 using System.Globalization;

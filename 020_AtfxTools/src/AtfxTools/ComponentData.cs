@@ -18,10 +18,10 @@ public static class ComponentData
                                                string? pidDescription = null,
                                                string? pidFormula = null,
                                                string? unitsSymbol = null,
-                                               double startValue = double.NaN,
-                                               double difference = double.NaN)
+                                               double timeOfFirstSampleInSeconds = double.NaN,
+                                               double timeBetweenSamplesInSeconds = double.NaN)
     {
-        return new ComponentData<double>(name, sizeof(double), data, (stream, item) => stream.Write(item), obdiiPid, pidDescription, pidFormula, unitsSymbol, isTimeData, startValue, difference);
+        return new ComponentData<double>(name, sizeof(double), data, (stream, item) => stream.Write(item), obdiiPid, pidDescription, pidFormula, unitsSymbol, isTimeData, timeOfFirstSampleInSeconds, timeBetweenSamplesInSeconds);
     }
 
     public static ComponentData<float> Create(string name,

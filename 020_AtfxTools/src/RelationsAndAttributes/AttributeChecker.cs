@@ -232,7 +232,7 @@ namespace AtfxTools.RelationsAndAttributes
                 return;
             }
 
-            bool maxOccursMeansNoLimit = value.Trim().Equals("", StringComparison.OrdinalIgnoreCase);
+            bool maxOccursMeansNoLimit = value.Trim().Equals("n", StringComparison.OrdinalIgnoreCase);
 
             bool valueCanBeParsedAsNumericalValue = int.TryParse(value, out int maxOccursAsNumericalValue);
 

@@ -55,7 +55,7 @@ internal sealed class QuantityElement : ElementBase
                 GetApplicationAttribute("Quantity", dm, ac, "Mass", "0.0"),
                 GetApplicationAttribute("Quantity", dm, ac, "Unit", ""),
                 GetApplicationAttribute("Quantity", dm, ac, "Description", ""),
-                GetRelationAttribute("Measurements", "AoSubmatrix", "AsamBaseElements", 1, "SubMatrix", "Quantity", "Quantity", ac)
+                GetRelationAttribute("Measurements", "AoSubmatrix", null, 1, "n", "Quantity", "Quantity", ac)
             });
     }
 
@@ -68,7 +68,7 @@ internal sealed class QuantityElement : ElementBase
                 NewXElement("Name", name),
                 NewXElement("MimeType", string.Concat("application/x-asam.", ElementName.ToLowerInvariant(), ".", BaseType.ToLowerInvariant())),
                 NewXElement("Unit", unit ),
-                NewXElement("i_AoQuantity_r_Measurements", GetSpaceDelimitedIdList(GetReferencedIds()))
+                NewXElement("Measurements", GetSpaceDelimitedIdList(GetReferencedIds()))
             });
     }
 }

@@ -76,8 +76,8 @@ internal sealed class SubMatrixElement : ElementBase
                 GetApplicationAttribute(ElementName, dm, ac, "Name", " "),
                 GetApplicationAttribute(ElementName, dm, ac, "StartIndex", "0"),
                 GetApplicationAttribute(ElementName, dm, ac, "Unique", "True"),
-                GetRelationAttribute("Quantity", "AoQuantity", "AsamBaseElements", 0, ElementName, ElementName, ElementName, ac),
-                GetRelationAttribute("Measurement", "AoMeasurement", "AsamBaseElements", 0, ElementName, " ", ElementName, ac)
+                GetRelationAttribute("Quantity", "AoQuantity", null, 0, ElementName, ElementName, ElementName, ac),
+                GetRelationAttribute("Measurement", "AoMeasurement", null, 0, ElementName, " ", ElementName, ac)
             });
     }
 

@@ -76,9 +76,9 @@ internal sealed class ScopeElement : ElementBase
                 GetApplicationAttribute("Scope", dm, ac, "Name", "TestEquipment"),
                 GetApplicationAttribute("Scope", dm, ac, "MTS_FileName",  "Scope"),
                 GetApplicationAttribute("Scope", dm, ac, "MTS_Path", "Scope"),
-                GetRelationAttribute("Measurements", "AoMeasurement", "AsamBaseElements", 0, "Scope", "Scope", "Scope", ac),
-                GetRelationAttribute("OrderSequences", "AoOrderSequence", "AsamBaseElements", 0, "Scope", "Scope", "Scope", ac),
-                GetRelationAttribute("ExternalComponent", "AoExternalComponent", "AsamBaseElements", 0, "Scope", "Scope", "Scope", ac)
+                GetRelationAttribute("Measurements", "AoMeasurement", null, 0, "Scope", "Scope", "Scope", ac),
+                GetRelationAttribute("OrderSequences", "AoOrderSequence", null, 0, "Scope", "Scope", "Scope", ac),
+                GetRelationAttribute("ExternalComponent", "AoExternalComponent", null, 0, "Scope", "Scope", "Scope", ac)
             });
     }
 

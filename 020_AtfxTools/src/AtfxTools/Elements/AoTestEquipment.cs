@@ -88,10 +88,10 @@ internal sealed class TestEquipmentElement : ElementBase
                 GetApplicationAttribute("TestEquipment", dm, ac, "Creatimestamp", "20161201170020.000000000"),
                 GetApplicationAttribute("TestEquipment", dm, ac, "Description", ""),
                 GetApplicationAttribute("TestEquipment", dm, ac, "Name", "TestEquipment"),
-                GetRelationAttribute("AoUser.AoTestEquipment[1]", "AoUser", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
-                GetRelationAttribute("AoUser.AoTestEquipment[2]", "AoUser", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
-                GetRelationAttribute("AoLocalColumn", "AoLocalColumn", "AsamBaseElements", 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
-                GetRelationAttribute("Owner.AoTestEquipment", "AoUser", "AsamBaseElements", 0, "Addressee", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoUser.AoTestEquipment[1]", "AoUser", null, 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoUser.AoTestEquipment[2]", "AoUser", null, 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("AoLocalColumn", "AoLocalColumn", null, 0, "TestEquipment", "TestEquipment", "TestEquipment", ac),
+                GetRelationAttribute("Owner.AoTestEquipment", "AoUser", null, 0, "Addressee", "TestEquipment", "TestEquipment", ac),
                 GetRelationAttribute("AoTestEquipment", "AoTestEquipment", null, 1, "TestEquipment", "TestEquipment", "TestEquipment", ac)
             });
     }

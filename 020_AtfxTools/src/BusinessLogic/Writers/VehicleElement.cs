@@ -86,7 +86,7 @@ internal sealed class VehicleElement : ElementBase
                         GetApplicationAttribute("Vehicle", dm, ac, "GenericShortDescriptionPulleyRatio3", null, ObligatoryStatus.Mandatory, null, OdsDataType.DT_STRING, null),
                         GetApplicationAttribute("Vehicle", dm, ac, "PulleyRatioType", null, ObligatoryStatus.Mandatory, null, OdsDataType.DT_ENUM, typeof(PulleyRatioType)),
                         GetRelationAttribute("RecEngUnitUutIds", "1:n", null, 0, "Referenced", "Vehicle", "Vehicle", ac),
-                        GetRelationAttribute("RecEngUnitTeImportedUutId", "1:1", "AoUnitUnderTest", 0, "Referenced", "Vehicle", "Vehicle", ac)
+                        GetRelationAttribute("RecEngUnitTeImportedUutId", "1:1", null, 0, "Referenced", "Vehicle", "Vehicle", ac)
                         );
         return definition;
     }

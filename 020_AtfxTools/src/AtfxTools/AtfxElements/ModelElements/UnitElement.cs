@@ -75,9 +75,9 @@ internal sealed class UnitElement : ElementBase
         GetApplicationAttribute(ElementName, dm, ac, "conversion_factor_b", "Float64"),
         GetRelationAttribute("unit", "AoUnitGroup", null, 0, "R1:n", ElementName, ElementName, ac),
         GetRelationAttribute("measQuantities", "AoMeasQuantity", null, 0, "R1:n", ElementName, ElementName, ac),
-        GetRelationAttribute("base_unit", "base_unit", "AoUnit", 1, "R1:n", ElementName, ElementName, ac),
-        GetRelationAttribute("eng_units_used_in_rawdata", "eng_units_used_in_rawdata", "AoIndependentSubmatrix", 1, "R0:n", ElementName, ElementName, ac),
-        GetRelationAttribute("eng_units_used_in_submatrix", "AoSubmatrix", "AoMatrix", 0, "R1:n", ElementName, ElementName, ac)
+        GetRelationAttribute("base_unit", "base_unit", null, 1, "1", ElementName, ElementName, ac),
+        GetRelationAttribute("eng_units_used_in_rawdata", "eng_units_used_in_rawdata", null, 0, "R0:n", ElementName, ElementName, ac),
+        GetRelationAttribute("eng_units_used_in_submatrix", "AoSubmatrix", null, 0, "R1:n", ElementName, ElementName, ac)
     );
     protected override XElement GetXmlForInstance() => NewXElement(ElementName,
 
@@ -89,7 +89,7 @@ internal sealed class UnitElement : ElementBase
         GetFirstIdList() != null && GetFirstIdList().Any() ? NewXElement("engUnitsUsedInXydataIids", GetSpaceDelimitedIdList(GetFirstIdList())) : null,
         GetSecondIdList() != null && GetSecondIdList().Any() ? NewXElement("engUnitsUsedInRawdataIids", GetSpaceDelimitedIdList(GetSecondIdList())) : null,
         NewXElement("engUnitsUsedInSubmatrixIids", GetSpaceDelimitedIdList(GetReferenceIds())),
-        NewXElement("base_unitIid", GetFlags()),
+        NewXElement("base_unit", GetFlags()),
         GetThirdIdList() != null && GetThirdIdList().Any() ? NewXElement("engUnitsUsedInCalcdataIids", GetSpaceDelimitedIdList(GetThirdIdList())) : null
     );
 

@@ -4,12 +4,12 @@ namespace AtfxTools.AtfxEnums
     public enum AtfxTachInputType
     {
         [AtfxName("scanTool")]
-        ScanTool,
+        STRONIC_FMergeOBD,
         [AtfxName("squareWave")]
-        SquareWave,
+        STRONIC_FMergeDTron,
         [AtfxName("static")]
-        Static,
+        STRONIC_TwoHardCodedRpmValues,
         [AtfxName("electricVehicle")]
-        ElectricVehicle
+        STRONIC_FMergeObdElectricVehicleTach
     }
 }

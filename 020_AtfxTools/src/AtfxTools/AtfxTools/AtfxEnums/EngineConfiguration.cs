@@ -6,7 +6,7 @@ namespace AtfxTools.AtfxEnums
         [AtfxName("inline")]
         Inline,
         [AtfxName("vtype")]
-        VType,
+        VConfiguration,
         [AtfxName("flat")]
         Flat
     }

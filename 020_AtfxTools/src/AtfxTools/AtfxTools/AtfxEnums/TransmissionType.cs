@@ -8,7 +8,7 @@ namespace AtfxTools.AtfxEnums
         [AtfxName("manual")]
         Manual,
         [AtfxName("CVT")]
-        Cvt,
+        CVT,
         [AtfxName("hybrid")]
         Hybrid
     }

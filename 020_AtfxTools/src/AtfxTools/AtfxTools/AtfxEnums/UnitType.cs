@@ -8,6 +8,15 @@ namespace AtfxTools.AtfxEnums
         Time,
         Rpm,
         Gear,
-        ObdiiPid
+        ObdiiPid,
+        KilometerPerHour = Speed,
+        Pressure = SoundPressure,
+        sound_pressure = SoundPressure,
+        acceleration = Acceleration,
+        SecondTime = Time,
+        AngularSpeed = Rpm,
+        Obdii = ObdiiPid,
+        UNIT = ObdiiPid,
+        Undefined = ObdiiPid
     }
 }

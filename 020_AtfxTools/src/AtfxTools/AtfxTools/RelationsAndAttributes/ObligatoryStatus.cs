@@ -3,6 +3,8 @@ namespace AtfxTools.RelationsAndAttributes
     public enum ObligatoryStatus
     {
         Obligatory,
-        Optional
+        Optional,
+        Mandatory = Obligatory,
+        NotObligatory = Optional
     }
 }

@@ -116,7 +116,7 @@ internal sealed class GearRatioElement : ElementBase
                 GetApplicationAttribute(ElementName, dm, ac,/*SweQual Name*/"ratio", null, null, null, OdsDataType.aa_double),
                 GetApplicationAttribute(ElementName, dm, ac,/*SweQual Name*/"source", null, null, null, OdsDataType.aa_longlong),
 
-                GetRelationAttribute(/*Relation Name*/"aou_any", /*Target*/"aou_any", null, 1, "applignmodel", "path", ElementName, ac)
+                GetRelationAttribute(/*Relation Name*/"aou_any", /*Target*/"aou_any", null, 1, "1", "path", ElementName, ac)
                 );
 
             return xElement;
@@ -139,7 +139,7 @@ internal sealed class GearRatioElement : ElementBase
                         NewXElement("gear_row_id", _GearRowId),
                         NewXElement("ratio", FormatDoubleForXml(_Ratio, 8)),
 
-                /*AoSubmatrixId*/     NewXElement("source", GetFlags()));
+                /*AoSubmatrixId*/     NewXElement("aou_any", GetFlags()));
 
             return xElement;
         }

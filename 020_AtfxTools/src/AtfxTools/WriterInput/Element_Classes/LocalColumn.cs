@@ -170,8 +170,8 @@ internal sealed class LocalColumnElement : ElementBase
                 GetApplicationAttribute(ElementName, dm, ac,/*SweQual Name*/"source_value", /*SweQual dtype*/"aa_longlong"),
                 GetApplicationAttribute(ElementName, dm, ac,/*SweQual Name*/"source_type", null, null, null, OdsDataType.aa_enum, /*EnumType*/typeof(AxisType)),
 
-                GetRelationAttribute(/*Relation Name*/"aoe_LocalColumn_submatrices", /*Target*/"aoe_LocalColumn_submatrices", /*Inverse*/"aoe_submatrix_columns", /*Max occurs*/1, /*Application model*/"aomodel", /*Path*/"attribute", ElementName, ac),
-                GetRelationAttribute(/*Relation Name*/"aoe_columns", /*Target*/"aoe_columns", /*Inverse*/"aou_any_columns", /*Max occurs*/1, /*Application model*/"aomodel", ElementName, /*ElementTypeTarget*/ElementName, ac));
+                GetRelationAttribute(/*Relation Name*/"aoe_LocalColumn_submatrices", /*Target*/"aoe_LocalColumn_submatrices", /*Inverse*/null, /*Max occurs*/1, /*Application model*/"1", /*Path*/"attribute", ElementName, ac),
+                GetRelationAttribute(/*Relation Name*/"aoe_columns", /*Target*/"aoe_columns", /*Inverse*/null, /*Max occurs*/1, /*Application model*/"1", ElementName, /*ElementTypeTarget*/ElementName, ac));
 
             return xElement;
         }
@@ -222,8 +222,8 @@ internal sealed class LocalColumnElement : ElementBase
                 xElement.Add(NewXElement("time_string", _ColumnComponentData.TimeString));
             }
 
-            xElement.Add(NewXElement("aoe_submatrices", GetSpaceDelimitedIdList(GetRelatedIds())));
-            xElement.Add(NewXElement("source_id", GetOrdinal()));
+            xElement.Add(NewXElement("aoe_LocalColumn_submatrices", GetSpaceDelimitedIdList(GetRelatedIds())));
+            xElement.Add(NewXElement("aoe_columns", GetOrdinal()));
             xElement.Add(NewXElement("source_type", AtfxHelper.GetAtfxName(_AxisType)));
 
             xElement.Add(NewXElement("source_value", 15));

@@ -43,7 +43,7 @@ internal sealed class NvhTestElement(string templateCode, IdTracker idTracker)
             GetApplicationAttribute(ElementName, dm, ac, "status", "Element"),
             GetApplicationAttribute(ElementName, dm, ac, "id", "AoTest.id"),
             GetApplicationAttribute(ElementName, dm, ac, "template_code", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
-            GetRelationAttribute(ElementName, "NvhBox_list", "HO", 1,
+            GetRelationAttribute(ElementName, "NvhBox_list", null, 1,
                 ElementName, ElementName, ElementName, ac),
             GetRelationAttribute("NvhBox_list", "NvhBox_list", null, 1,
                 ElementName, ElementName, ElementName, ac)
