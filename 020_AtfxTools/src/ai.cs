@@ -49,7 +49,7 @@ internal sealed class EngineRpmElement : ElementBase
                                           NewXElement("id", testDeviceElementId),
                                           NewXElement("eventType", eventType),
                                           NewXElement("ao_testdevice_ref", $"#{AoTestDeviceElement.RelationAndElementBaseName.ToLowerInvariant()}_{"ao_testdevice".ToLowerInvariant()}"),
-                                          NewXElement("enumTachInputType", AtfxHelper.GetAtfxName(tachInputType)),
+                                          NewXElement("tachInputType", AtfxHelper.GetAtfxName(tachInputType)),
                                           NewXElement("directTestRunRef", GetLinkedId()));
 
         return engineRpm;

@@ -16,7 +16,7 @@ namespace AtfxTools
       var hour = value.Hour.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
       var minute = value.Minute.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
       var second = value.Second.ToString(CultureInfo.InvariantCulture).PadLeft(2, '0');
-      var ms = value.Millisecond.ToString(CultureInfo.InvariantCulture).PadLeft(6, '0');
+      var ms = (value.Millisecond * 1000).ToString(CultureInfo.InvariantCulture).PadLeft(6, '0');
       return $"{year}{month}{day}{hour}{minute}{second}.{ms}";
     }
 

@@ -150,9 +150,9 @@ internal sealed class VehicleElement : ElementBase
         fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString(), FormatDoubleForXml(ratio.GetValueOrDefault(), 8)));
         if (description == null)
             description = string.Empty;
-        fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString() + "Description", description));
+        fragment.Add(NewXElement("GenericDescriptionPulleyRatio" + customPulleyIndex.ToString(), description));
         if (shortDescription == null)
             shortDescription = string.Empty;
-        fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString() + "ShortDescription", shortDescription));
+        fragment.Add(NewXElement("GenericShortDescriptionPulleyRatio" + customPulleyIndex.ToString(), shortDescription));
     }
 }

@@ -63,11 +63,11 @@ internal sealed class NvhBoxElement(RecordedDataSet recordedDataSet, IdTracker i
             GetApplicationAttribute(ElementName, dm, ac, "location", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
             GetApplicationAttribute(ElementName, dm, ac, "orientation", null, ObligatoryStatus.Optional, null, OdsDataType.ENUMERATION, typeof(Orientation)),
             GetRelationAttribute("related_transformation_matrix_ss", "related_transformation_matrix_ss", null, 1,
-                "NvhBox", "Element_Id", ElementName, ac),
-            GetRelationAttribute(ElementName, "related_reference_location_ss", null,
-                1, "NvhBox", ElementName, ElementName, ac),
+                "1", "Element_Id", ElementName, ac),
+            GetRelationAttribute("related_reference_location_ss", "related_reference_location_ss", null,
+                1, "1", ElementName, ElementName, ac),
             GetRelationAttribute("sensor_setting_list", "sensor_setting_list", null, 1,
-                "NvhBox", "Element_Id", ElementName, ac));
+                "n", "Element_Id", ElementName, ac));
     }
 
     protected override XElement GetXmlForInstance()

@@ -84,10 +84,10 @@ internal sealed class ObdiiPidElement : ElementBase
             GetApplicationAttribute(ElementName, dm, ac, "pid_formula", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
             GetApplicationAttribute(ElementName, dm, ac, "pid_description", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
             GetApplicationAttribute(ElementName, dm, ac, "hex_pid", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
-            GetRelationAttribute("AoTestDevice_list", "AoTestDevice_list", null, 1,
-                "AoTestDevice", "Element_Id", ElementName, ac),
-            GetRelationAttribute("AoTest_list", "AoTest_list", null, 1,
-                "AoTestDevice", "Element_Id", ElementName, ac),
+            GetRelationAttribute("upper_bound", "upper_bound", null, 1,
+                "1", "Element_Id", ElementName, ac),
+            GetRelationAttribute("lower_bound", "lower_bound", null, 1,
+                "1", "Element_Id", ElementName, ac),
             GetRelationAttribute("AoParameterRole_list", "AoParameterRole_list", null, 0,
                 "AoTestDevice", ElementName, ElementName, ac)
         );
