@@ -10,6 +10,7 @@ namespace AtfxTools.AtfxElements
         public const string id = "id";
         public const string InstanceName = "basename";
         public const string nvalue = "name";
+        // No ODS base attribute: these are application attributes of their own.
         public const string sval = null;
         public const string r_long = null;
         public const string n = null;
@@ -35,6 +36,7 @@ namespace AtfxTools.AtfxElements
         public const string Global_flag = "scope";
         public const string Sequence_representation = "MeasurementQuantity";
 
+        // The relations name the child that holds the related instance's id; a null base relation is an application relation.
         public const string AoSubmatrix_relation = Global_flag;
         public const string AoLocal_column = null;
         public const string Ao_physical_dimension_relation = Independent;
@@ -61,7 +63,7 @@ namespace AtfxTools.AtfxElements
         public const string MeaResult = "description";
         public const string Vehicle = "Vehicle";
         public const string DirectTestRunRef = "directTestRunRef";
-        public const string False = "false";
+        public const string False = "False";
     }
 
     /// <summary>The ODS notation of relation cardinalities.</summary>
