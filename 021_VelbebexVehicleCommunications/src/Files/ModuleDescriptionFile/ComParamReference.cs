@@ -1,4 +1,3 @@
-using Velbebex.VehicleCommunications.Iso22900.Files.ComparamSpecificationFile;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 

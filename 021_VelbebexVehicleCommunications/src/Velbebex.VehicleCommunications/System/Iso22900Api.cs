@@ -9,7 +9,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
 using FunctionLibraries;
-using Files.AccessCode;
 using Files.CableDescriptionFile;
 using Files.ModuleDescriptionFile;
 using QuavoRix;
@@ -28,6 +27,9 @@ public sealed class Iso22900Api : EventManager<GlobalEventItem>, IDisposable
 	private readonly string? name;
 	private readonly Guid id = Guid.NewGuid();
 	private bool isConstructed;
+
+	/// <summary>The resource id given when a link is created from resource data (PDU_ID_UNDEF).</summary>
+	internal const uint CreateEventQueue = PduConstants.PduIdUndefined;
 
 	/// <summary>Event fired when the list of modules has changed.</summary>
 	public event EventHandler? ModuleListChanged;

@@ -8,6 +8,8 @@ internal readonly struct DualBufferDescriptor : IIoCtlSource
 
     public PduIoCtlId Handle => this._Handle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._Handle;
+
     internal uint Flags() => this._Flags;
 
     internal nint Buffer() => this._Buffer;

@@ -16,6 +16,8 @@ internal struct NativeItemArray : IIoCtlSource
 
     public readonly PduIoCtlId ItemHandle => this._ItemHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._ItemHandle;
+
     internal readonly uint Count() => this._NumEntries;
 
     internal readonly RangePair[] GetItems() => this._pEntries.ToArray<RangePair>(this.Count());

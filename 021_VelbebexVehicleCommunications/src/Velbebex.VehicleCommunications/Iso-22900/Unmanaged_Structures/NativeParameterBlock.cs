@@ -22,6 +22,8 @@ internal struct NativeParameterBlock : IIoCtlSource, IDisposable
 
     public readonly PduIoCtlId ValueHandle => this._ValueHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._ValueHandle;
+
     internal readonly uint Count() => this._Count;
 
     internal void SetCount(uint value) => this._Count = value;

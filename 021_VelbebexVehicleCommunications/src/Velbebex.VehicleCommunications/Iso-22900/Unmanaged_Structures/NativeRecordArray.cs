@@ -17,6 +17,8 @@ internal struct NativeRecordArray : IIoCtlSource, IDisposable
 
     public readonly PduIoCtlId RecordHandle => this._RecordHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._RecordHandle;
+
     internal readonly uint Count() => this._Count;
 
     internal readonly HandleInfo[] GetRecords() => this._Records.ToArray<HandleInfo>(this.Count());

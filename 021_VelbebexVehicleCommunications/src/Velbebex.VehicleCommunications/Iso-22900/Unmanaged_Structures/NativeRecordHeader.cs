@@ -6,6 +6,8 @@ internal readonly struct NativeRecordHeader : IIoCtlSource
 
     public PduIoCtlId RecordHandle => this._RecordHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._RecordHandle;
+
     internal uint Count() => this._Count;
 
     internal nint Pointer() => this._Pointer;

@@ -17,6 +17,8 @@ internal struct NativeSequenceArray : IIoCtlSource, IDisposable
 
     public readonly PduIoCtlId ElementHandle => this._ElementHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._ElementHandle;
+
     internal readonly uint Count() => this._Count;
 
     internal readonly TimestampRecord[] GetElements() => this._Elements.ToArray<TimestampRecord>(this.Count());

@@ -17,6 +17,8 @@ internal struct NativeStructArray : IIoCtlSource, IDisposable
 
     public readonly PduIoCtlId ElementHandle => this._ElementHandle;
 
+    PduIoCtlId IIoCtlSource.DefaultIoCtl => this._ElementHandle;
+
     internal readonly uint Count() => this._Count;
 
     internal readonly PduStatusInfo[] GetElements() => this._Elements.ToArray<PduStatusInfo>(this.Count());

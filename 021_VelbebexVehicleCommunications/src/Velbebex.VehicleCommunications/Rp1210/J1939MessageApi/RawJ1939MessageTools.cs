@@ -1,6 +1,6 @@
 using System;
 
-namespace Velbebex.VehicleCommunications.Rp1210
+namespace Velbebex.VehicleCommunications.Rp1210.J1939Messages.Received
 {
   public static class RawJ1939MessageTools
   {

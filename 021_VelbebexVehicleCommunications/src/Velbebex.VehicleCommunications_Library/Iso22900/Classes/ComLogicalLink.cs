@@ -32,7 +32,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
     {
         comLogicalLinkId = id;
         this.pduApi = api;
-        this.moduleId = module.Information.GetModuleId();
+        this.moduleId = module.Information.GetResourceId();
 
         module.LostConnection += this.OnModuleLostConnection;
 

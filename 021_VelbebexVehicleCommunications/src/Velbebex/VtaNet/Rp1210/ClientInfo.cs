@@ -4,6 +4,9 @@ namespace Velbebex.VehicleCommunications.Rp1210
 {
     public class ClientInfo
     {
+        /// <summary>The number of bytes RP1210_GetHardwareStatus fills.</summary>
+        public const int DataSize = 16;
+
         private int _NoOfClientsConnectedToJ1939Link;
 
         private int _NoOfClientsConnectedToThisDevice;

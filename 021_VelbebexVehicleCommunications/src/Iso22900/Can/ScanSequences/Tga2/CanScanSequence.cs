@@ -219,7 +219,7 @@ internal sealed class CanScanSequence : IScanSequence
 							uint responseKey = GetResponseKey(header);
 							if (TryAssignPrimaryIdentifiers(response, protocol, responseKey) && !ScannedParameters.ContainsKey(responseKey))
 							{
-								ScannedParameters.Add(responseKey, protocol.__n5af0acca57065538ce20fc86(header));
+								ScannedParameters.Add(responseKey, protocol.ExtractItemDataCore(header));
 							}
 
 							if ((int)protocol.ParameterIdentifiers[AcceptanceId.ReceiveIdentification0].UniqueResponseIdentifier != ConstantLookup.ard(110)
@@ -233,7 +233,7 @@ internal sealed class CanScanSequence : IScanSequence
 							uint responseKey = GetResponseKey(header);
 							if (TryAssignSecondaryIdentifier(response, protocol, responseKey) && !ScannedParameters.ContainsKey(responseKey))
 							{
-								ScannedParameters.Add(responseKey, protocol.__n5af0acca57065538ce20fc86(header));
+								ScannedParameters.Add(responseKey, protocol.ExtractItemDataCore(header));
 							}
 
 							if ((int)protocol.ParameterIdentifiers[AcceptanceId.ReceiveIdentification2].UniqueResponseIdentifier != ConstantLookup.ard(110))

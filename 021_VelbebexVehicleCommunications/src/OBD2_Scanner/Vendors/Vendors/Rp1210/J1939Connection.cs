@@ -301,8 +301,8 @@ public sealed class J1939Connection : IDisposable
             Tracer.WriteInfo(
                nameof(J1939Messages) + nameof(PGNs.Vin),
                string.Empty,
-               traceFileOnly: true,
-               traceUserOnly: false,
+               true,
+               false,
                Names.RadulCommon.RadulProductName,
                nameof(J1939Connection) + nameof(SendPgnRequest),
                1);
@@ -313,8 +313,8 @@ public sealed class J1939Connection : IDisposable
             Tracer.WriteInfo(
                nameof(J1939Messages) + nameof(PGNs.Pin),
                string.Empty,
-               traceFileOnly: true,
-               traceUserOnly: false,
+               true,
+               false,
                Names.RadulCommon.RadulProductName,
                nameof(J1939Connection) + nameof(SendPgnRequest),
                2);

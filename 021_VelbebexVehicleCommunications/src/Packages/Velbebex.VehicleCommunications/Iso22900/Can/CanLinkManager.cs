@@ -103,7 +103,7 @@ public sealed class CanLinkManager : IDisposable
             return false;
         }
     
-        if (parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
+        if ((int)parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
         {
             return false;
         }
@@ -133,7 +133,7 @@ public sealed class CanLinkManager : IDisposable
             return false;
         }
     
-        if (parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
+        if ((int)parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
         {
             return false;
         }
@@ -163,7 +163,7 @@ public sealed class CanLinkManager : IDisposable
             return false;
         }
     
-        if (parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
+        if ((int)parameterId.UniqueResponseIdentifier == IParameterIdentifier.ProtocolInapplicable)
         {
             return false;
         }

@@ -7,6 +7,9 @@ namespace Velbebex.VehicleCommunications.Rp1210.J1939Messages.Received;
 
 public abstract class ReceivedJ1939Message
 {
+    /// <summary>Size of the RP1210_ReadMessage buffer: timestamp, echo byte, PGN, priority, addresses and the longest J1939 data.</summary>
+    public const int MessageInputBufferSize = 4 + 1 + 3 + 1 + 1 + 1 + Rp1210Constants.MaximumMessageDataSizeForAJ1939Message;
+
     private byte[] rawMessageData;
     private readonly bool echoModeOn;
 
@@ -136,7 +139,7 @@ public abstract class ReceivedJ1939Message
     {
         if (RawJ1939MessageTools.GetCommonMessageFieldsAreValid(messageInputBuffer, numberOfBytesUsedInMessageBuffer, echoModeIsOn))
         {
-            var result = TachographMessage.CreateTachographMessage(numberOfBytesUsedInMessageBuffer, messageInputBuffer, echoModeIsOn);
+            ReceivedJ1939Message result = TachographMessage.CreateTachographMessage(numberOfBytesUsedInMessageBuffer, messageInputBuffer, echoModeIsOn);
             if (result != null)
             {
                 return result;

@@ -1,4 +1,5 @@
 using Velbebex.VehicleCommunications.Iso22900.Files;
+using ModuleDescriptionFile = Velbebex.VehicleCommunications.Iso22900.Files.ModuleDescriptionFile;
 using System;
 using System.Text;
 
@@ -11,7 +12,7 @@ namespace Velbebex.VehicleCommunications.Iso22900.Can.ParameterIdentifiers
             UniqueResponseIdentifier = uniqueResponseIdentifier;
         }
 
-        public Func<ReadOnlySpan<byte>, string> Converter => Encoding.ASCII.GetString;
+        public SpanConverter<string> Converter => Encoding.ASCII.GetString;
 
         public uint UniqueResponseIdentifier { get; set; } = ModuleDescriptionFile.Protocol.NonSpecific;
     }

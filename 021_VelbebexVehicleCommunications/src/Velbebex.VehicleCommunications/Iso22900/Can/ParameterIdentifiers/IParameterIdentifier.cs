@@ -11,23 +11,38 @@ namespace Velbebex.VehicleCommunications.Iso22900.Can.ParameterIdentifiers
         int Identifier { get; }
         int IdentifierMask { get; }
         int IdentifierSize { get;}
-        ReadOnlySpan<byte> IdentifierBytes
+        int ResponseSize { get; }
+        uint UniqueResponseIdentifier { get; set; }
+    }
+
+    // net48 has no default interface members: the members built from the identifier are extensions.
+    public static class ParameterIdentifierExtensions
+    {
+    extension(IParameterIdentifier)
+    {
+        /// <summary>Marks a unique response identifier or a receive cycle count that does not apply.</summary>
+        public static int ProtocolInapplicable => -1;
+    }
+
+    extension(IParameterIdentifier parameterIdentifier)
+    {
+        public ReadOnlySpan<byte> IdentifierBytes
         { get
             {
-                Span<byte> bytes = BitConverter.GetBytes(Identifier);
+                Span<byte> bytes = BitConverter.GetBytes(parameterIdentifier.Identifier);
                 if (BitConverter.IsLittleEndian)
                 {
                     bytes.Reverse();
                 }
-                return bytes.Slice(bytes.Length - IdentifierSize);
+                return bytes.Slice(bytes.Length - parameterIdentifier.IdentifierSize);
             } }
-        byte[] RequestMessage
+        public byte[] RequestMessage
         { get
             {
-                var identifierBytes = IdentifierBytes;
+                var identifierBytes = parameterIdentifier.IdentifierBytes;
                 var bytes = new byte[1 + identifierBytes.Length];
                 int i = 0;
-                bytes[i] = Service;
+                bytes[i] = parameterIdentifier.Service;
                 i += 1;
                 {
                     var b = new Span<byte>(bytes);
@@ -36,7 +51,6 @@ namespace Velbebex.VehicleCommunications.Iso22900.Can.ParameterIdentifiers
                 return bytes;
             } }
 
-        int ResponseSize { get; }
-        uint UniqueResponseIdentifier { get; set; }
+    }
     }
 }

@@ -56,7 +56,7 @@ public partial record NumericParameterIdentifier : IParameterIdentifier<double>
         UniqueResponseIdentifier = uniqueResponseIdentifier;
     }
 
-    public Func<ReadOnlySpan<byte>, double> Converter => ConvertResponse;
+    public SpanConverter<double> Converter => ConvertResponse;
 
     public uint UniqueResponseIdentifier
     {

@@ -289,7 +289,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
                                         !DiscoveredProtocols.ContainsKey(id))
                                     {
                                         var iso27145Parameters =
-                                            device.ParseResult(responseData);
+                                            device.GetFilterComParameters(responseData);
 
                                         DiscoveredProtocols.Add(id, iso27145Parameters);
                                     }
@@ -310,7 +310,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
                                         !DiscoveredProtocols.ContainsKey(id))
                                     {
                                         var iso27145Parameters =
-                                            device.ParseResult(responseData);
+                                            device.GetFilterComParameters(responseData);
 
                                         DiscoveredProtocols.Add(id, iso27145Parameters);
                                     }

@@ -3,6 +3,8 @@ using Velbebex.VehicleCommunications.Iso22900.Can.ParameterIdentifiers;
 using Velbebex.VehicleCommunications.Iso22900.Can.Protocols;
 using Velbebex.VehicleCommunications.Iso22900.Files;
 using System.Diagnostics.CodeAnalysis;
+using ModuleDescriptionFile = Velbebex.VehicleCommunications.Iso22900.Files.ModuleDescriptionFile;
+using VehiclePduDefinitionsFile = Velbebex.VehicleCommunications.Iso22900.Files.VehiclePduDefinitionsFile;
 
 namespace Velbebex.VehicleCommunications.Iso22900.Can.ScanSequences;
 

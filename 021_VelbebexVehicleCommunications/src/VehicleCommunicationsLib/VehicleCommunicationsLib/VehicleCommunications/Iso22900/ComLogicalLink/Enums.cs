@@ -38,7 +38,15 @@ public enum ComLogicalLinkEventType
     /// <summary>
     /// The results of a ComPrimitive Executing State have been returned.
     /// </summary>
-    Result
+    Result,
+
+    // The same event types under the names the event items and the link use.
+    COMPRIM_STATUS_CHANGED = ComPrimitiveStateChange,
+    STATUS_CHANGED = ComLogicalLinkStateChange,
+    RESULT = Result,
+    ERROR = Error,
+    ComParameterChanged = PhysicalComParameterChange,
+    SystemConditionChanged = ResourceLockChange
 }
 
 /// <summary>
@@ -119,6 +127,11 @@ public enum EventError : uint
     /// </summary>
     [Description("ComLogicalLink/ComPrimitive Error: A physical ComParameter was not set because of a physical ComParameter lock.")]
     ResourceLocked = 0x0109,
+
+    /// <summary>
+    /// Module Error: the Module was power cycled, its communication was lost.
+    /// </summary>
+    DevicePowerCycled = LostCommunicationToVci
 }
 
 /// <summary>
@@ -141,6 +154,12 @@ public enum ComLogicalLinkState
     /// The ComLogicalLink is Started.
     /// </summary>
     Started = (ushort)PduStatus.ComLogicalLinkStarted,
+
+    /// <summary>
+    /// The ComLogicalLink is closed (offline), as it is after it has been created.
+    /// </summary>
+    Closed = Offline,
+    JustAfterInitialisation = Offline
 }
 
 /// <summary>
@@ -172,4 +191,8 @@ public enum ComPrimitiveState
     /// Waiting.
     /// </summary>
     Waiting = (ushort)PduStatus.ComPrimitiveWaiting,
+
+    ACTIVE = Executing,
+    Completed = Finished,
+    Stopped = Canceled
 }

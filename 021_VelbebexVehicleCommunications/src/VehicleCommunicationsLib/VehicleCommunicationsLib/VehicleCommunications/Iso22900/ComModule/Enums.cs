@@ -21,7 +21,14 @@ public enum ModuleEventType
     /// <summary>
     /// The Module has detected an error.
     /// </summary>
-    Error
+    Error,
+
+    ActualStateChange = ModuleStateChanged,
+
+    /// <summary>
+    /// The trouble codes of the Module have changed.
+    /// </summary>
+    DTCChange
 }
 
 /// <summary>
@@ -48,5 +55,10 @@ public enum ModuleState
     /// <summary>
     /// The Module is available.
     /// </summary>
-    ModuleAvailable = (ushort)PduStatus.ModuleAvailable
+    ModuleAvailable = (ushort)PduStatus.ModuleAvailable,
+
+    /// <summary>
+    /// The connection to the Module was lost.
+    /// </summary>
+    Offline = NotAvailable
 }

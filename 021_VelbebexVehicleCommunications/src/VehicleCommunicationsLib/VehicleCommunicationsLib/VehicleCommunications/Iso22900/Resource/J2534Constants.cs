@@ -13,5 +13,10 @@ public enum GlobalEventType
     /// <summary>
     /// When an error occurs on the global scale.
     /// </summary>
-    Error
+    Error,
+
+    /// <summary>
+    /// The trouble codes have changed.
+    /// </summary>
+    DTCChange
 }

@@ -118,5 +118,11 @@ public enum PduStatus : ushort
     /// The Module is Available.
     /// </summary>
     [Description("The Module is Available.")]
-    ModuleAvailable = 0x8063
+    ModuleAvailable = 0x8063,
+
+    ComLogicalLinkCommunicationStarted = ComLogicalLinkStarted,
+
+    // Bounds of the module states: a module state lies between them.
+    Offline = ModuleReady - 1,
+    Unknown = ModuleAvailable + 1
 }

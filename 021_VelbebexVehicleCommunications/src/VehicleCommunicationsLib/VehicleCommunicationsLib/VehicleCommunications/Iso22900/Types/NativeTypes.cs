@@ -100,6 +100,12 @@ internal enum DpduErrorCode : uint
 
     [Description("The requested Pin is not routed by the supported cable.")]
     PinNotRouted = 0xA6,
+
+    // The same codes under the names the callers use.
+    ERR_FCT_NO_ERR = NoError,
+    EventQueueEmpty = NoMoreEventItems,
+    BufferEmpty = NoMoreEventItems,
+    EndOfSequence = NoMoreEventItems
 }
 
 /// <summary>
@@ -130,6 +136,12 @@ internal enum ModuleRequestType : ushort
     Connect = 0x8070,
     Disconnect = 0x8071,
     Reset = 0x8072,
+
+    // The same information codes under their ISO 22900 meaning.
+    ModuleListModified = Connect,                    // PDU_INFO_MODULE_LIST_CHG
+    SystemConditionChanged = Disconnect,             // PDU_INFO_RSC_LOCK_CHG
+    ComParameterChanged = Reset,                     // PDU_INFO_PHYS_COMPARAM_CHG
+    DeviceTimedOut = 0x8073
 }
 
 /// <summary>
@@ -157,6 +169,22 @@ internal enum PduIoCtlId : ushort
     CableWrite = 0x1801,
     CableStatus = 0x1802,
     CableReset = 0x1803,
+
+    // The item types (T_PDU_IT) under the names the callers use.
+    SequenceArray = ReadPin,                         // PDU_IT_RSC_STATUS
+    ParameterBlock = ReadBusType,                    // PDU_IT_PARAM
+    Result = ComParamRead,                           // PDU_IT_RESULT
+    Status = ComParamWrite,                          // PDU_IT_STATUS
+    ModuleStatusEvent = ComParamWrite,
+    Error = ComParamRestore,                         // PDU_IT_ERROR
+    ErrorData = ComParamRestore,
+    EventItemError = ComParamRestore,
+    Info = ComParamList,                             // PDU_IT_INFO
+    EventMessage = ComParamList,
+    EventItemResourceStatus = ComParamList,
+    ItemArray = ResourceUnlock,                      // PDU_IT_RSC_CONFLICT
+    StatusArray = ResourceStatus,                    // PDU_IT_MODULE_ID
+    RecordArray = ResourceList                       // PDU_IT_UNIQUE_RESP_ID_TABLE
 }
 
 /// <summary>
@@ -196,7 +224,7 @@ internal readonly struct PduFrameInfo
     public readonly uint Id;
     public readonly unsafe uint* IdPointer;
     public readonly uint Length;
-    public readonly uint Flags;
+    public readonly uint AcceptanceId;
     public readonly uint Timestamp;
     public readonly unsafe uint* TimestampPointer;
     public readonly uint Offset;

@@ -33,7 +33,11 @@ public enum ComPrimitiveType : ushort
     /// <summary>
     /// Restore a parameter.
     /// </summary>
-    RestoreParameter = 0x8006
+    RestoreParameter = 0x8006,
+
+    Request = SendReceive,
+    UpdateCommunicationParameters = UpdateParameter,
+    RestoreCommunicationParameterDefaults = RestoreParameter
 }
 
 /// <summary>
@@ -69,7 +73,9 @@ public enum ObjectType : ushort
     /// <summary>
     /// Resource object.
     /// </summary>
-    Resource = 0x8026
+    Resource = 0x8026,
+
+    Comparam = ComParam
 }
 
 /// <summary>
@@ -120,7 +126,17 @@ public enum ParameterDataType : uint
     /// <summary>
     /// Long field.
     /// </summary>
-    PDU_PT_LONGFIELD = 0x109
+    PDU_PT_LONGFIELD = 0x109,
+
+    PDU_PARAM_TYPE_UINT8 = PDU_PT_UNUM8,
+    PDU_PARAM_TYPE_INT8 = PDU_PT_SNUM8,
+    PDU_PARAM_TYPE_UINT16 = PDU_PT_UNUM16,
+    PDU_PARAM_TYPE_INT16 = PDU_PT_SNUM16,
+    PDU_PARAM_TYPE_UINT32 = PDU_PT_UNUM32,
+    PDU_PARAM_TYPE_INT32 = PDU_PT_SNUM32,
+    PDU_PARAM_TYPE_BYTEFIELD = PDU_PT_BYTEFIELD,
+    PDU_PARAM_TYPE_STRUCT = PDU_PT_STRUCTFIELD,
+    PDU_PARAM_TYPE_ARRAY = PDU_PT_LONGFIELD
 }
 
 /// <summary>

@@ -288,7 +288,15 @@ public enum Rp1210Command
     /// <summary>
     /// SetJ1708Baud
     /// </summary>
-    SetJ1708Baud = 0x131
+    SetJ1708Baud = 0x131,
+
+    // The same commands under their RP1210 names.
+    CLIENT_MESSAGE_FILTERING_CONTROL_PASS_ALL = SetAllFiltersStatesToPass,
+    CLIENT_MESSAGE_FILTERING_CONTROL_ADD_J1939_MESSAGE_FILTER = SetMessageFilteringForJ1939,
+    ECHO_TRANSMITTED_MESSAGES = EchoTransmittedMessages,
+    CLIENT_MESSAGE_FILTER_CONTROL_DISCARD_ALL = SetAllFiltersStatesToDiscard,
+    PROTECT_J1939_ADDRESS = ProtectJ1939Address,
+    PASS_MESSAGE_FILTER_TYPE = SetJ1939FilterType
 }
 
 /// <summary>
@@ -766,7 +774,13 @@ public enum Rp1210ErrorCode
     /// <summary>
     /// RP1210_ERR_CANNOT_DETERMINE_BAUD_RATE
     /// </summary>
-    CannotDetermineBaudRate
+    CannotDetermineBaudRate,
+
+    // The same codes under their RP1210 names.
+    ERR_NO_ERRORS = NoErrors,
+    ERR_INVALID_CLIENT_ID = InvalidClientId,
+    ERR_HARDWARE_OPERATION_OR_BYTE_COUNT = HardwareNotResponding,
+    ERR_ADDRESS_LOST = AddressLost
 }
 
 /// <summary>

@@ -10,6 +10,11 @@ namespace Velbebex.VehicleCommunications.Iso22900.Files.ModuleDescriptionFile;
 public record Protocol : IReferenceItem
 {
     /// <summary>
+    /// The unique response identifier of a parameter that no response has been assigned to yet.
+    /// </summary>
+    public const uint NonSpecific = uint.MaxValue;
+
+    /// <summary>
     /// Gets the unique Eid of this protocol, which can be referenced by a <see cref="Reference" />
     /// </summary>
     [XmlAttribute("EID")]

@@ -71,7 +71,13 @@ public enum TransmitFlags : uint
     /// Filtering mode that will be used by the CAN ISO TP layer for reception of 
     /// messages.
     /// </summary>
-    Iso15765AddressType = 0x80000000
+    Iso15765AddressType = 0x80000000,
+
+    // Transmit attributes of the custom vehicle check.
+    TX_ATTS_RX_IDENT_OFF = 0x00000001,
+    TX_ATTS_TX_CLEAR_OFFLINE = 0x00000002,
+    TX_ATTS_TX_FAIL2_OFFLINE = 0x00000004,
+    TX_ATTS_HF_CAN = 0x00000008
 }
 
 /// <summary>
@@ -193,7 +199,11 @@ public enum ReceiveFlags : uint
     /// <summary>
     /// RxStatus notification of ISO 15765 Address Type.
     /// </summary>
-    Iso15765AddressType = 0x80000000
+    Iso15765AddressType = 0x80000000,
+
+    // The result that confirms the transmission of a request (CP_TransmitIndEnable), under the scan sequences' names.
+    Timeout = TransmitIndication,
+    AllowNfToBeGenerated = TransmitIndication
 }
 
 /// <summary>
@@ -233,4 +243,7 @@ public enum ResponseType : uint
     /// Response is negative.
     /// </summary>
     Negative = 1,
+
+    PositiveResponse = Positive,
+    FlowControl = Negative
 }

@@ -26,5 +26,17 @@ public enum AcceptanceId : uint
     /// <summary>
     /// Road speed.
     /// </summary>
-    RoadSpeed
+    RoadSpeed,
+
+    // The same acceptance IDs under the names the link manager, the scan sequences and the protocols use.
+    Vin = VehicleIdentificationNumber,
+    EngineRoadSpeed = EngineSpeed,
+    VehicleRoadSpeed = RoadSpeed,
+    VehicleSpeed = RoadSpeed,
+    ResponseId = EngineSpeed,
+    Iso27145RelatedResponseId = RoadSpeed,
+    J1939ResponseId = VehicleIdentificationNumber,
+    ReceiveIdentification0 = EngineSpeed,
+    ReceiveIdentification1 = RoadSpeed,
+    ReceiveIdentification2 = VehicleIdentificationNumber
 }

@@ -14,4 +14,9 @@ public enum CanAddressSize
     /// 29-bit CAN address.
     /// </summary>
     TwentyNineBit = 2,
+
+    Bits11 = ElevenBit,
+    Can11Bit = ElevenBit,
+    Bits29 = TwentyNineBit,
+    Can29Bit = TwentyNineBit
 }

@@ -13,5 +13,10 @@ public enum J1939TransportType
     /// <summary>
     /// Connection Management (sent to one ECU client).
     /// </summary>
-    ConnectionManagement
+    ConnectionManagement,
+
+    Best = BroadcastAnnouncementMessage,
+    Safe = ConnectionManagement,
+    Normal = ConnectionManagement,
+    BroadcastTransportProtocol = ConnectionManagement
 }

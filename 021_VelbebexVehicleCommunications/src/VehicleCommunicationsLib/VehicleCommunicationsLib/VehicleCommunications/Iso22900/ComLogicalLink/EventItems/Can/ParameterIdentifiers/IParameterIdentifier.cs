@@ -12,5 +12,10 @@ public interface IParameterIdentifier<out T>
     /// <summary>
     /// The converter that converts the raw data to the parameter.
     /// </summary>
-    Func<ReadOnlySpan<byte>, T> Converter { get; }
+    SpanConverter<T> Converter { get; }
 }
+
+/// <summary>
+/// Converts raw response data (net48's <see cref="Func{T, TResult}"/> cannot take a span).
+/// </summary>
+public delegate T SpanConverter<out T>(ReadOnlySpan<byte> data);
