@@ -4,11 +4,11 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.IO;
 
-namespace Velbebex.Automotive.ComponentObjectModel
+namespace Velbebex.VehicleCommunications.FunctionLibraries
 {
     /// <summary>Manages unmanaged windows library function delegates.</summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public sealed class WindowsVciFunctionLibrary : IDisposable
+    public sealed class WindowsVciFunctionLibrary : IVciFunctionLibrary
     {
         private bool _isDisposed;
         private IntPtr _hModule;
@@ -50,6 +50,17 @@ namespace Velbebex.Automotive.ComponentObjectModel
             }
         }
 
+        /// <summary>Loads the API library.</summary>
+        /// <param name="assemblyFile">API library file to load.</param>
+        public void Open(FileInfo assemblyFile) => AssemblyFile = assemblyFile;
+
+        /// <summary>Frees the API library and forgets its file.</summary>
+        public void Close()
+        {
+            Dispose(true);
+            _assemblyFile = null;
+        }
+
         /// <summary>Frees resources.</summary>
         public void Dispose()
         {
@@ -64,23 +75,24 @@ namespace Velbebex.Automotive.ComponentObjectModel
 
         /// <summary>Gets an unmanaged function delegate.</summary>
         /// <typeparam name="T">Delegate function return type.</typeparam>
+        /// <param name="useCachedDelegates">Whether a delegate bound before may be returned.</param>
         /// <returns>Unmanaged function delegate or <c>null</c>.</returns>
         /// <remarks>
         /// Warning: Do not cache, i.e., store into a class field, the delegate returned!
         /// </remarks>
         [System.Diagnostics.DebuggerStepThrough]
-        public T GetDelegate<T>() where T : Delegate
+        public T GetDelegate<T>(bool useCachedDelegates = true) where T : Delegate
         {
             ModuleNotFoundException.ThrowIfNullPointer(_hModule);
             var type = typeof(T);
-            if (!_cache.TryGetValue(type, out var @delegate))
+            if (!useCachedDelegates || !_cache.TryGetValue(type, out var @delegate))
             {
                 var attribute = (ProcedureNameAttribute)Attribute.GetCustomAttribute(type,  typeof(ProcedureNameAttribute));
                 var procedureName = attribute == null ? type.Name : attribute.EntryPoint;
                 var procedureAddress = Kernel32Imports.GetProcAddress(_hModule, procedureName);
                 ProcedureAddressNotFoundException.ThrowIfZeroPointer(procedureAddress, procedureName, _hModule);
                 @delegate = Marshal.GetDelegateForFunctionPointer(procedureAddress, type);
-                _cache.Add(type, @delegate);
+                _cache[type] = @delegate;
             }
             return @delegate as T;
         }

@@ -1,12 +1,13 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using Velbebex.VehicleCommunications.FunctionLibraries;
 
 namespace Velbebex.Automotive.ComponentObjectModel.RP1210
 {
     [System.Runtime.InteropServices.ComVisible(true)]
     [System.Runtime.InteropServices.ClassInterface(System.Runtime.InteropServices.ClassInterfaceType.AutoDispatch)]
-    [System.Runtime.InteropServices.Guid("78496DF8-A031-4922-A132-200E7A6DE93F")]
+    [System.Runtime.InteropServices.Guid("DFB1DC0E-1C8A-4FC4-92C4-36A42D17F615")]
     public sealed unsafe class Rp1210Library : IDisposable
     {
         private WindowsVciFunctionLibrary _functionLibrary;
@@ -35,6 +36,17 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             LibraryFilename = filename;
         }
 
+        public void CloseLibrary()
+        {
+            if (_disposed)
+            {
+                throw new ObjectDisposedException("Rp1210Library");
+            }
+            _functionLibrary?.Dispose();
+            _functionLibrary = null;
+            LibraryFilename = string.Empty;
+        }
+
         public void Dispose()
         {
             Dispose(true);
@@ -47,7 +59,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.ClientConnect>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "ClientConnect");
             return @delegate(IntPtr.Zero, nDeviceId, fpchProtocol, lSendBuffer, lReceiveBuffer, nIsAppPacketizingIncomingMsgs);
@@ -59,7 +71,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.ClientDisconnect>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "ClientDisconnect");
             return @delegate(nClientId);
@@ -75,7 +87,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.SendMessage>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "SendMessage");
             return @delegate(nClientId, fpchClientMessage, (short)fpchClientMessage.Length, nNotifyStatusOnTx, nBlockOnSend);
@@ -87,7 +99,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var array = new byte[nBufferSize];
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.ReadMessage>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "SendMessage");
@@ -102,7 +114,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var fpchAPIVersionInfo2 = stackalloc byte[17];
             var fpchDLLVersionInfo2 = stackalloc byte[17];
             var fpchFWVersionInfo2 = stackalloc byte[17];
@@ -121,7 +133,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var _fpchMessageValue = stackalloc byte[80];
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.GetErrorMsg>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "GetErrorMsg");
@@ -136,7 +148,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var _fpchMessageValue = stackalloc byte[80];
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.GetLastErrorMsg>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "GetLastErrorMsg");
@@ -151,7 +163,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var array = new byte[nInfoSize];
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.GetHardwareStatus>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "GetHardwareStatus");
@@ -166,7 +178,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.SendCommand>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "SendCommand");
             return @delegate(nCommandNumber, nClientId, fpchClientCommand, nMessageSize);
@@ -237,7 +249,7 @@ namespace Velbebex.Automotive.ComponentObjectModel.RP1210
             {
                 throw new ObjectDisposedException("Rp1210Library");
             }
-            LibraryNotOpenException.ThrowIf(!IsOpen);
+            LibraryNotOpenException.ThrowIfNotOpen(IsOpen);
             var @delegate = _functionLibrary.GetDelegate<Rp1210Delegates.Ioctl>();
             DelegateNotFoundException.ThrowIfNull(@delegate, "Ioctl");
             return @delegate(nClientID, nIoctlID, pInput, pOutput);
