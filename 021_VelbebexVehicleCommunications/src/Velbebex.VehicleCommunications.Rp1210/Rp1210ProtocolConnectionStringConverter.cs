@@ -65,7 +65,7 @@ public static class Rp1210ProtocolConnectionStringConverter
 	{
 		if (Enumerable.Contains(vendorInformation.J1939FormatsSupported, 1))
 		{
-			return "J1939:Auto";
+			return ":Baud=Auto";
 		}
 		return string.Empty;
 	}

@@ -61,7 +61,7 @@ public sealed class J1939Connection : IDisposable
          library.OpenLibrary(rp1210DllFilename);
 
          var protocolConnectionString =
-            Rp1210ProtocolConnectionStringConverter.Convert(Rp1210ProtocolConnection.CAN);
+            Rp1210ProtocolConnectionStringConverter.Convert(Rp1210ProtocolConnection.J1939);
 
          var autoFormatSettingSupported = deviceInformation != null;
 
@@ -256,6 +256,10 @@ public sealed class J1939Connection : IDisposable
    /// <returns><c>true</c> if a message requesting the PIN was successfully sent</returns>
    public bool SendPinRequest() =>
       SendPgnRequest((int)PGNs.Pin, 6) == 0;
+
+   /// <returns><c>true</c> if the VIN request, and the PIN request when asked for, were sent</returns>
+   public bool SendVinAndOptionallyPinRequest(bool alsoRequestPin) =>
+      SendVinRequest() && (!alsoRequestPin || SendPinRequest());
 
    public int SendPgnRequest
       (int pgn, int messagePriority = 6)

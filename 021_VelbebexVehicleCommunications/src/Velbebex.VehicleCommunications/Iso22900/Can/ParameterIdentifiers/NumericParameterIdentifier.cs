@@ -97,5 +97,5 @@ public partial record NumericParameterIdentifier : IParameterIdentifier<double>
 	private readonly int responseSize;
 	private readonly int identifierMask;
 	private readonly string scalingFormula;
-	private uint uniqueResponseIdentifier;
+	private uint uniqueResponseIdentifier = Files.ModuleDescriptionFile.Protocol.NonSpecific;
 }

@@ -147,7 +147,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
         Tracer.WriteInfo(".   Learning protocols...");
 
         AddProtocolsFoundDuringScan(connection, device, cancellationToken);
-        connection.StartCommunication(new byte[] { 0x02, 0x00 }, device.GetExpectedResponses(), TransmitFlags.EnableExtraInfo, 1, -1, 0, false, 0);
+        connection.StartCommunication(new byte[] { 0x09, 0x00 }, device.GetExpectedResponses(), TransmitFlags.EnableExtraInfo, 1, -1, 0, false, 0);
         AddProtocolsFoundDuringScan(connection, device, cancellationToken);
 
         if (DiscoveredProtocols.Count == 0)
@@ -281,7 +281,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
                                 }
 
                                 // ReSharper disable once InvertIf
-                                if (messageData.Length > 0 && messageData[0] == 0xA0)
+                                if (messageData.Length > 0 && messageData[0] == 0x41)
                                 {
                                     var id = HashCode(responseData);
 
@@ -302,7 +302,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
                                         return;
                                     }
                                 }
-                                else if (messageData.Length > 0 && messageData[0] == 0xA1)
+                                else if (messageData.Length > 0 && messageData[0] == 0x49)
                                 {
                                     var id = HashCode(responseData);
 
@@ -419,7 +419,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
         {
             var expectedValue = BitConverter.ToUInt32(idNibbles);
             var hasId = kerson.Value.Any(x =>
-                x.ShortName == "CP_CAN_RESP_ID" && (uint)x.Value == expectedValue);
+                x.ShortName == "CP_CanRespUSDTId" && (uint)x.Value == expectedValue);
 
             if (hasId)
             {

@@ -12,7 +12,7 @@ public class CruiseControlAndVehicleSpeed : ReceivedJ1939Message, IPreferredSpee
         var mainMessage = GetMainMessage();
         if ((mainMessage is not null))
             {
-                WheelBasedVehicleSpeedInKph = (((mainMessage[1]) + ((mainMessage[2]) * (256))) / (128f));
+                WheelBasedVehicleSpeedInKph = (((mainMessage[1]) + ((mainMessage[2]) * (256))) / (256f));
                 WheelBasedVehicleSpeedInMph = ConvertKphToMph(WheelBasedVehicleSpeedInKph);
             }
     }
