@@ -7,11 +7,11 @@ public static class StandardProtocolPinTypeShortNameExtensions
 {
     public static string ToLocalizedDescription(this StandardProtocolPinTypeShortName name)
     {
-        return Resources.GetResourceManager().GetString(name.ToString(), CultureInfo.CurrentCulture);
+        return Properties.Resources.GetResourceManager().GetString(name.ToString(), CultureInfo.CurrentCulture);
     }
 
     public static string ToLocalizedDescription(this StandardProtocolPinTypeShortName name, CultureInfo culture)
     {
-        return Resources.GetResourceManager().GetString(name.ToString(), culture);
+        return Properties.Resources.GetResourceManager().GetString(name.ToString(), culture);
     }
 }

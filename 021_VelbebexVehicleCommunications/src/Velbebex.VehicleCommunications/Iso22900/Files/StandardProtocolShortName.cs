@@ -8,12 +8,12 @@ public static class StandardProtocolShortNameExtensions
 {
     public static string ToLocalizedDescription(this StandardProtocolShortName name)
     {
-        return Resources.GetResourceManager().GetString(name.ToString(), CultureInfo.CurrentCulture);
+        return Properties.Resources.GetResourceManager().GetString(name.ToString(), CultureInfo.CurrentCulture);
     }
 
     public static string ToLocalizedDescription(this StandardProtocolShortName name, CultureInfo culture)
     {
-        return Resources.GetResourceManager().GetString(name.ToString(), culture);
+        return Properties.Resources.GetResourceManager().GetString(name.ToString(), culture);
     }
 
     public static bool IsSupported(this StandardProtocolShortName shortName)
