@@ -11,7 +11,6 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using MelnoZa;
 using HellCat.SystemMonitor;
-using HellCat.SystemMonitor.ApplicationInformation;
 using Velbebex.Common;
 
 internal static class LogFormat
@@ -218,7 +217,7 @@ internal sealed class LogFileWriter : LogWriterBase, IDisposable
         destinationFilePath = Path.GetDirectoryName(sourceStream.Name);
     }
 
-    public void WriteEntries(SysmonReport entries)
+    public void WriteReport(SysmonReport entries)
     {
         ArgumentNullException.ThrowIfNull(entries);
 

@@ -84,7 +84,7 @@ namespace MelnoZa.ExceptionReporting
                 {
                     client.Headers.Add("user-agent", UserAgent);
 
-                    var uriString = new Uri(API_ROOT_URL);
+                    var uriString = new Uri(System.Configuration.ConfigurationManager.AppSettings["CrashReportUrl"] ?? API_ROOT_URL);
                     Uri serverUri = new Uri(uriString, API_UPLOAD_RELATIVE_URL);
                     byte[] responseBytes = client.UploadData(serverUri, bin.ReadBytes((int)exceptionReporter.OutputFile.Length));
 
@@ -118,7 +118,7 @@ namespace MelnoZa.ExceptionReporting
             var filename = GetFileName(desktopPath, "CrashReport", ".zip");
             if(filename is null)
 			{
-                Tracer.WriteError("HellcatExceptionPrimaryDialog", $"Failed to determine filename", writeToEventLog: false);
+                Tracer.WriteError("HellcatExceptionPrimaryDialog", $"Failed to determine filename", file: false);
                 return;
             }
 
