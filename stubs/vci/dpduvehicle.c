@@ -178,7 +178,7 @@ typedef struct {
 } COP;
 
 #define MAX_CLLS 8
-#define MAX_COPS 32
+#define MAX_COPS 64
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t wake = PTHREAD_COND_INITIALIZER;
 static pthread_t worker;
@@ -1100,10 +1100,17 @@ UNUM32 PDUStartComPrimitive(UNUM32 hMod, UNUM32 hCll, UNUM32 copType, UNUM32 dat
         pthread_mutex_unlock(&lock);
         return PDU_ERR_CLL_NOT_CONNECTED;
     }
+    /* a free slot, else the oldest ended one (an ended ComPrimitive can still be cancelled, without effect) */
     COP *cop = NULL;
     for (int i = 0; i < MAX_COPS && cop == NULL; i++) {
-        if (!cops[i].used || cops[i].state != PDU_COPST_EXECUTING) {
+        if (!cops[i].used) {
             cop = &cops[i];
+        }
+    }
+    for (int i = 0; i < MAX_COPS && cop == NULL; i++) {
+        COP *candidate = &cops[(nextHandle + (UNUM32)i) % MAX_COPS];
+        if (candidate->state != PDU_COPST_EXECUTING) {
+            cop = candidate;
         }
     }
     if (cop == NULL) {
@@ -1134,8 +1141,8 @@ UNUM32 PDUStartComPrimitive(UNUM32 hMod, UNUM32 hCll, UNUM32 copType, UNUM32 dat
         memcpy(target->urids, source->pUniqueRespIds, target->uridCount * sizeof(UNUM32));
     }
     /* a moment for the caller to note the handle before the first events */
-    cop->due = vehicle_ms() + 2;
-    post_status(&cll->events, cop->handle, PDU_COPST_EXECUTING);
+    cop->due = vehicle_ms() + 10;
+    pthread_cond_signal(&wake);
     pthread_mutex_unlock(&lock);
     return PDU_STATUS_NOERROR;
 }

@@ -232,7 +232,9 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
     public void Disconnect()
     {
         ComLogicalLinkDestroyedException.ThrowIfDestroyed(this.IsDestroyed);
-        foreach (var comPrimitive in this.comPrimitives.Values)
+        ComPrimitive[] started;
+        lock (this.comPrimitives) started = this.comPrimitives.Values.ToArray(); // the event callback thread removes finished ones
+        foreach (var comPrimitive in started)
         {
             if (comPrimitive.State is ComPrimitiveState.Stopped or ComPrimitiveState.Completed)
             {
@@ -310,7 +312,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
             PduApiException.ThrowIfError(this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.StartComPrimitive>(true).Invoke(this.moduleId, this.GetLinkId(), ComPrimitiveType.Request, (uint)comPrimitiveData.Length, data, responsePtr, IntPtr.Zero, out var id));
 
             var comPrimitive = new ComPrimitive(id);
-            this.comPrimitives.Add(id, comPrimitive);
+            lock (this.comPrimitives) this.comPrimitives.Add(id, comPrimitive);
             return comPrimitive;
         }
         finally
@@ -563,6 +565,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
                         var status = (PduStatus)pduEvent.ExtraBuffer().ToStruct<ushort>();
 
                         if (status >= PduStatus.ComPrimitiveIdle && status <= PduStatus.ComPrimitiveWaiting)
+                        lock (this.comPrimitives)
                         {
                             if (this.comPrimitives.TryGetValue(pduEvent.Flags(), out var comPrimitiveInstance))
                             {
