@@ -31,14 +31,16 @@ public sealed class DpduApiTests : IDisposable
 
     public void Dispose() => Directory.Delete(folder, true);
 
-    [Fact]
-    public void ScansTheObdLinkAndReadsTheVinAndTheEngineSpeed()
+    [Theory]
+    [InlineData("ISO_OBD_on_ISO_15765_4_CAN")]
+    [InlineData("ISO_14229_3_on_ISO_15765_2_CAN")]
+    public void ScansTheCanLinkAndReadsTheVinAndTheEngineSpeed(string resourceName)
     {
         using var api = OpenApi();
         var information = api.GetModuleInformation().Single();
         Assert.Equal("Velbebex simulated VCI", information.VendorModuleName);
         using var module = api.GetModule(information);
-        var resource = module.SupportedResources.Single(x => x.ShortName == "ISO_OBD_on_ISO_15765_4_CAN");
+        var resource = module.SupportedResources.Single(x => x.ShortName == resourceName);
         var protocol = resource.Protocol.FindReferencedItem(api.GetModuleDescriptionFile()!.Protocols)!;
 
         using var manager = protocol.StandardProtocolShortName!.Value.GetScanSequence().DetermineProtocol(module, resource.Id, CancellationToken.None);

@@ -135,8 +135,8 @@ internal sealed class CanScanSequence : IScanSequence
 
 		Tracer.WriteInfo($"Scanned {ScannedParameters.Count} done", "", true, false);
 		ScannedParameters.Clear();
-		vehicleCi.SetComParameter("CAN_WAIT_AFTER_CONNECT", 1u);
-		vehicleCi.SetComParameter("CURRENT_DEVICE", 0u);
+		vehicleCi.SetComParameter("CP_RequestAddrMode", 1u);
+		vehicleCi.SetComParameter("CP_TransmitIndEnable", 0u);
 		vehicleCi.UpdateComParameters();
 		Tracer.WriteInfo("Scanning Success (protocol = " + protocol.Name + ")", "", true, false);
 		return true;
@@ -157,7 +157,7 @@ internal sealed class CanScanSequence : IScanSequence
 					if (resultData.HasValue && resultData.Value.RxFlag.HasFlag(ReceiveFlags.Timeout))
 					{
 						vehicleCi.RestoreComParameters();
-						TypedPduParameter<uint> responseId = (TypedPduParameter<uint>)(object)vehicleCi.GetComParameterByName("RESPONSE_ID");
+						TypedPduParameter<uint> responseId = (TypedPduParameter<uint>)(object)vehicleCi.GetComParameterByName("CP_CanRespUSDTId");
 						Tracer.WriteInfo($"Response Id: {responseId.GetTypedValue()}", "", true, false);
 						return true;
 					}
@@ -309,7 +309,7 @@ internal sealed class CanScanSequence : IScanSequence
 		foreach (KeyValuePair<uint, IEnumerable<ComParameter>> current in ScannedParameters)
 		{
 			uint expectedValue = BitConverter.ToUInt32(header);
-			if (current.Value.Any(parameter => parameter.ShortName == "RESPONSE_ID" && (uint)parameter.Value == expectedValue))
+			if (current.Value.Any(parameter => parameter.ShortName == "CP_CanRespUSDTId" && (uint)parameter.Value == expectedValue))
 			{
 				return current.Key;
 			}
