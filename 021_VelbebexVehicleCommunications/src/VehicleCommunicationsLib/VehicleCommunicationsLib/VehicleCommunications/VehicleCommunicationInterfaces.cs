@@ -218,5 +218,14 @@ public enum VinAcquisitionMethods
     /// <summary>
     /// All methods.
     /// </summary>
-    All = 63
+    All = 63,
+
+    // The same methods under the names the interfaces use, and the methods only some interfaces have.
+    ModeNine = Obdii,
+    UnifiedDiagnosticServices = UdsOnCan,
+    UnifiedDiagnosticServicesPin = UdsPinOnCan,
+    KWP2000v1 = 64,
+    CnhiPin = 128,
+    CnhiPinKwp2000 = 256,
+    VehicleCommunicationInterface = 512
 }

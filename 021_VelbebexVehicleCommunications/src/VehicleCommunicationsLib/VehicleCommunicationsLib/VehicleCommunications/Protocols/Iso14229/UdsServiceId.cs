@@ -133,5 +133,14 @@ public enum UdsServiceId
     /// <summary>
     /// LinkControl
     /// </summary>
-    LinkControl = 0x87
+    LinkControl = 0x87,
+
+    // The same services under the names the J2534 flows use, and the KWP2000 local identifier services.
+    ECUReset = EcuReset,
+    ReadDTCInformation = ReadDtcInformation,
+    ControlDTCSetting = ControlDtcSetting,
+    DynamicallyDefineLocalIdentifier = DynamicallyDefineDataIdentifier,
+    ReadDataByLocalIdentifier = 0x21,
+    InputOutputControlByLocalIdentifier = 0x30,
+    WriteDataByLocalIdentifier = 0x3B
 }
