@@ -86,7 +86,7 @@ internal sealed class VehicleElement : ElementBase
                         GetApplicationAttribute("Vehicle", dm, ac, "GenericShortDescriptionPulleyRatio3", null, ObligatoryStatus.Mandatory, null, OdsDataType.DT_STRING, null),
                         GetApplicationAttribute("Vehicle", dm, ac, "PulleyRatioType", null, ObligatoryStatus.Mandatory, null, OdsDataType.DT_ENUM, typeof(PulleyRatioType)),
                         GetRelationAttribute("RecEngUnitUutIds", "1:n", null, 0, "Referenced", "Vehicle", "Vehicle", ac),
-                        GetRelationAttribute("RecEngUnitTeImportedUutId", "1:1", "AoUnitUnderTest", 0, "Referenced", "Vehicle", "Vehicle", ac)
+                        GetRelationAttribute("RecEngUnitTeImportedUutId", "1:1", null, 0, "Referenced", "Vehicle", "Vehicle", ac)
                         );
         return definition;
     }
@@ -150,9 +150,9 @@ internal sealed class VehicleElement : ElementBase
         fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString(), FormatDoubleForXml(ratio.GetValueOrDefault(), 8)));
         if (description == null)
             description = string.Empty;
-        fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString() + "Description", description));
+        fragment.Add(NewXElement("GenericDescriptionPulleyRatio" + customPulleyIndex.ToString(), description));
         if (shortDescription == null)
             shortDescription = string.Empty;
-        fragment.Add(NewXElement("GenericPulleyRatio" + customPulleyIndex.ToString() + "ShortDescription", shortDescription));
+        fragment.Add(NewXElement("GenericShortDescriptionPulleyRatio" + customPulleyIndex.ToString(), shortDescription));
     }
 }
