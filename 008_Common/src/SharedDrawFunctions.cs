@@ -4,10 +4,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System;
 using System.Collections.Generic;
-using Velbebex.Common.Windows.Query;
 using Velbebex.Common.Controls;
 using BrivaVik.Ranges;
-using CollectionExtensions = Velbebex.Common.Collections.CollectionExtensions;
 
 
 public class SharedDrawFunctions

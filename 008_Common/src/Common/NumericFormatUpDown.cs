@@ -16,12 +16,12 @@ namespace MelnoZa.Common.Controls
     /// <summary>
     /// Backing field for the Format property.
     /// </summary>
-    private CompositeFormat? mFormat;
+    private string? mFormat;
 
     /// <summary>
     /// Default value for the Format property.
     /// </summary>
-    private static readonly CompositeFormat mDefaultFormat = CompositeFormat.Parse("{0}");
+    private static readonly string mDefaultFormat = ("{0}");
 
         /// <summary>
         /// Gets or sets a C# number format string used to format the values output by the control.
@@ -29,8 +29,8 @@ namespace MelnoZa.Common.Controls
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
         public string? Format
         {
-            get => mFormat?.Format;
-            set => mFormat = value != null ? CompositeFormat.Parse(value) : null;
+            get => mFormat;
+            set => mFormat = value != null ? (value) : null;
         }
 
         /// <summary>

@@ -3,8 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows.Forms;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
-using Tools;
-using Term = Velbebex.Windows.Forms.Components.Term;
 
 namespace MelnoZa.Common.Options;
 

@@ -12,6 +12,8 @@ namespace MelnoZa.Common
       /// <summary>
       /// Display loading progress windows where available.
       /// </summary>
-      DisplayWhereAvailable
+      DisplayWhereAvailable,
+      None = DoNotDisplay,
+      Required = DisplayWhereAvailable
    }
 }

@@ -14,6 +14,8 @@ namespace MelnoZa.Common
       /// <summary>
       /// The raw file format for rawfiles is not supported.
       /// </summary>
-      FileNotSupported
+      FileNotSupported,
+      NotSupported = FileNotSupported,
+      Unsupported = FileNotSupported
    }
 }

@@ -13,7 +13,7 @@ using MelnoZa.Common.Options;
 using Velbebex;
 using Velbebex.Common.Controls;
 using Velbebex.Common.Preferences;
-using Velbebex.Common.VehicleLibrary;
+using static Velbebex.Common.VehicleLibrary;
 using TorleLia.BrivaVik.Core.Units;
 using BrivaVik.Units;
 

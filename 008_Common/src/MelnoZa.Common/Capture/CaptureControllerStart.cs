@@ -15,7 +15,7 @@ namespace MelnoZa.Common.Capture
 
         public CaptureControllerStart(CaptureController captureController)
         {
-            Tracer.WriteInfo();
+            Tracer.WriteInfo(_objectName);
             _captureController = captureController;
         }
 
@@ -32,7 +32,7 @@ namespace MelnoZa.Common.Capture
         /// <exception cref="ConverterNotFoundException">Can't find any converters.</exception>
         public void Start()
         {
-            Tracer.WriteInfo();
+            Tracer.WriteInfo(_objectName);
             if (!_captureController.CheckConverter)
             {
                 throw new ConverterNotFoundException();

@@ -1,18 +1,14 @@
 using System.ComponentModel;
 using System.Globalization;
-using App;
 using MelnoZa.Common.Properties;
 using MelnoZa.Common.Settings;
-using MelnoZa.Common.WinForms;
 using MelnoZa.Common.WizardSteps;
 using TorleLia.SimpleControls;
-using TorleLia.SpecialLabels;
 using Velbebex.Automotive;
 using Velbebex.Automotive.DSP;
 using SimpleControls;
 using BrivaVik;
 using BrivaVik.Controls;
-using BrivaVik.Extensions.Globalization;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
 using Font = System.Drawing.Font;

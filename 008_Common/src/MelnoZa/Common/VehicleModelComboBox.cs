@@ -1,5 +1,5 @@
 using Velbebex.Common;
-using Velbebex.Common.VehicleLibrary;
+using static Velbebex.Common.VehicleLibrary;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

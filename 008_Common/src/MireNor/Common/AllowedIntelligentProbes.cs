@@ -206,7 +206,7 @@ namespace MelnoZa.Common
             var allowedProbeListWithoutPrefix = new List<string>();
             if (IsAllTestLeadProbesSupported(allowedConnectProbesOnChannel))
             {
-                var probesStr = resources.GetString(ResourceBundles.Common, "Common.TestLeads", true);
+                var probesStr = resources.GetString(ResourceBundles.Application, "Common.TestLeads", true);
                 if (probesStr != null)
                 {
                     allowedProbeListWithoutPrefix.Add(RemoveCommon(probesStr));
@@ -221,7 +221,7 @@ namespace MelnoZa.Common
             {
                 var resUri = $"{nameof(probe)}_{probe}";
 
-                var result = resources.GetString(ResourceBundles.Common, resUri, true);
+                var result = resources.GetString(ResourceBundles.Application, resUri, true);
 
                 if (result != null)
                 {

@@ -3,7 +3,7 @@ using System.Globalization;
 
 namespace MelnoZa.Common
 {
-	public readonly struct ScopeChannelIndex
+	public readonly partial struct ScopeChannelIndex
 	{
 		private readonly int value;
 

@@ -3,6 +3,7 @@ using System.Xml;
 using MelnoZa.Common.Properties;
 
 namespace Velbebex.Common {
+    using Resources = MelnoZa.Common.Properties.Resources;
     public static class VehicleLibrary {
         #region Fields (3)
 

@@ -135,7 +135,7 @@ namespace MelnoZa.Common.Settings
         }
 
         /// <returns>True if the setting was changed or False otherwise</returns>
-        public bool SetFeatureValue<T>(T property, [CallerArgumentExpression(nameof(property))] string propertyName = "") where T : IParsable<T>
+        public bool SetFeatureValue<T>(T property, [CallerArgumentExpression(nameof(property))] string propertyName = "")
         {
             /// Sanity check arguments
             ArgumentException.ThrowIfNullOrEmpty(propertyName);
@@ -269,7 +269,7 @@ namespace MelnoZa.Common.Settings
 		/// <summary>
 		/// Gets the value set in the available features list.
 		/// </summary>
-		public T GetFeatureValue<T>(T property, [CallerArgumentExpression(nameof(property))] string propertyName = "") where T : IParsable<T>
+		public T GetFeatureValue<T>(T property, [CallerArgumentExpression(nameof(property))] string propertyName = "")
 		{
 			ArgumentException.ThrowIfNullOrEmpty(propertyName);
 

@@ -27,7 +27,7 @@ public class BarGraphData<T> : IChangeable
     /// <summary>The small caption text; non localized.</summary>
     private string m_smallCaption = string.Empty;
     /// <summary>The caption/value format.</summary>
-    private static readonly CompositeFormat s_capValFormat = CompositeFormat.Parse(Properties.Resources.BarGraphData_CapVal);
+    private static readonly string s_capValFormat = (Properties.Resources.BarGraphData_CapVal);
     /// <summary>The default color to use if a color is not provided.</summary>
     private static readonly System.Drawing.Color s_defaultColor = System.Drawing.Color.Red;
 

@@ -13,9 +13,9 @@ namespace MelnoZa.Common.WizardSteps
 
     public class InterfaceSelectionStage : BaseStepNoHelp
     {
-        private static readonly System.Text.CompositeFormat headerWriteOrConnectVelbebexBNCPlus_1 = System.Text.CompositeFormat.Parse(Resources.SelectInterfaceOrConnectVelbebexBNCPlus);
-        private static readonly System.Text.CompositeFormat headerWriteOrConnectVelbebexBNCPlus_2 = System.Text.CompositeFormat.Parse(Resources.SelectInterfaceOrConnectVelbebexBNCPlusWithMicrophone);
-        private static readonly System.Text.CompositeFormat itemListOr = System.Text.CompositeFormat.Parse(Resources.ItemListOr);
+        private static readonly string headerWriteOrConnectVelbebexBNCPlus_1 = (Resources.SelectInterfaceOrConnectVelbebexBNCPlus);
+        private static readonly string headerWriteOrConnectVelbebexBNCPlus_2 = (Resources.SelectInterfaceOrConnectVelbebexBNCPlusWithMicrophone);
+        private static readonly string itemListOr = (Resources.ItemListOr);
         private readonly Func<bool> m_triaxialConnectedCorrectly;
         private readonly Func<bool>? m_bncPlusMicrophoneConnectedCorrectly;
         private EventHandler<InterfaceSelectedEventArgs> m_notifyChanged;
@@ -48,11 +48,11 @@ namespace MelnoZa.Common.WizardSteps
             }
             else
             {
-                var leadingChannelNames = string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator + " ", channelCharacters[..^1]);
+                var leadingChannelNames = string.Join(CultureInfo.CurrentCulture.TextInfo.ListSeparator + " ", channelCharacters.Take(channelCharacters.Length - 1));
                 channelNames = string.Format(CultureInfo.InvariantCulture, itemListOr, leadingChannelNames, channelCharacters[^1]);
             }
 
-            System.Text.CompositeFormat header;
+            string header;
             System.Drawing.Image image;
             if (bncPlusMicrophoneConnectedCorrectly == null)
             {

@@ -9,7 +9,7 @@ public readonly struct SparseChannelTagValues : IEnumerable<ArrayIndexAndValue<C
   internal SparseChannelTagValues(ChannelTags d) => _channelTagsArray = d;
 
   public IEnumerator<ArrayIndexAndValue<ChannelTag>> GetEnumerator() =>
-    _channelTagsArray.SparseArrayImpl().SparseValuesWithIndexes.GetEnumerator();
+    _channelTagsArray.SparseTargetChannels.SparseValuesWithIndexes.GetEnumerator();
 
   IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }

@@ -123,7 +123,7 @@ namespace MelnoZa.Common.Security
       return null;
     }
 
-    public T GetFeature<T>(string name) where T : IParsable<T>
+    public T GetFeature<T>(string name)
     {
       ArgumentException.ThrowIfNullOrEmpty(name);
 
@@ -135,7 +135,7 @@ namespace MelnoZa.Common.Security
       throw new FeatureNotFoundException(name);
     }
 
-    public T GetFeature<T>(string name, T defaultValue) where T : IParsable<T>
+    public T GetFeature<T>(string name, T defaultValue)
     {
       ArgumentException.ThrowIfNullOrEmpty(name);
 
@@ -197,7 +197,7 @@ namespace MelnoZa.Common.Security
         return Array.Empty<string>();
       }
 
-      return foundFeature.Split(_FeatureListDelimiters, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+      return foundFeature.Split(_FeatureListDelimiters, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim())
           .Select(Converter)
           .Distinct();
 

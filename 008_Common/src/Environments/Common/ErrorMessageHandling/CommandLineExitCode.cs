@@ -10,6 +10,8 @@ namespace MelnoZa.Common.ErrorMessageHandling
       UnknownFileExtension = 2,
       AtfxConversionNotSupportedForSourceFile = 3,
       AtfxDestinationUnavailable = 4,
-      NvhStartValue = 1000
+      NvhStartValue = 1000,
+      InvalidFile = UnknownFileExtension,
+      OutputFileIsNotValid = AtfxDestinationUnavailable
    }
 }

@@ -14,6 +14,7 @@ namespace MelnoZa.Common.ErrorMessageHandling
       ThrowException = 0x08,
       ExitApplication = 0x10,
       ExitApplicationIfGuiErrorDisplayIsSuppressed = 0x20,
-      Auto = 0x40
+      Auto = 0x40,
+      ShowMessage = ShowMessageBox
    }
 }

@@ -12,6 +12,11 @@ namespace MelnoZa.Common.License
       /// Not licensed - demo mode
       /// </summary>
       NotLicensed = 0,
+
+      /// <summary>No licence (the state a check starts from and the state of a refused device).</summary>
+      Unlicensed = NotLicensed,
+      Init = NotLicensed,
+      LicenseInvalid = NotLicensed,
       
       
       // Low bits
@@ -30,6 +35,28 @@ namespace MelnoZa.Common.License
       /// </summary>
       BncPlusMicrophoneConnected = 0x00000002,
       
+      /// <summary>The plug-in may run on the device.</summary>
+      Licensed = 0x00000004,
+      LicenseOk = Licensed,
+      HadKey = Licensed,
+
+      /// <summary>The plug-in is not licensed for the device: a licence key is needed.</summary>
+      NeedsKey = 0x00000008,
+
+      /// <summary>The device's serial or model number is on the features' white list.</summary>
+      Whitelisted = 0x00000010,
+
+      /// <summary>An NVH reset probe is connected.</summary>
+      NvhResetRequired = 0x00000020,
+
+      /// <summary>A colour screen probe is connected.</summary>
+      ScreenResetRequired = 0x00000040,
+
+      // Plug-ins a permission set covers
+      Nvh = 0x00000100,
+      PropshaftBalancing = 0x00000200,
+      CylinderCompression = 0x00000400,
+
       // The rest of the bits are reserved.
 
 

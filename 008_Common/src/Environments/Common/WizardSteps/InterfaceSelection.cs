@@ -6,6 +6,10 @@ namespace MelnoZa.Common.WizardSteps
       SingleAxis,
       ThreeAxis,
       TriAxialAccelerometer,
-      BncPlusMicrophone
+      BncPlusMicrophone,
+      SingleButton = SingleAxis,
+      ThreeButton = ThreeAxis,
+      BncPlusAccelerometer = TriAxialAccelerometer,
+      BncPlusAccelerometerAndMicrophone = BncPlusMicrophone
    }
 }

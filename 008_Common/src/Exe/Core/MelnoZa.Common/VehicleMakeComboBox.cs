@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Text;
 using MelnoZa.Common.Properties;
-using Velbebex.Common.VehicleLibrary;
+using static Velbebex.Common.VehicleLibrary;
 
 namespace MelnoZa.Common;
 
@@ -184,5 +184,5 @@ public class VehicleMakeComboBox : ComboBox
     makeChangedEvent(sender, e);
   }
 
-  private static readonly CompositeFormat _msgCheckAndCreateMake = CompositeFormat.Parse(Resources.VehicleMakeComboBox_CheckAndCreateMake);
+  private static readonly string _msgCheckAndCreateMake = (Resources.VehicleMakeComboBox_CheckAndCreateMake);
 }

@@ -272,6 +272,49 @@ public class CaptureController : IDisposable
     #endregion
     #endregion
 
+    #region Capture thread
+
+    /// <summary>
+    /// The capture thread (started by <see cref="CaptureControllerStart"/>): waits to be started, then
+    /// captures in the <see cref="CurrentCaptureMode"/> every update interval until stopped, and returns
+    /// when <see cref="EndThread"/> is called.
+    /// </summary>
+    public void Run()
+    {
+        while (myIsRunning)
+        {
+            if (myCaptureState != CaptureState.Playing)
+            {
+                using (myState.EnterScope())
+                {
+                    if (myCaptureState == CaptureState.Stopping)
+                        SetState(CaptureState.Stopped);
+                }
+
+                myStartStopEvent.WaitOne(100);
+                continue;
+            }
+
+            bool hadConverter;
+            lock (myConverterLock)
+            {
+                hadConverter = myConverter is not null;
+
+                if (myCaptureMode == CaptureMode.Block)
+                    UpdateBlockMode();
+                else if (myCaptureMode == CaptureMode.Streaming)
+                    HandleData();
+            }
+
+            if (hadConverter && myConverter is null)
+                DeviceDisconnected?.Invoke(this, EventArgs.Empty);
+
+            Thread.Sleep(Math.Max(1, myUpdateInterval));
+        }
+    }
+
+    #endregion
+
     #region End thread
 
     /// <summary>
@@ -360,7 +403,7 @@ public class CaptureController : IDisposable
 
     void CreateLoop()
     {
-        TimeSignalLoop = new TimeSignalLoops(NumberOfChannels, CaptureTime);
+        TimeSignalLoop = new TimeSignalLoops(NumberOfChannels, CaptureTime, RequiredHistory);
     }
 
     #endregion
@@ -379,7 +422,7 @@ public class CaptureController : IDisposable
                 BlockModeUpdateEvent?.Invoke(this, EventArgs.Empty);
 
                 // Need to call for data
-                if (myConverter.State != Velbebex.Devices.ConverterState.Disconnected)
+                if (myConverter.State != Velbebex.Devices.DeviceStates.Disconnected)
                 {
                     Signal[]? signals = myConverter.GetData();
 

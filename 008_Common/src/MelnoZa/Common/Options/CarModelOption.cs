@@ -1,7 +1,7 @@
 namespace MelnoZa.Common.Options
 {
     using Velbebex.Common;
-    using Velbebex.Common.VehicleLibrary;
+    using static Velbebex.Common.VehicleLibrary;
 
     using System;
 

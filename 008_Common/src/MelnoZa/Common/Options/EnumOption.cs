@@ -7,7 +7,7 @@ using Velbebex.Common;
 
 namespace MelnoZa.Common.Options {
 	public class EnumOption<T> : ListOption
-		where T : struct {
+		where T : struct, Enum {
 		private readonly EnumToResourceString enumStrings;
 
 		private int defaultValueIndex;

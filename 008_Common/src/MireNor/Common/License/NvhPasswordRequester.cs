@@ -51,6 +51,19 @@ namespace MelnoZa.Common.License
             passwordDialog = null;
         }
 
+        /// <summary>Closes the prompt if it is open.</summary>
+        internal void CloseForm()
+        {
+            Cancel();
+        }
+
+        /// <summary>The device holds no NVH licence: drop any open prompt and ask for a key again.</summary>
+        internal void ClearLicense()
+        {
+            Cancel();
+            RequestPassword();
+        }
+
         private void OnDialogResponse(bool? result)
         {
             if (result.GetValueOrDefault())

@@ -20,6 +20,10 @@ namespace MelnoZa.Common
       /// <summary>
       /// Imperial, scopes with a choice will probably use F and inches/feet/feet per second.
       /// </summary>
-      Imperial = 1
+      Imperial = 1,
+      Invalid = -3,
+      ComputerDefault = Default,
+      International = Metric,
+      US = Imperial
    }
 }

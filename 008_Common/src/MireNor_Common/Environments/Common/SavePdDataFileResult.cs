@@ -13,6 +13,13 @@ namespace MelnoZa.Common
       /// <summary>
       /// The saving operation was cancelled.
       /// </summary>
-      Cancelled
+      Cancelled,
+      /// <summary>Saved; the plug-in embeds no files, so none are appended.</summary>
+      NoFilesEmbedded,
+      Success = Saved,
+      Successful = Saved,
+      UserCancelled = Cancelled,
+      UserCanceled = Cancelled,
+      OkStop = NoFilesEmbedded
    }
 }

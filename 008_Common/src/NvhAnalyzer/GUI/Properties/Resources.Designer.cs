@@ -2066,5 +2066,113 @@ namespace MelnoZa.Common.Properties {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+    
+        public static string ArgumentException_CouldNotParseValueAsAnInteger {
+            get {
+                return ResourceManager.GetString("ArgumentException_CouldNotParseValueAsAnInteger", resourceCulture);
+            }
+        }
+        
+        public static string ArgumentException_OnlyIntgerValuesCanBeHandled {
+            get {
+                return ResourceManager.GetString("ArgumentException_OnlyIntgerValuesCanBeHandled", resourceCulture);
+            }
+        }
+        
+        public static string ArgumentOutOfRangeException_TheProvidedValueIsNotWithinTheRangeOfTheOption {
+            get {
+                return ResourceManager.GetString("ArgumentOutOfRangeException_TheProvidedValueIsNotWithinTheRangeOfTheOption", resourceCulture);
+            }
+        }
+        
+        public static string AttributeName_CylinderCount {
+            get {
+                return ResourceManager.GetString("AttributeName_CylinderCount", resourceCulture);
+            }
+        }
+        
+        public static string AttributeName_EngineCapacityInLitres {
+            get {
+                return ResourceManager.GetString("AttributeName_EngineCapacityInLitres", resourceCulture);
+            }
+        }
+        
+        public static string AttributeName_PowerAtStallInKilowatts {
+            get {
+                return ResourceManager.GetString("AttributeName_PowerAtStallInKilowatts", resourceCulture);
+            }
+        }
+        
+        public static string CapturingNotification_DisplayString_Error {
+            get {
+                return ResourceManager.GetString("CapturingNotification_DisplayString_Error", resourceCulture);
+            }
+        }
+        
+        public static string ChannelExceptions0 {
+            get {
+                return ResourceManager.GetString("ChannelExceptions0", resourceCulture);
+            }
+        }
+        
+        public static string ChannelExceptions1 {
+            get {
+                return ResourceManager.GetString("ChannelExceptions1", resourceCulture);
+            }
+        }
+        
+        public static string ChannelExceptions2 {
+            get {
+                return ResourceManager.GetString("ChannelExceptions2", resourceCulture);
+            }
+        }
+        
+        public static string ErrorMessage_Caption {
+            get {
+                return ResourceManager.GetString("ErrorMessage_Caption", resourceCulture);
+            }
+        }
+        
+        public static string ExceptionArgument_TheDefaultValue {
+            get {
+                return ResourceManager.GetString("ExceptionArgument_TheDefaultValue", resourceCulture);
+            }
+        }
+        
+        public static string MessagePart_ControlOfOptionNotYetCreated {
+            get {
+                return ResourceManager.GetString("MessagePart_ControlOfOptionNotYetCreated", resourceCulture);
+            }
+        }
+        
+        public static string MessagePart_In {
+            get {
+                return ResourceManager.GetString("MessagePart_In", resourceCulture);
+            }
+        }
+        
+        public static string MessagePart_MultipleGeneratorsError {
+            get {
+                return ResourceManager.GetString("MessagePart_MultipleGeneratorsError", resourceCulture);
+            }
+        }
+        
+        public static string MessagePart_ParameterDoesnNotSupportTypeColon {
+            get {
+                return ResourceManager.GetString("MessagePart_ParameterDoesnNotSupportTypeColon", resourceCulture);
+            }
+        }
+        
+        public static string MessagePart_ParameterStringCouldNotParse {
+            get {
+                return ResourceManager.GetString("MessagePart_ParameterStringCouldNotParse", resourceCulture);
+            }
+        }
+        
+        public static string VehicleMakeIsNull {
+            get {
+                return ResourceManager.GetString("VehicleMakeIsNull", resourceCulture);
+            }
+        }
     }
 }

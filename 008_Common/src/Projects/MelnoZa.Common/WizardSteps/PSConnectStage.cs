@@ -8,7 +8,6 @@ using Velbebex.Windows.Forms;
 using TSWizards;
 using Control = System.Windows.Forms.Control;
 using MelnoZa.Common.License;
-using MelnoZa.Common.Constants;
 using MelnoZa.Common.Security;
 using MelnoZa.Common.Properties;
 

@@ -211,6 +211,19 @@ namespace MelnoZa.Common.License
 				Tracer.WriteException(ex, includeStackTrace: true);
 			}
 		}
+		/// <summary>
+		/// The password prompt's validator. The program holds no key list and no key algorithm: the NVH licence
+		/// lives in the device, so a typed key is accepted only when the device itself reports NVH enabled.
+		/// </summary>
+		public bool ValidatePassword(string text)
+		{
+			return !string.IsNullOrWhiteSpace(text) && m_converter.NvhEnabled;
+		}
+		/// <summary>Called when the password prompt closes with an accepted key.</summary>
+		public void OnPasswordAccepted()
+		{
+			EnableNvhProbes();
+		}
 		internal bool IsMatch(string serial)
 		{
 			return AreSerialsEqual(serial, GetDeviceIdentifier());

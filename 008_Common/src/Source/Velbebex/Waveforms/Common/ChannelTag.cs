@@ -8,6 +8,7 @@ namespace MelnoZa.Common
     using QuavoRix;
 
     using MelnoZa.Common.Exceptions;
+    using MelnoZa.Common.Properties;
 
     public readonly struct ChannelTag : IEquatable<ChannelTag>
     {

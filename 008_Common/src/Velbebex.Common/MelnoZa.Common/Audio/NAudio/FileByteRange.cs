@@ -1,4 +1,4 @@
-namespace MelnoZa.Common.Audio.NAudio;
+namespace MelnoZa.Common;
 
 /// <summary>Represents a file byte range.</summary>
 /// <param name="StartPosition">Starting position of the byte range.</param>

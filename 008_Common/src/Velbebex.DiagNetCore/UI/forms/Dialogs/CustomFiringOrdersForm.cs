@@ -94,7 +94,7 @@ namespace AltaVan1
         }
         #endregion
 
-        private static readonly CompositeFormat AlreadyExInFiring = CompositeFormat.Parse(MelnoZa.Common.Properties.Resources.CustomFiringOrderForm_AlreadyExInFiring);
+        private static readonly string AlreadyExInFiring = (MelnoZa.Common.Properties.Resources.CustomFiringOrderForm_AlreadyExInFiring);
         
         protected void btnFireCyl_Click(int i)
         {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Velbebex.Common;
 using BrivaVik;
-using Term = Velbebex.Windows.Forms.Components.Term;
 
 namespace MelnoZa.Common.Options;
 

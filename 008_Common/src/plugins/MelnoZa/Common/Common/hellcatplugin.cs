@@ -27,7 +27,7 @@ namespace MelnoZa.Common
     //       get deleted
     public partial class HellCatPlugIn: UserControl, IHellCatPlugIn
     {
-        private static readonly System.Text.CompositeFormat IntelligentProbeGenericErrorFormat = System.Text.CompositeFormat.Parse(MelnoZa.Common.Properties.Resources.IntelligentProbeGenericError);
+        private static readonly string IntelligentProbeGenericErrorFormat = (MelnoZa.Common.Properties.Resources.IntelligentProbeGenericError);
 
         private static readonly FileExportSupport SfileExportSupport = new FileExportSupport();
 
@@ -394,6 +394,18 @@ namespace MelnoZa.Common
         }
 
         /// <summary>
+        /// the control the app shows for this plugin
+        /// </summary>
+        public virtual Control Control => this;
+
+        /// <summary>
+        /// called by the app once a file has been loaded and the plugin has its data
+        /// </summary>
+        public virtual void LoadingComplete( CommandLineParser commandLineParser , AppendedFileDataReader appendedFileDataReader )
+        {
+        }
+
+        /// <summary>
         /// called bye the app to load settngs whicha are dependent on the running app
         /// </summary>
         public virtual void LoadFromBinaryReader(
@@ -521,18 +533,18 @@ namespace MelnoZa.Common
                                 string.Format(
                                     CultureInfo.CurrentCulture ,
                                     resourceProvider.GetStringWithDefault (
-                                        ResourceBundles.Strings ,
+                                        ResourceBundles.Application ,
                                         "UnsupportedSmartProbeNotCalibratedMessage" ,
                                         "The use of ’{0}’ with ’{1}’ is not supported in this application.  The tool has been disabled.  Please restart the application after disconnecting the probe" 
                                         ) ,
                                     channelName ,
                                     resourceProvider.GetString (
-                                        ResourceBundles.Strings ,
+                                        ResourceBundles.Application ,
                                         "ApplicationTitle" ,
                                         true 
                                         )
                                     ) 
-                                , MessageBoxButtons.OK ,
+                                , Application.ProductName , MessageBoxButtons.OK ,
                                 MessageBoxIcon.Warning
                                 ) ;
                         }
