@@ -82,7 +82,7 @@ namespace MelnoZa.Common
             var commonOptions = SimpleIoC.Current.Resolve<ICommonOptions>();
 
             LoadConfigurationValue("VehicleDataLanguage");
-            commonOptions.Option("UnitSystem").Value =
+            commonOptions.Option("MeasurementSystem").Value =
                 Enum.Parse<MeasurementSystems>(GetValue("MeasurementSystem"));
             commonOptions.Option("RoadSpeedUnit").Value =
                 GetValue("RoadSpeedUnit", RoadSpeedUnits.MphName) == RoadSpeedUnits.MphName
@@ -350,7 +350,7 @@ namespace MelnoZa.Common
             }
 
             var unitSelection =
-                (Unit)SimpleIoC.Current.Resolve<ICommonOptions>().Option("VehicleDataSpeedUnit").Value;
+                (Unit)SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnit").Value;
             var isMph = false;
             if (unitSelection != null)
             {
@@ -361,7 +361,7 @@ namespace MelnoZa.Common
 
             SetValue("TemperatureUnit", temperatureUnit);
             SetValue("PressureUnit", pressureUnit);
-            SetValue("VehicleDataSpeedUnit", unitString);
+            SetValue("RoadSpeedUnit", unitString);
         }
 
         private void LoadOption(string key)
@@ -389,7 +389,7 @@ namespace MelnoZa.Common
 
         private void LoadConfigurationValue(string key)
         {
-            if (ContainsKey(key))
+            if (ContainsKey(key) && SimpleIoC.Current.Resolve<ICommonOptions>().Contains(key))
             {
                 SimpleIoC.Current.Resolve<ICommonOptions>().Option(key).Value = GetValue(key);
             }
@@ -397,7 +397,7 @@ namespace MelnoZa.Common
 
         private void LoadBoolean(string key)
         {
-            if (ContainsKey(key))
+            if (ContainsKey(key) && SimpleIoC.Current.Resolve<ICommonOptions>().Contains(key))
             {
                 SimpleIoC.Current.Resolve<ICommonOptions>().Option(key).Value =
                     (GetValue(key).Trim()
