@@ -56,7 +56,7 @@ namespace MelnoZa.Common.Security
     private readonly List<string> IgnoreList = [
       "AutoConnectList", "AutoDetectDevices", "DisableUsbDriverPackage" ];
     private static readonly char[] _FeatureListDelimiters = [ ',' ];
-    private static readonly FeaturesLookup _instance = new ();
+    private static readonly Lazy<FeaturesLookup> _instance = new (() => new FeaturesLookup());
     private readonly ReadOnlyDictionary<string, string> _readOnlyDictionary;
     /// <summary>
     /// A collection of the "LicenseExpression" nodes of the added plug-ins or Features File.
@@ -108,7 +108,7 @@ namespace MelnoZa.Common.Security
 
     public static FeaturesLookup GetInstance()
     {
-      return _instance;
+      return _instance.Value;
     }
 
     public string? GetFeature(string name)

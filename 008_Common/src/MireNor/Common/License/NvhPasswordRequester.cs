@@ -8,7 +8,7 @@ namespace MelnoZa.Common.License
     {
         private readonly IWin32Window owner;
         private readonly Licensing licensing;
-        private PasswordInputDialog passwordDialog;
+        private object passwordDialog; // the PasswordInputDialog (WPF) while it is open; held as object so the class loads where WPF is absent
 
         internal NvhPasswordRequester()
         {
@@ -38,12 +38,12 @@ namespace MelnoZa.Common.License
                 Resources.Message_BncPlusOrLicenseKeyRequired,
                 true,
                 new PasswordInputDialog.PasswordValid(licensing.ValidatePassword));
-            passwordDialog.Show(new PasswordInputDialog.DialogResponse(OnDialogResponse));
+            ((PasswordInputDialog)passwordDialog).Show(new PasswordInputDialog.DialogResponse(OnDialogResponse));
         }
 
         internal void Cancel()
         {
-            PasswordInputDialog dialog = passwordDialog;
+            PasswordInputDialog dialog = (PasswordInputDialog)passwordDialog;
             if (dialog != null)
             {
                 dialog.Cancel();
@@ -54,13 +54,21 @@ namespace MelnoZa.Common.License
         /// <summary>Closes the prompt if it is open.</summary>
         internal void CloseForm()
         {
-            Cancel();
+            if (passwordDialog != null)
+            {
+                Cancel();
+            }
         }
 
         /// <summary>The device holds no NVH licence: drop any open prompt and ask for a key again.</summary>
         internal void ClearLicense()
         {
-            Cancel();
+            if (licensing == null || owner == null)
+            {
+                return;
+            }
+
+            CloseForm();
             RequestPassword();
         }
 
@@ -72,7 +80,7 @@ namespace MelnoZa.Common.License
                 return;
             }
 
-            bool doNotShowAgain = passwordDialog.DoNotShowAgainSelected;
+            bool doNotShowAgain = ((PasswordInputDialog)passwordDialog).DoNotShowAgainSelected;
             Preferences.Instance[EncodedStrings.Get(20299)] = doNotShowAgain.ToString();
         }
     }
