@@ -8,7 +8,7 @@ namespace MelnoZa.Common.License
     {
         private readonly IWin32Window owner;
         private readonly Licensing licensing;
-        private PasswordInputDialog passwordDialog;
+        private object passwordDialog; // the PasswordInputDialog (WPF) while it is open; held as object so the class loads where WPF is absent
 
         internal NvhPasswordRequester()
         {
@@ -38,17 +38,38 @@ namespace MelnoZa.Common.License
                 Resources.Message_BncPlusOrLicenseKeyRequired,
                 true,
                 new PasswordInputDialog.PasswordValid(licensing.ValidatePassword));
-            passwordDialog.Show(new PasswordInputDialog.DialogResponse(OnDialogResponse));
+            ((PasswordInputDialog)passwordDialog).Show(new PasswordInputDialog.DialogResponse(OnDialogResponse));
         }
 
         internal void Cancel()
         {
-            PasswordInputDialog dialog = passwordDialog;
+            PasswordInputDialog dialog = (PasswordInputDialog)passwordDialog;
             if (dialog != null)
             {
                 dialog.Cancel();
             }
             passwordDialog = null;
+        }
+
+        /// <summary>Closes the prompt if it is open.</summary>
+        internal void CloseForm()
+        {
+            if (passwordDialog != null)
+            {
+                Cancel();
+            }
+        }
+
+        /// <summary>The device holds no NVH licence: drop any open prompt and ask for a key again.</summary>
+        internal void ClearLicense()
+        {
+            if (licensing == null || owner == null)
+            {
+                return;
+            }
+
+            CloseForm();
+            RequestPassword();
         }
 
         private void OnDialogResponse(bool? result)
@@ -59,7 +80,7 @@ namespace MelnoZa.Common.License
                 return;
             }
 
-            bool doNotShowAgain = passwordDialog.DoNotShowAgainSelected;
+            bool doNotShowAgain = ((PasswordInputDialog)passwordDialog).DoNotShowAgainSelected;
             Preferences.Instance[EncodedStrings.Get(20299)] = doNotShowAgain.ToString();
         }
     }
