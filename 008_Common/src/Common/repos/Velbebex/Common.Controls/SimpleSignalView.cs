@@ -674,7 +674,7 @@ namespace MelnoZa.Common
             {
                 if(signal is SignalS signalS)
                 {
-                    using(GraphicsPath created = paths[index] = CreatePath(signalS, offsetY, scaleY))
+                    GraphicsPath created = paths[index] = CreatePath(signalS, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
                         {
@@ -687,7 +687,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalI signalI)
                 {
-                    using(GraphicsPath created = paths[index] = CreatePath(signalI, offsetY, scaleY))
+                    GraphicsPath created = paths[index] = CreatePath(signalI, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
                         {
@@ -700,7 +700,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalF signalF)
                 {
-                    using(GraphicsPath created = paths[index] = CreatePath(signalF, offsetY, scaleY))
+                    GraphicsPath created = paths[index] = CreatePath(signalF, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
                         {
@@ -713,7 +713,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalD signalD)
                 {
-                    using(GraphicsPath created = paths[index] = CreatePath(signalD, offsetY, scaleY))
+                    GraphicsPath created = paths[index] = CreatePath(signalD, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
                         {

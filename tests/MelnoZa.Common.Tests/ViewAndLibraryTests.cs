@@ -1,0 +1,63 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using BrivaVik.Signals;
+using BrivaVik.Units;
+using Velbebex.Common;
+using Xunit;
+
+namespace MelnoZa.Common.Tests
+{
+    // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads.
+    public class ViewAndLibraryTests
+    {
+        [Fact]
+        public void SimpleSignalViewDrawsItsSignal()
+        {
+            var data = new float[400];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = (float)Math.Sin(i / 15.0);
+
+            using var form = new Form { Size = new Size(400, 300) };
+            var view = new SimpleSignalView { Dock = DockStyle.Fill, BackColor = Color.White, ForeColor = Color.Black };
+            form.Controls.Add(view);
+            view.Signal = new SignalF(data.Length, 0.001, data) { UnitX = StaticUnits.Time, UnitY = StaticUnits.Voltage };
+            form.Show();
+            Application.DoEvents();
+
+            using var bmp = new Bitmap(view.Width, view.Height);
+            view.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+            form.Close();
+
+            int drawn = 0;
+            for (int x = 0; x < bmp.Width; x++)
+                for (int y = 0; y < bmp.Height; y++)
+                    if (bmp.GetPixel(x, y).ToArgb() != Color.White.ToArgb())
+                        drawn++;
+            Assert.True(drawn > 200, "the signal was not drawn");
+        }
+
+        [Fact]
+        public void VehicleLibrarySavesAndLoads()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                var make = VehicleLibrary.Makes.Add("Testmake");
+                make.Models.Add("Roadster");
+                VehicleLibrary.Save(file);
+
+                VehicleLibrary.Load(file, false);
+
+                Assert.True(VehicleLibrary.VehicleMakes.Exists("Testmake"));
+                Assert.Equal("Roadster", VehicleLibrary.FindModel("Testmake Roadster")?.Name);
+                Assert.Equal("Testmake", VehicleLibrary.Make.Parse("Testmake").ToString());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+    }
+}
