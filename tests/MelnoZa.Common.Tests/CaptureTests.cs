@@ -1,0 +1,46 @@
+using System.Threading;
+using BrivaVik.Signals;
+using MelnoZa.Common.Capture;
+using Velbebex.Devices;
+using Xunit;
+
+namespace MelnoZa.Common.Tests
+{
+    // Job H16: the capture controller captures from the scope (the scope stand-in's simulated unit).
+    public class CaptureTests
+    {
+        [Fact]
+        public void StreamingCaptureFillsTheSignalHistory()
+        {
+            using var scope = new PS4000A();
+            var opening = scope.BeginOpen();
+            Assert.True(SpinWait.SpinUntil(() => opening.IsCompleted, 10000), "the scope did not open");
+            scope.EndOpen(opening);
+            Assert.Equal(DeviceStates.Idle, scope.State);
+
+            scope.Channel[0].Enabled = true;
+            scope.CaptureMode = CaptureMode.Streaming;
+            scope.TimeBase.Set(10000, 1000);
+            scope.StartCapture();
+
+            using var controller = new CaptureController(0.1) { Converter = scope, UpdateInterval = 10 };
+            controller.CurrentCaptureMode = CaptureController.CaptureMode.Streaming;
+            Signal[] captured = null;
+            using var done = new ManualResetEvent(false);
+            controller.SetStreamingSignalHistoryUpdateCallBack(signals => { captured = signals; done.Set(); });
+            var thread = new CaptureControllerStart(controller);
+            thread.Start();
+            controller.Start();
+
+            bool filled = done.WaitOne(15000);
+            controller.Stop();
+            controller.EndThread();
+            thread.Join();
+            scope.StopCapture();
+
+            Assert.True(filled, "no history was captured");
+            Assert.True(captured[0].RangeX.Length >= 0.08);
+            Assert.True(controller.IsTimeSignalLoopActive());
+        }
+    }
+}
