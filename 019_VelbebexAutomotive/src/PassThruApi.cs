@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using QuavoRix;
-using Velbebex.VehicleCommunications.Loading;
 using Velbebex.VehicleCommunications.FunctionLibraries;
 using Velbebex.Common;
-using Velbebex.Automotive.FunctionLibraries;
 
 namespace Velbebex.Automotive.OBD.J2534
 {
@@ -13,6 +11,7 @@ namespace Velbebex.Automotive.OBD.J2534
     {
         public const string Mdi = "MDI";
         public const string Otc = "OTC VIM";
+        public const string DummyApiName = "Dummy";
 
         private readonly Dictionary<Type, Delegate> _delegates = new Dictionary<Type, Delegate>();
         private bool _disposed = false;

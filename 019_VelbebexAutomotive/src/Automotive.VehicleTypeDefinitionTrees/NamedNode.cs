@@ -195,10 +195,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitionTrees
 					}
 				}
 			}
-			else
-			{
-				ForEachNodeWithPathRecursive(path, nodeValueRequirementSeparatedPathSegments, requirementFunctionSets, 0, nodeFoundFunction);
-			}
+			ForEachNodeWithPathRecursive(path, nodeValueRequirementSeparatedPathSegments, requirementFunctionSets, 0, nodeFoundFunction);
 		}
 
 		public bool PathExists(string path, bool pathIncludesThisNode = true)

@@ -106,10 +106,10 @@ namespace Velbebex.Automotive.OBD.J2534
 
                 if (ProtocolSupportsCanId)
                 {
-                    if (TxFlags.HasFlag(J2534.TxFlags.FiveByteCanIds))
-                        result = CanIdSize.ExtendedCanId;
+                    if (TxFlags.HasFlag(J2534.TxFlags.CAN_29BIT_ID))
+                        result = CanIdSize.CanIdWith29Bits;
                     else
-                        result = CanIdSize.ShortCanId;
+                        result = CanIdSize.CanIdWith11Bits;
                 }
 
                 return result;
@@ -125,9 +125,9 @@ namespace Velbebex.Automotive.OBD.J2534
                 if (ProtocolSupportsCanId)
                 {
                     if (RxStatus.HasFlag(J2534.RxStatus.FiveByteCanIds))
-                        result = CanIdSize.ExtendedCanId;
+                        result = CanIdSize.CanIdWith29Bits;
                     else
-                        result = CanIdSize.ShortCanId;
+                        result = CanIdSize.CanIdWith11Bits;
                 }
 
                 return result;
@@ -176,11 +176,11 @@ namespace Velbebex.Automotive.OBD.J2534
             if (data.Length > maximumByteCount && maximumByteCount > 0)
             {
                 data = data[..maximumByteCount];
-                result = $"[{data.ToHexString(true, ",", 0, null)} ...]";
+                result = $"[{string.Join(",", data.ToArray().Select(b => b.ToString("X2")))} ...]";
             }
             else
             {
-                result = $"[{data.ToHexString(true, ",", 0, null)}]";
+                result = $"[{string.Join(",", data.ToArray().Select(b => b.ToString("X2")))}]";
             }
             
             return result;

@@ -1,7 +1,7 @@
 namespace Velbebex.Automotive.Properties {
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "18.0.0.0")]
-    internal sealed class Resources {
+    internal sealed partial class Resources {
 
         private static global::System.Resources.ResourceManager resourceManager;
 

@@ -1,3 +1,8 @@
+using System;
+using Velbebex.Automotive.OBD;
+using Velbebex.Automotive.VehicleCommunicationInterface;
+using Velbebex.VehicleCommunications;
+
 namespace Velbebex.Automotive.RP1210
 {
     /// <summary>
@@ -9,6 +14,25 @@ namespace Velbebex.Automotive.RP1210
     public static class RP1210Tools
     {
         public static bool RP1210SearchingEnabled { get; set; } = true;
+
+        /// <summary>Opens the J1939 link of the selected RP1210 adapter, or returns null when it cannot be opened.</summary>
+        public static IVehicleCommunicationInterface ConnectToVehicleCommunicationInterface(VciAndProtocol vciAndProtocol)
+        {
+            if (vciAndProtocol.VehicleCommunicationInterfaceDescriptor is not Rp1210InterfaceDescriptor descriptor)
+            {
+                return null;
+            }
+
+            try
+            {
+                return new J1939Interface(descriptor.DriverDllFilename, descriptor.DeviceInformation);
+            }
+            catch (Exception exception)
+            {
+                VciCommunicationHandler.TraceException("Opening the RP1210 adapter failed", exception);
+                return null;
+            }
+        }
 
         static RP1210Tools()
         {

@@ -1,4 +1,3 @@
-using DiagSignals;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,8 +2,6 @@
 
 using BrivaVik.Signals;
 using BrivaVik.Units;
-using BrivaVik.Units.Physics;
-using BrivaVik.Units.SI.Acceleration;
 
 #endregion
 

@@ -1,4 +1,5 @@
 using System;
+using Velbebex.Automotive.OBD.J2534;
 
 /// <summary>
 /// An exception raised when a pass-thru operation fails.
@@ -29,6 +30,11 @@ internal sealed class PassThruException : Exception
     /// <param name="innerException">The exception that is the cause of the current exception.</param>
     public PassThruException(string message, Exception innerException)
         : base(message, innerException)
+    {
+    }
+
+    public PassThruException(PassThruError error)
+        : base("The pass-thru operation failed: " + error)
     {
     }
 }

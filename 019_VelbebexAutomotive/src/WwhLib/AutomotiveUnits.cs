@@ -1,7 +1,5 @@
-using DiagnosticInterface;
 using Velbebex.Automotive.AutomotiveUnits;
 using BrivaVik.Units;
-using BrivaVik.Units.Helpers;
 namespace Velbebex.Automotive
 {
     /// <summary>
@@ -16,7 +14,7 @@ namespace Velbebex.Automotive
         /// <summary>
         /// Initializes a new instance of the <see cref="UnitMph"/> class.
         /// </summary>
-        public UnitMph() : base(1.0, DiagSignal.IdSpeedMph) { }
+        public UnitMph() : base(1.0, suffix) { }
         /// <summary>
         /// Override the default conversion from MPH to a string.
         /// </summary>
@@ -40,7 +38,7 @@ namespace Velbebex.Automotive
         /// <summary>
         /// Initializes a new instance of the <see cref="UnitRpm"/> class.
         /// </summary>
-        public UnitRpm() : base(1.0, DiagSignal.IdEngineRpm) { }
+        public UnitRpm() : base(1.0, suffix) { }
         /// <summary>
         /// Override the default conversion from RPM to a string.
         /// </summary>

@@ -4,7 +4,6 @@ using Velbebex.Automotive.Properties;
 using Velbebex.Automotive.VehicleCommunicationInterface;
 using Velbebex.Common;
 using Velbebex.VehicleCommunications;
-using Velbebex.VehicleCommunications.FunctionLibraries.Rp1210;
 using Velbebex.VehicleCommunications.Rp1210.DriverLocation;
 using Velbebex.VehicleCommunications.Rp1210.VendorIniFiles;
 

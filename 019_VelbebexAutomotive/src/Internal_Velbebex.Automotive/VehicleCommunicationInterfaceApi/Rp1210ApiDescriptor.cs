@@ -10,8 +10,8 @@ namespace Velbebex.Automotive.VehicleCommunicationInterfaceApi
 {
     public class Rp1210ApiDescriptor : IVehicleCommunicationInterfaceApiDescriptor
     {
-        private readonly string _interfaceSelectorDisplayName = Resources.GetLocalizedString60();
-        private readonly string _protocolSelectorDisplayName = Resources.GetLocalizedString77();
+        private readonly string _interfaceSelectorDisplayName = Properties.Resources.GetLocalizedString60();
+        private readonly string _protocolSelectorDisplayName = Properties.Resources.GetLocalizedString77();
 
         public string Name { get; } = "RP1210";
 

@@ -75,8 +75,8 @@ public class WwhObdSupportedDids
 
 	public bool DetectAvailableDidsForASingleBatchOfEcus(List<DetectedEcu> ecusToCheck, int lastDidSupportDidToSend)
 	{
-		Tracer.WriteInfo($"ecusToCheck.Count: {ecusToCheck.Count}\r\n", "", flush: true, writeToHtml: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 125);
-		Tracer.WriteInfo($"{StringTable.Lookup(17358)}{FirstSupportCheckingDid:X4}lastDidSupportDidToSend: {lastDidSupportDidToSend:X4}\r\n", "", flush: true, writeToHtml: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 171);
+		Tracer.WriteInfo($"ecusToCheck.Count: {ecusToCheck.Count}\r\n", "", file: true, tagName: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 125);
+		Tracer.WriteInfo($"{StringTable.Lookup(17358)}{FirstSupportCheckingDid:X4}lastDidSupportDidToSend: {lastDidSupportDidToSend:X4}\r\n", "", file: true, tagName: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 171);
 		List<DetectedEcu> list = new List<DetectedEcu>(ecusToCheck.Count);
 		_selectedProtocol.ClearFilters();
 		while (ecusToCheck.Count > 0)
@@ -89,14 +89,14 @@ public class WwhObdSupportedDids
 			{
 				if (list.Count == 0)
 				{
-					Tracer.WriteInfo("\r\nThe method that checks for support of service 0x21 PIDs and 0x22 DIDs threw an exception," + " and will now cleanup and quit.", "", flush: true, writeToHtml: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 173);
+					Tracer.WriteInfo("\r\nThe method that checks for support of service 0x21 PIDs and 0x22 DIDs threw an exception," + " and will now cleanup and quit.", "", file: true, tagName: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 173);
 					return false;
 				}
 				break;
 			}
-			if (passThruError.HasValue && passThruError.GetValueOrDefault() != PassThruError.ERR_SUCCESS)
+			if (passThruError.HasValue && passThruError.GetValueOrDefault() != PassThruError.STATUS_NOERROR)
 			{
-				Tracer.WriteInfo("\r\n" + _selectedProtocol.GetLastErrorMessageFromApi() + "\r\n", "", flush: true, writeToHtml: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 156);
+				Tracer.WriteInfo("\r\n" + _selectedProtocol.GetLastErrorMessageFromApi() + "\r\n", "", file: true, tagName: false, "Velbebex.Automotive.OBD.J2534.WwhObd", "DetectAvailableDidsForASingleBatchOfEcus", 156);
 				return false;
 			}
 			ecusToCheck.RemoveAt(index);
@@ -126,7 +126,7 @@ public class WwhObdSupportedDids
 		foreach (KeyValuePair<DetectedEcu, Dictionary<Did, bool>> item in _supportedDidsPerEcu)
 		{
 			DetectedEcu key = item.Key;
-			stringBuilder.AppendLine(CultureInfo.InvariantCulture, $"\"ECU {key.CanIdForOutgoingMessages:X3}/R{key.CanIdForIncomingMessages:X3}\"");
+			stringBuilder.AppendLine(FormattableString.Invariant($"\"ECU {key.CanIdForOutgoingMessages:X3}/R{key.CanIdForIncomingMessages:X3}\""));
 			bool flag = false;
 			foreach (KeyValuePair<Did, bool> item2 in item.Value)
 			{
@@ -143,7 +143,7 @@ public class WwhObdSupportedDids
 				{
 					stringBuilder.Append("0x");
 				}
-				stringBuilder.Append(CultureInfo.InvariantCulture, $"{key2:X3}");
+				stringBuilder.Append(FormattableString.Invariant($"{key2:X3}"));
 				flag = true;
 			}
 			if (flag)
@@ -155,7 +155,7 @@ public class WwhObdSupportedDids
 				stringBuilder.AppendLine("<none>");
 			}
 		}
-		Tracer.WriteInfo(stringBuilder.ToString(), "", flush: true, writeToHtml: false, "Velbebex.Automotive.OBD.J2534", "PrintSupportedDids", 174);
+		Tracer.WriteInfo(stringBuilder.ToString(), "", file: true, tagName: false, "Velbebex.Automotive.OBD.J2534", "PrintSupportedDids", 174);
 	}
 
 	internal void SetSupportRange(DetectedEcu detectedEcu, Did startDidInSupportGroup, Did endDidInSupportGroup, DidSupport supported)
@@ -337,7 +337,7 @@ public class WwhObdSupportedDids
 		int num3 = 0;
 		for (Did did = (Did)num; (int)did <= num2; did = (Did)((int)did + 1))
 		{
-			bool num4 = ByteExtensions.BitIsSet(diagnosticSupportBytes, num3);
+			bool num4 = ByteExtensions.BitIsSet(diagnosticSupportBytes, num3, BitOrder.Bit0IsHighBitOfIndex0);
 			this[detectedEcu, did] = ((!num4) ? DidSupport.Unsupported : DidSupport.Supported);
 			if (IsSupportCheckingDid(did) && !num4)
 			{

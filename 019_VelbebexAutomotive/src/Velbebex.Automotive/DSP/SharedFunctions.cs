@@ -1,4 +1,3 @@
-using Velbebex.Common.Dsp;
 using BrivaVik.Measurements;
 using BrivaVik.Signals;
 using System.Collections;
@@ -36,7 +35,7 @@ namespace Velbebex.Automotive
         public static float[] ArrayDelta(double[] data)
         {
              ArrayList ret=new ArrayList();
-            float[] dataf = CommonFilteringOpertions.ConvertDataToFloat(data);
+            float[] dataf = data.Select(d => (float)d).ToArray();
             for (int i = 0; i < dataf.Length - 1; i++)
             {
                 double delta = dataf[i + 1] - dataf[i];

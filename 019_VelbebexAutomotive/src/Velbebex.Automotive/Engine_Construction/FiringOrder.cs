@@ -251,10 +251,10 @@ public override string ToString( )
   private void Validate( )
   {
     if ( cylinders == null )
-      throw new InvalidOperationException( Resources.GetLocalizedString57( ) );
+      throw new InvalidOperationException( Properties.Resources.GetLocalizedString57( ) );
     
     if ( cylinders.Length == 0 )
-      throw new InvalidOperationException( Resources.GetLocalizedString56( ) );
+      throw new InvalidOperationException( Properties.Resources.GetLocalizedString56( ) );
     
     var used = new bool[cylinders.Length];
     
@@ -272,7 +272,7 @@ public override string ToString( )
     for ( int cylinder = 0; cylinder < used.Length; cylinder += 1 )
     {
       if ( !used[cylinder] )
-        throw new InvalidOperationException( StringTable.Lookup( 4852 ) + Resources.GetLocalizedString52( ) + StringTable.Lookup( 4908 ) + cylinder + StringTable.Lookup( 4906 ) + ( cylinder + 1 ) + StringTable.Lookup( 4898 ) );
+        throw new InvalidOperationException( StringTable.Lookup( 4852 ) + Properties.Resources.GetLocalizedString52( ) + StringTable.Lookup( 4908 ) + cylinder + StringTable.Lookup( 4906 ) + ( cylinder + 1 ) + StringTable.Lookup( 4898 ) );
     }
   }
 

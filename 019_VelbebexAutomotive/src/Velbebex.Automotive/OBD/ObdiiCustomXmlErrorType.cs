@@ -2,9 +2,9 @@ namespace Velbebex.Automotive.OBD;
 
 public enum ObdiiCustomXmlErrorType
 {
-    NoError,
-    PidValueInvalid,
-    PidOutOfRange,
-    MissingData,
-    InvalidFormula
+    None,
+    PidFormatError,
+    PidToLarge,
+    NullNodeValue,
+    FormulaSyntaxError
 }

@@ -1,6 +1,6 @@
 namespace Velbebex.Automotive.OBD;
 public enum ObdiiDataRequestType
 {
-    Normal,
-    LiveFeedbackDuringEditing
+    Polling,
+    LiveTestingWithoutTrigger
 }

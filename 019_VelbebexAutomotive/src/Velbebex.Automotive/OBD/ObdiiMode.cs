@@ -2,7 +2,7 @@ namespace Velbebex.Automotive.OBD;
 
 public enum ObdiiMode : byte
 {
-    Mode1 = 0x01,
+    ShowCurrentData = 0x01,
     Mode2,
     Mode3,
     Mode4,
@@ -10,6 +10,6 @@ public enum ObdiiMode : byte
     Mode6,
     Mode7,
     Mode8,
-    Mode9,
+    VehicleInformation,
     ModeA
 }

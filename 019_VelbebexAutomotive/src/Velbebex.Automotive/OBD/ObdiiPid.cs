@@ -1,20 +1,20 @@
 namespace Velbebex.Automotive.OBD;
 public enum ObdiiPid : byte
 {
-    Pids01To20Supported = 0x00,
-    Pids21To40Supported = 0x20,
-    Pids41To60Supported = 0x40,
-    Pids61To80Supported = 0x60,
-    Pids81ToA0Supported = 0x80,
-    PidsA1ToC0Supported = 0xA0,
-    PidsC1ToE0Supported = 0xC0,
-    PidsE1ToFfSupported = 0xE0,
+    Standard_PidSupportRange_00 = 0x00,
+    Standard_PidSupportRange_20 = 0x20,
+    Standard_PidSupportRange_40 = 0x40,
+    Standard_PidSupportRange_60 = 0x60,
+    Standard_PidSupportRange_80 = 0x80,
+    Standard_PidSupportRange_A0 = 0xA0,
+    Standard_PidSupportRange_C0 = 0xC0,
+    Standard_PidSupportRange_E0 = 0xE0,
 
-    LastPidSupportCheckingPid = PidsE1ToFfSupported,
+    LastPidSupportCheckingPid = Standard_PidSupportRange_E0,
 
     VinMessageCount = 0x01,
     Vin,
-    EngineRpm = 0x0C,
-    VehicleSpeed,
+    Engine_Rpm = 0x0C,
+    Vehicle_Speed,
     MassAirFlowSensor = 0x10
 }

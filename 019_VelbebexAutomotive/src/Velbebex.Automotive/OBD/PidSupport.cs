@@ -153,10 +153,10 @@ public class PidSupport
 
             if (response is not null && response.Length >= IntTable.bai(15))
             {
-                request.InterpretRawResponseData(rawData: response);
+                request.InterpretRawResponseData(response: response);
 
-                int pidSupportRangeLowerBound = ObdiiPidsSupportedRequest.GetPidSupportRangeLowerBound(pid: pid);
-                int pidSupportRangeUpperBound = ObdiiPidsSupportedRequest.GetPidSupportRangeUpperBound(pid: pid);
+                int pidSupportRangeLowerBound = ObdiiPidsSupportedRequest.GetPidSupportRangeLowerBound(supportCheckingPid: pid);
+                int pidSupportRangeUpperBound = ObdiiPidsSupportedRequest.GetPidSupportRangeUpperBound(supportCheckingPid: pid);
 
                 for (int count = pidSupportRangeLowerBound; 
                     count <= pidSupportRangeUpperBound; 

@@ -2,7 +2,7 @@ namespace Velbebex.Automotive.OBD;
 
 public enum PidSupportStatus
 {
-    Unchecked,
-    NotSupported,
-    Supported
+    Unknown,
+    DoesntSupport,
+    Supports
 }

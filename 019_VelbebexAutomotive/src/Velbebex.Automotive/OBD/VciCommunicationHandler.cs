@@ -81,7 +81,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
         _advancedConfiguration = arguments.AdvancedConfiguration.DeepClone();
         if (runningValvivelOemVersionOfApplication)
         {
-            Tracer.WriteInfo(nameof(Resources.RunWithCvnUpdateDisabled));
+            Tracer.WriteInfo(nameof(Properties.Resources.RunWithCvnUpdateDisabled));
         }
 
         StartVciHandler();
@@ -452,7 +452,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
         var actualErrorMessage = string.Empty;
         if (errorState == null)
         {
-            return Resources.GetLocalizedString67();
+            return Properties.Resources.GetLocalizedString67();
         }
 
         switch (errorState)
@@ -462,20 +462,20 @@ public sealed partial class VciCommunicationHandler : IDisposable
                 actualErrorMessage = errorMessage;
                 break;
             case ObdiiCustomResultState.IsEmpty:
-                actualErrorMessage = Resources.GetLocalizedString73();
+                actualErrorMessage = Properties.Resources.GetLocalizedString73();
                 break;
             case ObdiiCustomResultState.IsNonPhysical:
-                actualErrorMessage = Resources.GetLocalizedString83();
+                actualErrorMessage = Properties.Resources.GetLocalizedString83();
                 break;
             case ObdiiCustomResultState.Success:
                 if (!ignoreSuccess)
                 {
-                    actualErrorMessage = Resources.GetLocalizedString72();
+                    actualErrorMessage = Properties.Resources.GetLocalizedString72();
                 }
 
                 break;
             default:
-                actualErrorMessage = Resources.GetLocalizedString67();
+                actualErrorMessage = Properties.Resources.GetLocalizedString67();
                 break;
         }
 
@@ -491,16 +491,16 @@ public sealed partial class VciCommunicationHandler : IDisposable
     {
         if (VehicleType != null)
         {
-            Tracer.WriteInfo(Resources.usingSelectedVciWithSelectedProtocol +
+            Tracer.WriteInfo(Properties.Resources.usingSelectedVciWithSelectedProtocol +
                              selectedVciAndProtocol?.VehicleCommunicationInterfaceDescriptor?.DisplayName +
-                             Resources._andName_ + VehicleType.Name + Resources._tryingToConnect);
+                             Properties.Resources._andName_ + VehicleType.Name + Properties.Resources._tryingToConnect);
         }
         else
         {
-            Tracer.WriteInfo(Resources.usingSelectedVciWithSelectedProtocol +
+            Tracer.WriteInfo(Properties.Resources.usingSelectedVciWithSelectedProtocol +
                              selectedVciAndProtocol?.VehicleCommunicationInterfaceDescriptor?.DisplayName +
-                             Resources._andName_ + selectedVciAndProtocol?.Protocol +
-                             Resources._tryingToConnect);
+                             Properties.Resources._andName_ + selectedVciAndProtocol?.Protocol +
+                             Properties.Resources._tryingToConnect);
         }
     }
 
@@ -520,7 +520,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
 
         if (arguments.UdsOnCanVinCaptureEnabled)
         {
-            newVinAcquisitionMethods |= VinAcquisitionMethods.UnifiedDiagnosticServices;
+            newVinAcquisitionMethods |= VinAcquisitionMethods.UdsOnCan;
         }
 
         if (arguments.J1939VinCaptureEnabled)
@@ -530,7 +530,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
 
         if (arguments.UdsPinOnCanCaptureEnabled)
         {
-            newVinAcquisitionMethods |= VinAcquisitionMethods.UnifiedDiagnosticServicesPin;
+            newVinAcquisitionMethods |= VinAcquisitionMethods.UdsPinOnCan;
         }
 
         if (arguments.Kwp2000PinOnIso15765Enabled)
@@ -608,7 +608,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
     // ----------------------------------------------------------------------
     private void CommunicationValuesLoop(CancellationToken cancellationToken)
     {
-        Tracer.WriteInfo(Resources.ObdiiHandlerTaskEnterCommunicationLoop);
+        Tracer.WriteInfo(Properties.Resources.ObdiiHandlerTaskEnterCommunicationLoop);
         var obdiiCommandList = GetActiveObdiiCommands();
         while (canStopReadCommunicationValuesTask)
         {
@@ -994,7 +994,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
 
         if (previousStateExcludingRoadSpeedUnitsSetState == StateMachineState)
         {
-            throw new InvalidOperationException(Resources
+            throw new InvalidOperationException(Properties.Resources
                 .PreviousStateExcludingRoadSpeedUnitsSetStateShouldNeverEqualStateMachineState);
         }
 
@@ -1052,7 +1052,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
         }
 
         var pidSupportStatus = obdiiVehicleCommunicationInterface.PidSupport.GetPidSupportStatus((int)command.Pid);
-        if (command is ObdiiCustom obdiiCustom && pidSupportStatus != PidSupportStatus.Supported)
+        if (command is ObdiiCustom obdiiCustom && pidSupportStatus != PidSupportStatus.Supports)
         {
             obdiiCustom.SetPidNotSupportedByDeviceState();
         }
@@ -1100,7 +1100,7 @@ public sealed partial class VciCommunicationHandler : IDisposable
             return;
         }
 
-        Tracer.WriteWarning(nameof(Resources.cannotJoinReadCommunicationTask));
+        Tracer.WriteWarning(nameof(Properties.Resources.cannotJoinReadCommunicationTask));
         Tracer.Flush();
         readCommunicationValuesTask.Wait();
         Tracer.WriteWarning("Read communication task has finished.");

@@ -46,19 +46,19 @@ public class CustomObdiiStoringClass
     {
         this.FillDefaultPidLibrary();
         this.pidLibrary = this.activeCommandList.DeepCopy();
-        this.pidLibrary.Add(new ObdiiCustom(14, "Accelerator Pedal Angle", Resources.GetLocalizedString22(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(9, "Front Air", Resources.GetLocalizedString25(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(30, "Front Air", Resources.GetLocalizedString29(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(26, "Battery Level", Resources.GetLocalizedString30(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(6, "Rear Air", Resources.GetLocalizedString31(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(40, "Accelerator Pedal Angle", Resources.GetLocalizedString23(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(27, "APP 1", Resources.GetLocalizedString24(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(77, "Accelerator Pedal Angle", Resources.GetLocalizedString27(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(65, "Coolant Temp", Resources.GetLocalizedString26(), "degF"));
-        this.pidLibrary.Add(new ObdiiCustom(78, "Battery Level", Resources.GetLocalizedString21(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(79, "Front Air", Resources.GetLocalizedString20(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(48, "Accelerator Pedal Angle", Resources.GetLocalizedString19(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(80, "Fuel Level", Resources.GetLocalizedString28(), "%"));
+        this.pidLibrary.Add(new ObdiiCustom(14, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString22(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(9, "Front Air", Properties.Resources.GetLocalizedString25(), "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(30, "Front Air", Properties.Resources.GetLocalizedString29(), "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(26, "Battery Level", Properties.Resources.GetLocalizedString30(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(6, "Rear Air", Properties.Resources.GetLocalizedString31(), "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(40, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString23(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(27, "APP 1", Properties.Resources.GetLocalizedString24(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(77, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString27(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(65, "Coolant Temp", Properties.Resources.GetLocalizedString26(), "degF"));
+        this.pidLibrary.Add(new ObdiiCustom(78, "Battery Level", Properties.Resources.GetLocalizedString21(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(79, "Front Air", Properties.Resources.GetLocalizedString20(), "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(48, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString19(), "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(80, "Fuel Level", Properties.Resources.GetLocalizedString28(), "%"));
     }
 
     /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using BrivaVik.Units;
-using BrivaVik.Units.Metric;
 
 namespace Velbebex.Automotive.DSP
 {
@@ -115,7 +114,7 @@ namespace Velbebex.Automotive.DSP
             /// will respond to when parsing a string.
             /// </summary>
             private OrderBase()
-                : base("Or", "Order rotational frequency", "μs", "μsec")
+                : base('O', "Order rotational frequency", "μs", "μsec")
             {
             }
 

@@ -19,7 +19,7 @@ namespace Velbebex.Automotive.DSP
         /// will respond to when parsing a string.
         /// </summary>
         private SiAccelerationBase()
-            : base("m·s?", "AccelerationBase", "m/s2", "m/s2")
+            : base('m', "AccelerationBase", "m/s2", "m/s2")
         {
         }
 

@@ -23,13 +23,13 @@ namespace Velbebex.Automotive.DSP
             double weightedSpl;
             switch (splWeighting)
             {
-                case SPLWeighting.ABS:
+                case SPLWeighting.A:
                     weightedSpl = decibelSpl + CalculateAWeightingAtIndex(0, scaleX);
                     break;
-                case SPLWeighting.CBS:
+                case SPLWeighting.B:
                     weightedSpl = decibelSpl + CalculateBWeightingAtIndex(0, scaleX);
                     break;
-                case SPLWeighting.DBS:
+                case SPLWeighting.C:
                     weightedSpl = decibelSpl + CalculateCWeightingAtIndex(0, scaleX);
                     break;
                 default:
@@ -46,15 +46,15 @@ namespace Velbebex.Automotive.DSP
 
             switch (splWeighting)
             {
-                case SPLWeighting.ABS:
+                case SPLWeighting.A:
                     ApplyWeightingG(CalculateAWeighting(spectrum.Length, spectrum.ScaleX), spectrum.Data);
                     break;
 
-                case SPLWeighting.CBS:
+                case SPLWeighting.B:
                     ApplyWeightingG(CalculateBWeighting(spectrum.Length, spectrum.ScaleX), spectrum.Data);
                     break;
 
-                case SPLWeighting.DBS:
+                case SPLWeighting.C:
                     ApplyWeightingG(CalculateCWeighting(spectrum.Length, spectrum.ScaleX), spectrum.Data);
                     break;
             }

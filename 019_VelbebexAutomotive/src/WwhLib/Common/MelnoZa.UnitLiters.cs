@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using Newtonmath = System.Math;
-using Math = BrivaVik.Units.Math;
 using BrivaVik.Units;
 using System.Diagnostics.CodeAnalysis;
 using Velbebex.Automotive.Properties;

@@ -8,9 +8,7 @@ namespace Velbebex.Automotive
 {
     using OBD.J2534;
     using Configuration.Iso15765;
-    using Configuration.Protocol;
     using Configuration;
-    using Globalization;
     using Properties;
 
     /// <summary>
@@ -22,17 +20,17 @@ namespace Velbebex.Automotive
         private static readonly IDictionary<string, J2534ProtocolId> protocolIdMap = new Dictionary<string, J2534ProtocolId>()
             .Add(default(IDictionaryExtensions.KeyAlreadyExistsAction), new[]
             {
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.J1850VPW, J2534ProtocolId.J1850VPW),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.J1850PWM, J2534ProtocolId.J1850PWM),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO9141, J2534ProtocolId.ISO9141),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO14230, J2534ProtocolId.ISO14230),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.CAN, J2534ProtocolId.CAN),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO15765, J2534ProtocolId.ISO15765),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.J1850VPW, J2534ProtocolId.J1850Vpw),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.J1850PWM, J2534ProtocolId.J1850Pwm),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO9141, J2534ProtocolId.Iso9141),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO14230, J2534ProtocolId.Iso14230),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.CAN, J2534ProtocolId.Can),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.ISO15765, J2534ProtocolId.Iso15765),
 
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_A_ENGINE, J2534ProtocolId.SCI_A_ENGINE),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_A_TRANS, J2534ProtocolId.SCI_A_TRANS),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_B_ENGINE, J2534ProtocolId.SCI_B_ENGINE),
-                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_B_TRANS, J2534ProtocolId.SCI_B_TRANS),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_A_ENGINE, J2534ProtocolId.SciAEngine),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_A_TRANS, J2534ProtocolId.SciATrans),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_B_ENGINE, J2534ProtocolId.SciBEngine),
+                new KeyValuePair<string, J2534ProtocolId>(J2534ProtocolIdStrings.SCI_B_TRANS, J2534ProtocolId.SciBTrans),
             })
         ;
 
@@ -68,13 +66,13 @@ namespace Velbebex.Automotive
 
             if (String.Equals(value, CanIdSizeNames.ElevenBitName, StringComparison.OrdinalIgnoreCase))
             {
-                canIdSize = CanIdSize.Size11Bit;
+                canIdSize = CanIdSize.CanIdWith11Bits;
                 return true;
             }
 
             if (String.Equals(value, CanIdSizeNames.TwentyNineBitName, StringComparison.OrdinalIgnoreCase))
             {
-                canIdSize = CanIdSize.Size29Bit;
+                canIdSize = CanIdSize.CanIdWith29Bits;
                 return true;
             }
 

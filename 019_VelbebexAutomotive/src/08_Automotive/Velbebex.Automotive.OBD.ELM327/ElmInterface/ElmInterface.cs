@@ -53,7 +53,7 @@ public sealed class ElmInterface : ObdiiVehicleCommunicationInterface
                 var emptyRequest = new EmptyElmRequest();
                 SendElmRequest(emptyRequest, timeout: 500);
 
-                var pidsSupportedRequest = new ObdiiPidsSupportedRequest(0);
+                var pidsSupportedRequest = new ObdiiPidsSupportedRequest();
                 SendPidRequest(pidsSupportedRequest);
 
                 var protocolDetectRequest = new ProtocolDetectRequest();
@@ -303,12 +303,12 @@ public sealed class ElmInterface : ObdiiVehicleCommunicationInterface
         IncrementMethodExecuting();
         try
         {
-            if (!enabledVinAcquisitionMethods.HasFlag(VinAcquisitionMethods.ModeNine))
+            if (!enabledVinAcquisitionMethods.HasFlag(VinAcquisitionMethods.Obdii))
                 return;
             try
             {
                 var vinPid = new ObdiiVin();
-                vinPid.SetParameters(_obdiiProtocol);
+                vinPid.SetParameters(new object[] { _obdiiProtocol });
                 var response = SendPidRequest(vinPid);
 
                 if (response is not null)

@@ -145,9 +145,9 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				childNodes.GetNodeValue(StringTable.Lookup(7062));
 			int bitPosition = 0;
 			if (bitPositionText != null &&
-				INumberExtensions.TryParse<int>(
+				int.TryParse(
 					StringTools.RemoveWhitespace(bitPositionText),
-					ref bitPosition))
+					out bitPosition))
 				{   // Bit position given
 				this.instanceBitPosition = bitPosition;
 				}   // Bit position given
@@ -155,9 +155,9 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				childNodes.GetNodeValue(StringTable.Lookup(7102));
 			int numberOfBits = 0;
 			if (numberOfBitsText != null &&
-				INumberExtensions.TryParse<int>(
+				int.TryParse(
 					StringTools.RemoveWhitespace(numberOfBitsText),
-					ref numberOfBits))
+					out numberOfBits))
 				{   // Number of bits given
 				this.instanceNumberOfBits = numberOfBits;
 				}   // Number of bits given
@@ -167,7 +167,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 			if (isSignedValueText != null &&
 				BooleanTools.TryParseAsBoolean(
 					StringTools.RemoveWhitespace(isSignedValueText),
-					ref isSignedValue))
+					out isSignedValue))
 				{   // Signedness given
 				this.instanceIsSignedValue = isSignedValue;
 				}   // Signedness given
@@ -374,8 +374,8 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 
 		public static string[] DetectVariablesUsedInFormula(string formula)
 			{   // DetectVariablesUsedInFormula
-			return UdsIso15765.ExtractVariableNamesFromFormula(
-				formula).Select(c => c.ToString()
+			return OBD.Commands.ObdiiCustom.ExtractAllVariableNamesFromFormula(
+				formula, excludeFunctions: true, ignoreDuplicates: true).Select(c => c.ToString()
 					).ToArray();
 			}   // DetectVariablesUsedInFormula
 
@@ -502,7 +502,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 			if (responseData == null)
 				return new EvaluatedDidResponse(
 					value: null,
-					DidEvaluationError.NoDataSpecified,
+					DidEvaluationError.ResponseDataWasNull,
 					valueInResponse: this);
 			if (this.AdvancedFormula != null)
 				{   // Using a advanced expression
@@ -540,7 +540,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				return
 					new EvaluatedDidResponse(
 						null,
-						DidEvaluationError.FormulaCouldNotBeCompiled,
+						DidEvaluationError.ExpressionNotUnderstood,
 						valueInResponse: this);
 			if (this.instanceVariablesInAdvancedFormula != null)
 				{   // Set variable values as appropriate
@@ -559,7 +559,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 						return
 							new EvaluatedDidResponse(
 								null,
-								DidEvaluationError.ResponseNotLongEnoughForSpecifiedVariable,
+								DidEvaluationError.SizeOfReceivedResponseDataInsufficient,
 								valueInResponse: this);
 					byteOffsetToUse +=
 						this.StartByteOffset;
@@ -572,7 +572,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 						return
 							new EvaluatedDidResponse(
 								null,
-								DidEvaluationError.ResponseNotLongEnoughForSpecifiedVariable,
+								DidEvaluationError.SizeOfReceivedResponseDataInsufficient,
 								valueInResponse: this);
 					}   // Set a value for each variable
 				}   // Set variable values as appropriate
@@ -590,7 +590,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 					??
 					new EvaluatedDidResponse(
 						valueRetrieved,
-						DidEvaluationError.NoError,
+						DidEvaluationError.Successful,
 						valueInResponse: this);
 				}   // Evaluate
 			catch (OverflowException)
@@ -598,7 +598,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				retval =
 					new EvaluatedDidResponse(
 						null,
-						DidEvaluationError.FormulaEvaluationOverflow,
+						DidEvaluationError.OverflowOccurred,
 						valueInResponse: this);
 				}   // Gave say a 4-bytes unsigned number in a context where you can only handle a signed 4-bytes number
 			catch (Exception)
@@ -606,7 +606,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				retval =
 					new EvaluatedDidResponse(
 						null,
-						DidEvaluationError.FormulaEvaluationError,
+						DidEvaluationError.ExpressionEvaluationFailed,
 						valueInResponse: this);
 				}   // Any other failure while evaluating
 			return retval;
@@ -623,7 +623,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				errorResult =
 					new EvaluatedDidResponse(
 						null,
-						DidEvaluationError.FormulaCouldNotBeCompiled,
+						DidEvaluationError.ScalingExpressionNotUnderstood,
 						valueInResponse: this);
 				} // Scaling formula won't compile or something else
 			else if (this.instanceScalingFormulaDynamicExpression != null &&
@@ -655,7 +655,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 					errorResult =
 						new EvaluatedDidResponse(
 							null,
-							DidEvaluationError.FormulaScalingOverflow,
+							DidEvaluationError.OverflowOccurredDuringScaling,
 							valueInResponse: this);
 					}   // Gave say a 4-bytes unsigned number in a context where you can only handle a signed 4-bytes number
 				catch (Exception)
@@ -663,7 +663,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 					errorResult =
 						new EvaluatedDidResponse(
 							null,
-							DidEvaluationError.FormulaScalingError,
+							DidEvaluationError.ScalingExpressionEvaluationFailed,
 							valueInResponse: this);
 					}   // Any other failure while scaling
 				}   // Scaling formula can compile, so do it
@@ -697,7 +697,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				}   // Handle each byte as a character, appending to our string along the way as appropriate
 			return new EvaluatedDidResponse(
 				retval.ToString(),
-				DidEvaluationError.NoError,
+				DidEvaluationError.Successful,
 				valueInResponse: this);
 			}   // DecodeNumberOrStringWithoutAdvancedFormula
 
@@ -740,7 +740,7 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 							?
 								1
 							:
-								INumberExtensions.ClampToMaximum<int>(
+								NumberExtensions.ClampToMaximum(
 									bitWidthOfParameter - bitPositionForFormula,
 									maxNumberOfBits));
 								// A single bit when only its position is given;

@@ -12,10 +12,10 @@ internal static class CanIdSizeNames
     {
         String text = size switch
         {
-            CanIdSize.BaseId => ZeroSizeName,
-            CanIdSize.ExtendedId => ElevenBitName,
-            CanIdSize.LimitedExtendedFormat => TwentyNineBitName,
-            CanIdSize.ExtendedFormat => MixedSizeName,
+            CanIdSize.None => ZeroSizeName,
+            CanIdSize.CanIdWith11Bits => ElevenBitName,
+            CanIdSize.CanIdWith29Bits => TwentyNineBitName,
+            CanIdSize.Mixed => MixedSizeName,
             _ => String.Empty,
         };
         return text;

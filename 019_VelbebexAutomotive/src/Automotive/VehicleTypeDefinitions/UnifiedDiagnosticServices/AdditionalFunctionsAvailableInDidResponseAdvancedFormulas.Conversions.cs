@@ -180,7 +180,7 @@ public static class AdditionalFunctionsAvailableInDidResponseAdvancedFormulas
     }
     /// <inheritdoc cref="ConvertDigitalVariable.Signed(byte[])" />
     public static double Signed(params byte[] bytes) => bytes is [{ } b0, ..] && b0.BitIsSet(7)
-        ? -(Unsigned(bytes.InvertBits()) + 1)
+        ? -(Unsigned(bytes.Select(b => (byte)~b).ToArray()) + 1)
         : Unsigned(bytes);
     public static double Signed(params double[] bytes) => bytes is [{ } b0, ..] && ((byte)b0).BitIsSet(7)
         ? -(Unsigned(bytes.InvertedBytes()) + 1)
@@ -209,7 +209,7 @@ public static class AdditionalFunctionsAvailableInDidResponseAdvancedFormulas
         for (var i = 0; i < a.Length; i++)
         {
             var num = (byte)a[i];
-            result[i] = num.InvertBits();
+            result[i] = (byte)~num;
         }
         return result;
     }
@@ -220,13 +220,13 @@ public static class AdditionalFunctionsAvailableInDidResponseAdvancedFormulas
         ? 0
         : i.ConvertBitRangeToInt64(a, b, ByteOrder.LittleEndian);
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    private static int ToInt32OrZero(this double a) => a.Truncate() switch
+    private static int ToInt32OrZero(this double a) => Math.Truncate(a) switch
     {
         >= int.MinValue and <= int.MaxValue and var n => (int)n,
         _ => 0
     };
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    private static byte ToByteOrZero(this double a) => a.Truncate() switch
+    private static byte ToByteOrZero(this double a) => Math.Truncate(a) switch
     {
         >= byte.MinValue and <= byte.MaxValue and var n => (byte)n,
         _ => 0

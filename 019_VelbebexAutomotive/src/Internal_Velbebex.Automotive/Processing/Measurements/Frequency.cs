@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
 using Velbebex.Automotive.DSP;
-using Velbebex.Automotive.DTC.Envelope;
-using BrivaVik.Convert;
 using BrivaVik.Signals;
 using BrivaVik.Units;
 

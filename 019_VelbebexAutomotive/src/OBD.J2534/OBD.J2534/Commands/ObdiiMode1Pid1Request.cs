@@ -1,8 +1,6 @@
-using Velbebex.Automotive.Configuration.Signaling;
 using Velbebex.Automotive.Configuration.Iso15765;
 using Velbebex.Automotive.OBD;
 using Velbebex.Automotive.OBD.Commands;
-using Velbebex.Automotive.OBD.J2534.SConfig;
 using Velbebex.Automotive.OBD.J2534.WwhObd;
 using Velbebex.Collections;
 
@@ -50,6 +48,8 @@ internal sealed class RawPidRequest(byte pid, CanAddress canAddress)
     ///     Data sent from an ECU after the initial header byte.
     /// </param>
     public bool ValidateResponse(List<byte> response) => response.Count > 0;
+
+    public bool IsDuplicate(IObdiiPidLowerRequest pid) => pid is RawPidRequest other && other.Pid == Pid;
 
     public IObdiiPidLowerRequest DeepCopy() => new RawPidRequest(Pid, GetCanAddress().DeepClone())
     {

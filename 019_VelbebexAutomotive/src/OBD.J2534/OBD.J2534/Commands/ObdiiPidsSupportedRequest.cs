@@ -45,6 +45,7 @@ public class ObdiiPidsSupportedRequest : ObdiiBase<List<int>>
     public override ObdiiMode TestMode => ObdiiMode.ShowCurrentData;
     public override byte Pid => _pid;
     public override string Name => "PIDs Supported Request";
+    public override string Formula => throw new NotSupportedException();
     
     public static bool PidIsASupportCheckingPid(byte pid)
         => pid is (byte)ObdiiPid.Standard_PidSupportRange_00

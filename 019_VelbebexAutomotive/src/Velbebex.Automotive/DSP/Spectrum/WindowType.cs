@@ -8,14 +8,14 @@ namespace Velbebex.Automotive.DSP.Spectrum;
 public enum WindowType : int
 {
     [XmlEnum(Name = nameof(Hann))]
-    [ResourceName(nameof(Resource.Enum_WindowType_Hann))]
+    [ResourceName(nameof(Properties.Resources.Enum_WindowType_Hann))]
     Hann = 0x00,
 
     [XmlEnum(Name = nameof(Rectangle))]
-    [ResourceName(nameof(Resource.Enum_WindowType_Rectangular))]
+    [ResourceName(nameof(Properties.Resources.Enum_WindowType_Rectangular))]
     Rectangle,
 
     [XmlEnum(Name = nameof(FlatTop))]
-    [ResourceName(nameof(Resource.Enum_WindowType_Flattop))]
+    [ResourceName(nameof(Properties.Resources.Enum_WindowType_Flattop))]
     FlatTop
 }

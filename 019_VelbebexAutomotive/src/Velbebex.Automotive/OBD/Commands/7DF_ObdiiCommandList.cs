@@ -81,7 +81,7 @@ public class ObdiiCommandList : List<IObdiiPidLowerRequest>
         {
             foreach (var xmlNode in customPidNodes.OfType<XmlNode>())
             {
-                var customPid = ObdiiCustom.CreateFromXml(xmlNode: xmlNode, propertiesToLoad: propertiesToLoad, errorDetails: out errorDetails);
+                var customPid = ObdiiCustom.CreateFromXml(node: xmlNode, propertiesToLoad: propertiesToLoad, nodeErrorDetails: out errorDetails);
 
                 if (customPid != null)
                 { 

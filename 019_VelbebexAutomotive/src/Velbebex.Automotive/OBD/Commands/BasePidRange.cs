@@ -16,7 +16,7 @@ namespace Velbebex.Automotive.OBD.Commands
                 return new IObdiiPidLowerRequest[]
                 {
                     new ObdiiVehicleSpeed(null), 
-                }.Select(x => x.Pid);
+                }.Select(x => (int)x.Pid);
             }
         }
 

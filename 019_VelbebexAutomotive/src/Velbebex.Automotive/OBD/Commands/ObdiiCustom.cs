@@ -71,7 +71,7 @@ namespace Velbebex.Automotive.OBD.Commands
 		}
 		/// <inheritdoc/>
 		public override ObdiiMode TestMode
-			=> ObdiiMode.CurrentData;
+			=> ObdiiMode.ShowCurrentData;
 		/// <inheritdoc/>
 		public override string Formula => _formula;
 		/// <inheritdoc/>
@@ -362,7 +362,7 @@ namespace Velbebex.Automotive.OBD.Commands
 						|| double.IsNegativeInfinity(result.Value))
 					{
 						throw new ArithmeticException(
-							Resources.GetLocalizedString71());
+							Properties.Resources.GetLocalizedString71());
 					}
 					Result = result.Value;
 				}
@@ -377,17 +377,17 @@ namespace Velbebex.Automotive.OBD.Commands
 						CustomResultState = ObdiiCustomResultState.CustomError;
 						if (s_loggedErrorCount < IntTable.bai(212))
 						{
-							var sb = new DefaultInterpolatedStringHandler(102, 5);
-							sb.AppendLiteral(StringTable.Lookup(20351));
-							sb.AppendFormatted<byte>(Pid, StringTable.Lookup(19538));
-							sb.AppendLiteral(StringTable.Lookup(20343));
-							sb.AppendFormatted(Environment.NewLine);
-							sb.AppendLiteral(StringTable.Lookup(19493));
-							sb.AppendFormatted(Formula);
-							sb.AppendFormatted(Environment.NewLine);
-							sb.AppendLiteral(StringTable.Lookup(19661));
-							sb.AppendFormatted<int>(response.Length);
-							Tracer.WriteError(sb.ToStringAndClear(), "", true,
+							var sb = new StringBuilder(102);
+							sb.Append(StringTable.Lookup(20351));
+							sb.Append(Pid.ToString(StringTable.Lookup(19538)));
+							sb.Append(StringTable.Lookup(20343));
+							sb.Append(Environment.NewLine);
+							sb.Append(StringTable.Lookup(19493));
+							sb.Append(Formula);
+							sb.Append(Environment.NewLine);
+							sb.Append(StringTable.Lookup(19661));
+							sb.Append(response.Length);
+							Tracer.WriteError(sb.ToString(), "", true,
 								StringTable.Lookup(19499), StringTable.Lookup(20406), IntTable.bai(243));
 							Tracer.WriteException(exc, true);
 							System.Threading.Interlocked.Increment(ref s_loggedErrorCount);

@@ -3,10 +3,14 @@ namespace Velbebex.Automotive.OBD.Commands;
 public enum ObdiiCustomResultState
 {
     NoResultRetrievedYet,
-    ValueRetrievedSuccessfully,
+    Success,
     PidNotSupportedByDevice,
-    TooFewBytesInResponse,
-    EmptyFormula,
+    InsufficientBytesInResponse,
+    NoFormulaUsed,
     ArithmeticError,
-    Error
+    CustomError,
+    VehicleException,
+    CommunicationTimeout,
+    IsEmpty,
+    IsNonPhysical
 }

@@ -2,7 +2,9 @@ namespace Velbebex.Automotive.OBD.Commands;
 
 public enum ObdiiPropertySet
 {
-    ApplicationSettings,
-    ImportAndExport,
-    PddataFile
+    Default,
+    Common,
+    Package,
+    All,
+    UserEditableOnly
 }

@@ -1,4 +1,4 @@
-using Velbebex.Automotive.OBD.J2534.PassThruDelegates;
+using static Velbebex.Automotive.OBD.J2534.PassThruDelegates;
 using System;
 
 namespace Velbebex.Automotive.OBD.J2534;

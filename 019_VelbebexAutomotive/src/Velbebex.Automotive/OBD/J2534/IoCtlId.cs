@@ -4,7 +4,7 @@ public enum IoCtlId : uint
 {
     GetConfig = 0x01,
     SetConfig = 0x02,
-    ReadVbatt = 0x03,
+    ReadVBatt = 0x03,
     FiveBaudInit = 0x04,
     FastInit = 0x05,
     ClearTxBuffer = 0x07,

@@ -2,65 +2,65 @@ namespace Velbebex.Automotive.OBD.J2534;
 
 public enum PassThruError
 {
-    NoError = 0,
+    STATUS_NOERROR = 0,
 
-    NotSupported = 0x01,
+    ERR_NOT_SUPPORTED = 0x01,
 
-    InvalidChannelID = 0x02,
+    ERR_INVALID_CHANNEL_ID = 0x02,
 
-    InvalidProtocolID = 0x03,
+    ERR_INVALID_PROTOCOL_ID = 0x03,
 
-    NullParameter = 0x04,
+    ERR_NULL_PARAMETER = 0x04,
 
-    InvalidIoctlValue = 0x05,
+    ERR_INVALID_IOCTL_VALUE = 0x05,
 
-    InvalidFlags = 0x06,
+    ERR_INVALID_FLAGS = 0x06,
 
-    Failed = 0x07,
+    ERR_FAILED = 0x07,
 
-    DeviceNotConnected = 0x08,
+    ERR_DEVICE_NOT_CONNECTED = 0x08,
 
-    Timeout = 0x09,
+    ERR_TIMEOUT = 0x09,
 
-    InvalidMsg = 0x0A,
+    ERR_INVALID_MSG = 0x0A,
 
-    InvalidTimeInterval = 0x0B,
+    ERR_INVALID_TIME_INTERVAL = 0x0B,
 
-    ExceededLimit = 0x0C,
+    ERR_EXCEEDED_LIMIT = 0x0C,
 
-    InvalidMsgID = 0x0D,
+    ERR_INVALID_MSG_ID = 0x0D,
 
-    DeviceInUse = 0x0E,
+    ERR_DEVICE_IN_USE = 0x0E,
 
-    InvalidIoctlID = 0x0F,
+    ERR_INVALID_IOCTL_ID = 0x0F,
 
-    BufferEmpty = 0x10,
+    ERR_BUFFER_EMPTY = 0x10,
 
-    BufferFull = 0x11,
+    ERR_BUFFER_FULL = 0x11,
 
-    BufferOverflow = 0x12,
+    ERR_BUFFER_OVERFLOW = 0x12,
 
-    PinInvalid = 0x13,
+    ERR_PIN_INVALID = 0x13,
 
-    ChannelInUse = 0x14,
+    ERR_CHANNEL_IN_USE = 0x14,
 
-    MsgProtocolID = 0x15,
+    ERR_MSG_PROTOCOL_ID = 0x15,
 
-    InvalidFilterID = 0x16,
+    ERR_INVALID_FILTER_ID = 0x16,
 
-    NoFlowControl = 0x17,
+    ERR_NO_FLOW_CONTROL = 0x17,
 
-    NotUnique = 0x18,
+    ERR_NOT_UNIQUE = 0x18,
 
-    InvalidBaudrate = 0x19,
+    ERR_INVALID_BAUDRATE = 0x19,
 
-    InvalidDeviceID = 0x1A,
+    ERR_INVALID_DEVICE_ID = 0x1A,
 
-    InvalidKeyword = 0x1B,
+    ERR_INVALID_KEYWORD = 0x1B,
 
-    FunctionLibraryNotFound = 0x1C,
+    ERR_DEVICE_ALREADY_OPEN = 0x1C,
 
-    ApiOpenDeviceCallFailed = 0x1D,
+    ERR_DEVICE_NOT_OPEN = 0x1D,
 
-    AddressNotClaimed = 0x00010000
+    ERR_ADDRESS_NOT_CLAIMED = 0x00010000
 }

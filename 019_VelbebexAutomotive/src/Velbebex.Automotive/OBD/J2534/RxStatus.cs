@@ -5,7 +5,7 @@ namespace Velbebex.Automotive.OBD.J2534;
 [Flags]
 public enum RxStatus : uint
 {
-    Can29BitId = 0x00000100,
+    FiveByteCanIds = 0x00000100,
 
     RxBreak = 0x00000004,
 
@@ -13,5 +13,5 @@ public enum RxStatus : uint
 
     TxMsgType = 0x00000001,
 
-    Iso15765AddrType = 0x00000080
+    ExtendedAddress = 0x00000080
 }

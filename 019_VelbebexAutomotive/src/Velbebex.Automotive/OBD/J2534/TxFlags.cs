@@ -7,9 +7,9 @@ public enum TxFlags : uint
 {
     Blocking = 0x00010000,
 
-    Can29BitId = 0x00000100,
+    CAN_29BIT_ID = 0x00000100,
 
-    Iso15765AddrType = 0x00000080,
+    UsesExtendedAddressing = 0x00000080,
 
-    ISO15765FramePad = 0x00000040
+    ISO15765_FRAME_PAD = 0x00000040
 }

@@ -16,7 +16,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
                     "",
                     J2534Conversions.EnterExitLoggingEnabled,
                     J2534Conversions.LoggingEnabled,
-                    localMemberName: nameof(J2534VciProtocolConnection),
+                    caller_name: nameof(J2534VciProtocolConnection),
                     "Velbebex.Automotive",
                     J2534Conversions.sbcSourceId);
             }
@@ -27,7 +27,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
                     "",
                     J2534Conversions.EnterExitLoggingEnabled,
                     J2534Conversions.LoggingEnabled,
-                    localMemberName: nameof(J2534VciProtocolConnection),
+                    caller_name: nameof(J2534VciProtocolConnection),
                     "Velbebex.Automotive",
                     J2534Conversions.sbcSourceId);
             }

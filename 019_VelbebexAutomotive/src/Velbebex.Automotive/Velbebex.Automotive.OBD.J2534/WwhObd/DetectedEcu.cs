@@ -21,8 +21,8 @@ public class DetectedEcu: IEquatable<DetectedEcu>
 
     public override string ToString()
     {
-        DefaultInterpolatedStringHandler builder = $"{CanIdForOutgoingMessages:X4} <-> {CanIdForIncomingMessages:X4} ({IdSize})";
-        return builder.ToStringAndClear();
+        string builder = $"{CanIdForOutgoingMessages:X4} <-> {CanIdForIncomingMessages:X4} ({IdSize})";
+        return builder;
     }
     public override bool Equals(object? obj)
     {

@@ -21,7 +21,7 @@ public class J2534BufferFullException : J2534VehicleMessagingException
     /// </summary>
     /// <param name="message">A message describing the exception.</param>
     public J2534BufferFullException(string message)
-        : base(message, PassThruError.BUFFER_FULL)
+        : base(message, PassThruError.ERR_BUFFER_FULL)
     {
     }
 

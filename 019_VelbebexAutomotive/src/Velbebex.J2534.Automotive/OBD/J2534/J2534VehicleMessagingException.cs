@@ -66,7 +66,7 @@ public class J2534VehicleMessagingException : VehicleMessagingException
     {
         return errorCode switch
         {
-            PassThruError.BUFFER_FULL => new J2534BufferFullException(message),
+            PassThruError.ERR_BUFFER_FULL => new J2534BufferFullException(message),
             _ => new J2534VehicleMessagingException(message, errorCode),
         };
     }

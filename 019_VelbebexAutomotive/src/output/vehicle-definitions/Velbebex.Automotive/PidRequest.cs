@@ -43,13 +43,13 @@ public class PidRequest
         }
         else
         {
-            var handler4 = new DefaultInterpolatedStringHandler(26, 4);
-            handler4.AppendLiteral("Invalid \"Pid\" Node value: ");
-            handler4.AppendFormatted(pidNodeValue);
-            handler4.AppendLiteral(" (in Node \"");
-            handler4.AppendFormatted(parentNode.Name);
-            handler4.AppendLiteral("\")");
-            throw new VehicleTypeDefinitionInvalidException(handler4.ToStringAndClear());
+            var handler4 = new System.Text.StringBuilder(26);
+            handler4.Append("Invalid \"Pid\" Node value: ");
+            handler4.Append(pidNodeValue);
+            handler4.Append(" (in Node \"");
+            handler4.Append(parentNode.Name);
+            handler4.Append("\")");
+            throw new VehicleTypeDefinitionInvalidException(handler4.ToString());
         }
     }
 

@@ -52,4 +52,7 @@ public class VehicleType : VehicleOrCategory
     }
 
     public ReadOnlyCollection<Connection> Connections => supportedConnections;
+
+    /// <summary>No vehicle type: the handler connects with the selected protocol alone.</summary>
+    public static VehicleType? Unrecognized => null;
 }

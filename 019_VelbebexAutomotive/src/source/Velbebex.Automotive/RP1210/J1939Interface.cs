@@ -1,9 +1,8 @@
 using System;
-using Velbebex.Automotive.FunctionLibraries;
 using Velbebex.VehicleCommunications;
+using Velbebex.VehicleCommunications.FunctionLibraries;
 using Velbebex.VehicleCommunications.Rp1210;
 using Velbebex.VehicleCommunications.Rp1210.J1939Messages.Received;
-using Velbebex.VehicleCommunications.Rp1210.J1939Messages.Sent;
 using Velbebex.VehicleCommunications.Rp1210.VendorIniFiles;
 
 namespace Velbebex.Automotive.RP1210;
@@ -83,7 +82,7 @@ public sealed partial class J1939Interface : IVehicleCommunicationInterface
         if (enabledVinAcquisitionMethods.HasFlag(VinAcquisitionMethods.J1939))
         {
             var timeOfRequest = DateTimeOffset.UtcNow;
-            if (m_connection.SendVinAndOptionallyPinRequest(alsoRequestPinIfSupported))
+            if (SendVinAndOptionallyPinRequest(alsoRequestPinIfSupported))
             {
                 m_isAwaitingVinResponse = false;
             }
@@ -140,7 +139,7 @@ public sealed partial class J1939Interface : IVehicleCommunicationInterface
             var weWaitedLongEnoughForAResponse = m_timeWeLastSentVinRequest.HasValue && now - m_timeWeLastSentVinRequest.Value >= m_retryVinPositiveResponseTimeout;
             if (weWaitedLongEnoughForAResponse)
             {
-                var requestSentSuccessfully = m_connection.SendVinAndOptionallyPinRequest(alsoRequestPin);
+                var requestSentSuccessfully = SendVinAndOptionallyPinRequest(alsoRequestPin);
                 m_timeWeLastSentVinRequest = now;
                 if (requestSentSuccessfully)
                 {

@@ -27,7 +27,7 @@ sealed class ModuleVciDescriptor : IVehicleCommunicationInterfaceDescriptor
 
     public IEnumerable<string> SelectableProtocols { get; }
 
-    public CustomVehicleInterfaceType CustomVehicleType => CustomVehicleInterfaceType.Iso22900;
+    public CustomVehicleInterfaceType CustomVehicleType => CustomVehicleInterfaceType.ISO22900;
 
     public IVehicleCommunicationInterface CreateInterface(Ic library, string protocolName)
     {

@@ -127,7 +127,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
         /// <inheritdoc />
         internal override PassThruMessage? CreatePidRequestMessage(byte serviceNumber, byte pid, bool applyRedirections)
         {
-            PassThruEnvelope builtRequestMessage = BuildObdPidRequestMessage(serviceNumber, pid, applyRedirections, null);
+            PassThruEnvelope builtRequestMessage = CreatePidRequestConfiguration(serviceNumber, pid, applyRedirections, null);
             if (builtRequestMessage == null)
             {
                 return null;
@@ -137,7 +137,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
         }
 
         /// <inheritdoc />
-        internal override PassThruEnvelope BuildObdPidRequestMessage(byte serviceNumber, byte pid, bool applyRedirections, CanAddress? broadcastAddressToUse = null)
+        internal override PassThruEnvelope CreatePidRequestConfiguration(byte serviceNumber, byte pid, bool applyRedirections, CanAddress? broadcastAddressToUse = null)
         {
             broadcastAddressToUse ??= Configuration.DefaultBroadcastAddress;
             FrameInfo frameInfo = BuildIso15765Message(ref serviceNumber, ref pid, ref broadcastAddressToUse, applyRedirections);

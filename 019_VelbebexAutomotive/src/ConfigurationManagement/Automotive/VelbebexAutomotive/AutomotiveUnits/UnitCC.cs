@@ -20,6 +20,6 @@ public class UnitCC : AutoUnit
 	/// <inheritdoc />
 	public override string ToString(double value)
 	{
-		return DisplayString(value, unit + Strings.strCriticalIncorrectEcuFuelType);
+		return DisplayString(value, unit);
 	}
 }

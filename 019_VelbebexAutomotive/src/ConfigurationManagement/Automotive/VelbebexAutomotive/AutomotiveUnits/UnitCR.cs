@@ -20,6 +20,6 @@ public class UnitCR : AutoUnit
 	/// <inheritdoc />
 	public override string ToString(double value)
 	{
-		return DisplayString(value, unit + Strings.strReturnAttemptLimitReached);
+		return DisplayString(value, unit);
 	}
 }

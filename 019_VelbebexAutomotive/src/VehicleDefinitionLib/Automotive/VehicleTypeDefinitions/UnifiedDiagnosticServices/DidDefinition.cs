@@ -56,7 +56,7 @@ public partial class DidDefinition
 
 
 
-	private static readonly ReadOnlyCollection<string> didWhenToSendRequestSeparator = new List<string>(3) { "+", ",", StaticStringTools.SpaceString }.AsReadOnly();
+	private static readonly ReadOnlyCollection<string> didWhenToSendRequestSeparator = new List<string>(3) { "+", ",", " " }.AsReadOnly();
 
 
 
@@ -249,7 +249,7 @@ public partial class DidDefinition
 				{
 					throw new VehicleTypeDefinitionInvalidException("node RequestDatagramSize with value '" + valueAsString + "' is not a valid hexadecimal or decimal number");
 				}
-				if (datagramSizeRequestId == CanIdSize.Undefined)
+				if (datagramSizeRequestId == CanIdSize.None)
 				{
 					throw new VehicleTypeDefinitionInvalidException("node RequestDatagramSize with value '" + valueAsString + "' is not a valid hexadecimal or decimal number");
 				}

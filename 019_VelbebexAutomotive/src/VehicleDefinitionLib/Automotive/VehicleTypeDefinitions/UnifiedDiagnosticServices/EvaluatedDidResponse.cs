@@ -1,5 +1,4 @@
 using QuavoRix;
-using Velbebex.Automotive.VehicleTypeDefinitionTrees.Validation;
 
 namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices;
 
@@ -9,11 +8,11 @@ public class EvaluatedDidResponse
 
 	private readonly double valueNumeric;
 
-	public EvaluatedDidResponse(object value, DidEvaluationError error, ValueInDidResponse valueInDidResponse)
+	public EvaluatedDidResponse(object value, DidEvaluationError error, ValueInDidResponse valueInResponse)
 	{
 		valueOriginallyAssigned = value;
 		errorDuringEvaluation = error;
-		this.valueInDidResponse = valueInDidResponse;
+		this.valueInDidResponse = valueInResponse;
 		valueText = value.ToString();
 		valueNumeric = 0.0;
 
@@ -125,7 +124,7 @@ public class EvaluatedDidResponse
 	{
 		get
 		{
-			return Error == DidEvaluationError.None;
+			return Error == DidEvaluationError.Successful;
 		}
 	}
 

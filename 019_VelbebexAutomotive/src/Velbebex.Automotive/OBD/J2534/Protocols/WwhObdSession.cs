@@ -97,7 +97,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 			EnsureEcusDetermined();
 		}
 		foreach (WwhObdDataIdentifier dataIdentifier in WwhObdConfiguration().DataIdentifiers) {
-			if (_accessedAnySupportedObd2Pid && dataIdentifier.Type == WwhObdDataIdentifierType.Vin) {
+			if (_accessedAnySupportedObd2Pid && dataIdentifier.Type == WwhObdDidType.Vin) {
 				continue;
 			}
 			if (dataIdentifier.SendToFirstDidSupportingEcu == false && dataIdentifier.SendToAllDidSupportingEcus == false) {
@@ -129,7 +129,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 		foreach (DetectedEcu detectedEcu in GetDetector().GetDetectedEcus()) {
 			ecuCanAddress = new (detectedEcu.IdSize, detectedEcu.CanIdForOutgoingMessages);
 			passThruMessage = CreateUdsReadDataByIdentifierRequest(ecuCanAddress, dataIdentifier.DataIdentifier, null);
-			if (GetSupportedDids()[detectedEcu, (Did)dataIdentifier.DataIdentifier] != DidSupport.Yes) {
+			if (GetSupportedDids()[detectedEcu, (Did)dataIdentifier.DataIdentifier] != DidSupport.Supported) {
 				continue;
 			}
 			J2534MessageReader messageReader = SendAndGetReader(passThruMessage, 125u, 125u, true, true);
@@ -142,7 +142,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 				if (receivedMessage.Value.ReceivedMessageCanId == detectedEcu.CanIdForIncomingMessages) {
 					UdsDidResponseData responseData0x22 = receivedMessage.Value.GetSingleUdsDidResponseValue();
 					if (responseData0x22 != null && (int)responseData0x22.Did == dataIdentifier.DataIdentifier) {
-						if (dataIdentifier.Type == WwhObdDataIdentifierType.VehicleSpeed && (responseData0x22.ResponseData.Length >= 1)) {
+						if (dataIdentifier.Type == WwhObdDidType.RoadSpeed && (responseData0x22.ResponseData.Length >= 1)) {
 							ObdiiVehicleSpeed vehicleSpeed0x22 = new (Kph);
 							byte[] wholemessage = [.. _didRequestMessageHeader, .. responseData0x22.ResponseData];
 							wholemessage[0] = vehicleSpeed0x22.TestModeInResponseMessage;
@@ -150,7 +150,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 							vehicleSpeed0x22.InterpretRawResponseData(wholemessage);
 							obdiiItems.Add(vehicleSpeed0x22);
 							break;
-						} else if (dataIdentifier.Type == WwhObdDataIdentifierType.EngineSpeed && (responseData0x22.ResponseData.Length >= 8)) {
+						} else if (dataIdentifier.Type == WwhObdDidType.EngineSpeed && (responseData0x22.ResponseData.Length >= 8)) {
 							ObdiiRpm rpm0x22 = new ();
 							byte[] wholemessage = [.. _didRequestMessageHeader, .. responseData0x22.ResponseData];
 							wholemessage[0] = rpm0x22.TestModeInResponseMessage;
@@ -160,7 +160,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 							break;
 						}
 					}
-					if (dataIdentifier.Type == WwhObdDataIdentifierType.Vin) {
+					if (dataIdentifier.Type == WwhObdDidType.Vin) {
 						PassThruMessage[] receivedMessages = [receivedMessage.Value];
 						string possibleVin = GetVinOrPinFromResponseMessages(receivedMessages, "VIN", dataIdentifier.DataIdentifier, 34);
 						if (string.IsNullOrEmpty(possibleVin) == false) {
@@ -185,7 +185,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 		foreach (DetectedEcu ecu in GetDetector().GetDetectedEcus()) {
 			bool foundAnySupported0x22Dids = false;
 			foreach (Did wwhDid in wwhObdiiDids) {
-				if (GetSupportedDids()[ecu, wwhDid] == DidSupport.Yes) {
+				if (GetSupportedDids()[ecu, wwhDid] == DidSupport.Supported) {
 					ecusSupportingObd2Pids.Add(ecu);
 					foundAnySupported0x22Dids = true;
 					break;
@@ -206,10 +206,10 @@ internal sealed class WwhObdSession : Iso15765Base {
 		List<DetectedEcu> allCanAddressingCombos = [.. orderedCanAddressingCombos];
 		foreach (DetectedEcu ecu in orderedCanAddressingCombos) {
 			PassThruError? startFilterResult = StartFilter(ecu.Filter);
-			if (startFilterResult == PassThruError.NoError) {
+			if (startFilterResult == PassThruError.STATUS_NOERROR) {
 				convertedCanAddressingCombos.Add(ecu);
 				allCanAddressingCombos.Remove(ecu);
-			} else if (startFilterResult == PassThruError.ExceededLimit) {
+			} else if (startFilterResult == PassThruError.ERR_EXCEEDED_LIMIT) {
 				break;
 			} else {
 				allCanAddressingCombos.Remove(ecu);

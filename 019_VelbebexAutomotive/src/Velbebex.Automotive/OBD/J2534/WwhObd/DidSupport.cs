@@ -2,7 +2,7 @@ namespace Velbebex.Automotive.OBD.J2534.WwhObd;
 
 public enum DidSupport
 {
-    Unconfirmed,
+    CheckingNotYetComplete,
     Supported,
-    NotSupported,
+    Unsupported,
 }

@@ -5,7 +5,6 @@ using System.Numerics;
 using TorleLia;
 using QuavoRix;
 using Velbebex.Common;
-using Velbebex.Common.NewProject;
 using Velbebex.Collections.Generic;
 using Velbebex.Automotive.Configuration.Iso15765;
 using Velbebex.Automotive.OBD.Commands;
@@ -54,9 +53,9 @@ public partial class UdsIso15765 : Iso15765Base
       if (!EquivalentFilterAlreadyActive(advancedConfig) &&
            StartFilter(advancedConfig) is var passThruError and not null)
       {
-        if (passThruError is not PassThruError.NoError)
+        if (passThruError is not PassThruError.STATUS_NOERROR)
         {
-          if (passThruError is PassThruError.ConflictingMessageFilter)
+          if (passThruError is PassThruError.ERR_NOT_UNIQUE)
           {
             Tracer.WriteWarning($"{filter.FlowControlAddress:X3} (flow control) and {filter.AcceptedResponseAddress:X3} (accepted response) either conflict " +
                                 $"with another filter, or the combination is invalid and fails to meet ISO 15765 requirements.", Validation.ErrorMessageSplitter, true, false);
@@ -69,7 +68,7 @@ public partial class UdsIso15765 : Iso15765Base
       }
     }
 
-    return PassThruError.NoError;
+    return PassThruError.STATUS_NOERROR;
   }
 
   public byte[]? SendDidRequest(DidDefinition definition)

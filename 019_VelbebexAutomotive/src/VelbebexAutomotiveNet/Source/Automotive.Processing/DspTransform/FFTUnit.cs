@@ -4,6 +4,7 @@ using BrivaVik;
 using BrivaVik.Ranges;
 using BrivaVik.Signals;
 using BrivaVik.Units;
+using RDFTF = BrivaVik.RealDft;
 
 namespace Velbebex.Automotive.DSP.Spectrum;
 
@@ -115,7 +116,7 @@ public class FFTUnit : IDisposable
 
     private static void FrequencyWindow(SignalF signal, WindowType windowType)
     {
-        if (windowType == WindowType.Rectangular)
+        if (windowType == WindowType.Rectangle)
             return;
         int length = signal.Length;
         float[] values = Array.Empty<float>();
@@ -123,11 +124,11 @@ public class FFTUnit : IDisposable
         {
             case WindowType.Hann:
                 values = new float[length];
-                Array.Fill(values, 1);
+                for (int i = 0; i < length; i++) values[i] = 1;
                 SimpleIoC.Current.Resolve<IWindowingFunctions>().ApplyHannWindowing(values);
                 break;
 
-            case WindowType.BmanHarris:
+            case WindowType.FlatTop:
                 values = GenerateWindowCoefficients(length);
                 break;
         }

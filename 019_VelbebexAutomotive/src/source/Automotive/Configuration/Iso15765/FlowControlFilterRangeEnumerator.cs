@@ -13,7 +13,7 @@ public sealed partial class FlowControlFilterRangeEnumerator : global::System.Co
     private static readonly string[] rangeSeparators;
     private readonly string acceptedResponseAddresses;
     private readonly string flowControlAddresses;
-    private readonly global::Velbebex.Automotive.CanIdSize canIdSize;
+    private readonly global::Velbebex.Automotive.Configuration.Iso15765.CanIdSize canIdSize;
     private bool hasRanges;
     private global::SequenceGenerator acceptedResponseSequence;
     private global::SequenceGenerator flowControlSequence;
@@ -31,7 +31,7 @@ public sealed partial class FlowControlFilterRangeEnumerator : global::System.Co
         }
     }
 
-    public FlowControlFilterRangeEnumerator(global::System.String acceptedResponseAddresses, global::System.String flowControlAddresses, global::Velbebex.Automotive.CanIdSize canIdSize)
+    public FlowControlFilterRangeEnumerator(global::System.String acceptedResponseAddresses, global::System.String flowControlAddresses, global::Velbebex.Automotive.Configuration.Iso15765.CanIdSize canIdSize)
     {
         this.acceptedResponseAddresses = acceptedResponseAddresses;
         this.flowControlAddresses = flowControlAddresses;

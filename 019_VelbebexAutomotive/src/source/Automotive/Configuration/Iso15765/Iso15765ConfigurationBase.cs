@@ -111,9 +111,9 @@ public abstract class Iso15765ConfigurationBase
     {
         get
         {
-            return defaultBroadcastAddress == null ? CanIdSizeForConnection == CanIdSize.Std
-                ? new CanAddress(CanIdSize.Std, 0x7DF)
-                : new CanAddress(CanIdSize.Ext, 0x18DB33F1)
+            return defaultBroadcastAddress == null ? CanIdSizeForConnection == CanIdSize.CanIdWith11Bits
+                ? new CanAddress(CanIdSize.CanIdWith11Bits, 0x7DF)
+                : new CanAddress(CanIdSize.CanIdWith29Bits, 0x18DB33F1)
                 : defaultBroadcastAddress;
         }
         set

@@ -44,7 +44,7 @@ public class WwhObdDataIdentifier
         }
     }
 
-    private WwhObdDidType type = WwhObdDidType.ReadData;
+    private WwhObdDidType type = WwhObdDidType.Custom;
 
     public WwhObdDidType Type
     {
@@ -65,29 +65,29 @@ public class WwhObdDataIdentifier
         destination.DataIdentifier = source.DataIdentifier;
         destination.SendToAllDidSupportingEcus = source.SendToAllDidSupportingEcus;
         destination.SendToFirstDidSupportingEcu = source.SendToFirstDidSupportingEcu;
-        destination.Type = WwhObdDidType.None;
+        destination.Type = WwhObdDidType.Unknown;
 
         string typeText = source.Type.Trim();
         System.StringComparison comparison = (System.StringComparison)global::IntTable.bai(9);
 
         if (string.Equals(typeText, global::StringTable.Lookup(30912), comparison))
         {
-            destination.Type = WwhObdDidType.ReadData;
+            destination.Type = WwhObdDidType.Custom;
         }
 
         if (string.Equals(typeText, global::StringTable.Lookup(30953), comparison))
         {
-            destination.Type = WwhObdDidType.ReadDtcs;
+            destination.Type = WwhObdDidType.Vin;
         }
 
         if (string.Equals(typeText, global::StringTable.Lookup(30879), comparison))
         {
-            destination.Type = WwhObdDidType.ReadFreezeFrame;
+            destination.Type = WwhObdDidType.RoadSpeed;
         }
 
         if (string.Equals(typeText, global::StringTable.Lookup(30857), comparison))
         {
-            destination.Type = WwhObdDidType.ReadDid;
+            destination.Type = WwhObdDidType.EngineSpeed;
         }
     }
 

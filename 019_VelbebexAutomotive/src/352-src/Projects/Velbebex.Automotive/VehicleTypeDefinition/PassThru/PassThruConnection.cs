@@ -54,7 +54,7 @@ public class PassThruConnection : Connection
 		string? baudString = childNodes.GetNodeValue(
 			Xml.OblongTypeDefinition.PassThruConnectionTags.BaudRate);
 		uint baudRate = default;
-		if (baudString == null || !INumberExtensions.TryParse(baudString, ref baudRate))
+		if (baudString == null || !uint.TryParse(baudString, out baudRate))
 		{
 			throw new VehicleTypeDefinitionInvalidException(
 				"The baud rate is invalid. It's probably missing.");
@@ -252,6 +252,7 @@ public class PassThruConnection : Connection
 		Iso15765AdvancedConfiguration iso15765AdvancedConfiguration =
 			new Iso15765AdvancedConfiguration
 			{
+				Name = "From a VTD.",
 				ConfirmVehicleConnectionByCheckingService01PidSupport =
 					obdiiProtocol.ConfirmVehicleConnectionByCheckingService01PidSupport,
 

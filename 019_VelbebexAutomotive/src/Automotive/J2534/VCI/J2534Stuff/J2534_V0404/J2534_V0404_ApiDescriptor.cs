@@ -47,8 +47,8 @@ namespace Velbebex.Automotive.VehicleCommunicationInterfaceApi
         public J2534ApiDescriptor(IEnumerable<string> unsupportedJ2534Apis)
         {
             _unsupportedJ2534Apis = unsupportedJ2534Apis;
-            _interfaceSelectorDisplayName = Resources.GetLocalizedString60();
-            _protocolSelectorDisplayName = Resources.GetLocalizedString77();
+            _interfaceSelectorDisplayName = Properties.Resources.GetLocalizedString60();
+            _protocolSelectorDisplayName = Properties.Resources.GetLocalizedString77();
         }
 
         /// <summary>

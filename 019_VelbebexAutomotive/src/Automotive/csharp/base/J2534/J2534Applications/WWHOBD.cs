@@ -19,6 +19,17 @@ internal sealed class EcuDiscovery
     private bool _interfaceError;
     private ImmutableList<DetectedEcu> _detectedEcus;
     private bool _detectedObdEcu;
+
+    public EcuDiscovery(WwhObdIso15765AdvancedConfiguration configuration, WwhObdSession iface)
+    {
+        _filters = configuration.EcuRangeFiltersEnumerator;
+        _filters.MoveNext();
+        _iface = iface;
+        _detectedEcuSet = new HashSet<DetectedEcu>();
+        _maximumNumberOfEcusToDetect = configuration.MaximumEcuDetectionCount;
+        _expectedUdsResponseData = new byte[] { 0x62, 0x00, 0x00 };
+        _detectedEcus = ImmutableList<DetectedEcu>.Empty;
+    }
     public bool IsFilterActive()
     {
         return _interfaceError;
@@ -93,8 +104,8 @@ internal sealed class EcuDiscovery
                 builder.Append("; ");
             }
 
-            builder.Append(CultureInfo
-                .InvariantCulture, $", Send:{ecu.CanIdForOutgoingMessages:X}, Receive:{ecu.CanIdForIncomingMessages:X}");
+            builder.Append(FormattableString
+                .Invariant($", Send:{ecu.CanIdForOutgoingMessages:X}, Receive:{ecu.CanIdForIncomingMessages:X}"));
             needSeparator = true;
         }
 

@@ -5,7 +5,6 @@ using Velbebex.Automotive.OBD;
 using Velbebex.Automotive.OBD.J2534;
 using Velbebex.Automotive.OBD.J2534.Protocols;
 using Velbebex.Automotive.Configuration;
-using Velbebex.Automotive.OBD.J2534.SConfig;
 using Velbebex.Automotive.OBD.J2534.UnifiedDiagnosticServices;
 using Velbebex.Automotive.VehicleTypeDefinitions.General;
 
@@ -15,7 +14,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 	{
 	}
 
-	public override ObdiiProtocol ObdiiProtocol => ObdiiProtocol.Iso15765;
+	public override ObdiiProtocol ObdiiProtocol => ObdiiProtocol.ISO15765;
 
 	protected override uint ProtocolId => (uint)J2534ProtocolId.Iso15765;
 
@@ -24,7 +23,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 	{
 		var result = passThruApi.Connect(deviceId, (uint)J2534ProtocolId.Iso15765, (uint)ConnectFlags.None, (uint)SetupParameters.Baud500k,
 			out var channelId);
-		if (result != PassThruError.NoError)
+		if (result != PassThruError.STATUS_NOERROR)
 		{
 			return new J2534VciProtocolConnection(null, result);
 		}
@@ -64,7 +63,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 		};
 	}
 
-	internal override bool DidResponseMatchesDataIdentifier(ObdiiMode mode, byte dataIdentifierLow, PassThruMessage passThruMessage)
+	internal override bool IsResponse_CatchesSemiCommonException(ObdiiMode mode, byte dataIdentifierLow, PassThruMessage passThruMessage)
 	{
 		return passThruMessage.ExtraDataIndex != 0 &&
 			(passThruMessage.Data[(int)ResponseDataOffset.Id] &
@@ -100,7 +99,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 		};
 		var result = Api.StartMsgFilter2(ChannelId, FilterType.PassFilter, ref filterMask, ref filterPattern, IntPtr.Zero,
 			out var filterId);
-		if (result != PassThruError.NoError)
+		if (result != PassThruError.STATUS_NOERROR)
 		{
 			return result;
 		}
@@ -112,7 +111,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 		}
 		if (canFormatReceptionStatus == 0)
 		{
-			return PassThruError.Configuration;
+			return PassThruError.ERR_FAILED;
 		}
 		ClearIncomingMessageQueue();
 		return result;
@@ -133,7 +132,7 @@ internal sealed partial class DiagnosticProtocolSession : J2534Protocol
 		};
 		var parameterFlagsMessageResponse = new PassThruMessage(ProtocolId);
 		var result = Api.IoctlMsg(ChannelId, IoCtlId.GetConfig, ref parameterFlagsMessage, ref parameterFlagsMessageResponse);
-		if (result == PassThruError.NoError)
+		if (result == PassThruError.STATUS_NOERROR)
 		{
 			return BitConverter.ToUInt16(parameterFlagsMessageResponse.Data, 8);
 		}

@@ -154,7 +154,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
 
             var ret = _passThruApi.IoctlUint(_deviceId, IoCtlId.ReadVBatt, IntPtr.Zero,
                 out uint pt);
-            return ret == PassThruError.DeviceNotConnected ? throw new PassThruException(ret) : (float)pt / 1000;
+            return ret == PassThruError.ERR_DEVICE_NOT_CONNECTED ? throw new PassThruException(ret) : (float)pt / 1000;
         }
     }
 
@@ -205,7 +205,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             return null;
         }
 
-        if (openResult == PassThruError.NoError)
+        if (openResult == PassThruError.STATUS_NOERROR)
         {
             $"PassThruOpen succeeded, device id {deviceId}".WriteInfo();
             PassThruVehicleInterface retVal = new(name, apiImpl, deviceId,
@@ -275,7 +275,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
     {
         bool connectedToVehicle = false;
 
-        if (method.HasFlag(VinAcquisitionMethods.VehicleCommunicationInterface))
+        if (method.HasFlag(VinAcquisitionMethods.Obdii))
         {
             if (!UsesUdsProtocol() && !UsesWwhObd())
             {
@@ -306,7 +306,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             }
         }
 
-        if ((method.HasFlag(VinAcquisitionMethods.WwhObd) && UsesWwhObd()) || method.HasFlag(VinAcquisitionMethods.KWP2000v1) || UsesUdsProtocol())
+        if ((method.HasFlag(VinAcquisitionMethods.WwhObd) && UsesWwhObd()) || method.HasFlag(VinAcquisitionMethods.UdsOnCan) || UsesUdsProtocol())
         {
             string methodName = UsesWwhObd() ? "UDS WWH-OBD/FF00" : "TP2";
 
@@ -328,7 +328,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             }
         }
 
-        if (method.HasFlag(VinAcquisitionMethods.CnhiPin) && !UsesUdsProtocol() && !UsesWwhObd())
+        if (method.HasFlag(VinAcquisitionMethods.UdsPinOnCan) && !UsesUdsProtocol() && !UsesWwhObd())
         {
             if (!connectedToVehicle)
             {
@@ -347,7 +347,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             }
         }
 
-        if (method.HasFlag(VinAcquisitionMethods.CnhiPinKwp2000) && !UsesUdsProtocol() && !UsesWwhObd())
+        if (method.HasFlag(VinAcquisitionMethods.Kwp2000PinOnIso15765) && !UsesUdsProtocol() && !UsesWwhObd())
         {
             if (!connectedToVehicle)
             {
@@ -490,7 +490,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
 
             "eeSettings.Save()".WriteInfo();
             _passThruApi.Dispose();
-            Settings.Default.Save();
+            Settings.Default().Save();
         }
 
         base.Dispose(disposing);
@@ -573,7 +573,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
 
         if (iso15765AdvancedConfiguration.ConfirmVehicleConnectionByCheckingService01PidSupport)
         {
-            retVal.Add(new ObdiiPidsSupportedRequest(0));
+            retVal.Add(new ObdiiPidsSupportedRequest());
         }
 
         foreach (CustomConnectionConfirmationPidRequest otherRequest in otherRequestsToConfirmVehicleConnection)
@@ -621,7 +621,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
         }
         catch (Exception ex)
         {
-            if (!new DiagnosticFault(vendor, name, path, PassThruError.Failed)
+            if (!new DiagnosticFault(vendor, name, path, PassThruError.ERR_FAILED)
                     .AddIfAbsent(BadApisForJ2534OverDoip))
             {
                 Tracer.WriteError(
@@ -633,12 +633,12 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             throw;
         }
 
-        if (openResult != PassThruError.NoError)
+        if (openResult != PassThruError.STATUS_NOERROR)
         {
             passThruApi.GetLastError().WriteInfo();
         }
 
-        if (openResult == PassThruError.DeviceNotConnected)
+        if (openResult == PassThruError.ERR_DEVICE_NOT_CONNECTED)
         {
             passThruApi.Close(deviceId);
         }
@@ -672,7 +672,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
             return PerformIso15765Checks(iso15765Protocol, connection, protocolName);
         }
 
-        return DoConnectionCheckForObdiiPidRequestWithConnection(new ObdiiPidsSupportedRequest(0),
+        return DoConnectionCheckForObdiiPidRequestWithConnection(new ObdiiPidsSupportedRequest(),
             connection, protocolName);
     }
 
@@ -784,14 +784,14 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
                 J2534VciProtocolConnection? connection = protocolDescriptor.Invoke(_passThruApi, _deviceId, _isInMultiThreadedContext,
                     _advancedConfigurationForJ2534, _messageSendingThrottle, _vciAndProtocol, _connection);
 
-                if (connection != null && connection.Error == PassThruError.DeviceNotConnected)
+                if (connection != null && connection.Error == PassThruError.ERR_DEVICE_NOT_CONNECTED)
                 {
-                    throw new PassThruException(PassThruError.DeviceNotConnected);
+                    throw new PassThruException(PassThruError.ERR_DEVICE_NOT_CONNECTED);
                 }
 
                 if (connection?.Protocol != null)
                 {
-                    if (connection.Error == PassThruError.NoError)
+                    if (connection.Error == PassThruError.STATUS_NOERROR)
                     {
                         if (IsConnectToVehicle(connection, protocolName))
                         {
@@ -847,7 +847,7 @@ internal sealed partial class PassThruVehicleInterface : ObdiiVehicleCommunicati
     {
         if (_connectedProtocol != null && !string.IsNullOrEmpty(_connectedProtocol.Name))
         {
-            Settings.Default.LastProtocol = _connectedProtocol.Name;
+            Settings.Default().LastProtocol = _connectedProtocol.Name;
         }
     }
 }

@@ -8,19 +8,19 @@ using Velbebex.Automotive.OBD.J2534.UnifiedDiagnosticServices;
 using Velbebex.Collections.Generic;
 using Velbebex.Numerics;
 using Velbebex.VehicleCommunications;
-using Velbebex.VehicleCommunications.Exceptions;
 using Velbebex.Automotive.OBD.J2534.WwhObd;
 using Velbebex.Automotive.VehicleTypeDefinitions.General;
 using Velbebex.Automotive.VehicleTypeDefinitions.PassThru;
 using Velbebex.Common;
 using Velbebex.Automotive.Configuration;
+using AcceptedMessagesFilter = Velbebex.Automotive.Configuration.Iso15765.AcceptedMessagesFilter;
 
 namespace Velbebex.Automotive.OBD.J2534.Protocols
 {
     /// <summary>
     /// Base class for ISO 15765 J2534 protocols. It creates request messages and starts the protocol connections.
     /// </summary>
-    public abstract class Iso15765Base : J2534Protocol
+    public abstract partial class Iso15765Base : J2534Protocol
     {
         /// <summary>Index of the configuration to use for the next connection.</summary>
         static int lastConfigurationIndexForNextConnectionStatic = 0;
@@ -38,7 +38,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
         public override ObdiiProtocol ObdiiProtocol => ObdiiProtocol.ISO15765;
 
         /// <inheritdoc />
-        protected override uint ProtocolId => (uint)J2534.Protocol.ISO15765;
+        protected override uint ProtocolId => (uint)J2534ProtocolId.Iso15765;
         /// <summary>
         /// The ISO 15765 configuration of this protocol instance.
         /// </summary>
@@ -247,7 +247,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
         protected PassThruMessage CreatePassThruMessage(CanIdSize? canIdSize = null)
         {
             canIdSize ??= Configuration.CanIdSizeForConnection;
-            PassThruMessage message = null;
+            PassThruMessage message = default;
             bool is29BitCanAddress = default;
             {
                 message = new PassThruMessage(this.ProtocolId);

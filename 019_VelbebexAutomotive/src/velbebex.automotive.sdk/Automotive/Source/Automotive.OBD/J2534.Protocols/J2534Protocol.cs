@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using Velbebex.Automotive.Configuration.Iso15765;
 using Velbebex.Automotive.OBD.Commands;
-using Velbebex.Automotive.OBD.J2534.AdHocVehicleCommunications;
 using Velbebex.Common;
 
 namespace Velbebex.Automotive.OBD.J2534.Protocols
@@ -116,9 +115,9 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
                 MessageTracing.TraceMessageData(messages, error);
             }
 
-            bool isTimeoutError = error == PassThruError.ErrorTimeout || error == PassThruError.BufferEmpty;
+            bool isTimeoutError = error == PassThruError.ERR_TIMEOUT || error == PassThruError.ERR_BUFFER_EMPTY;
 
-            if (error != PassThruError.NoError && !isTimeoutError)
+            if (error != PassThruError.STATUS_NOERROR && !isTimeoutError)
             {
                 this.ThrowExceptionIfErrorOrCouldNotSendTargetMessageEvenAfterMultipleAttempts(error, numberOfMessages);
             }
@@ -215,7 +214,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
         {
             if (api.Name == PassThruApi.DummyApiName)
             {
-                if (error == PassThruError.Failed && numberOfMessages == 1)
+                if (error == PassThruError.ERR_FAILED && numberOfMessages == 1)
                 {
                     throw new J2534VehicleMessagingException("Error: " + api.GetLastError(), error);
                 }
@@ -236,7 +235,7 @@ namespace Velbebex.Automotive.OBD.J2534.Protocols
             {
                 var message = "Error: " + api.GetLastError();
 
-                throw J2534VehicleMessagingException.ThrowExceptionWithAccompanyingMessage(error, message);
+                throw J2534VehicleMessagingException.CreateException(error, message);
             }
         }
 

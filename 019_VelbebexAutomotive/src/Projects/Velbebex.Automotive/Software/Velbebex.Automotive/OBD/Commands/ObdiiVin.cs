@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Velbebex.Automotive.OBD.J2534.Commands;
-using Velbebex.Automotive.OBD.OBDII;
 using Velbebex.Numerics;
 
 namespace Velbebex.Automotive.OBD.Commands

@@ -19,9 +19,9 @@ internal sealed partial class Iso14230Protocol : J2534Protocol
     }
 
     public override ObdiiProtocol ObdiiProtocol =>
-        ObdiiProtocol.Iso14230;
+        ObdiiProtocol.ISO14230;
 
-    protected override uint ProtocolId => (uint)Protocol.ISO14230;
+    protected override uint ProtocolId => (uint)J2534ProtocolId.Iso14230;
 
     public static J2534VciProtocolConnection Connect(
         IPassThruApi passThruApi,
@@ -34,7 +34,7 @@ internal sealed partial class Iso14230Protocol : J2534Protocol
     {
         var error = passThruApi.Connect(
             (uint)deviceId,
-            (uint)Protocol.ISO14230,
+            (uint)J2534ProtocolId.Iso14230,
             (uint)0,
             (uint)0U, out uint channelId);
 
@@ -63,7 +63,7 @@ internal sealed partial class Iso14230Protocol : J2534Protocol
         return (J2534VciProtocolConnection)null;
     }
 
-    internal override bool ResponseMessageMatchesRequestMessage(
+    internal override bool IsResponse_CatchesSemiCommonException(
         ObdiiMode mode,
         byte parameterId,
         PassThruMessage receivedMessage)

@@ -19,9 +19,9 @@ internal sealed partial class Iso9141Protocol : J2534Protocol
     }
 
     public override ObdiiProtocol ObdiiProtocol =>
-        ObdiiProtocol.Iso9141;
+        ObdiiProtocol.ISO9141;
 
-    protected override uint ProtocolId => (uint)Protocol.ISO9141;
+    protected override uint ProtocolId => (uint)J2534ProtocolId.Iso9141;
 
     public static J2534VciProtocolConnection Connect(
         IPassThruApi passThruApi,
@@ -34,7 +34,7 @@ internal sealed partial class Iso9141Protocol : J2534Protocol
     {
         var error = passThruApi.Connect(
             (uint)deviceId,
-            (uint)Protocol.ISO9141,
+            (uint)J2534ProtocolId.Iso9141,
             (uint)0,
             (uint)IntTable.bai(191), out uint channelId);
         if ((int)error != 0)
@@ -62,7 +62,7 @@ internal sealed partial class Iso9141Protocol : J2534Protocol
         return (J2534VciProtocolConnection)null;
     }
 
-    internal override bool ResponseMessageMatchesRequestMessage(
+    internal override bool IsResponse_CatchesSemiCommonException(
         ObdiiMode mode,
         byte parameterId,
         PassThruMessage receivedMessage)

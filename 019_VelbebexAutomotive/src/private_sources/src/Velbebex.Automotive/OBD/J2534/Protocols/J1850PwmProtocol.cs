@@ -19,9 +19,9 @@ internal sealed partial class J1850PwmProtocol : J2534Protocol
     }
 
     public override ObdiiProtocol ObdiiProtocol =>
-        ObdiiProtocol.J1850Pwm;
+        ObdiiProtocol.SAEJ1850PWM;
 
-    protected override uint ProtocolId => (uint)Protocol.J1850PWM;
+    protected override uint ProtocolId => (uint)J2534ProtocolId.J1850Pwm;
 
     public static J2534VciProtocolConnection Connect(
         IPassThruApi passThruApi,
@@ -34,7 +34,7 @@ internal sealed partial class J1850PwmProtocol : J2534Protocol
     {
         var error = passThruApi.Connect(
             (uint)deviceId,
-            (uint)Protocol.J1850PWM,
+            (uint)J2534ProtocolId.J1850Pwm,
             (uint)0,
             (uint)IntTable.bai(191), out uint channelId);
         if ((int)error != 0)
@@ -62,7 +62,7 @@ internal sealed partial class J1850PwmProtocol : J2534Protocol
         return (J2534VciProtocolConnection)null;
     }
 
-    internal override bool ResponseMessageMatchesRequestMessage(
+    internal override bool IsResponse_CatchesSemiCommonException(
         ObdiiMode mode,
         byte parameterId,
         PassThruMessage receivedMessage)
