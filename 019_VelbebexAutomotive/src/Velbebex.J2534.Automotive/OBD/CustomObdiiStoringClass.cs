@@ -46,19 +46,19 @@ public class CustomObdiiStoringClass
     {
         this.FillDefaultPidLibrary();
         this.pidLibrary = this.activeCommandList.DeepCopy();
-        this.pidLibrary.Add(new ObdiiCustom(14, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString22(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(9, "Front Air", Properties.Resources.GetLocalizedString25(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(30, "Front Air", Properties.Resources.GetLocalizedString29(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(26, "Battery Level", Properties.Resources.GetLocalizedString30(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(6, "Rear Air", Properties.Resources.GetLocalizedString31(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(40, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString23(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(27, "APP 1", Properties.Resources.GetLocalizedString24(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(77, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString27(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(65, "Coolant Temp", Properties.Resources.GetLocalizedString26(), "degF"));
-        this.pidLibrary.Add(new ObdiiCustom(78, "Battery Level", Properties.Resources.GetLocalizedString21(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(79, "Front Air", Properties.Resources.GetLocalizedString20(), "Hz"));
-        this.pidLibrary.Add(new ObdiiCustom(48, "Accelerator Pedal Angle", Properties.Resources.GetLocalizedString19(), "Volts"));
-        this.pidLibrary.Add(new ObdiiCustom(80, "Fuel Level", Properties.Resources.GetLocalizedString28(), "%"));
+        this.pidLibrary.Add(new ObdiiCustom(14, Properties.Resources.GetLocalizedString22(), "Accelerator Pedal Angle", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(9, Properties.Resources.GetLocalizedString25(), "Front Air", "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(30, Properties.Resources.GetLocalizedString29(), "Front Air", "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(26, Properties.Resources.GetLocalizedString30(), "Battery Level", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(6, Properties.Resources.GetLocalizedString31(), "Rear Air", "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(40, Properties.Resources.GetLocalizedString23(), "Accelerator Pedal Angle", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(27, Properties.Resources.GetLocalizedString24(), "APP 1", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(77, Properties.Resources.GetLocalizedString27(), "Accelerator Pedal Angle", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(65, Properties.Resources.GetLocalizedString26(), "Coolant Temp", "degF"));
+        this.pidLibrary.Add(new ObdiiCustom(78, Properties.Resources.GetLocalizedString21(), "Battery Level", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(79, Properties.Resources.GetLocalizedString20(), "Front Air", "Hz"));
+        this.pidLibrary.Add(new ObdiiCustom(48, Properties.Resources.GetLocalizedString19(), "Accelerator Pedal Angle", "Volts"));
+        this.pidLibrary.Add(new ObdiiCustom(80, Properties.Resources.GetLocalizedString28(), "Fuel Level", "%"));
     }
 
     /// <summary>

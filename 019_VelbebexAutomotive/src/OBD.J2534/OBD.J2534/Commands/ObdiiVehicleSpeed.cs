@@ -22,9 +22,9 @@ public class ObdiiVehicleSpeed : ObdiiBase<double>
 
     public override void InterpretRawResponseData(ReadOnlySpan<byte> response)
     {
-        GenericExpression = Context.CompileGeneric<double>(Formula);
-        
-        Context.Variables["stateIndexA"] = (int)response[8];
+        Context.Variables["A"] = (int)response[8];
+
+        GenericExpression = Context.CompileGeneric<double>(Formula.Split(new[] { "  " }, StringSplitOptions.None)[0]);
 
         Result = GenericExpression.Evaluate();
     }

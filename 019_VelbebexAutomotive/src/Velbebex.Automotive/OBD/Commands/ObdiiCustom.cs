@@ -470,6 +470,7 @@ namespace Velbebex.Automotive.OBD.Commands
 		public void SaveAsXml(XmlWriter writer, ObdiiPropertySet propertiesToSave)
 		{
 			writer.WriteStartElement(StringTable.Lookup(19979));
+			writer.WriteAttributeString("Type", "Custom");
 			WSC(writer, StringTable.Lookup(29141),
 				StringTable.Lookup(29150) + Pid.ToString(StringTable.Lookup(29145)),
 				StringTable.Lookup(29111), Name,

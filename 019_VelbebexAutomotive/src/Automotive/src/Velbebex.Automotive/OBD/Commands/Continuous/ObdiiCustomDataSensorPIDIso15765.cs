@@ -72,7 +72,7 @@ namespace Velbebex.Automotive.OBD.Commands
 
         public bool ValidateResponse(System.Collections.Generic.List<Byte> response)
         {
-            if ((response[0] & 0xC0) == (Byte)TestMode)
+            if ((response[0] & 0x3F) == (Byte)TestMode)
             {
                 return (response[1] == Pid);
             }
