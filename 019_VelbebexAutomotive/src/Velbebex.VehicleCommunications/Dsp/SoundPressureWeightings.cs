@@ -24,13 +24,13 @@ namespace Velbebex.Automotive.DSP
             switch (splWeighting)
             {
                 case SPLWeighting.A:
-                    weightedSpl = decibelSpl + CalculateAWeightingAtIndex(0, scaleX);
+                    weightedSpl = decibelSpl + CalculateAWeightingAtIndex(1, scaleX);
                     break;
                 case SPLWeighting.B:
-                    weightedSpl = decibelSpl + CalculateBWeightingAtIndex(0, scaleX);
+                    weightedSpl = decibelSpl + CalculateBWeightingAtIndex(1, scaleX);
                     break;
                 case SPLWeighting.C:
-                    weightedSpl = decibelSpl + CalculateCWeightingAtIndex(0, scaleX);
+                    weightedSpl = decibelSpl + CalculateCWeightingAtIndex(1, scaleX);
                     break;
                 default:
                     weightedSpl = decibelSpl;

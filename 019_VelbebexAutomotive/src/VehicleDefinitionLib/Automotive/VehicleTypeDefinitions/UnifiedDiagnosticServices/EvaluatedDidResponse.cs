@@ -13,7 +13,7 @@ public class EvaluatedDidResponse
 		valueOriginallyAssigned = value;
 		errorDuringEvaluation = error;
 		this.valueInDidResponse = valueInResponse;
-		valueText = value.ToString();
+		valueText = value?.ToString() ?? string.Empty;
 		valueNumeric = 0.0;
 
 		if (ValueInDidResponse.Units.IsNotEmpty())

@@ -12,7 +12,7 @@ public class LinearResample
         ratio = ((float)size) / signal.Length;
         for (int i = 0; i < size - 1; i++)
         {
-            float mu = ratio / i;
+            float mu = i / ratio - (float)Math.Floor(i / ratio);
             floor = (int)Math.Floor((i / ratio));
             if (floor >= signal.Length)
                 continue;
