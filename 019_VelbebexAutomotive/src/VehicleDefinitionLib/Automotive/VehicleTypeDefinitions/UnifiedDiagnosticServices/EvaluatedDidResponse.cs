@@ -1,5 +1,4 @@
 using QuavoRix;
-using Velbebex.Automotive.VehicleTypeDefinitionTrees.Validation;
 
 namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices;
 
@@ -9,12 +8,12 @@ public class EvaluatedDidResponse
 
 	private readonly double valueNumeric;
 
-	public EvaluatedDidResponse(object value, DidEvaluationError error, ValueInDidResponse valueInDidResponse)
+	public EvaluatedDidResponse(object value, DidEvaluationError error, ValueInDidResponse valueInResponse)
 	{
 		valueOriginallyAssigned = value;
 		errorDuringEvaluation = error;
-		this.valueInDidResponse = valueInDidResponse;
-		valueText = value.ToString();
+		this.valueInDidResponse = valueInResponse;
+		valueText = value?.ToString() ?? string.Empty;
 		valueNumeric = 0.0;
 
 		if (ValueInDidResponse.Units.IsNotEmpty())
@@ -125,7 +124,7 @@ public class EvaluatedDidResponse
 	{
 		get
 		{
-			return Error == DidEvaluationError.None;
+			return Error == DidEvaluationError.Successful;
 		}
 	}
 
