@@ -56,7 +56,7 @@ namespace MelnoZa.Common.Security
     private readonly List<string> IgnoreList = [
       "AutoConnectList", "AutoDetectDevices", "DisableUsbDriverPackage" ];
     private static readonly char[] _FeatureListDelimiters = [ ',' ];
-    private static readonly FeaturesLookup _instance = new ();
+    private static readonly Lazy<FeaturesLookup> _instance = new (() => new FeaturesLookup());
     private readonly ReadOnlyDictionary<string, string> _readOnlyDictionary;
     /// <summary>
     /// A collection of the "LicenseExpression" nodes of the added plug-ins or Features File.
@@ -108,7 +108,7 @@ namespace MelnoZa.Common.Security
 
     public static FeaturesLookup GetInstance()
     {
-      return _instance;
+      return _instance.Value;
     }
 
     public string? GetFeature(string name)
@@ -123,7 +123,7 @@ namespace MelnoZa.Common.Security
       return null;
     }
 
-    public T GetFeature<T>(string name) where T : IParsable<T>
+    public T GetFeature<T>(string name)
     {
       ArgumentException.ThrowIfNullOrEmpty(name);
 
@@ -135,7 +135,7 @@ namespace MelnoZa.Common.Security
       throw new FeatureNotFoundException(name);
     }
 
-    public T GetFeature<T>(string name, T defaultValue) where T : IParsable<T>
+    public T GetFeature<T>(string name, T defaultValue)
     {
       ArgumentException.ThrowIfNullOrEmpty(name);
 
@@ -197,7 +197,7 @@ namespace MelnoZa.Common.Security
         return Array.Empty<string>();
       }
 
-      return foundFeature.Split(_FeatureListDelimiters, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+      return foundFeature.Split(_FeatureListDelimiters, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim())
           .Select(Converter)
           .Distinct();
 
