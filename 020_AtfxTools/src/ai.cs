@@ -38,7 +38,7 @@ internal sealed class EngineRpmElement : ElementBase
                                                     GetApplicationAttribute(ElementName, dm, ac, "Name", "name"),
                                                     GetApplicationAttribute(ElementName, dm, ac, "eventType", AoTestDeviceElement.Attributes.EventType),
                                                     GetApplicationAttribute(ElementName, dm, ac, "tachInputType", null, ObligatoryStatus.Mandatory, null, OdsDataType.Enumeration, typeof(AtfxTachInputType)),
-                                                    GetRelationAttribute(AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef + "_", 1, CardinalityStrings.Unlimited, ElementName, ElementName, ac));
+                                                    GetRelationAttribute(AtfxStrings.DirectTestRunRef, AtfxStrings.DirectTestRunRef, null, 1, CardinalityStrings.Unlimited, ElementName, ElementName, ac));
 
         return engineRpmElementDef;
     }
@@ -49,7 +49,7 @@ internal sealed class EngineRpmElement : ElementBase
                                           NewXElement("id", testDeviceElementId),
                                           NewXElement("eventType", eventType),
                                           NewXElement("ao_testdevice_ref", $"#{AoTestDeviceElement.RelationAndElementBaseName.ToLowerInvariant()}_{"ao_testdevice".ToLowerInvariant()}"),
-                                          NewXElement("enumTachInputType", AtfxHelper.GetAtfxName(tachInputType)),
+                                          NewXElement("tachInputType", AtfxHelper.GetAtfxName(tachInputType)),
                                           NewXElement("directTestRunRef", GetLinkedId()));
 
         return engineRpm;
