@@ -2,14 +2,16 @@ using System;
 
 namespace Velbebex.Automotive.Configuration.Iso15765
 {
-    /// <summary>Size of the CAN identifiers a connection, filter or address uses.</summary>
-    [Flags]
+    /// <summary>
+    /// Size of the CAN identifiers a connection, filter or address uses. 11 bit is the default: a message is
+    /// flagged 29 bit when its size is not the default (Iso15765Base.CreatePassThruMessage).
+    /// </summary>
     public enum CanIdSize
     {
-        None = 0,
-        CanIdWith11Bits = 1,
-        CanIdWith29Bits = 2,
-        Mixed = CanIdWith11Bits | CanIdWith29Bits,
+        CanIdWith11Bits = 0,
+        CanIdWith29Bits = 1,
+        Mixed = 2,
+        None = 3,
         Unknown = 4
     }
 

@@ -1,0 +1,91 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Velbebex.Automotive.OBD;
+using Velbebex.Automotive.OBD.J2534.Protocols;
+using Xunit;
+
+namespace Velbebex.Automotive.Tests;
+
+/// <summary>L9 over the J2534 stand-in (stubs/j2534/libpassthruvehicle.so), loaded through WindowsVciFunctionLibrary.</summary>
+public sealed class J2534Tests : IDisposable
+{
+    public J2534Tests() => Vehicle.Reset();
+
+    public void Dispose() => Vehicle.Reset();
+
+    [Fact]
+    public void FindsTheJ2534InterfaceItsVendorRegistered()
+    {
+        var descriptor = Vehicle.FindJ2534Interface();
+
+        Assert.Equal(Vehicle.StandIn("libpassthruvehicle.so"), descriptor.DriverDllFilename);
+        Assert.False(descriptor.RequiresOutOfProcessCom);
+        Assert.Contains("ISO15765", descriptor.SelectableProtocols);
+    }
+
+    [Fact]
+    public void StreamsEngineAndRoadSpeedAndReadsTheVin()
+    {
+        using var handler = Vehicle.StartHandler(new VciAndProtocol(Vehicle.FindJ2534Interface(), "ISO15765"));
+
+        var values = Vehicle.Stream(handler, "Engine speed", "Road speed");
+
+        Assert.Equal(Vehicle.Rpm, values["Engine speed"]);
+        Assert.Equal(Vehicle.SpeedKph, values["Road speed"]);
+        Assert.Equal(Vehicle.J2534DeviceName, handler.VciName);
+        Assert.Equal(Vehicle.Vin, handler.VehicleIdentificationNumber);
+        Assert.True(handler.IsVehicleConnected());
+
+        Environment.SetEnvironmentVariable("VCI_STUB_RPM", "812.5");
+        Assert.True(SpinWait.SpinUntil(() => values["Engine speed"] == 812.5, TimeSpan.FromSeconds(10)));
+    }
+
+    [Fact]
+    public void ReadsTheDidsOfAUdsVehicleType()
+    {
+        var udsVehicle = DefinitionTests.LoadDefaultVehicleTypes().Categories.Single().VehicleTypes.Single(t => t.Name.StartsWith("UDS"));
+        Environment.SetEnvironmentVariable("VCI_STUB_COOLANT_C", "85");
+        try
+        {
+            using var handler = Vehicle.StartHandler(new VciAndProtocol(Vehicle.FindJ2534Interface(), "ISO15765"), udsVehicle);
+
+            var values = Vehicle.Stream(handler, "Engine speed", "Coolant temperature");
+
+            Assert.Equal(Vehicle.Rpm, values["Engine speed"]);
+            Assert.Equal(85.0, values["Coolant temperature"]);
+            Assert.Equal(Vehicle.Vin, handler.VehicleIdentificationNumber);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("VCI_STUB_COOLANT_C", null);
+        }
+    }
+
+    [Fact]
+    public void ALowBatteryKeepsTheVehicleDisconnected()
+    {
+        Environment.SetEnvironmentVariable("VCI_STUB_VBATT_MV", "4800");
+        using var handler = Vehicle.StartHandler(new VciAndProtocol(Vehicle.FindJ2534Interface(), "ISO15765"));
+
+        var values = Vehicle.Stream(handler, "nothing before the battery is charged");
+        Thread.Sleep(500);
+
+        Assert.Empty(values);
+        Assert.False(handler.IsVehicleConnected());
+        Environment.SetEnvironmentVariable("VCI_STUB_VBATT_MV", "12600");
+        Assert.True(SpinWait.SpinUntil(() => values.ContainsKey("Engine speed"), TimeSpan.FromSeconds(20)));
+    }
+
+    [Fact]
+    public void AnUnpluggedInterfaceIsNotOpened()
+    {
+        Environment.SetEnvironmentVariable("VCI_STUB_UNPLUGGED", "1");
+        using var handler = Vehicle.StartHandler(new VciAndProtocol(Vehicle.FindJ2534Interface(), "ISO15765"));
+
+        Vehicle.Stream(handler, "nothing from an unplugged interface");
+
+        Assert.Equal(VciStateMachineState.ConnectingToVehicleCommunicationInterface, handler.StateMachineState);
+        Assert.Equal(string.Empty, handler.VciName);
+    }
+}
