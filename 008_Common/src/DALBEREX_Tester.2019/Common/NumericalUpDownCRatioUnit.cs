@@ -78,8 +78,7 @@ namespace MelnoZa.Common.Controls
 
             this.Text = _DisplayUnit.ToString();
         }
-        [GeneratedRegex("[:][0-9]")]
-        private static partial Regex RevCaseDivisorRegex();
+        private static Regex RevCaseDivisorRegex() => new("[:][0-9]"); // [GeneratedRegex] is .NET 7+
         /// <summary>
         /// Key press.
         /// </summary>

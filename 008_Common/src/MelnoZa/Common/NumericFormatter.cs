@@ -1,7 +1,7 @@
 namespace MelnoZa.Common;
 
 using Velbebex.Automotive.DSP;
-using Velbebex.Automotive.DSP.Order;
+using static Velbebex.Automotive.DSP.Order;
 using BrivaVik.Units;
 
 using static Velbebex.Interfaces.Formatting.NumericFormatting;

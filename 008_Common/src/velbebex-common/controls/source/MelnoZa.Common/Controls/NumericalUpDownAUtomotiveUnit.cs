@@ -91,7 +91,6 @@ namespace MelnoZa.Common.Controls
             }
         }
 
-        [GeneratedRegex("[^0-9]")]
-        private static partial Regex Format();
+        private static Regex Format() => new("[^0-9]"); // [GeneratedRegex] is .NET 7+
     }
 }
