@@ -1,69 +1,7 @@
+using MelnoZa.Common.Options;
+
 namespace MelnoZa
 {
-    /// <summary>
-    /// The keys of the common options (<see cref="CommonOptions"/>); the plug-ins and the preferences read
-    /// the same options under these names.
-    /// </summary>
-    public static class OptionConstants
-    {
-        public static class Diagnostics
-        {
-            public const string TraceToDebugOutput = "TraceToDebugOutput";
-        }
-
-        public static class MeasuredValues
-        {
-            public const string MeasurementSystem = "MeasurementSystem";
-            public const string RoadSpeedUnit = "RoadSpeedUnit";
-            public const string TemperatureUnit = "TemperatureUnit";
-            public const string PressureUnit = "PressureUnit";
-        }
-
-        public static class MSPickupOffset
-        {
-            public const string LFA = "PickupOffsetLFA";
-            public const string LFO = "PickupOffsetLFO";
-        }
-
-        public static class Temporary
-        {
-            public const string SelectedTab = "SelectedTab";
-        }
-
-        public static class DataAcquisition
-        {
-            public const string RoadChannels = "RoadChannels";
-            public const string MSSampleLength = "SampleLength";
-        }
-
-        public static class MetaData
-        {
-            /// <summary>The vehicle's make.</summary>
-            public const string CarMake = "Make";
-
-            /// <summary>The vehicle's model.</summary>
-            public const string CarModel = "Model";
-
-            /// <summary>The vehicle's model year.</summary>
-            public const string VTR = "Year";
-
-            /// <summary>The notes on the test.</summary>
-            public const string VTJ = "Notes";
-
-            /// <summary>The vehicle identification number.</summary>
-            public const string VIN = "VehicleId";
-
-            /// <summary>The anti-tampering hash of the vehicle id.</summary>
-            public const string CFH = "VehicleIdHash";
-
-            /// <summary>True when the vehicle id was read from the vehicle (OBD).</summary>
-            public const string PhoneticVIN = "VehicleIdCameFromObd";
-
-            /// <summary>The OEM classification of the test (the folder it is saved in).</summary>
-            public const string FileNumberFormat = "Classification";
-        }
-    }
-
     /// <summary>
     /// The keys of the user's preferences the preferences form edits; the unit keys are those of the common options.
     /// </summary>
@@ -86,7 +24,9 @@ namespace MelnoZa
     {
         public const string VehicleMake = OptionConstants.MetaData.CarMake;
         public const string VehicleModel = OptionConstants.MetaData.CarModel;
+        /// <summary>The vehicle's model year.</summary>
         public const string VehicleYear = OptionConstants.MetaData.VTR;
+        /// <summary>The vehicle identification number.</summary>
         public const string VehicleId = OptionConstants.MetaData.VIN;
         public const string VehicleIdCameFromObd = OptionConstants.MetaData.PhoneticVIN;
 
@@ -96,7 +36,9 @@ namespace MelnoZa
         /// <summary>The vehicle id's anti-tampering hash.</summary>
         public const string ShowCommandsText = OptionConstants.MetaData.CFH;
 
+        /// <summary>The notes on the test.</summary>
         public const string Notes = OptionConstants.MetaData.VTJ;
+        /// <summary>The OEM classification of the test (the folder it is saved in).</summary>
         public const string Key_PlugIn_Classification = OptionConstants.MetaData.FileNumberFormat;
 
         /// <summary>The date and time at the start of a saved file's name.</summary>
@@ -104,6 +46,13 @@ namespace MelnoZa
 
         public const string ExportDefaultFileExtension = "pddata";
         public const string ExportFileDialogFilter = "Test data (*.pddata)|*.pddata";
+
+        /// <summary>Gets the option named <paramref name="key"/> when it is a <typeparamref name="T"/>.</summary>
+        public bool TryGetOption<T>(string key, out T option) where T : Option
+        {
+            option = _options.TryGetValue(key, out var value) ? value as T : null;
+            return option != null;
+        }
     }
 
     /// <summary>
@@ -118,5 +67,21 @@ namespace MelnoZa
         public const char CfFirstCharConst = 'C';
         public const string WdDigit = "WD";
         public const string GtcIndex = "GTC";
+
+        /// <summary>Feature: the serial numbers of the white-label interfaces accepted.</summary>
+        public const string PermissionIdWhiteLabelInterfaceOverride = "WhiteLabelInterfaceOverride";
+
+        /// <summary>Feature: the serial numbers of the interfaces refused.</summary>
+        public const string PermissionIdInterfaceOverride = "InterfaceOverride";
+    }
+}
+
+namespace MelnoZa.Interfaces
+{
+    /// <summary>The options a loaded (stacked) capture file sets.</summary>
+    internal static class HellCatOptions
+    {
+        /// <summary>The vehicle id the file was recorded with: the common options' vehicle id.</summary>
+        public const string StackedFileVin = CommonOptions.VehicleId;
     }
 }

@@ -177,10 +177,10 @@ internal static class StringResources
 		[43632] = "sig",
 		[43643] = " - ",
 		[43728] = "MainForm.cs",
-		[43990] = MelnoZa.OptionConstants.MetaData.CarMake,   // vehicle details: the common options' keys
-		[44005] = MelnoZa.OptionConstants.MetaData.CarModel,
-		[44019] = MelnoZa.OptionConstants.MetaData.VTR,
-		[44030] = MelnoZa.OptionConstants.MetaData.VTJ,
+		[43990] = MelnoZa.Common.Options.OptionConstants.MetaData.CarMake,   // vehicle details: the common options' keys
+		[44005] = MelnoZa.Common.Options.OptionConstants.MetaData.CarModel,
+		[44019] = MelnoZa.Common.Options.OptionConstants.MetaData.VTR,
+		[44030] = MelnoZa.Common.Options.OptionConstants.MetaData.VTJ,
 		[44832] = "Test data (*.pddata)|*.pddata",
 		[44862] = "No test is active: a file cannot be opened.",
 		[44903] = "Showing the open dialog.",

@@ -113,7 +113,7 @@ namespace MelnoZa
                         DialogUtilities.ShowMessageBoxWithDoNotShowThisAgainOption(
                             Common.Properties.Resources.Selecting_a_new_test_will_cause_current_test_data_to_be_lost_continue,
                             MessageBoxButtons.YesNo, MessageBoxDefaultButton.Button1, Common.Properties.Resources.Dont_show_this_message_again,
-                            false, ref doNotShowAgain, MessageBoxIcon.Question);
+                            false, out doNotShowAgain, MessageBoxIcon.Question);
                     
                     // Once the "Dont show me" is pressed don't show this again
                     preferences.ShowWarningOnNewTestSelection = !doNotShowAgain;

@@ -3,7 +3,8 @@ using MelnoZa.Common.Interfaces;
 using MelnoZa.Common.Security;
 using Velbebex;
 using Velbebex.Common;
-using Velbebex.Common.ApplicationResources;
+using Velbebex.Resources;
+using Velbebex.Resources.Interfaces;
 using Velbebex.Common.Controls;
 using Velbebex.Common.Controls.Dialogs;
 using Velbebex.Interfaces.Performance;
@@ -49,7 +50,7 @@ namespace MelnoZa
                     SimpleIoC.RegisterSingleton<IFilters, IppFilters>();
                     SimpleIoC.RegisterSingleton<IAppResourceManager>((e, p) =>
                     {
-                        var containingAssembly = Assembly.GetAssembly(typeof(VelbebexDia1.Main));
+                        var containingAssembly = Assembly.GetAssembly(typeof(HellCatMain));
                         if (containingAssembly == null)
                         {
                             throw new ApplicationException("Error");

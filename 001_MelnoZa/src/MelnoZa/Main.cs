@@ -13,8 +13,6 @@ using MelnoZa.Common.Interfaces;
 using MelnoZa.Common.Saving;
 using MelnoZa.Common.Security;
 using Velbebex.Devices;
-using HellCat.Converters;
-using HellCat.LibraryUi;
 using HellCat.Properties;
 using Velbebex.Windows.Forms;
 
@@ -60,9 +58,9 @@ public partial class MainForm
 		/// <returns> true if a string value was found, false if not. </returns>
 		private static bool TryReadStringOption(ICommonOptions optionsMap, out string vehicleId)
 		{
-            if (optionsMap.Contains(CommonOptions.VehicleId))
+            if (optionsMap.Contains(CommonOptions.ShowCommandsText))
             {
-                vehicleId = optionsMap.Option(CommonOptions.VehicleId).Value as string;
+                vehicleId = optionsMap.Option(CommonOptions.ShowCommandsText).Value as string;
                 return vehicleId != null;
             }
 			vehicleId = string.Empty;
@@ -219,6 +217,9 @@ public partial class MainForm
 					}
 					break;
 				}
+				default:
+					isKnownProduct = SplitAndFilterTokens(Resources.ScopeProductTypes).Contains(productType);
+					break;
 			}
 
 			if (!isKnownProduct)
@@ -228,7 +229,7 @@ public partial class MainForm
 
 			var whiteLabel = AppResources.GetString("WhiteLabelProductCapability", true, false)
 			                 + Resources.WhiteLabelProductCapability
-			                 + FeaturesLookup.GetInstance()?.GetFeature(Constants.PermissionIdWhiteLabelInterfaceOverride);
+			                 + FeaturesLookup.GetInstance()?.GetFeature(WelleAndDienerConstants.PermissionIdWhiteLabelInterfaceOverride);
 
 			if (!string.IsNullOrEmpty(whiteLabel) && !whiteLabel.Equals(Resources.WhiteLabelProductCapability))
 			{
@@ -246,7 +247,7 @@ public partial class MainForm
 				return whiteLabelItems.Any(item => serialNumber.Equals(item));
 			}
 
-			var overrideInterfacePermission = FeaturesLookup.GetInstance()?.GetFeature(Constants.PermissionIdInterfaceOverride);
+			var overrideInterfacePermission = FeaturesLookup.GetInstance()?.GetFeature(WelleAndDienerConstants.PermissionIdInterfaceOverride);
 
 			if (!string.IsNullOrEmpty(overrideInterfacePermission))
 			{
@@ -281,10 +282,10 @@ public partial class MainForm
 				}
 			}
 
-			printDoc.Company = preferences[Constants.CompanyName];
-			printDoc.CompanyAddress = preferences[Constants.CompanyAddress];
-			printDoc.CompanyTelephone = preferences[Constants.CompanyPhone];
-			printDoc.CompanyLogotype = preferences[Constants.CompanyLogotype];
+			printDoc.Company = preferences.GetValue(Constants.KeyPreferencesUserCompany);
+			printDoc.CompanyAddress = preferences.GetValue(Constants.KeyPreferencesUserAddress);
+			printDoc.CompanyTelephone = preferences.GetValue(Constants.KeyPreferencesUserTelephone);
+			printDoc.CompanyLogotype = preferences.GetValue(Constants.KeyPreferencesUserLogoType);
 
 			var model = conf.Option(CommonOptions.VehicleModel).Value as VehicleLibrary.Model;
 			if (model != null)
@@ -339,7 +340,7 @@ public partial class MainForm
 		/// </summary>
 		private void LoadVehicleLibrary()
 		{
-			vehicleLibraryPath = Path.Combine(Velbebex.Common.Preferences.ApplicationPaths.LocalUserData, LoaderConstants.FileNameVehicleLibrary);
+			vehicleLibraryPath = Path.Combine(Velbebex.Common.Preferences.ApplicationPaths.LocalUserData, Constants.KeyVehicleLibraryFilename);
 			if (File.Exists(vehicleLibraryPath))
 			{
 				try

@@ -120,6 +120,7 @@ namespace MelnoZa.Properties
         internal static string GTM_Bluetooth => Get("GTM_Bluetooth");
         internal static string XSMTP_Usb => Get("XSMTP_Usb");
         internal static string WhiteLabelProductCapability => Get("WhiteLabelProductCapability");
+        internal static string ScopeProductTypes => Get("ScopeProductTypes");
         internal static string MainForm_SaveFileNoPlugin_NotApplicablePlugin => Get("MainForm_SaveFileNoPlugin_NotApplicablePlugin");
         internal static string NoExportToFile_NotApplicablePlugin => Get("NoExportToFile_NotApplicablePlugin");
         internal static string MainForm_SavePdDataFile_Could_not_create_directory_ => Get("MainForm_SavePdDataFile_Could_not_create_directory_");

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using QuavoRix;
 using Velbebex.Collections.Generic;
 using Velbebex.Common;
@@ -37,7 +36,7 @@ namespace MelnoZa
       IEnumerable<FileInfo> files = served.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(e => new FileInfo(Path.Combine(directory.FullName, e)));
 
       #pragma warning disable CA1416
-      IEnumerable<Assembly> assemblies = files.Select(e => AssemblyLoadContext.Default.LoadFromAssemblyPath(e.FullName)).Catch(ex => Tracer.WriteException(ex, true));
+      IEnumerable<Assembly> assemblies = files.Select(e => Assembly.LoadFrom(e.FullName)).Catch(ex => Tracer.WriteException(ex, true));
       pluginDescriptors = Create(assemblies);
 
       foreach (var descriptor in pluginDescriptors)
@@ -99,7 +98,7 @@ namespace MelnoZa
         {
           Tracer.WriteWarning("Error loading plugin: " + e.FullName);
           Tracer.WriteExceptionAsWarning(ex, true);
-          types = null;
+          types = (ex as ReflectionTypeLoadException)?.Types.Where(t => t != null).ToArray();
         }
 
         if (types != null)

@@ -1,30 +1,15 @@
-using Velbebex.Automotive.Dtc;
 using Velbebex.Collections;
 using Velbebex.WebServices;
-using MelnoZa.Common.Forms;
-using MelnoZa.Common.Help;
 using MelnoZa.Common.Saving;
-using MelnoZa.Common.Widgets;
 using Velbebex.Common;
-using Velbebex.Common.Data;
-using Velbebex.Common.IO;
-using Velbebex.Common.Settings;
 using Velbebex.Devices;
 using Velbebex.ErrorReporting;
 using Velbebex.Performance;
-using Velbebex.Utilities;
-using HellCat.Options;
 using HellCat.Properties;
-using HellCat.Signals;
 using System.ComponentModel;
 using System.Reactive;
 using System.Text;
-using HellCat.Devices;
-using Velbebex.Desktop.Performance;
-using MelnoZa.Common.Widgets.Scopes;
-using Velbebex.Devices.Extensions;
 using MelnoZa.Common;
-using Velbebex.Commands;
 
 namespace MelnoZa;
 

@@ -355,7 +355,7 @@ namespace MelnoZa
         /// </summary>
         private string ReadLastDirectory()
         {
-            string result = preferences[StringResources.GetString(39977)];
+            string result = preferences.GetValue(StringResources.GetString(39977));
             if (result == string.Empty)
             {
                 result = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
@@ -449,7 +449,7 @@ namespace MelnoZa
             OnMessageReceived(this, new MessageEventArgs(MelnoZa.Properties.Resources.LocalizedString132()));
 
             SavePdDataFileResult fileCreationResult;
-            using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None, 128))
+            using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 128))
             {
                 fileCreationResult = SavePdDataFile(filestream);
             }

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using MelnoZa.Common;
 using Velbebex.Common;
-using Velbebex.Common.VehicleLibrary;
+using static Velbebex.Common.VehicleLibrary;
 
 namespace MelnoZa
 {

@@ -51,10 +51,10 @@ public partial class PreferencesForm :
         if(_diagLogDirectoryCombobox.Items.Count ==
             1) {
             _diagLogDirectoryCombobox.Items.Add(
-                _preferences[UserPreferenceKeywords.DiagLogDirectory]);
+                _preferences.GetValue(UserPreferenceKeywords.DiagLogDirectory));
         } else {
             _diagLogDirectoryCombobox.Items[1] =
-                _preferences[UserPreferenceKeywords.DiagLogDirectory];
+                _preferences.GetValue(UserPreferenceKeywords.DiagLogDirectory);
         }
 
         _diagLogDirectoryCombobox.SelectedIndex =

@@ -4,31 +4,16 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using MelnoZa.Common;
-using MelnoZa.Common.Csl;
-using MelnoZa.Common.IO;
 using MelnoZa.Common.Interfaces;
-using MelnoZa.Common.Msic;
-using MelnoZa.Common.VelbebexIo;
-using MelnoZa.Common.VelbebexIo.PSD;
-using MelnoZa.Common.ProjectSystem;
-using MelnoZa.Common.ProjectSystem.Export;
-using MelnoZa.Common.ProjectSystem.Interface;
-using MelnoZa.Common.ProjectSystem.ProjectType;
 using MelnoZa.Common.Saving;
 using MelnoZa.Common.Security;
-using MelnoZa.Common.XIDRS;
 using HellCat.Properties;
 using Velbebex;
 using Velbebex.Common;
 using Velbebex.Common.Controls;
 using Velbebex.Common.Dal;
-using Velbebex.Common.Dal.MilesAhead;
-using Velbebex.Common.ExtensionMethods.Strings;
-using Velbebex.Common.SimoComm;
-using Velbebex.Common.UsbVelbebexConnector;
 using Velbebex.Devices;
 using Velbebex.WebServices;
-using VelbebexDia1.Types;
 using BrivaVik.Signals;
 
 namespace MelnoZa
@@ -342,7 +327,7 @@ namespace MelnoZa
                     Application.ProductName, MessageBoxButtons.OK,
                     MessageBoxIcon.Error);
 
-                this.DeleteFileQuietly(this.SaveDialog.FileName,
+                DeleteFileQuietly(this.SaveDialog.FileName,
                     "Save Error - " + this.SaveDialog.FileName);
 
                 this.OnMessageReceived(this,
@@ -433,7 +418,7 @@ namespace MelnoZa
                     return;
                 }
 
-                this.SaveDetailsToOptions(options, detailsForm);
+                SaveDetailsToOptions(options, detailsForm);
 
                 //Marking that the details are valid because they have been updated via the Details Form
                 options.Valid = true;

@@ -4,7 +4,6 @@ using HellCat.Properties;
 using Velbebex.Automotive;
 using Velbebex.Common;
 using Velbebex.Devices;
-using Velbebex.Reflection;
 using BrivaVik.Signals;
 using System;
 using System.Collections.Generic;
@@ -184,7 +183,7 @@ public partial class MainForm : Form, IFileSavable
                 try
                 {
                     if (GetActiveDevice() is not null
-                        && GetActiveDevice().State is ConverterState.Blocksampling or ConverterState.Rapidsampling)
+                        && GetActiveDevice().State is DeviceStates.Blocksampling or DeviceStates.Rapidsampling)
                         GetActiveDevice().StopCapture();
                 }
                 catch (NotImplementedException ex)

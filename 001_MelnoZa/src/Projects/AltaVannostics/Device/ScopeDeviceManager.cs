@@ -242,7 +242,7 @@ public static class ScopeDeviceManager
                 asyncOpenResults.Remove(asyncOpenResult);
             }
 
-            if (scope.State == DeviceStates.Running)
+            if (scope.State is DeviceStates.Open or DeviceStates.Running)
             {
                 DeviceInfo info = Manager.GetDeviceInfo(scope.Variant);
                 Tracer.WriteInfo($"{info.Series} {info.Model} {info.Variant} {scope.Information.Serial} Confirmed.");
@@ -315,7 +315,7 @@ public static class ScopeDeviceManager
                 asyncOpenResults.Remove(asyncOpenResult);
             }
 
-            if (scope.State == DeviceStates.Running)
+            if (scope.State is DeviceStates.Open or DeviceStates.Running)
             {
                 DeviceInfo info = Manager.GetDeviceInfo(scope.Variant);
                 Tracer.WriteInfo($"{info.Series} {info.Model} {info.Variant} {scope.Information.Serial} Confirmed.");
@@ -390,7 +390,7 @@ public static class ScopeDeviceManager
                 asyncOpenResults.Remove(asyncOpenResult);
             }
 
-            if (scope.State == DeviceStates.Running)
+            if (scope.State is DeviceStates.Open or DeviceStates.Running)
             {
                 DeviceInfo info = Manager.GetDeviceInfo(scope.Variant);
                 Tracer.WriteInfo($"{info.Series} {info.Model} {info.Variant} {scope.Information.Serial} Confirmed.");
