@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: TestCaseOrderer("MelnoZa.Tests.ByName", "MelnoZa.Tests")]
+
+namespace MelnoZa.Tests;
+
+/// <summary>
+/// The host program as its user starts it: <c>HellCatMain.Main</c> runs (as the entry assembly) on its own
+/// thread with a user data folder of its own; the tests work its main window through <see cref="Ui"/>.
+/// </summary>
+public sealed class Host : IDisposable
+{
+    public static readonly string DataHome = Path.Combine(Path.GetTempPath(), "melnoza-tests-" + Guid.NewGuid().ToString("N"));
+
+    public Host()
+    {
+        Directory.CreateDirectory(DataHome);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+        NotesFile = Path.Combine(DataHome, "notes.txt");
+        File.WriteAllText(NotesFile, "Rattle at 2000 rpm");
+        Thread = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", ".NOTES=" + NotesFile)) { IsBackground = true };
+        Thread.SetApartmentState(ApartmentState.STA);
+        Thread.Start();
+        WaitUntil(() => HellCatMain.MainForm is { IsHandleCreated: true, Visible: true });
+        Form = HellCatMain.MainForm;
+    }
+
+    public MainForm Form { get; }
+
+    public Thread Thread { get; }
+
+    public string NotesFile { get; }
+
+    /// <summary>The program's own data folder (preferences, vehicle library, trace).</summary>
+    public static string UserData => Velbebex.Common.Preferences.ApplicationPaths.LocalUserData;
+
+    public void Ui(Action action) => Form.Invoke(action);
+
+    public T Ui<T>(Func<T> func) => (T)Form.Invoke(func);
+
+    public ToolStripMenuItem MenuItem(string menu, string item) =>
+        Ui(() => (ToolStripMenuItem)((ToolStripMenuItem)Form.MainMenuStrip.Items[menu]).DropDownItems[item]);
+
+    /// <summary>Clicks <paramref name="click"/> on the window's thread, then works the dialog named <paramref name="name"/> it shows.</summary>
+    public void Drive<T>(Action click, string name, Action<T> work)
+        where T : Form
+    {
+        var clicked = Form.BeginInvoke(click);
+        var dialog = WaitFor(() => Ui(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && f.Name == name)));
+        try
+        {
+            Ui(() => work(dialog));
+        }
+        finally
+        {
+            Ui(() => { if (dialog.Visible) dialog.Close(); });
+            Assert.True(clicked.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(20)), "the dialog did not close");
+        }
+
+        Form.EndInvoke(clicked);
+    }
+
+    public static void WaitUntil(Func<bool> condition) => WaitFor(() => condition() ? (object)true : null);
+
+    public static T WaitFor<T>(Func<T> value)
+        where T : class
+    {
+        var end = DateTime.UtcNow.AddSeconds(20);
+        while (DateTime.UtcNow < end)
+        {
+            var result = value();
+            if (result != null)
+            {
+                return result;
+            }
+
+            Thread.Sleep(50);
+        }
+
+        throw new TimeoutException("Waited in vain.");
+    }
+
+    public void Dispose()
+    {
+        if (HellCatMain.MainForm != null)
+        {
+            Form.BeginInvoke(new Action(Form.Close));
+            Thread.Join(TimeSpan.FromSeconds(20));
+        }
+    }
+}
+
+[CollectionDefinition("host")]
+public sealed class HostCollection : ICollectionFixture<Host>
+{
+}
+
+/// <summary>Runs a class's tests in the order of their names (the last closes the program).</summary>
+public sealed class ByName : ITestCaseOrderer
+{
+    public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases)
+        where TTestCase : ITestCase => testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+}
