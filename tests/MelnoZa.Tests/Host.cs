@@ -25,20 +25,22 @@ public sealed class Host : IDisposable
     {
         Directory.CreateDirectory(DataHome);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
-        NotesFile = Path.Combine(DataHome, "notes.txt");
-        File.WriteAllText(NotesFile, "Rattle at 2000 rpm");
-        Thread = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", ".NOTES=" + NotesFile)) { IsBackground = true };
+        Start();
+    }
+
+    public MainForm Form { get; private set; }
+
+    public Thread Thread { get; private set; }
+
+    /// <summary>Runs the program's <c>Main</c> with <paramref name="args"/> and waits for its main window.</summary>
+    public void Start(params string[] args)
+    {
+        Thread = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", args)) { IsBackground = true };
         Thread.SetApartmentState(ApartmentState.STA);
         Thread.Start();
         WaitUntil(() => HellCatMain.MainForm is { IsHandleCreated: true, Visible: true });
         Form = HellCatMain.MainForm;
     }
-
-    public MainForm Form { get; }
-
-    public Thread Thread { get; }
-
-    public string NotesFile { get; }
 
     /// <summary>The program's own data folder (preferences, vehicle library, trace).</summary>
     public static string UserData => Velbebex.Common.Preferences.ApplicationPaths.LocalUserData;
@@ -91,7 +93,7 @@ public sealed class Host : IDisposable
 
     public void Dispose()
     {
-        if (HellCatMain.MainForm != null)
+        if (HellCatMain.MainForm != null && Thread.IsAlive)
         {
             Form.BeginInvoke(new Action(Form.Close));
             Thread.Join(TimeSpan.FromSeconds(20));
@@ -104,9 +106,13 @@ public sealed class HostCollection : ICollectionFixture<Host>
 {
 }
 
-/// <summary>Runs a class's tests in the order of their names (the last closes the program).</summary>
+/// <summary>
+/// Runs a class's tests in the order of their names, but H12 last: H14 closes the program, and H12 starts it
+/// again with a command line.
+/// </summary>
 public sealed class ByName : ITestCaseOrderer
 {
     public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases)
-        where TTestCase : ITestCase => testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+        where TTestCase : ITestCase =>
+        testCases.OrderBy(t => t.TestMethod.Method.Name.StartsWith("H12", StringComparison.Ordinal)).ThenBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
 }

@@ -1,8 +1,13 @@
 using System;
+using System.Configuration;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using CrashReportServerStub;
+using ICSharpCode.SharpZipLib.Zip;
 using MelnoZa.Common;
+using MelnoZa.Common.Interfaces;
 using MelnoZa.Common.Security;
 using Velbebex.Devices;
 using Xunit;
@@ -31,21 +36,73 @@ public sealed class HostJobTests
         Assert.Equal(titles, host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Select(b => b.Text).ToArray()));
         Assert.Equal(titles, host.Ui(() => ((ToolStripMenuItem)host.Form.MainMenuStrip.Items["DeviceSettingsMenu"]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray()));
         Assert.All(PlugInLoader.PluginDescriptors, d => Assert.Contains(Path.GetFileName(d.GetType().Assembly.Location).ToUpperInvariant(), named));
-        Assert.Equal("MenuPlugIn", host.Ui(() => host.Form.Controls.Find("PlugInView", true).Single().Name == "PlugInView" ? host.Form.Controls.Find("PlugInView", true)[0].GetType().Name : null));
+        Assert.IsType<MenuPlugIn>(host.Ui(() => host.Form.Controls.Find("PlugInView", true).Single()));
     }
 
     [Fact]
     public void H03_TheScopeStandInIsOpenedAndShown()
     {
-        var device = Host.WaitFor(() => ScopeDeviceManager.Device);
-        var status = host.Ui(() => host.Form.Controls.Find("StatusBar", false).OfType<StatusStrip>().Single().Items["statusLabel"].Text);
+        var status = Host.WaitFor(() => host.Ui(() => host.Form.Controls.Find("StatusBar", false).OfType<StatusStrip>().Single().Items["statusLabel"].Text) is { } text && text.EndsWith(" connected") ? text : null);
+        var device = ScopeDeviceManager.Device;
 
         Assert.True(device.IsConnected);
         Assert.Equal(device.Information.DisplayName + " connected", status);
     }
 
     [Fact]
-    public void H11_AboutBoxShowsTheDriversAndTheDiagnosticLogIsWrittenOnExit()
+    public void H09_PreferencesSetTheUnitsOfTheCommonOptions()
+    {
+        host.Drive<Form>(host.MenuItem("FileMenu", "ViewMenuItem").PerformClick, "PreferencesForm", preferences =>
+        {
+            var system = preferences.Controls.Find("_measurementSystemCombobox", true).OfType<ComboBox>().Single();
+            system.SelectedItem = system.Items.Cast<MeasurementSystemItem>().First(i => i.Value == MeasurementSystems.US);
+            preferences.Controls.Find("_okButton", true).OfType<Button>().Single().PerformClick();
+        });
+
+        var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
+        Assert.Equal(MeasurementSystems.US, options.Option(UserPreferenceKeywords.MeasurementSystem).Value);
+        Assert.Same(TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Mph, ((BrivaVik.Units.Unit)options.Option(UserPreferenceKeywords.AppSpeedUnits).Value).Base);
+        Assert.Same(BrivaVik.Units.StaticUnits.TemperatureF, ((BrivaVik.Units.Unit)options.Option(UserPreferenceKeywords.AppTemperatureUnits).Value).Base);
+        Assert.Equal(MeasurementSystems.US.ToString(), Preferences.Instance[UserPreferenceKeywords.MeasurementSystem]);
+    }
+
+    [Fact]
+    public void H10_VehicleDetailsGoIntoTheCommonOptionsWithTheVinHash()
+    {
+        var model = host.Ui(() => Velbebex.Common.VehicleLibrary.Makes.Add("Hillman").Models.Add("Imp"));
+        host.Drive<DetailsForm>(host.MenuItem("DeviceMenu", "DeviceConnectItem").PerformClick, "DetailsForm", details =>
+        {
+            details.VehicleModel = model;
+            details.VehicleId = "WHILLMANIMP000001";
+            details.Notes = "Idle shake";
+            details.Controls.Find("btnOk", true).OfType<Button>().Single().PerformClick();
+        });
+
+        var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
+        Assert.Equal("Hillman Imp", ((Velbebex.Common.VehicleLibrary.Model)options.Option(CommonOptions.VehicleModel).Value).Make.Name + " " + model.Name);
+        Assert.Equal("WHILLMANIMP000001", options.Option(CommonOptions.VehicleId).Value);
+        Assert.Equal("Idle shake", options.Option(CommonOptions.Notes).Value);
+        Assert.Equal(false, options.Option(CommonOptions.VehicleIdCameFromObd).Value);
+        Assert.Equal(VehicleIdHashCreator.CreateHash("WHILLMANIMP000001", false).ToString(CultureInfo.InvariantCulture), options.Option(CommonOptions.ShowCommandsText).Value);
+        Assert.True(options.Valid);
+        Assert.False(MainForm.GetVehicleIdCameFromObd(options, "WHILLMANIMP000001"));
+
+        // the flag alone does not make a typed id one read from the vehicle, nor does editing the details again
+        options.Option(CommonOptions.VehicleIdCameFromObd).Value = true;
+        Assert.False(MainForm.GetVehicleIdCameFromObd(options, "WHILLMANIMP000001"));
+        options.Option(CommonOptions.VehicleIdCameFromObd).Value = false;
+        bool shownAsRead = true;
+        host.Drive<DetailsForm>(host.MenuItem("DeviceMenu", "DeviceConnectItem").PerformClick, "DetailsForm", details =>
+        {
+            shownAsRead = details.VehicleIdCameFromObd;
+            details.Controls.Find("btnOk", true).OfType<Button>().Single().PerformClick();
+        });
+        Assert.False(shownAsRead);
+        Assert.False(MainForm.GetVehicleIdCameFromObd(options, "WHILLMANIMP000001"));
+    }
+
+    [Fact]
+    public void H11_AboutBoxShowsTheDriverVersions()
     {
         Host.WaitFor(() => ScopeDeviceManager.Device);
         string text = null;
@@ -60,15 +117,78 @@ public sealed class HostJobTests
     }
 
     [Fact]
-    public void H14_ClosingSavesThePreferencesAndTheVehicleLibraryAndClosesTheScope()
+    public void H13_AnUnhandledExceptionShowsTheCrashDialogThatUploadsTheReport()
     {
-        Host.WaitFor(() => ScopeDeviceManager.Device);
+        var store = Path.Combine(Host.DataHome, "crash-server");
+        using (new CrashReportServer(ConfigurationManager.AppSettings["CrashReportUrl"], "/api/upload", store))
+        {
+            PaintEventHandler crash = (sender, e) => throw new InvalidOperationException("Crash made by H13");
+            host.Drive<Form>(() => { host.Form.Paint += crash; host.Form.Invalidate(); }, "ExceptionPrimaryDialog", dialog =>
+            {
+                host.Form.Paint -= crash;
+                dialog.Controls.Find("userEmailAddressTextBox", true).Single().Text = "tester@example.com";
+                dialog.Controls.Find("sendReportOnCrash", true).OfType<CheckBox>().Single().Checked = false;
+                dialog.Controls.Find("sendErrorButton", true).OfType<Button>().Single().PerformClick();
+            });
+        }
+
+        using (var zip = new ZipFile(Directory.GetFiles(store, "upload-*.zip").Single()))
+        using (var readme = new StreamReader(zip.GetInputStream(zip.GetEntry("Readme.txt"))))
+        {
+            var text = readme.ReadToEnd();
+            Assert.Contains("tester@example.com", text);
+            Assert.Contains("Crash made by H13", text);
+            Assert.NotNull(zip.GetEntry(Path.GetFileName(Velbebex.Common.Tracer.TraceFileName)));
+        }
+    }
+
+    [Fact]
+    public void H14_ClosingSavesPreferencesVehicleLibraryAndDiagnosticLogAndClosesTheScope()
+    {
+        var serial = Host.WaitFor(() => ScopeDeviceManager.Device).Information.Serial;
         host.Ui(host.Form.Close);
 
         Assert.True(host.Thread.Join(TimeSpan.FromSeconds(20)));
         Assert.Null(ScopeDeviceManager.Device);
         Assert.True(File.Exists(Path.Combine(Host.UserData, "Preferences.xml")));
         Assert.True(File.Exists(Path.Combine(Host.UserData, Constants.KeyVehicleLibraryFilename)));
-        Assert.NotEmpty(Directory.GetFiles(Host.UserData, "RvdTrace-*.xml"));
+        var log = System.Xml.Linq.XDocument.Load(Directory.GetFiles(Host.UserData, "RvdTrace-*.xml").Single());
+        Assert.Contains(log.Root.Elements("Connection"), e => e.Value.Contains("deviceSerial=" + serial));
+        Assert.Contains("<MeasurementSystem>" + MeasurementSystems.US + "</MeasurementSystem>", File.ReadAllText(Path.Combine(Host.UserData, "Preferences.xml")));
+        Assert.Contains("Hillman", File.ReadAllText(Path.Combine(Host.UserData, Constants.KeyVehicleLibraryFilename)));
+    }
+
+    [Fact]
+    public void H12_AStartWithNotesAndTheTestSwitchLoadsTheNotesAndReportsTheTestException()
+    {
+        if (host.Thread.IsAlive)
+        {
+            host.Ui(host.Form.Close);
+            host.Thread.Join();
+        }
+
+        var notes = Path.Combine(Host.DataHome, "notes.txt");
+        File.WriteAllText(notes, "Rattle at 2000 rpm");
+        host.Start(".NOTES=" + notes, "/test");
+        try
+        {
+            var dialog = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Visible && f.Name == "ExceptionPrimaryDialog")));
+            host.Ui(() =>
+            {
+                dialog.Controls.Find("sendReportOnCrash", true).OfType<CheckBox>().Single().Checked = false;
+                dialog.Close();
+            });
+
+            Assert.Equal("Rattle at 2000 rpm", Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(CommonOptions.Notes).Value);
+            using (var trace = new StreamReader(new FileStream(Velbebex.Common.Tracer.TraceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                Assert.Contains("Test exception thrown on the user interface thread (/t).", trace.ReadToEnd());
+            }
+        }
+        finally
+        {
+            host.Ui(host.Form.Close);
+            Assert.True(host.Thread.Join(TimeSpan.FromSeconds(20)));
+        }
     }
 }

@@ -24,8 +24,8 @@ namespace MelnoZa
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-            Application.ThreadException += (sender, e) => ReportException(e.Exception);
-            AppDomain.CurrentDomain.UnhandledException += (sender, e) => ReportException(e.ExceptionObject as Exception);
+            Application.ThreadException += OnThreadException;
+            AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
 
             var parser = new CommandLineParser(args);
             using (var mainForm = new MainForm(parser))
@@ -37,7 +37,13 @@ namespace MelnoZa
 
             MainForm = null;
             HellCatHelp.MainForm = null;
+            Application.ThreadException -= OnThreadException;
+            AppDomain.CurrentDomain.UnhandledException -= OnUnhandledException;
         }
+
+        private static void OnThreadException(object sender, ThreadExceptionEventArgs e) => ReportException(e.Exception);
+
+        private static void OnUnhandledException(object sender, UnhandledExceptionEventArgs e) => ReportException(e.ExceptionObject as Exception);
 
         /// <summary>Traces the exception and hands it to the crash reporter (one report at a time).</summary>
         private static void ReportException(Exception exception)

@@ -217,7 +217,18 @@ public partial class MainForm
 		}
 
 		ProbeFilters.ThrowNotImplementedCache ??= ProbeFilters.Instance.ThrowNotImplemented;
-		BeginInvoke(ProbeFilters.ThrowNotImplementedCache);
+		BeginInvoke(new MethodInvoker(() =>
+		{
+			// handed to the user interface thread's exception handler, as Windows Forms does for a message handler (Mono drops it)
+			try
+			{
+				ProbeFilters.ThrowNotImplementedCache();
+			}
+			catch (Exception ex)
+			{
+				Application.OnThreadException(ex);
+			}
+		}));
 	}
 
 	/// <summary>Enables the File menu's items the active test supports.</summary>

@@ -362,9 +362,9 @@ internal static class LogEntryXmlWriter
                 }
         }
 
+        writer.WriteStartElement(action);
         writer.WriteAttributeString(LogEntry.TimestampAttribute, timestamp);
 
-        writer.WriteStartElement(action);
         writer.WriteString(value);
         writer.WriteEndElement();
     }

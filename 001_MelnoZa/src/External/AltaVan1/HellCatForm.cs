@@ -165,7 +165,7 @@ namespace MelnoZa
             LoadVehicleLibrary();
 
             LoadVinLibrary();
-            PlugInLoader.FindPlugIns(Application.StartupPath);
+            PlugInLoader.FindPlugIns(Velbebex.Common.Preferences.ApplicationPaths.ExecutableDirectory);
 
             Velbebex.Common.Tracer.WriteInfo(StringResources.GetString(37456), "", true, false, StringResources.GetString(37255), StringResources.GetString(37261));
             BuildPluginButtons();

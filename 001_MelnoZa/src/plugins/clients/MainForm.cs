@@ -218,7 +218,7 @@ namespace MelnoZa
             ComputeVehicleIdHash(commonOptions, value,
                                  ref stackedFileLoadingUserForcedToVehicleSelectionFromPreviouslyAttachedVehicleSelection);
 
-            if (!stackedFileLoadingUserForcedToVehicleSelectionFromPreviouslyAttachedVehicleSelection)
+            if (stackedFileLoadingUserForcedToVehicleSelectionFromPreviouslyAttachedVehicleSelection)
             {
                stackedCaptureFileRecordedVin = value;
             }
