@@ -77,7 +77,7 @@ internal static class CylinderBalanceAnalysis
 		float other2 = 0f;
 		float other3 = 0f;
 		float other4 = 0f;
-		StatsClass.CalculateDistributions(SharedFunctions.ArrayDelta(results.RippleTimes), ref mean, ref standardDeviation, ref other1, ref other2, ref other3, ref other4);
+		StatsClass.CalculateDistributions(SharedFunctions.ArrayDelta(results.RippleTimes), out mean, out standardDeviation, out other1, out other2, out other3, out other4);
 		return standardDeviation / mean;
 	}
 
@@ -127,7 +127,7 @@ internal static class CylinderBalanceAnalysis
 				SignalF engineSpeed = a.EngineSpeed;
 				double start = times[j];
 				double end = times[j + ConstantTables.GetInt(1)];
-				RangeI samples = engineSpeed.ConvertX(new RangeD(start, end));
+				RangeI samples = new RangeI(engineSpeed.ConvertX(start), engineSpeed.ConvertX(end));
 				double swing = Math.Abs(engineSpeed.Data[samples.High] - engineSpeed.Data[samples.Low]);
 				swings[j] = (float)swing;
 			}

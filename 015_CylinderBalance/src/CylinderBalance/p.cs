@@ -17,7 +17,8 @@ namespace CylinderBalance
 				throw new NoTriggerFoundException(TriggerTypes.InjectorPulses);
 			}
 			Velbebex.Automotive.DSP.ProcessingFunctions.AverageFilterI(signalF, 11);
-			signalF.AbsI();
+			BrivaVik.ArrayTools.AbsI(signalF.Data);
+			signalF.Invalidate();
 			double[] peaks = SignalPeakDetector.Detect(signalF, (float)(((BrivaVik.Signals.Signal)signalF).RangeY.High * 0.25));
 			List<float> intervalList = new List<float>();
 			for (int i = 0; i < peaks.Length - 1; i++)

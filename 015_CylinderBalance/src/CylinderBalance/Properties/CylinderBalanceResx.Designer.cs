@@ -589,6 +589,12 @@ namespace CylinderBalance.Properties {
         internal static string ResourceText137() {
             return GetResourceManager().GetString(StringResources.LookupString(32479), resourceCulture);
         }
+
+        internal static string OnLoadStepCalled => GetResourceManager().GetString("OnLoadStepCalled", resourceCulture);
+
+        internal static string Press1_5 => GetResourceManager().GetString("Press1_5", resourceCulture);
+
+        internal static string Step18_LiveDwellUpdateFailed => GetResourceManager().GetString("Step18_LiveDwellUpdateFailed", resourceCulture);
     }
 }
 

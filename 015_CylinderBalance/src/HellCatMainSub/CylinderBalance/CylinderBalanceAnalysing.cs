@@ -16,6 +16,7 @@ using BrivaVik.Signals;
 using BrivaVik.Units;
 using static CylinderBalance.Properties.Resources;
 using static System.Math;
+using RDFTF = BrivaVik.RealDft;
 
 internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirts)
 {
@@ -418,7 +419,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
 
     private RangeD[] FindValidRanges(SignalF allEvents)
     {
-        float average = SignalF.Average(allEvents);
+        float average = (float)SignalF.Average(allEvents);
         float sD = StatsClass.CalculateSD( allEvents.Data, 0, allEvents.Length ) / average;
         RangeD globalRange;
         if (_squirts > 4)
@@ -1021,7 +1022,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
             float[] events=new float[(int)(signal.RangeX.Length/ConstantTables.GetDouble(17))];
             for(int i=0;i<events.Length;i++)
             {
-                events[i]=SignalF.Average(signal,new RangeD(i*ConstantTables.GetInt(48),(i+1)*ConstantTables.GetInt(48)));
+                events[i]=(float)SignalF.Average(signal,new RangeD(i*ConstantTables.GetInt(48),(i+1)*ConstantTables.GetInt(48)));
             }
             signal.ScaleX=ConstantTables.GetDouble(17);
             signal.Data=events;
@@ -1043,7 +1044,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
         {
             var section = new SignalF(signal, start, end);
             section = Correlation.AutoCorrelation(section);
-            section -= SignalF.Average(section);
+            ArrayTools.AddI(section.Data, -(float)SignalF.Average(section));
             int size = FFT.GetNearestPow2(section.Data.Length);
             if (size < ConstantTables.GetInt(49))
                 size = ConstantTables.GetInt(49);

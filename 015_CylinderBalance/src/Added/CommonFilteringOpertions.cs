@@ -1,0 +1,15 @@
+using System;
+
+namespace Velbebex.Common.Dsp
+{
+    /// <summary>
+    /// Array helpers of the signal processing.
+    /// </summary>
+    public static class CommonFilteringOpertions
+    {
+        public static float[] ConvertDataToFloat(double[] data)
+        {
+            return Array.ConvertAll(data, value => (float)value);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Coefficients (highest power first) of the curve that maps a normalised cylinder event to its contribution.
+/// </summary>
+internal static class PolynomialCoefficients
+{
+    public static readonly double[] kh = { 1.0, 0.0 };
+}
