@@ -351,6 +351,21 @@ namespace CylinderBalance
         }
 
         #endregion
+        #region LoadBinaryFile
+
+        public override void LoadFromBinaryReader(BinaryReader binaryReader, Version fileVersion, AppendedFileDataReader appendedFileDataReader, string filename, LoadingProgressWindowsRequirements loadingProgressWindowsRequirements)
+        {
+            CancelCapture();
+            binaryReader.ReadString();
+            Version dataVersion = new Version(binaryReader.ReadInt32(), binaryReader.ReadInt32());
+            LoadCommon(binaryReader, dataVersion);
+            LoadTimeSignalLoop(binaryReader);
+            LoadSettingsBlock(binaryReader);
+            LoadResults(binaryReader, dataVersion);
+            UpdateBarGraph();
+        }
+
+        #endregion
 
         public override void StopCollectingAsConnectedProbesHaveChanged()
         {
@@ -566,7 +581,7 @@ namespace CylinderBalance
                     }
                 }
 
-                if (scope.State != ConverterState.Capturing)
+                if (scope.State != DeviceStates.Running)
                 {
                     ShowMessageOnApplicationsStatusBar(Resources.ResourceText73());
                     if (indicatorForm != null)
@@ -770,7 +785,7 @@ namespace CylinderBalance
                 cylinderSelector.ButtonStartStopUpdate(mode, scope);
                 captureController.CaptureTime = captureTime;
                 cylinderSelector.SetPlayButtonVisibility = false;
-                converterController.mi(captureTime);
+                converterController.ConfigureStreamingCapture(captureTime);
                 useIndicatorForm = true;
 
                 indicatorForm = new IndicatorForm();
@@ -973,7 +988,7 @@ namespace CylinderBalance
         {
             try
             {
-                ToTriggerType(reader.ReadInt32());
+                triggerType = ToTriggerType(reader.ReadInt32());
                 extendedRange = reader.ReadBoolean();
                 reader.ReadInt32();
                 reader.ReadInt32();
@@ -1313,7 +1328,7 @@ namespace CylinderBalance
                             int cylinderCount = reader.ReadInt32();
                             cylinderSelector.SetCylinder(cylinderCount);
                             captureTime = reader.ReadDouble();
-                            ToTriggerType(reader.ReadInt32());
+                            triggerType = ToTriggerType(reader.ReadInt32());
                             reader.ReadInt32();
                             reader.ReadInt32();
                             reader.ReadBoolean();
@@ -1326,7 +1341,7 @@ namespace CylinderBalance
                             int cylinderCount = reader.ReadInt32();
                             cylinderSelector.SetCylinder(cylinderCount);
                             captureTime = reader.ReadDouble();
-                            ToTriggerType(reader.ReadInt32());
+                            triggerType = ToTriggerType(reader.ReadInt32());
                             reader.ReadInt32();
                             reader.ReadInt32();
                             reader.ReadBoolean();

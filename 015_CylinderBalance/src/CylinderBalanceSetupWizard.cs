@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Threading;
+using CylinderBalance;
 using CylinderBalance.SetupWizard;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;

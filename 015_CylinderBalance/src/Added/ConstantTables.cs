@@ -75,7 +75,7 @@ internal static class ConstantTables
         { 15, 200.0 },       // first guess of the cranking speed (rpm)
         { 16, 120.0 },       // seconds per minute x revolutions per cycle (4-stroke)
         { 17, 10.0 },        // rpm tolerance; spacing variation (%); spectrum band (Hz)
-        { 18, 1000.0 },      // event search speed (rpm); glitch factor
+        { 18, 250.0 },       // cranking speed the events are searched at (rpm); glitch factor
         { 19, 0.5 },         // valid engine speed range below 4 cylinders
         { 20, 1.5 },
         { 21, 600.0 },       // highest speed a cycle period can give (rpm)

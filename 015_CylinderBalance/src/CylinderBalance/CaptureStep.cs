@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using CylinderBalance;
 using CylinderBalance.Properties;
 using QuavoRix;
 using MelnoZa.Common.Capture;
@@ -100,7 +101,7 @@ internal sealed partial class CaptureStep : BaseStep
 
             captureController.Stop();
             captureController.SetSignalHistoryUpdateCallBack(HandleDataCaptureComplete);
-            converterController.mh(thresholdAmps);
+            converterController.ConfigureCapture(thresholdAmps);
             captureController.Start();
         }
         catch (Exception e)
@@ -119,7 +120,7 @@ internal sealed partial class CaptureStep : BaseStep
         capturing = false;
 
         var values = results.ToList();
-        var maximumAmps = values.Select(r => r.GetMetrics().ov).Max();
+        var maximumAmps = values.Select(r => r.GetMetrics().VariationCoefficient).Max();
         var minimumAmps = values.Select(r => r.GetCylinderVariation()).Min();
 
         if (maximumAmps < 100 && minimumAmps > -100)

@@ -5,11 +5,8 @@ using MelnoZa.Common;
 using SimpleControls;
 using Velbebex.Devices;
 using TSWizards;
-using Velbebex.Errors;
 using Velbebex.Automotive;
-using Velbebex.Devices.Scope;
 using Velbebex.Common;
-using QuavoRix.Collections;
 using CylinderBalance.Properties;
 
 sealed class BalanceReportPrintDocument : HellCatPrintDocument

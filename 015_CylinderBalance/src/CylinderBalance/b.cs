@@ -16,22 +16,22 @@ internal readonly struct CylinderSpec
 		cylinder = ((history.Count() != 0) ? history.GetCylinders()[index] : default(CylinderBalance.Cylinder));
 	}
 
-	public CylinderBalance.Cylinder GetCylinder()
+	public CylinderBalance.Cylinder mt()
 	{
 		return cylinder;
 	}
 
-	public int GetMisfireCount()
+	public int mu()
 	{
 		return misfireCount;
 	}
 
-	public int GetCumulativeCount()
+	public int mv()
 	{
 		return cumulativeCount;
 	}
 
-	public float GetAverage()
+	public float mw()
 	{
 		return average;
 	}

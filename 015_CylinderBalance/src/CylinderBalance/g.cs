@@ -15,12 +15,12 @@ internal sealed class ConverterController
 		return converter;
 	}
 
-	public void SetConverter(Velbebex.Devices.IConverter value)
+	public void mf(Velbebex.Devices.IConverter value)
 	{
 		converter = value;
 	}
 
-	public bool HasConverter()
+	public bool IsConnected()
 	{
 		return converter != null;
 	}
@@ -35,7 +35,7 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
@@ -64,7 +64,7 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = (Velbebex.Devices.CaptureMode)2;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
@@ -93,7 +93,7 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Devices.ChannelCouplings)1);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Common.DalDefinitions.ChannelCouplings)1);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
 		e.TimeBase.Rate = 2E+06;

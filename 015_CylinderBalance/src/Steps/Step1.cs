@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using TSWizards;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
-using MelnoZa.Common.IO;
 using MelnoZa.Common.Controls.MultimeterDisplay;
 using Velbebex.Common;
-using Velbebex.Devices.HS_SCOPE.Scope;
 using CylinderBalance.Properties;
 
 namespace CylinderBalance {

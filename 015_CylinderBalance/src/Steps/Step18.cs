@@ -10,14 +10,9 @@ using BrivaVik.Signals;
 using Velbebex.Automotive;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
-using MelnoZa.Common.Analysis;
-using MelnoZa.Common.Controls.ChartControl;
-using HellCat.AltaVannostics;
 using static Velbebex.Common.Tracer;
-using Velbebex.Common.SignalAnalysis;
+using SignalMeasurements = Velbebex.Automotive.SignalMeasurements;
 using MelnoZa.Common.Controls.MultimeterDisplay;
-using static Velbebex.Common.LogicalOperations;
-using Velbebex.Devices.HS_SCOPE.Scope;
 using CylinderBalance.Properties;
 
 namespace CylinderBalance {
@@ -73,7 +68,7 @@ namespace CylinderBalance {
                 mCaptureController.CurrentCaptureMode = default(CaptureController.CaptureMode);
                 mCaptureController.WaitHandle = SyncHandle;
                 StartLiveCapture(mShowDwellWarning);
-                mConverter.ApplySettings();
+                mConverter.ConfigureProbeCheck();
                 Step18WalkThroughLabel.Visible = false;
             }
         }

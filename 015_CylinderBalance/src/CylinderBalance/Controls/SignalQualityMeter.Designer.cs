@@ -30,7 +30,7 @@ namespace CylinderBalance.Controls {
             titleLabel = new System.Windows.Forms.Label();
             tablePanel2 = new System.Windows.Forms.TableLayoutPanel();
             tablePanel3 = new System.Windows.Forms.TableLayoutPanel();
-            qualityMeter = new CylinderBalance.Controls.SignalQualityMeterControl();
+            qualityMeter = new SignalQualityMeterControl();
             descriptionLabel = new System.Windows.Forms.Label();
             tablePanel1 = new System.Windows.Forms.TableLayoutPanel();
             rpmMeter = new MelnoZa.Common.Controls.RpmMeter();

@@ -7,6 +7,7 @@ using MelnoZa.Common;
 using IgnitionAnalyser.Controls;
 using Velbebex.Common;
 using Velbebex.Devices;
+using Modes = CylinderBalance.CylinderBalance.Modes;
 
 namespace CylinderBalance
 {
@@ -358,7 +359,7 @@ namespace CylinderBalance
             this.btnReplayWavefirm = new System.Windows.Forms.Button();
             this.capturingNotification = new MelnoZa.Common.Controls.CapturingNotification();
             this.rpmMeter = new MelnoZa.Common.Controls.RpmMeter();
-            this.signalQualityMeterControl = new CylinderBalance.Controls.SignalQualityMeterControl();
+            this.signalQualityMeterControl = new Controls.SignalQualityMeterControl();
             this.labelBatteryResult = new System.Windows.Forms.Label();
             this.ctrlMainLayout.SuspendLayout();
             this.SuspendLayout();
@@ -481,7 +482,7 @@ namespace CylinderBalance
             this.rpmMeter.BackColor = System.Drawing.Color.Gray;
             this.rpmMeter.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
             this.rpmMeter.DisplayUnit = "rpm";
-            this.rpmMeter.ErrorMessage = CylinderBalance.Properties.Resources.ResourceText21();
+            this.rpmMeter.ErrorMessage = Resources.ResourceText21();
             resources.ApplyResources(this.rpmMeter, "rpmMeter");
             this.rpmMeter.ForeColor = System.Drawing.Color.Black;
             this.rpmMeter.Name = "rpmMeter";
@@ -534,7 +535,7 @@ namespace CylinderBalance
         private System.Windows.Forms.Button btnConnection;
         private MelnoZa.Common.Controls.RpmMeter rpmMeter;
         private MelnoZa.Common.Controls.CapturingNotification capturingNotification;
-        private CylinderBalance.Controls.SignalQualityMeterControl signalQualityMeterControl;
+        private Controls.SignalQualityMeterControl signalQualityMeterControl;
         private System.Windows.Forms.Label labelBatteryResult;
         #endregion
 
