@@ -1154,11 +1154,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
             {
                 values[i] = (float)cylinder.Events[i];
             }
-            var signal = new SignalF();
-            foreach (var value in values)
-            {
-                signal.Add((double)value);
-            }
+            var signal = new SignalF { Data = values };
             signal.UnitY = StaticUnits.Percentage;
             signal.UnitX = StaticUnits.Unit;
             signal.OffsetX += offset;
