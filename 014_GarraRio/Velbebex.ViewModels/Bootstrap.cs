@@ -100,18 +100,3 @@ namespace Velbebex.ViewModels.Services.Lifetime
         void Shutdown();
     }
 }
-
-namespace Velbebex.Services
-{
-    using Velbebex.Interfaces.UI.UIMessages;
-    using Velbebex.Services.Dialogs;
-
-    /// <summary>Registers the services of the service layer.</summary>
-    public static class Bootstrap
-    {
-        public static void RegisterTypes()
-        {
-            VelbebexIoC.Default.Register<IMessageService, MessageService>();
-        }
-    }
-}

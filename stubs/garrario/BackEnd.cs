@@ -11,35 +11,6 @@ using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Bindings;
 using Velbebex.Helpers.Files;
 
-namespace Velbebex.Helpers.Files
-{
-    public enum GarraRioFileType
-    {
-        Unknown,
-        PsData,
-        PsSettings,
-        Csv,
-        Txt,
-        Mat
-    }
-
-    public static class FileTypes
-    {
-        public static GarraRioFileType FromPath(string path)
-        {
-            return Path.GetExtension(path ?? string.Empty).ToLowerInvariant() switch
-            {
-                ".psdata" => GarraRioFileType.PsData,
-                ".pssettings" => GarraRioFileType.PsSettings,
-                ".csv" => GarraRioFileType.Csv,
-                ".txt" => GarraRioFileType.Txt,
-                ".mat" => GarraRioFileType.Mat,
-                _ => GarraRioFileType.Unknown
-            };
-        }
-    }
-}
-
 namespace Velbebex.Common.BinaryData
 {
     public enum CompressionAlgorithm

@@ -216,10 +216,27 @@ namespace PPS
             }
 
             foreach (var file in files)
+                Console.WriteLine($"{file}: {(Convert(file, model, args.Contains("/b"), args.Contains("/t")) ? "converted" : "not converted")}");
+        }
+
+        /// <summary>Loads the file into the model and saves it again in the current format.</summary>
+        private static bool Convert(string file, Application model, bool readOnly, bool maximumCompression)
+        {
+            GarraRioFileType fileType = default;
+            if (model.FileLoader.LoadFile(LoadFileSettings.CreateFromProgressAndUserPaths(file, false, false), ref fileType, false))
+                return false;
+
+            var machine = (ScopeMachine)model.CurrentMachine;
+            var saved = new TaskCompletionSource<bool>();
+            model.UserSettings.SessionSaveAndUploadProcess.Save(file, new FileSaveOptions
             {
-                var result = new Converters.FileConverter().ConvertInBackground(file, model, args.Contains("/b"), args.Contains("/t"));
-                Console.WriteLine($"{file}: {result}");
-            }
+                ReadOnly = readOnly || model.UserSettings.SaveAsReadOnly.CurrentValue,
+                RequestedBuffers = new BufferIdRange(Enumerable.Range(0, machine.GarrarioMeasurementSystemConfiguration.SourceCount), machine.GarrarioMeasurementSystemConfiguration),
+                SavedCallback = saved.SetResult,
+                CompressionType = maximumCompression ? CompressionSettings.AlgorithmForMaximumCompression : CompressionSettings.SaveCompressionAlgorithm,
+                CompressionLevel = maximumCompression ? CompressionSettings.LevelForMaximumCompression : CompressionSettings.SaveCompressionLevel
+            });
+            return saved.Task.Result;
         }
     }
 

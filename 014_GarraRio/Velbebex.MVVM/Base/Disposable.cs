@@ -12,11 +12,12 @@ namespace Velbebex.MVVM.Base
     public abstract class Disposable : IDisposable
     {
         private readonly CompositeDisposable disposables = new CompositeDisposable();
-        private readonly Subject<Unit> disposing = new Subject<Unit>();
+        private readonly Subject<IDisposable> disposing = new Subject<IDisposable>();
 
         public bool IsDisposed { get; private set; }
 
-        public IObservable<Unit> WhenDisposing => disposing;
+        /// <summary>Tells the object itself once, as it is disposed.</summary>
+        public IObservable<IDisposable> WhenDisposing => disposing;
 
         public T ShouldDispose<T>(T disposable) where T : IDisposable
         {
@@ -33,7 +34,7 @@ namespace Velbebex.MVVM.Base
                 return;
 
             IsDisposed = true;
-            disposing.OnNext(Unit.Default);
+            disposing.OnNext(this);
             disposing.OnCompleted();
             Dispose(true);
             disposables.Dispose();

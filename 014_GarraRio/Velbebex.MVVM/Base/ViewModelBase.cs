@@ -41,6 +41,15 @@ namespace Velbebex.MVVM.Base
             errorsChanged.OnNext(propertyName);
         }
 
+        /// <summary>
+        ///     Calls <paramref name="handler" /> with the new value each time the property read by
+        ///     <paramref name="property" /> changes; disposing the result detaches it.
+        /// </summary>
+        public IDisposable AttachMethodUp<TValue>(System.Linq.Expressions.Expression<Func<TValue>> property, Action<TValue> handler)
+        {
+            return Velbebex.MVVM.Extensions.ExpressionExtensions.AttachMethodUp(this, property, handler);
+        }
+
         protected bool SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(field, value))

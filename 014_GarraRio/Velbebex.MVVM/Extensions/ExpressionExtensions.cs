@@ -23,6 +23,11 @@ namespace Velbebex.MVVM.Extensions
             return GetMemberName(expression.Body);
         }
 
+        public static string GetPropertyNameFromExpression<TValue>(Expression<Func<TValue>> expression)
+        {
+            return GetMemberName(expression.Body);
+        }
+
         /// <summary>
         ///     Calls <paramref name="handler" /> with the new value each time the property named by
         ///     <paramref name="property" /> changes; disposing the result detaches it.

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Config;
-using ExtensionMethods;
 using Microsoft.Win32;
 using Velbebex.Common.Types.File;
 using Velbebex.Interfaces.UI;

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ExtensionMethods;
 using Microsoft.Win32;
 using Velbebex.Interfaces.UI;
 using Velbebex.GarraRio.Gui;

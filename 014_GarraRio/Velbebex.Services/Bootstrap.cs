@@ -1,0 +1,14 @@
+using Velbebex.Interfaces.UI.UIMessages;
+using Velbebex.MVVM.IoC;
+
+namespace Velbebex.Services
+{
+    /// <summary>Registers the services of the service layer.</summary>
+    public static class Bootstrap
+    {
+        public static void RegisterTypes()
+        {
+            VelbebexIoC.Default.Register<IMessageService, MessageService>();
+        }
+    }
+}
