@@ -35,3 +35,12 @@ namespace Velbebex.Resources
         }
     }
 }
+
+namespace Velbebex.Resources
+{
+    /// <summary>The application assembly's name (used as the label of its IoC resolutions).</summary>
+    public static class Assembly
+    {
+        public static string Name => System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name ?? "GarraRio.Wpf";
+    }
+}

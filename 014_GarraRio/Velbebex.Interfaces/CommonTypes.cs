@@ -92,3 +92,14 @@ namespace Velbebex.Common.Types.Tracer
         }
     }
 }
+
+namespace Velbebex.Interfaces.DalDefinitions.Probes
+{
+    /// <summary>Whether a powered probe gets the power it needs from the device.</summary>
+    public enum ProbePowerState
+    {
+        Unpowered,
+        Powered,
+        UnderPowered
+    }
+}

@@ -196,3 +196,37 @@ namespace Velbebex.Services.Analytics
         }
     }
 }
+
+namespace Velbebex.GarraRio.Reactive.Enums
+{
+    /// <summary>The states a device instance of the back end passes through.</summary>
+    public enum DeviceInstanceState
+    {
+        Unknown,
+        AutoDetect,
+        Busy,
+        Closed,
+        Disabled,
+        Downloaded,
+        InDownload,
+        InError,
+        InInitialize,
+        InReady,
+        InRecord,
+        InRecordFinal,
+        InStop,
+        Initialized,
+        Invalid,
+        Isolated,
+        Missing,
+        Normal,
+        Open,
+        Opened,
+        Opening,
+        Ready,
+        Recording,
+        SignalGenerator,
+        Streaming,
+        Warning
+    }
+}

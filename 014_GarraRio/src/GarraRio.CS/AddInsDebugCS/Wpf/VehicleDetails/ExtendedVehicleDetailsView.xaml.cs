@@ -3,17 +3,11 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Velbebex.Common.Model;
-using Velbebex.Earth;
 using Velbebex.Interfaces;
-using Velbebex.Interfaces.Base;
-using Velbebex.Interfaces.VehicleDetailsView;
 using Velbebex.MVVM.Extensions;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.ViewModels.ScopeDisplay;
 using Velbebex.ViewModels.VehicleDetails;
-using Velbebex.Wpf.Common;
 using DependencyProperty = System.Windows.DependencyProperty;
 namespace GarraRio.Wpf.VehicleDetails
 {
