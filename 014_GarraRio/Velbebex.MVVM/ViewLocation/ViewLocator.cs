@@ -22,10 +22,20 @@ namespace Velbebex.MVVM.ViewLocation
 
         public object MainView { get; set; }
 
+        /// <summary>
+        ///     Registers the view of a view-model type. A view that is no window also becomes the implicit data
+        ///     template of the view-model in the application's resources, so that a content control showing
+        ///     the view-model shows this view.
+        /// </summary>
         public void Register<TViewModel, TView>()
         {
             lock (views)
                 views[typeof(TViewModel)] = typeof(TView);
+
+            if (Application.Current != null && typeof(FrameworkElement).IsAssignableFrom(typeof(TView)) && !typeof(Window).IsAssignableFrom(typeof(TView))
+                && typeof(TView).GetConstructor(Type.EmptyTypes) != null)
+                Application.Current.Resources[new DataTemplateKey(typeof(TViewModel))] =
+                    new DataTemplate(typeof(TViewModel)) { VisualTree = new FrameworkElementFactory(typeof(TView)) };
         }
 
         /// <summary>
