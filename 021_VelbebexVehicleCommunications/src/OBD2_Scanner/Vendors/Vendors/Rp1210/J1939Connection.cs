@@ -61,7 +61,7 @@ public sealed class J1939Connection : IDisposable
          library.OpenLibrary(rp1210DllFilename);
 
          var protocolConnectionString =
-            Rp1210ProtocolConnectionStringConverter.Convert(Rp1210ProtocolConnection.CAN);
+            Rp1210ProtocolConnectionStringConverter.Convert(Rp1210ProtocolConnection.J1939);
 
          var autoFormatSettingSupported = deviceInformation != null;
 
@@ -257,6 +257,10 @@ public sealed class J1939Connection : IDisposable
    public bool SendPinRequest() =>
       SendPgnRequest((int)PGNs.Pin, 6) == 0;
 
+   /// <returns><c>true</c> if the VIN request, and the PIN request when asked for, were sent</returns>
+   public bool SendVinAndOptionallyPinRequest(bool alsoRequestPin) =>
+      SendVinRequest() && (!alsoRequestPin || SendPinRequest());
+
    public int SendPgnRequest
       (int pgn, int messagePriority = 6)
    {
@@ -301,8 +305,8 @@ public sealed class J1939Connection : IDisposable
             Tracer.WriteInfo(
                nameof(J1939Messages) + nameof(PGNs.Vin),
                string.Empty,
-               traceFileOnly: true,
-               traceUserOnly: false,
+               true,
+               false,
                Names.RadulCommon.RadulProductName,
                nameof(J1939Connection) + nameof(SendPgnRequest),
                1);
@@ -313,8 +317,8 @@ public sealed class J1939Connection : IDisposable
             Tracer.WriteInfo(
                nameof(J1939Messages) + nameof(PGNs.Pin),
                string.Empty,
-               traceFileOnly: true,
-               traceUserOnly: false,
+               true,
+               false,
                Names.RadulCommon.RadulProductName,
                nameof(J1939Connection) + nameof(SendPgnRequest),
                2);
