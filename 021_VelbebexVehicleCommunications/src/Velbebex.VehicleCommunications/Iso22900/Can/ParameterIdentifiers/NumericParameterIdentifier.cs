@@ -56,7 +56,7 @@ public partial record NumericParameterIdentifier : IParameterIdentifier<double>
         UniqueResponseIdentifier = uniqueResponseIdentifier;
     }
 
-    public Func<ReadOnlySpan<byte>, double> Converter => ConvertResponse;
+    public SpanConverter<double> Converter => ConvertResponse;
 
     public uint UniqueResponseIdentifier
     {
@@ -97,5 +97,5 @@ public partial record NumericParameterIdentifier : IParameterIdentifier<double>
 	private readonly int responseSize;
 	private readonly int identifierMask;
 	private readonly string scalingFormula;
-	private uint uniqueResponseIdentifier;
+	private uint uniqueResponseIdentifier = Files.ModuleDescriptionFile.Protocol.NonSpecific;
 }
