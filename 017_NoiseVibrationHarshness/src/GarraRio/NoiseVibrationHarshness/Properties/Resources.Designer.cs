@@ -4419,5 +4419,323 @@ namespace NoiseVibrationHarshness.Properties {
                 return ResourceManager.GetString("Wizards_StepTitle", resourceCulture);
             }
         }
+        
+        public static string AtfxExtensionWithFileSeparator {
+            get {
+                return ResourceManager.GetString("AtfxExtensionWithFileSeparator", resourceCulture);
+            }
+        }
+        
+        public static string AudioStyleControls_OVLD {
+            get {
+                return ResourceManager.GetString("AudioStyleControls_OVLD", resourceCulture);
+            }
+        }
+        
+        public static string ChannelEnabledAndOrientationNoCompositeFormat {
+            get {
+                return ResourceManager.GetString("ChannelEnabledAndOrientationNoCompositeFormat", resourceCulture);
+            }
+        }
+        
+        public static string ChannelEnabledAndOrientationYesCompositeFormat {
+            get {
+                return ResourceManager.GetString("ChannelEnabledAndOrientationYesCompositeFormat", resourceCulture);
+            }
+        }
+        
+        public static string CheckingCableConnectProgress {
+            get {
+                return ResourceManager.GetString("CheckingCableConnectProgress", resourceCulture);
+            }
+        }
+        
+        public static string Colon {
+            get {
+                return ResourceManager.GetString("Colon", resourceCulture);
+            }
+        }
+        
+        public static string ConnectRestart {
+            get {
+                return ResourceManager.GetString("ConnectRestart", resourceCulture);
+            }
+        }
+        
+        public static string Const_HeaderUnit_Closer {
+            get {
+                return ResourceManager.GetString("Const_HeaderUnit_Closer", resourceCulture);
+            }
+        }
+        
+        public static string Const_HeaderUnit_Opener {
+            get {
+                return ResourceManager.GetString("Const_HeaderUnit_Opener", resourceCulture);
+            }
+        }
+        
+        public static string CustomVehicleTypeDefinitionDirectory {
+            get {
+                return ResourceManager.GetString("CustomVehicleTypeDefinitionDirectory", resourceCulture);
+            }
+        }
+        
+        public static string CustomVibrationForm_VibratioComboBox_DimmerOrder {
+            get {
+                return ResourceManager.GetString("CustomVibrationForm_VibratioComboBox_DimmerOrder", resourceCulture);
+            }
+        }
+        
+        public static string CustomVibrationForm_VibratioComboBox_FixedFrequency {
+            get {
+                return ResourceManager.GetString("CustomVibrationForm_VibratioComboBox_FixedFrequency", resourceCulture);
+            }
+        }
+        
+        public static string CustomVibrationForm_VibratioComboBox_Frequency_HZ {
+            get {
+                return ResourceManager.GetString("CustomVibrationForm_VibratioComboBox_Frequency_HZ", resourceCulture);
+            }
+        }
+        
+        public static string CustomVibrationForm_VibratioComboBox_RotationalOrder {
+            get {
+                return ResourceManager.GetString("CustomVibrationForm_VibratioComboBox_RotationalOrder", resourceCulture);
+            }
+        }
+        
+        public static string DatabaseQuery {
+            get {
+                return ResourceManager.GetString("DatabaseQuery", resourceCulture);
+            }
+        }
+        
+        public static string DefaultDefaultVehicleTypeDefinitionsSuccessfullyLoaded {
+            get {
+                return ResourceManager.GetString("DefaultDefaultVehicleTypeDefinitionsSuccessfullyLoaded", resourceCulture);
+            }
+        }
+        
+        public static string DefaultVehicleTypeDefinitionDirectory {
+            get {
+                return ResourceManager.GetString("DefaultVehicleTypeDefinitionDirectory", resourceCulture);
+            }
+        }
+        
+        public static string Exception_PulleyValues_Caught {
+            get {
+                return ResourceManager.GetString("Exception_PulleyValues_Caught", resourceCulture);
+            }
+        }
+        
+        public static string Exception_XMLDocument_Load {
+            get {
+                return ResourceManager.GetString("Exception_XMLDocument_Load", resourceCulture);
+            }
+        }
+        
+        public static string FileDialog_Csv_Extension {
+            get {
+                return ResourceManager.GetString("FileDialog_Csv_Extension", resourceCulture);
+            }
+        }
+        
+        public static string FullStop {
+            get {
+                return ResourceManager.GetString("FullStop", resourceCulture);
+            }
+        }
+        
+        public static string FunctionGeneratorForm_StoppedWaveFileCapturing {
+            get {
+                return ResourceManager.GetString("FunctionGeneratorForm_StoppedWaveFileCapturing", resourceCulture);
+            }
+        }
+        
+        public static string FunctionGeneratorForm_WavFileCaptureStarted {
+            get {
+                return ResourceManager.GetString("FunctionGeneratorForm_WavFileCaptureStarted", resourceCulture);
+            }
+        }
+        
+        public static string HarmonicHistoryChartContainer_axisVibration_UnityLabel_Rpm {
+            get {
+                return ResourceManager.GetString("HarmonicHistoryChartContainer_axisVibration_UnityLabel_Rpm", resourceCulture);
+            }
+        }
+        
+        public static string HarmonicHistoryChartContainer_axisVibration_UnityLabel_Speed {
+            get {
+                return ResourceManager.GetString("HarmonicHistoryChartContainer_axisVibration_UnityLabel_Speed", resourceCulture);
+            }
+        }
+        
+        public static string InterfaceManager_Axes {
+            get {
+                return ResourceManager.GetString("InterfaceManager_Axes", resourceCulture);
+            }
+        }
+        
+        public static string InternalProgrammingError_ChangedNvhBoxModeDefinition {
+            get {
+                return ResourceManager.GetString("InternalProgrammingError_ChangedNvhBoxModeDefinition", resourceCulture);
+            }
+        }
+        
+        public static string InvalidOperation_UnsupportedSensorSetup {
+            get {
+                return ResourceManager.GetString("InvalidOperation_UnsupportedSensorSetup", resourceCulture);
+            }
+        }
+        
+        public static string Label_DisplayChannelNameForResultsMicrophoneBncPlus {
+            get {
+                return ResourceManager.GetString("Label_DisplayChannelNameForResultsMicrophoneBncPlus", resourceCulture);
+            }
+        }
+        
+        public static string LoadOldFile_Load {
+            get {
+                return ResourceManager.GetString("LoadOldFile_Load", resourceCulture);
+            }
+        }
+        
+        public static string NVHBoxOrientation_Apply {
+            get {
+                return ResourceManager.GetString("NVHBoxOrientation_Apply", resourceCulture);
+            }
+        }
+        
+        public static string PowertrainMake_Custom {
+            get {
+                return ResourceManager.GetString("PowertrainMake_Custom", resourceCulture);
+            }
+        }
+        
+        public static string SensorInput_ArrayIsEmpty {
+            get {
+                return ResourceManager.GetString("SensorInput_ArrayIsEmpty", resourceCulture);
+            }
+        }
+        
+        public static string SensorInput_SimpleMicrophoneName {
+            get {
+                return ResourceManager.GetString("SensorInput_SimpleMicrophoneName", resourceCulture);
+            }
+        }
+        
+        public static string Space {
+            get {
+                return ResourceManager.GetString("Space", resourceCulture);
+            }
+        }
+        
+        public static string TimeSignalUserControl_AttachInterfaceManager_Engine_Speed {
+            get {
+                return ResourceManager.GetString("TimeSignalUserControl_AttachInterfaceManager_Engine_Speed", resourceCulture);
+            }
+        }
+        
+        public static string TimeSignalUserControl_AttachInterfaceManager_Transmission {
+            get {
+                return ResourceManager.GetString("TimeSignalUserControl_AttachInterfaceManager_Transmission", resourceCulture);
+            }
+        }
+        
+        public static string TireDiameterFormat {
+            get {
+                return ResourceManager.GetString("TireDiameterFormat", resourceCulture);
+            }
+        }
+        
+        public static string UnableToCreateVehicleTypeDefinitionDirectory {
+            get {
+                return ResourceManager.GetString("UnableToCreateVehicleTypeDefinitionDirectory", resourceCulture);
+            }
+        }
+        
+        public static string UnableToLoadDefaultVehicleTypeDefinitionsFile {
+            get {
+                return ResourceManager.GetString("UnableToLoadDefaultVehicleTypeDefinitionsFile", resourceCulture);
+            }
+        }
+        
+        public static string UnableToLoadVehicleTypeDefinitionsFile {
+            get {
+                return ResourceManager.GetString("UnableToLoadVehicleTypeDefinitionsFile", resourceCulture);
+            }
+        }
+        
+        public static string UnableToMoveUnusedDefinitionFile {
+            get {
+                return ResourceManager.GetString("UnableToMoveUnusedDefinitionFile", resourceCulture);
+            }
+        }
+        
+        public static string UnableToWriteUnusedDefinitionsReadMeFile {
+            get {
+                return ResourceManager.GetString("UnableToWriteUnusedDefinitionsReadMeFile", resourceCulture);
+            }
+        }
+        
+        public static string UnusedDefinitionsReadMeFileContents {
+            get {
+                return ResourceManager.GetString("UnusedDefinitionsReadMeFileContents", resourceCulture);
+            }
+        }
+        
+        public static string UnusedVehicleTypeDefinitionDirectory {
+            get {
+                return ResourceManager.GetString("UnusedVehicleTypeDefinitionDirectory", resourceCulture);
+            }
+        }
+        
+        public static string VciConnector_ConnectVci {
+            get {
+                return ResourceManager.GetString("VciConnector_ConnectVci", resourceCulture);
+            }
+        }
+        
+        public static string VciConnector_DisconnectVci {
+            get {
+                return ResourceManager.GetString("VciConnector_DisconnectVci", resourceCulture);
+            }
+        }
+        
+        public static string VehicleTypeDefinitionsSuccessfullyLoaded {
+            get {
+                return ResourceManager.GetString("VehicleTypeDefinitionsSuccessfullyLoaded", resourceCulture);
+            }
+        }
+        
+        public static string VibrationAnalyzer_Pre_Capture_Waiting_For_Trigger_Cancelled {
+            get {
+                return ResourceManager.GetString("VibrationAnalyzer_Pre_Capture_Waiting_For_Trigger_Cancelled", resourceCulture);
+            }
+        }
+        
+        public static string VibrationAnalyzer_SavingNvhData {
+            get {
+                return ResourceManager.GetString("VibrationAnalyzer_SavingNvhData", resourceCulture);
+            }
+        }
+        
+        public static string VibrationWizard_Name {
+            get {
+                return ResourceManager.GetString("VibrationWizard_Name", resourceCulture);
+            }
+        }
+        
+        public static string WindowsFormDiagramView_DisplayName {
+            get {
+                return ResourceManager.GetString("WindowsFormDiagramView_DisplayName", resourceCulture);
+            }
+        }
+        
+        public static string msgTraceUnknownUserActions {
+            get {
+                return ResourceManager.GetString("msgTraceUnknownUserActions", resourceCulture);
+            }
+        }
     }
 }
