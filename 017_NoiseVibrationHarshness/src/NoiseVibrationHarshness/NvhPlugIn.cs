@@ -56,7 +56,7 @@ namespace NoiseVibrationHarshness
 					nvhFileVersion,
 					appendedFileDataReader);
 			}
-			else if (pdOrNvhFileVersionMajor == 2)
+			else if (pdOrNvhFileVersionMajor == 2 || pdOrNvhFileVersionMajor == 4)
 			{
 				ReadXmlSection(
 					binaryReader,

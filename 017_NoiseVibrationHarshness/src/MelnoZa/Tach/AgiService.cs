@@ -124,9 +124,9 @@ internal sealed class ConfigFileWatcher : IDisposable
         catch (Exception)
         {
             if (!isStartupCheck) DeserialisationErrorEvent?.Invoke(this, EventArgs.Empty);
-            if (!deserialisationSucceeded) Tracer.WriteInfo($"Advanced Diagnostics tool has failed to reload options from file... {settingsFilePath}", methodname: nameof(DeserialiseJsonSettings));
+            if (!deserialisationSucceeded) Tracer.WriteInfo($"Advanced Diagnostics tool has failed to reload options from file... {settingsFilePath}", caller_name: nameof(DeserialiseJsonSettings));
         }
-        Tracer.WriteInfo($"Advanced Diagnostics tool has finished reloading options from file... {settingsFilePath}", methodname: nameof(DeserialiseJsonSettings));
+        Tracer.WriteInfo($"Advanced Diagnostics tool has finished reloading options from file... {settingsFilePath}", caller_name: nameof(DeserialiseJsonSettings));
     }
     private void LoadStartupConfiguration()
     {

@@ -184,7 +184,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
         private void ConnectVci()
         {
             Tracer.WriteInfo(Resources.VciConnector_ConnectVci, nameof(EcuDataConfigurationViewModel),
-                showInGui: false, showStatus: true);
+                file: false, tagName: true);
             TachController.ConnectVci();
         }
 
@@ -200,7 +200,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
         private void DisconnectVci()
         {
             Tracer.WriteInfo(Resources.VciConnector_DisconnectVci, nameof(EcuDataConfigurationViewModel),
-                showInGui: false, showStatus: true);
+                file: false, tagName: true);
             TachController.DisconnectVci();
         }
 

@@ -1,6 +1,6 @@
 internal sealed class EmptyFeatureInitializer : ISettingsSource
 {
-    public void Initialize()
+    public void ApplyDefaultValuesIfDisabled()
     {
     }
 }
