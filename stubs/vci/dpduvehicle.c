@@ -109,7 +109,7 @@ typedef void (*EVENT_CALLBACK)(UNUM32 eventType, UNUM32 hMod, UNUM32 hCll, void 
 typedef struct { UNUM32 id; const char *name; UNUM32 type; UNUM32 cls; UNUM32 value; } PARAM_DEF;
 enum { P_TESTER_PRESENT, P_BAUDRATE_RECORD, P_REQUEST_ADDR_MODE, P_FUNC_REQ_FORMAT, P_FUNC_REQ_ID, P_TRANSMIT_IND,
        P_REPEAT_REQ_COUNT, P_FILLER_BYTE, P_PHYS_REQ_FORMAT, P_PHYS_REQ_ID, P_RESP_FORMAT, P_RESP_ID, P_BAUDRATE,
-       P_P2MAX, P_WAIT_AFTER_CONNECT, P_CURRENT_DEVICE, P_RESPONSE_ID, PARAM_COUNT };
+       P_P2MAX, PARAM_COUNT };
 static const PARAM_DEF PARAMS[PARAM_COUNT] = {
     { 1, "CP_TesterPresentHandling", PDU_PT_UNUM32, 7, 0 },
     { 2, "CP_CanBaudrateRecord", PDU_PT_LONGFIELD, 5, 0 },
@@ -125,13 +125,10 @@ static const PARAM_DEF PARAMS[PARAM_COUNT] = {
     { 12, "CP_CanRespUSDTId", PDU_PT_UNUM32, 6, 0x7E8 },
     { 13, "CP_Baudrate", PDU_PT_UNUM32, 5, 500000 },
     { 14, "CP_P2Max", PDU_PT_UNUM32, 1, 50000 },
-    { 15, "CAN_WAIT_AFTER_CONNECT", PDU_PT_UNUM32, 3, 0 },
-    { 16, "CURRENT_DEVICE", PDU_PT_UNUM32, 3, 0 },
-    { 17, "RESPONSE_ID", PDU_PT_UNUM32, 6, 0x7E8 },
 };
 #define RECORD_LENGTH 8
-#define URID_PARAM_COUNT 5
-static const int URID_PARAMS[URID_PARAM_COUNT] = { P_PHYS_REQ_FORMAT, P_PHYS_REQ_ID, P_RESP_FORMAT, P_RESP_ID, P_RESPONSE_ID };
+#define URID_PARAM_COUNT 4
+static const int URID_PARAMS[URID_PARAM_COUNT] = { P_PHYS_REQ_FORMAT, P_PHYS_REQ_ID, P_RESP_FORMAT, P_RESP_ID };
 
 /* resources of the module (dpduvehicle_mdf.xml): 1 = ISO_OBD_on_ISO_15765_4, 2 = ISO_14229_3_on_ISO_15765_2 */
 #define RESOURCE_COUNT 2
@@ -178,7 +175,7 @@ typedef struct {
 } COP;
 
 #define MAX_CLLS 8
-#define MAX_COPS 32
+#define MAX_COPS 64
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static pthread_cond_t wake = PTHREAD_COND_INITIALIZER;
 static pthread_t worker;
@@ -1100,10 +1097,17 @@ UNUM32 PDUStartComPrimitive(UNUM32 hMod, UNUM32 hCll, UNUM32 copType, UNUM32 dat
         pthread_mutex_unlock(&lock);
         return PDU_ERR_CLL_NOT_CONNECTED;
     }
+    /* a free slot, else the oldest ended one (an ended ComPrimitive can still be cancelled, without effect) */
     COP *cop = NULL;
     for (int i = 0; i < MAX_COPS && cop == NULL; i++) {
-        if (!cops[i].used || cops[i].state != PDU_COPST_EXECUTING) {
+        if (!cops[i].used) {
             cop = &cops[i];
+        }
+    }
+    for (int i = 0; i < MAX_COPS && cop == NULL; i++) {
+        COP *candidate = &cops[(nextHandle + (UNUM32)i) % MAX_COPS];
+        if (candidate->state != PDU_COPST_EXECUTING) {
+            cop = candidate;
         }
     }
     if (cop == NULL) {
@@ -1134,8 +1138,8 @@ UNUM32 PDUStartComPrimitive(UNUM32 hMod, UNUM32 hCll, UNUM32 copType, UNUM32 dat
         memcpy(target->urids, source->pUniqueRespIds, target->uridCount * sizeof(UNUM32));
     }
     /* a moment for the caller to note the handle before the first events */
-    cop->due = vehicle_ms() + 2;
-    post_status(&cll->events, cop->handle, PDU_COPST_EXECUTING);
+    cop->due = vehicle_ms() + 10;
+    pthread_cond_signal(&wake);
     pthread_mutex_unlock(&lock);
     return PDU_STATUS_NOERROR;
 }
