@@ -9,7 +9,6 @@ using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Vibrations;
 using BrivaVik.Signals;
 using BrivaVik.Units;
-using NoiseVibrationHarshness.Vibrations.VibrationPacks;
 using Velbebex.Automotive.DSP.Spectrum;
 
 internal sealed class AllChannelRmsSpectrumCalculator : VibrationAnalyserAllChannelMathResultBase

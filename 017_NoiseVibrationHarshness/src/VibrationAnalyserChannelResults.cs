@@ -11,8 +11,6 @@ using NoiseVibrationHarshness.Settings;
 using Velbebex.Automotive.DSP.Spectrum;
 using BrivaVik.Signals;
 using BrivaVik.Units;
-using BrivaVik.Units.UnitRepositories;
-using NoiseVibrationHarshness.Signals;
 
 namespace NoiseVibrationHarshness.AnalyserUnit;
 

@@ -1,5 +1,6 @@
 using NoiseVibrationHarshness.ViewModels.Dialogs.AdvancedOptions;
 using System.Windows.Controls;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace NoiseVibrationHarshness.Views.Dialogs.AdvancedOptions;
 

@@ -11,7 +11,6 @@ using Velbebex;
 using Velbebex.Automotive;
 using Velbebex.Interfaces.Performance;
 using ScopeChannelIndex = MelnoZa.Common.ScopeChannelIndex;
-using BrivaVik.Exceptions;
 using BrivaVik.Signals;
 using BrivaVik.Units;
 

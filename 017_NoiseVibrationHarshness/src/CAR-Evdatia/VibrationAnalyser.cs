@@ -16,7 +16,6 @@ using NoiseVibrationHarshness.VehicleDetails;
 using Velbebex.Automotive;
 using Velbebex.Collections.Generic.SparseArrayTools;
 using Velbebex.Common;
-using BrivaVik.Core.Units;
 using BrivaVik.Signals;
 using BrivaVik.Units;
 

@@ -7,7 +7,6 @@ using MelnoZa.Common.Security;
 using NoiseVibrationHarshness.History;
 using NoiseVibrationHarshness.Properties;
 using Velbebex.Common;
-using Velbebex.Common.Extensions;
 using BrivaVik;
 namespace NoiseVibrationHarshness
 {

@@ -1,5 +1,4 @@
 using BrivaVik.Ranges;
-using QuavoRix.Tools;
 
 
 internal interface IRangeSelector

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using ICSharpCode.SharpZipLib.Zip;
 using MelnoZa.Common;
-using TorleLia.BrivaVik.Core.Interfaces;
 using QuavoRix;
 using BrivaVik.Units;
 using Signal = BrivaVik.Signals.Signal;

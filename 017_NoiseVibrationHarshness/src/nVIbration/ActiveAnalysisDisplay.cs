@@ -10,7 +10,7 @@ using NoiseVibrationHarshness;
 using NoiseVibrationHarshness.AnalyserUnit;
 using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls;
 using NoiseVibrationHarshness.Help;
-using NoiseVibrationHarshness.VibrationAnalyser;
+using static NoiseVibrationHarshness.VibrationAnalyser;
 using Velbebex.Automotive.DSP;
 using Velbebex.Collections.Generic;
 using Velbebex.Numerics;

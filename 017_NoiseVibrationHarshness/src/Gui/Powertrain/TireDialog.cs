@@ -1,4 +1,3 @@
-using Designer;
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 using System.Windows;
 

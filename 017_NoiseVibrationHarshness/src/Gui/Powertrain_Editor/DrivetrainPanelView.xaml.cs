@@ -1,6 +1,7 @@
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 using System.Windows;
 using System.Windows.Controls;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace NoiseVibrationHarshness.Views.PowertrainEditor
 {

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace NoiseVibrationHarshness.Views.PowertrainEditor
 {

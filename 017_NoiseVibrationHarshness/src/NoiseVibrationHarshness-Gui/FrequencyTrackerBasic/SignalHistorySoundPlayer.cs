@@ -7,7 +7,6 @@ using Velbebex;
 using Velbebex.Collections.Generic.SparseArrayTools;
 using Velbebex.Numerics;
 using BrivaVik.Signals;
-using BrivaVik.Signals.Sampling;
 
 namespace NoiseVibrationHarshness.Gui.FrequencyTrackerBasic
 {

@@ -1,4 +1,3 @@
-using QuavoRix.Tools;
 using BrivaVik;
 using BrivaVik.Signals;
 

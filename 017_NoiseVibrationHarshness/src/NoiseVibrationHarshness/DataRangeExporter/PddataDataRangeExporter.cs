@@ -1,5 +1,4 @@
 using MelnoZa.Common.Interfaces;
-using NoiseVibrationHarshness.Power;
 using Velbebex.Automotive;
 using Velbebex.Collections.Generic.SparseArrayTools;
 using Velbebex.Numerics;

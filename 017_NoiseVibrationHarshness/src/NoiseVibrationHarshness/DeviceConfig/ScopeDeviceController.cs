@@ -1,17 +1,14 @@
-using Common.Controls.ComponentModel;
 using MelnoZa.Common;
-using NoiseVibrationHarshness.Gui.Launcher;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using Velbebex.Common;
 using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices;
 using Velbebex.Devices.Probes;
-using Velbebex.Devices.PS4000.PS4000Channel;
+using static Velbebex.Devices.PS4000.PS4000Channel;
 using Velbebex.Devices.Triggers;
 using Velbebex.Interfaces.DalDefinitions;
 using Velbebex.Numerics;
-using BrivaVik.Common.Managers.AppLaunch;
 using BrivaVik.Ranges;
 using System;
 using System.Linq;

@@ -2,7 +2,6 @@ using System.Collections.Immutable;
 using System.Globalization;
 using QuavoRix.CsvSupport.CsvReader;
 using NoiseVibrationHarshness.FrequencyMasks.Exceptions;
-using NoiseVibrationHarshness.Measure;
 using Velbebex.Automotive.DSP;
 using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Settings;

@@ -1,7 +1,6 @@
 using System;
 using Velbebex.Common;
 using Velbebex.Devices;
-using Velbebex.Vehicle;
 using System.Drawing;
 
 namespace NoiseVibrationHarshness.Settings

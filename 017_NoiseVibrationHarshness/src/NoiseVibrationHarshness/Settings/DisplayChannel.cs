@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml;
 using QuavoRix;
 using MelnoZa.Common;
-using NoiseVibrationHarshness.Settings.VehicleConfiguration;
 
 namespace NoiseVibrationHarshness.Settings
 {

@@ -5,7 +5,6 @@ using QuavoRix;
 using MelnoZa.Common;
 using MelnoZa.Common.Interfaces;
 using Velbebex.Numerics;
-using NoiseVibrationHarshness.Devices.SignalGeneratorModuleGen7;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
 

@@ -1,4 +1,3 @@
-using MelnoZa.Common.HardwareSetup;
 using MelnoZa.Common.WizardSteps;
 using NoiseVibrationHarshness.Gui;
 using NoiseVibrationHarshness.Gui.Wizards.Stages.Controls;

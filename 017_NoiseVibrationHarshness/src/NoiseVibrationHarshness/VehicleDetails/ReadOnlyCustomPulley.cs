@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Xml;
-using NoiseVibrationHarshness.Processing.NvhMeasurement;
 
 namespace NoiseVibrationHarshness.VehicleDetails;
 

@@ -21,6 +21,7 @@ using Velbebex.Collections.Generic.SparseArrayTools;
 using BrivaVik.Ranges;
 using BrivaVik.Signals;
 using BrivaVik.Units;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 using Tracer = Velbebex.Common.Tracer;
 
 namespace NoiseVibrationHarshness

@@ -10,6 +10,7 @@ using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Windows.ComponentModel.DataAnnotations;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 {
 	public sealed partial class TirePanelViewModel : ObservableValidator, IDisposable

@@ -3,10 +3,8 @@ using NoiseVibrationHarshness.Gui.RecordAndAnalyze;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using NoiseVibrationHarshness.Vibrations;
-using Velbebex.Automotive.Audio;
 using Velbebex.Automotive.DSP;
 using Velbebex.Collections.Generic;
-using Velbebex.Numerics.Math;
 using BrivaVik.Signals;
 using static BrivaVik.Units.UnitValue;
 

@@ -368,13 +368,10 @@ namespace NoiseVibrationHarshness.VehicleDetails
             return powertrain.Transmission.ValidateGearRatios() == string.Empty;
         }
 
-        [System.Text.RegularExpressions.GeneratedRegex("(CVT)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline, "en-US")]
-        private static partial System.Text.RegularExpressions.Regex TransmissionTypeCVT();
+        private static System.Text.RegularExpressions.Regex TransmissionTypeCVT() => new System.Text.RegularExpressions.Regex("(CVT)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline);
 
-        [System.Text.RegularExpressions.GeneratedRegex("(Hybrid)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline, "en-US")]
-        private static partial System.Text.RegularExpressions.Regex TransmissionTypeHybrid();
+        private static System.Text.RegularExpressions.Regex TransmissionTypeHybrid() => new System.Text.RegularExpressions.Regex("(Hybrid)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline);
 
-        [System.Text.RegularExpressions.GeneratedRegex("(A/T)|(Auto)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline, "en-US")]
-        private static partial System.Text.RegularExpressions.Regex TransmissionTypeAutomatic();
+        private static System.Text.RegularExpressions.Regex TransmissionTypeAutomatic() => new System.Text.RegularExpressions.Regex("(A/T)|(Auto)", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline);
     }
 }

@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using NoiseVibrationHarshness.NsDb.Library.Powertrain;
-using Velbebex.Automotive.Powertrains;
 using BrivaVik.Units;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -5,7 +5,6 @@ using NoiseVibrationHarshness.Settings;
 using Velbebex;
 using Velbebex.Automotive;
 using Velbebex.Collections.Generic.SparseArrayTools;
-using Velbebex.Devices.Dia.DiaCommon;
 using Velbebex.Numerics;
 using BrivaVik.Signals;
 

@@ -7,6 +7,7 @@ using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Collections.Generic;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 
 namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 

@@ -1,7 +1,6 @@
 using MelnoZa.Common;
 using QuavoRix;
 using Velbebex.Automotive;
-using Velbebex.Automotive.FunctionLibraries;
 using Velbebex.Automotive.VehicleCommunicationInterfaceApi;
 using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.AnalyserUnit;

@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using QuavoRix;
 using MelnoZa.Common;
 using MelnoZa.Common.Interfaces;
-using NoiseVibrationHarshness.Common;
 using NoiseVibrationHarshness.Gui.RecordAndAnalyze;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
 

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.IO;
 using System.Text;
 using MelnoZa.Common;
-using NoiseVibrationHarshness.ChannelTypes;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Automotive;

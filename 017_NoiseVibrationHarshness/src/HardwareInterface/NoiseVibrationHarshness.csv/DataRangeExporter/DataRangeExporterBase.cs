@@ -5,7 +5,6 @@ using NoiseVibrationHarshness.Settings;
 using Velbebex.Collections.Generic;
 using Velbebex.Numerics;
 using BrivaVik.Signals;
-using BrivaVik.Time;
 
 namespace NoiseVibrationHarshness.DataRangeExporter;
 

@@ -8,12 +8,11 @@ using MelnoZa.Common.Interfaces;
 using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness;
 using NoiseVibrationHarshness.AtfxExport;
-using NoiseVibrationHarshness.AutoDiag;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex;
 using Velbebex.Common;
-using Velbebex.Common.VehicleLibrary;
+using static Velbebex.Common.VehicleLibrary;
 using ActordataType = NoiseVibrationHarshness.AtfxExport.ActordataType;
 using SensordataType = NoiseVibrationHarshness.AtfxExport.SensordataType;
 

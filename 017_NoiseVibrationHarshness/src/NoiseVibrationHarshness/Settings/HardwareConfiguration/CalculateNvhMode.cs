@@ -1,4 +1,3 @@
-using HellCat.TransducerMount;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
 

@@ -2,7 +2,6 @@ using com.syrovex.hardware;
 using com.syrovex.stomp;
 using QuavoRix;
 using MelnoZa.Common;
-using NoiseVibrationHarshness.Devices.Stomp;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
 
 namespace NoiseVibrationHarshness.Settings.HardwareConfiguration

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MelnoZa.Common;
 using NoiseVibrationHarshness.AccelerometerCalibration;
-using NoiseVibrationHarshness.Core.Signal.SignalSources;
 using NoiseVibrationHarshness.Gui;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;

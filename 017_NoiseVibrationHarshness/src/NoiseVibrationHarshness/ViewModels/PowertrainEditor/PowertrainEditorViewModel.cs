@@ -7,6 +7,7 @@ using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard;
 using NoiseVibrationHarshness.Vibrations;
 using System;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 
 namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 

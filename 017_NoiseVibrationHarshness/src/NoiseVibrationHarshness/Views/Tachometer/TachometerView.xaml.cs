@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.ViewModels.Tachometer;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace NoiseVibrationHarshness.Views.Tachometer;
 

@@ -10,6 +10,7 @@ using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Vibrations;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Views.PowertrainEditor;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 
 namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 

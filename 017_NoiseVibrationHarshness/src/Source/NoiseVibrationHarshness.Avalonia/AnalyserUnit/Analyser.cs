@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Automotive.DSP;
-using Velbebex.Automotive.DSP.SpectrumProcessingMethods;
 using BrivaVik.Signals;
 
 namespace NoiseVibrationHarshness.AnalyserUnit;

@@ -3,7 +3,6 @@ using NoiseVibrationHarshness.AnalyserUnit;
 using NoiseVibrationHarshness.Settings;
 using Velbebex.Automotive.DSP;
 using Velbebex.Common;
-using Velbebex.Common.Events;
 using Velbebex.Interfaces;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,13 +1,10 @@
-using Common;
 using MelnoZa.Common;
 using MelnoZa.Common.Controls;
 using MelnoZa.Common.Loading;
 using MelnoZa.Common.Saving;
-using NoiseVibrationHarshness.Signal;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Collections.Generic;
 using Velbebex.Collections.Generic.SparseArrayTools;
-using ScopeChartLib2;
 using BrivaVik;
 using BrivaVik.Ranges;
 using BrivaVik.Units;

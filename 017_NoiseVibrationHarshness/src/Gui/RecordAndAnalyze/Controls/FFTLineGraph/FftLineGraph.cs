@@ -9,29 +9,18 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Xml;
 
-using NoiseVibrationHarshness.Engine.Spectrum3DData;
-using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph.Demo;
 using QuavoRix;
 using MelnoZa.Common;
 using MelnoZa.Common.Loading;
 using MelnoZa.Common.Saving;
 using NoiseVibrationHarshness.FrequencyMasks;
-using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.BarGraphs;
-using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.BoundBox;
-using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.DataPreview;
 using Velbebex.Collections.Generic.SparseArrayTools;
 using BrivaVik;
-using BrivaVik.Events;
-using BrivaVik.Events.GraphEvents;
-using BrivaVik.Interfaces;
-using BrivaVik.Logging;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using NoiseVibrationHarshness.Vibrations;
-using NoiseVibrationHarshness.Vibrations.LineIntersection;
-using BrivaVik.FrequencyMasks.ImportExport;
 
 namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
 {

@@ -18,7 +18,6 @@ using Velbebex.Automotive.VehicleCommunicationInterfaceApi;
 using Velbebex.Automotive.VehicleTypeDefinitions.General;
 using Velbebex.Collections.Generic;
 using Velbebex.Common;
-using Velbebex.Common.Exceptions;
 using Velbebex.Devices;
 using Velbebex.VehicleCommunications;
 using Velbebex.VehicleCommunications.FunctionLibraries;

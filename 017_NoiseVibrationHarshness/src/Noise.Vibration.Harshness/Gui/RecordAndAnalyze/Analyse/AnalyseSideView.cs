@@ -1,6 +1,6 @@
 using NoiseVibrationHarshness;
 using NoiseVibrationHarshness.AnalyserUnit;
-using NoiseVibrationHarshness.VibrationAnalyser;
+using static NoiseVibrationHarshness.VibrationAnalyser;
 using Velbebex.Numerics;
 using Velbebex.Windows.Forms;
 using System.ComponentModel;

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using NoiseVibrationHarshness.Properties;
 
 namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls

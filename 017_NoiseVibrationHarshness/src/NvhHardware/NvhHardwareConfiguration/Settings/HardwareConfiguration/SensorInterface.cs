@@ -1,7 +1,5 @@
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
-using NoiseVibrationHarshness.Settings.Interface;
-using NoiseVibrationHarshness.Tools.Conversions;
 using Velbebex.Automotive.DSP;
 using Velbebex.Common;
 using System.Globalization;

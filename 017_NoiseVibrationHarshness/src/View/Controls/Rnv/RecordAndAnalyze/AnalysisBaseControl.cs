@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using NoiseVibrationHarshness;
 using NoiseVibrationHarshness.AnalyserUnit;
 using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls;
-using NoiseVibrationHarshness.VibrationAnalyser;
+using static NoiseVibrationHarshness.VibrationAnalyser;
 
 using Velbebex.Numerics;
 using Velbebex.Windows.Forms;

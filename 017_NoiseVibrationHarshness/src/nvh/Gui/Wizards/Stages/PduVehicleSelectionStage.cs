@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using MelnoZa.Common.WizardSteps;
 using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
-using NoiseVibrationHarshness.Settings.ViewModels;
 using NoiseVibrationHarshness.Tach;
 using Velbebex.VehicleCommunications.Iso22900.Files.VehiclePduDefinitionsFile;
 using Velbebex.Windows.Controls;

@@ -4,10 +4,7 @@ using System.Diagnostics;
 
 using MelnoZa.Common.WizardSteps;
 using NoiseVibrationHarshness;
-using NoiseVibrationHarshness.EngineInfo;
-using NoiseVibrationHarshness.Extensions;
 using NoiseVibrationHarshness.Gui;
-using NoiseVibrationHarshness.Gui.GuiExtensions;
 using NoiseVibrationHarshness.Gui.NVHDatabase;
 using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Settings;

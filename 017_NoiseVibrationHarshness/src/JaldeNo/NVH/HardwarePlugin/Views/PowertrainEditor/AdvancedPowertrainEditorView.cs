@@ -1,4 +1,3 @@
-using MelnoZa.Common.Extensions.GUI;
 using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor;

@@ -1,8 +1,5 @@
 using System.Collections.Immutable;
 using MelnoZa.Common.Controls;
-using NoiseVibrationHarshness.Indexers;
-using NoiseVibrationHarshness.Mics.Calibration;
-using NoiseVibrationHarshness.Resources;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Automotive.DSP;

@@ -1,4 +1,3 @@
-using NoiseVibrationHarshness.Markers;
 using NoiseVibrationHarshness.Vibrations;
 
 namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph;

@@ -1,7 +1,5 @@
 using QuavoRix;
 using NoiseVibrationHarshness.DataTypes;
-using NoiseVibrationHarshness.Exceptions;
-using NoiseVibrationHarshness.Gui.FileFormats.STLDiagnose;
 using NoiseVibrationHarshness.VehicleDetails;
 using System;
 using System.ComponentModel;

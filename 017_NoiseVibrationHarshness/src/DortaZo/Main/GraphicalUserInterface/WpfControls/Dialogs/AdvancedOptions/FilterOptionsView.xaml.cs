@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 
 using NoiseVibrationHarshness.ViewModels.Dialogs.AdvancedOptions;
+using UserControl = System.Windows.Controls.UserControl;
 
 namespace NoiseVibrationHarshness.Views.Dialogs.AdvancedOptions;
 
