@@ -3,13 +3,21 @@
  * ELM327 v1.5 connected (ISO 15765-4, CAN 11 bit, 500 kbit/s) to the simulated vehicle of ../vci/vehicle.h.
  * The test loads this library and calls elm327_start(), which opens the pseudo-terminal, serves it on a thread and
  * gives the name of the port to open (/dev/pts/N); elm327_stop() ends it.
+ * Mono's SerialPort sets the modem lines (DTR, RTS) of the port it opens, which a pseudo-terminal refuses (ENOTTY):
+ * elm327_start() therefore points the ioctl calls of Mono's serial-port helper (libMonoPosixHelper) at a function
+ * that keeps the modem lines of this pseudo-terminal itself and passes every other call on.
  * AT commands: Z (reset), I (identify), E0/E1 (echo), H0/H1 (headers), L, S, SP, AT (accepted), DPN (protocol
  * number "A6"), RV (battery voltage, VCI_STUB_VBATT_MV), anything else "?". OBD requests (hex): service 01 PIDs 00,
  * 20, 05, 0C, 0D and service 09 PIDs 00, 02 (VIN, in the ELM327's multi-frame format); others "NO DATA".
  */
 #define _GNU_SOURCE
 #include <ctype.h>
+#include <dlfcn.h>
 #include <fcntl.h>
+#include <link.h>
+#include <sys/ioctl.h>
+#include <sys/mman.h>
+#include <sys/stat.h>
 #include <pthread.h>
 #include <stdio.h>
 #include <stdlib.h>
@@ -22,6 +30,81 @@
 static int master_fd = -1, slave_fd = -1, running;
 static pthread_t server;
 static int echo = 1, headers;
+
+static dev_t slave_device;
+static int modem_lines = TIOCM_DSR | TIOCM_CTS | TIOCM_CD;
+static int (*libc_ioctl)(int, unsigned long, ...);
+
+/* ioctl for Mono's serial-port helper: the modem-line requests on this pseudo-terminal are answered here. */
+static int serial_ioctl(int fd, unsigned long request, void *argument)
+{
+    struct stat status;
+    if ((request == TIOCMGET || request == TIOCMSET || request == TIOCMBIS || request == TIOCMBIC) &&
+        fstat(fd, &status) == 0 && S_ISCHR(status.st_mode) && status.st_rdev == slave_device) {
+        int lines = argument ? *(int *)argument : 0;
+        if (request == TIOCMGET && argument)
+            *(int *)argument = modem_lines;
+        else if (request == TIOCMSET)
+            modem_lines = lines;
+        else if (request == TIOCMBIS)
+            modem_lines |= lines;
+        else if (request == TIOCMBIC)
+            modem_lines &= ~lines;
+        return 0;
+    }
+    return libc_ioctl(fd, request, argument);
+}
+
+static void patch_slot(ElfW(Addr) base, ElfW(Addr) offset)
+{
+    void **slot = (void **)(base + offset);
+    long page = sysconf(_SC_PAGESIZE);
+    void *start = (void *)((uintptr_t)slot & ~(uintptr_t)(page - 1));
+    if (mprotect(start, (size_t)page * 2, PROT_READ | PROT_WRITE) == 0)
+        *slot = (void *)serial_ioctl;
+}
+
+static int patch_helper(struct dl_phdr_info *info, size_t size, void *found)
+{
+    (void)size;
+    if (info->dlpi_name == NULL || strstr(info->dlpi_name, "libMonoPosixHelper") == NULL)
+        return 0;
+    for (int h = 0; h < info->dlpi_phnum; h++) {
+        if (info->dlpi_phdr[h].p_type != PT_DYNAMIC)
+            continue;
+        ElfW(Dyn) *dynamic = (ElfW(Dyn) *)(info->dlpi_addr + info->dlpi_phdr[h].p_vaddr);
+        ElfW(Addr) jmprel = 0, rela = 0, symtab = 0, strtab = 0;
+        size_t jmprel_size = 0, rela_size = 0;
+        for (ElfW(Dyn) *d = dynamic; d->d_tag != DT_NULL; d++) {
+            ElfW(Addr) value = d->d_un.d_ptr;
+            switch (d->d_tag) {
+            case DT_JMPREL: jmprel = value; break;
+            case DT_PLTRELSZ: jmprel_size = d->d_un.d_val; break;
+            case DT_RELA: rela = value; break;
+            case DT_RELASZ: rela_size = d->d_un.d_val; break;
+            case DT_SYMTAB: symtab = value; break;
+            case DT_STRTAB: strtab = value; break;
+            }
+        }
+        /* the loader may or may not have relocated these addresses */
+        ElfW(Addr) base = info->dlpi_addr;
+        if (symtab < base) { symtab += base; strtab += base; jmprel += jmprel ? base : 0; rela += rela ? base : 0; }
+        const ElfW(Sym) *symbols = (const ElfW(Sym) *)symtab;
+        const char *names = (const char *)strtab;
+        const ElfW(Addr) tables[2] = { jmprel, rela };
+        const size_t sizes[2] = { jmprel_size, rela_size };
+        for (int t = 0; t < 2; t++)
+            for (size_t r = 0; tables[t] && r < sizes[t] / sizeof(ElfW(Rela)); r++) {
+                const ElfW(Rela) *relocation = (const ElfW(Rela) *)tables[t] + r;
+                size_t symbol = ELF64_R_SYM(relocation->r_info);
+                if (symbol != 0 && strcmp(names + symbols[symbol].st_name, "ioctl") == 0) {
+                    patch_slot(base, relocation->r_offset);
+                    *(int *)found = 1;
+                }
+            }
+    }
+    return 0;
+}
 
 static void reply(const char *text)
 {
@@ -185,6 +268,13 @@ EXPORT int elm327_start(char *port, int size)
         return -1;
     cfmakeraw(&raw);
     tcsetattr(slave_fd, TCSANOW, &raw);
+    struct stat status;
+    fstat(slave_fd, &status);
+    slave_device = status.st_rdev;
+    int found = 0;
+    libc_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_DEFAULT, "ioctl");
+    if (dlopen("libMonoPosixHelper.so", RTLD_NOW) != NULL)
+        dl_iterate_phdr(patch_helper, &found);
     echo = 1;
     headers = 0;
     running = 1;

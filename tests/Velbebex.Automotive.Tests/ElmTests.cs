@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using Velbebex.Automotive.OBD;
+using Velbebex.Automotive.VehicleCommunicationInterface;
+using Xunit;
+
+namespace Velbebex.Automotive.Tests;
+
+/// <summary>L9 over the ELM327 stand-in (stubs/elm327/libelm327adapter.so) on a pseudo-terminal, opened as a serial port.</summary>
+public sealed class ElmTests : IDisposable
+{
+    private readonly string port;
+
+    public ElmTests()
+    {
+        Vehicle.Reset();
+        var name = new StringBuilder(256);
+        Assert.Equal(0, elm327_start(name, name.Capacity));
+        port = name.ToString();
+    }
+
+    public void Dispose() => elm327_stop();
+
+    [Fact]
+    public void StreamsEngineAndRoadSpeedFromAnElm327Adapter()
+    {
+        var descriptor = new ElmInterfaceDescriptor(port);
+        using var handler = Vehicle.StartHandler(new VciAndProtocol(descriptor, descriptor.SelectableProtocols.Single()));
+
+        var values = Vehicle.Stream(handler, "Engine speed", "Road speed");
+
+        Assert.Equal(Vehicle.Rpm, values["Engine speed"]);
+        Assert.Equal(Vehicle.SpeedKph, values["Road speed"]);
+        Assert.Equal("ELM327 v1.5", handler.VciName);
+    }
+
+    [DllImport("libelm327adapter")]
+    private static extern int elm327_start(StringBuilder port, int size);
+
+    [DllImport("libelm327adapter")]
+    private static extern void elm327_stop();
+}
