@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Threading;
+using Velbebex.Automotive.Configuration;
+using Velbebex.Automotive.Configuration.Iso15765;
 using Velbebex.Automotive.OBD;
 using Velbebex.Automotive.OBD.J2534.Protocols;
 using Xunit;
@@ -60,6 +62,28 @@ public sealed class J2534Tests : IDisposable
         {
             Environment.SetEnvironmentVariable("VCI_STUB_COOLANT_C", null);
         }
+    }
+
+    [Fact]
+    public void ConnectsThroughWwhObdOnceTheEcuScanFindsTheEngineEcu()
+    {
+        var configuration = new AdvancedConfiguration();
+        configuration.WwhObdIso15765Configurations.Add(new WwhObdIso15765AdvancedConfiguration
+        {
+            Enabled = true,
+            Name = "WWH-OBD, 11 bit",
+            CanIdSizeForConnection = CanIdSize.CanIdWith11Bits,
+            BaudRates = { 500000 },
+            DefaultBroadcastAddress = new CanAddress(CanIdSize.CanIdWith11Bits, 0x7E0),
+            MaximumEcuDetectionCount = 1,
+            EcuDetectionRanges = { new FlowControlFilterRange("07E8", "07E0", CanIdSize.CanIdWith11Bits) },
+            DataIdentifiers = { new WwhObdDataIdentifier { DataIdentifier = 0xF40D, Type = WwhObdDidType.RoadSpeed } },
+        });
+        using var handler = Vehicle.StartHandler(new VciAndProtocol(Vehicle.FindJ2534Interface(), "Use WWH-OBD To Get PIDs"), configuration: configuration);
+
+        Vehicle.Stream(handler, "no value before the DID support is known");
+
+        Assert.True(SpinWait.SpinUntil(handler.IsVehicleConnected, TimeSpan.FromSeconds(10)));
     }
 
     [Fact]

@@ -161,7 +161,7 @@ internal sealed class EcuDiscovery
         Tracer.WriteInfo($"Current Filters are {joined}", "", true, false, "WwhObd", "SendObdBroadcastRequestAndListenForResponses", 153);
         PassThruMessage request = _iface.CreateUdsReadDataByIdentifierBroadcastRequest(0x00, null);
         var matchedResponseIds = new HashSet<uint>();
-        J2534MessageReader? response = _iface.SendMessage(request, 0x000U, 0x000U);
+        J2534MessageReader? response = _iface.SendMessage(request, 156U, 156U);
         var unmatchedResponseIds = new HashSet<uint>();
         while (true)
         {
