@@ -7,7 +7,7 @@ using BrivaVik.Ranges;
 using ChannelCouplings = Velbebex.Common.DalDefinitions.ChannelCouplings;
 
 namespace Velbebex.Devices {
-    public interface IChannel : ITriggerSource {
+    public interface IChannel : ITriggerSource, Probes.IProbeSource {
         /// <summary>Available Ranges (V)</summary>
         RangeD[] AvailableRanges { get; }
 
@@ -26,9 +26,12 @@ namespace Velbebex.Devices {
         /// <summary>Установить Диапазон входа-Input Range (V)</summary>
         void SetInputRangeAndCoupling(RangeD range, ChannelCouplings coupling);
 
+    }
+
+    public static class ChannelExtensions {
         /// <summary>Установить Диапазон входа-Input Range</summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        void SetInputRangeAndCoupling(NumericRange<double> inputRange, ChannelCouplings channelCouplings)
-            => SetInputRangeAndCoupling(inputRange.ToBrivaVikRange(), channelCouplings);
+        public static void SetInputRangeAndCoupling(this IChannel channel, NumericRange<double> inputRange, ChannelCouplings channelCouplings)
+            => channel.SetInputRangeAndCoupling(inputRange.ToBrivaVikRange(), channelCouplings);
     }
 }
