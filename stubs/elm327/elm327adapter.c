@@ -273,8 +273,8 @@ EXPORT int elm327_start(char *port, int size)
     slave_device = status.st_rdev;
     int found = 0;
     libc_ioctl = (int (*)(int, unsigned long, ...))dlsym(RTLD_DEFAULT, "ioctl");
-    if (dlopen("libMonoPosixHelper.so", RTLD_NOW) != NULL)
-        dl_iterate_phdr(patch_helper, &found);
+    dlopen("libMonoPosixHelper.so", RTLD_NOW); /* loaded now if Mono has not loaded it yet */
+    dl_iterate_phdr(patch_helper, &found);
     echo = 1;
     headers = 0;
     running = 1;
