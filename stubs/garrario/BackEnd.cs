@@ -11,35 +11,6 @@ using Velbebex.Common.Types.Tracer;
 using Velbebex.GarraRio.Bindings;
 using Velbebex.Helpers.Files;
 
-namespace Velbebex.Helpers.Files
-{
-    public enum GarraRioFileType
-    {
-        Unknown,
-        PsData,
-        PsSettings,
-        Csv,
-        Txt,
-        Mat
-    }
-
-    public static class FileTypes
-    {
-        public static GarraRioFileType FromPath(string path)
-        {
-            return Path.GetExtension(path ?? string.Empty).ToLowerInvariant() switch
-            {
-                ".psdata" => GarraRioFileType.PsData,
-                ".pssettings" => GarraRioFileType.PsSettings,
-                ".csv" => GarraRioFileType.Csv,
-                ".txt" => GarraRioFileType.Txt,
-                ".mat" => GarraRioFileType.Mat,
-                _ => GarraRioFileType.Unknown
-            };
-        }
-    }
-}
-
 namespace Velbebex.Common.BinaryData
 {
     public enum CompressionAlgorithm
@@ -223,5 +194,39 @@ namespace Velbebex.Services.Analytics
         {
             ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {duration.TotalMilliseconds:F0} ms ({description})");
         }
+    }
+}
+
+namespace Velbebex.GarraRio.Reactive.Enums
+{
+    /// <summary>The states a device instance of the back end passes through.</summary>
+    public enum DeviceInstanceState
+    {
+        Unknown,
+        AutoDetect,
+        Busy,
+        Closed,
+        Disabled,
+        Downloaded,
+        InDownload,
+        InError,
+        InInitialize,
+        InReady,
+        InRecord,
+        InRecordFinal,
+        InStop,
+        Initialized,
+        Invalid,
+        Isolated,
+        Missing,
+        Normal,
+        Open,
+        Opened,
+        Opening,
+        Ready,
+        Recording,
+        SignalGenerator,
+        Streaming,
+        Warning
     }
 }
