@@ -30,6 +30,8 @@ namespace PropshaftBalancing.Analyser
         {
             get { return false; }
         }
+
+        public override Printing.BalancingPrintResult PrintResult => null;
         #endregion Properties
 
         #region Methods

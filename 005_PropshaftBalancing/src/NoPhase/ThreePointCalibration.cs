@@ -78,7 +78,7 @@ public class ThreePointCalibration
                     // c squared is equal to a squared plus b squared minus two ab.cosC
                     double fromCosineRule = (possibleMass.Magnitude*possibleMass.Magnitude - compareAgainstMass.Magnitude*compareAgainstMass.Magnitude)
             /
-            (2 * resultMag * (Math.Cos(angleFromHorizontal + compareAgainstMass.Phase) - Math.Cos(angleFromHorizontal + possibleMass.Phase)));
+            (2 * resultMag * (Math.Cos(angleFromHorizontal - compareAgainstMass.Phase) - Math.Cos(angleFromHorizontal - possibleMass.Phase)));
                     distances.Add(Math.Abs(fromCosineRule));
                 }
             }

@@ -16,7 +16,7 @@ namespace PropshaftBalancing.Printing;
 
 public class BalancingPrintDocument : HellCatPrintDocument
 {
-    private static readonly CompositeFormat CalInformationFormat = CompositeFormat.Parse(
+    private static readonly string CalInformationFormat = (
         AppResources.GetString($"imbalanceCalInformation_{FormatType.Metric}", true, false));
 
     private readonly BalancingPrintResult printResult;

@@ -4,24 +4,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
-using MelnoZa.Common.Diagnostics;
 using MelnoZa.Common.License;
-using MelnoZa.Common.Messages;
-using MelnoZa.Common.MessagingBox;
-using MelnoZa.Common.PressureProbe.Calibration.Controls;
 using MelnoZa.Common.Security;
-using MelnoZa.Common.SignalAnalysis;
-using MelnoZa.Common.Signals;
-using MelnoZa.Common.Threshold;
-using MelnoZa.Common.Utils;
 using MelnoZa.Common.WizardSteps;
 using Velbebex.Common;
 using Velbebex.Devices;
 using Velbebex.Interfaces.DalDefinitions;
 using Velbebex.Windows.Forms;
-using VelbebexDAL;
-using VelbebexDAL.CaptureSettings;
-using VelbebexDAL.Common;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Config.Interfaces;
 using PropshaftBalancing.Wizard.Stages;
@@ -32,7 +21,7 @@ using TSWizards;
 
 namespace PropshaftBalancing.Wizard;
 
-public class BalanceSetupWizard : BaseWizard
+public partial class BalanceSetupWizard : BaseWizard
 {
     private readonly IConverterChanged _plugIn;
     private readonly RangeD _signalQualityRange = new RangeD(6, 10);
@@ -70,7 +59,7 @@ public class BalanceSetupWizard : BaseWizard
         var mountStage = new MountAccelerometerStage(Config);
         IEnumerable<ScopeChannelIndex> allowedChannels =
             allowedIntelligentProbes.GetAllowedChannelIndex(VelbebexConnectProbe.qdIepeBnc, _controller.Converter);
-        _interfaceSelectionStage = new InterfaceSelectionStage(_controller, allowedChannels, false);
+        _interfaceSelectionStage = new InterfaceSelectionStage(() => IsAccelerometerAdaptorConnected(allowedChannels), allowedChannels);
 
         _signalStrengthAccelerometerStage = new SensorSignalStrengthStageBalancing(_interfaceSelectionStage);
         _signalStrengthAccelerometerStage.UpdateSignalQualityRange(_signalQualityRange);
@@ -148,8 +137,8 @@ public class BalanceSetupWizard : BaseWizard
         _psConnectStage.Converter = converter;
         _optoConnectStage.Converter = converter;
         _signalStrengthAccelerometerStage.Converter = converter;
-        _rpmStage.ChangeConverter(converter);
-        _signalStrengthOptoStage.ChangeConverter(converter);
+        _rpmStage.SetHardware(converter);
+        _signalStrengthOptoStage.SetHardware(converter);
         
         if (converter != null)
         {

@@ -9,7 +9,7 @@ namespace PropshaftBalancing
             get
             {
                 NutNoPhaseBalanceConfig result = new NutNoPhaseBalanceConfig();
-                result.DesiredRPM = 938.4;
+                result.DesiredRPM = 938;
                 result.DesiredRPMRange = 200;
                 result.NumberingDirection = Config.Interfaces.NumberingDirection.Clockwise;
                 result.StartNumber = 1;

@@ -15,11 +15,11 @@ namespace PropshaftBalancing
 
         public override string Name => au.amv(36448);
 
-        protected override string DefaultTitle => Properties.Resources.vn();
+        protected override string DefaultTitle => Properties.Resources.PlugInTitle;
 
         public override IHellCatPlugIn CreatePlugIn(Property<IConverter> virtualScopeProperty)
         {
-            return new f(this, virtualScopeProperty);
+            return new BalanceInterplayPlugIn(this, virtualScopeProperty);
         }
     }
 }

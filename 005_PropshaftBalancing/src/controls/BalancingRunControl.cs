@@ -66,11 +66,11 @@ namespace PropshaftBalancing.Controls
 
         #region Static Variables
 
-        private static readonly CompositeFormat ComplexOrder;
+        private static readonly string ComplexOrder;
 
-        private static readonly CompositeFormat ComplexRPM;
+        private static readonly string ComplexRPM;
 
-        private static readonly CompositeFormat ComplexToComplete;
+        private static readonly string ComplexToComplete;
 
         #endregion
 
@@ -627,9 +627,9 @@ namespace PropshaftBalancing.Controls
         /// </summary>
         static BalancingRunControl()
         {
-            ComplexOrder = CompositeFormat.Parse(Resources.PropshaftAcceleration_RPM);
-            ComplexRPM = CompositeFormat.Parse(Resources.Caption_RPM);
-            ComplexToComplete = CompositeFormat.Parse(Resources.PropshaftAcceleration_ToComplete);
+            ComplexOrder = (Resources.PropshaftAcceleration_RPM);
+            ComplexRPM = (Resources.Caption_RPM);
+            ComplexToComplete = (Resources.PropshaftAcceleration_ToComplete);
         }
 
         #endregion

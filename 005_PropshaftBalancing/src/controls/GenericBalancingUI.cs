@@ -2,7 +2,6 @@ using PropshaftBalancing.Analyser;
 using PropshaftBalancing.Analyser.Common;
 using PropshaftBalancing.Analyser.Strobe;
 using PropshaftBalancing.Config.Interfaces;
-using PropshaftBalancing.Controller;
 using PropshaftBalancing.Properties;
 using System;
 using System.Collections.Generic;
@@ -173,11 +172,11 @@ namespace PropshaftBalancing.Controls
             }
 
             this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.CurrentRPM), this.Analyser, nameof(BalancingRunControl.CurrentRPM), true, DataSourceUpdateMode.Never);
-            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.DesiredRPM), this.Analyser, nameof(BalancingRunControl.DesiredRPM), false, DataSourceUpdateMode.Never);
-            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.DesiredRPMRange), this.Analyser, nameof(BalancingRunControl.DesiredRPMRange), false, DataSourceUpdateMode.Never);
+            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.DesiredRPM), this.Analyser.Config, nameof(BalancingRunControl.DesiredRPM), false, DataSourceUpdateMode.Never);
+            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.DesiredRPMRange), this.Analyser.Config, nameof(BalancingRunControl.DesiredRPMRange), false, DataSourceUpdateMode.Never);
             this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.PercentageComplete), this.Analyser, nameof(BalancingRunControl.PercentageComplete), false, DataSourceUpdateMode.Never);
-            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.StrobeSignalValid), this.Analyser, "IsStrobeSignalValid", false, DataSourceUpdateMode.Never);
-            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.VibrationSignalValid), this.Analyser, "IsVibrationSignalValid", false, DataSourceUpdateMode.Never);
+            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.StrobeSignalValid), this.Analyser, "StrobeSignalValid", false, DataSourceUpdateMode.Never);
+            this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.VibrationSignalValid), this.Analyser, "VibrationSignalValid", false, DataSourceUpdateMode.Never);
             this._balancingRun.DataBindings.Add(nameof(BalancingRunControl.RequiresStrobe), this, nameof(this.RequiresStrobe), false, DataSourceUpdateMode.Never);
 
             this._polarGraphDesired.DataBindings.Add("Amplitude", this.Analyser, "Amplitude", true, DataSourceUpdateMode.Never);
@@ -308,7 +307,7 @@ namespace PropshaftBalancing.Controls
                 };
 
                 button.DataBindings.Add(nameof(button.Text), step, nameof(step.Description));
-                button.DataBindings.Add(nameof(button.Active), step, nameof(step.ReadyToRun));
+                button.DataBindings.Add(nameof(button.Active), step, nameof(step.Active));
 
                 this._tblAnalyserUI.Controls.Add(button, x, 0);
                 x += 1;

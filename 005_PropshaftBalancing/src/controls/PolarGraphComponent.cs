@@ -45,8 +45,8 @@ public partial class PolarGraphComponent : Control
     #region Private Class Constants
 
     /// <summary>Holds the localized format of the current imbalance angle.</summary>
-    private static readonly CompositeFormat DegreesUnitString =
-        CompositeFormat.Parse(MelnoZa.Common.Properties.Resources.MessagePart_CurrentImbalanceAngle);
+    private static readonly string DegreesUnitString =
+        (MelnoZa.Common.Properties.Resources.MessagePart_CurrentImbalanceAngle);
 
     #endregion
 
@@ -460,10 +460,10 @@ public partial class PolarGraphComponent : Control
     {
         switch (WeightStyle)
         {
-            case WeightStyle.Piston:
+            case WeightStyle.Free:
                 {
                     // Load the original bitmap from the resources.
-                    Image tmpimage = Properties.Resources.uh();
+                    Image tmpimage = Properties.Resources.FreeWeightImage;
                     // Create a bitmap instance to enable colorization during runtime.
                     using Bitmap tmpoldimage = new(tmpimage);
 
@@ -500,10 +500,10 @@ public partial class PolarGraphComponent : Control
             default:
                 {
                     // Determine the span.
-                    int tmpSpan = WeightStyle == WeightStyle.Piston ? 4 : 6;
+                    int tmpSpan = WeightStyle == WeightStyle.Free ? 4 : 6;
 
                     // Determine the start angle.
-                    float tmpAngle = WeightStyle == WeightStyle.Piston
+                    float tmpAngle = WeightStyle == WeightStyle.Free
                         ? (float)(phi + (Math.PI / tmpSpan))
                         : 0f;
 
@@ -532,7 +532,7 @@ public partial class PolarGraphComponent : Control
 
         switch (WeightStyle)
         {
-            case WeightStyle.Points:
+            case WeightStyle.Nut:
                 {
                     // Draw points only.
                     if (WeightPlacementPoints is null)
@@ -553,8 +553,8 @@ public partial class PolarGraphComponent : Control
 
                     break;
                 }
-            case WeightStyle.Piston:
-            case WeightStyle.Pilz:
+            case WeightStyle.Free:
+            case WeightStyle.Jubilee:
                 {
                     // Create a brush.
                     using SolidBrush tmpbrush = new(Color.FromArgb(22, 22, 22));
@@ -566,7 +566,7 @@ public partial class PolarGraphComponent : Control
                     g.SmoothingMode = SmoothingMode.HighQuality;
 
                     // Check whether to display measures in degrees.
-                    if (Config!.AngleUnit == AngularUnitCircle.Degree)
+                    if (Config!.AngleUnit == ImbalanceAngleUnit.Degrees)
                     {
                         // Draw the degree tickings.
                         DrawDegreeTickings(g, radius, tmppen, tmpbrush);
@@ -610,10 +610,10 @@ public partial class PolarGraphComponent : Control
             if (!string.IsNullOrEmpty(currentpoint.Label))
             {
                 // Determine the label's X position.
-                var tmplabx = (int)Math.Round(_oX + ((radius + ((WeightStyle == WeightStyle.Points ? -1f : 1f) * 11.25f * 2f)) * Math.Sin(currentpoint.Phase))) - 8;
+                var tmplabx = (int)Math.Round(_oX + ((radius + ((WeightStyle == WeightStyle.Nut ? -1f : 1f) * 11.25f * 2f)) * Math.Sin(currentpoint.Phase))) - 8;
 
                 // Determine the label's Y position.
-                var tmplaby = (int)Math.Round(_oY + ((radius + ((WeightStyle == WeightStyle.Points ? -1f : 1f) * 11.25f * 2f)) * Math.Cos(currentpoint.Phase))) - 8;
+                var tmplaby = (int)Math.Round(_oY + ((radius + ((WeightStyle == WeightStyle.Nut ? -1f : 1f) * 11.25f * 2f)) * Math.Cos(currentpoint.Phase))) - 8;
 
                 // Measure the label's display size.
                 SizeF tmplabelsize = g.MeasureString(currentpoint.Label, _fontBold);
@@ -744,7 +744,7 @@ public partial class PolarGraphComponent : Control
     private void DrawGraduationTickings(Graphics g, double radius, Pen p, SolidBrush greyBrush)
     {
         // Determine the unit appended to the tick labels.
-        var unit = Config!.AngleUnit == AngularUnitCircle.Degree
+        var unit = Config!.AngleUnit == ImbalanceAngleUnit.Degrees
             ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName
             : string.Empty;
 
@@ -964,10 +964,10 @@ public partial class PolarGraphComponent : Control
         string tmplabelangle;
 
         // Check whether to display measures in graduation steps.
-        if (Config!.AngleUnit != AngularUnitCircle.Degree)
+        if (Config!.AngleUnit != ImbalanceAngleUnit.Degrees)
         {
             var tmpvalue = Config.Circumference * refVector.Vector.Phase / (2 * Math.PI);
-            var tmpunit = Config.AngleUnit == AngularUnitCircle.Degree
+            var tmpunit = Config.AngleUnit == ImbalanceAngleUnit.Degrees
                 ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName
                 : string.Empty;
             tmplabelangle = string.Format(CultureInfo.CurrentCulture, DegreesUnitString, tmpvalue, tmpunit);

@@ -10,8 +10,8 @@ public class CosineRuleLookUp
         {
             var currentValue = i * Math.PI / 180.0;
 
-            var currentRatio = Math.Cos(currentValue + (angle / 180.0 * Math.PI)) / Math.Cos(angle / 180.0 * Math.PI - currentValue);
-            _lookUpTable.Add(currentRatio, new Tuple<double, double>(CheckAngle(currentValue),
+            var currentRatio = (Math.Cos(currentValue) - Math.Cos(currentValue - angle)) / (Math.Cos(currentValue) - Math.Cos(currentValue + angle));
+            _lookUpTable[currentRatio] = (new Tuple<double, double>(CheckAngle(currentValue),
                 currentValue + Math.PI));
         }
     }

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 
 namespace PropshaftBalancing.Analyser.Strobe
 {
-    public sealed class DualStrobeBalanceAnalyser : StrobeBalanceAnalyser, IDualBalanceAnalyser
+    public sealed partial class DualStrobeBalanceAnalyser : StrobeBalanceAnalyser, IDualBalanceAnalyser
     {
         private readonly ResultsWriter resultsC;
 
@@ -151,7 +151,7 @@ namespace PropshaftBalancing.Analyser.Strobe
 
         private void AddCalibration()
         {
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.TrialWeightStep,
                 InitialiseStep = CalibrationInitialise,
@@ -162,7 +162,7 @@ namespace PropshaftBalancing.Analyser.Strobe
 
         private void AddFirstBalanceTest()
         {
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.InitialRunStep,
                 InitialiseStep = InitialRunInitialise,
@@ -171,7 +171,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = InitialRunClear
             });
 
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = string.Concat(Resources.TrialWeightStep, StringLib.Get(43744)),
                 InitialiseStep = TrialInitialise,
@@ -180,7 +180,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = TrialClear
             });
 
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = string.Concat(Resources.TrialWeightStep, StringLib.Get(43677)),
                 InitialiseStep = Trial2Initialise,
@@ -189,7 +189,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = Trial2Clear
             });
 
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.FinalCheckStep,
                 RunStep = FinalCheckRun,
@@ -197,7 +197,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = FinalCheckClear
             });
 
-            StepController.Add(new BalancingStep(GetStepContext())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.VerificationStep,
                 RunStep = VerificationRun,
@@ -241,6 +241,7 @@ namespace PropshaftBalancing.Analyser.Strobe
         private bool InitialRunFinished()
         {
             SetInitialVector(GetAverageVector());
+            previousAverageVector2 = averageVector2;
             CurrentPhasePoints[BalancingVectorType.Initial] = new BalancingVector(BalancingVectorType.Initial, GetWeightCalculator().Transform(GetInitialVector()), false, null);
             CurrentPhasePoints2[BalancingVectorType.Initial] = new BalancingVector(BalancingVectorType.Initial, calculatorC.Transform(GetInitialVector()), false, null);
             return true;
@@ -316,9 +317,9 @@ namespace PropshaftBalancing.Analyser.Strobe
 
         private bool Trial2Finished()
         {
-            calculatorC.CalculatePhaseOffsetAndScaledFactor(GetInitialVector(), averageVector2, trialAngle2);
+            calculatorC.CalculatePhaseOffsetAndScaledFactor(previousAverageVector2, averageVector2, trialAngle2);
 
-            Vector correctionVector2 = calculatorC.TransformScaled(GetInitialVector().Invert());
+            Vector correctionVector2 = calculatorC.TransformScaled(previousAverageVector2.Invert());
             Tracer.WriteInfo($"{StringLib.Get(43842)}{correctionVector2}", "", true, false, StringLib.Get(44013), StringLib.Get(43931), NumberLib.Int(98));
 
             if (passMagnitudeCheck)

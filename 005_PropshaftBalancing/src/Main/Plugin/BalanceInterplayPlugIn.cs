@@ -24,5 +24,5 @@ internal sealed class BalanceInterplayPlugIn : BaseBalancePlugIn
 
     protected override IBalanceConfig DefaultBalanceConfiguration => StandardBalancingConfigurations.M156Prop;
 
-    private static readonly CompositeFormat AcceptSelection = CompositeFormat.Parse(AppResources.GetString("Strobe.Prompt.AcceptSelection", true, false));
+    private static readonly string AcceptSelection = (AppResources.GetString("Strobe.Prompt.AcceptSelection", true, false));
 }

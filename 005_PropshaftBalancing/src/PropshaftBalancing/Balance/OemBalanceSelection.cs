@@ -4,7 +4,6 @@ using System.Drawing.Imaging;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
 using MelnoZa.Common.Controls;
-using MelnoZa.Common.Data;
 using MelnoZa.Common.Security;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Config.Interfaces;

@@ -21,7 +21,7 @@ public class FFTSignalView : SignalView
 		{
 			((SignalView)this).AutoScaleX = true;
 			((SignalView)this).Channel[0].Signal = (Signal)value;
-			((SignalView)this).autoScaleNow();
+			autoScaleNow();
 			((SignalView)this).AutoScale = true;
 		}
 	}
@@ -33,7 +33,7 @@ public class FFTSignalView : SignalView
 		((SignalView)this).Channel[0].Visible = true;
 		((SignalView)this).Channel[0].AxisYIndex = 0;
 		((SignalView)this).ChannelCount = 1;
-		((Control)this).Text = Resources.FftViewTitle();
+		((Control)this).Text = Resources.FftViewTitle;
 		((SignalView)this).Channel[0].Pen.Color = Color.Blue;
 		((SignalView)this).AxesY.Add(visible: true, LeftRightAlignment.Right, SystemFonts.DefaultFont, Color.Red, ContentAlignment.MiddleRight);
 		((SignalView)this).MouseZooming = ScrollBars.Both;

@@ -94,7 +94,7 @@ namespace PropshaftBalancing.Device
 					setupConverter(Converter);
 					Converter.IntelligentProbeStateChanged += OnIntelligentProbeStateChanged;
 					Converter.StartCapture();
-					if ((int)Converter.CaptureMode == 6)
+					if (Converter.CaptureMode == CaptureMode.Streaming)
 						pollTimer.Start();
 				}
 				catch (ConverterException e)
@@ -108,7 +108,7 @@ namespace PropshaftBalancing.Device
 		public override void StopController()
 		{
 			pollTimer.Stop();
-			if (Converter != null && (int)Converter.State == 5)
+			if (Converter != null && Converter.State == DeviceStates.Running)
 			{
 				probeStateChanged = false;
 				Converter.IntelligentProbeStateChanged -= OnIntelligentProbeStateChanged;
@@ -146,13 +146,13 @@ namespace PropshaftBalancing.Device
 		{
 			lock (syncRoot)
 			{
-				if (!HasConverter() || (int)Converter.State != 5 || !pollSemaphore.WaitOne(0))
+				if (!HasConverter() || Converter.State != DeviceStates.Running || !pollSemaphore.WaitOne(0))
 					return;
-				l channels = new l(Converter);
+				ChannelsConfigurationProvider channels = new ChannelsConfigurationProvider(Converter);
 				try
 				{
 					BrivaVik.Signals.Signal[] data = Converter.GetData();
-					ApplyProbeUnits(data, channels.hh());
+					ApplyProbeUnits(data, channels.GetChannelIndices());
 					WriteToBuffers(data, channels);
 					Signal1 signal = signalBuffer.GetLatestData();
 					Signal1 reference = referenceBuffer.GetLatestData();
@@ -171,15 +171,15 @@ namespace PropshaftBalancing.Device
 			}
 		}
 
-		private void WriteToBuffers(BrivaVik.Signals.Signal[] e, l r)
+		private void WriteToBuffers(BrivaVik.Signals.Signal[] e, ChannelsConfigurationProvider r)
 		{
-			Signal1 signal1 = (Signal1)e[(int)r.ho()];
+			Signal1 signal1 = (Signal1)e[(int)r.GetStrobeChannelIndex()];
 			signalBuffer.Write(signal1);
-			Signal1 signal2 = (Signal1)e[(int)r.hm()];
+			Signal1 signal2 = (Signal1)e[(int)r.GetVChannelIndex()];
 			referenceBuffer.Write(signal2);
-			if ((int)r.hn() < 0)
+			if ((int)r.GetXChannelIndex() < 0)
 				return;
-			Signal1 signal3 = e[(int)r.hn()] as Signal1;
+			Signal1 signal3 = e[(int)r.GetXChannelIndex()] as Signal1;
 			if (signal3 != null)
 				auxiliaryBuffer.Write(signal3);
 		}
@@ -190,7 +190,7 @@ namespace PropshaftBalancing.Device
 			{
 				try
 				{
-					if (!HasConverter() || (int)Converter.State == 5)
+					if (!HasConverter() || Converter.State == DeviceStates.Running)
 						return;
 					BrivaVik.Signals.Signal[] data = Converter.GetData();
 					if (probeStateChanged)
@@ -198,13 +198,13 @@ namespace PropshaftBalancing.Device
 					QueueDataReadyWork();
 					if (data == null)
 						return;
-					l channels = new l(Converter);
-					ApplyProbeUnits(data, channels.hh());
-					BrivaVik.Signals.Signal signal = data[(int)channels.hm()];
+					ChannelsConfigurationProvider channels = new ChannelsConfigurationProvider(Converter);
+					ApplyProbeUnits(data, channels.GetChannelIndices());
+					BrivaVik.Signals.Signal signal = data[(int)channels.GetVChannelIndex()];
 					BrivaVik.Signals.Signal signal1 = null;
-					if ((int)channels.hn() >= 0)
-						signal1 = data[(int)channels.hn()];
-					BrivaVik.Signals.Signal signal2 = data[(int)channels.ho()];
+					if ((int)channels.GetXChannelIndex() >= 0)
+						signal1 = data[(int)channels.GetXChannelIndex()];
+					BrivaVik.Signals.Signal signal2 = data[(int)channels.GetStrobeChannelIndex()];
 					PublishData(signal, signal1, signal2);
 				}
 				catch (ConverterDisconnectedException)
@@ -282,7 +282,7 @@ namespace PropshaftBalancing.Device
 			if (restartCapture)
 			{
 				Converter.StartCapture();
-				if ((int)Converter.CaptureMode == 6)
+				if (Converter.CaptureMode == CaptureMode.Streaming)
 					pollTimer.Start();
 			}
 			probeStateChanged = false;

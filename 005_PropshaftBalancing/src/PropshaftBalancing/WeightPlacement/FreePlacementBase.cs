@@ -30,9 +30,9 @@ namespace PropshaftBalancing.WeightPlacement
         protected double Scale(double value)
         {
             // Lets start with mm as this here seems to make more sense
-            if (Config.AngleUnit == AngleUnit.MilliMeter)
+            if (Config.AngleUnit == ImbalanceAngleUnit.Degrees)
             {
-                if (Config.NumberingDirection != Direction.CCW)
+                if (Config.NumberingDirection != NumberingDirection.CounterClockwise)
                     return value;
                 
                 return -value;
@@ -42,7 +42,7 @@ namespace PropshaftBalancing.WeightPlacement
             double tempValue = Velbebex.Automotive.DSP.ProcessingFunctions.DegreeToRadian(value)
                                / (2.0 * Math.PI);
 
-            if (tempValue != 0.0 && Config.NumberingDirection == Direction.CCW)
+            if (tempValue != 0.0 && Config.NumberingDirection == NumberingDirection.CounterClockwise)
                 tempValue = 1.0 - tempValue;
 
             return tempValue * Config.Circumference;

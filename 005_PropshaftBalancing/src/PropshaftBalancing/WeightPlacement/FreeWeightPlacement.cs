@@ -17,11 +17,11 @@ namespace PropshaftBalancing.WeightPlacement
     {
         #region Texts
 
-        private static readonly CompositeFormat TrialWeightVectorTextFormat = CompositeFormat.Parse(Resources.FreeWeightPlacement_TrialWeightVectorTextFormat);
-        private static readonly CompositeFormat WeightAngleVectorTextFormat = CompositeFormat.Parse(Resources.FreeWeightPlacement_WeightAngleVectorTextFormat);
-        private static readonly CompositeFormat WeightAngleTextFormat = CompositeFormat.Parse(Resources.FreeWeightPlacement_WeightAngleTextFormat);
-        private static readonly CompositeFormat TrialWeightTextFormat = CompositeFormat.Parse(Resources.FreeWeightPlacement_TrialWeightTextFormat);
-        private static readonly CompositeFormat RemoveTrialWeightTextFormat = CompositeFormat.Parse(Resources.FreeWeightPlacement_RemoveTrialWeightTextFormat);
+        private static readonly string TrialWeightVectorTextFormat = (Resources.FreeWeightPlacement_TrialWeightVectorTextFormat);
+        private static readonly string WeightAngleVectorTextFormat = (Resources.FreeWeightPlacement_WeightAngleVectorTextFormat);
+        private static readonly string WeightAngleTextFormat = (Resources.FreeWeightPlacement_WeightAngleTextFormat);
+        private static readonly string TrialWeightTextFormat = (Resources.FreeWeightPlacement_TrialWeightTextFormat);
+        private static readonly string RemoveTrialWeightTextFormat = (Resources.FreeWeightPlacement_RemoveTrialWeightTextFormat);
 
         #endregion
 
@@ -91,7 +91,7 @@ namespace PropshaftBalancing.WeightPlacement
         {
             RemoveTrial();
             double roundedAngle = Math.Round(Scale(ProcessingFunctions.RadianToDegree(trialAngle)));
-            string angleUnit = Config.AngleUnit is MelnoZa.Common.Config.AngleUnit.Radians ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : Resources.Degrees_Marker;
+            string angleUnit = Config.AngleUnit is ImbalanceAngleUnit.Degrees ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : Resources.Degrees_Marker;
             _trialWeight = new WeightPlacementPoint(trialAngle, $"{roundedAngle}{angleUnit}")
             {
                 Color = TrialWeightColor,
@@ -107,7 +107,7 @@ namespace PropshaftBalancing.WeightPlacement
         /// <returns>The trial weight text.</returns>
         public string GetTrialWeightText()
         {
-            return PropshaftBalancing.Properties.Resources.microgram + Padding + string.Format(CultureInfo.CurrentCulture, TrialWeightTextFormat, _trialWeight.Weight, _trialWeight.Label);
+            return PropshaftBalancing.Properties.Resources.microgram + " " + string.Format(CultureInfo.CurrentCulture, TrialWeightTextFormat, _trialWeight.Weight, _trialWeight.Label);
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace PropshaftBalancing.WeightPlacement
                 return;
             }
             double roundedAngle = Math.Round(Scale(ProcessingFunctions.RadianToDegree(_trialWeightVector.Phase)));
-            string angleUnit = Config.AngleUnit is MelnoZa.Common.Config.AngleUnit.Radians ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : Resources.Degrees_Marker;
+            string angleUnit = Config.AngleUnit is ImbalanceAngleUnit.Degrees ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : Resources.Degrees_Marker;
             string angleText = $"{roundedAngle}{angleUnit}";
             WeightPlacementPoint weightAngle = new(_trialWeightVector.Phase, angleText);
             double[] nuts = _weightLogic.GetCloseValue(_trialWeightVector.Magnitude);

@@ -4,19 +4,20 @@ using System.Drawing;
 using System.Text;
 using PropshaftBalancing.Config.Interfaces;
 using Velbebex.Automotive.DSP;
+using Velbebex.Common;
 using static PropshaftBalancing.Properties.Resources;
 
 namespace PropshaftBalancing.WeightPlacement
 {
     public class NutWeightPlacement : WeightPlacementBase, IWeightPlacement
     {
-        private static readonly CompositeFormat positionFormat;
-        private static readonly CompositeFormat addWeightFormat;
-        private static readonly CompositeFormat fitWeightFormat;
-        private static readonly CompositeFormat positionsFormat;
-        private static readonly CompositeFormat splitWeightsFormat;
-        private static readonly CompositeFormat trialWeightFormat;
-        private static readonly CompositeFormat removeTrialWeightFormat;
+        private static readonly string positionFormat;
+        private static readonly string addWeightFormat;
+        private static readonly string fitWeightFormat;
+        private static readonly string positionsFormat;
+        private static readonly string splitWeightsFormat;
+        private static readonly string trialWeightFormat;
+        private static readonly string removeTrialWeightFormat;
         private readonly double angleStep;
         private readonly bool splitWeights;
         private readonly double trialWeight;
@@ -29,13 +30,13 @@ namespace PropshaftBalancing.WeightPlacement
 
         static NutWeightPlacement()
         {
-            positionFormat = CompositeFormat.Parse(NutPositionFormat);
-            addWeightFormat = CompositeFormat.Parse(NutAddWeightFormat);
-            fitWeightFormat = CompositeFormat.Parse(NutFitWeightFormat);
-            positionsFormat = CompositeFormat.Parse(NutPositionsFormat);
-            splitWeightsFormat = CompositeFormat.Parse(NutSplitWeightsFormat);
-            trialWeightFormat = CompositeFormat.Parse(NutTrialWeightFormat);
-            removeTrialWeightFormat = CompositeFormat.Parse(NutRemoveTrialWeightFormat);
+            positionFormat = (NutPositionFormat);
+            addWeightFormat = (NutAddWeightFormat);
+            fitWeightFormat = (NutFitWeightFormat);
+            positionsFormat = (NutPositionsFormat);
+            splitWeightsFormat = (NutSplitWeightsFormat);
+            trialWeightFormat = (NutTrialWeightFormat);
+            removeTrialWeightFormat = (NutRemoveTrialWeightFormat);
         }
 
         public NutWeightPlacement(INutPlacementBalanceConfig config)
@@ -62,8 +63,8 @@ namespace PropshaftBalancing.WeightPlacement
         {
             this.trialWeight = trialWeight;
             this.splitWeights = splitWeights;
-            angleStep = 360.0 / numberOfPositions;
-            if (numberingDirection == NumberingDirection.ClockwiseFacingFlange)
+            angleStep = 2.0 * Math.PI / numberOfPositions;
+            if (numberingDirection == NumberingDirection.CounterClockwise)
             {
                 angleStep *= -1.0;
             }

@@ -1,4 +1,3 @@
-using TorleLia.DataServices.SignalPresenter;
 using PropshaftBalancing.Analyser.Common;
 using PropshaftBalancing.Analyser.NoPhase;
 using PropshaftBalancing.Analyser.Strobe;

@@ -1,5 +1,4 @@
 using Velbebex.Automotive.DSP;
-using Velbebex.Automotive.BrivaVik;
 using BrivaVik.Signals;
 using System;
 using System.Linq;

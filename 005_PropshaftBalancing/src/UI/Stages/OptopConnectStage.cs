@@ -11,8 +11,8 @@ namespace PropshaftBalancing.Wizard.Stages;
 
 public partial class OptoConnectStage : MelnoZa.Common.WizardSteps.BaseStepNoHelp {
 
-    private static readonly CompositeFormat formatStep1
-        = CompositeFormat.Parse( PropshaftBalancing.Properties.Resources.step1 );
+    private static readonly string formatStep1
+        = ( PropshaftBalancing.Properties.Resources.step1 );
 
 
 	private readonly InterfaceSelectionStage interfaceSelectionStage;
@@ -37,8 +37,8 @@ public partial class OptoConnectStage : MelnoZa.Common.WizardSteps.BaseStepNoHel
 		set {
 			converter = value;
 			if (converter != null) {
-				HardDevice hardDevice = new HardDevice(converter);
-				lblstep1.Text = string.Format(CultureInfo.CurrentCulture, formatStep1, hardDevice.GetChannelMap().GetChannelLetterForDisplay(ChannelTag.StrobeTag));
+				ChannelsConfigurationProvider hardDevice = new ChannelsConfigurationProvider(converter);
+				lblstep1.Text = string.Format(CultureInfo.CurrentCulture, formatStep1, hardDevice.GetChannelsConfiguration().GetChannelLetterForDisplay(ChannelTag.StrobeTag));
 				}
 			DisplayImage();
 			}

@@ -83,7 +83,7 @@ namespace PropshaftBalancing.Wizard.Stages
 
         private void UpdateRpmIndicator(double rpm, bool prompted)
         {
-            rpmSteadyControl1.UpdateRpmIndicator(rpm, prompted);
+            rpmSteadyControl1.UpdateRPM(rpm, prompted);
 
             if (prompted)
             {

@@ -10,10 +10,10 @@ using System.Text;
 namespace PropshaftBalancing.Core;
 
 internal sealed class BalancePrompts {
-    private static readonly CompositeFormat singleValueFormat;
-    private static readonly CompositeFormat captionArrowFormat;
-    private static readonly CompositeFormat promptFormat;
-    private static readonly CompositeFormat directionFormat;
+    private static readonly string singleValueFormat;
+    private static readonly string captionArrowFormat;
+    private static readonly string promptFormat;
+    private static readonly string directionFormat;
 
     private readonly string calibrateMountingProcedure = string.Empty;
 
@@ -115,7 +115,7 @@ internal sealed class BalancePrompts {
     }
 
     public void ShowUnsupported() {
-        balanceControl.ShowMessageBox(Resources.ui(), Resources.us());
+        balanceControl.ShowMessageBox(Resources.UnsupportedText, Resources.UnsupportedCaption);
     }
 
     public void ShowMeasuring() {
@@ -166,9 +166,9 @@ internal sealed class BalancePrompts {
     }
 
     static BalancePrompts() {
-        singleValueFormat = CompositeFormat.Parse(AppResources.GetString(au.amv(41325), ax.anb(1) != 0, ax.anb(0) != 0));
-        promptFormat = CompositeFormat.Parse(AppResources.GetString(au.amv(41225), ax.anb(1) != 0, ax.anb(0) != 0));
-        captionArrowFormat = CompositeFormat.Parse(AppResources.GetString(au.amv(41257), ax.anb(1) != 0, ax.anb(0) != 0));
-        directionFormat = CompositeFormat.Parse(AppResources.GetString(au.amv(42739), ax.anb(1) != 0, ax.anb(0) != 0));
+        singleValueFormat = (AppResources.GetString(au.amv(41325), ax.anb(1) != 0, ax.anb(0) != 0));
+        promptFormat = (AppResources.GetString(au.amv(41225), ax.anb(1) != 0, ax.anb(0) != 0));
+        captionArrowFormat = (AppResources.GetString(au.amv(41257), ax.anb(1) != 0, ax.anb(0) != 0));
+        directionFormat = (AppResources.GetString(au.amv(42739), ax.anb(1) != 0, ax.anb(0) != 0));
     }
 }

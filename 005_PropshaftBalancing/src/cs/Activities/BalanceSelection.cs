@@ -6,10 +6,10 @@ using PropshaftBalancing.Config.Interfaces;
 
 namespace PropshaftBalancing;
 
-public partial class BalanceSelection : Form, IDialog
+public partial class BalanceSelection : Form, BalanceSelectionStrategy
 {
     private static readonly char[] separator = [',', ' '];
-    private readonly ImbalanceMagUnit[] unitLookup = [ImbalanceMagUnit.NwM, ImbalanceMagUnit.ozin, ImbalanceMagUnit.gcm]; // order accourdint to dropdown
+    private readonly ImbalanceMagUnit[] unitLookup = [ImbalanceMagUnit.Grams, ImbalanceMagUnit.GramMillimeters, ImbalanceMagUnit.GramCentimeters]; // order accourdint to dropdown
 
     private readonly bool showDirectionOfRotation;
 
@@ -27,7 +27,7 @@ public partial class BalanceSelection : Form, IDialog
         }
 
         cbDisplayMode.SelectedIndex = original.AngleUnit == ImbalanceAngleUnit.Degrees ? 0 : 1;
-        nupdLinearCircumference.Value = Math.Max(original.Circumference, (int)nupdLinearCircumference.Minimum);
+        nupdLinearCircumference.Value = (decimal)Math.Max(original.Circumference, (int)nupdLinearCircumference.Minimum);
         cbUnit.SelectedIndex = (int)original.MagUnit;
         cbNumberingDirection.SelectedIndex = original.NumberingDirection == NumberingDirection.Clockwise ? 0 : 1;
         nupdMaxNuts.Value = 1;
@@ -146,7 +146,7 @@ public partial class BalanceSelection : Form, IDialog
                     NumberOfPositions = (int)nupdNumberOfLocations.Value,
                     SplitWeights = chbSplityWeights.Checked,
                     StartNumber = 1,
-                    NumberingDirection = cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.AntiClockwise,
+                    NumberingDirection = cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise,
                     MaxNumberOfNutsToStack = (int)nupdMaxNuts.Value
                 };
             }
@@ -157,10 +157,10 @@ public partial class BalanceSelection : Form, IDialog
                     NumberOfPositions = (int)nupdNumberOfLocations.Value,
                     SplitWeights = chbSplityWeights.Checked,
                     StartNumber = 1,
-                    NumberingDirection = cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.AntiClockwise,
+                    NumberingDirection = cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise,
                     MaxNumberOfNutsToStack = (int)nupdMaxNuts.Value,
                     NumberOfPositions2 = (int)nupdNumberOfLocations2.Value,
-                    NumberingDirection2 = cbNumberingDirection2.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.AntiClockwise
+                    NumberingDirection2 = cbNumberingDirection2.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise
                 };
             }
             else if (this.rbFreeStartingPoint.Checked)
@@ -211,7 +211,7 @@ public partial class BalanceSelection : Form, IDialog
                 this.Config = new JubileeNoPhaseBalanceConfig();
             }
         }
-        this.Config.NumberingDirection = this.cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.AntiClockwise;
+        this.Config.NumberingDirection = this.cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise;
 
 
         // populate the facts (thse are common to any of our objects, which is convenient.)
@@ -224,7 +224,7 @@ public partial class BalanceSelection : Form, IDialog
         this.Config.DesiredRPM = (int)(this.nupdDesiredVariance.Value + ((this.nupdDesiredRPM.Value - this.nupdDesiredVariance.Value) / 2));
         this.Config.MagUnit = this.unitLookup[cbUnit.SelectedIndex];
         this.Config.NumberOfCaptures = (int)this.nupdNumberOfCaptures.Value;
-        this.Config.AngleUnit = this.cbDisplayMode.SelectedIndex == 0 ? ImbalanceAngleUnit.Degrees : ImbalanceAngleUnit.HoursAndminutes;
+        this.Config.AngleUnit = this.cbDisplayMode.SelectedIndex == 0 ? ImbalanceAngleUnit.Degrees : ImbalanceAngleUnit.Millimeters;
         this.Config.Circumference = (int)this.nupdLinearCircumference.Value;
 
         this.DialogResult = DialogResult.OK;

@@ -15,7 +15,6 @@ using PropshaftBalancing.Controls;
 using PropshaftBalancing.Device;
 using PropshaftBalancing.Printing;
 using PropshaftBalancing.WeightPlacement;
-using BrivaVik.Analysis;
 using BrivaVik.Signals;
 using ThreadPool = Velbebex.Common.ThreadPool;
 
@@ -25,7 +24,7 @@ namespace PropshaftBalancing.Analyser.Common;
 ///     Abstract base class for balance analysers, providing common functionality for device control, data processing, and
 ///     UI integration for propshaft balancing procedures.
 /// </summary>
-public abstract class BaseBalanceAnalyser : IBalanceAnalyser, INotifyPropertyChanged, IDisposable
+public abstract partial class BaseBalanceAnalyser : IBalanceAnalyser, INotifyPropertyChanged, IDisposable
 {
     private static readonly Lock LOCK = new();
     private static Stopwatch? STOP_WATCH;
@@ -133,7 +132,7 @@ public abstract class BaseBalanceAnalyser : IBalanceAnalyser, INotifyPropertyCha
     /// <summary>
     ///     Gets the style of correction weight used for this balance measurement.
     /// </summary>
-    public static WeightStyle Style => WeightStyle.Clip;
+    public static WeightStyle Style => WeightStyle.Jubilee;
 
     /// <summary>
     ///     Gets or sets a value indicating whether the analyser is currently running a balance measurement.
@@ -641,6 +640,7 @@ public abstract class BaseBalanceAnalyser : IBalanceAnalyser, INotifyPropertyCha
                                     }
 
                                     DataReady(vibration, vibration2, strobe);
+                                    OnResultsChanged();
                                 }
                             },
                             nameof(DataReady),

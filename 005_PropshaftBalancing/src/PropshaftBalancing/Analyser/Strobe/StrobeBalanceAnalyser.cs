@@ -21,7 +21,7 @@ using PropshaftBalancing.Device;
 
 namespace PropshaftBalancing.Analyser.Strobe
 {
-    public class StrobeBalanceAnalyser : BaseBalanceAnalyser
+    public partial class StrobeBalanceAnalyser : BaseBalanceAnalyser
     {
         private readonly List<Vector> m_vecsListHolder = new List<Vector>();
         private bool m_bolPrintDataAvailable;
@@ -184,13 +184,13 @@ namespace PropshaftBalancing.Analyser.Strobe
                 if (Running && WithinRpmRange && DataHolderList.Count < Config.NumberOfCaptures)
                 {
                     DataHolderList.Add(vec);
-                    Running = false;
 
                     BestFoundVec = StrobeResultAverager.CalculatePhaseAndMagnitudeStatistic(DataHolderList, 6);
                     PercentageComplete = DataHolderList.Count*100/Config.NumberOfCaptures;
 
                     if (PercentageComplete >= 100)
                     {
+                        Running = false;
                         var logMessage = $"{StepController.CurrentStep?.Description} has collected data {BestFoundVec}";
 
                         DataHolderList.Clear();
@@ -284,7 +284,7 @@ namespace PropshaftBalancing.Analyser.Strobe
 
         private void SetUpCalibrateBalancing()
         {
-            StepController.Add(new BalancingStep(ActiveBalanceMethod)
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.StrobeBalancingPleaseAttachTheTrialWeight,
                 InitialiseStep = InitializeTrialWeightBalance,
@@ -295,7 +295,7 @@ namespace PropshaftBalancing.Analyser.Strobe
 
         private void SetUpStrobeBalancing()
         {
-            StepController.Add(new BalancingStep(ActiveBalanceMethod)
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.StrobeBalancing,
                 InitialiseStep = InitializeFinalBalance,
@@ -304,7 +304,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = ClearResultFinalBalance
             });
 
-            StepController.Add(new BalancingStep(ActiveBalanceMethod)
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.StrobeBalancingPleaseAttachTheTrialWeight,
                 InitialiseStep = InitializeCalibrationStage1,
@@ -313,7 +313,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = ClearResultCalibrateStage1
             });
 
-            StepController.Add(new BalancingStep(ActiveBalanceMethod)
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.StrobeBalancingStage2Option1,
                 RunStep = RunCalibrationStage2,
@@ -321,7 +321,7 @@ namespace PropshaftBalancing.Analyser.Strobe
                 ClearResult = ClearResultCalibrateStage2
             });
 
-            StepController.Add(new BalancingStep(ActiveBalanceMethod)
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
                 Description = Resources.StrobeBalancingStage2Option2,
                 RunStep = RunCalibrationStage2Option2,

@@ -41,7 +41,7 @@ public class MagnetConnectionStage : BaseStepNoHelp
 	protected override void OnShowStep(ShowStepEventArgs e)
 	{
 		ArgumentNullException.ThrowIfNull(e, "e");
-		if (interfaceSelectionStage.SelectedInterface == VelbebexSelectedInterface.Enhanced)
+		if (interfaceSelectionStage.SelectedInterface == InterfaceSelection.TriAxialAccelerometer)
 		{
 			if (e.Direction == StepDirection.Forward)
 			{

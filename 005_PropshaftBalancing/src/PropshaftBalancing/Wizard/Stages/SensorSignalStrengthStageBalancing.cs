@@ -58,7 +58,7 @@ namespace PropshaftBalancing.Wizard.Stages
 
         protected override void OnShowStep(ShowStepEventArgs e)
         {
-            if (_selectionStage.SelectedInterface == InterfaceType.NVH)
+            if (_selectionStage.SelectedInterface == InterfaceSelection.ThreeAxis)
             {
                 if (e.Direction == Direction.Forward)
                     OnNext();
@@ -86,10 +86,10 @@ namespace PropshaftBalancing.Wizard.Stages
             if (Converter is null)
                 return;
 
-            AppSettings appSetting = new(Converter);
-            ConverterChannelConfigurations channelConfiguration = appSetting.ChannelConfigurations;
+            ChannelsConfigurationProvider appSetting = new(Converter);
+            ChannelsConfiguration<ChannelsConfigurationBehaviour> channelConfiguration = appSetting.GetChannelsConfiguration();
 
-            string formatMessage = _selectionStage.SelectedInterface == InterfaceType.VAG
+            string formatMessage = _selectionStage.SelectedInterface == InterfaceSelection.SingleAxis
                 ? Resources.SensorSignalStrengthStageBalancing_UpdateLabel_Connect_channel_Y_on_the_NVH_interface_to_channel__0__on_the_oscilloscope
                 : Resources.SensorSignalStrengthStageBalancing_AccelerometerSpecificLabel;
 
@@ -104,9 +104,9 @@ namespace PropshaftBalancing.Wizard.Stages
         /// </summary>
         private void SensorStrengthMonitor()
         {
-            PictureBox.Image = _selectionStage.SelectedInterface == InterfaceType.VAG
-                ? AppResources.GetImage(Constants.VagColumnStandSensor)
-                : AppResources.GetImage(Constants.NoisePortSensor);
+            PictureBox.Image = _selectionStage.SelectedInterface == InterfaceSelection.SingleAxis
+                ? AppResources.GetImage("VagColumnStandSensor")
+                : AppResources.GetImage("NoisePortSensor");
 
             SignalQualityVibrationLabel.Visible = false;
         }

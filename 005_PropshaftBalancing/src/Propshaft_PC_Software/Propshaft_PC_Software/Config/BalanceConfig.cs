@@ -13,7 +13,7 @@ namespace PropshaftBalancing.Config
     [XmlInclude(typeof(FreeStrobeBalanceConfig))]
     [XmlInclude(typeof(JubileeStrobeBalanceConfig))]
     [XmlInclude(typeof(DualNutStrobeBalancingConfig))]
-    public class BaseBalanceConfig : IBalanceConfig, INotifyPropertyChanged, IHasDescription
+    public partial class BaseBalanceConfig : IBalanceConfig, INotifyPropertyChanged, IHasDescription
     {
         private string description = string.Empty;
         private WeightStyle weightStyle;
@@ -32,8 +32,8 @@ namespace PropshaftBalancing.Config
 
         public BaseBalanceConfig()
         {
-            MagUnit = ImbalanceMagUnit.kgmm;
-            AngleUnit = ImbalanceAngleUnit.Degree;
+            MagUnit = ImbalanceMagUnit.GramMillimeters;
+            AngleUnit = ImbalanceAngleUnit.Degrees;
         }
 
         public event PropertyChangedEventHandler? PropertyChanged;
@@ -359,7 +359,7 @@ namespace PropshaftBalancing.Config
         /// </summary>
         public override WeightStyle WeightStyle
         {
-            get { return Config.WeightStyle.Nut; }
+            get { return WeightStyle.Nut; }
             set { }
         }
 

@@ -10,15 +10,16 @@ using PropshaftBalancing.Device;
 using PropshaftBalancing.Analyser.Common;
 using PropshaftBalancing.Printing;
 using Velbebex.Common;
+using PropshaftBalancing.Core;
 using Velbebex.Devices;
 using Velbebex.Interfaces;
 using Velbebex.Interfaces.Performance;
 
 namespace PropshaftBalancing.Analyser.NoPhase
 {
-    public class NoPhaseBalanceAnalyser : BaseBalanceAnalyser
+    public partial class NoPhaseBalanceAnalyser : BaseBalanceAnalyser
     {
-        private readonly ao noPhaseControl;
+        private readonly BalancePrompts noPhaseControl;
         private readonly List<double> amplitudes = new List<double>();
         private double currentAmplitude;
         private double baselineAmplitude;
@@ -34,19 +35,19 @@ namespace PropshaftBalancing.Analyser.NoPhase
         {
             ThreePointCalibration threePointCalibration;
 
-            noPhaseControl = new ao(balanceUi);
+            noPhaseControl = new BalancePrompts(balanceUi);
 
             threePointCalibration = new ThreePointCalibration(ax.anf(60));
 
-            StepController.Add(new BalancingStep(alf())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
-                Description = Properties.Resources.tr(),
-                InitialiseStep = delegate { noPhaseControl.ame(WeightPlacement); },
+                Description = Properties.Resources.InitialRunStep,
+                InitialiseStep = delegate { noPhaseControl.ShowWeightPlacement(WeightPlacement); },
                 RunStep = delegate
                 {
                     scaleFactor = ax.anf(15);
                     trialsComplete = false;
-                    noPhaseControl.amf();
+                    noPhaseControl.ShowCalibrationStart();
                     PercentageComplete = 0;
                     Running = true;
                 },
@@ -67,16 +68,16 @@ namespace PropshaftBalancing.Analyser.NoPhase
             for (var i = 0; i < 3; i++)
             {
                 var index = i;
-                StepController.Add(new BalancingStep(alf())
+                StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
                 {
-                    Description = $"{Properties.Resources.tu()}{au.amv(45021)}{index + 1}{au.amv(45021)}",
-                    InitialiseStep = delegate { WeightPlacement.SetTrialAngle(index * threePointCalibration.Angle); noPhaseControl.amg(WeightPlacement.GetTrialWeightText()); },
+                    Description = $"{Properties.Resources.TrialWeightStep}{au.amv(45021)}{index + 1}{au.amv(45021)}",
+                    InitialiseStep = delegate { WeightPlacement.SetTrialAngle(index * threePointCalibration.Angle); noPhaseControl.ShowLaserCalibration(WeightPlacement.GetTrialWeightText()); },
                     RunStep = delegate
                     {
                         trialsComplete = false;
                         scaleFactor = ax.anf(15);
                         WeightPlacement.SetTrialAngle(index * threePointCalibration.Angle);
-                        noPhaseControl.amh();
+                        noPhaseControl.ShowLaserCheck();
                         PercentageComplete = 0;
                         Running = true;
                     },
@@ -104,25 +105,25 @@ namespace PropshaftBalancing.Analyser.NoPhase
 
                             if (WeightPlacement.IsFinalImbalanceTooHigh(imbalanceVector.Magnitude))
                             {
-                                noPhaseControl.ami(WeightPlacement.FormatImbalance(imbalanceVector.Magnitude));
+                                noPhaseControl.ShowLaserCalibrationResult(WeightPlacement.FormatImbalance(imbalanceVector.Magnitude));
                                 hasPrintData = true;
                                 return false;
                             }
 
                             if (WeightPlacement.IsFinalImbalanceTooLow(imbalanceVector.Magnitude))
                             {
-                                noPhaseControl.amj(WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.FormatImbalanceNoScale(Config.InbalanceLowThresh), removeTrialWeightText,
+                                noPhaseControl.ShowWeightPosition(WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.FormatImbalanceNoScale(Config.InbalanceLowThresh), removeTrialWeightText,
                                     WeightPlacement.WeightPlacementDescription);
                                 hasPrintData = true;
                             }
 
-                            noPhaseControl.amk(removeTrialWeightText, WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.WeightPlacementDescription);
+                            noPhaseControl.ShowCalibrationError(removeTrialWeightText, WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.WeightPlacementDescription);
                             hasPrintData = true;
                             return true;
                         }
                         catch (ArithmeticException)
                         {
-                            noPhaseControl.aml();
+                            noPhaseControl.ShowUnsupported();
                             System.Diagnostics.Trace.WriteLine(au.amv(44468));
                             return false;
                         }
@@ -139,14 +140,14 @@ namespace PropshaftBalancing.Analyser.NoPhase
                 });
             }
 
-            StepController.Add(new BalancingStep(alf())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
-                Description = Properties.Resources.tt(),
+                Description = Properties.Resources.FinalCheckStep,
                 InitialiseStep = delegate { trialsComplete = true; },
                 RunStep = delegate
                 {
                     trialsComplete = true;
-                    noPhaseControl.amm();
+                    noPhaseControl.ShowMeasuring();
                     PercentageComplete = 0;
                     Running = true;
                 },
@@ -160,13 +161,13 @@ namespace PropshaftBalancing.Analyser.NoPhase
                     CurrentPhasePoints[BalancingVectorType.FinalImbalance] = new BalancingVector(BalancingVectorType.FinalImbalance, ToPhaselessVector(finalMagnitude), false, null);
                     if (WeightPlacement.IsFinalImbalanceTooLow(finalMagnitude))
                     {
-                        noPhaseControl.amn(WeightPlacement.FormatImbalance(finalMagnitude), WeightPlacement.FormatImbalanceNoScale(Config.InbalanceLowThresh));
-                        Tracer.WriteInfo(Properties.Resources.uq(), "", true, false);
+                        noPhaseControl.ShowPromptWithCaption(WeightPlacement.FormatImbalance(finalMagnitude), WeightPlacement.FormatImbalanceNoScale(Config.InbalanceLowThresh));
+                        Tracer.WriteInfo(Properties.Resources.BalanceAchieved, "", true, false);
                         return true;
                     }
 
-                    Tracer.WriteInfo(Properties.Resources.up(), "", true, false);
-                    noPhaseControl.amo(WeightPlacement.FormatImbalance(finalMagnitude));
+                    Tracer.WriteInfo(Properties.Resources.BalanceNotAchieved, "", true, false);
+                    noPhaseControl.ShowPromptInstructions(WeightPlacement.FormatImbalance(finalMagnitude));
                     return false;
                 },
                 ClearResult = delegate
@@ -177,15 +178,15 @@ namespace PropshaftBalancing.Analyser.NoPhase
                 }
             });
 
-            StepController.Add(new BalancingStep(alf())
+            StepController.Add(new BalancingStep(GetInvokeOnUiThreadFunction())
             {
-                Description = Properties.Resources.ts(),
+                Description = Properties.Resources.VerificationStep,
                 InitialiseStep = delegate { trialsComplete = true; },
                 RunStep = delegate
                 {
                     CurrentPhasePoints[BalancingVectorType.FinalImbalance] = new BalancingVector(BalancingVectorType.FinalImbalance, ToPhaselessVector(finalImbalanceVector.Magnitude), false, null);
                     trialsComplete = true;
-                    noPhaseControl.amp();
+                    noPhaseControl.ShowWaiting();
                     PercentageComplete = 0;
                     Running = true;
                 },
@@ -197,7 +198,7 @@ namespace PropshaftBalancing.Analyser.NoPhase
                     var num4 = imbalanceVector.Magnitude - num3;
                     Tracer.WriteInfo($"{au.amv(44232)}{num3}", "", true, false);
                     Tracer.WriteInfo($"{au.amv(44924)}{num4}", "", true, false);
-                    noPhaseControl.amq(WeightPlacement.FormatImbalance(num3), WeightPlacement.FormatImbalance(Math.Abs(num4)), num4 < ax.anf(6));
+                    noPhaseControl.ShowRotation(WeightPlacement.FormatImbalance(num3), WeightPlacement.FormatImbalance(Math.Abs(num4)), num4 < ax.anf(6));
                     return true;
                 },
                 ClearResult = delegate { CurrentPhasePoints.Remove(BalancingVectorType.FixedAngleImbalance); }
@@ -316,7 +317,7 @@ namespace PropshaftBalancing.Analyser.NoPhase
 
             try
             {
-                using (var rDFT = new BrivaVik.RDFTF(ax.anb(58)))
+                using (var rDFT = new BrivaVik.RealDft(ax.anb(58)))
                 {
                     var window = BrivaVik.Window.Create(0);
                     window.Apply(strobe.Data);

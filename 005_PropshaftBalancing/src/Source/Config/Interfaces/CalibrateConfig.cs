@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace PropshaftBalancing.Config.Interfaces
 {
-	public class CalibrateConfig : IStrobeBalanceConfig
+	public partial class CalibrateConfig : IStrobeBalanceConfig
 	{
 		private Control invokable;
 		private IStrobeBalanceConfig config;
@@ -43,7 +43,7 @@ namespace PropshaftBalancing.Config.Interfaces
 		public double Diameter { get => config.Diameter; set => config.Diameter = value; }
 		public double Circumference { get => config.Circumference; set => config.Circumference = value; }
 
-		public NumberingDirection NumberingDirection { get => NumberingDirection.Normal; set => _ = value; }
+		public NumberingDirection NumberingDirection { get => NumberingDirection.Clockwise; set => _ = value; }
 
 		public bool ShowDirectionOfRotation { get => false; set { } }
 

@@ -1,6 +1,7 @@
 using System;
-using BrivaVik_Debug_Tools;
+using PropshaftBalancing.Properties;
 using Velbebex.Devices;
+using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices.Triggers;
 using Velbebex.Common.Dal.Settings;
 using BrivaVik.Ranges;

@@ -1,5 +1,6 @@
-using BrivaVik_Debug_Tools;
+using PropshaftBalancing.Properties;
 using Velbebex.Devices;
+using Velbebex.Common.DalDefinitions;
 using Velbebex.Devices.Triggers;
 using Velbebex.Common.Dal.Settings;
 using BrivaVik.Ranges;

@@ -6,8 +6,6 @@ using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-using XmlFramework;
-using XmlFramework.HellCat;
 
 namespace PropshaftBalancing.WeightPlacement;
 
@@ -17,13 +15,13 @@ public class JubileeWeightPlacement : FreePlacementBase, IWeightPlacement
 
   #region CompositeFormats
 
-  private static readonly CompositeFormat SingleTrialWeightFormat = CompositeFormat.Parse(Properties.Resources.uj());
+  private static readonly string SingleTrialWeightFormat = (Properties.Resources.JubileeSingleTrialWeightFormat);
 
-  private static readonly CompositeFormat DualTrialWeightFormat = CompositeFormat.Parse(Properties.Resources.uk());
+  private static readonly string DualTrialWeightFormat = (Properties.Resources.JubileeDualTrialWeightFormat);
 
-  private static readonly CompositeFormat SetupDegreesFormat = CompositeFormat.Parse(Properties.Resources.um());
+  private static readonly string SetupDegreesFormat = (Properties.Resources.JubileeSetupDegreesFormat);
 
-  private static readonly CompositeFormat SetupOtherUnitFormat = CompositeFormat.Parse(Properties.Resources.un());
+  private static readonly string SetupOtherUnitFormat = (Properties.Resources.JubileeSetupOtherUnitFormat);
 
   #endregion
 
@@ -64,8 +62,8 @@ public class JubileeWeightPlacement : FreePlacementBase, IWeightPlacement
     get
     {
       var _result = new StringBuilder();
-      _result.Append(Properties.Resources.ul());
-      _result.Append(this.Config.AngleUnit == UnitOfAngle.Degrees ? string.Format(CultureInfo.CurrentCulture, format: SetupDegreesFormat, this.FormatAngle(ax.anf(19))) : string.Format(CultureInfo.CurrentCulture, format: SetupOtherUnitFormat, this.FormatAngle(ax.anf(19))));
+      _result.Append(Properties.Resources.JubileeSetupText);
+      _result.Append(this.Config.AngleUnit == ImbalanceAngleUnit.Degrees ? string.Format(CultureInfo.CurrentCulture, format: SetupDegreesFormat, this.FormatAngle(ax.anf(19))) : string.Format(CultureInfo.CurrentCulture, format: SetupOtherUnitFormat, this.FormatAngle(ax.anf(19))));
       return _result.ToString();
     }
   }
@@ -102,14 +100,14 @@ public class JubileeWeightPlacement : FreePlacementBase, IWeightPlacement
   public double SetTrialAngle(double trialAngle)
   {
     this.Reset();
-    var vector = SetCalibrationVector(vector: Vector.PolarVector(phase: trialAngle, weight: this.Config.TrialWeight * ax.anf(18)), trialWeight: this.Config.TrialWeight);
+    var vector = SetCalibrationVector(vector: Vector.PolarVector(angle: trialAngle, magnitude: this.Config.TrialWeight * ax.anf(18)), trialWeight: this.Config.TrialWeight);
     this.Weights =
     [
-      new WeightPlacementPoint(angleFront: vector.Item1, description: this.FormatAngle(vector.Item1))
+      new WeightPlacementPoint(phase: vector.Item1, label: this.FormatAngle(vector.Item1))
       {
         Color = TrialWeightColor
       },
-      new WeightPlacementPoint(angleFront: vector.Item2, description: this.FormatAngle(vector.Item2))
+      new WeightPlacementPoint(phase: vector.Item2, label: this.FormatAngle(vector.Item2))
       {
         Color = TrialWeightColor
       }
@@ -148,11 +146,11 @@ public class JubileeWeightPlacement : FreePlacementBase, IWeightPlacement
     var tuple = SetCalibrationVector(vector: vector, trialWeight: this.Config.TrialWeight);
     this.Weights =
     [
-      new WeightPlacementPoint(angleFront: tuple.Item1, description: this.FormatAngle(tuple.Item1))
+      new WeightPlacementPoint(phase: tuple.Item1, label: this.FormatAngle(tuple.Item1))
       {
         Color = CalibrationWeightColor
       },
-      new WeightPlacementPoint(angleFront: tuple.Item2, description: this.FormatAngle(tuple.Item2))
+      new WeightPlacementPoint(phase: tuple.Item2, label: this.FormatAngle(tuple.Item2))
       {
         Color = CalibrationWeightColor
       }
@@ -162,10 +160,7 @@ public class JubileeWeightPlacement : FreePlacementBase, IWeightPlacement
   private string FormatAngle(double angle)
   {
     var weight = RoundToNearest10(Scale(ProcessingFunctions.RadianToDegree(angle)));
-    var str = this.Config.AngleUnit == UnitOfAngle.Degrees ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : au.amv(34002);
-    var interpolatedStringHandler = new DefaultInterpolatedStringHandler(literalLength: ax.anb(0), formattedCount: ax.anb(6));
-    interpolatedStringHandler.AppendFormatted(weight, format: au.amv(33999));
-    interpolatedStringHandler.AppendFormatted(str);
-    return interpolatedStringHandler.ToStringAndClear();
+    var str = this.Config.AngleUnit == ImbalanceAngleUnit.Degrees ? MelnoZa.Common.Properties.Resources.Units_Degrees_ShortName : au.amv(34002);
+    return weight.ToString(au.amv(33999), CultureInfo.CurrentCulture) + str;
   }
 }

@@ -1,34 +1,33 @@
 using System;
 using Velbebex.Automotive.DSP;
-using TorleLia;
 using BrivaVik.Signals;
 using SignalF = BrivaVik.Signals.SignalF;
 
-namespace BrivaVik.LagOutput
+namespace PropshaftBalancing.Analyser.Strobe
 {
-    internal sealed class LagOutputWindow
+    internal sealed class SamplePoint
     {
         private int _winStart;
         private float[] _data;
         private float _filterCenterValue;
         private readonly int _winLength;
 
-        public LagOutputWindow(int winStart, int winLength)
+        public SamplePoint(int winStart, int winLength)
         {
             _winStart = winStart;
             _winLength = winLength;
         }
 
-        public float F_FilterCenterValue=> _filterCenterValue;
+        public float Magnitude=> _filterCenterValue;
 
         private void F_FilterCenterValue_EC(float value) => _filterCenterValue = value;
-        public int WinLength => _winLength;
-        public float[] ReadOutputWindow(SignalF output, int rowRate)
+        public int Length => _winLength;
+        public float[] PopField(SignalF output, int rowRate)
         {
-            if ((_winStart + WinLength) < output.Data.Length)
+            if ((_winStart + Length) < output.Data.Length)
             {
-                _data = new float[WinLength];
-                Array.Copy(output.Data, _winStart, _data, 0, WinLength);
+                _data = new float[Length];
+                Array.Copy(output.Data, _winStart, _data, 0, Length);
                 _data = Velbebex.Automotive.DSP.Resample.LinearResample.Resample(_data, rowRate);
                 F_FilterCenterValue_EC(ProcessingFunctions.PeakToPeak(_data));
                 return _data;
@@ -36,6 +35,6 @@ namespace BrivaVik.LagOutput
             return null;
         }
 
-        public float[] Data => _data ?? Array.Empty<float>();
+        public float[] SubCycle => _data ?? Array.Empty<float>();
     }
 }
