@@ -6,6 +6,7 @@ using PropshaftBalancing.Analyser.NoPhase;
 using PropshaftBalancing.Analyser.Strobe;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Config.Interfaces;
+using PropshaftBalancing.Device;
 using Velbebex.Automotive.DSP;
 using Xunit;
 
@@ -57,6 +58,65 @@ namespace PropshaftBalancing.Tests
             Assert.InRange(Degrees(correction.Phase), 277, 283);
             Assert.InRange(analyser.CurrentRPM, 1490, 1510);
             Assert.Equal(["5", "6"], analyser.WeightPlacementPoints.Where(p => !string.IsNullOrEmpty(p.Weight)).Select(p => p.Label));
+        }
+
+        [Fact]
+        public void DualStrobeAnalyserFindsTheCorrectionOfEachPlane()
+        {
+            var shaft = new Shaft();
+            var front = Shaft.Weight(6, 100);
+            var rear = Shaft.Weight(9, 230);
+            var config = Nuts(new DualNutStrobeBalancingConfig());
+            config.NumberOfPositions2 = 8;
+            config.StartNumber2 = 1;
+            var analyser = (DualStrobeBalanceAnalyser)BalancingAnalyserFactory.Create(a => a(), new TextView(), config);
+            var feed = new CaptureFeed(analyser);
+            var steps = analyser.StepController.Steps.ToList();
+            Complex Trial(System.Collections.Generic.List<WeightPlacement.WeightPlacementPoint> points) =>
+                Complex.FromPolarCoordinates(10, points.Single(p => !string.IsNullOrEmpty(p.Weight)).Phase);
+
+            analyser.StepController.StartStep(steps[0]);
+            feed.FeedUntil(() => shaft.Vibration(front, Samples), () => shaft.Vibration(rear, Samples), () => shaft.Strobe(Samples), () => steps[0].Finished);
+            var frontTrial = front + Trial(analyser.WeightPlacementPoints);
+            analyser.StepController.StartStep(steps[1]);
+            feed.FeedUntil(() => shaft.Vibration(frontTrial, Samples), () => shaft.Vibration(rear, Samples), () => shaft.Strobe(Samples), () => steps[1].Finished);
+            var rearTrial = rear + Trial(analyser.WeightPlacementPoints2);
+            analyser.StepController.StartStep(steps[2]);
+            feed.FeedUntil(() => shaft.Vibration(front, Samples), () => shaft.Vibration(rearTrial, Samples), () => shaft.Strobe(Samples), () => steps[2].Finished);
+
+            var frontCorrection = analyser.CurrentPhasePoints[BalancingVectorType.Correction].Vector;
+            var rearCorrection = analyser.CurrentPhasePoints2[BalancingVectorType.Correction].Vector;
+            Assert.InRange(frontCorrection.Magnitude, 5.7, 6.3);
+            Assert.InRange(Degrees(frontCorrection.Phase), 277, 283);
+            Assert.InRange(rearCorrection.Magnitude, 8.6, 9.4);
+            Assert.InRange(Degrees(rearCorrection.Phase), 47, 53);
+        }
+
+        [Fact]
+        public void NoPhaseAnalyserFindsAKnownImbalanceFromThreeTrialRuns()
+        {
+            const int samples = NoPhaseInitialisation.NumSamples;
+            var shaft = new Shaft();
+            var imbalance = Shaft.Weight(8, 70);
+            var config = Nuts(new NutNoPhaseBalanceConfig());
+            config.NumberOfCaptures = 1;
+            var analyser = (NoPhaseBalanceAnalyser)BalancingAnalyserFactory.Create(a => a(), new TextView(), config);
+            var feed = new CaptureFeed(analyser);
+            var steps = analyser.StepController.Steps.ToList();
+
+            analyser.StepController.StartStep(steps[0]);
+            feed.FeedUntil(() => shaft.Vibration(imbalance, samples), () => null, () => shaft.Strobe(samples), () => steps[0].Finished);
+            for (var trial = 1; trial <= 3; trial++)
+            {
+                analyser.StepController.StartStep(steps[trial]);
+                var withTrial = imbalance + Complex.FromPolarCoordinates(10, analyser.WeightPlacementPoints.Single(p => !string.IsNullOrEmpty(p.Weight)).Phase);
+                feed.FeedUntil(() => shaft.Vibration(withTrial, samples), () => null, () => shaft.Strobe(samples), () => steps[trial].Finished);
+            }
+
+            var found = analyser.CurrentPhasePoints[BalancingVectorType.OriginalImbalance].Vector;
+            Assert.InRange(found.Magnitude, 7.6, 8.4);
+            Assert.InRange(Degrees(found.Phase), 67, 73);
+            Assert.Equal(["5"], analyser.WeightPlacementPoints.Where(p => !string.IsNullOrEmpty(p.Weight)).Select(p => p.Label));
         }
     }
 
