@@ -158,3 +158,83 @@ namespace PropshaftBalancing.Tests
         public bool ShowMessageBoxYesNo(string text, string caption) => true;
     }
 }
+
+namespace PropshaftBalancing.Tests
+{
+    /// <summary>
+    /// The features the host reads from its own assembly (which a test run has not): none set, so every feature
+    /// takes its default; nothing in them grants a licence.
+    /// </summary>
+    internal static class HostFeatures
+    {
+        static HostFeatures()
+        {
+            var xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><ApplicationFeatures></ApplicationFeatures>";
+            var features = new MelnoZa.Common.Security.FeaturesLookup(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)), null);
+            typeof(MelnoZa.Common.Security.FeaturesLookup).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .SetValue(null, new Lazy<MelnoZa.Common.Security.FeaturesLookup>(() => features));
+        }
+
+        public static void Install()
+        {
+        }
+    }
+}
+
+namespace PropshaftBalancing.Tests
+{
+    /// <summary>
+    /// The host's shared options as a fresh installation has them (the host registers its own): only the paper
+    /// the last report was printed on, none yet.
+    /// </summary>
+    internal sealed class NoOptions : MelnoZa.Common.Interfaces.ICommonOptions
+    {
+        private readonly MelnoZa.Common.Options.Option pageType = new MelnoZa.Common.Options.StringOption("PageType", string.Empty);
+
+        static NoOptions() => Velbebex.SimpleIoC.RegisterSingleton<MelnoZa.Common.Interfaces.ICommonOptions>((type, args) => new NoOptions());
+
+        public static void Register()
+        {
+        }
+
+        public bool Valid { get; set; }
+        public int Count => 0;
+        public System.Collections.Generic.IEnumerable<string> Keys => [];
+        public MelnoZa.Common.MeasurementSystems MeasurementSystemValue => default;
+        public MelnoZa.Common.Options.Option Option(string key) => key == "PageType" ? pageType : null;
+        public T GetOptionValueOrDefaultValue<T>(string key, T defaultValue) => defaultValue;
+        public object GetOptionValueOrDefaultValue(string key, object defaultValue) => defaultValue;
+        public void ResetAllOptionsToDefaultValues() { }
+        public bool TryGetOption<T>(string key, out T option) where T : MelnoZa.Common.Options.Option { option = null; return false; }
+        public bool TryGetOption(string key, out MelnoZa.Common.Options.Option option) { option = null; return false; }
+        public bool TryGetOptionValue<T>(string key, out T value) { value = default; return false; }
+        public bool TryGetOptionValue(string key, out object value) { value = null; return false; }
+        public bool Contains(string optionName) => false;
+    }
+}
+
+namespace PropshaftBalancing.Tests
+{
+    /// <summary>
+    /// The printer stand-in (stubs/cups): loaded before System.Drawing looks for CUPS, so that its
+    /// "libcups.so.2" is the one Mono finds.
+    /// </summary>
+    internal static class PrinterStandIn
+    {
+        static PrinterStandIn()
+        {
+            var path = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libcups.so.2");
+            if (dlopen(path, 0x102) == IntPtr.Zero)
+            {
+                throw new InvalidOperationException("The printer stand-in is missing: run make -C stubs before the tests.");
+            }
+        }
+
+        public static void Load()
+        {
+        }
+
+        [System.Runtime.InteropServices.DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+    }
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace PropshaftBalancing;
 
@@ -18,6 +19,7 @@ public partial class BalanceSelection
     /// </summary>
     private void cbDisplayMode_SelectedIndexChanged(object sender, EventArgs e)
     {
+        AddSettingsRowStyles();
         HideShowSettingsRow(CircumferenceRow, cbDisplayMode.SelectedIndex == 1 || cbUnit.SelectedIndex > 0);
     }
 
@@ -27,11 +29,21 @@ public partial class BalanceSelection
     /// </summary>
     private void InvokeOnClickHideStartingPointNumber()
     {
+        AddSettingsRowStyles();
         var nut = rbStartingPointNut.Checked || rbDualNut.Checked;
         HideShowSettingsRow(LocationsRow, nut);
         HideShowSettingsRow(SplitWeightsRow, nut);
         HideShowSettingsRow(MaxNutsRow, !rbJubileClip.Checked);
         HideShowSettingsRow(Locations2Row, rbDualNut.Checked);
         HideShowSettingsRow(NumberingDirection2Row, rbDualNut.Checked);
+    }
+
+    /// <summary>Gives each row of the settings a style of its own (the resources give only how many rows there are).</summary>
+    private void AddSettingsRowStyles()
+    {
+        while (tlpnlSettings.RowStyles.Count < tlpnlSettings.RowCount)
+        {
+            tlpnlSettings.RowStyles.Add(new RowStyle(SizeType.AutoSize));
+        }
     }
 }

@@ -22,8 +22,8 @@ namespace PropshaftBalancing
                 result.NumberOfPositions = 6;
                 result.MaxNumberOfNutsToStack = 3;
                 result.NumberOfCaptures = 5;
-                result.InbalanceHighThresh = 200;
-                result.InbalanceLowThresh = 5;
+                result.InbalanceHighThresh = 25;
+                result.InbalanceLowThresh = 2;
                 result.SplitWeights = true;
                 result.TrialWeight = 10;
                 result.AvailableWeights = new[] { 2.5, 5.0, 10.0 };

@@ -1,0 +1,126 @@
+using System;
+using System.Drawing;
+using System.Drawing.Printing;
+using System.Linq;
+using System.Windows.Forms;
+using MelnoZa.Common;
+using PropshaftBalancing.Analyser.Strobe;
+using PropshaftBalancing.Config;
+using PropshaftBalancing.Config.Interfaces;
+using PropshaftBalancing.Controls;
+using PropshaftBalancing.Printing;
+using PropshaftBalancing.WeightPlacement;
+using QuavoRix;
+using Velbebex.Automotive.DSP;
+using Velbebex.Devices;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace PropshaftBalancing.Tests
+{
+    /// <summary>PB1 and PB4: choosing a configuration in the plug-in, printing a result.</summary>
+    public class ViewTests
+    {
+        public ViewTests()
+        {
+            Ipp.Register();
+            HostFeatures.Install();
+            NoOptions.Register();
+            PrinterStandIn.Load();
+        }
+
+        /// <summary>Clicks, once the OEM menu shows, the buttons whose tags pass the tests in turn.</summary>
+        private static Timer ClickThroughMenu(params Func<object, bool>[] buttons)
+        {
+            var next = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                var menu = Application.OpenForms.OfType<OemBalanceSelection>().FirstOrDefault();
+                var button = menu?.Controls.OfType<TableLayoutPanel>().Single().Controls.OfType<Button>().FirstOrDefault(b => next < buttons.Length && b.Tag != null && buttons[next](b.Tag));
+                if (button != null)
+                {
+                    next++;
+                    button.PerformClick();
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
+        [Fact]
+        public void ConfigurationChosenInTheOemMenuSetsTheAnalyser()
+        {
+            var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+            using var timer = ClickThroughMenu(tag => tag is BalancingCategory { Description: "Strobe_Balancing" },
+                                               tag => tag is NutStrobeBalancingConfig);
+
+            var view = Assert.IsType<GenericBalancingUI>(plugIn.Control);
+
+            var analyser = Assert.IsType<StrobeBalanceAnalyser>(view.Analyser);
+            Assert.Equal(6, ((INutPlacementBalanceConfig)analyser.Config).NumberOfPositions);
+            Assert.Equal(4, view.Controls.Find("_tblAnalyserUI", true).Single().Controls.OfType<ActiveButton>().Count());
+        }
+
+        [Fact]
+        public void ConfigurationEditorMakesTheConfigurationChosen()
+        {
+            using var editor = new BalanceSelection(StandardBalancingConfigurations.Default);
+            editor.Show();
+            Find<RadioButton>(editor, "rbLagPhaseBalancing").Checked = true;
+            Find<RadioButton>(editor, "rbJubileClip").Checked = true;
+            Find<TextBox>(editor, "tbAvailableWeights").Text = "5, 10";
+            Find<NumericUpDown>(editor, "nupdNumberOfCaptures").Value = 7;
+
+            Find<Button>(editor, "btnOk").PerformClick();
+
+            var config = Assert.IsType<JubileeNoPhaseBalanceConfig>(editor.Config);
+            Assert.Equal([5.0, 10.0], config.AvailableWeights);
+            Assert.Equal(7, config.NumberOfCaptures);
+            Assert.Equal(DialogResult.OK, editor.DialogResult);
+        }
+
+        private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
+
+        [Fact]
+        public void BalancingResultPrintsToAPreview()
+        {
+            var placement = new NutWeightPlacement(new NutStrobeBalancingConfig
+            {
+                NumberOfPositions = 6, StartNumber = 1, SplitWeights = true, MaxNumberOfNutsToStack = 3,
+                AvailableWeights = [2, 5], TrialWeight = 10, InbalanceLowThresh = 0.5, InbalanceHighThresh = 1000, MagUnit = ImbalanceMagUnit.Grams
+            });
+            placement.SetCalibrationVector(Vector.PolarVector(280 * Math.PI / 180, 6));
+            var result = new BalancingPrintResult
+            {
+                Passed = true, NoBalanceRequired = false, InbalanceLowThresh = 0.5, InbalanceHighThresh = 1000,
+                OriginalImbalanceVector = Vector.PolarVector(100 * Math.PI / 180, 6),
+                FinalImbalanceVector = Vector.PolarVector(30 * Math.PI / 180, 0.3),
+                WeightPlacement = placement, WeightPlacementDescription = placement.WeightPlacementDescription
+            };
+            using var document = new PageContent(result);
+            using var page = new Bitmap(827, 1169);
+
+            var drawn = document.Render(page);
+
+            Assert.InRange(drawn.Height, 100, page.Height);
+            Assert.Contains(Enumerable.Range(0, drawn.Height).SelectMany(y => Enumerable.Range(0, page.Width).Select(x => page.GetPixel(x, y))),
+                            pixel => pixel.A > 0 && pixel.R < 128);
+        }
+
+        /// <summary>
+        /// The report's content as the page frame of HellCatPrintDocument asks for it (the frame itself cannot lay
+        /// out its header yet, see the report of 008).
+        /// </summary>
+        private sealed class PageContent(BalancingPrintResult result) : BalancingPrintDocument(result)
+        {
+            public Rectangle Render(Bitmap page)
+            {
+                using var graphics = Graphics.FromImage(page);
+                graphics.Clear(Color.White);
+                var bounds = new Rectangle(0, 0, page.Width, page.Height);
+                return OnPrintPageContent(new PrintPageContentEventArgs(new PrintPageEventArgs(graphics, bounds, bounds, DefaultPageSettings), bounds), out _);
+            }
+        }
+    }
+}
