@@ -630,7 +630,7 @@ public class CompressionTestAnalyser
 
         double averageDistribution = ArrayTools.Average(distribution, 1, distribution.Length - EmbeddedData.GetInt32(10));
 
-        ArrayTools.Min(distribution, 1, distribution.Length - EmbeddedData.GetInt32(10), ref indicator);
+        ArrayTools.Min(distribution, 1, distribution.Length - EmbeddedData.GetInt32(10), out indicator);
         if (distribution[indicator] < averageDistribution * EmbeddedData.GetDouble(9))
         {
             if (indicator % EmbeddedData.GetInt32(10) == 0 && distribution[indicator / EmbeddedData.GetInt32(10)] < averageDistribution * EmbeddedData.GetDouble(9))
