@@ -113,7 +113,7 @@ internal static class EmbeddedData
         { 1, 0.85 },         // low threshold (relative): below it a cylinder fails
         { 2, 0.75 },         // very low threshold (relative); weight of the median; start of the pressure peak search
         { 3, 100.0 },        // percent; pressure low-pass corner (Hz)
-        { 4, 4.0 },          // capture length after cranking starts (s); volts
+        { 4, 8.0 },          // capture length after cranking starts (s): the slow battery drop filter (1 Hz) needs 4 s of it; slope (V/s)
         { 5, 0.0 },
         { 6, 1.0 },
         { 7, 0.95 },         // at or above: good
