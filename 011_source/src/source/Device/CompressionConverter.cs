@@ -1,7 +1,11 @@
 namespace CylinderCompression.Device
 {
+    using MelnoZa.Common;
+    using Velbebex.Common.DalDefinitions;
     using Velbebex.Devices;
+    using Velbebex.Devices.Triggers;
 
+    using BrivaVik.Ranges;
     using BrivaVik.Signals;
 
     /// <summary>
@@ -30,6 +34,25 @@ namespace CylinderCompression.Device
             {
                 return this.converter.TimeBase;
             }
+        }
+
+        /// <summary>
+        /// Starts streaming the battery voltage on channel A and the pressure sensor on channel B,
+        /// untriggered, a thousand samples a second.
+        /// </summary>
+        public void Start()
+        {
+            this.converter.StopCapture();
+            this.converter.DisableAllChannels();
+            var channels = this.converter.Channels();
+            channels[0].SetInputRangeAndCoupling(new RangeD(-20.0, 20.0), ChannelCouplings.Dc);
+            channels[0].Enable();
+            channels[1].SetInputRangeAndCoupling(new RangeD(-2.0, 2.0), ChannelCouplings.Dc);
+            channels[1].Enable();
+            this.converter.CaptureMode = CaptureMode.Streaming;
+            this.converter.TimeBase.Set(1000.0, 1000);
+            this.converter.Trigger.Source = new NoTriggerTriggerSource();
+            this.converter.StartCapture();
         }
 
         public void Stop()
