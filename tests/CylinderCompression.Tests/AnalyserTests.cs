@@ -1,18 +1,13 @@
 using System;
+using System.Linq;
 using System.Threading;
+using CylinderCompression;
 using CylinderCompression.Analyser;
 using Xunit;
-using Xunit.Abstractions;
 
 public class AnalyserTests
 {
-    readonly ITestOutputHelper output;
-
-    public AnalyserTests(ITestOutputHelper output)
-    {
-        this.output = output;
-        Host.Ensure();
-    }
+    public AnalyserTests() => Host.Ensure();
 
     internal static CompressionAnalysisBackgroundWorker Run(CompressionTestArguments args)
     {
@@ -24,16 +19,53 @@ public class AnalyserTests
         return worker;
     }
 
-    [Fact]
-    public void Explore()
+    static CompressionTestArguments Capture(double[] dips, double rpm = 250)
     {
-        var args = new CompressionTestArguments { CylinderCount = 4 };
-        args.ChannelA = CrankingCapture.Voltage(new[] { 0.6, 0.6, 0.3, 0.6 });
-        var w = Run(args);
-        foreach (var e in w.Errors) output.WriteLine(e.ToString());
-        var r = w.Result;
-        output.WriteLine($"F {r.FilteredSignal?.RangeX} S {r.SlowBatteryDrop?.RangeX} V {r.ValidEventsRange} C {r.CrankingRange} T {r.TruncatedSignal?.RangeX}");
-        output.WriteLine($"rpm {r.Rpm} cycles {r.CycleCount} shorted {r.IndicatedCylinderCount}");
-        if (r.RelativeCylinderValues != null) output.WriteLine(string.Join(" ", r.RelativeCylinderValues));
+        var args = new CompressionTestArguments { CylinderCount = dips.Length };
+        args.ChannelA = CrankingCapture.Voltage(dips, rpm);
+        return args;
+    }
+
+    [Fact]
+    public void WeakCylinderHasTheLowestRelativeCompression()
+    {
+        var worker = Run(Capture(new[] { 0.6, 0.6, 0.3, 0.6 }));
+
+        Assert.Empty(worker.Errors);
+        var result = worker.Result;
+        Assert.InRange(result.Rpm, 240, 260);
+        Assert.True(result.CycleCount >= 4);
+        var values = result.RelativeCylinderValues;
+        Assert.Equal(4, values.Length);
+        Assert.Single(values, v => v < 0.85);
+        Assert.InRange(values.Min(), 0.4, 0.6);
+        Assert.All(values.Where(v => v >= 0.85), v => Assert.InRange(v, 0.95, 1.0));
+        Assert.All(result.Cylinder, c => Assert.Equal(result.CycleCount, c.Events.Length));
+    }
+
+    [Fact]
+    public void ShortedCylinderIsFoundAndEvenCylindersAreNot()
+    {
+        var shorted = Run(Capture(new[] { 0.6, 0.6, 0.6, 0.6, 0.6, 0.05 })).Result;
+        var even = Run(Capture(new[] { 0.6, 0.6, 0.6, 0.6, 0.6, 0.6 })).Result;
+
+        Assert.Equal(6, shorted.IndicatedCylinderCount);
+        Assert.Equal(0, even.IndicatedCylinderCount);
+    }
+
+    [Fact]
+    public void CaptureTheAnalysisCannotUseIsReported()
+    {
+        var tooFast = Run(Capture(new[] { 0.6, 0.6, 0.6, 0.6 }, rpm: 1300));
+        var clipped = Capture(new[] { 0.6, 0.6, 0.6, 0.6 });
+        for (int i = 0; i < clipped.ChannelA.Data.Length; i++)
+        {
+            clipped.ChannelA.Data[i] = (short)Math.Min(clipped.ChannelA.Data[i], (short)(4.0 / (20.0 / 32767)));
+        }
+
+        clipped.ChannelA.Invalidate();
+
+        Assert.IsType<RPMTooHighException>(Assert.Single(tooFast.Errors));
+        Assert.IsType<ArgumentOutOfRangeException>(Assert.Single(Run(clipped).Errors));
     }
 }

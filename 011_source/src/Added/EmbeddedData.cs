@@ -133,8 +133,8 @@ internal static class EmbeddedData
         { 27, 0.1 },         // marker height (V)
         { 28, 1000.0 },      // litres to cc
         { 29, 0.05 },        // samples left out at the start (s)
-        { 30, 5.0 },         // heavy low-pass corner per cylinder (Hz)
-        { 31, 50.0 },        // light low-pass corner (Hz)
+        { 30, 10.0 },        // heavy low-pass corner per cylinder (Hz): passes the events up to the highest cranking speed
+        { 31, 150.0 },       // light low-pass corner (Hz)
         { 32, 5.0 },         // lowest battery voltage a capture can peak at (V)
         { 33, 0.05 },        // hysteresis of the slope maxima
         { 34, 0.25 },        // battery drop below the rest voltage (V); weight of the average
