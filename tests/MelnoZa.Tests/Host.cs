@@ -40,7 +40,33 @@ public sealed class Host : IDisposable
         Thread.Start();
         WaitUntil(() => HellCatMain.MainForm is { IsHandleCreated: true, Visible: true });
         Form = HellCatMain.MainForm;
+        if (PlugInLoader.PluginDescriptors.Length == 1)
+        {
+            CloseDialogsUntil(() => PlugIn.Descriptor.Name == PlugInLoader.PluginDescriptors[0].Name && ActivationDone);
+        }
     }
+
+    /// <summary>Gets a value indicating whether the active plug-in's view is shown.</summary>
+    public bool ActivationDone => Ui(() => Form.Controls.Find("ScopePanel", true)[0].Controls.Count == 1);
+
+    /// <summary>Closes the dialogs a plug-in opens while it is activated until <paramref name="done"/>.</summary>
+    public void CloseDialogsUntil(Func<bool> done)
+    {
+        WaitUntil(() =>
+        {
+            Ui(() =>
+            {
+                foreach (var dialog in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Visible).ToArray())
+                {
+                    dialog.Close();
+                }
+            });
+            return done();
+        });
+    }
+
+    /// <summary>The active plug-in.</summary>
+    public MelnoZa.Common.IHellCatPlugIn PlugIn => Ui(() => (MelnoZa.Common.IHellCatPlugIn)typeof(MainForm).GetField("plugIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Form));
 
     /// <summary>The program's own data folder (preferences, vehicle library, trace).</summary>
     public static string UserData => Velbebex.Common.Preferences.ApplicationPaths.LocalUserData;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
 using System.IO;
@@ -36,17 +37,60 @@ public sealed class HostJobTests
         Assert.Equal(titles, host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Select(b => b.Text).ToArray()));
         Assert.Equal(titles, host.Ui(() => ((ToolStripMenuItem)host.Form.MainMenuStrip.Items["DeviceSettingsMenu"]).DropDownItems.Cast<ToolStripItem>().Select(i => i.Text).ToArray()));
         Assert.All(PlugInLoader.PluginDescriptors, d => Assert.Contains(Path.GetFileName(d.GetType().Assembly.Location).ToUpperInvariant(), named));
-        Assert.IsType<MenuPlugIn>(host.Ui(() => host.Form.Controls.Find("PlugInView", true).Single()));
+        var shown = host.Ui(() => host.Form.Controls.Find("ScopePanel", true).Single().Controls.Cast<Control>().Single());
+        if (titles.Length == 1)
+        {
+            Assert.Equal(titles[0], host.PlugIn.Descriptor.Title);   // the only plug-in is opened at the start
+        }
+        else
+        {
+            Assert.IsType<MenuPlugIn>(shown);
+        }
+    }
+
+    [Fact]
+    public void H02_APlugInButtonOpensItsTestWithItsMenu()
+    {
+        var descriptor = PlugInLoader.PluginDescriptors.First();
+        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        host.Form.BeginInvoke(new Action(button.PerformClick));
+        host.CloseDialogsUntil(() => host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone);
+
+        var plugIn = host.PlugIn;
+        host.Ui(() =>
+        {
+            var view = host.Form.Controls.Find("ScopePanel", true).Single().Controls.Cast<Control>().Single();
+            Assert.Equal(("PlugInView", DockStyle.Fill), (view.Name, view.Dock));
+            Assert.Equal(descriptor.GetType().Assembly, view.GetType().Assembly);
+            Assert.Equal("HellCat - " + descriptor.Title, host.Form.Text);
+            if (plugIn.Menu != null)
+            {
+                Assert.Equal(host.Form.MainMenuStrip.Items.IndexOf(host.Form.MainMenuStrip.Items["HelpMenu"]) - 1, host.Form.MainMenuStrip.Items.IndexOf(plugIn.Menu));
+            }
+        });
     }
 
     [Fact]
     public void H03_TheScopeStandInIsOpenedAndShown()
     {
-        var status = Host.WaitFor(() => host.Ui(() => host.Form.Controls.Find("StatusBar", false).OfType<StatusStrip>().Single().Items["statusLabel"].Text) is { } text && text.EndsWith(" connected") ? text : null);
-        var device = ScopeDeviceManager.Device;
+        var device = Host.WaitFor(() => ScopeDeviceManager.Device);
+        Host.WaitUntil(() => host.Ui(() => !host.Form.Controls.Find("StatusBar", false).OfType<StatusStrip>().Single().Items["progressBar"].Visible));
 
         Assert.True(device.IsConnected);
-        Assert.Equal(device.Information.DisplayName + " connected", status);
+        Assert.Same(device, ScopeDeviceManager.Device);
+        var plugIn = host.PlugIn;
+        if (plugIn.ActiveScopePropertySupported)
+        {
+            // the property is write-only: the plug-in keeps the scope it was handed in a field of its own
+            var held = new List<object>();
+            for (var type = plugIn.GetType(); type != null; type = type.BaseType)
+            {
+                held.AddRange(type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)
+                    .Where(f => typeof(IConverter).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(plugIn)));
+            }
+
+            Assert.Contains(device, held);
+        }
     }
 
     [Fact]
