@@ -84,7 +84,8 @@ namespace Velbebex.Services.Layouts
     public enum PanelBehaviour
     {
         Docked,
-        OverGraph
+        OverGraph,
+        Over = OverGraph
     }
 }
 

@@ -33,8 +33,21 @@ namespace PPS
 
         internal FileLoader FileLoader { get; }
 
+        private object currentMachine;
+
         /// <summary>The scope machine whose buffers are shown and saved.</summary>
-        public object CurrentMachine { get; internal set; }
+        public object CurrentMachine
+        {
+            get => currentMachine;
+            internal set
+            {
+                currentMachine = value;
+                MachineChanged?.Invoke();
+            }
+        }
+
+        /// <summary>Tells that another machine (a loaded file) is now the current one.</summary>
+        public event Action MachineChanged;
     }
 
     public sealed class UserSettings

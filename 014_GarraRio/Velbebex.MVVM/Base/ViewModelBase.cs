@@ -11,13 +11,13 @@ namespace Velbebex.MVVM.Base
 {
     /// <summary>
     ///     Base of every view-model: property change notification (also as an observable of property
-    ///     names), validation errors per property, and disposal.
+    ///     names), validation errors per property (as validation results with their messages), and disposal.
     /// </summary>
     public abstract class ViewModelBase : Disposable, INotifyPropertyChanged, INotifyDataErrorInfo
     {
         private readonly Subject<string> propertyChanged = new Subject<string>();
         private readonly Subject<string> errorsChanged = new Subject<string>();
-        private readonly Dictionary<string, List<string>> errors = new Dictionary<string, List<string>>();
+        private readonly Dictionary<string, List<System.Windows.Controls.ValidationResult>> errors = new Dictionary<string, List<System.Windows.Controls.ValidationResult>>();
 
         public event PropertyChangedEventHandler PropertyChanged;
 
@@ -31,12 +31,12 @@ namespace Velbebex.MVVM.Base
 
         public IEnumerable GetErrors(string propertyName)
         {
-            return errors.TryGetValue(propertyName ?? string.Empty, out var list) ? list.ToArray() : Array.Empty<string>();
+            return errors.TryGetValue(propertyName ?? string.Empty, out var list) ? list.ToArray() : Array.Empty<System.Windows.Controls.ValidationResult>();
         }
 
         protected void SetErrors(string propertyName, params string[] messages)
         {
-            errors[propertyName] = messages.ToList();
+            errors[propertyName] = messages.Select(m => new System.Windows.Controls.ValidationResult(false, m)).ToList();
             ErrorsChanged?.Invoke(this, new DataErrorsChangedEventArgs(propertyName));
             errorsChanged.OnNext(propertyName);
         }

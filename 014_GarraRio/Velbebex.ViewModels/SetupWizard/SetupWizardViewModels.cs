@@ -11,7 +11,7 @@ using Velbebex.MVVM.IoC;
 namespace Velbebex.ViewModels.SetupWizard
 {
     /// <summary>Whether the setup wizard has been completed in this session, and on which step it stands.</summary>
-    public sealed class SetupWizardState
+    public sealed class SetupWizardProgress
     {
         public bool HasCompleted { get; set; }
 
@@ -47,15 +47,15 @@ namespace Velbebex.ViewModels.SetupWizard
         }
     }
 
-    /// <summary>Walks the user through the setup steps with Back, Next and Finish; the state is kept in <see cref="SetupWizardState" />.</summary>
+    /// <summary>Walks the user through the setup steps with Back, Next and Finish; the state is kept in <see cref="SetupWizardProgress" />.</summary>
     public sealed class SetupWizardViewModel : ViewModelBase
     {
-        private readonly SetupWizardState state;
+        private readonly SetupWizardProgress state;
         private int currentIndex;
 
         public SetupWizardViewModel(IEnumerable<SetupWizardItemViewModel> steps)
         {
-            state = VelbebexIoC.Default.Resolve<SetupWizardState>(nameof(SetupWizardViewModel)) ?? new SetupWizardState();
+            state = new SetupWizardProgress();
             Items = new ObservableCollection<SetupWizardItemViewModel>(steps);
             Back = new RelayCommand(() => Move(-1), () => currentIndex > 0);
             Next = new RelayCommand(() => Move(1), () => currentIndex < Items.Count - 1);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Interop;
 using GarraRio.Wpf.Helpers;
+using WindowZOrderControl = GarraRio.Wpf.Helpers.WindowZOrderControl;
 
 namespace Converters
 {

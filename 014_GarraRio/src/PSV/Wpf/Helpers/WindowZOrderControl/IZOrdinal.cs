@@ -9,7 +9,7 @@ namespace GarraRio.Wpf.Helpers.WindowZOrderControl
 	/// </summary>
 	public enum ZIndexOrdering
 	{
-		BackmostFirst,
-		FrontmostFirst
+		Ascending,
+		Descending
 	}
 }

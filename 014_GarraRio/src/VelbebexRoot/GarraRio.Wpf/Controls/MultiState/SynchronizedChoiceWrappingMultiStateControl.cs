@@ -63,7 +63,7 @@ internal sealed class SynchronizedChoiceWrappingMultiStateControl : WrappingMult
                 Style = choiceButtonStyle,
                 DataContext = item
             };
-            element.bto(item);
+            element.DataContextChanged(item);
             this.AddChild(element);
         }
         this.SetGroupEnabled();

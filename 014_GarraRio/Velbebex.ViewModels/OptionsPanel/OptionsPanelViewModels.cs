@@ -1,0 +1,342 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Input;
+
+using Velbebex.Common.Types.Drawing;
+using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Commands;
+using Velbebex.Services.Layouts;
+
+namespace Velbebex.ViewModels.OptionsPanel
+{
+    /// <summary>One option of the options panel (channels, triggers, timebase …): its title and icon.</summary>
+    public abstract class OptionViewModelBase : ViewModelBase
+    {
+        protected OptionViewModelBase(string titleResourceId, string iconResourceId)
+        {
+            TitleResourceId = titleResourceId;
+            IconResourceId = iconResourceId;
+        }
+
+        public string TitleResourceId { get; }
+
+        public string IconResourceId { get; }
+    }
+
+    /// <summary>
+    ///     The options panel beside (or over) the graph: shows one option at a time, opened from its toolbar
+    ///     or tool, and closed again by <see cref="Close" /> or by showing the same option once more.
+    /// </summary>
+    public sealed class OptionsPanelViewModel : ViewModelBase
+    {
+        private ViewModelBase currentOption;
+        private PanelPosition panelsPosition = PanelPosition.Left;
+        private PanelBehaviour openOverGraph = PanelBehaviour.Docked;
+
+        public OptionsPanelViewModel()
+        {
+            Close = new RelayCommand(() => CurrentOption = null);
+        }
+
+        /// <summary>The option shown, or null when the panel is closed.</summary>
+        public ViewModelBase CurrentOption
+        {
+            get => currentOption;
+            set => SetProperty(ref currentOption, value);
+        }
+
+        public bool IsOpen => currentOption != null;
+
+        public PanelPosition PanelsPosition
+        {
+            get => panelsPosition;
+            set => SetProperty(ref panelsPosition, value);
+        }
+
+        public PanelBehaviour OpenOverGraph
+        {
+            get => openOverGraph;
+            set => SetProperty(ref openOverGraph, value);
+        }
+
+        public ICommand Close { get; }
+
+        /// <summary>Shows <paramref name="option" />, or closes the panel when it is the one shown.</summary>
+        public void Toggle(ViewModelBase option)
+        {
+            CurrentOption = ReferenceEquals(currentOption, option) ? null : option;
+        }
+    }
+
+    /// <summary>The channels option: the channel groups, selected on its tab.</summary>
+    public sealed class ChannelOptionsPanelViewModel : OptionViewModelBase
+    {
+        private bool isManageProbesWithinScrollablePanelCutOff;
+        private bool isSelected;
+        private string channelName;
+        private Color channelColor;
+
+        public ChannelOptionsPanelViewModel(string channelName, Color channelColor)
+            : base("OptionsPanel.Channels.Title", "Icon.Channels")
+        {
+            this.channelName = channelName;
+            this.channelColor = channelColor;
+            Selected = new RelayCommand(() => IsSelected = true);
+            Unselected = new RelayCommand(() => IsSelected = false);
+        }
+
+        public string ChannelName
+        {
+            get => channelName;
+            set => SetProperty(ref channelName, value);
+        }
+
+        public Color ChannelColor
+        {
+            get => channelColor;
+            set => SetProperty(ref channelColor, value);
+        }
+
+        public bool IsSelected
+        {
+            get => isSelected;
+            private set => SetProperty(ref isSelected, value);
+        }
+
+        /// <summary>Whether "manage probes" no longer fits and is moved into the scrolling part of the panel.</summary>
+        public bool IsManageProbesWithinScrollablePanelCutOff
+        {
+            get => isManageProbesWithinScrollablePanelCutOff;
+            set => SetProperty(ref isManageProbesWithinScrollablePanelCutOff, value);
+        }
+
+        public ICommand Selected { get; }
+
+        public ICommand Unselected { get; }
+    }
+
+    public sealed class TimebaseOptionsPanelViewModel : OptionViewModelBase
+    {
+        public TimebaseOptionsPanelViewModel()
+            : base("OptionsPanel.Timebase.Title", "Icon.Timebase")
+        {
+        }
+    }
+
+    public sealed class MaskOptionsPanelViewModel : OptionViewModelBase
+    {
+        public MaskOptionsPanelViewModel()
+            : base("OptionsPanel.Masks.Title", "Icon.Masks")
+        {
+        }
+    }
+}
+
+namespace Velbebex.ViewModels.Toolbars
+{
+    using Velbebex.Common.Types.Engineering;
+    using Velbebex.Services.Engineering;
+
+    /// <summary>
+    ///     A toolbar that shows a setting: its label and value, up/down commands that step it, and
+    ///     <see cref="ShowPanel" />, which opens the setting's options.
+    /// </summary>
+    public abstract class SettingToolbarViewModelBase : ViewModelBase
+    {
+        private Action showPanel;
+
+        protected SettingToolbarViewModelBase(string labelResourceId)
+        {
+            LabelResourceId = labelResourceId;
+            ShowPanel = new RelayCommand(() => showPanel?.Invoke());
+            UpCommand = new RelayCommand(() => Step(1), () => CanStep(1));
+            DownCommand = new RelayCommand(() => Step(-1), () => CanStep(-1));
+        }
+
+        public string LabelResourceId { get; }
+
+        public abstract string ValueText { get; }
+
+        public ICommand ShowPanel { get; }
+
+        public ICommand UpCommand { get; }
+
+        public ICommand DownCommand { get; }
+
+        public void SetShowPanel(Action action) => showPanel = action;
+
+        protected abstract bool CanStep(int direction);
+
+        protected abstract void DoStep(int direction);
+
+        private void Step(int direction)
+        {
+            if (!CanStep(direction))
+                return;
+            DoStep(direction);
+            RaisePropertyChanged(nameof(ValueText));
+            ((RelayCommand)UpCommand).RaiseCanExecuteChanged();
+            ((RelayCommand)DownCommand).RaiseCanExecuteChanged();
+        }
+    }
+
+    /// <summary>The time per division, in 1-2-5 steps from 1 ns to 5000 s.</summary>
+    public sealed class TimebaseToolbarViewModel : SettingToolbarViewModelBase
+    {
+        private const double MinIndex = -27;
+        private const double MaxIndex = 11;
+        private double index = OneTwoFiveScaler.ScaleValueToIndex(1e-3);
+
+        public TimebaseToolbarViewModel()
+            : base("Toolbars.Timebase.Label")
+        {
+        }
+
+        public EngineeringNumber TimePerDivision => new EngineeringNumber(OneTwoFiveScaler.ScaleIndexToValue(index), EngineeringUnit.Seconds);
+
+        public override string ValueText => TimePerDivision.ToString(0, true, false) + " /div";
+
+        protected override bool CanStep(int direction) => index + direction >= MinIndex && index + direction <= MaxIndex;
+
+        protected override void DoStep(int direction)
+        {
+            index += direction;
+            RaisePropertyChanged(nameof(TimePerDivision));
+        }
+    }
+
+    /// <summary>A setting that steps through a list of named choices.</summary>
+    public abstract class ChoiceToolbarViewModelBase : SettingToolbarViewModelBase
+    {
+        private readonly string[] choices;
+        private int selectedIndex;
+
+        protected ChoiceToolbarViewModelBase(string labelResourceId, string[] choices, int selectedIndex = 0)
+            : base(labelResourceId)
+        {
+            this.choices = choices;
+            this.selectedIndex = selectedIndex;
+        }
+
+        public IReadOnlyList<string> Choices => choices;
+
+        public int SelectedIndex
+        {
+            get => selectedIndex;
+            set
+            {
+                if (SetProperty(ref selectedIndex, Math.Max(0, Math.Min(choices.Length - 1, value))))
+                    RaisePropertyChanged(nameof(ValueText));
+            }
+        }
+
+        public override string ValueText => choices[selectedIndex];
+
+        protected override bool CanStep(int direction) => selectedIndex + direction >= 0 && selectedIndex + direction < choices.Length;
+
+        protected override void DoStep(int direction) => SelectedIndex += direction;
+    }
+
+    public sealed class TriggerOptionsToolbarViewModel : ChoiceToolbarViewModelBase
+    {
+        public TriggerOptionsToolbarViewModel()
+            : base("Toolbars.Trigger.Label", new[] { "None", "Auto", "Repeat", "Single" }, 1)
+        {
+        }
+    }
+
+    /// <summary>The buffer shown of those captured.</summary>
+    public sealed class WaveformBufferToolbarViewModel : SettingToolbarViewModelBase
+    {
+        private int buffer = 1;
+
+        public WaveformBufferToolbarViewModel()
+            : base("Toolbars.WaveformBuffer.Label")
+        {
+        }
+
+        public int BufferCount { get; set; } = 1;
+
+        public int Buffer => buffer;
+
+        public override string ValueText => $"{buffer} of {BufferCount}";
+
+        protected override bool CanStep(int direction) => buffer + direction >= 1 && buffer + direction <= BufferCount;
+
+        protected override void DoStep(int direction) => buffer += direction;
+    }
+
+    public sealed class ResolutionToolbarViewModel : ChoiceToolbarViewModelBase
+    {
+        public ResolutionToolbarViewModel()
+            : base("Toolbars.Resolution.Label", new[] { "8 bits", "12 bits", "14 bits", "15 bits", "16 bits" })
+        {
+        }
+    }
+
+    public sealed class CaptureModeToolbarViewModel : ChoiceToolbarViewModelBase
+    {
+        public CaptureModeToolbarViewModel()
+            : base("Toolbars.CaptureMode.Label", new[] { "Scope", "Persistence", "Spectrum" })
+        {
+        }
+    }
+
+    /// <summary>Starts and stops capturing.</summary>
+    public sealed class CapturePlaybackToolbarViewModel : ViewModelBase
+    {
+        private bool isRunning;
+
+        public CapturePlaybackToolbarViewModel()
+        {
+            Start = new RelayCommand(() => IsRunning = true, () => !IsRunning);
+            Stop = new RelayCommand(() => IsRunning = false, () => IsRunning);
+        }
+
+        public bool IsRunning
+        {
+            get => isRunning;
+            set
+            {
+                if (!SetProperty(ref isRunning, value))
+                    return;
+                ((RelayCommand)Start).RaiseCanExecuteChanged();
+                ((RelayCommand)Stop).RaiseCanExecuteChanged();
+            }
+        }
+
+        public ICommand Start { get; }
+
+        public ICommand Stop { get; }
+    }
+
+    /// <summary>The logo, and the notifications of the application (updates, messages).</summary>
+    public sealed class NotificationLogoToolbarViewModel : ViewModelBase
+    {
+        public ObservableCollection<string> Notifications { get; } = new ObservableCollection<string>();
+    }
+
+    /// <summary>The favourite tools, shown on the toolbar.</summary>
+    public sealed class FavouritesToolbarTrayViewModel : ViewModelBase
+    {
+        public FavouritesToolbarTrayViewModel(IEnumerable<MoreTools.ToolViewModelBase> tools)
+        {
+            Favourites = new ObservableCollection<MoreTools.ToolViewModelBase>(tools.Where(t => t.IsFavourite));
+        }
+
+        public ObservableCollection<MoreTools.ToolViewModelBase> Favourites { get; }
+    }
+
+    /// <summary>The toolbars along the top of the main window, in their order.</summary>
+    public sealed class ToolbarTrayViewModel : ViewModelBase
+    {
+        public ToolbarTrayViewModel(IEnumerable<ViewModelBase> toolbars)
+        {
+            Toolbars = new ObservableCollection<ViewModelBase>(toolbars);
+        }
+
+        public ObservableCollection<ViewModelBase> Toolbars { get; }
+    }
+}
