@@ -36,6 +36,8 @@ namespace Velbebex.Services.Definitions.Buttons
         public const double LabelHeight = 26;
         public const double GapBetweenElementsInButton = 4;
         public const double Space2Pt = 2;
+        public const double ZoomButtonImageSize = 24;
+        public static readonly System.Windows.Thickness ButtonImageMarginNone = new System.Windows.Thickness(0);
     }
 
     /// <summary>The sizes of the lightbox dialogs' buttons.</summary>

@@ -163,3 +163,45 @@ namespace Velbebex.Wpf.Definitions
         public const string Deletelozenge24 = "Icon24.DeleteLozenge";
     }
 }
+
+namespace Velbebex.Services.Dialogs
+{
+    using System.Diagnostics;
+
+    using Velbebex.Common.Types.Tracer;
+
+    /// <summary>Shows a message in a plain message box and returns the answer.</summary>
+    public interface IMessageBoxService
+    {
+        MessageBoxResult Show(string text, string caption, MessageBoxButton buttons);
+    }
+
+    /// <summary>
+    ///     The message box service of the application: the application's messages go through its own dialogs
+    ///     (<see cref="IDialogService" />), so a plain message box is not shown; its text is logged and it is
+    ///     answered with its default (OK, or Yes).
+    /// </summary>
+    public sealed class DummyMessageBoxService : IMessageBoxService
+    {
+        public MessageBoxResult Show(string text, string caption, MessageBoxButton buttons)
+        {
+            ReactiveTracer.WriteLine(TraceLevel.Info, $"Message box \"{caption}\": {text}");
+            return buttons == MessageBoxButton.YesNo || buttons == MessageBoxButton.YesNoCancel ? MessageBoxResult.Yes : MessageBoxResult.OK;
+        }
+    }
+}
+
+namespace Velbebex.Interop.Windows
+{
+    using Velbebex.Interfaces.WindowServices;
+    using Velbebex.MVVM.IoC;
+
+    /// <summary>Registers the services that call into Windows itself.</summary>
+    public static class Bootstrap
+    {
+        public static void RegisterTypes()
+        {
+            VelbebexIoC.Default.Register<ISetHighPerformanceTimer, SetHighPerformanceTimer>();
+        }
+    }
+}

@@ -65,7 +65,6 @@ namespace Velbebex.ViewModels
         {
             VelbebexIoC.Default.Register<IKeyboardService, KeyboardService>();
             VelbebexIoC.Default.Register<IUsageTimeService, UsageTimeService>().Factory(_ => new UsageTimeService(Path.Combine(DataFolder, "usage.txt")));
-            VelbebexIoC.Default.Register<ISetHighPerformanceTimer, SetHighPerformanceTimer>();
         }
 
         public static void Begin()

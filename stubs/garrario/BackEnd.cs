@@ -229,4 +229,29 @@ namespace Velbebex.GarraRio.Reactive.Enums
         Streaming,
         Warning
     }
+
+    /// <summary>The stages of bringing back a device that was lost.</summary>
+    public enum DeviceRecoveryStage
+    {
+        Disconnected,
+        Detecting,
+        Detected,
+        FindingRecoveryInstance,
+        WaitingForFirmwareLoad,
+        Recovering,
+        Success
+    }
+}
+
+namespace Velbebex.Interfaces.DalDefinitions
+{
+    /// <summary>How an input channel is coupled: AC or DC, into 1 MΩ or 50 Ω.</summary>
+    public enum Coupling
+    {
+        DcWithDcPath1MΩ,
+        AcWithCapacitance1MΩ,
+        DcTerminated,
+        AcTerminated,
+        DcWithAcPath1MΩ
+    }
 }

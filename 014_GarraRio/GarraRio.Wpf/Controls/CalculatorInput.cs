@@ -195,3 +195,12 @@ namespace GarraRio.Wpf.Controls.Common
         }
     }
 }
+
+namespace GarraRio.Wpf.Controls.Common
+{
+    /// <summary>The resource keys of the calculator's texts.</summary>
+    internal static class L
+    {
+        public const string Precision = "Calculator.Precision";
+    }
+}

@@ -108,8 +108,8 @@ namespace Velbebex.ViewModels.Graph
                 Cursor = Cursors.Arrow;
                 IsToolInProgress = false;
             });
-            TouchEnterEvent = new RelayCommand<TouchInput>(t => { if (t != null) TooltipLocation = t.Location; });
-            TouchMoveEvent = new RelayCommand<TouchInput>(t => { if (t != null) TooltipLocation = t.Location; });
+            TouchEnterEvent = new RelayCommand<TouchInput>(t => { if (t != null) TooltipLocation = t.TouchLocation; });
+            TouchMoveEvent = new RelayCommand<TouchInput>(t => { if (t != null) TooltipLocation = t.TouchLocation; });
             TouchLeaveEvent = new RelayCommand<TouchInput>(_ => IsToolInProgress = false);
         }
 

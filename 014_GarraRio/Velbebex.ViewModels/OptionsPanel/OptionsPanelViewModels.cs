@@ -9,12 +9,15 @@ using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 using Velbebex.Services.Layouts;
 
-namespace Velbebex.ViewModels.OptionsPanel
+namespace Velbebex.Services.OptionsPanel
 {
-    /// <summary>One option of the options panel (channels, triggers, timebase …): its title and icon.</summary>
-    public abstract class OptionViewModelBase : ViewModelBase
+    /// <summary>
+    ///     One option of the options panel (channels, triggers, timebase …): its title and icon, the side the
+    ///     panels stand on, and the beta feature it belongs to (empty when none).
+    /// </summary>
+    public abstract class OptionsPanelViewModelBase : ViewModelBase
     {
-        protected OptionViewModelBase(string titleResourceId, string iconResourceId)
+        protected OptionsPanelViewModelBase(string titleResourceId, string iconResourceId)
         {
             TitleResourceId = titleResourceId;
             IconResourceId = iconResourceId;
@@ -23,7 +26,43 @@ namespace Velbebex.ViewModels.OptionsPanel
         public string TitleResourceId { get; }
 
         public string IconResourceId { get; }
+
+        public string BetaFeature { get; protected set; } = string.Empty;
+
+        public PanelPosition PanelsPosition => LayoutPreferences.Instance.PanelsPosition;
     }
+}
+
+namespace Velbebex.Services.Layouts
+{
+    /// <summary>The user's layout preferences: the side the panels stand on and their opacity over the graph.</summary>
+    public sealed class LayoutPreferences
+    {
+        private PanelPosition panelsPosition = PanelPosition.Left;
+
+        public static LayoutPreferences Instance { get; } = new LayoutPreferences();
+
+        public PanelPosition PanelsPosition
+        {
+            get => panelsPosition;
+            set
+            {
+                if (panelsPosition == value)
+                    return;
+                panelsPosition = value;
+                PanelsPositionChanged?.Invoke(value);
+            }
+        }
+
+        public double PanelsOpacity { get; set; } = 0.95;
+
+        public event Action<PanelPosition> PanelsPositionChanged;
+    }
+}
+
+namespace Velbebex.ViewModels.OptionsPanel
+{
+    using Velbebex.Services.OptionsPanel;
 
     /// <summary>
     ///     The options panel beside (or over) the graph: shows one option at a time, opened from its toolbar
@@ -71,7 +110,7 @@ namespace Velbebex.ViewModels.OptionsPanel
     }
 
     /// <summary>The channels option: the channel groups, selected on its tab.</summary>
-    public sealed class ChannelOptionsPanelViewModel : OptionViewModelBase
+    public sealed class ChannelOptionsPanelViewModel : OptionsPanelViewModelBase
     {
         private bool isManageProbesWithinScrollablePanelCutOff;
         private bool isSelected;
@@ -117,7 +156,7 @@ namespace Velbebex.ViewModels.OptionsPanel
         public ICommand Unselected { get; }
     }
 
-    public sealed class TimebaseOptionsPanelViewModel : OptionViewModelBase
+    public sealed class TimebaseOptionsPanelViewModel : OptionsPanelViewModelBase
     {
         public TimebaseOptionsPanelViewModel()
             : base("OptionsPanel.Timebase.Title", "Icon.Timebase")
@@ -125,7 +164,7 @@ namespace Velbebex.ViewModels.OptionsPanel
         }
     }
 
-    public sealed class MaskOptionsPanelViewModel : OptionViewModelBase
+    public sealed class MaskOptionsPanelViewModel : OptionsPanelViewModelBase
     {
         public MaskOptionsPanelViewModel()
             : base("OptionsPanel.Masks.Title", "Icon.Masks")

@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.Helpers.Measurements;
 
 namespace GarraRio.Wpf.Measurements;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reactive.Concurrency;
 using System.Windows.Threading;
 
-using Velbebex.Common.Constants;
 using Velbebex.Common.Interfaces;
 using Velbebex.Common.Localisation;
 using Velbebex.Common.Types.Events;
@@ -32,7 +31,6 @@ using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.ChannelSetup;
 using Velbebex.ViewModels.Dialogs.File;
 using Velbebex.ViewModels.Dialogs.File.RecentFiles;
-using Velbebex.ViewModels.Dialogs.GuidedFlow;
 using Velbebex.ViewModels.Dialogs.Overvoltage;
 using Velbebex.ViewModels.Dialogs.Printing;
 using Velbebex.ViewModels.Dialogs.ProbeMismatch;

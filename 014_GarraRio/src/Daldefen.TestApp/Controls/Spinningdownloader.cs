@@ -7,7 +7,6 @@ namespace GarraRio.Wpf.Controls
     using Velbebex.MVVM.Extensions;
     using Velbebex.GarraRio.Reactive.Enums;
 
-    using GarraRio.Wpf.Extensions;
 
     internal sealed partial class SpinningControl : UserControl
     {

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.MVVM.Extensions;
-using Velbebex.Services.Extensions;
 using Velbebex.Services.Themes;
 
 namespace GarraRio.Wpf.Controls

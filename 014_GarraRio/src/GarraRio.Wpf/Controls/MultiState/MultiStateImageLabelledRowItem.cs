@@ -10,7 +10,6 @@ namespace GarraRio.Wpf.Controls.MultiState
     using Velbebex.MVVM.Extensions;
     using Velbebex.MVVM.Resources;
 
-    using Wpf.Controls;
 
     /// <summary>
     ///     Internal class defining a row item with image and label control.

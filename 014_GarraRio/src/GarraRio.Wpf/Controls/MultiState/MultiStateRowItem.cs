@@ -10,7 +10,6 @@ namespace GarraRio.Wpf.Controls.MultiState
     using Velbebex.MVVM.Interfaces;
     using Velbebex.MVVM.IoC;
 
-    using Wpf.Controls;
 
     /// <summary>
     ///     Internal class defining a multi state row item with customisable image control.

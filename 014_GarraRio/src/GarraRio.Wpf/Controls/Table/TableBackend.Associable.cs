@@ -18,7 +18,6 @@ using Velbebex.Interfaces.Table;
 using Velbebex.MVVM.Extensions;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.Services.Extensions;
 using GarraRio.Wpf.Controls.Table;
 using TextAlignment = Velbebex.Common.Types.DataPresentation.TextAlignment;
 

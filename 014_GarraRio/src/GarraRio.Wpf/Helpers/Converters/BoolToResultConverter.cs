@@ -1,5 +1,4 @@
 using Converters;
-using Velbebex.Common.Types.Extensions;
 using Velbebex.MVVM.Resources;
 using System;
 using System.Globalization;

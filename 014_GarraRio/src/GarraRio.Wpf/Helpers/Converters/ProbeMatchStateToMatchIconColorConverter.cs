@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using Velbebex.GarraRio.Reactive.Probes;
-using Velbebex.Services.Extensions;
 using Velbebex.Services.Themes;
 
 namespace GarraRio.Wpf.Helpers.Converters;

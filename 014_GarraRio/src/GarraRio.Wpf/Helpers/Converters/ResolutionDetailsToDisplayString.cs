@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Data;
-using Velbebex.Common.DalDefinitions.Definitions;
 
 namespace GarraRio.Wpf.Helpers.Converters;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Data;
-using Velbebex.Interfaces.Timebase;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
-using GarraRio.Wpf.Classes;
 
 namespace GarraRio.Wpf.Triggers.Properties;
 

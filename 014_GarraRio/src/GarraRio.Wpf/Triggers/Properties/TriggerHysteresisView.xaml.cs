@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Controls;
 using System.Windows.Input;
-using GarraRio.Wpf.Classes;
 
 namespace GarraRio.Wpf.Triggers.Properties;
 

@@ -1,12 +1,8 @@
 using Converters;
-using GarraRio.Wpf.Controls.Resources;
 using GarraRio.Wpf.Helpers.PopupService;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
-using Velbebex.MVVM.Types;
-using Velbebex.Services.Interfaces;
 using Velbebex.Services.PopupService;
-using Velbebex.ViewModels.Interfaces;
 using Velbebex.ViewModels.VelbebexAi.Messages;
 using Velbebex.ViewModels.VelbebexAi.Screens;
 using System;

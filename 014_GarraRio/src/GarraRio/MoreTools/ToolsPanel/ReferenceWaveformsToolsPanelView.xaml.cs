@@ -1,5 +1,4 @@
 using GarraRio.Wpf.Controls.ToolsPanel;
-using GarraRio.Wpf.Extensions;
 
 namespace GarraRio.Wpf.MoreTools.ToolsPanel;
 

@@ -10,7 +10,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using Velbebex.ViewModels.Dialogs;
-using Velbebex.Common.Types.Platform;
 
 /// <summary>
 /// Interaction logic for AboutBoxView.xaml

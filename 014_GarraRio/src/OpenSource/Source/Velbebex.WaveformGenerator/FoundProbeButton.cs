@@ -11,7 +11,6 @@ using Velbebex.Resources;
 using Velbebex.Services.Definitions;
 using Velbebex.Services.PopupService;
 using Velbebex.ViewModels.ChannelOptions.Probes;
-using Velbebex.ViewModels.Messengers;
 
 namespace GarraRio.Wpf.Controls.Buttons
 {

@@ -3,7 +3,6 @@ using Expression = System.Linq.Expressions.Expression;
 using System.Windows;
 using System.Windows.Controls;
 using Converters;
-using Velbebex.Measurements.Definitions;
 using Velbebex.MVVM.Extensions;
 using Velbebex.Resources;
 

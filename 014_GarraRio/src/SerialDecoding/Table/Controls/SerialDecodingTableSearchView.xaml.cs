@@ -1,4 +1,3 @@
-using Velbebex.ViewModels.SerialDecoding.Table.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

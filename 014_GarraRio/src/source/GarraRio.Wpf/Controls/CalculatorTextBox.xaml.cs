@@ -17,7 +17,6 @@ using System.Windows.Input;
 using Converters;
 using Velbebex.Common.Types.Collections;
 using Velbebex.Common.Types.Engineering;
-using Velbebex.Common.Types.Extensions;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Extensions;
 using Velbebex.MVVM.Interfaces;
@@ -614,6 +613,8 @@ namespace GarraRio.Wpf.Controls
         /// <param name="value">String value in the calculator.</param>
         private void UpdateValue(string value) => DisplayValue.Text = value;
 
+        private void UpdateUnit(string unit) => DisplayUnit.Text = unit;
+
         /// <summary>
         ///     Key down event on the popup.
         /// </summary>
@@ -849,7 +850,7 @@ namespace GarraRio.Wpf.Controls
                     if (results.Count == 0)
                     {
                         DisplayBorder.ClearValue(TagProperty);
-                        DisplayBorder.ClearValue(BorderThicknessProperty);
+                        DisplayBorder.ClearValue(Border.BorderThicknessProperty);
                         DisplayBorder.ClearValue(ToolTipProperty);
                         return;
                     }

@@ -4,7 +4,6 @@ using System.Windows.Data;
 using Velbebex.Common.Types;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.WaveformNavigator;
-using Velbebex.Services.WaveformNavigator;
 
 namespace GarraRio.Wpf.WaveformNavigator;
 

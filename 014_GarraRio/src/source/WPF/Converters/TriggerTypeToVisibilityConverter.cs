@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using Velbebex.Interfaces.Triggers;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

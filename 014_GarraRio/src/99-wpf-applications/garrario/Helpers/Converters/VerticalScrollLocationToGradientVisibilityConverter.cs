@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-using Velbebex.TimeDomainWaveform.Model;
 
 namespace GarraRio.Wpf.Helpers.Converters;
 

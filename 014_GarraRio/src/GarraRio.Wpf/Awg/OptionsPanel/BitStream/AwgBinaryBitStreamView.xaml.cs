@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Velbebex.MVVM.Base;
-using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
 
 namespace GarraRio.Wpf.Awg.OptionsPanel.BitStream;
 

@@ -1,7 +1,5 @@
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Helpers.Triggers;
-using Velbebex.Interfaces.Triggers;
 
 namespace GarraRio.Wpf.Toolbars;
 

@@ -1,6 +1,5 @@
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Common.DalDefinitions;
 using Velbebex.Services.Converters;
 
 namespace GarraRio.Wpf.ChannelOptions;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using GarraRio.Wpf.Constants;
 using GarraRio.Wpf.Controls.Buttons;
 using Velbebex.Common.Types.Drawing.Interfaces;
 using Velbebex.MVVM.Extensions;

@@ -15,7 +15,6 @@ using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.ViewLocation;
 using Velbebex.MVVM.WPF.Extensions;
 using Velbebex.Services.PopupService;
-using GarraRio.Helpers.PopupService;
 using GarraRio.Wpf.MainView;
 using Point = Velbebex.Common.Types.Drawing.Point;
 using Size = Velbebex.Common.Types.Drawing.Size;

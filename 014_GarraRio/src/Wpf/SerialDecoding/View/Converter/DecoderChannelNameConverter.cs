@@ -3,7 +3,6 @@ namespace GarraRio.Wpf.SerialDecoding.Converter
     using System;
     using System.Globalization;
     using System.Windows.Data;
-    using Velbebex.GarraRio.Reactive.DataSources;
     /// <summary>
     /// Converter to Determine the channel name based on the input.
     /// </summary>

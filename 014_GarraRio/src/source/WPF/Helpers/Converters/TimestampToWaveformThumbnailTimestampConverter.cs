@@ -2,9 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Velbebex.Common;
-using Velbebex.Common.ExtensionMethods;
 using Velbebex.Common.Types;
-using Velbebex.Common.Types.DalDefinitions;
 using Velbebex.Services.Definitions;
 
 namespace GarraRio.Wpf.Helpers.Converters

@@ -4,7 +4,6 @@ using System.Windows.Data;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.WPF.Converters;
-using Velbebex.GarraRio.Reactive.Channels;
 using Velbebex.Services.Converters;
 
 namespace GarraRio.Wpf.Helpers.Converters

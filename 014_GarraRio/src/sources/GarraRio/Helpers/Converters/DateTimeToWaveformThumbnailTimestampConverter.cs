@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Services.WaveformNavigator;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Velbebex.Measurements.Resources;
 using Velbebex.MVVM;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;

@@ -1,4 +1,3 @@
-using Velbebex.GarraRio.Reactive.Channels;
 using System;
 using System.Globalization;
 using System.Windows.Data;

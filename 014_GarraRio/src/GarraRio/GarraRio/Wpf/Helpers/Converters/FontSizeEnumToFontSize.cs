@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.Helpers.Probes;
-using Velbebex.Interfaces.Probes;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

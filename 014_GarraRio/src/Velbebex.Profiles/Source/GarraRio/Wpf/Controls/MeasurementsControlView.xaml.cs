@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Velbebex.ViewModels.Measurements;
 using Velbebex.Common.Types.Collections;
-using Velbebex.Resources.Types;
 using Velbebex.MVVM.Extensions;
 
 namespace GarraRio.Wpf.Measurements

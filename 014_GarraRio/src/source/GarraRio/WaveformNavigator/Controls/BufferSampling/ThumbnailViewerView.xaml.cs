@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Velbebex.Common.Types.WaveformNavigator;
 using Velbebex.MVVM.Extensions;
-using Velbebex.Services.WaveformNavigator;
 using Velbebex.ViewModels.WaveformNavigator;
 using DrawingSize = Velbebex.Common.Types.Drawing.Size;
 

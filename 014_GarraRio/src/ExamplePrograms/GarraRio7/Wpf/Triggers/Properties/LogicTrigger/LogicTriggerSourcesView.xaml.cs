@@ -11,7 +11,6 @@ namespace GarraRio.Wpf.Triggers.Properties.LogicTrigger
     using Converters;
     using Velbebex.MVVM.IoC;
     using Velbebex.Services.PopupService;
-    using Wpf.Helpers.PopupService;
 
     internal sealed partial class LogicTriggerSourcesView : UserControl, IComponentConnector
 	{

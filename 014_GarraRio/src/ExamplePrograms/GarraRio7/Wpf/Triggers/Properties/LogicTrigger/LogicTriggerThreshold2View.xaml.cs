@@ -5,7 +5,6 @@ namespace GarraRio.Wpf.Triggers.Properties.LogicTrigger
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Markup;
-    using Wpf.Controls;
 
     internal sealed partial class LogicTriggerThreshold2View : UserControl, IComponentConnector
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Data;
 using Velbebex.GarraRio.Reactive.Enums;
-using GarraRio.Wpf.Resources;
 
 namespace Converters
 {

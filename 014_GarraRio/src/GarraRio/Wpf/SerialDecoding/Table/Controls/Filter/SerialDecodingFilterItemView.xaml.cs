@@ -3,7 +3,6 @@ using GarraRio.Wpf.Helpers.PopupService;
 using Velbebex.MVVM.Extensions;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.PopupService;
-using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

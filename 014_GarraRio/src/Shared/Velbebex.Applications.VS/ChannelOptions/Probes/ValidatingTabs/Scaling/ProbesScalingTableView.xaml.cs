@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Converters;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 
 namespace GarraRio.Wpf.ChannelOptions.Probes.ValidatingTabs.Scaling;
 

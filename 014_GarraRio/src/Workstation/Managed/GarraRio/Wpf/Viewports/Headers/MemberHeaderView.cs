@@ -1,10 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using GarraRio.Wpf.Primitives;
 
 using Velbebex.MVVM;
-using Velbebex.ViewModels.Tooltips;
 using Velbebex.ViewModels.Viewports;
 using Velbebex.Resources;
 

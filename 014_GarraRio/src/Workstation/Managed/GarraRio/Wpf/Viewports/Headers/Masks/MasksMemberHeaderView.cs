@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using GarraRio.Wpf.Primitives;
 
 using Velbebex.MVVM;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Masks;
