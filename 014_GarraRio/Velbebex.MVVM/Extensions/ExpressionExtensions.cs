@@ -13,6 +13,12 @@ namespace Velbebex.MVVM.Extensions
             return GetMemberName(expression.Body);
         }
 
+        /// <summary>The same, callable without qualification where the class is imported with <c>using static</c>.</summary>
+        public static string GetPropertyNameFromTypedExpression<T>(Expression<Func<T, object>> expression, bool unqualified = true)
+        {
+            return GetMemberName(expression.Body);
+        }
+
         public static string GetPropertyNameFromTypedExpression<T, TValue>(this Expression<Func<T, TValue>> expression)
         {
             return GetMemberName(expression.Body);

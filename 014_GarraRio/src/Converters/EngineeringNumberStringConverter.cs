@@ -29,5 +29,10 @@ internal sealed partial class EngineeringNumberStringConverter : IValueConverter
 
         return resourceString;
     }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+        return Velbebex.Services.Engineering.EngineeringParser.TryParseString(value as string, null, out var number) ? number : Binding.DoNothing;
+    }
     #endregion
 }

@@ -167,6 +167,10 @@ internal sealed partial class UpDownGroup : ContentControl
             _downCommand.CanExecuteChanged += OnDownCommandCanExecuteChanged;
     }
 
+    private void OnUpCommandCanExecuteChanged(object? sender, EventArgs e) => UpCommandCanExecute = _upCommand?.CanExecute(null) ?? false;
+
+    private void OnDownCommandCanExecuteChanged(object? sender, EventArgs e) => DownCommandCanExecute = _downCommand?.CanExecute(null) ?? false;
+
     protected override void OnPreviewMouseWheel(MouseWheelEventArgs e)
     {
         var delay = e.Timestamp - _lastScrollTimestamp;
@@ -186,6 +190,11 @@ internal sealed partial class UpDownGroup : ContentControl
 internal sealed class UpDownImage : ThemedImageBase
 {
     protected static readonly ThemedImageCache imageCache = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<ThemedImageCache>(StringTable.GetString(40338));
+
+    public UpDownImage()
+        : base(handler => imageCache.CacheChanged += handler, handler => imageCache.CacheChanged -= handler)
+    {
+    }
 
     protected override BitmapSource GetImage(string name, ThemedIconState state)
     {

@@ -82,6 +82,8 @@ internal sealed partial class ZoomButton : ImageButton
     RepeatService?.Dispose();
   }
 
+  private void OnCommandCanExecuteChanged(object? sender, EventArgs e) => CommandCanExecute = RepeatCommand?.CanExecute(parameter: null) ?? false;
+
   private void CreateRepeatServiceFromCommand()
   {
     RepeatService = new RepeatInputService(RepeatCommand);

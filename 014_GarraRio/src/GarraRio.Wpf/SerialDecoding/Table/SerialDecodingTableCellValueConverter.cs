@@ -34,6 +34,10 @@ internal sealed class SerialDecodingTableCellValueConverter : ILookupConverter {
         return string.Empty;
     }
 
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
+        return Convert(new[] { value, null }, targetType, parameter, culture);
+    }
+
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) {
         throw new NotSupportedException();
     }

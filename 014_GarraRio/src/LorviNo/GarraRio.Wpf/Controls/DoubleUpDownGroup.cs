@@ -177,6 +177,14 @@ namespace GarraRio.Wpf.Controls
             Unloaded += OnUnloaded;
         }
 
+        private void TopUpCommand_CanExecuteChanged(object sender, System.EventArgs e) => TopUpCommandCanExecute = TopUpCommand?.CanExecute(null) ?? false;
+
+        private void BottomUpCommand_CanExecuteChanged(object sender, System.EventArgs e) => BottomUpCommandCanExecute = BottomUpCommand?.CanExecute(null) ?? false;
+
+        private void TopDownCommand_CanExecuteChanged(object sender, System.EventArgs e) => TopDownCommandCanExecute = TopDownCommand?.CanExecute(null) ?? false;
+
+        private void BottomDownCommand_CanExecuteChanged(object sender, System.EventArgs e) => BottomDownCommandCanExecute = BottomDownCommand?.CanExecute(null) ?? false;
+
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             if (DataContext is null)

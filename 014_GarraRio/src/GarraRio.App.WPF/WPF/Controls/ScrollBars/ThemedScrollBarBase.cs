@@ -187,6 +187,10 @@ namespace GarraRio.Wpf.Controls.ScrollBars
             if (downCommand is not null) downCommand.CanExecuteChanged -= DownCommand_CanExecuteChanged;
         }
 
+        private void UpCommand_CanExecuteChanged(object sender, EventArgs e) => UpCommandCanExecute = upCommand?.CanExecute(null) ?? false;
+
+        private void DownCommand_CanExecuteChanged(object sender, EventArgs e) => DownCommandCanExecute = downCommand?.CanExecute(null) ?? false;
+
         public RepeatInputService UpRepeatService
         {
             get => (RepeatInputService) GetValue(UpRepeatServiceProperty);

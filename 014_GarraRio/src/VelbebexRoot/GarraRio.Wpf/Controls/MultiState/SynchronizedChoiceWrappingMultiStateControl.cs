@@ -100,6 +100,11 @@ internal sealed class SynchronizedChoiceWrappingMultiStateControl : WrappingMult
         GroupEnabledProperty = DependencyProperty.Register(ExpressionExtensions.GetPropertyNameFromTypedExpression<SynchronizedChoiceWrappingMultiStateControl>(o => o.GroupEnabled), typeof(bool), typeof(SynchronizedChoiceWrappingMultiStateControl), new PropertyMetadata(false));
     }
 
+    private void SetGroupEnabled()
+    {
+        this.GroupEnabled = this.IsEnabled && (this.items?.Any(item => item.IsEnabled) ?? false);
+    }
+
     private void OnItemEnabledChanged(bool isEnabled)
     {
         this.SetGroupEnabled();

@@ -54,6 +54,12 @@ namespace GarraRio.Wpf.Controls.Buttons
                 button.contextHelpPopup.HyperlinkId = e.NewValue as string;
         }
 
+        private static void HelpHyperlink_Changed(DependencyObject source, DependencyPropertyChangedEventArgs e)
+        {
+            if (source is ThemedToolTipButton button)
+                button.contextHelpPopup.IsHyperlinkVisible = e.NewValue is true;
+        }
+
         public string HelpTextResourceId
         {
             get => (string)GetValue(HelpTextResourceIdProperty);

@@ -8,6 +8,11 @@ namespace GarraRio.Wpf.Controls.Images
 {
     internal sealed class LozengeImage : ThemedImageBase
     {
+        public LozengeImage()
+            : base(handler => ImageCache.CacheChanged += handler, handler => ImageCache.CacheChanged -= handler)
+        {
+        }
+
         protected override BitmapSource GetImage(string imageName, ThemedIconState state)
         {
             return ImageCache.GetImage(imageName, state, default(Color?));
