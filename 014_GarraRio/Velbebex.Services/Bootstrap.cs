@@ -9,6 +9,8 @@ namespace Velbebex.Services
         public static void RegisterTypes()
         {
             VelbebexIoC.Default.Register<IMessageService, MessageService>();
+            VelbebexIoC.Default.Register<Velbebex.Common.Types.Drawing.Interfaces.IImageFactory, Velbebex.Services.Themes.ImageFactory>();
+            VelbebexIoC.Default.Register<Velbebex.Services.Viewports.IFullscreenModeService, Velbebex.Services.Viewports.FullscreenModeService>();
         }
     }
 }

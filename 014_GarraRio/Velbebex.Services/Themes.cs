@@ -275,3 +275,25 @@ namespace Converters
         protected override ThemedIcon<BitmapSource> CreateThemedIcon(string name) => new ThemedIconImage(name);
     }
 }
+
+namespace Velbebex.Common.Types.Drawing.Interfaces
+{
+    /// <summary>Makes the images of named resources (logos, icons) for drawing outside the views (printing).</summary>
+    public interface IImageFactory
+    {
+        IImage FromResourceId(string resourceId);
+    }
+}
+
+namespace Velbebex.Services.Themes
+{
+    using Velbebex.Common.Types.Drawing.Interfaces;
+
+    /// <summary>
+    ///     The application ships no image art: each resource image is a blank placeholder of the icon size.
+    /// </summary>
+    public sealed class ImageFactory : IImageFactory
+    {
+        public IImage FromResourceId(string resourceId) => new PlaceholderIcon();
+    }
+}

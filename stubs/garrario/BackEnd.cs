@@ -190,6 +190,12 @@ namespace Velbebex.Services.Analytics
     /// <summary>Analytics are not sent anywhere: events go to the log.</summary>
     public static class AnalyticsReporter
     {
+        public static void PostEvent(string name, string description, System.Collections.Generic.IDictionary<string, object> parameters, bool immediate)
+        {
+            var values = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => $"{p.Key}={p.Value}"));
+            ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {description} {values}");
+        }
+
         public static void PostTimedEvent(string name, TimeSpan duration, string description)
         {
             ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {duration.TotalMilliseconds:F0} ms ({description})");

@@ -444,7 +444,7 @@ namespace Velbebex.ViewModels.Viewports.UtilityViewports.VelbebexAi
     }
 }
 
-namespace Velbebex.Common.Types.Views
+namespace Velbebex.Services.EventPublishers
 {
     /// <summary>A member header was grabbed at (X, Y) on screen.</summary>
     public sealed class ViewsGrabEvent

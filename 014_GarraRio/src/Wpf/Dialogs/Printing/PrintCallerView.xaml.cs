@@ -388,7 +388,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
 
         private void SetFooter()
         {
-            var exePath = Assembly.GetExecutingAssembly();
+            var exePath = System.Reflection.Assembly.GetExecutingAssembly();
 
             var tSoft = _localizer.GetObject(@"Application.Property") as string;
             var tPage = _localizer.GetObject(@"Word.Page") as string;

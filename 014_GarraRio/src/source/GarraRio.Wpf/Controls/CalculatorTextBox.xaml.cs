@@ -856,7 +856,7 @@ namespace GarraRio.Wpf.Controls
                     }
 
                     DisplayBorder.SetValue(TagProperty, @"ValidationError");
-                    DisplayBorder.SetValue(BorderThicknessProperty, new Thickness(1, 1, 1, 1));
+                    DisplayBorder.SetValue(Border.BorderThicknessProperty, new Thickness(1, 1, 1, 1));
                     DisplayBorder.SetValue(ToolTipProperty, string.Join(Environment.NewLine, results.Select(x => x.ErrorContent)));
                 }
             });

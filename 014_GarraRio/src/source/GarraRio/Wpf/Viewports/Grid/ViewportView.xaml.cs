@@ -256,7 +256,7 @@ namespace GarraRio.Wpf.Viewports.Grid
                 _compositeSubscriptions
                     .Add
                     (
-                        ((Disposable)_viewModel).WhenDisposing.ObserveOn(_synchronizer.MainScheduler)
+                        ((Velbebex.MVVM.Base.Disposable)_viewModel).WhenDisposing.ObserveOn(_synchronizer.MainScheduler)
                             .Subscribe(ViewModel_Disposing)
                     );
             }

@@ -106,7 +106,7 @@ namespace GarraRio.Wpf.Controls.Buttons
             DependencyProperty.Register(GetPropertyNameFromTypedExpression<ThemedToolTipButton>(x => x.PopupPlacementMode),
                                         typeof(PlacementMode),
                                         typeof(ThemedToolTipButton),
-                                        new PropertyMetadata(PlacementMode.BottomEdgeAlignedLeft));
+                                        new PropertyMetadata(PlacementMode.Bottom));
 
         public PlacementMode PopupPlacementMode
         {
