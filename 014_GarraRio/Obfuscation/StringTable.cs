@@ -133,6 +133,46 @@ namespace Converters
             { 52167, " cannot take " },
             { 52121, "OnCurrentYChanged: " },
             { 50195, " cannot take " },
+            // Views that load their markup from a pack URI (decompiled designer code)
+            { 18653, "/GarraRio.Wpf;component/src/velbebex_sdk_apps/eobd-plugin/garrario/wpf/vehicledetails/vehicledetailspropertiesview.xaml" },
+            { 19270, "/GarraRio.Wpf;component/src/velbebex_sdk_apps/eobd-plugin/garrario/wpf/vehicledetails/vehicledetailsview.xaml" },
+            { 19979, "/GarraRio.Wpf;component/src/velbebex_sdk_apps/eobd-plugin/garrario/wpf/vehicledetails/totalpowerview.xaml" },
+            { 20179, "/GarraRio.Wpf;component/src/velbebex_sdk_apps/eobd-plugin/garrario/wpf/vehicledetails/vehicletypedetailsview.xaml" },
+            { 27906, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratortyphoonfilterenabledview.xaml" },
+            { 28018, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratoramplitudeview.xaml" },
+            { 28164, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratorbasictabview.xaml" },
+            { 28854, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/sweeptab/signalgeneratorsweeptypeview.xaml" },
+            { 28867, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratorfrequencyview.xaml" },
+            { 29845, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratoroffsetview.xaml" },
+            { 29979, "/GarraRio.Wpf;component/src/garrario/wpf/signalgenerator/optionspanel/basictab/signalgeneratorenabledview.xaml" },
+            { 50676, "/GarraRio.Wpf;component/src/velbebex.garrario/triggertimecontrolview.xaml" },
+            { 50695, "/GarraRio.Wpf;component/src/velbebex.garrario/triggertimemeasurementview.xaml" },
+            // Element names that the views' markup gives (found by name at run time)
+            { 2237, "FixedOptionsPanel" },
+            { 2367, "ChannelOptionsTabItemBorder" },
+            { 2809, "FixedManageProbesView" },
+            { 2887, "ChannelOptionsDockPanel" },
+            { 2951, "FixedManageProbesViewPresenter" },
+            { 3051, "FixedChannelTabMinimizeViewContent" },
+            { 51471, "StatisticsPanel" },
+            // Resource keys and binding paths of the multi-state buttons (the Fonts definitions resource)
+            { 40451, "MultiStateButtonStyle" },
+            { 40685, "Fonts" },
+            { 40629, "Medium" },
+            { 40591, "Small" },
+            { 40689, "ActualWidth" },
+            { 40626, "ActualHeight" },
+            { 40646, "SelectedItem" },
+            { 40753, "{0}" },
+            // Property names and labels
+            { 1071, "CurrentOption" },
+            { 19042, "VehicleDetailsView" },
+            { 20258, "Validation" },
+            // Software filters of the probes (filter, resource id of its text)
+            { 48870, "LowPass" },
+            { 48831, "Probes.SoftwareFilter.LowPass" },
+            { 48795, "HighPass" },
+            { 48912, "Probes.SoftwareFilter.HighPass" },
         };
 
         public static string GetString(int id)
