@@ -1,39 +1,207 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
 using System.Windows.Input;
 
+using Velbebex.Common.Interfaces;
+using Velbebex.Common.Types.Drawing;
+using Velbebex.GarraRio.Reactive.Enums;
 using Velbebex.GarraRio.Reactive.SaveLoad;
 using Velbebex.Helpers.Files;
+using Velbebex.Interfaces.Table;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
 using Velbebex.Services.Layouts;
+using Velbebex.Services.Viewports;
+using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.ConnectDetect;
+using Velbebex.ViewModels.Dialogs;
+using Velbebex.ViewModels.Dialogs.Printing;
+using Velbebex.ViewModels.Dialogs.File;
+using Velbebex.ViewModels.Feedback;
+using Velbebex.ViewModels.Graph;
+using Velbebex.ViewModels.Measurements;
+using Velbebex.ViewModels.MoreTools;
+using Velbebex.ViewModels.MoreTools.OptionsPanel;
+using Velbebex.ViewModels.MoreTools.Toolbar;
+using Velbebex.ViewModels.MoreTools.ToolsPanel;
+using Velbebex.ViewModels.SaveFileProcess;
+using Velbebex.ViewModels.Notes;
+using Velbebex.ViewModels.OptionsPanel;
+using Velbebex.ViewModels.SetupWizard;
+using Velbebex.ViewModels.Timebase;
+using Velbebex.ViewModels.Toolbars;
+using Velbebex.ViewModels.VehicleDetails;
+using Velbebex.ViewModels.VelbebexAi.Screens;
+using Velbebex.ViewModels.Viewports;
+using Velbebex.ViewModels.Viewports.GraphMember;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Measurements;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.VelbebexAi;
+using Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator;
+using Velbebex.ViewModels.WaveformNavigator;
 
 namespace Velbebex.ViewModels.MainWindow
 {
-    /// <summary>The main window: panel layout, opening files, and the dialogs of the device setup.</summary>
+    /// <summary>
+    ///     The main window: the toolbars, the options panel, the viewport grid with the graph, the properties
+    ///     sheet (channels and the other items of the capture, the tools panel), and the tools. Its data is the
+    ///     back end's application model (the current machine), which files are loaded into and saved from.
+    /// </summary>
     public sealed class MainWindowViewModel : ViewModelBase
     {
+        private static readonly (string Name, Color Colour)[] ChannelColours =
+        {
+            ("A", Color.FromArgb(255, 31, 119, 180)),
+            ("B", Color.FromArgb(255, 214, 39, 40)),
+            ("C", Color.FromArgb(255, 44, 160, 44)),
+            ("D", Color.FromArgb(255, 227, 155, 0))
+        };
+
         private readonly PPS.Application application = Velbebex.GarraRio.Bootstrap.CreateBindingManager().SetupDevices;
-        private PanelPosition panelsPosition = PanelPosition.Left;
-        private PanelBehaviour optionsPanelOverGraph = PanelBehaviour.Docked;
+        private readonly Dictionary<Type, ToolViewModelBase> tools = new Dictionary<Type, ToolViewModelBase>();
         private bool toolboxCurrentlyBusy;
+        private string lastFilePath;
 
         public MainWindowViewModel()
         {
             OpenFileCommand = new RelayCommand<string>(OpenFile);
+
+            // Properties sheet: one group per input channel, its options opened from it
+            Channels = new ObservableCollection<ChannelGroupViewModel>(ChannelColours.Select(c => new ChannelGroupViewModel(c.Name, c.Colour)));
+            ChannelOptions = Channels.ToDictionary(c => c, c => new ChannelOptionsPanelViewModel(c.Name, c.Colour));
+            foreach (var channel in Channels)
+                channel.SetShowPanel(() => OptionsPanel.Toggle(ChannelOptions[channel]));
+
+            // Graph and the other viewport members
+            Graph = ShouldDispose(new GraphViewModel(application));
+            Measurements = ShouldDispose(new MeasurementMainGridViewModel(application));
+            Navigator = ShouldDispose(new ThumbnailViewerViewModel(application));
+            Notes = new NotesViewModel();
+            ConnectDetect = new ConnectDetectViewModel(Channels.Select(c => c.Name));
+            Assistant = new VelbebexAiChatScreenViewModel();
+            MainViewportGrid = ShouldDispose(new MainViewportGridViewModel(new GraphMemberHeaderViewModel(Graph)));
+
+            // Options
+            Timebase = new TimebaseCollectionConfigViewModel();
+            TimebaseOptions = new TimebaseOptionsPanelViewModel(Timebase);
+            TriggerOptions = new TriggerOptionsPanelViewModel(new Velbebex.ViewModels.Triggers.TriggerTypeOptionViewModel());
+            MeasurementsOptions = new MeasurementsOptionsPanelViewModel(Measurements);
+            WaveformNavigatorOptions = new WaveformNavigatorOptionsPanelViewModel(Navigator);
+            SettingsOptions = new SettingsOptionsPanelViewModel();
+
+            // Tools
+            CreateTools();
+            ToolsPanel = new ToolsPanelViewModel(Tool<MoreToolsToolsPanelViewModel>(), tools.Values.Where(t => !(t is MoreToolsToolsPanelViewModel || t is MoreToolsToolbarViewModel)));
+            MoreToolsOptions = new MoreToolsOptionsPanelViewModel(new[]
+            {
+                new MoreToolsGroupViewModel("MoreTools.Group.File", Tool<OpenDialogToolbarViewModel>(), Tool<SaveDialogToolbarViewModel>(), Tool<PrintToolbarViewModel>(), Tool<CopyAsImageToolbarViewModel>(), Tool<CopyAsTextToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.Analysis", Tool<MeasurementsToolbarViewModel>(), Tool<RulersToolbarViewModel>(), Tool<MathChannelsToolbarViewModel>(), Tool<ReferenceWaveformToolbarViewModel>(), Tool<MasksToolbarViewModel>(), Tool<SerialDecodingToolbarViewModel>(), Tool<DeepMeasureToolbarViewModel>(), Tool<ActionsToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.View", Tool<ViewportsToolbarViewModel>(), Tool<NotesToolbarViewModel>(), Tool<ConnectDetectToolbarViewModel>(), Tool<ChannelLabelsToolbarViewModel>(), Tool<FullscreenModeToolbarViewModel>(), Tool<WaveformManagerToolbarViewModel>(), Tool<WaveformLibraryToolbarViewModel>(), Tool<VelbebexAiToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.Setup", Tool<ConnectDeviceToolbarViewModel>(), Tool<AutoSetupToolbarViewModel>(), Tool<DefaultSetupToolbarViewModel>(), Tool<ResetConfigurationToolbarViewModel>(), Tool<SetupWizardToolbarViewModel>(), Tool<VehicleDetailsToolbarViewModel>(), Tool<InstrumentsToolbarViewModel>(), Tool<GuidedTestsToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.Help", Tool<SettingsToolbarViewModel>(), Tool<HelpToolbarViewModel>(), Tool<SendFeedbackToolbarViewModel>(), Tool<AboutToolbarViewModel>())
+            });
+            Tool<MoreToolsToolsPanelViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+            Tool<MoreToolsToolbarViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+
+            // Toolbars along the top
+            var timebaseToolbar = new TimebaseToolbarViewModel();
+            timebaseToolbar.SetShowPanel(() => OptionsPanel.Toggle(TimebaseOptions));
+            var triggerToolbar = new TriggerOptionsToolbarViewModel();
+            triggerToolbar.SetShowPanel(() => OptionsPanel.Toggle(TriggerOptions));
+            var bufferToolbar = new WaveformBufferToolbarViewModel();
+            bufferToolbar.SetShowPanel(() => OptionsPanel.Toggle(WaveformNavigatorOptions));
+            Favourites = new FavouritesToolbarTrayViewModel(tools.Values);
+            ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
+            {
+                timebaseToolbar,
+                triggerToolbar,
+                bufferToolbar,
+                new ResolutionToolbarViewModel(),
+                new CaptureModeToolbarViewModel(),
+                new CapturePlaybackToolbarViewModel(),
+                new NotificationLogoToolbarViewModel(),
+                Favourites
+            });
+            application.MachineChanged += OnMachineChanged;
+            ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => application.MachineChanged -= OnMachineChanged));
+            BufferToolbar = bufferToolbar;
         }
+
+        public PPS.Application Application => application;
+
+        public ToolbarTrayViewModel ToolbarTray { get; }
+
+        public FavouritesToolbarTrayViewModel Favourites { get; }
+
+        public WaveformBufferToolbarViewModel BufferToolbar { get; }
+
+        public OptionsPanelViewModel OptionsPanel { get; } = new OptionsPanelViewModel();
+
+        public MainViewportGridViewModel MainViewportGrid { get; }
+
+        public ToolsPanelViewModel ToolsPanel { get; }
+
+        public GraphViewModel Graph { get; }
+
+        public MeasurementMainGridViewModel Measurements { get; }
+
+        public ThumbnailViewerViewModel Navigator { get; }
+
+        public NotesViewModel Notes { get; }
+
+        public ConnectDetectViewModel ConnectDetect { get; }
+
+        public VelbebexAiChatScreenViewModel Assistant { get; }
+
+        public TimebaseCollectionConfigViewModel Timebase { get; }
+
+        public ObservableCollection<ChannelGroupViewModel> Channels { get; }
+
+        public IReadOnlyDictionary<ChannelGroupViewModel, ChannelOptionsPanelViewModel> ChannelOptions { get; }
+
+        public TimebaseOptionsPanelViewModel TimebaseOptions { get; }
+
+        public TriggerOptionsPanelViewModel TriggerOptions { get; }
+
+        public MeasurementsOptionsPanelViewModel MeasurementsOptions { get; }
+
+        public WaveformNavigatorOptionsPanelViewModel WaveformNavigatorOptions { get; }
+
+        public SettingsOptionsPanelViewModel SettingsOptions { get; }
+
+        public MoreToolsOptionsPanelViewModel MoreToolsOptions { get; }
+
+        public VehicleDetailsViewModel VehicleDetails { get; } = new VehicleDetailsViewModel();
 
         public PanelPosition PanelsPosition
         {
-            get => panelsPosition;
-            set => SetProperty(ref panelsPosition, value);
+            get => LayoutPreferences.Instance.PanelsPosition;
+            set
+            {
+                if (LayoutPreferences.Instance.PanelsPosition == value)
+                    return;
+                LayoutPreferences.Instance.PanelsPosition = value;
+                OptionsPanel.PanelsPosition = value;
+                RaisePropertyChanged();
+            }
         }
 
         public PanelBehaviour OptionsPanelOverGraph
         {
-            get => optionsPanelOverGraph;
-            set => SetProperty(ref optionsPanelOverGraph, value);
+            get => OptionsPanel.OpenOverGraph;
+            set
+            {
+                if (OptionsPanel.OpenOverGraph == value)
+                    return;
+                OptionsPanel.OpenOverGraph = value;
+                RaisePropertyChanged();
+            }
         }
 
         /// <summary>Whether a tool is saving or loading, so that closing needs a confirmation.</summary>
@@ -47,7 +215,93 @@ namespace Velbebex.ViewModels.MainWindow
         public ICommand OpenFileCommand { get; }
 
         /// <summary>The dialog service that shows the device-setup and firmware dialogs.</summary>
-        public IDialogService SetupDialogs => VelbebexIoC.Default.Resolve<IDialogService>(nameof(MainWindowViewModel));
+        public IDialogService SetupDialogs => Dialogs;
+
+        private static IDialogService Dialogs => VelbebexIoC.Default.Resolve<IDialogService>(nameof(MainWindowViewModel));
+
+        public T Tool<T>() where T : ToolViewModelBase => (T)tools[typeof(T)];
+
+        private void Add<T>(T tool, Action action, bool favourite = false) where T : ToolViewModelBase
+        {
+            tool.SetAction(action);
+            tool.IsFavourite = favourite;
+            tools[typeof(T)] = tool;
+        }
+
+        private void CreateTools()
+        {
+            Add(new MoreToolsToolsPanelViewModel(), null);
+            Add(new MoreToolsToolbarViewModel(), null);
+            Add(new OpenDialogToolbarViewModel(), ShowOpenDialog, true);
+            Add(new SaveDialogToolbarViewModel(), ShowSaveDialog, true);
+            Add(new PrintToolbarViewModel(), () => Dialogs?.ShowModal(new PrintCallerViewModel(application)), true);
+            Add(new CopyAsImageToolbarViewModel(), CopyAsImage);
+            Add(new CopyAsTextToolbarViewModel(), CopyAsText);
+            Add(new MeasurementsToolbarViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions), true);
+            Add(new MeasurementsToolsPanelViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions));
+            Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel())));
+            Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(new MathLibraryOptionsPanelViewModel()));
+            Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(new ReferenceWaveformOptionsPanelViewModel()));
+            Add(new MasksToolbarViewModel(), () => OptionsPanel.Toggle(new MaskOptionsPanelViewModel(Channels[0].Name)));
+            Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new OptionPageViewModel("OptionsPanel.SerialDecoding.Title", "Icon.SerialDecoding")));
+            Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
+            Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(new ActionOptionsPanelViewModel()));
+            Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
+            Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
+            Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
+            Add(new ChannelLabelsToolbarViewModel(), () => OptionsPanel.Toggle(ChannelOptions[Channels[0]]));
+            Add(new FullscreenModeToolbarViewModel(), ToggleFullscreen);
+            Add(new WaveformManagerToolbarViewModel(), () => ShowMember(ViewportMemberKind.Navigator, WaveformNavigatorOptions));
+            Add(new WaveformLibraryToolbarViewModel(), ShowOpenDialog);
+            Add(new VelbebexAiToolbarViewModel(), () => ShowMember(ViewportMemberKind.Assistant, null));
+            Add(new ConnectDeviceToolbarViewModel(), ShowDeviceSelection);
+            Add(new AutoSetupToolbarViewModel(), () => Graph.Redraw());
+            Add(new DefaultSetupToolbarViewModel(), DefaultSetup);
+            Add(new ResetConfigurationToolbarViewModel(), DefaultSetup);
+            Add(new SetupWizardToolbarViewModel(), ShowSetupWizard);
+            Add(new VehicleDetailsToolbarViewModel(), () => Dialogs?.ShowModal(VehicleDetails));
+            Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
+            Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
+            Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
+            Add(new SettingsToolbarViewModel(), () => OptionsPanel.Toggle(SettingsOptions));
+            Add(new HelpToolbarViewModel(), () => Dialogs?.ShowModal(new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Information, "Help.Text")));
+            Add(new SendFeedbackToolbarViewModel(), () => Dialogs?.ShowModal(new FeedbackDialogViewModel(_ => { })));
+            Add(new AboutToolbarViewModel(), () => Dialogs?.ShowModal(new AboutBoxViewModel { DeviceModel = "Demo", Connected = false }));
+            Tool<GuidedTestsToolbarViewModel>().IsEnabled = Tool<GuidedTestsToolsPanelViewModel>().IsEnabled =
+                Velbebex.Services.FeatureFlagging.FeatureFlag.IsEnabled(Velbebex.Services.FeatureFlagging.FeatureName.Guided);
+        }
+
+        private enum ViewportMemberKind
+        {
+            Measurements,
+            Notes,
+            ConnectDetect,
+            Navigator,
+            Assistant
+        }
+
+        /// <summary>Shows a member (measurements, notes …) in the main viewport, once, and its options when it has some.</summary>
+        private void ShowMember(ViewportMemberKind kind, ViewModelBase options)
+        {
+            var existing = MainViewportGrid.AllMembers;
+            MemberHeaderViewModel member = kind switch
+            {
+                ViewportMemberKind.Measurements => existing.OfType<MeasurementsMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new MeasurementsMemberHeaderViewModel(Measurements),
+                ViewportMemberKind.Notes => existing.OfType<NotesMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new NotesMemberHeaderViewModel(Notes),
+                ViewportMemberKind.ConnectDetect => existing.OfType<ConnectDetectMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ConnectDetectMemberHeaderViewModel(ConnectDetect),
+                ViewportMemberKind.Navigator => existing.OfType<ThumbnailViewerMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ThumbnailViewerMemberHeaderViewModel(Navigator),
+                _ => existing.OfType<VelbebexAiMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new VelbebexAiMemberHeaderViewModel(Assistant)
+            };
+            if (!existing.Contains(member))
+            {
+                member.Owner = MainViewportGrid;
+                MainViewportGrid.ViewportGrids[0].Viewports[0].MemberHeaders.Add(member);
+            }
+
+            member.IsByTypeSelected = true;
+            if (options != null)
+                OptionsPanel.Toggle(options);
+        }
 
         private void OpenFile(string path)
         {
@@ -58,12 +312,104 @@ namespace Velbebex.ViewModels.MainWindow
             try
             {
                 GarraRioFileType fileType = default;
-                application.DeviceSetup.FileLoader.LoadFile(LoadFileSettings.CreateFromProgress(path, true), ref fileType, true);
+                if (!application.DeviceSetup.FileLoader.LoadFile(LoadFileSettings.CreateFromProgress(path, true), ref fileType, true))
+                    lastFilePath = path;
             }
             finally
             {
                 ToolboxCurrentlyBusy = false;
             }
+        }
+
+        private void ShowOpenDialog()
+        {
+            Dialogs?.ShowModal(new OpenDialogViewModel(dialog =>
+            {
+                OpenFile(dialog.FilePath);
+                return true;
+            }));
+        }
+
+        /// <summary>Chooses the file to save to, then saves through the save-file process.</summary>
+        private void ShowSaveDialog()
+        {
+            Dialogs?.ShowModal(new SaveDialogViewModel(dialog =>
+            {
+                var process = new SaveFileProcessViewModel(application, dialog.FilePath);
+                ToolboxCurrentlyBusy = true;
+                process.AttachMethodUp(() => process.Saved, saved =>
+                {
+                    if (saved == null)
+                        return;
+                    ToolboxCurrentlyBusy = false;
+                    if (saved == true)
+                        lastFilePath = process.FilePath;
+                });
+                process.Save.Execute(null);
+                return true;
+            }, false));
+        }
+
+        private void CopyAsImage()
+        {
+            var size = Graph.Size.IsEmpty ? new Size(800, 600) : Graph.Size;
+            VelbebexIoC.Default.Resolve<IClipboard>(nameof(MainWindowViewModel))?.SetImage(PPS.Renderer.RenderMachine(application, size.Width, size.Height));
+        }
+
+        /// <summary>Copies the measurements (or, without any, the current file's name) as text.</summary>
+        private void CopyAsText()
+        {
+            var lines = Measurements.AllLozenges.Select(l => $"{l.Name} ({l.Source})\t{l.ValueText}").ToList();
+            if (lines.Count == 0)
+                lines.Add(lastFilePath == null ? (application.CurrentMachine as PPS.ScopeMachine)?.Name ?? string.Empty : Path.GetFileName(lastFilePath));
+            VelbebexIoC.Default.Resolve<IClipboard>(nameof(MainWindowViewModel))?.SetText(string.Join(Environment.NewLine, lines));
+        }
+
+        private void ToggleFullscreen()
+        {
+            var fullscreen = VelbebexIoC.Default.Resolve<IFullscreenModeService>(nameof(MainWindowViewModel));
+            if (fullscreen == null)
+                return;
+            if (fullscreen.IsFullscreen)
+                fullscreen.ExitFullscreen();
+            else
+                fullscreen.EnterFullscreen();
+        }
+
+        /// <summary>Offers the devices to open; this build has the demo device only.</summary>
+        private void ShowDeviceSelection()
+        {
+            DeviceSelectionViewModel selection = null;
+            var demo = new DeviceItemViewModel("Demo", true, true, DeviceInstanceState.Ready, item => selection?.Open(item));
+            selection = new DeviceSelectionViewModel(new[] { demo });
+            Dialogs?.ShowModal(selection);
+        }
+
+        private void ShowSetupWizard()
+        {
+            Dialogs?.ShowModal(new SetupWizardViewModel(new[]
+            {
+                new SetupWizardItemViewModel("SetupWizard.Device.Title", "SetupWizard.Device.Text"),
+                new SetupWizardItemViewModel("SetupWizard.Channels.Title", "SetupWizard.Channels.Text"),
+                new SetupWizardItemViewModel("SetupWizard.Timebase.Title", "SetupWizard.Timebase.Text")
+            }));
+        }
+
+        /// <summary>Back to the settings the application starts with: timebase, options closed, the graph alone.</summary>
+        private void DefaultSetup()
+        {
+            OptionsPanel.Close.Execute(null);
+            Timebase.Current = Timebase.Choices.OrderBy(c => Math.Abs(c.Value - 1e-3)).First();
+            var viewport = MainViewportGrid.ViewportGrids[0].Viewports[0];
+            foreach (var member in viewport.MemberHeaders.Where(m => !(m is GraphMemberHeaderViewModel)).ToArray())
+                viewport.MemberHeaders.Remove(member);
+        }
+
+        private void OnMachineChanged()
+        {
+            var count = (application.CurrentMachine as PPS.ScopeMachine)?.GarrarioMeasurementSystemConfiguration.SourceCount ?? 0;
+            BufferToolbar.BufferCount = Math.Max(1, count);
+            RaisePropertyChanged(nameof(BufferToolbar));
         }
     }
 }

@@ -156,19 +156,48 @@ namespace Velbebex.ViewModels.OptionsPanel
         public ICommand Unselected { get; }
     }
 
+    /// <summary>The timebase option: the collection time, with the spectrum and persistence tabs in those modes.</summary>
     public sealed class TimebaseOptionsPanelViewModel : OptionsPanelViewModelBase
     {
-        public TimebaseOptionsPanelViewModel()
+        private bool showSpectrumTabs;
+        private bool showPersistenceTabs;
+
+        public TimebaseOptionsPanelViewModel(Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel collectionTime)
             : base("OptionsPanel.Timebase.Title", "Icon.Timebase")
         {
+            CollectionTime = collectionTime;
+        }
+
+        public Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel CollectionTime { get; }
+
+        public bool ShowSpectrumTabs
+        {
+            get => showSpectrumTabs;
+            set => SetProperty(ref showSpectrumTabs, value);
+        }
+
+        public bool ShowPersistenceTabs
+        {
+            get => showPersistenceTabs;
+            set => SetProperty(ref showPersistenceTabs, value);
         }
     }
 
+    /// <summary>The masks option of a channel.</summary>
     public sealed class MaskOptionsPanelViewModel : OptionsPanelViewModelBase
     {
-        public MaskOptionsPanelViewModel()
+        private string channelName;
+
+        public MaskOptionsPanelViewModel(string channelName)
             : base("OptionsPanel.Masks.Title", "Icon.Masks")
         {
+            this.channelName = channelName;
+        }
+
+        public string ChannelName
+        {
+            get => channelName;
+            set => SetProperty(ref channelName, value);
         }
     }
 }
@@ -377,5 +406,173 @@ namespace Velbebex.ViewModels.Toolbars
         }
 
         public ObservableCollection<ViewModelBase> Toolbars { get; }
+    }
+}
+
+namespace Velbebex.ViewModels.OptionsPanel
+{
+    using System.Collections.ObjectModel;
+
+    using Velbebex.Services.OptionsPanel;
+
+    /// <summary>An option of the options panel whose content is its own list of settings.</summary>
+    public class OptionPageViewModel : OptionsPanelViewModelBase
+    {
+        public OptionPageViewModel(string titleResourceId, string iconResourceId, params ViewModelBase[] settings)
+            : base(titleResourceId, iconResourceId)
+        {
+            Settings = new ObservableCollection<ViewModelBase>(settings);
+        }
+
+        /// <summary>The settings shown on the panel.</summary>
+        public ObservableCollection<ViewModelBase> Settings { get; }
+    }
+
+    public sealed class TriggerOptionsPanelViewModel : OptionPageViewModel
+    {
+        public TriggerOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Triggers.Title", "Icon.Triggers", settings)
+        {
+        }
+    }
+
+    public sealed class MeasurementsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public MeasurementsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Measurements.Title", "Icon.Measurements", settings)
+        {
+        }
+    }
+
+    public sealed class MathLibraryOptionsPanelViewModel : OptionPageViewModel
+    {
+        public MathLibraryOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.MathChannels.Title", "Icon.MathChannels", settings)
+        {
+        }
+    }
+
+    public sealed class ReferenceWaveformOptionsPanelViewModel : OptionPageViewModel
+    {
+        public ReferenceWaveformOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.ReferenceWaveforms.Title", "Icon.ReferenceWaveforms", settings)
+        {
+        }
+    }
+
+    public sealed class RulersOptionsPanelViewModel : OptionPageViewModel
+    {
+        public RulersOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Rulers.Title", "Icon.Rulers", settings)
+        {
+        }
+    }
+
+    public sealed class ActionOptionsPanelViewModel : OptionPageViewModel
+    {
+        public ActionOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Actions.Title", "Icon.Actions", settings)
+        {
+        }
+    }
+
+    public sealed class DeepMeasureOptionsPanelViewModel : OptionPageViewModel
+    {
+        public DeepMeasureOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.DeepMeasure.Title", "Icon.DeepMeasure", settings)
+        {
+        }
+    }
+
+    public sealed class DigitalChannelsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public DigitalChannelsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.DigitalChannels.Title", "Icon.DigitalChannels", settings)
+        {
+        }
+    }
+
+    public sealed class DigitalGroupOptionsPanelViewModel : OptionPageViewModel
+    {
+        public DigitalGroupOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.DigitalGroup.Title", "Icon.DigitalChannels", settings)
+        {
+        }
+    }
+
+    public sealed class PersistenceOptionsPanelViewModel : OptionPageViewModel
+    {
+        public PersistenceOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Persistence.Title", "Icon.Persistence", settings)
+        {
+        }
+    }
+
+    public sealed class SignalGeneratorOptionsPanelViewModel : OptionPageViewModel
+    {
+        public SignalGeneratorOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.TB.SignalGenerator", "Icon.SignalGenerator", settings)
+        {
+        }
+    }
+
+    public sealed class AwgOptionsPanelViewModel : OptionPageViewModel
+    {
+        public AwgOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Awg.Title", "Icon.Awg", settings)
+        {
+        }
+    }
+
+    public sealed class InstrumentsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public InstrumentsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Instruments.Title", "Icon.Instruments", settings)
+        {
+        }
+    }
+
+    public sealed class SettingsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public SettingsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Settings.Title", "Icon.Settings", settings)
+        {
+        }
+    }
+
+    public sealed class ViewportsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public ViewportsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.Viewports.Title", "Icon.Viewports", settings)
+        {
+        }
+    }
+
+    public sealed class WaveformNavigatorOptionsPanelViewModel : OptionPageViewModel
+    {
+        public WaveformNavigatorOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.WaveformNavigator.Title", "Icon.WaveformNavigator", settings)
+        {
+        }
+    }
+
+    public sealed class DemoSignalsOptionsPanelViewModel : OptionPageViewModel
+    {
+        public DemoSignalsOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.DemoSignals.Title", "Icon.DemoSignals", settings)
+        {
+        }
+    }
+
+    /// <summary>The "more tools" option: the tools in their groups.</summary>
+    public sealed class MoreToolsOptionsPanelViewModel : OptionsPanelViewModelBase
+    {
+        public MoreToolsOptionsPanelViewModel(System.Collections.Generic.IEnumerable<MoreTools.OptionsPanel.MoreToolsGroupViewModel> groups)
+            : base("OptionsPanel.MoreTools.Title", "Icon.MoreTools")
+        {
+            Groups = new ObservableCollection<MoreTools.OptionsPanel.MoreToolsGroupViewModel>(groups);
+        }
+
+        public ObservableCollection<MoreTools.OptionsPanel.MoreToolsGroupViewModel> Groups { get; }
     }
 }
