@@ -154,6 +154,14 @@ namespace Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Soun
     {
         private string selectedSound;
 
+        /// <summary>The keys of the built-in sounds in the strings table.</summary>
+        public static readonly IReadOnlyList<string> BuiltInSounds = new[] { "Sound.Beep", "Sound.Chime", "Sound.Alarm", "Sound.Notify" };
+
+        public SoundCallbackSoundPreferenceViewModel()
+            : this(BuiltInSounds)
+        {
+        }
+
         public SoundCallbackSoundPreferenceViewModel(IEnumerable<string> soundResourceKeys)
         {
             Sounds = soundResourceKeys.ToList();

@@ -220,6 +220,15 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
 
         public ICommand RatioChangeRequest { get; }
 
+        private string displayType = "Hex";
+
+        /// <summary>How the cells show their values (Hex, Binary, Decimal, ASCII); the view binds its columns to it.</summary>
+        public string DisplayType
+        {
+            get => displayType;
+            set => SetProperty(ref displayType, value);
+        }
+
         /// <summary>Shows the decoded packets.</summary>
         public void SetPackets(IEnumerable<string[]> packets)
         {

@@ -115,7 +115,7 @@ namespace GarraRio.Wpf.Graph
             viewModel.Size = new PSize((int)width1, (int)height1);
         }
 
-        private int TopOffset => (int)GetValue(Definitions.Dimensions.ControlHeightProperty) - 5;
+        private int TopOffset => (int)GetValue(Helpers.Definitions.Dimensions.ControlHeightProperty) - 5;
 
         private void RulerMeasurementBoxOnOpened(object? sender, RoutedEventArgs e)
         {

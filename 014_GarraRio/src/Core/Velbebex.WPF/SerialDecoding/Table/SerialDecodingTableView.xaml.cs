@@ -156,7 +156,7 @@ internal sealed partial class SerialDecodingTableView
 
         var displayTypeBinding = new Binding(displayTypeGetterExpression.GetPropertyNameFromTypedExpression()) { Source = _viewModel };
 
-        var converter = Resources["Converter"] as Controls.Table.ILookupConverter;
+        var converter = Resources["Converter"] as GarraRio.Wpf.Controls.Table.ILookupConverter;
 
         if (converter is null) throw new ArgumentNullException(nameof(converter));
 
