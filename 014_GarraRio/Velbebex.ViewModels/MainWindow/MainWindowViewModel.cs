@@ -165,6 +165,24 @@ namespace Velbebex.ViewModels.MainWindow
 
         public IReadOnlyDictionary<ChannelGroupViewModel, ChannelOptionsPanelViewModel> ChannelOptions { get; }
 
+        // The other groups of the properties sheet: filled as the user adds maths channels, reference
+        // waveforms, decoders, DeepMeasure, digital groups, masks and actions
+        public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> DigitalChannels { get; } = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase>();
+
+        public ObservableCollection<Velbebex.ViewModels.MathsChannels.MathsChannelGroupViewModel> MathsChannels { get; } = new ObservableCollection<Velbebex.ViewModels.MathsChannels.MathsChannelGroupViewModel>();
+
+        public ObservableCollection<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel> ReferenceWaveforms { get; } = new ObservableCollection<Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel>();
+
+        public ObservableCollection<Velbebex.ViewModels.SerialDecoding.SerialDecoderGroupViewModel> SerialDecoders { get; } = new ObservableCollection<Velbebex.ViewModels.SerialDecoding.SerialDecoderGroupViewModel>();
+
+        public ObservableCollection<Velbebex.ViewModels.DeepMeasure.DeepMeasureGroupViewModel> DeepMeasures { get; } = new ObservableCollection<Velbebex.ViewModels.DeepMeasure.DeepMeasureGroupViewModel>();
+
+        public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> DigitalGroups { get; } = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase>();
+
+        public ObservableCollection<Velbebex.ViewModels.Masks.MaskGroupViewModel> Masks { get; } = new ObservableCollection<Velbebex.ViewModels.Masks.MaskGroupViewModel>();
+
+        public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Actions { get; } = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase>();
+
         public TimebaseOptionsPanelViewModel TimebaseOptions { get; }
 
         public TriggerOptionsPanelViewModel TriggerOptions { get; }

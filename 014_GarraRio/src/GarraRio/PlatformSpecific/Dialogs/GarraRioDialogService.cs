@@ -172,6 +172,10 @@ namespace Converters
             }
 
             var view = this.ViewLocator.CreateView(viewModel.GetType(), viewModel);
+            if (view is FrameworkElement element and not Window)
+            {
+                view = new GarraRio.Wpf.Controls.DialogHostWindow(element, viewModel);
+            }
 
             //--------------------------------------------------------------------------------------
             if (view is not Window window)

@@ -275,10 +275,12 @@ namespace GarraRio.Wpf.MainView
         private void OnLightboxOpeningEvent(LightboxOpeningEvent lightboxOpeningEvent)
         {
             _isLightboxOpen = true;
+            Dispatcher.BeginInvoke(new Action(() => MainWindowDialogView.Visibility = Visibility.Visible));
         }
         private void OnLightboxClosingEvent(LightboxClosingEvent lightboxClosingEvent)
         {
             _isLightboxOpen = false;
+            Dispatcher.BeginInvoke(new Action(() => MainWindowDialogView.Visibility = Visibility.Collapsed));
         }
         private void OnEnterModal(object? sender, EventArgs e)
         {

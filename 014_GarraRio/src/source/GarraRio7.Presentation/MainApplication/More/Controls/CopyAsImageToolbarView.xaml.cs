@@ -14,6 +14,6 @@ internal sealed partial class CopyAsImageToolbarView : UserControl
 	{
 		this.InitializeComponent();
 
-		this.CopyAsImage.LabelResourceId = Velbebex.Resources.CopyAsImage;
+		this.CopyAsImage.LabelResourceId = "MenuSelectionToolSelectionCopyButtonAsImage";
 	}
 }

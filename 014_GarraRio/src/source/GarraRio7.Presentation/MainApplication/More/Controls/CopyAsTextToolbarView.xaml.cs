@@ -14,6 +14,6 @@ internal sealed partial class CopyAsTextToolbarView : UserControl
 	{
 		this.InitializeComponent();
 
-		this.CopyAsText.LabelResourceId = Velbebex.Resources.CopyAsText;
+		this.CopyAsText.LabelResourceId = "MenuSelectionToolSelectionCopyButtonAsTable";
 	}
 }

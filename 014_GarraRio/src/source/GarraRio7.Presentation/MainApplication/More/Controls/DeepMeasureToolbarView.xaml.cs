@@ -12,6 +12,6 @@ internal sealed partial class DeepMeasureToolbarView : UserControl
 	{
 		this.InitializeComponent();
 
-		this.Rulers.LabelResourceId = Velbebex.Resources.Rulers;
+		this.Rulers.LabelResourceId = "MenuSelectionToolSelectionShowRulersDialog";
 	}
 }
