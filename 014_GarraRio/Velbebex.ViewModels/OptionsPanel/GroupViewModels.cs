@@ -433,6 +433,15 @@ namespace Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab
             get => enabled;
             set => SetProperty(ref enabled, value);
         }
+
+        private bool filterEnabled;
+
+        /// <summary>Whether the output goes through the generator's filter.</summary>
+        public bool FilterEnabled
+        {
+            get => filterEnabled;
+            set => SetProperty(ref filterEnabled, value);
+        }
     }
 }
 

@@ -28,7 +28,7 @@ namespace GarraRio.Wpf.Toolbars
         return;
       }
       this._contentLoaded = true;
-      Uri resourceLocator = new Uri("/GarraRio;component/garrario.wpf.toolbars/captureplaybacktoolbarview.xaml", UriKind.Relative);
+      Uri resourceLocator = new Uri("/GarraRio.Wpf;component/src/garrario.wpf/garrario.wpf.toolbars/captureplaybacktoolbarview.xaml", UriKind.Relative);
       Application.LoadComponent((object)this, resourceLocator);
     }
 
