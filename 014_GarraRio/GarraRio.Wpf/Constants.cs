@@ -55,11 +55,12 @@ namespace GarraRio.Wpf.Helpers.Converters
     }
 
     /// <summary>The vehicle detail whose title depends on the vehicle type.</summary>
-    internal enum VehicleTypeToTitleConverterParameter
+    /// <summary>The converter parameters that choose which title of a vehicle type is shown.</summary>
+    internal static class VehicleTypeToTitleConverterParameter
     {
-        Mileage,
-        RunningTime,
-        VehicleRegMark
+        public const string Mileage = nameof(Mileage);
+        public const string RunningTime = nameof(RunningTime);
+        public const string VehicleRegMark = nameof(VehicleRegMark);
     }
 }
 

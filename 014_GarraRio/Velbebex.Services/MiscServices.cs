@@ -150,6 +150,8 @@ namespace Velbebex.MVVM.Resources.Localizers.Source_Localizers.GarraRio
             public static class TB
             {
                 public const string SignalGenerator = "OptionsPanel.TB.SignalGenerator";
+
+                public const string Settings = "OptionsPanel.TB.Settings";
             }
         }
     }

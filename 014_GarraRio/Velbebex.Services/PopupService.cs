@@ -124,6 +124,9 @@ namespace Velbebex.Services.PopupService
 
         public int Margin { get; }
 
+        /// <summary>How far the popup stands off its place along the parent's edge.</summary>
+        public int Offset { get; set; }
+
         public bool HasPointer { get; }
     }
 

@@ -342,6 +342,12 @@ namespace Velbebex.Helpers.Extensions.Engineering
             return number?.ToString(decimalPlaces, true, false) ?? string.Empty;
         }
 
+        /// <summary>The number with its prefix but without its unit ("500 m" of 500 ms).</summary>
+        public static string GetValueString(this EngineeringNumber number, int decimalPlaces)
+        {
+            return number?.ToString(decimalPlaces, false, false) ?? string.Empty;
+        }
+
         /// <summary>About <paramref name="significantFigures" /> significant figures, prefixed "~" when rounded.</summary>
         public static string ToApproximateResourceString(this EngineeringNumber number, int significantFigures)
         {

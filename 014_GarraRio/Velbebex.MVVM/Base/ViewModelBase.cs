@@ -45,6 +45,12 @@ namespace Velbebex.MVVM.Base
         ///     Calls <paramref name="handler" /> with the new value each time the property read by
         ///     <paramref name="property" /> changes; disposing the result detaches it.
         /// </summary>
+        /// <summary>As <see cref="AttachMethodUp{TValue}" />, with the type of the view-model named (as generated code calls it).</summary>
+        public IDisposable AttachMethodUp<TSource, TValue>(System.Linq.Expressions.Expression<Func<TValue>> property, Action<TValue> handler)
+        {
+            return AttachMethodUp(property, handler);
+        }
+
         public IDisposable AttachMethodUp<TValue>(System.Linq.Expressions.Expression<Func<TValue>> property, Action<TValue> handler)
         {
             return Velbebex.MVVM.Extensions.ExpressionExtensions.AttachMethodUp(this, property, handler);

@@ -99,7 +99,7 @@ namespace Velbebex.ViewModels.Dialogs
         public string FrontPanelFirmwareVersion { get; set; } = string.Empty;
         public string HardwareVersion { get; set; } = string.Empty;
         public string CalibrationDate { get; set; } = string.Empty;
-        public string AdjustmentDate { get; set; } = string.Empty;
+        public DateTime? AdjustmentDate { get; set; }
         public string USBVersion { get; set; } = string.Empty;
         public string Port { get; set; } = string.Empty;
         public bool IsUSBPort { get; set; }
@@ -195,6 +195,17 @@ namespace Velbebex.ViewModels.Dialogs.ProbeMismatch
         public string ExpectedProbe { get; }
         public string ConnectedProbe { get; }
         public ProbeMatchItemState State { get; }
+
+        private int popupCloseEventSource;
+
+        /// <summary>Changes when the probe popup of this item is to close (the item was resolved).</summary>
+        public int PopupCloseEventSource
+        {
+            get => popupCloseEventSource;
+            private set => SetProperty(ref popupCloseEventSource, value);
+        }
+
+        public void ClosePopup() => PopupCloseEventSource++;
     }
 
     /// <summary>Tells the probes that do not match and lets the user keep the settings or take the probes.</summary>

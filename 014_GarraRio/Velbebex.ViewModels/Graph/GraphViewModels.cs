@@ -373,7 +373,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
         private readonly PPS.Application application;
         private int selectedBufferIndex;
         private Size thumbnailMatrixDimensions = new Size(1, 1);
-        private double xOffset;
+        private int xOffset;
         private bool isRunning;
 
         public ThumbnailViewerViewModel(PPS.Application application)
@@ -408,7 +408,7 @@ namespace Velbebex.ViewModels.WaveformNavigator
 
         public string ThumbnailSizeName { get; set; } = Velbebex.Common.Types.WaveformNavigator.ThumbnailSize.Small.ToString();
 
-        public double XOffset
+        public int XOffset
         {
             get => xOffset;
             set => SetProperty(ref xOffset, value);

@@ -196,13 +196,10 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
     ///     The serial decoding table: its rows and columns go to the table backend of the view's control
     ///     (found by <see cref="MemberId" />), and its height share is asked for by the view.
     /// </summary>
-    public sealed class SerialDecodingTableViewModel : ViewModelBase
+    public sealed class SerialDecodingTableViewModel : Velbebex.ViewModels.Viewports.UtilityViewports.UtilityViewportViewModelBase
     {
-        private double ratio = 1.0;
-
         public SerialDecodingTableViewModel(ITableBackendStore tables)
         {
-            RatioChangeRequest = new RelayCommand<double>(r => Ratio = r);
             Backend = tables?.GetOrCreateTableBackend(MemberId);
             Backend?.UpdateColumns(new ITableColumn[] { new TableColumn("Packet"), new TableColumn("Start time"), new TableColumn("End time"), new TableColumn("Data") });
             Backend?.UpdateRows(Array.Empty<ITableRow>(), Array.Empty<int>());
@@ -211,14 +208,6 @@ namespace Velbebex.ViewModels.SerialDecoding.Table
         public Guid MemberId { get; } = Guid.NewGuid();
 
         public ITableBackend Backend { get; }
-
-        public double Ratio
-        {
-            get => ratio;
-            set => SetProperty(ref ratio, value);
-        }
-
-        public ICommand RatioChangeRequest { get; }
 
         private string displayType = "Hex";
 

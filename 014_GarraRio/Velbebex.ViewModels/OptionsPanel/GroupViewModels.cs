@@ -24,6 +24,9 @@ namespace Velbebex.ViewModels.Base
 
         public string Name { get; }
 
+        /// <summary>Tells the items apart when the choices are rebuilt.</summary>
+        public Guid Guid { get; } = Guid.NewGuid();
+
         public bool IsSelected
         {
             get => isSelected;
@@ -606,7 +609,7 @@ namespace Velbebex.ViewModels.ConnectDetect
 namespace Velbebex.ViewModels.Notes
 {
     /// <summary>The user's notes kept with the capture.</summary>
-    public sealed class NotesViewModel : ViewModelBase
+    public sealed class NotesViewModel : Velbebex.ViewModels.Viewports.UtilityViewports.UtilityViewportViewModelBase
     {
         private string text = string.Empty;
 
@@ -633,6 +636,16 @@ namespace Velbebex.ViewModels.Settings
         }
 
         public ObservableCollection<string> Languages { get; }
+
+        /// <summary>The languages as the settings view lists them.</summary>
+        public System.Collections.Generic.List<string> LanguageList => Languages.ToList();
+
+        /// <summary>The language chosen in the settings view (the same as <see cref="SelectedLanguage" />).</summary>
+        public string CurrentLanguage
+        {
+            get => SelectedLanguage;
+            set => SelectedLanguage = value;
+        }
 
         public string SelectedLanguage
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 
 using Velbebex.Common.Types.Drawing;
+using Velbebex.Common.Types.Views;
 using Velbebex.Interfaces.Viewports.Enums;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;

@@ -1,3 +1,4 @@
+using Velbebex.Helpers.Measurements;
 using System.Globalization;
 using System.Windows.Data;
 

@@ -17,7 +17,7 @@ internal sealed class EllipsizedTextConverter : IMultiValueConverter
         // Set font size
         var fontSize = values.Length >= 2 && values[1] is double fs
             ? fs
-            : Fonts.Medium;
+            : Velbebex.Services.Definitions.Fonts.Medium;
 
         // Set scale
         var fontScale = values.Length >= 4 && values[3] is double fsc

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Converters;
 using Velbebex.MVVM.Base;
+using Velbebex.MVVM.Extensions;
 using Velbebex.ViewModels.Masks;
 using GarraRio.Wpf.Controls.Buttons;
 

@@ -160,7 +160,7 @@ namespace GarraRio.Wpf.Timebase
 					MinWidth = 21,
 
 					Content = number.GetValueString( 0 ),
-					FontSize = Fonts.Medium,
+					FontSize = Velbebex.Services.Definitions.Fonts.Medium,
 				};
 
 				this.mViewModel.ShouldDispose( Observable.FromEventPattern<RoutedEventHandler, EventArgs>( h => h.Invoke, x => button.Click += x, x => button.Click -= x ).Subscribe( e =>

@@ -1,3 +1,4 @@
+using Velbebex.Common.DalDefinitions.Definitions;
 using System;
 using System.Windows.Data;
 

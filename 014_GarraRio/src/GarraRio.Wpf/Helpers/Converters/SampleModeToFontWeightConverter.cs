@@ -1,3 +1,4 @@
+using Velbebex.Interfaces.Timebase;
 using System;
 using System.Windows;
 using System.Windows.Data;

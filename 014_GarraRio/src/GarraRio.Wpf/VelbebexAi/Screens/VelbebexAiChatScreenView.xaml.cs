@@ -1,3 +1,4 @@
+using GarraRio.Wpf.Controls.Resources;
 using Converters;
 using GarraRio.Wpf.Helpers.PopupService;
 using Velbebex.MVVM.IoC;

@@ -1,3 +1,4 @@
+using Velbebex.Common.Types.Platform;
 using Velbebex.MVVM.IoC;
 
 namespace GarraRio.Wpf.Dialogs;

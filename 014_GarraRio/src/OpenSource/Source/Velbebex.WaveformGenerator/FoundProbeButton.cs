@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.Messengers;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

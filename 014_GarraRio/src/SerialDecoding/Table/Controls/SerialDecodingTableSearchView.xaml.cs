@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.SerialDecoding.Table.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

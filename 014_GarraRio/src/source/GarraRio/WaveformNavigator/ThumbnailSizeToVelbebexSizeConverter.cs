@@ -1,3 +1,4 @@
+using Velbebex.Services.WaveformNavigator;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,3 +1,4 @@
+using Velbebex.Interfaces.Triggers;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,3 +1,4 @@
+using Velbebex.TimeDomainWaveform.Model;
 using System;
 using System.Globalization;
 using System.Windows;

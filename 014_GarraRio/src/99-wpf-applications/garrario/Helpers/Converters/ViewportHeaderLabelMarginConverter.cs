@@ -1,3 +1,4 @@
+using Velbebex.TimeDomainWaveform.Model.Constants;
 using System;
 using System.Globalization;
 using System.Windows;

@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,3 +1,5 @@
+using Velbebex.Interfaces.Triggers;
+using Velbebex.Helpers.Triggers;
 using System.Globalization;
 using System.Windows.Data;
 

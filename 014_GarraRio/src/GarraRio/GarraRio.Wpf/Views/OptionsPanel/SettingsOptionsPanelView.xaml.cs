@@ -1,5 +1,6 @@
 using Velbebex.MVVM.Resources;
 using GarraRio.Wpf.Controls;
+using TB = Velbebex.MVVM.Resources.Localizers.Source_Localizers.GarraRio.Wpf.OptionsPanel.TB;
 
 namespace GarraRio.Wpf.OptionsPanel;
 

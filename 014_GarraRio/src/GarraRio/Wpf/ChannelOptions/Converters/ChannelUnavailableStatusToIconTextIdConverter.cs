@@ -1,3 +1,4 @@
+using Velbebex.Common.DalDefinitions;
 using System.Globalization;
 using System.Windows.Data;
 using Velbebex.Services.Converters;

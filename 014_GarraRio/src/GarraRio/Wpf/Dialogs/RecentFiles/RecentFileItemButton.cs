@@ -1,3 +1,4 @@
+using GarraRio.Wpf.Constants;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -52,7 +52,7 @@ internal sealed partial class MathsFormulaEntryView
         if (e.NewValue is MathsFormulaEntryViewModel viewModel)
         {
             this.viewModel = viewModel;
-            this.viewModel.ShouldDispose(Disposable.Create(this.DisposeAttachedAndDataContextDisposable));
+            this.viewModel.ShouldDispose(System.Reactive.Disposables.Disposable.Create(this.DisposeAttachedAndDataContextDisposable));
 
             this.attachedDisposable?.Dispose();
 

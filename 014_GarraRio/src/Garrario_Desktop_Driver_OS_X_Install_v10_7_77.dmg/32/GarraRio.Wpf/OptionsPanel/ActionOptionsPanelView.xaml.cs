@@ -3,5 +3,5 @@ namespace GarraRio.Wpf.OptionsPanel;
 /// <summary> Interaction logic for ActionOptionsPanelView.xaml </summary>
 internal sealed partial class ActionOptionsPanelView : OptionPanelControl
 {
-  public ActionOptionsPanelView() : base(isReadOnly: true) => InitializeComponent();
+  public ActionOptionsPanelView() : base(true) => InitializeComponent();
 }

@@ -80,7 +80,7 @@ internal sealed partial class ThumbsDownView : UserControl
 
             if (!popupWindow.IsClosed)
             {
-                _ = popupService.PopDown(popupWindow);
+                popupService.PopDown(popupWindow);
             }
 
             PopupContent.DataContext = null;

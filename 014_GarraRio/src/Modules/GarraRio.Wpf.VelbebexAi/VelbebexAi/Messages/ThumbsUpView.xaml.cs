@@ -80,7 +80,7 @@ internal sealed partial class ThumbsUpView : UserControl
 
             if (!popupWindow.IsClosed)
             {
-                _ = popupService.PopDown(popupWindow);
+                popupService.PopDown(popupWindow);
             }
 
             PopupContent.DataContext = null;

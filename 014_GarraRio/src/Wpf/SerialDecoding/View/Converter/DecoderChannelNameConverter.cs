@@ -1,5 +1,6 @@
 namespace GarraRio.Wpf.SerialDecoding.Converter
 {
+    using Velbebex.GarraRio.Reactive.DataSources;
     using System;
     using System.Globalization;
     using System.Windows.Data;

@@ -1,3 +1,5 @@
+using Velbebex.Common.Types.DalDefinitions;
+using Velbebex.Common.ExtensionMethods;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;

@@ -1,3 +1,4 @@
+using Velbebex.Measurements.Resources;
 using System;
 using System.Windows;
 using System.Windows.Media;

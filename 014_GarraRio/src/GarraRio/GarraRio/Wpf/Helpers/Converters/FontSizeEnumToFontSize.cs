@@ -1,3 +1,4 @@
+using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 using System;
 using System.Globalization;
 using System.Windows.Data;

@@ -1,3 +1,5 @@
+using Velbebex.Interfaces.Probes;
+using Velbebex.Helpers.Probes;
 using System;
 using System.Globalization;
 using System.Windows.Data;

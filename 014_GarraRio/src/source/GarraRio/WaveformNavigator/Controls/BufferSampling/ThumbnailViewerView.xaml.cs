@@ -1,3 +1,4 @@
+using Velbebex.Services.WaveformNavigator;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -64,7 +65,7 @@ internal partial class ThumbnailViewerView : UserControl
         if (DataContext is not ThumbnailViewerViewModel viewModel)
             return;
 
-        DrawingSize thumbnailSize = ThumbnailSizeToVelbebexSizeConverter.Convert(viewModel.ThumbnailSizeName);
+        DrawingSize thumbnailSize = Velbebex.Services.WaveformNavigator.ThumbnailSizeToVelbebexSizeConverter.Convert(viewModel.ThumbnailSizeName);
 
         int totalBufferNumber = viewModel.TotalBufferNumber;
         DrawingSize viewport = viewModel.ThumbnailMatrixDimensions;

@@ -8,9 +8,10 @@ namespace GarraRio.Wpf.Triggers.Properties.LogicTrigger
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Markup;
-    using Converters;
+    using global::Converters;
     using Velbebex.MVVM.IoC;
     using Velbebex.Services.PopupService;
+    using GarraRio.Wpf.Helpers.PopupService;
 
     internal sealed partial class LogicTriggerSourcesView : UserControl, IComponentConnector
 	{

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Data;
 using Velbebex.GarraRio.Reactive.Enums;
+using static GarraRio.Wpf.Resources;
 
 namespace Converters
 {

@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.SerialDecoding.Table.Controls.Filter;
 using Converters;
 using GarraRio.Wpf.Helpers.PopupService;
 using Velbebex.MVVM.Extensions;

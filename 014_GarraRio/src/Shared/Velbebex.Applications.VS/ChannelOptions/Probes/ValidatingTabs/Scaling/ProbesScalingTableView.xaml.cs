@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 using System;
 using System.Diagnostics;
 using System.Linq;

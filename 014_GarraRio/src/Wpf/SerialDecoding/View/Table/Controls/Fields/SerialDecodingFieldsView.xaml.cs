@@ -17,7 +17,7 @@ namespace GarraRio.Wpf.SerialDecoding.Table.Controls.Fields
         /// <summary>
         /// The popup service.
         /// </summary>
-        private static readonly IPopupService popupService = IoC.VelbebexIoC.Default.Resolve <IPopupService>("");
+        private static readonly IPopupService popupService = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve <IPopupService>("");
         /// <summary>
         /// Popup
         /// </summary>

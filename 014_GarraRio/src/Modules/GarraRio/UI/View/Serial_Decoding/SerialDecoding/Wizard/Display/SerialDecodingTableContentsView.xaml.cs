@@ -11,7 +11,7 @@ internal sealed partial class SerialDecodingTableContentsView
 {
     public static readonly DependencyProperty ShowLabelProperty =
         DependencyProperty.Register(
-            propertyName: ExpressionExtensions
+            name: ExpressionExtensions
                           .GetPropertyNameFromTypedExpression<SerialDecodingTableContentsView>(
                                                                                                static instance => instance.ShowLabel),
             propertyType: typeof(bool),

@@ -1,3 +1,4 @@
+using Velbebex.Helpers.Triggers;
 using System;
 using System.Globalization;
 using System.Windows.Data;
