@@ -177,6 +177,17 @@ namespace Velbebex.ViewModels.Awg.OptionsPanel.BitStream
 
 namespace Velbebex.ViewModels.VelbebexAi.Messages
 {
+    /// <summary>A question the user asked the assistant.</summary>
+    public sealed class UserMessageViewModel : ViewModelBase
+    {
+        public UserMessageViewModel(string text)
+        {
+            Text = text;
+        }
+
+        public string Text { get; }
+    }
+
     /// <summary>A reply of the assistant, in Markdown; the user can rate it.</summary>
     public sealed class AgentMessageViewModel : ViewModelBase
     {

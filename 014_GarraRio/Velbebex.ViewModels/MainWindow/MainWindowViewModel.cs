@@ -261,7 +261,7 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(new MathLibraryOptionsPanelViewModel()));
             Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(new ReferenceWaveformOptionsPanelViewModel()));
             Add(new MasksToolbarViewModel(), () => OptionsPanel.Toggle(new MaskOptionsPanelViewModel(Channels[0].Name)));
-            Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new OptionPageViewModel("OptionsPanel.SerialDecoding.Title", "Icon.SerialDecoding")));
+            Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new SerialDecodingOptionsPanelViewModel()));
             Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
             Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(new ActionOptionsPanelViewModel()));
             Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));

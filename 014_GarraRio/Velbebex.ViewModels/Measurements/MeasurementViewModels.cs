@@ -397,18 +397,6 @@ namespace Velbebex.ViewModels.VehicleDetails
 namespace Velbebex.ViewModels.VelbebexAi.Messages
 {
     /// <summary>A message of the AI chat: who wrote it and its text (Markdown).</summary>
-    public sealed class ChatMessageViewModel : ViewModelBase
-    {
-        public ChatMessageViewModel(bool fromUser, string markdown)
-        {
-            FromUser = fromUser;
-            Markdown = markdown;
-        }
-
-        public bool FromUser { get; }
-
-        public string Markdown { get; }
-    }
 }
 
 namespace Velbebex.ViewModels.VelbebexAi.Screens
@@ -425,16 +413,17 @@ namespace Velbebex.ViewModels.VelbebexAi.Screens
 
         public VelbebexAiChatScreenViewModel()
         {
-            Messages = new ObservableCollection<ChatMessageViewModel>();
+            Messages = new ObservableCollection<ViewModelBase>();
             Send = new RelayCommand(() =>
             {
-                Messages.Add(new ChatMessageViewModel(true, Prompt));
-                Messages.Add(new ChatMessageViewModel(false, "The assistant is not available: sign in to a Velbebex account to use it."));
+                // the assistant is an online service that is not rebuilt: it answers that it is not available
+                Messages.Add(new Velbebex.ViewModels.VelbebexAi.Messages.UserMessageViewModel(Prompt));
+                Messages.Add(new Velbebex.ViewModels.VelbebexAi.Messages.AgentMessageViewModel("The assistant is not available: sign in to a Velbebex account to use it."));
                 Prompt = string.Empty;
             }, () => !string.IsNullOrWhiteSpace(Prompt));
         }
 
-        public ObservableCollection<ChatMessageViewModel> Messages { get; }
+        public ObservableCollection<ViewModelBase> Messages { get; }
 
         public string Prompt
         {

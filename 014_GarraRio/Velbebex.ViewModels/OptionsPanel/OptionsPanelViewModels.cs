@@ -556,6 +556,15 @@ namespace Velbebex.ViewModels.OptionsPanel
         }
     }
 
+    /// <summary>The serial-decoding option: the decoders set up and their configuration.</summary>
+    public sealed class SerialDecodingOptionsPanelViewModel : OptionPageViewModel
+    {
+        public SerialDecodingOptionsPanelViewModel(params ViewModelBase[] settings)
+            : base("OptionsPanel.SerialDecoding.Title", "Icon.SerialDecoding", settings)
+        {
+        }
+    }
+
     public sealed class DemoSignalsOptionsPanelViewModel : OptionPageViewModel
     {
         public DemoSignalsOptionsPanelViewModel(params ViewModelBase[] settings)
