@@ -5,6 +5,8 @@ namespace BatteryTest
         Ok = 0,
         Replace = 1,
         Recharge = 2,
+        Good = Ok,
+        Marginal = Recharge,
     }
 
     public enum ChargingStatus
@@ -20,5 +22,15 @@ namespace BatteryTest
         Motor = 1,
         Charging = 2,
         ExtendedDrop = 3,
+
+        // names the processors and the report use for the same groups
+        Summary = Battery,
+        Status = Battery,
+        Analyzer = Battery,
+        MOTOR = Motor,
+        Intelligenz = Motor,
+        Ladungsmanagement = Charging,
+        EXTENDED_DROP = ExtendedDrop,
+        NutzerTestparameter = ExtendedDrop,
     }
 }

@@ -6,4 +6,12 @@ internal enum Stage
     Pausing = 3,
     Stopping = 4,
     Finished = 5,
+
+    // stages of a realtime capture (RealtimeCaptureController)
+    WaitForLevel = 6,
+    WaitForDrop = 7,
+    WaitForSpan = 8,
+    WaitForPeak = 9,
+    WaitForEnd = 10,
+    Complete = 11,
 }

@@ -70,7 +70,7 @@ sealed partial class RealtimeCaptureController : IDisposable
     {
         if (converter == null)
             return false;
-        return converter.State == ConverterState.Idle || converter.State == ConverterState.Faulty;
+        return converter.State == DeviceStates.Idle || converter.State == DeviceStates.Faulty;
     }
 
     public double GetMinimumSpan()
@@ -145,7 +145,7 @@ sealed partial class RealtimeCaptureController : IDisposable
 
         if (converter != null)
         {
-            if (converter.State != ConverterState.Idle)
+            if (converter.State != DeviceStates.Idle)
             {
                 converter.StopCapture();
             }
@@ -211,7 +211,7 @@ sealed partial class RealtimeCaptureController : IDisposable
         {
             if (this.converter == null || !IsRunning())
                 return;
-            if (converter.State == ConverterState.Idle)
+            if (converter.State == DeviceStates.Idle)
             {
                 Stop();
                 return;

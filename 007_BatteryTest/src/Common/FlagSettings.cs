@@ -1,6 +1,6 @@
 internal sealed class FlagSettingOne : IEnabled
 {
-    public bool IsEnabled
+    public bool Enabled
     {
         get
         {
@@ -11,7 +11,7 @@ internal sealed class FlagSettingOne : IEnabled
 
 internal sealed class FlagSettingTwo : IEnabled
 {
-    public bool IsActive
+    public bool Enabled
     {
         get
         {

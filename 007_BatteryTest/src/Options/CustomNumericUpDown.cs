@@ -28,7 +28,7 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 
 	protected override void ValidateEditText()
 	{
-		((UpDownBase)this).ParseEditText();
+		ParseEditText();
 		UpdateEditText();
 	}
 
@@ -36,7 +36,7 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 	{
 		if (UserEdit)
 		{
-			((UpDownBase)this).ParseEditText();
+			ParseEditText();
 		}
 		ChangingText = true;
 		((Control)this).Text = $"{GetPrefix()}:{((NumericUpDown)this).Value}{GetSuffix()}";

@@ -1,8 +1,6 @@
 using System;
-using BatteryTest.Attributes;
 using BatteryTest.Batteries;
 using BatteryTest.Interfaces;
-using BatteryTest.Signals;
 using Velbebex.Common;
 // ReSharper disable UseObjectOrCollectionInitializer
 
@@ -42,7 +40,7 @@ public class StateOfChargeProcessor : IValueStep, IStepDetails, IProcessingStep,
         var args = analyzer.Args;
         var sotTables =
             GetBatteryTypeInfo(args.BatteryType, args.CurrentTemperatureInDegreesCelsius);
-        var okStateOfCharge = new BrivaVik.Ranges.RangeD(sotTables[0].Voltage, sotTables[6].Voltage);
+        var okStateOfCharge = new BrivaVik.Ranges.RangeD(sotTables[0].Voltage, sotTables[sotTables.Length - 1].Voltage);
         double batteryVoltage = firstTimeVoltage.Value /
                                   ((int)analyzer.Args.BatterySystemVoltage / BatterySystemVoltageProvider.BasicVoltage);
         Value = (int)(StateOfCharge(sotTables, batteryVoltage) * 0.1);

@@ -1,5 +1,4 @@
 using System;
-using BatteryTest.Attributes;
 using BatteryTest.Interfaces;
 using Velbebex.Common;
 

@@ -68,7 +68,7 @@ namespace BatteryTest.Analyser.Battery
                 this.Result = TestResult.Marginal;
                 this.Comment = global::BatteryTest.Properties.Resources.ResourceText026();
             }
-            else if (analyzer.StateOfCharge.Value < 100.00-33.0)
+            else if (analyzer.StateOfCharge.Value * 10 < 100.00-33.0)
             {
                 this.EnumValue = BatteryCondition.Marginal;
                 this.StringValue = global::BatteryTest.Properties.Resources.ResourceText025();

@@ -52,7 +52,7 @@ namespace BatteryTest.Analyser.Battery
             if (analyzer.CrankingTimes.Start == null)
                 this.Value = ArrayTools.Average(new SignalF(analyzer.Signals.BatteryVoltage, 0, 1).Data);
             else
-                this.Value = Signal.Average(analyzer.Signals.BatteryVoltage, analyzer.Signals.BatteryVoltage.RangeX.Low, Math.Max(analyzer.CrankingTimes.Start.Value - 2.5, 0.0));
+                this.Value = Signal.Average(analyzer.Signals.BatteryVoltage, analyzer.Signals.BatteryVoltage.RangeX.Low, Math.Max(analyzer.CrankingTimes.Start.Value - 2.5, analyzer.Signals.BatteryVoltage.RangeX.Low));
             this.Error = false;
              
 

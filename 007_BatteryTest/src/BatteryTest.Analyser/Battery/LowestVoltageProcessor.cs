@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BatteryTest.Analyser.Monitoring;
 using BatteryTest.Interfaces;
 using Velbebex.Common;
 using BrivaVik;

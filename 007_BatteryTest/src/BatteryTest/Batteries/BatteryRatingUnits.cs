@@ -5,6 +5,11 @@ namespace BatteryTest.Batteries
     /// </summary>
     public class BatteryRatingUnits
     {
+        /// <summary>
+        /// Index of the CCA rating in the list of known rating units.
+        /// </summary>
+        public const int CCA = 2;
+
         private string name;
         private double minimumVoltage;
         private int legacyNumber;

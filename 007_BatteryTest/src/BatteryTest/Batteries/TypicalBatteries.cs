@@ -14,11 +14,11 @@ internal static class BatteryFixtures
     {
         BadCell = 0,
         StateOfChargeTable = [
-            new VoltageStateOfCharge(12.85, 100.0),
             new VoltageStateOfCharge(12.10, 0.0),
-            new VoltageStateOfCharge(12.75, 81.3),
             new VoltageStateOfCharge(12.45, 34.2),
-            new VoltageStateOfCharge(12.60, 53.4)
+            new VoltageStateOfCharge(12.60, 53.4),
+            new VoltageStateOfCharge(12.75, 81.3),
+            new VoltageStateOfCharge(12.85, 100.0)
         ]
     };
 
@@ -29,11 +29,11 @@ internal static class BatteryFixtures
     {
         BadCell = 0,
         StateOfChargeTable = [
-            new VoltageStateOfCharge(12.90, 100.0),
             new VoltageStateOfCharge(12.15, 0.0),
-            new VoltageStateOfCharge(12.80, 81.3),
             new VoltageStateOfCharge(12.50, 34.2),
-            new VoltageStateOfCharge(12.65, 53.4)
+            new VoltageStateOfCharge(12.65, 53.4),
+            new VoltageStateOfCharge(12.80, 81.3),
+            new VoltageStateOfCharge(12.90, 100.0)
         ]
     };
 

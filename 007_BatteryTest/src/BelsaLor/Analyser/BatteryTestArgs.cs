@@ -149,12 +149,12 @@ namespace BatteryTest.Analyser
 			set { batterySystemVoltage = value; }
 		}
 
-		Battery batteryType;
+		Batteries.Battery batteryType;
 		/// <summary>
 		/// Specifies the type of battery, such as retail, AGM or EFB. Used for a temperature
 		/// compensation of CCA.
 		/// </summary>
-		public Battery BatteryType
+		public Batteries.Battery BatteryType
 		{
 			get { return batteryType; }
 			set { batteryType = value; }

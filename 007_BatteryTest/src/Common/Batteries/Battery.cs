@@ -14,6 +14,13 @@ namespace BatteryTest.Batteries
 
         public static double[,] TemperatureOffset => _temperatureOffset;
 
+        static Battery()
+        {
+            // rows of { battery temperature in degrees C, shift of the state of charge voltages in V }: a cold
+            // battery rests at a lower voltage (about 4.4 mV per degree for a 12 V battery)
+            _temperatureOffset = new double[,] { { -20.0, -0.20 }, { 0.0, -0.11 }, { 25.0, 0.0 }, { 50.0, 0.11 } };
+        }
+
         public double BadCell
         {
             get => _badCell;

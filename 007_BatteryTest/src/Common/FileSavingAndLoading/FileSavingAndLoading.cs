@@ -154,7 +154,7 @@ namespace BatteryTest
                     }
                     catch (Exception)
                     {
-                        Tracer.WriteInfo(Velbebex.Properties.Resources.WriteInfo, "", replaceLastMessage: true, false);
+                        Tracer.WriteInfo(Velbebex.Properties.Resources.WriteInfo, "", file: true, false);
                     }
                     num++;
                 }
@@ -165,6 +165,10 @@ namespace BatteryTest
         private static void WriteArgs(BinaryWriter writer, BatteryTestArgs args, bool compress)
         {
             var flag = false;
+            writer.Write(FileHeader);   // the leading block Load skips: header, two numbers, no voltage names
+            writer.Write(1);
+            writer.Write(6);
+            writer.Write(0);
             writer.Write(FileHeader);
             writer.Write(1);
             writer.Write(6);
@@ -186,7 +190,7 @@ namespace BatteryTest
             }
             else
             {
-                new SignalF(0).Save(writer);
+                (args.BatteryVoltage ?? new SignalF(0)).Save(writer);
             }
             if (args.BatteryCurrent is ICompressibleSave compressibleSave2)
             {
@@ -194,7 +198,7 @@ namespace BatteryTest
             }
             else
             {
-                new SignalF(0).Save(writer);
+                (args.BatteryCurrent ?? new SignalF(0)).Save(writer);
             }
             if (args.ExtendedDrop)
             {

@@ -7,7 +7,7 @@ namespace BatteryTest
 {
     public static class TemperatureUnitUserPreference
     {
-        private const string OptionUnitUsedForTemperature = "Unit used for temperature";
+        private const string OptionUnitUsedForTemperature = MelnoZa.Common.Options.OptionConstants.MeasuredValues.TemperatureUnit;
 
         public static bool GetFahrenheitSelectedAsPreferredUnitInPreferences()
         {

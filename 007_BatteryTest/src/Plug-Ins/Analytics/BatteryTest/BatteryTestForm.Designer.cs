@@ -167,7 +167,7 @@ public sealed partial class BatteryTestForm
         // cankingRatingNumeric
         // 
         resources.ApplyResources(_cankingRatingNumeric, "_cankingRatingNumeric");
-        _cankingRatingNumeric.DataBindings.Add(new System.Windows.Forms.Binding("Value", _captureArgBindingSource, "Rating", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
+        _cankingRatingNumeric.DataBindings.Add(new System.Windows.Forms.Binding("Value", _captureArgBindingSource, "ReferenceCCA", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
         _cankingRatingNumeric.Increment = new decimal(new int[] { ConstantData.GetInt(20), 0, 0, 0 });
         _cankingRatingNumeric.Maximum = new decimal(new int[] { ConstantData.GetInt(33), 0, 0, 0 });
         _cankingRatingNumeric.Minimum = new decimal(new int[] { ConstantData.GetInt(9), 0, 0, 0 });

@@ -521,7 +521,7 @@ namespace BatteryTest
       if (options != null)
       {
         UnitOption temperatureUO = null;
-        if (options.TryGetOption<UnitOption>(Strings.IniFile_TemperatureUnit, ref temperatureUO))
+        if (options.TryGetOption<UnitOption>(Strings.IniFile_TemperatureUnit, out temperatureUO))
         {
           temperatureUO.Changed += new EventHandler(this.OnTemporaryUnitsPreferenceChanged);
         }
@@ -534,7 +534,7 @@ namespace BatteryTest
       if (options != null)
       {
         UnitOption lengthUO = null;
-        if (options.TryGetOption<UnitOption>(Strings.IniFile_MeasurementAndMarkerUnit, ref lengthUO))
+        if (options.TryGetOption<UnitOption>(Strings.IniFile_MeasurementAndMarkerUnit, out lengthUO))
         {
           lengthUO.Changed -= new EventHandler(this.OnTemporaryUnitsPreferenceChanged);
         }

@@ -346,7 +346,7 @@ namespace BatteryTest.Analyser
                 }
             }
 
-            OnRunWorkerCompleted(new RunWorkerCompletedEventArgs(this, null, false));
+            e.Result = this;
         }
 
         #endregion

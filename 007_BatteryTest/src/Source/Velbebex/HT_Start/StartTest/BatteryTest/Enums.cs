@@ -11,6 +11,9 @@ namespace BatteryTest
         Volts12 = 12,
         [Description("24V")]
         Volts24 = 24,
+        TwelveVolt = Volts12,
+        TwentyFourVolt = Volts24,
+        V12 = Volts12,
     }
 
     public enum TestResult
@@ -18,6 +21,15 @@ namespace BatteryTest
         Pass,
         Warn,
         Fail,
-        None
+        None,
+
+        // names the processors give the same results
+        Good = Pass,
+        GOOD = Pass,
+        Marginal = Warn,
+        NOTGOOD = Warn,
+        Bad = Fail,
+        FAIL = Fail,
+        Replace = Fail,
     }
 }
