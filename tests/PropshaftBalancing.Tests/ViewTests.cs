@@ -56,10 +56,14 @@ namespace PropshaftBalancing.Tests
                                                tag => tag is NutStrobeBalancingConfig);
 
             var view = Assert.IsType<GenericBalancingUI>(plugIn.Control);
+            using var host = new Form();
+            host.Controls.Add(view);
+            host.Show();
 
             var analyser = Assert.IsType<StrobeBalanceAnalyser>(view.Analyser);
             Assert.Equal(6, ((INutPlacementBalanceConfig)analyser.Config).NumberOfPositions);
             Assert.Equal(4, view.Controls.Find("_tblAnalyserUI", true).Single().Controls.OfType<ActiveButton>().Count());
+            Assert.Equal(analyser.Config.DesiredRPMRange, view.Controls.Find("_balancingRun", true).OfType<BalancingRunControl>().Single().DesiredRPMRange);
         }
 
         [Fact]
