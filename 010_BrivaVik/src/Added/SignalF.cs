@@ -71,6 +71,26 @@ namespace BrivaVik.Signals
 			return val;
 		}
 
+		/// <summary>Quotient of two signals of the same sampling, sample by sample.</summary>
+		public static SignalF operator / ( SignalF s0, SignalF s1 )
+		{
+			SignalF val = s0.Clone();
+			for ( int i = 0; i < val.data.Length; i++ )
+				val.data[i] /= s1.data[i];
+			val.Invalidate();
+			return val;
+		}
+
+		/// <summary>A constant minus a signal, sample by sample.</summary>
+		public static SignalF operator - ( double d, SignalF s )
+		{
+			SignalF val = s.Clone();
+			for ( int i = 0; i < val.data.Length; i++ )
+				val.data[i] = (float)( d - val.data[i] );
+			val.Invalidate();
+			return val;
+		}
+
 		/// <summary>Shift operator for SignalF. Alias for <see cref="BrivaVik.Signals.Signal1.Shift(double)"/></summary>
 		public static SignalF operator >> ( SignalF s, int i )
 		{
