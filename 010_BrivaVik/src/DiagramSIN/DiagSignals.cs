@@ -106,6 +106,11 @@ namespace SimpleControls {
 			OnForeColorChanged( null );
 			AutoSize = true;
 		}
+		// the container adds the label to its controls itself
+		public SimpleLabel( ISimpleContainer parent, Color foreColor ) : this() {
+			this.Parent = parent;
+			this.ForeColor = foreColor;
+		}
 		public SimpleLabel( ISimpleContainer parent, string text ) : this( parent ) {
 			this.Text = text;
 		}

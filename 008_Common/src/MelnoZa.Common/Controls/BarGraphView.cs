@@ -358,8 +358,9 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
 
         _levelsX = ArrayHelp.Create(11, i => i);
         _levelsY = ArrayHelp.Create(11, i => (double)i);
-        _axisYAccel = new Axis(Axis.Orientation.Vertical)
+        _axisYAccel = new Axis(Axis.AxisOrientation.Vertical)
         {
+            Parent = this,
             Dock = DockStyle.Left,
             Unit = SiAccelerationBase.Instance
         };
@@ -368,8 +369,9 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         _axisYAccel.ScrollFinished += OnAxisRangesChanged;
         _axisYAccel.ValuesChanged += OnAxisValuesChanged;
         _axisYAccel.IsPrimary = true;
-        _axisYMic = new Axis(Axis.Orientation.Vertical)
+        _axisYMic = new Axis(Axis.AxisOrientation.Vertical)
         {
+            Parent = this,
             Dock = DockStyle.Right,
             Unit = StaticUnits.Unit,
             Visible = false
@@ -379,15 +381,15 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         _axisYMic.ScrollFinished += OnAxisRangesChanged;
         _axisYMic.ValuesChanged += OnAxisValuesChanged;
         _axisYMic.IsPrimary = false;
-        Text = "BarGraphView";
-
         BackColor = Color.White;
         _areaYRanges = new double[0];
-        _data = null!;
+        _data = new ListOfChangeables<BarGraphData<T>>();
+        _data.Changed += OnDataChanged;
         _barRectangles = new Dictionary<BarGraphData<T>, Rectangle>();
         _simpleControls = new List<SimpleControl>();
         _labelsData = Array.Empty<SimpleLabelEx<T>>();
         _axisFont = new Font("Consolas", 8, FontStyle.Bold, GraphicsUnit.Pixel);
+        _dataCaptionFont = Font;
         _penFore = new Pen(ForeColor);
         _errorFillBrush = new SolidBrush(Color.FromArgb(128, Color.White));
         _errorDrawable = new FontEXDrawable(Font, ForeColor);
@@ -400,6 +402,7 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         SimpleControls.Add(_counterLegendTest);
         SimpleControls.Add(_axisYAccel);
         SimpleControls.Add(_axisYMic);
+        Text = "BarGraphView"; // last: under Mono the title's measuring creates the handle and paints the view
     }
 
     private static Padding DataLabelPadding => new(3);
@@ -615,6 +618,78 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         }
     }
 
+    /// <summary>
+    /// Render the keys: above each y axis, the symbol of its unit.
+    /// </summary>
+    protected virtual void PaintKeys(PaintEventArgs args)
+    {
+        foreach (var axis in new[] { AccelAxisY, MicAxisY })
+        {
+            var key = axis.Unit.Symbol;
+            var size = args.Graphics.MeasureString(key, _legendStringFont);
+            args.Graphics.DrawString(key, _legendStringFont, _legendStringBrush, axis.Location.X, axis.Location.Y - size.Height);
+        }
+    }
+
+    /// <summary>
+    /// Render the bars, one slot per data item: the value over the width ValueWidth of the bar, the second value
+    /// beside it over the rest, the variation over the value and the min-max range when DisplayMinMax is set.
+    /// </summary>
+    protected virtual void PaintBars(PaintEventArgs args, Rectangle area)
+    {
+        BarRectangles.Clear();
+
+        if (Data.Count == 0)
+        {
+            return;
+        }
+
+        var slotWidth = (float)area.Width / Data.Count;
+        var barWidth = (int)(slotWidth * 0.6f);
+        var showValueText = _paintBarShowString && MeasureBarTextMax(args.Graphics, DataCaptionFont).Width < barWidth;
+
+        for (var i = 0; i < Data.Count; ++i)
+        {
+            var item = Data[i];
+
+            if (double.IsNaN(item.Value))
+            {
+                continue;
+            }
+
+            var axis = item.IsMicrophone ? MicAxisY : AccelAxisY;
+
+            int ToY(double value) => (int)Math.Round(Math.Min(Math.Max(area.Bottom - (value - axis.Range.Low) * area.Height / axis.Range.Length, area.Top), area.Bottom));
+
+            var left = area.Left + (int)(i * slotWidth + (slotWidth - barWidth) / 2f);
+            var width = item.ValueWidth < 1 ? (int)Math.Round(barWidth * item.ValueWidth) : barWidth;
+            var top = ToY(item.Value);
+            var rect = new Rectangle(left, top, width, area.Bottom - top);
+
+            BarRectangles.Add(item, rect);
+            PaintBar(args, item.Value, item.Color, rect, showValueText, DataCaptionFont, item.IsMicrophone);
+
+            if (width < barWidth && !double.IsNaN(item.Value2))
+            {
+                var top2 = ToY(item.Value2);
+                PaintColorBar(args, item.Color2, new Rectangle(left + width, top2, barWidth - width, area.Bottom - top2), showValueText, DataCaptionFont,
+                              axis.Unit.Create(item.Value2).FormatValue());
+            }
+
+            if (item.Variation != null)
+            {
+                var high = ToY(item.Variation.High);
+                PaintVariation(args, item, new Rectangle(left + width / 4, high, width / 2, ToY(item.Variation.Low) - high));
+            }
+
+            if (DisplayMinMax && item.MinMaxRange != null)
+            {
+                var high = ToY(item.MinMaxRange.High);
+                PaintXValueAxis(args.Graphics, item, new Rectangle(left, high, width, ToY(item.MinMaxRange.Low) - high), item.MinMaxRange, item.ShowMinMaxLegend);
+            }
+        }
+    }
+
     protected SizeF MeasureBarTextMax(Graphics g, Font font)
     {
         var maxSize = new SizeF(0, 0);
@@ -670,6 +745,7 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         else
         {
             externalLabel = new PointF();
+            externalLabel.X = rect.Left + rect.Width / 2 - size.Width / 2;
             if (rect.Height > _chartArea.Height)
             {
                 externalLabel.Y = _chartArea.Top + _chartArea.Height / 2 - size.Height / 2;
@@ -726,6 +802,7 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         else
         {
             externalLabel = new PointF();
+            externalLabel.X = rect.Left + rect.Width / 2 - size.Width / 2;
             externalLabel.Y = rect.Top + rect.Height / 2 - size.Height / 2;
 
             textColor = GetTextColorForContrast(color);

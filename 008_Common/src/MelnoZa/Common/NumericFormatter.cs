@@ -8,7 +8,7 @@ using static Velbebex.Interfaces.Formatting.NumericFormatting;
 
 public static class NumericFormatter
 {
-    public static string FormatValue(Unit value)
+    public static string FormatValue(this Unit value)
     {
         return GetFormat(value.Base).FormattedString(value);
     }

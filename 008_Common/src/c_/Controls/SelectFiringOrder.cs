@@ -91,7 +91,7 @@ namespace IgnitionAnalyser.Controls
 		}
 		public SelectFiringOrder()
 		{
-			this.firingOrder = FiringOrder.InlineFourCyl_1342;
+			this.firingOrder = FiringOrder.InlineFourCylinderOrder;
 			OnFiringOrderChanged(this, EventArgs.Empty);
 		}
 		protected override void OnClick(EventArgs e)
@@ -132,13 +132,13 @@ namespace IgnitionAnalyser.Controls
 		}
 		static SelectFiringOrder()
 		{
-			threeCylinderOrders = new FiringOrder[]{ FiringOrder.InlineThreeCyl_123, FiringOrder.ThreeCyl_132 };
-			fourCylinderOrders = new FiringOrder[]{ FiringOrder.InlineFourCyl_1342, FiringOrder.FlatFourCyl_1432 };
-			fiveCylinderOrders = new FiringOrder[]{ FiringOrder.InlineFiveCyl_12453};
-			sixCylinderOrders = new FiringOrder[]{ FiringOrder.InlineSixCyl_153624, FiringOrder.VSixCyl_163524 };
-			eightCylinderOrders = new FiringOrder[]{ FiringOrder.VEightCyl_15487263, FiringOrder.InlineEight_16258374 };
-			tenCylinderOrders = new FiringOrder[]{ FiringOrder.VTenCyl1_1_10_94365872, FiringOrder.VTenCyl2_165_10_273849 };
-			twelveCylinderOrders = new FiringOrder[]{ FiringOrder.V12Cyl_175_11_396_12_284_10};
+			threeCylinderOrders = new FiringOrder[]{ FiringOrder.InlineThreeCylinderOrder, FiringOrder.ThreeCylinderAltOrder };
+			fourCylinderOrders = new FiringOrder[]{ FiringOrder.InlineFourCylinderOrder, FiringOrder.FlatFourCylinderOrder };
+			fiveCylinderOrders = new FiringOrder[]{ FiringOrder.InlineFiveCylinderOrder};
+			sixCylinderOrders = new FiringOrder[]{ FiringOrder.InlineSixCylinderOrder, FiringOrder.VSixCylinderOrder };
+			eightCylinderOrders = new FiringOrder[]{ FiringOrder.VEightCylinderOrder, FiringOrder.InlineEightCylinderOrder };
+			tenCylinderOrders = new FiringOrder[]{ FiringOrder.VTenCylinderOrderA, FiringOrder.VTenCylinderOrderB };
+			twelveCylinderOrders = new FiringOrder[]{ FiringOrder.V12CylinderOrder};
 			ordersByCylinderCount = new FiringOrder[13][];
 			ordersByCylinderCount[3] = threeCylinderOrders;
 			ordersByCylinderCount[4] = fourCylinderOrders;
@@ -231,11 +231,11 @@ namespace IgnitionAnalyser.Controls
 		private void CustomButton_Click(object sender, EventArgs e)
 		{
 			closeOnDeactivate = false;
-			using (r dialog = new r(selector.CylinderCount, customFiringOrder))
+			using (AltaVan1.CustomFiringOrdersForm dialog = new AltaVan1.CustomFiringOrdersForm(selector.CylinderCount, customFiringOrder))
 			{
 				if (dialog.ShowDialog(selector) == DialogResult.OK)
 				{
-					selector.FiringOrder = customFiringOrder = dialog.gk();
+					selector.FiringOrder = customFiringOrder = dialog.GetFiringOrder();
 				}
 				closeOnDeactivate = true;
 				base.Close();

@@ -39,6 +39,22 @@ public class FiringOrder
 
   private int[]? positions;
 
+  static FiringOrder( )
+  {
+    inlineThreeCylinderOrder = new FiringOrder( new[] { 1, 2, 3 } );
+    threeCylinderAltOrder = new FiringOrder( new[] { 1, 3, 2 } );
+    inlineFourCylinderOrder = new FiringOrder( new[] { 1, 3, 4, 2 } );
+    flatFourCylinderOrder = new FiringOrder( new[] { 1, 4, 3, 2 } );
+    inlineFiveCylinderOrder = new FiringOrder( new[] { 1, 2, 4, 5, 3 } );
+    inlineSixCylinderOrder = new FiringOrder( new[] { 1, 5, 3, 6, 2, 4 } );
+    vSixCylinderOrder = new FiringOrder( new[] { 1, 6, 3, 5, 2, 4 } );
+    inlineEightCylinderOrder = new FiringOrder( new[] { 1, 6, 2, 5, 8, 3, 7, 4 } );
+    vEightCylinderOrder = new FiringOrder( new[] { 1, 5, 4, 8, 7, 2, 6, 3 } );
+    vTenCylinderOrderA = new FiringOrder( new[] { 1, 10, 9, 4, 3, 6, 5, 8, 7, 2 } );
+    vTenCylinderOrderB = new FiringOrder( new[] { 1, 6, 5, 10, 2, 7, 3, 8, 4, 9 } );
+    v12CylinderOrder = new FiringOrder( new[] { 1, 7, 5, 11, 3, 9, 6, 12, 2, 8, 4, 10 } );
+  }
+
   /// <summary>
 /// constructs the firing order for the engine
 /// </summary>

@@ -80,6 +80,40 @@ namespace BrivaVik.Controls
             this.unit = StaticUnits.SIUnit;
         }
 
+        /// <summary>Initializes a new instance of the Axis class with the specified orientation.</summary>
+        /// <param name="orientation">Horizontal or vertical.</param>
+        /// <remarks>The axis has no parent yet: the container sets <see cref="SimpleControl.Parent"/> and adds it to its controls.</remarks>
+        public Axis(AxisOrientation orientation) : base()
+        {
+            this.orientation = orientation;
+            this.Padding = System.Windows.Forms.Padding.Empty;
+            this.range = new RangeD(0, 2);
+            this.range.Changed += Range_Changed;
+            this.unit = StaticUnits.SIUnit;
+        }
+
+        private bool isPrimary;
+
+        /// <summary>Gets or sets whether this is the primary axis of its container (the others are secondary).</summary>
+        public bool IsPrimary
+        {
+            get
+            {
+                return this.isPrimary;
+            }
+            set
+            {
+                this.isPrimary = value;
+            }
+        }
+
+        /// <summary>The event occuring when the displayed range has changed.</summary>
+        public event EventHandler RangeChanged;
+        /// <summary>The event occuring while the user scrolls the axis.</summary>
+        public event EventHandler Scroll;
+        /// <summary>The event occuring when the user has finished scrolling the axis.</summary>
+        public event EventHandler ScrollFinished;
+
         /// <summary>Gets or sets the font that will be used when rendering text.</summary>
         public Font Font
         {
@@ -883,6 +917,7 @@ namespace BrivaVik.Controls
 
         private void Range_Changed(object sender, EventArgs e)
         {
+            this.RangeChanged?.Invoke(this, EventArgs.Empty);
             if (this.range == this.clientData.Range)
             {
                 this.clientData_previous = this.clientData;

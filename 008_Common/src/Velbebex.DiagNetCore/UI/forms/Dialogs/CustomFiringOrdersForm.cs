@@ -125,16 +125,16 @@ namespace AltaVan1
             Int32 elementCount = firingElement.Length;
             btnFire1.Enabled = elementCount <= 0? false : !ContainsInt(firingElement, firingIndex + 1, 0);
             btnFire2.Enabled = elementCount <= 1? false : !ContainsInt(firingElement, firingIndex + 1, 1);
-            btnFire4.Enabled = elementCount <= 4 ? false : !ContainsInt(firingElement, firingIndex + 1, 4);
-            btnFire5.Enabled = elementCount <= 6 ? false : !ContainsInt(firingElement, firingIndex + 1, 6);
-            btnFire6.Enabled = elementCount <= 9 ? false : !ContainsInt(firingElement, firingIndex + 1, 9);
-            btnFire3.Enabled = elementCount <= 7 ? false : !ContainsInt(firingElement, firingIndex + 1, 7);
-            btnFire7.Enabled = elementCount <= 14 ? false : !ContainsInt(firingElement, firingIndex + 1, 14);
-            btnFire8.Enabled = elementCount <= 15 ? false : !ContainsInt(firingElement, firingIndex + 1, 15);
-            btnFire9.Enabled = elementCount <= 16 ? false : !ContainsInt(firingElement, firingIndex + 1, 16);
-            btnFire10.Enabled = elementCount <= 17 ? false : !ContainsInt(firingElement, firingIndex + 1, 17);
-            btnFire11.Enabled = elementCount <= 18 ? false : !ContainsInt(firingElement, firingIndex + 1, 18);
-            btnFire12.Enabled = elementCount <= 19 ? false : !ContainsInt(firingElement, firingIndex + 1, 19);
+            btnFire4.Enabled = elementCount <= 3 ? false : !ContainsInt(firingElement, firingIndex + 1, 3);
+            btnFire5.Enabled = elementCount <= 4 ? false : !ContainsInt(firingElement, firingIndex + 1, 4);
+            btnFire6.Enabled = elementCount <= 5 ? false : !ContainsInt(firingElement, firingIndex + 1, 5);
+            btnFire3.Enabled = elementCount <= 2 ? false : !ContainsInt(firingElement, firingIndex + 1, 2);
+            btnFire7.Enabled = elementCount <= 6 ? false : !ContainsInt(firingElement, firingIndex + 1, 6);
+            btnFire8.Enabled = elementCount <= 7 ? false : !ContainsInt(firingElement, firingIndex + 1, 7);
+            btnFire9.Enabled = elementCount <= 8 ? false : !ContainsInt(firingElement, firingIndex + 1, 8);
+            btnFire10.Enabled = elementCount <= 9 ? false : !ContainsInt(firingElement, firingIndex + 1, 9);
+            btnFire11.Enabled = elementCount <= 10 ? false : !ContainsInt(firingElement, firingIndex + 1, 10);
+            btnFire12.Enabled = elementCount <= 11 ? false : !ContainsInt(firingElement, firingIndex + 1, 11);
         }
 
         private void ClearClick(object sender, EventArgs e)
@@ -167,52 +167,52 @@ namespace AltaVan1
 
         private void btnFire4_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(4);
+            btnFireCyl_Click(3);
         }
 
         private void btnFire5_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(6);
+            btnFireCyl_Click(4);
         }
 
         private void btnFire6_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(9);
+            btnFireCyl_Click(5);
         }
 
         private void btnFire3_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(7);
+            btnFireCyl_Click(2);
         }
 
         private void btnFire7_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(14);
+            btnFireCyl_Click(6);
         }
 
         private void btnFire8_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(15);
+            btnFireCyl_Click(7);
         }
 
         private void btnFire9_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(16);
+            btnFireCyl_Click(8);
         }
 
         private void btnFire10_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(17);
+            btnFireCyl_Click(9);
         }
 
         private void btnFire11_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(18);
+            btnFireCyl_Click(10);
         }
 
         private void btnFire12_Click(object sender, EventArgs e)
         {
-            btnFireCyl_Click(19);
+            btnFireCyl_Click(11);
         }
 
         private void OKClick(object sender, EventArgs e)
