@@ -3,6 +3,7 @@ using Velbebex.Common;
 using Velbebex.Devices;
 using Velbebex.Devices.Probes;
 using Velbebex.Devices.Triggers;
+using Velbebex.Common.DalDefinitions;
 using BrivaVik.Measurements;
 using BrivaVik.Ranges;
 using BrivaVik.Signals;
@@ -99,8 +100,8 @@ sealed class CaptureController : IDisposable
     public bool IsConverterReady()
     {
         return _converter is not null && _converter.State
-            is ConverterState.Idle
-            or ConverterState.Triggered;
+            is DeviceStates.Idle
+            or DeviceStates.Triggered;
     }
 
     public double GetWindow()
@@ -217,7 +218,7 @@ sealed class CaptureController : IDisposable
             _converter.Channels()[0].SetInputRangeAndCoupling(new RangeD(-6, 6), ChannelCouplings.Dc);
             _converter.Channels()[1].SetInputRangeAndCoupling(new RangeD(0, 50), ChannelCouplings.Dc);
             _converter.Channels()[1].Enable();
-            _converter.TimeBase.Set(0.0002, 2000);
+            _converter.TimeBase.Set(0.0002 * 1e6, 2000); // the rate in MS/s, where 006 takes Hz: 200 Hz, 2000 samples (10 s, as the stages need)
             _converter.TimeBase.Aggregation = 2;
             _converter.CaptureMode = CaptureMode.Normal;
             _converter.StartCapture();
@@ -245,7 +246,7 @@ sealed class CaptureController : IDisposable
 
         if (_converter is not null)
         {
-            if (_converter.State != ConverterState.Idle)
+            if (_converter.State != DeviceStates.Idle)
             {
                 _converter.StopCapture();
             }
@@ -257,7 +258,7 @@ sealed class CaptureController : IDisposable
                 double timeOffset = 0;
                 if (_channelA is not null)
                 {
-                    timeOffset = _channelA.OffsetX;
+                    timeOffset = 0; // 006 reads a stopped capture from its first sample (index 0), not from where the ring buffers start
                 }
 
                 if (data[0] is not null)
@@ -301,13 +302,13 @@ sealed class CaptureController : IDisposable
                 return;
             }
 
-            if (_converter.State == ConverterState.Idle)
+            if (_converter.State == DeviceStates.Idle)
             {
                 StopProcessing();
                 return;
             }
 
-            if (!_converter.IsDataAvailable)
+            if (_converter.State != DeviceStates.Running && !_converter.IsDataAvailable) // 006 hands streamed data over while running; IsDataAvailable holds once stopped
             {
                 return;
             }

@@ -197,6 +197,11 @@ namespace BrivaVik.Signals
 			{
 				return (SignalF)s;
 			}
+
+			if (s is SignalRS)
+			{
+				return new SignalF( (SignalRS)s );
+			}
 			
 			throw new Exception( Locale.GetText( "Unable to convert type" ) + s.GetType().Name + Locale.GetText( " to type" ) + typeof( SignalF ).Name );
 		}
@@ -387,6 +392,22 @@ namespace BrivaVik.Signals
 				min = s.RangeY.Low;
 				max = s.RangeY.High;
 				updated = true;
+			}
+		}
+
+		/// <summary>Copy constructor: each sample is the middle of the range signal's sample.</summary>
+		public SignalF ( SignalRS s )
+			: base( s )
+		{
+			if (s.Data != null)
+			{
+				dataArray = ( data = new float[s.Data.Length] );
+				for ( int i = 0; i < s.Data.Length; i += 1 )
+				{
+					data[i] = (float)s.GetValue( i );
+				}
+
+				updated = false;
 			}
 		}
 

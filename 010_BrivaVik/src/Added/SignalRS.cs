@@ -170,6 +170,22 @@ public class SignalRS : Signal1
 		return y.Offset + (data[x].Low + data[x].High) * 0.5 * y.Scale;
 	}
 
+	/// <returns>the mean of the samples' middles over rangeX (the samples may wrap round, see WriteC)</returns>
+	public override double Average(RangeD rangeX)
+	{
+		double sum = 0;
+		int count = 0;
+		foreach (RangeI range in GetIndexC(rangeX))
+		{
+			for (int i = range.Low; i <= range.High && i < data.Length; i++, count++)
+			{
+				sum += GetValue(i);
+			}
+		}
+
+		return count > 0 ? sum / count : double.NaN;
+	}
+
 	/// <summary>Draws each pixel column as a vertical line over the ranges of the samples it covers.</summary>
 	public override void Draw(Graphics g, Rectangle canvas, RangeD rangeX, RangeD rangeY, Rectangle clip, Pen pen, DrawingMethods method)
 	{
