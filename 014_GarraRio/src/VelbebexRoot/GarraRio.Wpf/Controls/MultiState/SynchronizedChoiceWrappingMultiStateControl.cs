@@ -63,7 +63,7 @@ internal sealed class SynchronizedChoiceWrappingMultiStateControl : WrappingMult
                 Style = choiceButtonStyle,
                 DataContext = item
             };
-            element.bto(item);
+            element.DataContextChanged(item);
             this.AddChild(element);
         }
         this.SetGroupEnabled();
@@ -98,6 +98,11 @@ internal sealed class SynchronizedChoiceWrappingMultiStateControl : WrappingMult
     static SynchronizedChoiceWrappingMultiStateControl()
     {
         GroupEnabledProperty = DependencyProperty.Register(ExpressionExtensions.GetPropertyNameFromTypedExpression<SynchronizedChoiceWrappingMultiStateControl>(o => o.GroupEnabled), typeof(bool), typeof(SynchronizedChoiceWrappingMultiStateControl), new PropertyMetadata(false));
+    }
+
+    private void SetGroupEnabled()
+    {
+        this.GroupEnabled = this.IsEnabled && (this.items?.Any(item => item.IsEnabled) ?? false);
     }
 
     private void OnItemEnabledChanged(bool isEnabled)
