@@ -71,7 +71,7 @@ public class CrankSignalToEngSpeedFilter
         var crankOut = new SignalF(s.CloneEmpty()) { Data = new float[s.Data.Length] };
 
         var starter = 0;
-        for (var i = 1; i < (cs.CrossingTime.Length - 1); i++)
+        for (var i = 2; i < (cs.CrossingTime.Length - 1); i++)
         {
             var end = (int)((cs.CrossingTime[i + 1] - s.OffsetX) / s.ScaleX);
             for (var j = starter; j < end; j++)

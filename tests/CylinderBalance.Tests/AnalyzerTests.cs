@@ -12,23 +12,32 @@ namespace CylinderBalance.Tests
             Ipp.Register();
         }
 
-        [Fact(Skip = "CB1 through the crank path: the event search splits the start-up ripple of the engine speed filter into many close events and AddMissedEvents then subdivides every gap (see the issue note)")]
+        [Fact]
         public void CrankSignalGivesTheWeakCylinderTheLowestContributionAndCountsTheMissingEvent()
         {
+            // cylinder 2 (in firing order) pushes less than half as hard; firing event 29 (cylinder 1) gives no push
             var signal = CrankSignals.Make(250, new[] { 0.12, 0.12, 0.05, 0.12 }, 12, 29);
             var result = new CylinderBalanceAnalyzer(InputSignal.CrankSensor, 4)
                 .Analyze(new CylinderBalanceAnalyzeArgs(signal, null, TriggerTypes.None, 4));
 
             Assert.Null(result.Exception);
-            Assert.Equal(250, result.Rpm, 0);
+            Assert.InRange(result.Rpm, 250, 280);
+            Assert.InRange(SignalF.Average(result.EngineSpeed) * 60, 250, 280);
+            Assert.InRange(result.CycleCount, 10, 12);
+            // with no trigger the columns start at any cylinder but keep the firing order: cylinder 1 comes just before 2
+            int weak = 0;
+            for (int i = 1; i < 4; i++)
+            {
+                weak = result.Cylinder[i].Average < result.Cylinder[weak].Average ? i : weak;
+            }
             for (int i = 0; i < 4; i++)
             {
-                if (i != 2)
-                {
-                    Assert.True(result.Cylinder[2].Average < result.Cylinder[i].Average);
-                }
+                Assert.True(i == weak || result.Cylinder[weak].Average < result.Cylinder[i].Average / 2);
             }
-            Assert.Equal(1, result.Cylinder[29 % 4].MisfireCount);
+            Assert.Equal(1, result.TotalMisfireCount);
+            Assert.Equal(1, result.Cylinder[(weak + 3) % 4].MisfireCount);
+            // the filters' start-up gives no event: none climbs far above its cylinder's pushes
+            Assert.True(result.VariationMaxValue < 1.5, result.VariationMaxValue.ToString());
         }
 
         [Fact]

@@ -94,7 +94,7 @@ internal static class ConstantTables
         { 34, 1.8 },
         { 35, 0.6 },         // event gap: extra event
         { 36, 1.6 },
-        { 37, -2.0 },
+        { 37, -1.0 },        // event gap: an extra event within one period
         { 38, 0.01 },        // step of the coefficient curve
         { 39, double.MaxValue },
         { 40, 50.0 },        // ripple search band (Hz)

@@ -328,7 +328,7 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 	public SignalS(SignalF s) : base(s)
 	{
 		double y = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
-		this.y.Scale = y / 32768.0;
+		this.y.Scale = y / 32767.0;
 		int i;
 		this.dataArray = this.data = new short[s.Data.Length];
 		for (i = 0; i < s.Data.Length; i++)
@@ -342,7 +342,7 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 	public SignalS(SignalD s) : base(s)
 	{
 		double y = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
-		this.y.Scale = y / 32768.0;
+		this.y.Scale = y / 32767.0;
 		if (s.Data != null)
 		{
 			int i;

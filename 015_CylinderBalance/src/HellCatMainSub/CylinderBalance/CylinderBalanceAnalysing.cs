@@ -380,22 +380,24 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
         var engineSpeed = SignalF.Convert(result.RawEngineSpeed);
         filter.ClearDelayLine(engineSpeed.Data[0]);
         result.EngineSpeed = filter.Run(engineSpeed);
+        result.EngineSpeed.TruncateLeft(engineSpeed.OffsetX - result.EngineSpeed.OffsetX);
 
         var times = FindEventPulsesDirectly(result.EngineSpeed, ConstantTables.GetDouble(18));
         result.Times = SignalMath.GetEventTimes(times);
+        result.CycleCount = times.Length/_squirts/2;
 
         double[][] eventMatrix;
         if (result.TriggerEvents is not null)
         {
             eventMatrix=fireOrder is not null?
                 ExtractEventsUsingTriggerTimes(times, result.TriggerEvents, fireOrder, 0):
-                ExtractEventsUsingTriggerTimes(squirts, times, result.TriggerEvents);
+                ExtractEventsUsingTriggerTimes(result.CycleCount, times, result.TriggerEvents);
         } 
         else
         {
             eventMatrix=_cachedNoiseTriggerTimesForCarbon is null?
-                ExtractEventsEqualSpacing(squirts, times):
-                ExtractEventsUsingTriggerTimes(squirts, times, _cachedNoiseTriggerTimesForCarbon, fireOrder);
+                ExtractEventsEqualSpacing(result.CycleCount, times):
+                ExtractEventsUsingTriggerTimes(result.CycleCount, times, _cachedNoiseTriggerTimesForCarbon, fireOrder);
         }
 
         var x = new float[_squirts+1];

@@ -62,10 +62,10 @@ namespace Velbebex.Automotive.DSP
         public static float[] AverageFilter(float[] data, int size)
         {
             var result = new float[data.Length];
-            for (int i = size / 8; i < data.Length - size / 8; i++)
+            for (int i = size / 2; i < data.Length - size / 2; i++)
             {
                 float sum = 0.0F;
-                for (int j = -size / 8; j <= size / 8; j++)
+                for (int j = -size / 2; j <= size / 2; j++)
                 {
                     sum += data[i + j];
                 }
@@ -79,10 +79,10 @@ namespace Velbebex.Automotive.DSP
         public static void AverageFilterI(SignalF signal, int size)
         {
             var res = new float[signal.Length];
-            for (int i = size / 8; i < signal.Length - size / 8; i++)
+            for (int i = size / 2; i < signal.Length - size / 2; i++)
             {
                 float sum = 0.0F;
-                for (int j = -size / 8; j <= size / 8; j++)
+                for (int j = -size / 2; j <= size / 2; j++)
                 {
                     sum += signal.Data[i + j];
                 }
