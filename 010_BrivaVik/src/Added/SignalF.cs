@@ -71,6 +71,26 @@ namespace BrivaVik.Signals
 			return val;
 		}
 
+		/// <summary>Quotient of two signals of the same sampling, sample by sample.</summary>
+		public static SignalF operator / ( SignalF s0, SignalF s1 )
+		{
+			SignalF val = s0.Clone();
+			for ( int i = 0; i < val.data.Length; i++ )
+				val.data[i] /= s1.data[i];
+			val.Invalidate();
+			return val;
+		}
+
+		/// <summary>A constant minus a signal, sample by sample.</summary>
+		public static SignalF operator - ( double d, SignalF s )
+		{
+			SignalF val = s.Clone();
+			for ( int i = 0; i < val.data.Length; i++ )
+				val.data[i] = (float)( d - val.data[i] );
+			val.Invalidate();
+			return val;
+		}
+
 		/// <summary>Shift operator for SignalF. Alias for <see cref="BrivaVik.Signals.Signal1.Shift(double)"/></summary>
 		public static SignalF operator >> ( SignalF s, int i )
 		{
@@ -196,6 +216,11 @@ namespace BrivaVik.Signals
 			if (s is SignalF)
 			{
 				return (SignalF)s;
+			}
+
+			if (s is SignalRS)
+			{
+				return new SignalF( (SignalRS)s );
 			}
 			
 			throw new Exception( Locale.GetText( "Unable to convert type" ) + s.GetType().Name + Locale.GetText( " to type" ) + typeof( SignalF ).Name );
@@ -387,6 +412,22 @@ namespace BrivaVik.Signals
 				min = s.RangeY.Low;
 				max = s.RangeY.High;
 				updated = true;
+			}
+		}
+
+		/// <summary>Copy constructor: each sample is the middle of the range signal's sample.</summary>
+		public SignalF ( SignalRS s )
+			: base( s )
+		{
+			if (s.Data != null)
+			{
+				dataArray = ( data = new float[s.Data.Length] );
+				for ( int i = 0; i < s.Data.Length; i += 1 )
+				{
+					data[i] = (float)s.GetValue( i );
+				}
+
+				updated = false;
 			}
 		}
 
