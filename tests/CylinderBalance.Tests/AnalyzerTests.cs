@@ -9,7 +9,7 @@ namespace CylinderBalance.Tests
     {
         public AnalyzerTests()
         {
-            Ipp.Register();
+            Host.Ensure();
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace CylinderBalance.Tests
     {
         public TrackerTests()
         {
-            Ipp.Register();
+            Host.Ensure();
         }
 
         private static CylinderBalanceAnalyzeResult Result(float[] averages, int[] misfires, int cycles)

@@ -37,7 +37,7 @@ internal sealed class ConverterController
 		}
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
 		double count = Math.Ceiling(e.TimeBase.Rate * duration);
 		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
@@ -66,7 +66,7 @@ internal sealed class ConverterController
 		}
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)2;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Streaming;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
 		double count = Math.Ceiling(e.TimeBase.Rate * duration);
 		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
@@ -95,7 +95,7 @@ internal sealed class ConverterController
 		}
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Common.DalDefinitions.ChannelCouplings)1);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = 2E+06;
 		e.TimeBase.Count = 50L;
 		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();

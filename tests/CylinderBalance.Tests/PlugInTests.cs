@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MelnoZa.Common;
+using QuavoRix;
+using TSWizards;
+using Velbebex.Automotive;
+using Velbebex.Devices;
+using Xunit;
+
+// The plug-in keeps its cylinder count in a shared static: the tests take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CylinderBalance.Tests
+{
+    /// <summary>The plug-in as the host shows it (run under Xvfb).</summary>
+    public class PlugInTests
+    {
+        public PlugInTests()
+        {
+            Host.Ensure();
+        }
+
+        private static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        private static T Field<T>(CylinderBalance plugIn, string name) =>
+            (T)typeof(CylinderBalance).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+
+        private static CylinderBalance Open(Form form)
+        {
+            IConverter active = null;
+            var plugIn = (CylinderBalance)new CylinderBalancePlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => active, v => active = v));
+            form.Controls.Add(plugIn);
+            form.Show();
+            Application.DoEvents();
+            return plugIn;
+        }
+
+        [Fact]
+        public void SetupWizardOpensOnItsWarningAndGoesNoFurtherWithoutAScope()
+        {
+            using var form = new Form();
+            CylinderBalance plugIn = Open(form);
+            var shown = new List<string>();
+            bool nextEnabled = true;
+            int ticks = 0;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var wizard = Application.OpenForms.OfType<CylinderBalanceWizard>().FirstOrDefault(w => w.Visible);
+                if (wizard == null)
+                {
+                    return;
+                }
+                shown.Add(All(wizard).OfType<BaseStep>().First(s => s.Wizard != null).Name);
+                Button next = All(wizard).OfType<Button>().Single(b => b.Name == "Next");
+                nextEnabled = next.Enabled;
+                next.PerformClick();
+                if (++ticks == 5)
+                {
+                    All(wizard).OfType<Button>().Single(b => b.Name == "Cancel").PerformClick();
+                }
+            };
+            timer.Start();
+            All(plugIn).OfType<Button>().Single(b => b.Name == "btnConnection").PerformClick();
+            timer.Stop();
+
+            Assert.Equal(Enumerable.Repeat("WarningStage", 5), shown);
+            Assert.False(nextEnabled);
+        }
+
+        /// <summary>Saves a plug-in holding the results of a made crank signal and loads the file into another.</summary>
+        private static (CylinderBalanceTracker Saved, CylinderBalance Loaded) SaveAndLoad(Form form)
+        {
+            CylinderBalance saved = Open(form);
+            All(saved).OfType<Button>().Single(b => b.Name == "btnCyl04").PerformClick();
+            // the results a capture leaves (the plug-in's battery analysis cannot run yet, see the issue note)
+            var result = new CylinderBalanceAnalyzer(InputSignal.CrankSensor, 4)
+                .Analyze(new CylinderBalanceAnalyzeArgs(CrankSignals.Make(250, new[] { 0.12, 0.12, 0.05, 0.12 }, 12, 29), null, TriggerTypes.None, 4));
+            var tracker = new CylinderBalanceTracker(4);
+            tracker.Analyze(result, true);
+            typeof(CylinderBalance).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saved, tracker);
+
+            var file = new MemoryStream();
+            saved.SaveToBinaryWriter(new BinaryWriter(file), null);
+            file.Position = 0;
+            CylinderBalance loaded = Open(form);
+            loaded.LoadFromBinaryReader(new BinaryReader(file), new Version(3, 1), null, "test.pddata", LoadingProgressWindowsRequirements.None);
+            Assert.Equal(file.Length, file.Position);
+            return (tracker, loaded);
+        }
+
+        [Fact]
+        public void SavedTestLoadsBackTheSame()
+        {
+            using var form = new Form();
+            var (tracker, loaded) = SaveAndLoad(form);
+
+            Assert.True(loaded.HasCapturedData);
+            var back = Field<CylinderBalanceTracker>(loaded, "tracker");
+            Assert.Equal(tracker.GetRpm(), back.GetRpm());
+            Assert.Equal(tracker.GetLevel(), back.GetLevel());
+            CylinderSpec[] before = tracker.GetResults();
+            CylinderSpec[] after = back.GetResults();
+            Assert.Equal(4, after.Length);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.Equal(before[i].mw(), after[i].mw());
+                Assert.Equal(before[i].mv(), after[i].mv());
+                Assert.Equal(before[i].mt().Events, after[i].mt().Events);
+            }
+        }
+    }
+}
