@@ -154,7 +154,7 @@ public sealed class FormTests : IDisposable
         Assert.Contains("Starter motor true resistance", text);
     }
 
-    [Fact(Skip = "Blocked: 010's DividingLayout reads its callers' names (\"Header\", \"\", \"*\") as layout strings and throws")]
+    [Fact]
     public void TheReportPrintsToAPreview()
     {
         PrinterStandIn.Load();

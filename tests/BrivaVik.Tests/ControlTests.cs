@@ -67,5 +67,41 @@ namespace BrivaVik.Tests
             Assert.Contains(label, root.Controls);
             Assert.True(CountPixels(bmp, Color.White) < 200 * 60, "the label was not drawn");
         }
+
+        [Theory]
+        [InlineData("Header")]                                                 // a name, as the print documents pass
+        [InlineData("")]
+        [InlineData("*")]                                                      // one division for three controls
+        public void DividingLayoutPlacesEveryControlSideBySide(string layoutString)
+        {
+            using var bmp = new Bitmap(300, 40);
+            using var g = Graphics.FromImage(bmp);
+            var root = new RootControl(g, new Rectangle(0, 0, 300, 40));
+            var labels = new[] { new SimpleLabel("Left"), new SimpleLabel("Centre"), new SimpleLabel("Right") };
+            _ = new DividingLayout(root, Orientation.Horizontal, layoutString, labels) { Size = root.Size };
+
+            root.Layout();
+
+            Assert.Equal(0, labels[0].Location.X);
+            Assert.Equal(labels[0].PreferredWidth, labels[1].Location.X);
+            Assert.Equal(labels[0].PreferredWidth + labels[1].PreferredWidth, labels[2].Location.X);
+        }
+
+        [Fact]
+        public void DividingLayoutByNameGivesTheSpaceLeftOverToItsEmptyAndUnsizedDivisions()
+        {
+            using var bmp = new Bitmap(200, 300);
+            using var g = Graphics.FromImage(bmp);
+            var root = new RootControl(g, new Rectangle(0, 0, 200, 300));
+            SimpleLabel heading = new SimpleLabel("Heading"), signature = new SimpleLabel("Signature"), footer = new SimpleLabel("Footer");
+            var content = new DividingLayout(Orientation.Vertical, "Content", null, signature);   // as the page frame of the reports
+            _ = new DividingLayout(root, Orientation.Vertical, "Page", heading, content, footer) { Size = root.Size };
+
+            root.Layout();
+
+            Assert.Equal(heading.PreferredHeight, content.Location.Y);
+            Assert.Equal(300 - footer.PreferredHeight, footer.Location.Y);
+            Assert.Equal(footer.Location.Y, signature.PointToRoot(new Point(0, signature.Size.Height)).Y);
+        }
     }
 }

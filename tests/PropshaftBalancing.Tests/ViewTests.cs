@@ -103,27 +103,29 @@ namespace PropshaftBalancing.Tests
                 WeightPlacement = placement, WeightPlacementDescription = placement.WeightPlacementDescription
             };
             using var document = new PageContent(result);
-            using var page = new Bitmap(827, 1169);
+            var preview = new PreviewPrintController();
+            document.PrintController = preview;
+            document.DefaultPageSettings.Margins = new Margins(50, 50, 50, 50);     // Mono has no printable area to take them from
 
-            var drawn = document.Render(page);
+            document.Print();
 
-            Assert.InRange(drawn.Height, 100, page.Height);
-            Assert.Contains(Enumerable.Range(0, drawn.Height).SelectMany(y => Enumerable.Range(0, page.Width).Select(x => page.GetPixel(x, y))),
+            var page = (Bitmap)preview.GetPreviewPageInfo().Single().Image;
+            Assert.InRange(document.Drawn.Height, 100, document.Bounds.Height);
+            Assert.Contains(Enumerable.Range(document.Drawn.Top, document.Drawn.Height).SelectMany(y => Enumerable.Range(document.Drawn.Left, document.Drawn.Width).Select(x => page.GetPixel(x, y))),
                             pixel => pixel.A > 0 && pixel.R < 128);
         }
 
-        /// <summary>
-        /// The report's content as the page frame of HellCatPrintDocument asks for it (the frame itself cannot lay
-        /// out its header yet, see the report of 008).
-        /// </summary>
+        /// <summary>The report's content within the page frame of HellCatPrintDocument: where it went, what it drew.</summary>
         private sealed class PageContent(BalancingPrintResult result) : BalancingPrintDocument(result)
         {
-            public Rectangle Render(Bitmap page)
+            public Rectangle Bounds { get; private set; }
+
+            public Rectangle Drawn { get; private set; }
+
+            protected override Rectangle OnPrintPageContent(PrintPageContentEventArgs args, out bool hasMorePages)
             {
-                using var graphics = Graphics.FromImage(page);
-                graphics.Clear(Color.White);
-                var bounds = new Rectangle(0, 0, page.Width, page.Height);
-                return OnPrintPageContent(new PrintPageContentEventArgs(new PrintPageEventArgs(graphics, bounds, bounds, DefaultPageSettings), bounds), out _);
+                Bounds = args.ContentBounds;
+                return Drawn = base.OnPrintPageContent(args, out hasMorePages);
             }
         }
     }

@@ -171,7 +171,7 @@ namespace SimpleControls
 
             this.needLayout = true;
 
-            this.divisions = this.ParseLayout(layoutString);
+            this.divisions = this.ParseLayout(layoutString, controls);
         }
 
         /// <summary>
@@ -198,7 +198,7 @@ namespace SimpleControls
 
             this.needLayout = true;
 
-            this.divisions = this.ParseLayout(layoutString);
+            this.divisions = this.ParseLayout(layoutString, controls);
         }
 
         private int[] separatorPositions;
@@ -479,14 +479,28 @@ namespace SimpleControls
 
         private Pen separatorPen;
 
-        private DividingLayout.DivisionSpec[] ParseLayout(string layout)
+        private DividingLayout.DivisionSpec[] ParseLayout(string layout, SimpleControl[] controls)
         {
             DividingLayout.DivisionSpec[] result;
 
             string[] parts = layout.Split(' ');
 
+            if (Array.TrueForAll(parts, p => p != "*" && !float.TryParse(p.TrimEnd('%'), out _)))
             {
-                result = new DivisionSpec[parts.Length];
+                // no layout string but the layout's name: a row takes its height, a column its width, from its
+                // controls; each division takes Auto, but those left empty or unsized share the space left over
+                this.Name = layout;
+                this.AutoSizeHeight |= this.orientation == Orientation.Horizontal;
+                this.AutoSizeWidth |= this.orientation == Orientation.Vertical;
+                Predicate<SimpleControl> fills = c => c == null || (this.orientation == Orientation.Horizontal ? !c.AutoSizeWidth && c.Size.Width == 0 : !c.AutoSizeHeight && c.Size.Height == 0);
+                float share = 100f / Math.Max(1, Array.FindAll(controls, fills).Length);
+
+                return Array.ConvertAll(controls, c => fills(c) ? new DivisionSpec(DivisionKind.Fixed, share) : new DivisionSpec(DivisionKind.Auto, 0));
+            }
+
+            {
+                // divisions the layout string leaves out take Auto
+                result = new DivisionSpec[Math.Max(parts.Length, controls.Length)];
 
                 for (int i = 0; i < parts.Length; i++)
                 {
