@@ -138,6 +138,34 @@ public sealed class ScopeTests : IDisposable
         Assert.Equal(DeviceStates.Open, scope.State);
     }
 
+    [Theory]
+    [InlineData(1000)]                                                        // battery and compression tests
+    [InlineData(2e6)]                                                         // cylinder balance
+    public void Ps4000AStreamsAtTheRatesThePlugInsAskWhileTheyPollForData(double rate)
+    {
+        using PS4000A scope = OpenPS4000A();
+        scope.Channel[0].SetInputRangeAndCoupling(new RangeD(-1, 1), ChannelCouplings.DC);
+        scope.Channel[0].Enable();
+        scope.Trigger.Source = new NoTriggerTriggerSource();
+        scope.CaptureMode = CaptureMode.Streaming;
+        scope.TimeBase.Set(rate, (long)rate);
+
+        scope.StartCapture();
+        var clock = Stopwatch.StartNew();
+        long samples = 0;
+        WaitUntil(() =>
+        {
+            if (scope.IsDataAvailable)
+                samples += ((Signal1)scope.GetData()[0]).Length;
+            Thread.Sleep(20);
+            return clock.Elapsed.TotalSeconds > 0.5;
+        });
+        double seconds = clock.Elapsed.TotalSeconds;
+        scope.StopCapture();
+
+        Assert.InRange(samples, rate * seconds / 2, rate * seconds);
+    }
+
     [Fact]
     public void BlockCaptureStartsWhereTheChannelCrossesTheTriggerLevel()
     {

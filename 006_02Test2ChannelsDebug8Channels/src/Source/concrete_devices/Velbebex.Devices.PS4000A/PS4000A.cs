@@ -140,7 +140,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
 	{
 		get
 		{
-			if (captureMode == CaptureMode.Streaming && _state == DeviceStates.Capturing)
+			if (captureMode == CaptureMode.Streaming && (_state == DeviceStates.Capturing || _state == DeviceStates.Running))
 				return true;
 
 			return isCapturing;

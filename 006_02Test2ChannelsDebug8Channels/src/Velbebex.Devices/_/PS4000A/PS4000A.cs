@@ -110,9 +110,16 @@ namespace Velbebex.Devices
                     unit = ReportedTimeUnits.NanoSeconds;
                 }
                 else if (range.Prefix == SIPrefix.Nano)
+                {
+                    sampleInterval = (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale);
                     unit = ReportedTimeUnits.NanoSeconds;
+                }
                 else if (range.Prefix == SIPrefix.Milli)
-                    unit = ReportedTimeUnits.MilliSeconds;
+                {
+                    sampleInterval =
+                        (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale * ActiveMicroSeconds);
+                    unit = ReportedTimeUnits.MicroSeconds;
+                }
                 else if (range.Prefix == SIPrefix.NoPrefix)
                     unit = ReportedTimeUnits.Seconds;
                 else if (range.Prefix == SIPrefix.Kilo)
