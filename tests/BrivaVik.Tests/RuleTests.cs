@@ -38,18 +38,24 @@ namespace BrivaVik.Tests
             }
         }
 
-        [Fact]
-        public void EmptySignalFWrittenBetweenOthersKeepsTheFileReadable()
+        [Theory]
+        [InlineData(typeof(SignalF))]
+        [InlineData(typeof(SignalS))]                                          // a compression test saved without a capture
+        [InlineData(typeof(SignalD))]
+        public void EmptySignalWrittenBetweenOthersKeepsTheFileReadable(Type type)
         {
             var stream = new MemoryStream();
             var writer = new BinaryWriter(stream);
-            new SignalF(0).Save(writer);
+            Signal empty = type == typeof(SignalF) ? new SignalF(0) : type == typeof(SignalS) ? new SignalS(new short[0]) : new SignalD(new double[0]);
+            empty.Save(writer);
             new SignalS(new short[] { 4, 5 }, 1, 1).Save(writer);
             Signal.Save(writer, (Signal)null);
             stream.Position = 0;
             var reader = new BinaryReader(stream);
 
-            Assert.Equal(0, Assert.IsType<SignalF>(Signal.LoadOne(reader)).Length);
+            var loaded = Signal.LoadOne(reader);
+            Assert.IsType(type, loaded);
+            Assert.Equal(0, ((Signal1)loaded).Length);
             Assert.Equal(new short[] { 4, 5 }, Assert.IsType<SignalS>(Signal.LoadOne(reader)).Data);
             Assert.Null(Signal.LoadOne(reader));
         }

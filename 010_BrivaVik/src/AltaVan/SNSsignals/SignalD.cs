@@ -1104,6 +1104,11 @@ namespace BrivaVik.Signals
 			}
 
 			bw.Write( data.Length );
+			if (data.Length == 0)
+			{
+				return;		// an empty signal is read back by its length alone
+			}
+
 			bool flag = true;
 			bw.Write( flag );
 			if (flag)

@@ -989,6 +989,11 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 		if (data != null)
 		{
 			bw.Write(data.Length);
+			if (data.Length == 0)
+			{
+				return;		// an empty signal is read back by its length alone
+			}
+
 			bw.Write(useCompression);
 			if (useCompression)
 			{
