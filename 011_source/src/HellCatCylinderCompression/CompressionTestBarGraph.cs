@@ -1,7 +1,6 @@
 using MelnoZa.Common;
 using System.Drawing;
 using System.Windows.Forms;
-using BrivaVik.Collections;
 
 namespace CylinderCompression
 {
