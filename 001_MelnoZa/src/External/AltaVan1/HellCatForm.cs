@@ -165,7 +165,7 @@ namespace MelnoZa
             LoadVehicleLibrary();
 
             LoadVinLibrary();
-            PlugInLoader.FindPlugIns(Application.StartupPath);
+            PlugInLoader.FindPlugIns(Velbebex.Common.Preferences.ApplicationPaths.ExecutableDirectory);
 
             Velbebex.Common.Tracer.WriteInfo(StringResources.GetString(37456), "", true, false, StringResources.GetString(37255), StringResources.GetString(37261));
             BuildPluginButtons();
@@ -355,7 +355,7 @@ namespace MelnoZa
         /// </summary>
         private string ReadLastDirectory()
         {
-            string result = preferences[StringResources.GetString(39977)];
+            string result = preferences.GetValue(StringResources.GetString(39977));
             if (result == string.Empty)
             {
                 result = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
@@ -449,7 +449,7 @@ namespace MelnoZa
             OnMessageReceived(this, new MessageEventArgs(MelnoZa.Properties.Resources.LocalizedString132()));
 
             SavePdDataFileResult fileCreationResult;
-            using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.Write, FileShare.None, 128))
+            using (var filestream = new FileStream(filename, FileMode.Create, FileAccess.ReadWrite, FileShare.None, 128))
             {
                 fileCreationResult = SavePdDataFile(filestream);
             }
