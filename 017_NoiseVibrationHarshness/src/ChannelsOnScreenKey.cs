@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Velbebex.Collections.Generic;
-using static Velbebex.Collections.Generic.SparseArrayTools;
+using Velbebex.Collections.Generic.SparseArrayTools;
 
 using MelnoZa.Common;
 using MelnoZa.Common.Controls;

@@ -389,7 +389,7 @@ namespace NoiseVibrationHarshness
                     MessageBoxDefaultButton.Button1,
                     Resources.VibrationAnalyzer_DontShowThisMessageAgain,
                     false,
-                    ref doNotShowAgain,
+                    out doNotShowAgain,
                     MessageBoxIcon.Warning,
                     Resources.VibrationAnalyser_WarnUserThatChangingASettingWillClearData_Change_Setting,
                     FormStartPosition.CenterParent);
@@ -442,8 +442,8 @@ namespace NoiseVibrationHarshness
         /// <inheritdoc />
         public override string GetIntelligentProbeErrorMessage(IDeviceProbeStatus[] channelProbeStatuses, string descriptorTitle, IConverter converter)
         {
-            string message = this.GetProbeWarning(channelProbeStatuses);
-            message = StringTools.IsNullOrWhiteSpace(message) ? this.GetEmptyProbeWarning(channelProbeStatuses) : message;
+            string message = GetProbeWarning(channelProbeStatuses);
+            message = StringTools.IsNullOrWhiteSpace(message) ? GetEmptyProbeWarning(channelProbeStatuses) : message;
             message = StringTools.IsNullOrWhiteSpace(message) ? base.GetIntelligentProbeErrorMessage(channelProbeStatuses, descriptorTitle, converter) : message;
 
             if (StringTools.IsNullOrWhiteSpace(message))

@@ -61,7 +61,7 @@ public class VibrationAnalyserChannelResults : IVibrationAnalyserAllChannelResul
 
     public string TooltipHeader => new SingleChannelResultsNameCreator(VibrationSettings, ChannelIndex).CreateTooltipHeader();
 
-    public string Notes => VibrationSettings.ChannelsConfiguration.ConfigurationBehaviour.GetNotes(ChannelIndex, DisplayMode.ICHW);
+    public string Notes => VibrationSettings.ChannelsConfiguration.ConfigurationBehaviour.GetNotes(ChannelIndex, DisplayMode.SingleAxis);
 
     public SignalF? NormalizedRoadSpeedDisplay => roadSpeedDisplaySpectrumF ??= CreateRoadSpeedDisplaySpectrum();
 

@@ -17,7 +17,7 @@ public static class VibrationAnalyserResultsHelpers
         if (vibrationResultsChannelTagNumber is null)
         {
             vibrationResultsChannelTagNumber = new ChannelTagNumber((int)vibrationResultsChannelIndex + 1); // convert to 1-based.
-            if (vibrationSettings.NvhHardwareConfiguration.SensorSetup is NvhSensorSetup.TwoPointGroundVehicleAxle)
+            if (vibrationSettings.NvhHardwareConfiguration.SensorSetup is NoiseVibrationHarshness.Settings.HardwareConfiguration.SensorSetup.TwoPointGroundVehicleAxle)
             {
                 vibrationResultsChannelTagNumber = new ChannelTagNumber(1);
             }

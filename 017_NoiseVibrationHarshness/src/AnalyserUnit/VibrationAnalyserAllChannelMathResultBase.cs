@@ -66,7 +66,7 @@ namespace NoiseVibrationHarshness.AnalyserUnit
         {
             get
             {
-                var isNotSegs = VibrationSettings.NvhHardwareConfiguration.SensorSetup is not NvhBoxSensorSetup.SEGS;
+                var isNotSegs = VibrationSettings.NvhHardwareConfiguration.SensorSetup is not NoiseVibrationHarshness.Settings.HardwareConfiguration.SensorSetup.SEGS;
                 var notesConfiguration =
                     VibrationSettings.ChannelsConfiguration.ConfigurationBehaviour;
 

@@ -33,7 +33,7 @@ namespace NoiseVibrationHarshness
             Exception error = null;
             try
             {
-                var unit = (Unit)Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(Velbebex.Common.Resources.Properties.TSRO.Wizards_Velocity_Unit_Option).Value ?? new RoadSpeedKph();
+                var unit = (Unit)Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit).Value ?? new TorleLia.BrivaVik.Core.Units.RoadSpeedKph();
 
                 var unitBase = unit.Base;
 
@@ -76,7 +76,7 @@ namespace NoiseVibrationHarshness
 
                     try
                     {
-                        app.Engine.PulleyValues.CopyFrom(pulleyValues);
+                        _powertrain.Engine.PulleyValues.CopyFrom(pulleyValues);
                     }
                     catch (Exception exception)
                     {
@@ -241,7 +241,7 @@ namespace NoiseVibrationHarshness
                     {
                         if (c.ID == 0)
                         {
-                            GetWizardForm().SetVibrationSignalQuality(c.ErrorLevel);
+                            GetWizardForm().SetRangeValue(c.ErrorLevel);
                         }
 
                     }

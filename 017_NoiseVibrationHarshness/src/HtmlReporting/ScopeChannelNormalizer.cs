@@ -16,7 +16,7 @@ namespace NoiseVibrationHarshness
 		{
 			var scopeSignalsNormalized = new SparseArray<SignalS>(default, 0) { ExpandOnWrite = true };
 
-			var targetSampleRate = scopeSignals.SparseElementAtMin(_ => _.ScaleX).ScaleX;
+			var targetSampleRate = scopeSignals.SparseSelect(_ => _.ScaleX).Min();
 
 			foreach (var indexedSignal in scopeSignals.SparseValuesWithIndexes)
 			{

@@ -3,5 +3,11 @@ namespace NoiseVibrationHarshness;
 public enum FileSavingDestination
 {
     SavingToCustomSettingsFile,
-    SavingToPddataFile
+    SavingToPddataFile,
+
+    // the other names the callers give the same values
+    None = SavingToCustomSettingsFile,
+    Disk = SavingToCustomSettingsFile,
+    Server = SavingToPddataFile,
+    VelbebexLog = SavingToPddataFile
 }

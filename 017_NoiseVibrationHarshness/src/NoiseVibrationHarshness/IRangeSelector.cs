@@ -3,16 +3,16 @@ using BrivaVik.Ranges;
 
 internal interface IRangeSelector
 {
-    RangeD CenterRange { get; set; }
+    RangeD HorizontalRange { get; set; }
 
-    RangeD LowerRange { get; set; }
+    RangeD FrequencyRange { get; set; }
 
-    RangeD UpperRange { get; set; }
+    RangeD AccelerationRange { get; set; }
 
 
     void ClearRanges();
 
     bool TryApplyRange(Velbebex.Numerics.NumericRange<double> range, float value, bool enabled, NoiseVibrationHarshness.VibrationAnalyser.DataRequest request);
 
-    void RefreshRanges();
+    void UpdateVisibleGraphs();
 }

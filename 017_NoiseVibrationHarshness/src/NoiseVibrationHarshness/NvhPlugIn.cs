@@ -83,7 +83,7 @@ namespace NoiseVibrationHarshness
 
 			xmlUtf8 = SaveToXmlBytes();
 			saveContext.Title = Encoding.UTF8.GetString(xmlUtf8);
-			saveContext.Powertrain = app;
+			saveContext.Powertrain = _powertrain;
 			saveContext.CylinderCount = CurrentGear;
 
 			Stop();
@@ -200,14 +200,14 @@ namespace NoiseVibrationHarshness
 			SaveCustomSettings(new AdvancedOptionsDefaultsApplier(oemFeatures, advancedOptions));
 			DisconnectVirtualScope();
 			ActiveScope = null;
-			SimpleIoC.Current.Resolve<ICommonOptions>().Option(Velbebex.Common.Resources.Powertrain)!.Changed -=
-				_TriggerOccurredPowertrainOptionChanged;
+			SimpleIoC.Current.Resolve<ICommonOptions>().Option(StringLookup.GetString(31260))!.Changed -=
+				OnCommonOptionChanged;
 			vciHandler?.VehicleIdentificationNumberChanged -=
 				OnVehicleIdentificationNumberChanged;
 			SetWizardForm(null);
 
 			vibrationSettings.RemoveConfigurationListener(UpdateFromConfiguration);
-			advancedOptions.SettingChanged -= _AdvancedOptionsSettingChanged;
+			advancedOptions.SettingChanged -= OnAdvancedOptionChanged;
 			advancedOptions.SettingChanged -= OnSettingChanged;
 			interfaceManager.SignalHistorysSelectedTimeOrDurationChanged -= OnSignalRangeChanged;
 			channelOptions.ClearingDataRequired -= ClearingDataRequired;

@@ -77,7 +77,7 @@ internal sealed class VibrationSpectrumAnalyser : IDisposable
                 }
             }
 
-            AnalyserFFT analyser = new AnalyserFFT(fftUnit, advancedOptionsSettings.Window, new FrequencyValue(frequencyLimitInHz, FrequencyUnitFactory.Create(HzUnit.Symbol)));
+            AnalyserFFT analyser = new AnalyserFFT(fftUnit, advancedOptionsSettings.Window, new FrequencyValue(frequencyLimitInHz, FrequencyUnitFactory.Create(FrequencyBase.Instance.Symbol)));
 
             List<System.Threading.WaitHandle> waitHandles = new List<System.Threading.WaitHandle>();
 
@@ -217,7 +217,7 @@ internal sealed class VibrationSpectrumAnalyser : IDisposable
                         }
 
                         VibrationAnalyserChannelResults vibrationAnalyserChannelResults = new VibrationAnalyserChannelResults(spectrumResults, channelData.Key, vibrationController, tachController, scanRange, vibrationSettings);
-                        allResults.AddRange(vibrationAnalyserChannelResults.ReportResults.Where((VibrationResultSet res) => res.Id.Type == VibrationTypes.Unknown));
+                        allResults.AddRange(vibrationAnalyserChannelResults.ReportResults.Where((VibrationResultSet res) => res.Id.Type == VibrationType.Unknown));
 
                         return vibrationAnalyserChannelResults;
                     })

@@ -11,7 +11,7 @@ namespace NoiseVibrationHarshness
         /// Converts miles per hour to kilometers per hour.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double ConvertMilesPerHourToKilometersPerHour(double value)
+        public static double ConvertMilesPerHourToKilometersPerHour(this double value)
         {
             return value * ConstantProvider.itk(4);
         }
@@ -20,7 +20,7 @@ namespace NoiseVibrationHarshness
         /// Converts miles per hour to kilometers per hour.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static float ConvertMilesPerHourToKilometersPerHour(float value)
+        public static float ConvertMilesPerHourToKilometersPerHour(this float value)
         {
             return value * ConstantProvider.itj(3);
         }
@@ -29,7 +29,7 @@ namespace NoiseVibrationHarshness
         /// Converts kilometers per hour to miles per hour.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static double ConvertKilometersPerHourToMilesPerHour(double value)
+        public static double ConvertKilometersPerHourToMilesPerHour(this double value)
         {
             return value / ConstantProvider.itk(4);
         }
@@ -38,7 +38,7 @@ namespace NoiseVibrationHarshness
         /// Converts kilometers per hour to miles per hour.
         /// </summary>
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static float ConvertKilometersPerHourToMilesPerHour(float value)
+        public static float ConvertKilometersPerHourToMilesPerHour(this float value)
         {
             return value / ConstantProvider.itj(3);
         }

@@ -5,5 +5,10 @@ public enum VehicleTypeDefinitionsLoadedState
     NotYetLoaded,
     NoVehicleTypeDefinitionsPresent,
     Loaded,
-    LastLoadFailed
+    LastLoadFailed,
+
+    // the other names the callers give the same states
+    NotLoaded = NotYetLoaded,
+    FailedToLoad = LastLoadFailed,
+    Corrupted = LastLoadFailed
 }

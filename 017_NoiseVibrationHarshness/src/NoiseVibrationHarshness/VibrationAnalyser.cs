@@ -50,7 +50,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
             vibration.Enabled = false;
         }
 
-        int cylinderCount = app.Engine.CylinderCount;
+        int cylinderCount = _powertrain.Engine.CylinderCount;
         float firingOrder = 0f;
 
         foreach (Vibration vibration in GetVibrationController().AllVibrations())
@@ -75,13 +75,13 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
         {
             GetVibrationController().NoVehicleSelected = GetPowertrainEditor() is not IWizardStages { IsVehicleSelected: true };
 
-            if (app.Transmission.DriveType is TransmissionDriveType.SelectAtStart)
+            if (_powertrain.Transmission.DriveType is TransmissionDriveType.UnDefined)
             {
-                SelectDriveTypeForm selectDriveTypeForm = new SelectDriveTypeForm(TransmissionDriveType.SelectAtStart);
+                SelectDriveTypeForm selectDriveTypeForm = new SelectDriveTypeForm(TransmissionDriveType.UnDefined);
 
                 selectDriveTypeForm.ShowDialog(this);
 
-                app.Transmission.DriveType = selectDriveTypeForm.PowerTrainType;
+                _powertrain.Transmission.DriveType = selectDriveTypeForm.PowerTrainType;
             }
 
             GetTachController().RoadSpeedCalculator = new RoadSpeedCalculator(GetVibrationController());
@@ -167,7 +167,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
                 
                 if (tmp2 == 0)
                 {
-                    return status.IdentityUnknown;
+                    return status.ProbeName is null;
                 }
             }
 

@@ -56,7 +56,7 @@ namespace NoiseVibrationHarshness.Settings
         public bool CanReadCvtData(TransmissionGearType gearType)
         {
             return
-                gearType == TransmissionGearType.Cvt &&
+                gearType == TransmissionGearType.CVT &&
                 readPowertrainCommunicationConfigNowChanged == false &&
                 fileVersion < new Version(FirstVersionSupportingCvtRatiosFromNvh);
         }

@@ -63,9 +63,9 @@ namespace NoiseVibrationHarshness.Settings
             signalOptionsAlwaysVisible = featuresLookup.GetFeature("SignalOptionsAlwaysVisible", false);
             defaultAccelerometer = featuresLookup.GetFeature("DefaultAccelerometer", "Accelerometer25g");
             defaultSensorSetup = featuresLookup.GetFeatureEnum<SensorSetup>("DefaultSensorSetup", SensorSetup.Slim);
-            unsupportedJ2534Apis = featuresLookup.GetFeatureList("UnsupportedJ2534Apis", ignoreCase: true);
-            unsupportedDpduModuleIds = featuresLookup.GetFeatureList("UnsupportedDpduModuleIds", ignoreCase: true);
-            j1939PreferredMessageTypes = featuresLookup.GetFeatureList("J1939PreferredMessageTypes", ignoreCase: false);
+            unsupportedJ2534Apis = featuresLookup.GetFeatureList("UnsupportedJ2534Apis", caseSensitive: false);
+            unsupportedDpduModuleIds = featuresLookup.GetFeatureList("UnsupportedDpduModuleIds", caseSensitive: false);
+            j1939PreferredMessageTypes = featuresLookup.GetFeatureList("J1939PreferredMessageTypes", caseSensitive: true);
         }
 
         public IAdditionalLocationsLookup AdditionalLocationsLookup

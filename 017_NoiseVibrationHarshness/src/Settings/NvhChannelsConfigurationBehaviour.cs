@@ -307,7 +307,7 @@ public partial class NvhChannelsConfigurationBehaviour(
         break;
       case HardwareConfiguration.SensorSetup.ThreeAxis:
 
-        if (currentDisplayMode != DisplayMode.Composite)
+        if (currentDisplayMode == DisplayMode.SingleAxis)
         {
           if (!validVibrationChannelNumbers.Contains(channelTagNumberToDisplag))
           {
@@ -333,7 +333,7 @@ public partial class NvhChannelsConfigurationBehaviour(
       case HardwareConfiguration.SensorSetup.BncPlusTriaxialPlusSingle:
       case HardwareConfiguration.SensorSetup.ThreeAxisPlusSingle:
 
-        if (currentDisplayMode != DisplayMode.Composite)
+        if (currentDisplayMode == DisplayMode.SingleAxis)
         {
           NvhBoxMode nvhBoxMode =
             this.hardwareConfiguration.NvhBoxConfigurations[this.GetNvhInterfaceBoxIndex(channelTagNumberToDisplag)]
@@ -395,7 +395,7 @@ public partial class NvhChannelsConfigurationBehaviour(
         break;
       case HardwareConfiguration.SensorSetup.Multiple:
       {
-        if (currentDisplayMode != DisplayMode.Composite)
+        if (currentDisplayMode == DisplayMode.SingleAxis)
         {
           if (!validVibrationChannelNumbers.Contains(channelTagNumberToDisplag))
           {
@@ -494,7 +494,7 @@ public partial class NvhChannelsConfigurationBehaviour(
     int oemBoxIndex = this.GetNvhInterfaceBoxIndex(channelNumber);
     SensorOrientation channelOrientation = this.hardwareConfiguration.NvhBoxConfigurations[oemBoxIndex].Sensor.SensorOrientation;
 
-    if (channelOrientation != SensorOrientation.Unknown)
+    if (channelOrientation != SensorOrientation.Unspecified)
     {
       return SensorOrientationItem.Create(channelOrientation).LocalizedText;
     }
@@ -514,7 +514,7 @@ public partial class NvhChannelsConfigurationBehaviour(
         return this.hardwareConfiguration.NvhBoxConfigurations.Single(c => c.Sensor.TriAxial).Sensor.Notes;
       case HardwareConfiguration.SensorSetup.BncPlus:
 
-        if (displayMode == DisplayMode.Composite)
+        if (displayMode != DisplayMode.SingleAxis)
         {
           string lines = string.Empty;
           foreach (NoiseVibrationHarshness.Settings.HardwareConfiguration.NvhBoxConfiguration nvhBoxConfiguration in this.hardwareConfiguration.NvhBoxConfigurations)
@@ -559,7 +559,7 @@ public partial class NvhChannelsConfigurationBehaviour(
   {
     if (ChannelIndexesNamesAndNumbers.IsVirtualChannel(channelIndex))
     {
-      if (currentDisplayMode == DisplayMode.Composite)
+      if (currentDisplayMode != DisplayMode.SingleAxis)
       {
         string axesCompositeStringValue = ChannelIndexesNamesAndNumbers.GetAssociatedVirtualChannelNamesForPhysicalChannelAsCombinedStringValue(ChannelIndexesNamesAndNumbers.GetAssociatedPhysicalChannelIndexForVirtualChannel(channelIndex));
         string channelModeString = UiDisplayMode.GetUiDisplayMode(currentDisplayMode).NameForDisplayInUi;

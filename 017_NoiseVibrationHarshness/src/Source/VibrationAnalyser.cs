@@ -62,7 +62,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
                 MessageBoxDefaultButton.Button1,
                 Resources.VibrationAnalyzer_DontShowThisMessageAgain,
                 false,
-                ref dontShowThisMessageAgain,
+                out dontShowThisMessageAgain,
                 MessageBoxIcon.Question,
                 Resources.VibrationAnalyser_ConfirmResettingCaptureWithUser_Reset_Current_Capture,
                 FormStartPosition.CenterParent);
@@ -216,7 +216,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
         var result = "";
         if (probeStatuses != null)
         {
-            if (probeStatuses.Any(p => p.IdentificationFailed))
+            if (probeStatuses.Any(p => p.ProbeComponentErrorOccurred))
             {
                 result = MelnoZa.Common.Properties.Resources.ProbeIdentificationFailed;
             }
@@ -306,7 +306,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 
     private void UpdateMicrophoneOrAccelerometerConnected()
     {
-        var connected = ChannelProbeStatuses.Any(probe => BncPlusProbesSupportedForStrobeRpmDetection.Contains(probe.ProbeType));
+        var connected = ChannelProbeStatuses.Any(probe => BncPlusProbesSupportedForStrobeRpmDetection.Contains(probe.ProbeName));
         BncPlusMicrophoneOrTriaxialAccelerometerConnected = connected;
     }
 

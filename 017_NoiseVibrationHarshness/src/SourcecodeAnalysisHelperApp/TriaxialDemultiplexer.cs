@@ -91,8 +91,8 @@ public class TriaxialDemultiplexer
             short calculatedX81Sample = multiplexedSignalData[i];
             i += sampleRowLength;
             short calculatedZSample = multiplexedSignalData[i];
-            bool isOverRangeSample = yHighLevelThreshold.IsLessThanAnyOf(calculatedX80Sample, calculatedX81Sample, calculatedZSample)
-                | yLowLevelThreshold.IsGreaterThanAnyOf(calculatedX80Sample, calculatedX81Sample, calculatedZSample);
+            bool isOverRangeSample = yHighLevelThreshold < calculatedX80Sample || yHighLevelThreshold < calculatedX81Sample || yHighLevelThreshold < calculatedZSample
+                || yLowLevelThreshold > calculatedX80Sample || yLowLevelThreshold > calculatedX81Sample || yLowLevelThreshold > calculatedZSample;
             isOverRangeVoltage |= isOverRangeSample;
 
             if (isOverRangeSample)

@@ -19,9 +19,11 @@ namespace NoiseVibrationHarshness
 			=> zipEntry is not null && ZipTools.IsEncrypted(zipEntry) && zipEntry.AESKeySize >= requiredMinmumAES_KeySize;
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public static SensorNumbers SensorType(this Sensor.SensorInput value) => value.Number;
+		public static SensorNumbers SensorType(this Settings.HardwareConfiguration.Sensor.SensorInput value) => value.Number;
 
 		public static double SampleRateInHz(this Signal signal) => 1.0 / signal.ScaleX;
+
+		private const int requiredMinmumAES_KeySize = 128;
 
 		private static readonly Type typeofRoadSpeedUnitsKph = TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Kph.GetType();
 		private static readonly Type typeofRoadSpeedUnitsMph = TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Mph.GetType();

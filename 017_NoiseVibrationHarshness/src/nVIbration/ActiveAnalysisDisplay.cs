@@ -110,7 +110,7 @@ internal sealed class VibrationChartPanel : PrintableAnalysisControl
         _graph.Print(graphics, bounds);
     }
 
-    public override void HandleDataResult(VibrationAnalyserAllChannelResults result, Request request)
+    public override void ApplyResults(VibrationAnalyserAllChannelResults result, Request request)
     {
         lock (_sync)
         {
@@ -134,7 +134,7 @@ internal sealed class VibrationChartPanel : PrintableAnalysisControl
 
                     if (IsBusy())
                     {
-                        if (TryGetXAxisRange(out RangeD xRange) && xRange.Length > ConstantProvider.itk(1))
+                        if (TryGetDisplayRange(out RangeD xRange) && xRange.Length > ConstantProvider.itk(1))
                         {
                             XAxisRange = xRange;
                         }
@@ -171,7 +171,7 @@ internal sealed class VibrationChartPanel : PrintableAnalysisControl
         RefreshGraph();
     }
 
-    public override bool TryGetXAxisRange(out RangeD range)
+    public override bool TryGetDisplayRange(out RangeD range)
     {
         range = FindRange(false, XAxisRange.Low);
         return range != null;
@@ -220,7 +220,7 @@ internal sealed class VibrationChartPanel : PrintableAnalysisControl
                 double start = _displayRange.Start + index * ((_displayRange.Length + sliceLength) / count) - sliceLength;
                 Request request = new Request(new NumericRange<double>(start, start + sliceLength));
                 _pendingRequests.Add(request);
-                dataRequest(request, HandleDataResult);
+                dataRequest(request, ApplyResults);
             }
         }
 

@@ -30,6 +30,6 @@ namespace NoiseVibrationHarshness.Views.PowertrainEditor
         /// </summary>
         /// <param name="oldTab">The tab that the analysis environment is moving from.</param>
         /// <param name="newTab">The tab that the analyser environment is moving toward.</param>
-        void TabChanged(NVHTab oldTab, NVHTab newTab) { }
+        void TabChanged(NVHTab oldTab, NVHTab newTab);
     }
 }

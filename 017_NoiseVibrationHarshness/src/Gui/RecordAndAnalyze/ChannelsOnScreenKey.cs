@@ -67,8 +67,8 @@ public class ChannelsOnScreenKey : Control
 
         var namesSize = TextRenderer.MeasureText(g, "ABCDEF 12", Font);
         int lineHeight = namesSize.Height;
-        int diameter = (lineHeight * 0.3).RoundAsInt32();
-        int spacing = (lineHeight * 0.2).CeilingAsInt32();
+        int diameter = (int)System.Math.Round(lineHeight * 0.3);
+        int spacing = (int)System.Math.Ceiling(lineHeight * 0.2);
         int radius = diameter / 2;
         int namesOffset = diameter * 2;
         
@@ -159,7 +159,7 @@ public class ChannelsOnScreenKey : Control
         if (virtualChannels.Any())
         {
             var channelIndexes = new List<MelnoZa.Common.ScopeChannelIndex>(virtualChannels.Count());
-            if (_currentDisplayMode.Value == DisplayMode.FrequencyDomain)
+            if (_currentDisplayMode.Value != DisplayMode.SingleAxis)
             {
                 foreach (var channel in virtualChannels)
                 {

@@ -29,7 +29,7 @@ public static class GraphScales
             return (double)NvhHardwareConfiguration.MicrophoneRangeInBar * (1000/20);
         }
         
-        if (gScale.Equals(AccelerationUnitType.MetersPerSecond2))
+        if (gScale.Equals(AccelerationUnitType.Ms2))
         {
             return (double)NvhHardwareConfiguration.AccelerometerRangeMetersPerSecond2InG * 9.80665;
         }

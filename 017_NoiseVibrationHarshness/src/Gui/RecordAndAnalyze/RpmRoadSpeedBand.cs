@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Text;
 using System.Windows.Forms;
-using Velbebex.Common.Interfaces;
 using BrivaVik.Controls;
 using BrivaVik.Ranges;
 using BrivaVik.Units;
@@ -60,7 +59,7 @@ internal sealed class RpmRoadSpeedBand : VerticalBand, IVisible, IDisposable
             var rangeX = markerScreenArgs.FromSignalX(this.RangeX);
             var rangeY = markerScreenArgs.FromSignalY(this.RangeY);
 
-            using(var fontFamily = new FontFamily(NoiseVibrationHarshness.Properties.Fonts.TransitaOfTheRoads))
+            using(var fontFamily = new FontFamily(System.Drawing.Text.GenericFontFamilies.SansSerif))
             {
                 using(var font = new Font(fontFamily, 36, FontStyle.Bold, GraphicsUnit.Pixel))
                 {

@@ -206,10 +206,10 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
         calibrationTab.SuspendLayout();
         SuspendLayout();
 
+        mainTabs.Controls.Add(analysisTab);
         mainTabs.Controls.Add(settingsTab);
         mainTabs.Controls.Add(contentTab);
         mainTabs.Controls.Add(calibrationTab);
-        mainTabs.Controls.Add(analysisTab);
         mainTabs.Size = new System.Drawing.Size(583, 668);
         mainTabs.Font = new Font("Segoe UI", 9.75F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, 0);
         mainTabs.Location = new System.Drawing.Point(0, 0);

@@ -36,7 +36,7 @@ internal sealed partial class DifferentialStageView : BaseStepNoHelp, IDifferent
             viewModel.PropertyChanged += ViewModel_PropertyChanged;
     }
 
-    public void SetTachometerInputType(TachInputType type)
+    public void OnTachInputTypeChanged(TachInputType type)
     {
         DifferentialStageViewModel? vm = ViewModel;
         if (vm is null) return;

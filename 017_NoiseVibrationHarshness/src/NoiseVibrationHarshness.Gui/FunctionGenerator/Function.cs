@@ -12,6 +12,7 @@ using TorleLia.BrivaVik.Core.Units;
 using System.IO;
 
 using MelnoZa.Common.Audio;
+using WaveProvider32 = MelnoZa.Common.Audio.WaveProvider32;
 
 namespace NoiseVibrationHarshness.Gui.FunctionGenerator;
 
@@ -25,7 +26,7 @@ public class FunctionGenerator : WaveProvider32, IDisposable
     private double _phaseAngle;
     private bool _outputMuted = true;
     private Waveform _activeWaveform;
-    private WaveOut? _waveOut;
+    private WaveOutEvent? _waveOut;
     private int _sweepSampleCount;
     private int _sweepPosition;
     private float _sweepStartFrequency;
@@ -324,7 +325,7 @@ public class FunctionGenerator : WaveProvider32, IDisposable
 
     private void StartPlaybackUnsafe()
     {
-        _waveOut = new WaveOut();
+        _waveOut = new WaveOutEvent();
         try
         {
             _waveOut.Init(this);

@@ -91,7 +91,7 @@ namespace NoiseVibrationHarshness.AccelerometerCalibration
 
             var scopeChannel = _Settings.ChannelsConfiguration.GetChannelIndexFromChannelTag(channelTag);
             var channelsSettings = _CaptureController.ScopeDevice.Channels();
-            channelsSettings[(int)scopeChannel].SetInputRangeAndCoupling(new Velbebex.Numerics.NumericRange<double>(12, 88), Velbebex.Devices.ChannelCouplings.DCV);
+            channelsSettings[(int)scopeChannel].SetInputRangeAndCoupling(new Velbebex.Numerics.NumericRange<double>(12, 88), Velbebex.Common.DalDefinitions.ChannelCouplings.DCV);
 
             _CaptureController.Start();
         }

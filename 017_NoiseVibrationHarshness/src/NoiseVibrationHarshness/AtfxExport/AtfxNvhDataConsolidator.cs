@@ -136,7 +136,7 @@ public static class AtfxNvhDataConsolidator
 
     private static UnitInfo GetSpeedUnitInfo()
     {
-        Unit mass = (Unit)Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(UserSettingMap.RoadSpeedUnits)
+        Unit mass = (Unit)Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit)
             .Value;
         UnitBase? massUnitBase = mass?.Base;
 

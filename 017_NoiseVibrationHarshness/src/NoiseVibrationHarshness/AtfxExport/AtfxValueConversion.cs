@@ -32,8 +32,8 @@ namespace NoiseVibrationHarshness.AtfxExport
         public static AtfxEnums.PulleyRatioType Convert(NoiseVibrationHarshness.VehicleDetails.PulleyValuesMeasurementType value) =>
             value switch
             {
-                PulleyValuesMeasurementType.Actual => AtfxEnums.PulleyRatioType.Actual,
-                PulleyValuesMeasurementType.Nominal => AtfxEnums.PulleyRatioType.Nominal,
+                PulleyValuesMeasurementType.Speed => AtfxEnums.PulleyRatioType.Speed,
+                PulleyValuesMeasurementType.Diameter => AtfxEnums.PulleyRatioType.Diameter,
                 _ => throw new AtfxException(nameof(value)),
             };
 

@@ -39,7 +39,7 @@ public class UngroupedChannelData
         _location = GetLocation(nvhBoxConfiguration.VoltageRange);
         unitType = SensorIsAMicrophone ? AtfxEnums.UnitType.sound_pressure : AtfxEnums.UnitType.acceleration;
         QuantityName = UnitType == AtfxEnums.UnitType.sound_pressure ? "microphones" : "accelerometers";
-        QuantityDescription = UnitType == AtfxEnums.UnitType.sound_pressure ? AtfxHelpers.AtfxProperties.CalibratedSoundPressureQuantityDescription : AtfxHelpers.AtfxProperties.AccelerationQuantityDescription;
+        QuantityDescription = UnitType == AtfxEnums.UnitType.sound_pressure ? "calibrated sound pressure" : "acceleration";
         _nvhBoxName = NvhBoxNvhBoxMode switch
         {
             Settings.HardwareConfiguration.NvhBoxMode.SingleAxis => "SingleAxisNvhBox",
@@ -48,7 +48,7 @@ public class UngroupedChannelData
             Settings.HardwareConfiguration.NvhBoxMode.BncPlusMicrophone => "BncPlusMicrophone",
             _ => throw new ArgumentOutOfRangeException(nameof(NvhBoxNvhBoxMode), "unhandled")
         };
-        _componentData = ComponentData.Create(componentDataName, sensorValues);
+        _componentData = AtfxTools.ComponentData.Create(componentDataName, sensorValues);
     }
 
     public int NvhBoxIndex => _nvhBoxIndex;

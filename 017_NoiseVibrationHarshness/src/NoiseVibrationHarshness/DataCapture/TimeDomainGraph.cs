@@ -437,7 +437,7 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
             {
                 foreach (var pid in pidsToAdd)
                 {
-                    yAxisWidth = Math.Max(yAxisWidth, (int)(graphics.MeasureString(pid.Units.ToString(pid.MaxValue), SystemFonts.DefaultFont).Width * 1.55));
+                    yAxisWidth = Math.Max(yAxisWidth, (int)(graphics.MeasureString(pid.Units.ToString(pid.GetMaxValue()), SystemFonts.DefaultFont).Width * 1.55));
                 }
                 AddVibrationGraphs(labelsToAdd, commonLabels);
                 AddTimeDomainGraphs(pidsToAdd, commonPids);

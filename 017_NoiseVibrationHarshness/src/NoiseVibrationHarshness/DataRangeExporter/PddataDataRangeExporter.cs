@@ -66,7 +66,7 @@ namespace NoiseVibrationHarshness.DataRangeExporter
         cancelToken.ThrowIfCancellationRequested();
 
 
-      return new SavableSignalHistory(signals,
+      return new History.SavableSignalHistory(signals,
         rpms.ToImmutableList(),
         roadSpeed.ToImmutableList(),
         gears.ToImmutableList(),
@@ -169,7 +169,7 @@ namespace NoiseVibrationHarshness.DataRangeExporter
         int endIndex = Math.Min(signal.Length-1, signal.ConvertX(timeHi));
         startindex = Math.Max(0, startindex);
 
-        var returnValue = signal.SubSignal(startindex, (endIndex));
+        var returnValue = Velbebex.Automotive.SignalExtensions.SubSignal(signal, startindex, endIndex);
         returnValue.OffsetX = 0;
         rechanneler[(int)outputindex] = returnValue;
     

@@ -12,6 +12,7 @@ using Velbebex.Numerics;
 using BrivaVik.Ranges;
 using System;
 using System.Linq;
+using TorleLia;
 
 namespace NoiseVibrationHarshness.DeviceConfig;
 
@@ -58,14 +59,14 @@ public static class ScopeDeviceController
 
                 if (c.ScopeDevice.Channels()[(int)scopeChannelIndex] is IProbeSource probeSource)
                 {
-                    probeSource.Probe = probeSource.GetBuiltInProbe(PS4000Probes.P702X200A.ToString());
+                    probeSource.Probe = probeSource.GetBuiltInProbe(PS4000Probes.VibrationSensor.ToString());
                 }
 
                 if (ReuseExistingProbe(c, scopeDeviceChannel, channelSetUpParameters.Range, scopeChannelIndex) is false)
                 {
                     if (scopeDeviceChannel is not IProbeSource { Probe: not null } || (c.ScopeDevice.Channels()[(int)scopeChannelIndex].Range.ToNumericRange() != channelSetUpParameters.Range))
                     {
-                        scopeDeviceChannel.SetInputRangeAndCoupling(channelSetUpParameters.Range, ChannelCouplings.NotSet);
+                        scopeDeviceChannel.SetInputRangeAndCoupling(channelSetUpParameters.Range.ToBrivaVikRange(), ChannelCouplings.NotSet);
                     }
                 }
 
@@ -220,11 +221,11 @@ public static class ScopeDeviceController
         {
             if (scopeDeviceChannel is IProbeSource probeSource && isCurrentSource)
             {
-                probeSource.Probe = probeSource.GetBuiltInProbe(PS4000Probes.P702X200A.ToString());
+                probeSource.Probe = probeSource.GetBuiltInProbe(PS4000Probes.VibrationSensor.ToString());
                 if (probeSource.Probe is null)
                 {
                     // No probe, adjust range
-                    scopeDeviceChannel.SetInputRangeAndCoupling(new NumericRange<double>(-2.5, 2.5), ChannelCouplings.DcCoupled);
+                    scopeDeviceChannel.SetInputRangeAndCoupling(new RangeD(-2.5, 2.5), ChannelCouplings.DcCoupled);
                 }
             }
             else
@@ -235,7 +236,7 @@ public static class ScopeDeviceController
                     isps.Probe = null;
                 }
 
-                scopeDeviceChannel.SetInputRangeAndCoupling(new NumericRange<double>(-2.5, 2.5), ChannelCouplings.DcCoupled);
+                scopeDeviceChannel.SetInputRangeAndCoupling(new RangeD(-2.5, 2.5), ChannelCouplings.DcCoupled);
             }
 
             scopeDeviceChannel.Range = voltageRange.ToBrivaVikRange();

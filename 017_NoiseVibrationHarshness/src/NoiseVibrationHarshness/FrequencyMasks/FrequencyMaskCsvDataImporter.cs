@@ -267,7 +267,7 @@ public class FrequencyMaskCsvDataImporter
         double limit = default;
         var values = new List<MaskPoint>();
 
-        while (reader.ReadLine(out var row))
+        while (reader.ReadLine(out List<CsvValue> row))
         {
             if (reader.LastError is not null)
             {
@@ -340,7 +340,7 @@ public class FrequencyMaskCsvDataImporter
 
     private void ReadHeader(CsvReader reader)
     {
-        if (!reader.ReadLine(out var headerRow) || reader.LastError is not null)
+        if (!reader.ReadLine(out List<CsvValue> headerRow) || reader.LastError is not null)
         {
             throw new FrequencyMaskImportHeaderReadingException(Resources.FrequencyMaskCsvImporter_HeaderError);
         }

@@ -88,6 +88,16 @@ namespace NoiseVibrationHarshness.Gui
             base.Close();
         }
 
+        private void checkHasRpm_CheckedChanged(object sender, EventArgs e)
+        {
+            this.numberMachineRpm.Enabled = this.checkHasRpm.Checked;
+        }
+
+        private void checkHasRoadSpeed_CheckedChanged(object sender, EventArgs e)
+        {
+            this.numberRoadSpeed.Enabled = this.checkHasRoadSpeed.Checked;
+        }
+
         private void EditSelectedRegion_Load()
         {
             this.buttonOK.Text = Resources.EditSelectedRegion_OK;

@@ -37,7 +37,7 @@ namespace NoiseVibrationHarshness.Gui
             microButton8.Tag = Filter.LowPass;
             microButton9.Tag = Filter.HighPass;
             microButton6.Tag = Filter.BandPass;
-            microButton7.Tag = Filter.BandStop;
+            microButton7.Tag = Filter.BandReject;
             microStackPanel1.Renderer = new CheckedButtonRenderer();
             WrapButtonTexts();
         }
@@ -74,7 +74,7 @@ namespace NoiseVibrationHarshness.Gui
                 return Filter.BandPass;
 
             if (options.BandRejectEnable)
-                return Filter.BandStop;
+                return Filter.BandReject;
 
             if (options.LowpassEnable && options.HighpassEnable)
                 return Filter.BandPass;
@@ -116,7 +116,7 @@ namespace NoiseVibrationHarshness.Gui
                 case Filter.None:
                     upDown1.Enabled = upDown2.Enabled = false;
                     break;
-                case Filter.BandStop:
+                case Filter.BandReject:
                 case Filter.BandPass:
                     upDown1.Enabled = upDown2.Enabled = true;
                     break;

@@ -4,5 +4,10 @@ public enum NumberingDirection
 {
     Down,
 
-    Right
+    Right,
+
+    // the other names the callers give the same values
+    Vertical = Down,
+    BottomToTop = Down,
+    Horizontal = Right
 }

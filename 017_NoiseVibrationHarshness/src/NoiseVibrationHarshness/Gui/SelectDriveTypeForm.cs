@@ -37,10 +37,10 @@ namespace NoiseVibrationHarshness.Gui {
         }
 
         void ConfigureEventHandlers() {
-            dt.AllWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.All; Close(); };
-            dt.FourWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.Four; Close(); };
-            dt.RearWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.Rear; Close(); };
-            dt.FrontWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.Front; Close(); };
+            dt.AllWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.AllWheelDrive; Close(); };
+            dt.FourWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.FourWheelDrive; Close(); };
+            dt.RearWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.RearWheelDrive; Close(); };
+            dt.FrontWheelDriveClick += () => { PowerTrainType = TransmissionDriveType.FrontWheelDrive; Close(); };
         }
 
         private void SetUiText() {

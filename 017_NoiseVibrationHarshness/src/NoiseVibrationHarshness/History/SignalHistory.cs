@@ -100,6 +100,13 @@ namespace NoiseVibrationHarshness.History
             tachController.RoadSpeedCaptured += OnRoadSpeedCaptured;
         }
 
+        private SignalHistory(SparseArray<Signal> signals, int signalMarkerCount, List<Point<double>> rpm,
+            VibrationSettings vibrationSettings, ITachController tachController, UnitBase roadSpeedUnits)
+            : this(signals, signalMarkerCount, vibrationSettings, tachController, roadSpeedUnits, null)
+        {
+            _rpm = rpm;
+        }
+
         internal SignalHistory(SparseArray<Signal> signals, int signalMarkerCount,
             VibrationSettings vibrationSettings, ITachController tachController,
             int sampleRate, UnitBase roadSpeedUnits)
@@ -139,7 +146,7 @@ namespace NoiseVibrationHarshness.History
         {
             get
             {
-                var channelMaximumSampleRate = _signals.SparseSelect(x => (int)x.SampleRateInHz()).SparseMax();
+                var channelMaximumSampleRate = _signals.SparseSelect(x => (int)x.SampleRateInHz()).DefaultIfEmpty(0).Max();
                 var writeSampleRate = Math.Max(CoreConstants.DefaultFs, channelMaximumSampleRate);
                 return writeSampleRate;
             }
@@ -293,7 +300,7 @@ namespace NoiseVibrationHarshness.History
 
                 var returnSignal = signl.Clone();
                 returnSignal.Length = signl.Length;
-                if (_advancedOptions.AccelerationUnitType.Equals(AccelerationUnitType.MetersPerSecondSquared))
+                if (_advancedOptions.AccelerationUnitType.Equals(AccelerationUnitType.Ms2))
                 {
                     returnSignal.UnitY = SiAccelerationBase.Instance;
                     returnSignal.ScaleY = signl.ScaleY * CoreConstants.GraviationalAcceleration;
@@ -744,7 +751,7 @@ namespace NoiseVibrationHarshness.History
             lock (SignalHistoryLockObject)
             {
                 Dispose();
-                var selectedUnit = SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnits").Value as Unit;
+                var selectedUnit = SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit).Value as Unit;
                 var roadSpeedUnits = selectedUnit?.Base ?? RoadSpeedUnits.Kph;
 
                 var clonedHistory = new SignalHistory(vibrationSettings, _tachController, roadSpeedUnits, vibrationSettings?.SampleRate)
@@ -845,7 +852,7 @@ namespace NoiseVibrationHarshness.History
         /// <param name="callsiteIndicator">If unknown, ex: from Test, Sweep or List Milliseconds. If known Spectrum or WaterFall</param>
         /// <returns>SparseArray&lt;ScopeChannelIndex, SignalF&gt; where each ScopeChannelIndex is the ScopeIndex and where SignalF is the signal at the subsection identified</returns>
         public SparseArray<SignalF> SubSignalSectionAtTime(double subSectionStartTimeInSeconds, double subSectionDurationInSeconds,
-            bool getRpmRoadSpeed, out double calculatedRpm, out double calculatedRoadSpeed, char callsiteIndicator)
+            bool getRpmRoadSpeed, out double calculatedRpm, out double calculatedRoadSpeed, char callsiteIndicator = '?')
         {
             lock (SignalHistoryLockObject)
             {
@@ -872,7 +879,7 @@ namespace NoiseVibrationHarshness.History
 
                 var signalFsAtSubSection = new SparseArray<SignalF>() { ExpandOnWrite = true };
                 var filterParameters = _advancedOptions.GetFilterParameters();
-                var filterExtra = filterParameters.Filter == Filter.Unfiltered ? 0 : (int)CoreConstants.MicFMax;
+                var filterExtra = filterParameters.Filter == Filter.None ? 0 : (int)CoreConstants.MicFMax;
 
                 foreach (var signal in _signals.SparseValuesWithIndexes)
                 {
@@ -938,10 +945,10 @@ namespace NoiseVibrationHarshness.History
 
                     var filterRangeStart = Math.Max(0, sampleFrom - filterExtra);
                     var filterRangeEnd = Math.Min(channelSignal.Length - 1, sampleTo + filterExtra);
-                    var filterSignalAtSubSection = ((SignalS)channelSignal).SubSignal(filterRangeStart, filterRangeEnd);
+                    var filterSignalAtSubSection = Velbebex.Automotive.SignalExtensions.SubSignal((SignalS)channelSignal, filterRangeStart, filterRangeEnd);
                     var filteredSignalSection = filterParameters.ApplyFilter(new SignalF(filterSignalAtSubSection));
                     filteredSignalSection.OffsetX = filterSignalAtSubSection.OffsetX;
-                    signalFsAtSubSection[(int)signalIndex] = filteredSignalSection.SubSignal(sampleFrom - filterRangeStart,
+                    signalFsAtSubSection[(int)signalIndex] = Velbebex.Automotive.SignalExtensions.SubSignal(filteredSignalSection, sampleFrom - filterRangeStart,
                         sampleTo - filterRangeStart);
                 }
 
@@ -1388,7 +1395,7 @@ namespace NoiseVibrationHarshness.History
         {
             lock (SignalHistoryLockObject)
             {
-                var intersection = selectedRegion.Join(RangeX);
+                var intersection = new NumericRange<double>(Math.Max(selectedRegion.Start, RangeX.Start), Math.Min(selectedRegion.End, RangeX.End));
                 foreach (var index in Enumerable.Range(0, points.Count))
                 {
                     if (intersection.Contains(points[index].X))

@@ -184,6 +184,9 @@ internal sealed class VibrationTreePanel : UserControl
     /// </summary>
     private static Preferences Preferences => Preferences.Instance;
 
+    /// <summary>The preference that holds "YES" once the user ticked "don't show this again" on the remove warning.</summary>
+    private const string DontShowRemoveWarningKey = "DontShowRemoveCustomVibrationWarning";
+
     /// <summary>
     /// Gets/Sets whether the warning before removing a custom vibration is shown
     /// </summary>
@@ -191,10 +194,11 @@ internal sealed class VibrationTreePanel : UserControl
     {
         get
         {
-            var value = Preferences.GetValue(PreferenceKeys.SortDashboardVibrationsByOrder, null) ?? string.Empty;
+            var value = Preferences.GetValue(DontShowRemoveWarningKey, null) ?? string.Empty;
             return !value.Trim().Equals("YES", StringComparison.OrdinalIgnoreCase);
         }
-        set => Preferences[PreferenceKeys.SortDashboardVibrationsByOrder] = value ? "YES" : "NO";
+        // the stored value answers "don't show this again?"; it was written the other way round than it is read
+        set => Preferences[DontShowRemoveWarningKey] = value ? "NO" : "YES";
     }
 
     /// <summary>
@@ -675,7 +679,7 @@ internal sealed class VibrationTreePanel : UserControl
         {
             if (ShowRemoveWarning)
             {
-                result = DialogUtilities.ShowMessageBoxWithDoNotShowThisAgainOption(string.Format(CultureInfo.CurrentCulture, _removeReferenceVibrationUsedSingleFormat, _selectedCustomVibration.Tag), MessageBoxButtons.OKCancel, cbDefaultButton: MessageBoxDefaultButton.Button1, cbCheckBoxText: Resources.AddVibrationControl_DontShowThisMessageAgain, cbCheckBoxInitialState: false, out var @checked, MessageBoxIcon.Question, "Vibration", FormStartPosition.CenterScreen);
+                result = DialogUtilities.ShowMessageBoxWithDoNotShowThisAgainOption(string.Format(CultureInfo.CurrentCulture, _removeReferenceVibrationUsedSingleFormat, _selectedCustomVibration.Tag), MessageBoxButtons.OKCancel, defaultButtonIndex: MessageBoxDefaultButton.Button1, checkBoxText: Resources.AddVibrationControl_DontShowThisMessageAgain, checkBoxInitiallyChecked: false, out var @checked, MessageBoxIcon.Question, "Vibration", FormStartPosition.CenterScreen);
                 ShowRemoveWarning = @checked == false;
             }
             else

@@ -10,7 +10,8 @@ internal sealed class AdvancedOptionsDefaultsApplier : ISettingsSource
     {
         enableAction = advancedOptions.SetDefaultValues;
 
-        SetEnabled(oemFeatures.Variant == OemVariant.NoiseCheck);
+        // the defaults were forced for a "NoiseCheck" OEM variant, which OemType does not have: never forced
+        SetEnabled(false);
     }
 
     public bool IsEnabled()

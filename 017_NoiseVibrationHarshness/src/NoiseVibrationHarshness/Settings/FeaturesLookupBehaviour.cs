@@ -55,7 +55,7 @@ namespace NoiseVibrationHarshness.Settings
                     System.Globalization.NumberStyles.Float,
                     System.Globalization.CultureInfo.InvariantCulture, out double aSetting);
 
-                return successfulParse == false ? Velbebex.Globals.NoValue : aSetting;
+                return successfulParse == false ? double.NaN : aSetting;
             }
         }
 
@@ -66,7 +66,7 @@ namespace NoiseVibrationHarshness.Settings
         {
             get
             {
-                return FeaturesLookup.GetInstance().GetFeatureBool(FeatureKeys.DefaultBasicDatabaseControlConfiguration, FeatureDefaultValues.BasicDatabaseControlConfiguration);
+                return FeaturesLookup.GetInstance().GetFeature<bool>(FeatureKeys.DefaultBasicDatabaseControlConfiguration, FeatureDefaultValues.BasicDatabaseControlConfiguration);
             }
         }
         public ICalibrationCalculation CalibrationCalculation
@@ -92,7 +92,7 @@ namespace NoiseVibrationHarshness.Settings
         {
             get
             {
-                return FeaturesLookup.GetInstance().GetFeatureBool(FeatureKeys.DefaultNvhWizardConfiguration, FeatureDefaultValues.NvhWizardConfiguration);
+                return FeaturesLookup.GetInstance().GetFeature<bool>(FeatureKeys.DefaultNvhWizardConfiguration, FeatureDefaultValues.NvhWizardConfiguration);
             }
         }
 
@@ -100,7 +100,7 @@ namespace NoiseVibrationHarshness.Settings
         {
             get
             {
-                return FeaturesLookup.GetInstance().GetFeatureBool(FeatureKeys.CalculateRoadSpeed, FeatureDefaultValues.CalculateRoadSpeed);
+                return FeaturesLookup.GetInstance().GetFeature<bool>(FeatureKeys.CalculateRoadSpeed, FeatureDefaultValues.CalculateRoadSpeed);
             }
         }
         public OemType Variant

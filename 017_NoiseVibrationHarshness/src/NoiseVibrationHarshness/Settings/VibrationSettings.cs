@@ -21,7 +21,7 @@ using Velbebex.Automotive.DSP;
 
 namespace NoiseVibrationHarshness.Settings
 {
-	public class VibrationSettings : BaseSettings
+	public partial class VibrationSettings : BaseSettings
 	{
 		private const string DisplayModeElementName="DisplayMode";
 
@@ -73,7 +73,7 @@ namespace NoiseVibrationHarshness.Settings
 		/// <summary>
 		/// Gets the sample rate, limited by the minimum sensor sample rate.
 		/// </summary>
-		public int SampleRate => Math.Min(Constants.OptimalSampleRate, NvhHardwareConfiguration.MinSensorSampleRate);
+		public int SampleRate => Math.Min(CoreConstants.OptimalSampleRate, NvhHardwareConfiguration.MinSensorSampleRate);
 
 		[Obsolete("The AdvancedOptions are now available directly from the service provider. External uses of this should be migrated.")]
 		public AdvancedOptions AdvancedOptions => advancedOptions;
@@ -185,12 +185,12 @@ namespace NoiseVibrationHarshness.Settings
 		}
 
 		/// <summary>Load the current <see cref="DisplayMode"/> from the specified <paramref name="channelOptionsNode"/>.</summary>
-		/// <remarks>Defaults to <see cref="DisplayMode.Overall"/> if not present.</remarks>
+		/// <remarks>Defaults to <see cref="DisplayMode.SingleAxis"/> if not present.</remarks>
 		/// <param name="channelOptionsNode">Specifies the channel options node.</param>
 		/// <returns>The <see cref="DisplayMode"/>.</returns>
 		public static DisplayMode LoadDisplayModeFromXml(System.Xml.XmlNode channelOptionsNode)
 		{
-			int displayMode=(int)DisplayMode.Overall;
+			int displayMode=(int)DisplayMode.SingleAxis;
 			displayMode=channelOptionsNode.ReadElement<int>(DisplayModeElementName, displayMode);
 			return (DisplayMode)displayMode;
 		}
@@ -288,14 +288,14 @@ namespace NoiseVibrationHarshness.Settings
 				new HardwareConfiguration.NoLegacyVoltageRangeSupport():
 				new HardwareConfiguration.LegacyVoltageRangeSupport(channelOptionsNode.ReadElement<int>("Three_Channels_of_15V_or_100mV", 1));
 
-			NvhHardwareConfiguration.LoadFromXml(channelOptionsNode, loadedXmlFileSource, legacyVoltageRangeSupport);
+			NvhHardwareConfiguration.LoadFromXml(channelOptionsNode, loadedXmlFileSource.GetValueOrDefault(), legacyVoltageRangeSupport);
 
 			CurrentDisplayMode=LoadDisplayModeFromXml(channelOptionsNode);
 
 			// With a single sensor we have to use overall display mode. The previous file might have a different display mode set as the current display mode.
-			if (NvhHardwareConfiguration.SensorSetup is SensorSetup.Single && CurrentDisplayMode is not DisplayMode.Overall)
+			if (NvhHardwareConfiguration.SensorSetup is SensorSetup.Single && CurrentDisplayMode is not DisplayMode.SingleAxis)
 			{
-				CurrentDisplayMode=DisplayMode.Overall;
+				CurrentDisplayMode=DisplayMode.SingleAxis;
 			}
 			var channels=DisplayChannel.LoadFromXml(channelOptionsNode, ChannelsConfiguration);
 			if(channels.Count>0)DisplayChannels=[.. channels];
@@ -304,7 +304,7 @@ namespace NoiseVibrationHarshness.Settings
 			{
 					return;
 			}
-			CustomObdiiStoringClass.LoadFromXml(channelOptionsNode, loadedXmlFileSource);
+			CustomObdiiStoringClass.LoadFromXml(channelOptionsNode, loadedXmlFileSource.GetValueOrDefault());
 		}
 
 		/// <summary>Gets the unit system used to convert digital values to physical system for use in the analysis of specified channel in either the time or frequency domain.</summary>
@@ -441,7 +441,7 @@ namespace NoiseVibrationHarshness.Settings
 		private void PublishAllChannelInformation()
 		{
 			// Reset everthing to default settings
-			CurrentDisplayMode=NvhHardwareConfiguration.NvhBoxConfigurations.Any(static a=>a.NvhBoxMode is NvhBoxMode.ThreeAxis or NvhBoxMode.BncPlusMainChannel)?DisplayMode.Fft:DisplayMode.Overall;
+			CurrentDisplayMode=NvhHardwareConfiguration.NvhBoxConfigurations.Any(static a=>a.NvhBoxMode is NvhBoxMode.ThreeAxis or NvhBoxMode.BncPlusMainChannel)?DisplayMode.VectorSum:DisplayMode.SingleAxis;
 			ResetHorizontalGraphRange();
 			ResetDisplayChannels();
 

@@ -3,5 +3,9 @@ namespace NoiseVibrationHarshness.Settings;
 public enum VoltageRangeUnits
 {
     Volts,
-    Pascals
+    Pascals,
+
+    // the other names the callers give the same values
+    Pa = Pascals,
+    Sound = Pascals
 }

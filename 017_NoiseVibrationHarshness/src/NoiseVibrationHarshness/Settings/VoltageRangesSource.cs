@@ -7,6 +7,7 @@ using MelnoZa.Common.Interfaces;
 using Velbebex.Numerics;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
+using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 
 namespace NoiseVibrationHarshness.Settings
 {
@@ -23,7 +24,7 @@ namespace NoiseVibrationHarshness.Settings
 
         private readonly VoltageRangeUnits units;
 
-        public VoltageRange(NumericRange<double> voltageRange, string text, LocationWithinVehicle locationWithinVehicle, VoltageRangeUnits units)
+        public VoltageRange(NumericRange<double> voltageRange, string text, LocationWithinVehicle locationWithinVehicle, VoltageRangeUnits units = VoltageRangeUnits.Volts)
             : this(voltageRange, text, (int)locationWithinVehicle, units)
         {
 
@@ -59,14 +60,14 @@ namespace NoiseVibrationHarshness.Settings
 
         public static IVoltageRange LoadFromXml(System.Xml.XmlNode node, IEnumerable<IVoltageRange> voltageRanges)
         {
-            var index = XmlDocumentTools.ReadElement<int>(node, XmlStrings.LocationWithinVehicleElementName, (int)LocationWithinVehicle.Engine);
+            var index = XmlDocumentTools.ReadElement<int>(node, XmlStrings.LocationWithinVehicleElementName, (int)LocationWithinVehicle.EngineCompartment);
             var voltageRangesArray = voltageRanges.ToArray();
             var result = GetVoltageRangeWithMatchingIndex(voltageRangesArray, index);
 
             // If the result is still null we are looking for some voltage range that doesn't exist (probably because its an old config file).
             // In that case we use the engine location.
             if (null == result)
-                result = GetVoltageRange(voltageRangesArray, LocationWithinVehicle.Engine);
+                result = GetVoltageRange(voltageRangesArray, LocationWithinVehicle.EngineCompartment);
 
             return result;
         }
@@ -164,11 +165,11 @@ namespace NoiseVibrationHarshness.Settings
 
             if (advancedModeEnabled)
             {
-                if (sensorInput != null && (int)sensorInput.Number == (int)SensorNumber.RearTurbo)
+                if (sensorInput != null && (int)sensorInput.Number == (int)SensorNumbers.CableTa144)
                 {
                     AddRearTurboVoltageRanges(result);
                 }
-                else if (sensorInput != null && (int)sensorInput.Number == (int)SensorNumber.RearTurboAir)
+                else if (sensorInput != null && (int)sensorInput.Number == (int)SensorNumbers.BncPlusMicrophone)
                 {
                     //no extra voltage ranges in advanced mode for Rear Turbo Air
                 }
@@ -183,7 +184,7 @@ namespace NoiseVibrationHarshness.Settings
 
         private void AddVoltageRanges(List<IVoltageRange> result)
         {
-            LocationWithinVehicle locationWithinVehicle = LocationWithinVehicle.Engine;
+            LocationWithinVehicle locationWithinVehicle = LocationWithinVehicle.EngineCompartment;
 
             result.AddRange(deviceVoltageRanges
                .Where(voltageRange => voltageRange.End >= 12.5 && voltageRange.End <= 45)
@@ -193,7 +194,7 @@ namespace NoiseVibrationHarshness.Settings
 
         private void AddRearTurboVoltageRanges(List<IVoltageRange> result)
         {
-            LocationWithinVehicle locationWithinVehicle = LocationWithinVehicle.Engine;
+            LocationWithinVehicle locationWithinVehicle = LocationWithinVehicle.EngineCompartment;
 
             result.Add(new VoltageRange(new NumericRange<double>(4.5, 40.0), sensorInput, calibrationValue, locationWithinVehicle, VoltageRangeUnits.Sound));
             result.Add(new VoltageRange(new NumericRange<double>(0.25, 2.0), sensorInput, calibrationValue, ++locationWithinVehicle, VoltageRangeUnits.Sound));

@@ -36,7 +36,7 @@ internal sealed class SensorPlacementStep : BaseStepNoHelp, IMoveToTabNotifier
             CreateParams cp = base.CreateParams;
 
             // Enable double-buffering
-            cp.ExStyle |= (int)WindowStylesEx.WS_EX_COMPOSITED;
+            cp.ExStyle |= 0x02000000; // WS_EX_COMPOSITED
 
             return cp;
         }

@@ -3,7 +3,12 @@ namespace NoiseVibrationHarshness.Tach;
 public enum VciConnectedState
 {
     Disconnected,
+    NotConnected = Disconnected,
     Connecting,
     Connected,
-    Unknown
+    Unknown,
+
+    // the speeds come from the vehicle interface, or the static speed is used
+    Streaming = Connected,
+    StaticRpm
 }

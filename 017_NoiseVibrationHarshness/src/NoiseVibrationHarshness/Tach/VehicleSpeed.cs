@@ -1,3 +1,4 @@
+using BrivaVik.Units;
 namespace NoiseVibrationHarshness.Tach;
 
 public readonly struct VehicleSpeed

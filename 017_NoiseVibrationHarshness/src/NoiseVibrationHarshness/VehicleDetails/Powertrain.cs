@@ -73,7 +73,7 @@ public partial class Powertrain : IPowertrain
 		_engine = new Engine(reader, minor, fileVersion);
 		_transmission = new Transmission(reader, minor, fileVersion);
 		_frontTire = ((minor >= 8) ? new Tire(reader, minor >= 9, tireCorrectionFactorsLookup) : new Tire(tireCorrectionFactorsLookup));
-		_rearTire = ((minor >= 10) ? new Tire(reader, returnValue: true, tireCorrectionFactorsLookup) : new Tire(tireCorrectionFactorsLookup));
+		_rearTire = ((minor >= 10) ? new Tire(reader, includeCorrectionFactor: true, tireCorrectionFactorsLookup) : new Tire(tireCorrectionFactorsLookup));
 		if (minor >= 8 && minor < 11)
 		{
 			_engine.PulleyValues.ReadBinary(reader, fileVersion);

@@ -24,6 +24,14 @@ namespace NoiseVibrationHarshness.VehicleDetails
             System.Threading.Thread.CurrentThread.CurrentCulture = previousCulture;
         }
 
+        private void AddRange(IEnumerable<IPowertrain> powertrains)
+        {
+            foreach (var powertrain in powertrains)
+            {
+                Add(powertrain);
+            }
+        }
+
         public static void WriteFrontTireSize(IPowertrain powertrain)
         {
             var doc = new XmlDocument();

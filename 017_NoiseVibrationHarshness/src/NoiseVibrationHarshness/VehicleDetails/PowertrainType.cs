@@ -6,5 +6,8 @@ public enum PowertrainType
 
     CVT,
 
-    Hybrid
+    Hybrid,
+
+    // a powertrain of no particular kind (the base class)
+    Undefined
 }

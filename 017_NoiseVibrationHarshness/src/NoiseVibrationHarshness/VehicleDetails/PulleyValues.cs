@@ -146,7 +146,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
         }
 
         public PulleyValues(BinaryReader reader, NvhFileVersion fileVersion)
-            : this(null)
+            : this((CustomPulleyCollection)null)
         {
             this.ReadBinary(reader, fileVersion);
 
@@ -154,7 +154,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
         }
 
         public PulleyValues(XmlNode xmlNode)
-            : this(null)
+            : this((CustomPulleyCollection)null)
         {
             this.ReadXml(xmlNode);
 
@@ -162,7 +162,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
         }
 
         public PulleyValues(PulleyValues sourcePulleys)
-            : this(null)
+            : this((CustomPulleyCollection)null)
         {
             this.CopyFrom(sourcePulleys);
 

@@ -383,7 +383,7 @@ public class Transmission : BaseSettings, IDisposable
                     ? TransmissionDriveType.AllWheelDrive
                     : endGearRatios.FinalDrive1to4 != 1 && endGearRatios.FinalDrive5to6 != 1 && endGearRatios.TransferRatio == 1 && endGearRatios.DifferentialRatio != 1
                         ? TransmissionDriveType.FourWheelDrive
-                        : TransmissionDriveType.CatchAll;
+                        : TransmissionDriveType.UnDefined;
     }
 
     private void GearRatios_CollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)

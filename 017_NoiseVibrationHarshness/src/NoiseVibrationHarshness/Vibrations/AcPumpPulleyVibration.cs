@@ -21,7 +21,7 @@ namespace NoiseVibrationHarshness.Vibrations
 
         public override VibrationType Type
         {
-            get { return VibrationType.AirCompressorVibration; }
+            get { return VibrationType.ACPumpPully; }
         }
 
         public override double? PulleyValue

@@ -21,7 +21,7 @@ namespace NoiseVibrationHarshness.Vibrations
 
         public override VibrationType Type
         {
-            get { return VibrationType.AlternatorVibration; }
+            get { return VibrationType.AlternatorPully; }
         }
 
         public override double? PulleyValue

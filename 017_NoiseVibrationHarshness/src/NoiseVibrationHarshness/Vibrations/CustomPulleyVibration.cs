@@ -36,7 +36,7 @@ namespace NoiseVibrationHarshness.Vibrations
 
         public override VibrationType Type
         {
-            get { return VibrationType.CustomPulleyVibration; }
+            get { return VibrationType.CustomPulley; }
         }
 
         public override double? PulleyValue

@@ -9,9 +9,9 @@ namespace NoiseVibrationHarshness.Vibrations
         public static object[] GetEngineConfigurations()
         {
             var configurations = new object[3];
-            configurations[0] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VSIEST, typeof(string));
-            configurations[1] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VVRESM, typeof(string));
-            configurations[2] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VQ2EST, typeof(string));
+            configurations[0] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.Inline, typeof(string));
+            configurations[1] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.VConfiguration, typeof(string));
+            configurations[2] = NvhEnumLocalizationConverter.ConvertTo(EngineConfiguration.Flat, typeof(string));
             return configurations;
         }
         public static EngineConfiguration? FindKey(string resourceString)

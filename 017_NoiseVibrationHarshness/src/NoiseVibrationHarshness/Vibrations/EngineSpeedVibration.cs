@@ -76,7 +76,7 @@ internal sealed class EngineOrderVibration : Vibration
     {
         get
         {
-            return VibrationType.EngineVibration;
+            return VibrationType.EngineSpeed;
         }
     }
 
@@ -90,7 +90,7 @@ internal sealed class EngineOrderVibration : Vibration
             if (VibrationController == null)
                 return true;
 
-            return (int)Math.Round(Order * 2, MidpointRounding.ToZero) <= VibrationController.Powertrain.Engine.CylinderCount;
+            return (int)Math.Truncate(Order * 2) <= VibrationController.Powertrain.Engine.CylinderCount;
         }
     }
 

@@ -30,7 +30,7 @@ namespace NoiseVibrationHarshness.Vibrations
         /// </summary>
         public override VibrationType Type
         {
-            get { return VibrationType.FrontWheelSpeed; }
+            get { return VibrationType.FrontWheelVibration; }
         }
 
         /// <summary>
@@ -96,14 +96,14 @@ namespace NoiseVibrationHarshness.Vibrations
             {
                 switch (VibrationController.Powertrain.Transmission.DriveType)
                 {
-                    case DriveType.FourWheel:
+                    case TransmissionDriveType.FourWheelDrive:
                         return double.NaN;
                     default:
                         return CalculateFrontWheelFrequency(VibrationController, engineRpm, gear, Order);
                 }
             }
             tireC = VibrationController.Powertrain.FrontTire.Circumference;
-            inputSpeedInMetersPerSecond = roadSpeedInMph * Constants.MilesPerHourToMeterPerSecond; // MPH to m/s
+            inputSpeedInMetersPerSecond = roadSpeedInMph * CoreConstants.MilesPerHourToMeterPerSecond; // MPH to m/s
             return (Order * inputSpeedInMetersPerSecond) / tireC / (2 * Math.PI) * VibrationController.Powertrain.FrontTire.TireCorrection; // Hz.
         }
     }

@@ -21,7 +21,7 @@ namespace NoiseVibrationHarshness.Vibrations
 
         public override VibrationType Type
         {
-            get { return VibrationType.PowerSteeringVibration; }
+            get { return VibrationType.PowerSteeringPump; }
         }
 
         public override double? PulleyValue

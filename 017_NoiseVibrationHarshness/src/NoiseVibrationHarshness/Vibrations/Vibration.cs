@@ -55,7 +55,7 @@ public abstract class Vibration : IComparable<Vibration>
 
     public bool Known
     {
-        get { return this is not KnownVibration; }
+        get { return this is not UnknownVibration; }
     }
 
     protected VibrationController VibrationController
@@ -148,7 +148,7 @@ public abstract class Vibration : IComparable<Vibration>
             return cust.Equals(this);
         }
 
-        return obj.GetType() != typeof(KnownVibration) ? false : Equals((KnownVibration)obj);
+        return obj.GetType() == GetType() && Equals((Vibration)obj);
     }
 
     public override int GetHashCode()

@@ -75,6 +75,10 @@ namespace NoiseVibrationHarshness.Vibrations
             mathematics.Sort();
             _allVibrations = mathematics.ToList();
 
+            // a vibration's position is its place in the list (custom vibrations are replaced and found by it,
+            // and a custom vibration's base is saved by it)
+            SelectCustomVibrationsAsEnabled(0);
+
         }
         #endregion
 
@@ -202,7 +206,7 @@ namespace NoiseVibrationHarshness.Vibrations
                 }
                 if (vibration.Enabled)
                 {
-                    int idNodeValue = ((int)(vibration.Order * 20.0) << 6) | (int)vibration.Type;
+                    int idNodeValue = GetIdValue(vibration);
 
                     writer.WriteElementString("ID", idNodeValue.ToString(CultureInfo.InvariantCulture));
                 }
@@ -231,7 +235,7 @@ namespace NoiseVibrationHarshness.Vibrations
                         int baseVibrationIndexPosition = 0;
                         if (vibration.BaseVibration is not null)
                         {
-                            baseVibrationIDnodeAttribute = (int)(vibration.BaseVibration.Order * 20.0) << 6 | (int)vibration.BaseVibration.Type;
+                            baseVibrationIDnodeAttribute = GetIdValue(vibration.BaseVibration);
                             baseVibrationIndexPosition = vibration.BaseVibration.IndexPosition;
                         }
 
@@ -288,12 +292,12 @@ namespace NoiseVibrationHarshness.Vibrations
         {
             int indexPosition;
             RemoveAllCustomVibrations();
-            XmlNode vehicleNode = customSettingsNode.SelectSingleNode("Node");
+            XmlNode vehicleNode = customSettingsNode.SelectSingleNode(Node);
             if (vehicleNode is null)
             {
                 return;
             }
-            var vibrationIDNodeList = vehicleNode.SelectNodes("ID");
+            var vibrationIDNodeList = vehicleNode.SelectNodes(IDNode);
             if (vibrationIDNodeList is null) 
             { 
                 return; 
@@ -302,6 +306,15 @@ namespace NoiseVibrationHarshness.Vibrations
             foreach (XmlNode idNode in vibrationIDNodeList)
             {
                 int nodevalue = GetIdNodeValue(idNode);
+                // the type takes more than the six bits the ID keeps for it for the pump pulleys and custom
+                // pulleys, so the ID is matched as written before the type and order are taken apart
+                Vibration written = _allVibrations.FirstOrDefault(v => !v.Enabled && v is not CustomVibration && GetIdValue(v) == nodevalue);
+                if (written is not null)
+                {
+                    written.Enabled = true;
+                    continue;
+                }
+
                 VibrationType vibrationType = ExtractVibrationType(nodevalue);
                 float vibrationOrder = ExtractVibrationOrder(nodevalue);
                 TryEnableVibration(vibrationType, vibrationOrder);
@@ -371,48 +384,42 @@ namespace NoiseVibrationHarshness.Vibrations
         /// <param name="customVibrationsNodeList">Collection of XmlNodes with the name "Vibration"</param>
         private void LoadCustomVibrations(XmlNodeList customVibrationsNodeList)
         {
-            if (customVibrationsNodeList is not null)
+            if (customVibrationsNodeList is null)
             {
-                foreach (XmlNode vibration in customVibrationsNodeList)
+                return;
+            }
+
+            // read as SaveXml writes each one (bases before the vibrations built on them): the base's position
+            // ("IndexPosition") and ID ("BaseVibration", both 0 for a fixed frequency), the names, the correction
+            // factor, this vibration's own position ("CustomVibrationPosition") and the fixed frequency
+            foreach (XmlNode vibration in customVibrationsNodeList)
+            {
+                int baseId = vibration.ReadElement("BaseVibration", 0);
+                int baseIndexPosition = vibration.ReadElement("IndexPosition", 0);
+                Vibration baseVibration = null;
+                if (baseId != 0)
                 {
-                    int customVibrationPosition;
-                    XmlNode vibrationIdNode = vibration.SelectSingleNode("ID");
-                    VibrationType customVibrationByType;
-                    if (vibrationIdNode is not null)
+                    baseVibration = _allVibrations.FirstOrDefault(v => v.IndexPosition == baseIndexPosition && GetIdValue(v) == baseId)
+                        ?? _allVibrations.FirstOrDefault(v => v is not CustomVibration && GetIdValue(v) == baseId);
+                    if (baseVibration is null)
                     {
-                        customVibrationPosition = GetIdNodeValue(vibrationIdNode);
-                        customVibrationByType = ExtractVibrationType(customVibrationPosition);
+                        Tracer.WriteWarning("The base of a custom vibration in customSettings.xml was not found; it is given a fixed frequency.", "", true, false, "XmlReaderLib", "LoadCustomVibration()", 304);
                     }
-                    else
-                    {
-                        Tracer.WriteWarning("Missing node value(s) in customSettings.xml for custom vibration!", "", true, false, "XmlReaderLib", "LoadCustomVibration()", 304);
-                        return;
-                    }
-                    Vibration customVibrationByIndexPosition = null;
-                    if (customVibrationByType == Custom)
-                    {
-                        string baseVibrationString = vibration.ReadElement<string>("BaseVibration") ?? "0";
-                        customVibrationPosition = Convert.ToInt32(baseVibrationString, CultureInfo.InvariantCulture);
-                        customVibrationByIndexPosition = _allVibrations.FirstOrDefault(v => v.IndexPosition == customVibrationPosition);
-                    }
-                    else if (customVibrationByType != None)
-                    {
-                        float customVibrationOrder = ExtractVibrationOrder(customVibrationPosition);
-                        customVibrationByIndexPosition = _allVibrations.FirstOrDefault(v =>
-                        {
-                            if (v.Type == customVibrationByType)
-                            {
-                                return v.Order == customVibrationOrder;
-                            }
-                            return false;
-                        });
-                    }
-                    string readShortName = vibration.ReadElement<string>("ShortName") ?? string.Empty;
-                    string readDisplayName = vibration.ReadElement<string>("DisplayName") ?? string.Empty;
-                    AddCustomVibration(customVibrationByIndexPosition, vibration.ReadElement("CorrectionFactor", 0.0), readShortName, readDisplayName, vibration.ReadElement("FixedFrequency", 10.0), vibration.ReadElement("IndexPosition", 0));
                 }
+
+                string displayName = vibration.ReadElement<string>("DisplayName") ?? string.Empty;
+                string shortName = vibration.ReadElement<string>("ShortName") ?? string.Empty;
+                AddCustomVibration(baseVibration,
+                    vibration.ReadElement("CorrectionFactor", 0.0),
+                    displayName,
+                    shortName,
+                    vibration.ReadElement("FixedFrequency", 10.0),
+                    vibration.ReadElement("CustomVibrationPosition", 0));
             }
         }
+
+        /// <summary>The ID a vibration is saved under: its order in twentieths above six bits of its type.</summary>
+        private static int GetIdValue(Vibration vibration) => ((int)(vibration.Order * 20.0) << 6) | (int)vibration.Type;
 
         /// <summary>
         /// Removes all customVibrations from _allVibrations List

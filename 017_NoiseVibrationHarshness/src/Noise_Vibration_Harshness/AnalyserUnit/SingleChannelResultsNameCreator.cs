@@ -19,14 +19,14 @@ namespace NoiseVibrationHarshness.AnalyserUnit
         public string CreateListViewTitle() =>
             this.vibrationSettings.ChannelsConfiguration.ConfigurationBehaviour.GetChannelDisplayNameForResults(
                 this.channelIndex,
-                DisplayMode.Table,
+                DisplayMode.SingleAxis,
                 this.vibrationSettings.DisplayChannels,
                 false);
 
         public string CreateTooltipHeader() =>
             this.vibrationSettings.ChannelsConfiguration.ConfigurationBehaviour.GetChannelDisplayNameForResults(
                 this.channelIndex,
-                DisplayMode.Table,
+                DisplayMode.SingleAxis,
                 this.vibrationSettings.DisplayChannels,
                 true);
     }

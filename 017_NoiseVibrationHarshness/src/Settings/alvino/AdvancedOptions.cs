@@ -13,6 +13,12 @@ namespace NoiseVibrationHarshness.Settings
 {
 	public class AdvancedOptions : BaseSettings
 	{
+		/// <summary>The name the FFT bin count setting changes under.</summary>
+		public const string FftCountSetting = "FFTBinCount";
+
+		/// <summary>How far the playback moves at each step, in seconds (one playback interval).</summary>
+		public const double MaximumPlaybackBarGranularity = 0.25;
+
 		private const string AdvancedOptionsRootXmlElement = "AdvancedOptions";
 		private SPLWeighting cim;
 		private AccelerationUnitType cin;
@@ -373,7 +379,7 @@ namespace NoiseVibrationHarshness.Settings
 		}
 
 		[XmlIgnore]
-		public Lock Lock => cjd;
+		internal Lock Lock => cjd;
 
 		[XmlIgnore]
 		public float ScanTime => _scanTimes[ScanTimeIndex];
@@ -422,9 +428,9 @@ namespace NoiseVibrationHarshness.Settings
 
 		public FilterParameters GetFilterParameters()
 		{
-			float lowFrequencyHz = ((FilterType == Filter.None || FilterType == Filter.Av2) ? 0f : ((float)LowThreshold));
+			float lowFrequencyHz = ((FilterType == Filter.None || FilterType == Filter.HighPass) ? 0f : ((float)LowThreshold));
 			Filter filterType = FilterType;
-			float highFrequencyHz = ((filterType == Filter.None || filterType == Filter.Avc) ? 0f : ((float)HighThreshold));
+			float highFrequencyHz = ((filterType == Filter.None || filterType == Filter.LowPass) ? 0f : ((float)HighThreshold));
 			return new FilterParameters(FilterType, lowFrequencyHz, highFrequencyHz);
 		}
 
@@ -469,19 +475,19 @@ namespace NoiseVibrationHarshness.Settings
 			}
 			else if (XmlDocumentTools.ReadElement(xmlNode, "BandPassWeighting", defaultValue: false))
 			{
-				FilterType = Filter.Avc;
+				FilterType = Filter.BandPass;
 			}
 			else if (XmlDocumentTools.ReadElement(xmlNode, "HighPassWeighting", defaultValue: false))
 			{
-				FilterType = Filter.Av2;
+				FilterType = Filter.HighPass;
 			}
 			else if (XmlDocumentTools.ReadElement(xmlNode, "LowPassWeighting", defaultValue: false))
 			{
-				FilterType = Filter.Av3;
+				FilterType = Filter.LowPass;
 			}
 			else if (XmlDocumentTools.ReadElement(xmlNode, "StopBandtWeighting", defaultValue: false))
 			{
-				FilterType = Filter.AutoWeighted;
+				FilterType = Filter.BandReject;
 			}
 			else
 			{

@@ -157,7 +157,7 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 		}
 		private void OnTransmissionSettingChanged(object? sender, SettingChangedEventArgs e)
 		{
-			if (e.SettingName == nameof(Transmission.DrivenWheels)) OnPropertyChanged(nameof(CorrectionFactor));
+			if (e.SettingName == nameof(Transmission.DriveType)) OnPropertyChanged(nameof(CorrectionFactor)); // the driven wheels follow the drive type
 		}
 		private void Dispose(bool disposing)
 		{

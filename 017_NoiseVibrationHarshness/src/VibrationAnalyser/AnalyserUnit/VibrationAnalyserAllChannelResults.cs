@@ -6,7 +6,6 @@ using NoiseVibrationHarshness.Vibrations;
 using Velbebex.Automotive.DSP;
 using Velbebex.Collections.Generic;
 using BrivaVik.Signals;
-using static BrivaVik.Units.UnitValue;
 
 namespace NoiseVibrationHarshness.AnalyserUnit
 {
@@ -48,13 +47,13 @@ namespace NoiseVibrationHarshness.AnalyserUnit
 
                 switch (vibrationSettings.CurrentDisplayMode)
                 {
-                    case DisplayMode.Vectorsum:
+                    case DisplayMode.VectorSum:
                         fftResultsForCurrentDisplayMode = GetVectorSumFftResults();
                         break;
-                    case DisplayMode.Signalchain:
+                    case DisplayMode.Average:
                         fftResultsForCurrentDisplayMode = GetSignalChainFftResults();
                         break;
-                    case DisplayMode.Highest:
+                    case DisplayMode.Peak:
                         fftResultsForCurrentDisplayMode = GetHighestFftResults();
                         break;
                     default:
@@ -89,11 +88,11 @@ namespace NoiseVibrationHarshness.AnalyserUnit
 
         private IVibrationAnalyserAllChannelResults[] EnabledMicrophones()
         {
-            return vibrationResultsList.WhereNotNull().Where(a => a.UnitBase.IsAcceleration()).ToArray();
+            return vibrationResultsList.WhereNotNull().Where(a => Velbebex.Automotive.DSP.AccelerationUnitConverter.IsAcceleration(a.UnitBase)).ToArray();
         }
         private IVibrationAnalyserAllChannelResults[] EnabledVibrations()
         {
-            return vibrationResultsList.WhereNotNull().Where(a => !a.UnitBase.IsAcceleration()).ToArray();
+            return vibrationResultsList.WhereNotNull().Where(a => !Velbebex.Automotive.DSP.AccelerationUnitConverter.IsAcceleration(a.UnitBase)).ToArray();
         }
 
         public double GetLowestTime()
@@ -135,8 +134,8 @@ namespace NoiseVibrationHarshness.AnalyserUnit
             }
             else
             {
-                List<IVibrationAnalyserAllChannelResults> microphones = FftResultsAllChannels.WhereNotNull().Where(a => a.UnitBase.IsAcceleration()).ToList();
-                List<IVibrationAnalyserAllChannelResults> vibrations = FftResultsAllChannels.WhereNotNull().Where(a => !a.UnitBase.IsAcceleration()).ToList();
+                List<IVibrationAnalyserAllChannelResults> microphones = FftResultsAllChannels.WhereNotNull().Where(a => Velbebex.Automotive.DSP.AccelerationUnitConverter.IsAcceleration(a.UnitBase)).ToList();
+                List<IVibrationAnalyserAllChannelResults> vibrations = FftResultsAllChannels.WhereNotNull().Where(a => !Velbebex.Automotive.DSP.AccelerationUnitConverter.IsAcceleration(a.UnitBase)).ToList();
 
                 bool internalMicrophonesExist = microphones.Count > 1;
 
@@ -188,14 +187,14 @@ namespace NoiseVibrationHarshness.AnalyserUnit
 
         private List<ITimeDomainResults> GetTimeDomainResultsForCurrentDisplayMode(DisplayMode displayMode)
         {
-            if (displayMode is DisplayMode.Combined)
+            if (displayMode is DisplayMode.SingleAxis)
                 return GetTimeDomainResults();
 
             IMultiSignalMathOperation? aggregatedMathOperationToUse = displayMode switch
             {
-                DisplayMode.Vectorsum => new VectorSumMathOperation(),
-                DisplayMode.Signalchain => new AverageMathOperation(),
-                DisplayMode.Highest => new PeakMathOperation(),
+                DisplayMode.VectorSum => new VectorSumMathOperation(),
+                DisplayMode.Average => new AverageMathOperation(),
+                DisplayMode.Peak => new PeakMathOperation(),
                 _ => null
             };
 
@@ -211,7 +210,7 @@ namespace NoiseVibrationHarshness.AnalyserUnit
 
             results.Add(new TimeDomainAggregatedResults(aggregatedMathOperationToUse, physicalChannelResults, vibrationSettings));
             results.AddRange(virtualChannelResults.Select(a => new TimeDomainAggregatedResults(aggregatedMathOperationToUse, a, vibrationSettings)));
-            if (displayMode is DisplayMode.Vectorsum)
+            if (displayMode is DisplayMode.VectorSum)
                 results.AddRange(singleAxisChannelResults);
             else
                 results.Add(new TimeDomainAggregatedResults(aggregatedMathOperationToUse, singleAxisChannelResults, vibrationSettings));

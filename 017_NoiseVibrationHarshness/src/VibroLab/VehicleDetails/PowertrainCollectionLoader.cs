@@ -97,7 +97,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
             }
             catch (Exception ex)
             {
-                ex.WriteException(true);
+                Tracer.WriteException(ex, true);
             }
         }
 
@@ -115,7 +115,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
         private static string GetTempDbName()
         {
-            byte[] byteArray = AppResources.GetResourceArray(nameof(Resources.NVHdatabase_master));
+            byte[] byteArray = AppResources.GetResourceArray("NVHdatabase_master");
 
             return byteArray is not null ? WriteDataBaseAsTempFile(byteArray) : null;
         }
@@ -159,9 +159,9 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
                     return vehiclesDataSet;
                 }
-                catch (OleDbException exception)
+                catch (Exception exception) // OleDbException, or, where no OLE DB provider exists (Mono), whatever the provider throws
                 {
-                    exception.WriteException(true);
+                    Tracer.WriteException(exception, true);
                 }
                 finally
                 {
@@ -231,10 +231,10 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
                 EngineConfiguration engineConfiguration = 
                     tireSizeSpan == string.Empty ? 
-                    EngineConfiguration.In_Line : 
+                    EngineConfiguration.Inline : 
                     tireSizeSpan[..1].Equals("V".AsSpan(), StringComparison.OrdinalIgnoreCase) ? 
-                    EngineConfiguration.V : 
-                    EngineConfiguration.In_Line;
+                    EngineConfiguration.VConfiguration : 
+                    EngineConfiguration.Inline;
 
                 var transmissionDataList = new List<double>();
 
@@ -303,7 +303,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
                 engineType = dataRow[13] as string;
                 if (engineType is null || !Enum.TryParse(engineType, out EngineType engineType1))
                 {
-                    engineType1 = EngineType.GasolinePortuguese;
+                    engineType1 = EngineType.Petrol;
                 }
 
                 var transmissionType1 = GetTransmissionTypeFromString(transmissionType);

@@ -182,23 +182,23 @@ public sealed partial class DiagnosticConnectStageViewModel : ObservableObject, 
             VciStateMachineState state = vciCommunicationHandler.StateMachineState;
             switch (state)
             {
-                case VciStateMachineState.NotBooted:
+                case VciStateMachineState.ConnectingToVehicleCommunicationInterface:
                     string applicationType = Resources.DiagnosticConnectStageView_VehicleCommunicationInterface;
                     MachineStateMessage = Resources.ScanToolConnecting + Resources.Colon + Resources.Space + applicationType;
                     break;
-                case VciStateMachineState.ApplicationBooted:
+                case VciStateMachineState.ConnectingToVehicle:
                     MachineStateMessage = VciName + Resources.Colon + Resources.Space + Resources.DiagnosticDeviceConnectingToVehicle;
                     break;
-                case VciStateMachineState.VehicleConnecting:
+                case VciStateMachineState.DetectingAvailableEcus:
                     MachineStateMessage = VciName + Resources.Colon + Resources.Space + Resources.DiagnosticDeviceDetectingEcus;
                     break;
-                case VciStateMachineState.ModulesDetected:
+                case VciStateMachineState.DetectingAvailablePids:
                     MachineStateMessage = VciName + Resources.Colon + Resources.Space + Resources.DiagnosticDeviceDetectingPids;
                     break;
-                case VciStateMachineState.PidRangeCompleted:
+                case VciStateMachineState.AcquireVin:
                     MachineStateMessage = VciName + Resources.Colon + Resources.Space + Resources.DiagnosticDeviceAcquiringVin;
                     break;
-                case VciStateMachineState.VehicleIdentificationNumberAcquired:
+                case VciStateMachineState.Connected:
                     MachineStateMessage = VciName + Resources.Colon + Resources.Space + Resources.DiagnosticDeviceFound;
                     break;
                 default:

@@ -11,11 +11,24 @@ using Velbebex.Common.Dal.DeviceProbes;
 using Velbebex.Devices;
 using Velbebex.Interfaces.DalDefinitions;
 using Velbebex.Numerics;
+using NoiseVibrationHarshness.Tach;
 
 namespace NoiseVibrationHarshness.Settings.HardwareConfiguration;
 
 public class NvhHardwareConfiguration
 {
+    /// <summary>The key of the common option that holds the road speed unit.</summary>
+    public const string SingletonRoadSpeed = MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit;
+
+    /// <summary>The full scale of the accelerometers, in g.</summary>
+    public const decimal AccelerometerRangeMetersPerSecond2InG = 50m;
+
+    /// <summary>The full scale of the microphones (times 50 Pa).</summary>
+    public const decimal MicrophoneRangeInBar = 2m;
+
+    /// <summary>The lowest value the signal quality indicator of an interface box shows.</summary>
+    public const double SignalQualityMinimum = 0.0;
+
     private readonly List<NvhBoxConfiguration> _nvhBoxConfigurations = [];
     private readonly Func<ChannelsConfiguration<NvhChannelsConfigurationBehaviour>> _getChannelConfigurationFunction;
     private readonly IOemFeatures _oemFeatures;
@@ -102,7 +115,7 @@ public class NvhHardwareConfiguration
             }
 
             SensorSetup = SensorSetup.NoiseMeasurement;
-            UpdateConfiguration([new ModeInterfaceAndSensor(NvhBoxMode.None, SensorInputUris.Microphone, "Microphone")]);
+            UpdateConfiguration([new ModeInterfaceAndSensor(NvhBoxMode.None, Dia.Microphone, "Microphone")]);
         }
     }
 
@@ -330,7 +343,7 @@ public class NvhHardwareConfiguration
         {
             var nvhBoxConfigs = CreateNvhBoxConfigurations(nvhBoxes);
 
-            if (SensorSetup is SensorSetup.ChangeMode)
+            if (SensorSetup is not SensorSetup.ChangeMode)
             {
                 SetConfiguration(nvhBoxConfigs);
             }
@@ -379,7 +392,7 @@ public class NvhHardwareConfiguration
 
         _configurationUpdated = conf;
 
-        using var mock4000A = new Mock4000A((UInt16)OemFeatures.OemFeatures4000CommandsVtTwoPointZero, default);
+        using var mock4000A = new Mock4000A(4, default);
         var sensorInterfaceLibrary = SensorInterface.GetSupportedInterfaces(NvhBoxMode.None, mock4000A);
 
         var converter = _getChannelConfigurationFunction().ConfigurationBehaviour;

@@ -34,6 +34,7 @@ using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Views.Dialogs;
 using NoiseVibrationHarshness.Views.Tachometer;
 using Timer = System.Windows.Forms.Timer;
+using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
 
 namespace NoiseVibrationHarshness;
 
@@ -100,7 +101,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 	private ToolStripMenuItem analysisMenuItem = null!;
 	private ToolStripMenuItem calibrateMenuItem = null!;
 	private IDeviceProbeStatus[] deviceProbes = Array.Empty<IDeviceProbeStatus>();
-	private NVHTab nvhTab = null!;
+	private NVHTab nvhTab;
 	private ImmutableArray<TriaxialVoltageOverRangeState> overRangeStates = [];
 	private ScopeChannelIndex? selectedChannel;
 
@@ -128,7 +129,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 	private IContainer components = null!;
 	private VibrationView analyserDisplay = null!;
 	private TabControl mainTabs = null!;
-	private TabPage recordTab = null!;
+	private TabPage contentTab = null!;
 	private TabPage analysisTab = null!;
 	private TabPage settingsTab = null!;
 	private Panel contentPanel = null!;

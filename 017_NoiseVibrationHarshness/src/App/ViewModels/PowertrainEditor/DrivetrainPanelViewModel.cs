@@ -24,7 +24,7 @@ public sealed partial class DrivetrainPanelViewModel : ObservableObject, IDispos
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(FinalDriveRatioRequired))]
     private TransmissionDriveType      drivetrainType =
-        TransmissionDriveType.CommandingDriveWheels;
+        TransmissionDriveType.FrontWheelDrive;
 
     [ObservableProperty]
     public partial bool DifferentialRatioEnabled { get; private set; }
@@ -46,7 +46,7 @@ public sealed partial class DrivetrainPanelViewModel : ObservableObject, IDispos
 
     [ObservableProperty]
     private TransmissionGearType       transmissionType         =
-        TransmissionGearType.AutomaticTorqueConverterShift;
+        TransmissionGearType.Automatic;
 
     private readonly ObservableCollection<GearRatio>
                                        gearRatios               = [];

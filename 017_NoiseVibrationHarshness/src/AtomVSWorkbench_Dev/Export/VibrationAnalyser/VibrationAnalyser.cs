@@ -27,6 +27,7 @@ using NoiseVibrationHarshness.Views.Tachometer;
 using NoiseVibrationHarshness.Views.Dialogs.AdvancedOptions;
 using NoiseVibrationHarshness.IntelligentProbes;
 using NoiseVibrationHarshness.ViewModels.Dialogs.AdvancedOptions;
+using NoiseVibrationHarshness.Wizards.PowertrainEditor;
 
 namespace NoiseVibrationHarshness
 {

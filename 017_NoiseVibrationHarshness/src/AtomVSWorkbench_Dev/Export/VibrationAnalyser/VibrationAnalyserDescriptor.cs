@@ -15,7 +15,7 @@ namespace NoiseVibrationHarshness
         private readonly Guid guid = new Guid(@"08A6B5CC-8E75-4161-8EE8-0FB6F1472BE9");
 
         public override string Name =>
-            Velbebex.Windows.Forms.Host.VibrationController.ProductName;
+            Properties.Resources.VibrationAnalyserDescriptor_DefaultTitle;
 
         public override string FilenameFragment =>
             (int)FeaturesLookup.GetInstance().GetFeatureEnum(@"NvhAutoSide",

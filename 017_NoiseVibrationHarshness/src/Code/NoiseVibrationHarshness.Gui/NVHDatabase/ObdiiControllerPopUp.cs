@@ -257,7 +257,7 @@ public partial class ObdiiControllerPopUp : Form, IVciCommunicationHandlerListen
 
     private void VciStateMachineStateChanged(object? sender, EventArgs e)
     {
-        if (sender is VciCommunicationHandler vdd && vdd.StateMachineState is VciStateMachineState.Disconnected or VciStateMachineState.Disconnecting)
+        if (sender is VciCommunicationHandler vdd && vdd.StateMachineState is VciStateMachineState.VehicleDisconnected or VciStateMachineState.VehicleCommunicationInterfaceDisconnected)
         {
             UpdateUi();
         }

@@ -370,8 +370,8 @@ internal sealed class YAxisRangeControl : SignalViewGearChange, IYAxisScale
         var initialYRange = _rangeAdjustmentYRangeStart;
 
         // Convert the mouse positions into y-axis values
-        var startY = IYAxisScale.ComputeValueFromPixel(mousePosition.Y, this.channelRectangle, _rangeAdjustmentYRangeStart);
-        var currentY = IYAxisScale.ComputeValueFromPixel(newMouseLocation.Y, this.channelRectangle, _rangeAdjustmentYRangeStart);
+        var startY = YAxisScale.ComputeValueFromPixel(mousePosition.Y, this.channelRectangle, _rangeAdjustmentYRangeStart);
+        var currentY = YAxisScale.ComputeValueFromPixel(newMouseLocation.Y, this.channelRectangle, _rangeAdjustmentYRangeStart);
 
         double yDifference;
         if (startY < ConstantProvider.itk(1))

@@ -17,6 +17,12 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes
     /// </summary>
     public class Interface : IDeepCopyable<Interface>, IEquatable<Interface>, IInterface
     {
+        /// <summary>Part of the name of the box input that takes an accelerometer and passes a tacho channel through (no microphone on it).</summary>
+        public const string NVHBoxTri_Axis_Accelerometer_Pos_Tach_Channel = "Accelerometer with Tach Channel";
+
+        /// <summary>Part of the name of the box input that takes a microphone and passes a tacho channel through (microphones only).</summary>
+        public const string NVHBoxMicrophone_Pos_Tach_Channel = "Microphone with Tach Channel";
+
         private string _displayName = string.Empty;
         public Interface()
         {

@@ -51,7 +51,7 @@ public partial class CsvDataRangeExporter : DataRangeExporterBase
         {
             if (i != values.Length - 1)
             {
-                builder.Append(CultureInfo.InvariantCulture, $"{values[i]}, ");
+                builder.Append(values[i]).Append(", ");
             }
             else
             {
@@ -92,7 +92,7 @@ public partial class CsvDataRangeExporter : DataRangeExporterBase
             sensors.Add(string.Concat(Properties.Resources.TimeSignalUserControl_AttachInterfaceManager_Engine_Speed,
                 Properties.Resources.Const_HeaderUnit_Opener, unit, Properties.Resources.Const_HeaderUnit_Closer));
 
-            string gear = AutomotiveUnits.UnitGear.DisplayUnit;
+            string gear = InterfaceManager.SignalHistory.GearSignal.UnitY?.Symbol ?? string.Empty;
             sensors.Add(string.Concat(Properties.Resources.TimeSignalUserControl_AttachInterfaceManager_Transmission,
                 Properties.Resources.Const_HeaderUnit_Opener, gear, Properties.Resources.Const_HeaderUnit_Closer));
 

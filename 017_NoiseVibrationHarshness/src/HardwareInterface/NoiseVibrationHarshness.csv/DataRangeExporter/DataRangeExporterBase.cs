@@ -53,13 +53,7 @@ public abstract class DataRangeExporterBase : IDataRangeExporter
         int i,
         string fileExtension)
     {
-        DefaultInterpolatedStringHandler builder = default;
-        builder.AppendLiteral("Noise_And_Vibration_Record_");
-        builder.AppendFormatted(GetSaveDateString());
-        builder.AppendLiteral("_");
-        builder.AppendFormatted<int>(i, "D3");
-        builder.AppendFormatted(fileExtension);
-        return builder.ToStringAndClear();
+        return $"Noise_And_Vibration_Record_{GetSaveDateString()}_{i:D3}{fileExtension}";
     }
 
     public static string GetSaveDateString()

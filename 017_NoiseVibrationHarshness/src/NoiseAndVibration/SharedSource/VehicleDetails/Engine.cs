@@ -60,7 +60,7 @@ public class Engine : BaseSettings
 
     public event EventHandler? EngineChangedLegacy;
 
-    public PulleyValues PulleyValues { get; init; } = new(null);
+    public PulleyValues PulleyValues { get; init; } = new((CustomPulleyCollection)null);
 
     public Engine() : base(null) { }
 

@@ -425,14 +425,14 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration
         {
             // Accelerometers including Pos Tach Channel.
             if ((Interface.Name.Contains(Interface.NVHBoxTri_Axis_Accelerometer_Pos_Tach_Channel)) &&
-                (Sensor.SensorType() == SensorTypeEnum.Microphone))
+                (Sensor.SensorType() == SensorNumbers.Microphone))
             {
                 return false;
             }
 
             // Microphone including Pos Tach Channel.
             if (Interface.Name.Contains(Interface.NVHBoxMicrophone_Pos_Tach_Channel) &&
-                (Sensor.SensorType() != SensorTypeEnum.Microphone))
+                (Sensor.SensorType() != SensorNumbers.Microphone))
             {
                 return false;
             }

@@ -449,25 +449,25 @@ namespace NoiseVibrationHarshness.Gui.NVHDatabase
             string? final = null;
 
             // Report no LIST PID
-            if (nodeErrorDetails.Type == ObdiiPidXmlErrorType.NoLogListPid)
+            if (nodeErrorDetails.Type == ObdiiCustomXmlErrorType.PidFormatError)
             {
                 final = string.Format(CultureInfo.CurrentCulture, Format2, nodeErrorDetails.Pid);
             }
 
             // Report no CAPTURE LIST PID
-            if (nodeErrorDetails.Type == ObdiiPidXmlErrorType.NoCaptureListPid)
+            if (nodeErrorDetails.Type == ObdiiCustomXmlErrorType.PidToLarge)
             {
                 final = string.Format(CultureInfo.CurrentCulture, Format3, nodeErrorDetails.Pid);
             }
 
             // Report missing PID
-            if (nodeErrorDetails.Type == ObdiiPidXmlErrorType.NoPidDefinition && nodeErrorDetails.Pid is not null)
+            if (nodeErrorDetails.Type == ObdiiCustomXmlErrorType.NullNodeValue && !string.IsNullOrEmpty(nodeErrorDetails.Pid))
             {
                 final = string.Format(CultureInfo.CurrentCulture, Format4, nodeErrorDetails.Pid);
             }
 
             // Handle missing formulae
-            if (nodeErrorDetails.Type == ObdiiPidXmlErrorType.DefinedFormulaIdIssue)
+            if (nodeErrorDetails.Type == ObdiiCustomXmlErrorType.FormulaSyntaxError)
             {
                 final = string.Format(CultureInfo.CurrentCulture, Format5,
                                       nodeErrorDetails.Pid, nodeErrorDetails.Formula);
@@ -487,10 +487,10 @@ namespace NoiseVibrationHarshness.Gui.NVHDatabase
         private static void ReportObdiiPidXmlNodeErrorsWhereDataIncludingThePidValueWasMissing(ObdiiPidXmlNodeErrorDetails[] nodeErrorDetails, out bool userCancel)
         {
             // Count the entries that didn't have a PID value
-            int countWithoutPidData = nodeErrorDetails.Count(x => x.Type == ObdiiPidXmlErrorType.NoPidDefinition && x.Pid is null);
+            int countWithoutPidData = nodeErrorDetails.Count(x => x.Type == ObdiiCustomXmlErrorType.NullNodeValue && string.IsNullOrEmpty(x.Pid));
 
             // Count the entries that had a PID value, which have already been reported individually
-            int countWithPidData = nodeErrorDetails.Count(x => x.Type == ObdiiPidXmlErrorType.NoPidDefinition && x.Pid is not null);
+            int countWithPidData = nodeErrorDetails.Count(x => x.Type == ObdiiCustomXmlErrorType.NullNodeValue && !string.IsNullOrEmpty(x.Pid));
 
             bool anyWithoutPidData = countWithoutPidData > 0;
             bool anyWithPidData = countWithPidData > 0;

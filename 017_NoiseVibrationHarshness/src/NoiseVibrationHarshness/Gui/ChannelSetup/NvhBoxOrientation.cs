@@ -16,7 +16,7 @@ namespace NoiseVibrationHarshness.Gui.ChannelSetup
         public NvhBoxOrientation(List<SensorOrientationItem> orientations, SensorOrientation currentOrientation) : this()
         {
             comboBoxOrientation.DataSource = orientations;
-            comboBoxOrientation.DisplayMember = nameof(SensorOrientationItem.Name);
+            comboBoxOrientation.DisplayMember = nameof(SensorOrientationItem.LocalizedText);
 
             var selectedIndex = orientations.FindIndex(orientation => orientation.SensorOrientation == currentOrientation);
             comboBoxOrientation.SelectedIndex = selectedIndex;

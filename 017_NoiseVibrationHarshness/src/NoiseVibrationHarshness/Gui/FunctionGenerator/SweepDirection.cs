@@ -3,5 +3,9 @@ namespace NoiseVibrationHarshness.Gui.FunctionGenerator;
 public enum SweepDirection
 {
     Up,
-    Down
+    Down,
+
+    // the other names the callers give the same values
+    Upwards = Up,
+    Downwards = Down
 }

@@ -3,5 +3,9 @@ namespace NoiseVibrationHarshness.Gui.NVHDatabase;
 public enum ExistingPidsLocation
 {
     Library,
-    CapturingList
+    CapturingList,
+
+    // the other names the callers give the same values
+    ForCapturing = CapturingList,
+    InPidListCollectionForLogging = Library
 }

@@ -13,8 +13,6 @@ using NoiseVibrationHarshness.Vibrations;
 using Velbebex;
 using Velbebex.Common;
 using static Velbebex.Common.VehicleLibrary;
-using ActordataType = NoiseVibrationHarshness.AtfxExport.ActordataType;
-using SensordataType = NoiseVibrationHarshness.AtfxExport.SensordataType;
 
 internal sealed class AtfxExportContext
 {
@@ -67,7 +65,7 @@ internal sealed class AtfxExportContext
         string? currentUser = null;
         try
         {
-            currentUser = System.DirectoryServices.AccountManagement.UserPrincipal.Current.DisplayName;
+            currentUser = Environment.UserName; // the directory display name needs System.DirectoryServices, which Mono does not carry
         }
         catch (Exception)
         {
@@ -164,14 +162,14 @@ internal sealed class AtfxExportContext
     {
         ICommonOptions commonOptions = SimpleIoC.Current.Resolve<ICommonOptions>();
         Make? make = commonOptions.GetOptionValueOrDefaultValue<Make>("configMakeActive", null);
-        Model? model = commonOptions.GetOptionValueOrDefaultValue<Model>("configModelActive", null);
+        VehicleLibrary.Model? model = commonOptions.GetOptionValueOrDefaultValue<VehicleLibrary.Model>("configModelActive", null);
         string modelYearText = commonOptions.GetOptionValueOrDefaultValue<string>("configModelYearActive", string.Empty);
         string engineDescription = commonOptions.GetOptionValueOrDefaultValue<string>("configModelEngineDescriptionActive", string.Empty);
 
         string makeName = make?.Name ?? string.Empty;
         string modelName = model?.Name ?? string.Empty;
         int.TryParse(modelYearText, out var modelYear);
-        EngineConfiguration? engineConfiguration = AtfxValueConversion.Convert(GetPowertrain().Engine.Configuration);
+        AtfxTools.AtfxEnums.EngineConfiguration? engineConfiguration = AtfxValueConversion.Convert(GetPowertrain().Engine.Configuration);
         TransmissionType transmissionType = AtfxValueConversion.Convert(GetPowertrain().Transmission.GearType);
         short cylinders = (short)GetPowertrain().Engine.CylinderCount;
         double differentialRatio = GetPowertrain().Transmission.DifferentialRatio;

@@ -451,11 +451,11 @@ internal sealed partial class SpectrumGraph : UserControl, IPrintable
                             item.Spectrum, FrequencyToPixelScale(item.Spectrum, frequencyRange.High), item.DataRange, (int)item.ChannelIndex);
                         using (var solid = new SolidBrush(BackColor))
                         {
-                            graphics.FillPolygon(solid, curve);
+                            graphics.FillPolygon(solid, curve.ToArray());
                         }
                         using var pen = new Pen(ColorExtensions.LinearInterpolate(ColoredGraphLineStyles.GetLineStyle(item.ChannelIndex).Color, BackColor, (double)(1 - position)));
                         pen.Width = 1;
-                        graphics.DrawLines(pen, curve);
+                        graphics.DrawLines(pen, curve.ToArray());
                     }
 
                     graphics.SmoothingMode = smoothingMode;

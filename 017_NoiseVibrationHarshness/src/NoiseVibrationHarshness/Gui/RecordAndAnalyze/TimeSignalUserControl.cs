@@ -17,7 +17,6 @@ using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.Vibrations;
-using Velbebex.Common.Interfaces;
 using Velbebex.Numerics;
 using TorleLia;
 using TorleLia.BrivaVik.Core.Units;
@@ -239,7 +238,7 @@ internal sealed partial class VibrationSignalPanel : UserControl, IPrintable
         {
             // Make sure the view covers at least the maximum signal time
             NumericRange<double> fullRange = _interfaceManager.SignalHistory.Range.Value;
-            fullRange        = fullRange.ExpandMax([0.0, _interfaceManager.SignalHistory.MaximumSignalTimeInSeconds - fullRange.End]);
+            fullRange        = new NumericRange<double>(fullRange.Start, Math.Max(fullRange.End, _interfaceManager.SignalHistory.MaximumSignalTimeInSeconds));
             MainGraph.RangeX = fullRange.ToBrivaVikRange();
         }
         UpdateMarkerDisplay();
@@ -395,13 +394,13 @@ internal sealed partial class VibrationSignalPanel : UserControl, IPrintable
         if (selectionMarker == null)
         {
             SelectionMarker newMarker = new SelectionMarker(viewRange.Start);
-            newMarker.fdf(Color.Yellow);
+            newMarker.SetForeColor(Color.Yellow);
             selectionMarker = newMarker;
             MainGraph.Marker.Add(selectionMarker);
         }
         else
         {
-            selectionMarker.fdg(viewRange.Start);
+            selectionMarker.SetDbValue(viewRange.Start);
         }
 
         SignalHistory history = _interfaceManager.SignalHistory;

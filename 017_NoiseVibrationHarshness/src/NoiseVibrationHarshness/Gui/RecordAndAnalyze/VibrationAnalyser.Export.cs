@@ -10,6 +10,9 @@ using NoiseVibrationHarshness.Properties;
 /// </summary>
 internal sealed class AtfxFileExporter : FileExportSupport
 {
+    /// <summary>The extension of the host's saved data files (the file the exported data was read from).</summary>
+    private const string HostDataFileExtension = ".sig";
+
     private readonly VibrationAnalyser vibrationAnalyser;
     private readonly IServiceProvider serviceProvider;
 
@@ -35,11 +38,11 @@ internal sealed class AtfxFileExporter : FileExportSupport
     /// <param name="suppressQuestions">The export should suppress questions or not</param>
     public override void Export(string filePath, FileExportFormat format, bool suppressQuestions)
     {
-        if (string.Equals(format.FileFormatExtension, VibrationAnalysisBase.FileExtensionFilter,
+        if (string.Equals(format.FileFormatExtension, Resources.AtfxExtensionWithFileSeparator,
             StringComparison.CurrentCultureIgnoreCase))
         {
             string sourcePath = Path.ChangeExtension(filePath,
-                VelbebexDia2025CommunicationConstants.ConfigurationFileExtensionWithFileExtensionSeparator);
+                HostDataFileExtension);
 
             ExportAnalysis(filePath, sourcePath, suppressQuestions);
         }

@@ -12,7 +12,7 @@ public class WaterPumpPulleyVibration(VibrationController vibrationController)
     public override string DisplayName => Properties.Resources.VibrationType_WaterPump;
 
     /// <inheritdoc />
-    public override VibrationType Type => VibrationType.WaterPump;
+    public override VibrationType Type => VibrationType.WaterPumpPulley;
 
     /// <inheritdoc />
     public override double? PulleyValue => VibrationController?.Powertrain.Engine.PulleyValues.WaterPump;

@@ -19,7 +19,7 @@ public class WheelVibration(float order, VibrationController vibrationController
     public override string DisplayName => Properties.Resources.VibrationType_Wheel;
 
     /// <inheritdoc />
-    public override VibrationType Type => VibrationType.Wheel;
+    public override VibrationType Type => VibrationType.WheelVibration;
 
     /// <inheritdoc />
     public override bool CanCalculate => VibrationController?.FrontAndRearWheelsHaveSameCircumference ?? false;
@@ -133,7 +133,9 @@ public class WheelVibration(float order, VibrationController vibrationController
     /// <returns>The final drive ratio.</returns>
     private static double GetDrivenSideFinalDriveRatio(IPowertrain powertrain)
     {
-        if (powertrain.Engine.Position == EngineDetails.EngineSpinAxisPosition.Transverse)
+        // the engine details keep where the engine sits, not how it spins: the axle next to it gets the
+        // transmission's own final drive, the other axle the differential ratio
+        if (powertrain.Engine.Position == VehicleDetails.EnginePosition.Front)
         {
             return powertrain.Transmission.DriveType.RearWheelsAreDriven()
                 ? powertrain.Transmission.DifferentialRatio
@@ -152,7 +154,7 @@ public class WheelVibration(float order, VibrationController vibrationController
     /// <returns>The tire.</returns>
     private static Tire GetDrivenTire(IPowertrain powertrain)
     {
-        if (powertrain.Engine.Position == EngineDetails.EngineSpinAxisPosition.Transverse)
+        if (powertrain.Engine.Position == VehicleDetails.EnginePosition.Front)
         {
             return powertrain.Transmission.DriveType.RearWheelsAreDriven()
                 ? powertrain.RearTire

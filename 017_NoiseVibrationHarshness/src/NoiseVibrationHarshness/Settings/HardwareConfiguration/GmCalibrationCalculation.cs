@@ -1,4 +1,3 @@
-using com.syrovex.diagnostics;
 using com.syrovex.hardware;
 using MelnoZa.Common.Interfaces;
 

@@ -1,5 +1,3 @@
-using com.syrovex.hardware;
-using com.syrovex.stomp;
 using QuavoRix;
 using MelnoZa.Common;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;

@@ -6,5 +6,44 @@ public enum NvhBoxMode
     ThreeAxis,
     TriAxial,
 
-    BncPlusMicrophone
+    BncPlusMicrophone,
+
+    // the IEPE accelerometer input of a BNC+ box
+    Iepe,
+
+    // the other inputs an interface box can be set to
+    Analog,
+    Frequency2595,
+    Frequency5965,
+    Canon,
+    ConditionMonitoring,
+    PsvSteroMode,
+    Both,
+    SpeedMode,
+
+    // the sets of interfaces and sensors to offer (SensorInterface), and no mode
+    AccelCompatibleMode,
+    MicrophoneCompatibleMode,
+    Ta144CompatibleMode,
+    General,
+    None,
+
+    // the other names the callers give the same modes
+    X = SingleAxis,
+    Vibration = SingleAxis,
+    VibrationMode = SingleAxis,
+    NVHbox2Config = SingleAxis,
+    VelbebexConnectProbeAcceleration = SingleAxis,
+    NotSet = ThreeAxis,
+    XYZ = ThreeAxis,
+    Box_3D = ThreeAxis,
+    NVHBoxAccelerometerMicrophoneConfig = ThreeAxis,
+    Triaxial = TriAxial,
+    Box_2D = TriAxial,
+    NVHBoxTriAxisConfig = TriAxial,
+    Microphone = BncPlusMicrophone,
+    Noise = BncPlusMicrophone,
+    OneOscilloscopeChannel = BncPlusMicrophone,
+    BncAcceleration = Iepe,
+    BncPlusMainChannel = Iepe
 }

@@ -4,7 +4,6 @@ using NoiseVibrationHarshness.Settings.HardwareConfiguration.Axes;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor;
 using Velbebex.Collections.Generic;
 using Velbebex.Devices;
-using Dia = Velbebex.Controls.Diagnostics.Dia;
 
 namespace NoiseVibrationHarshness.Settings.HardwareConfiguration;
 
@@ -110,11 +109,11 @@ public class SensorInterfaceManager
 
     internal static List<SensorOrientationItem> CreateSensorOrientationItems()
     {
-        var result = new BrivaVik.ReadonlyList<SensorOrientationItem>();
-        result.Add(SensorOrientationItem.Create(SensorOrientation.Horizontal));
+        var result = new List<SensorOrientationItem>();
+        result.Add(SensorOrientationItem.Create(SensorOrientation.ForeAft));
         result.Add(SensorOrientationItem.Create(SensorOrientation.Vertical));
-        result.Add(SensorOrientationItem.Create(SensorOrientation.AxialLeft));
-        result.Add(SensorOrientationItem.Create(SensorOrientation.AxialRight));
+        result.Add(SensorOrientationItem.Create(SensorOrientation.Lateral));
+        result.Add(SensorOrientationItem.Create(SensorOrientation.Unspecified));
         return result;
     }
 }

@@ -8,5 +8,8 @@ public enum SensorNumbers
     SingleAxisAccelerometer,
     IEPEAccelerometer,
     TriAxialAccelerometer,
-    BncPlusMicrophone
+    BncPlusMicrophone,
+
+    // the TA-144 microphone and its cable
+    CableTa144
 }

@@ -10,5 +10,38 @@ public enum SensorSetup
     BncPlusTriaxialPlusSingle,
     BncPlusMicrophone,
     TriaxialPlusBncPlusMicrophone,
-    BncPlus
+    BncPlus,
+
+    // the set-up chosen by hand, box by box
+    ChangeMode,
+
+    // the other names the callers give the same set-ups
+    Single = SingleAxis,
+    SingleMode = SingleAxis,
+    TwoPointGroundVehicleAxle = SingleAxis,
+    TriAxis = ThreeAxis,
+    ThreeAxisMic = ThreeAxis,
+    TriAxisAccelerometer = ThreeAxis,
+    TriaxialAccelerometer = ThreeAxis,
+    ThreeAxisBoxA3401 = ThreeAxis,
+    ThreeAxisAccelerationWithThreeAxisRotation = ThreeAxis,
+    BothModes = Multiple,
+    AdvanceChannels = Multiple,
+    Sensor_6_Axis = Multiple,
+    Vehicle_Comms_6_Axis = Multiple,
+    ThreeAxisPlusSingleChannel = ThreeAxisPlusSingle,
+    Slim = ThreeAxisPlusSingle,
+    FourChannelOnly = ThreeAxisPlusSingle,
+    TriAxisAccelerometerAndTacho = ThreeAxisPlusSingle,
+    Bulldog = BncPlusTriaxial,
+    Formula = BncPlusTriaxial,
+    TriaxialChannels = BncPlusTriaxial,
+    BulldogPlusSingleChannel = BncPlusTriaxialPlusSingle,
+    NoiseMeasurement = BncPlusMicrophone,
+    NoiseMeasurementLegacy = BncPlusMicrophone,
+    SingleMicrophone = BncPlusMicrophone,
+    Channel1Mic2Accel = TriaxialPlusBncPlusMicrophone,
+    AccelerometerMicrophone = TriaxialPlusBncPlusMicrophone,
+    VehicleOneAndTwo = BncPlus,
+    SEGS = BncPlus
 }

@@ -92,8 +92,8 @@ public partial class CalibrationWizardViewModel : ObservableObject
         var Acc = vibrationSettings.NvhHardwareConfiguration.GetFirstSensor() ?? throw new InvalidOperationException("Couldn't find accelerometers");
         switch(Acc.Number) 
         {
-            case SensorNumbers.Acc1: 
-            case SensorNumbers.ACC2:
+            case SensorNumbers.ThreeAxisAccelerometer: 
+            case SensorNumbers.SingleAxisAccelerometer:
                 break;
             default:
                 throw new InvalidOperationException("Couldn't find accelerometers");
@@ -248,11 +248,15 @@ public partial class CalibrationWizardViewModel : ObservableObject
         }
     }
 
-    private void CalculateChannelNumberedChannelTag()
+    internal void CalculateChannelNumberedChannelTag()
     {
-        var channelsOnFirstBoard = settings.ChannelsConfiguration.GetChannelsOnBoard(0);
-        var LHSCHannel = channelsOnFirstBoard.FirstOrDefault(a => a.IsEnabled) ?? throw new InvalidOperationException("No channel to assign" +
-            " to the first channel");
-        Channel = LHSCHannel;
+        var channelsOnFirstBoard = settings.ChannelsConfiguration.ConfigurationBehaviour.GetChannelsConfigurationThatIsActive();
+        var enabled = channelsOnFirstBoard.Where(a => a.IsEnabled).Take(1).ToList();
+        if (enabled.Count == 0)
+        {
+            throw new InvalidOperationException("No channel to assign to the first channel");
+        }
+
+        Channel = enabled[0];
     }
 }

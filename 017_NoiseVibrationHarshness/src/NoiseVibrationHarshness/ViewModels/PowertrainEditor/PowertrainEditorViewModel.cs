@@ -38,8 +38,8 @@ public sealed partial class PowertrainEditorViewModel : ObservableObject, IDispo
 
         DifferentialStageViewModel = new DifferentialStageViewModel(ActivePowertrain, _settings, _advancedOptions);
 
-        FrontTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRearTire: false);
-        RearTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRearTire: true);
+        FrontTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: false);
+        RearTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: true);
 
         powertrain.Engine.EngineChangedLegacy += OnEngineChanged;
 
@@ -86,8 +86,12 @@ public sealed partial class PowertrainEditorViewModel : ObservableObject, IDispo
 
     public TireCorrectionFactorsLookup TireCorrectionFactorsLookup => _settings.TireCorrectionFactorLookup;
 
+    public bool FinalDriveRatioVisible =>
+        TransmissionDriveType.RearWheelsAreDriven() &&
+        (TachometerInputType.DoesNotUseVehicleCommunicationInterface() || _advancedOptions.CalculateRoadSpeed);
+
     public bool RearDifferentialRatioVisible =>
-        EnginePosition != EnginePosition.FrontTransverse ||
+        EnginePosition != EnginePosition.Front ||
         TransmissionDriveType != TransmissionDriveType.AllWheelDrive;
 
     public decimal TireCorrectionFactor
@@ -142,7 +146,7 @@ public sealed partial class PowertrainEditorViewModel : ObservableObject, IDispo
 
     private void AnalysisSettingsSettingChanged(object? sender, SettingChangedEventArgs e)
     {
-        if (e.SettingName is nameof(AdvancedOptions.AirTemperatureSensorPosition))
+        if (e.SettingName is nameof(VibrationSettings.TireCorrectionFactorLookup))
         {
             OnPropertyChanged(nameof(FrontTireEditorViewModel));
         }

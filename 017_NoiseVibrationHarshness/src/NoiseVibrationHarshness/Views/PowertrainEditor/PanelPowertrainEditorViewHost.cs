@@ -5,6 +5,8 @@ using NoiseVibrationHarshness.Gui;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.VehicleDetails;
+using Microsoft.Extensions.DependencyInjection;
+using NoiseVibrationHarshness.Wizards.PowertrainEditor;
 
 namespace NoiseVibrationHarshness.Views.PowertrainEditor;
 

@@ -15,6 +15,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
 using TSWizards;
+using NoiseVibrationHarshness.Wizards.PowertrainEditor;
 
 /// <inheritdoc cref="IPowertrainEditor" />
 internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
@@ -171,6 +172,8 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 	}
 
 	/// <inheritdoc />
+	public void TabChanged(NVHTab oldTab, NVHTab newTab) { }
+
 	public void DisposeWizardStages()
 	{
 		foreach (var stage in _wizardStages)
@@ -224,7 +227,7 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 					vibration.Enabled = true;
 				}
 
-				if (configuration == EngineConfiguration.VType)
+				if (configuration == EngineConfiguration.VConfiguration)
 				{
 					if (cylinderCount == 8)
 					{

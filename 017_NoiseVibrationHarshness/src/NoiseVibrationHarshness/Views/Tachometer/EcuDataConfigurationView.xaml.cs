@@ -66,13 +66,13 @@ namespace NoiseVibrationHarshness.Views.Tachometer
             }
 
             if (AvailableVehicleTypes != null
-                && viewModel.SelectedVehicleCommunicationInterfaceDescriptor?.CustomVehicleType == Constants.VehicleDef)
+                && viewModel.SelectedVehicleCommunicationInterfaceDescriptor?.CustomVehicleType == Velbebex.VehicleCommunications.CustomVehicleInterfaceType.J2534)
             {
                 VehicleTypeDefinitions.InvalidateVehicleTypeDefinitions();
                 using var selectVehicleTypeWizard = new VehicleTypeWizard(this.AvailableVehicleTypes, viewModel.SelectedVehicleCommunicationInterfaceDescriptor);
                 if (selectVehicleTypeWizard.ShowDialog() == System.Windows.Forms.DialogResult.OK && selectVehicleTypeWizard.SelectedVehicleType != null)
                 {
-                    Tracer.WriteInfo(Constants.ThisApplicationName, "", true, false, "\t", Properties.Resources.msgTraceUnknownUserActions, 1342);
+                    Tracer.WriteInfo(nameof(NoiseVibrationHarshness), "", true, false, "\t", Properties.Resources.msgTraceUnknownUserActions, 1342);
                     viewModel.SelectedVehicleType = selectVehicleTypeWizard.SelectedVehicleType;
                 }
                 else
@@ -80,13 +80,13 @@ namespace NoiseVibrationHarshness.Views.Tachometer
                     this.Protocol.IsChecked = true;
                 }
             }
-            else if (viewModel.SelectedVehicleCommunicationInterfaceDescriptor?.CustomVehicleType == Constants.PduVehicle)
+            else if (viewModel.SelectedVehicleCommunicationInterfaceDescriptor?.CustomVehicleType == Velbebex.VehicleCommunications.CustomVehicleInterfaceType.ISO22900)
             {
                 var selectVehicleWizard = new PduVehicleSelectionWizard();
                 bool? result = selectVehicleWizard.ShowDialog();
                 if (result == true && selectVehicleWizard.SelectedVehicle != null)
                 {
-                    Tracer.WriteInfo(Constants.ThisApplicationName, "", true, false, "\t", Properties.Resources.msgTraceUnknownUserActions, 1342);
+                    Tracer.WriteInfo(nameof(NoiseVibrationHarshness), "", true, false, "\t", Properties.Resources.msgTraceUnknownUserActions, 1342);
                     viewModel.SelectedPduVehicle = new EcuDataConfigurationViewModel.Vehicle(selectVehicleWizard.SelectedVehicle.Id, selectVehicleWizard.SelectedVehicle.Name);
                 }
                 else

@@ -226,12 +226,12 @@ namespace NoiseVibrationHarshness
                             this.ScopeDevice.StartCapture();
                             currentCaptureState = CaptureState.Idle;
                             Tracer.WriteInfo($"CaptureController state: {this.currentCaptureState}");
-                            ChannelTag tag = ChannelTag.One;
+                            ChannelTag tag = ChannelTag.FromInt32(1);
                             MelnoZa.Common.ScopeChannelIndex index = MelnoZa.Common.ScopeChannelIndex.None;
                             for (int i = 0; i < this.vibrationSettings.NvhHardwareConfiguration.NvhBoxConfigurations.Count; i++)
                             {
                                 NvhBoxConfiguration box = this.vibrationSettings.NvhHardwareConfiguration.NvhBoxConfigurations[i];
-                                if(box.Sensor.SensorType() == SensorTypeEnum.TriaxialAccelerometer)
+                                if(box.Sensor.SensorType() == SensorNumbers.TriAxialAccelerometer)
                                 {
                                     int channelCount = this.ScopeDevice.ChannelCount();
                                     this.triaxialDemultiplexers ??= new TriaxialDemultiplexer[channelCount];
@@ -328,11 +328,11 @@ namespace NoiseVibrationHarshness
 
                     if (probeStatus is not null && probeStatus.IsConnected && probeStatus.ProbeName is VelbebexConnectProbe.VelbebexMems)
                     {
-                        velbebexChannel.BandWidthLimit = PS4000A.BandwidthLimiter.Disabled;
+                        velbebexChannel.BandWidthLimit = PS4000A.BandwidthLimiter.BandwidthFull;
                     }
                     else
                     {
-                        velbebexChannel.BandWidthLimit = PS4000A.BandwidthLimiter.BwLimited;
+                        velbebexChannel.BandWidthLimit = PS4000A.BandwidthLimiter.Bandwidth20KHz;
                     }
                 }
             }
@@ -375,7 +375,7 @@ namespace NoiseVibrationHarshness
                 allSignals = this.ConvertTriaxialSignals(allSignals);
             }
 
-            SparseArray<Signal> signalsForMeasurements = allSignals.SparseSelect<Signal>(x => x);
+            SparseArray<Signal> signalsForMeasurements = allSignals.SparseSelect<Signal>(x => x, null);
 
             // Raise event on physical device outputs
             this.dataReadyCallbackFunction?.Invoke(signalsForMeasurements);
@@ -387,6 +387,28 @@ namespace NoiseVibrationHarshness
             this.ConvertMicrophoneChannels(signals);
             var converted = CaptureControllerSampleRateNormalizer.Normalize(signals.Merge([triaxialSignals]));
             return converted;
+        }
+
+        /// <summary>
+        /// Records whether the demultiplexer of <paramref name="scopeChannelIndex"/> saw an over range voltage in the
+        /// last second, and reports the states of all channels when one changed.
+        /// </summary>
+        private void UpdateTriaxialOverRangeState(TriaxialDemultiplexer triaxialDemultiplexer, ScopeChannelIndex scopeChannelIndex)
+        {
+            var state = triaxialDemultiplexer.LastOverRangeVoltageReportTime is { } reported && DateTime.UtcNow - reported < TimeSpan.FromSeconds(1)
+                ? TriaxialVoltageOverRangeState.OverRange
+                : TriaxialVoltageOverRangeState.NotOverRange;
+
+            while (this.triaxialOverRangeSensorStates.Count <= (int)scopeChannelIndex)
+            {
+                this.triaxialOverRangeSensorStates.Add(TriaxialVoltageOverRangeState.NotOverRange);
+            }
+
+            if (this.triaxialOverRangeSensorStates[(int)scopeChannelIndex] != state)
+            {
+                this.triaxialOverRangeSensorStates[(int)scopeChannelIndex] = state;
+                this.OnTriaxialOverRangeStateUpdated(this.triaxialOverRangeSensorStates.ToImmutableArray());
+            }
         }
 
         private SparseArray<SignalS> DistributeVoltageOverRangeStatesToChannels(SparseArray<SignalS> signals)

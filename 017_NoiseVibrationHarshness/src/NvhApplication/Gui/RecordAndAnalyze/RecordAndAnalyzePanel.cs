@@ -126,7 +126,7 @@ internal sealed class VibrationView : UserControl {
     /// Discards any existing frequency mask.
     /// </summary>
     public void DiscardFrequencyMasks() {
-        foreach (FftLineGraph frequencyView in this.FindChildControlsOfType<FftLineGraph>()) {
+        foreach (FftLineGraph frequencyView in ControlSearching.FindChildControlsOfType<FftLineGraph>(this)) {
             frequencyView.DiscardFrequencyMask();
         }
     }
@@ -135,7 +135,7 @@ internal sealed class VibrationView : UserControl {
     /// Removes user added harmonic markers from each graph.
     /// </summary>
     public void ResetAllMarkers() {
-        foreach (FftLineGraph frequencyView in this.FindChildControlsOfType<FftLineGraph>()) {
+        foreach (FftLineGraph frequencyView in ControlSearching.FindChildControlsOfType<FftLineGraph>(this)) {
             frequencyView.ResetUserMarkers();
         }
     }
@@ -145,13 +145,13 @@ internal sealed class VibrationView : UserControl {
     /// </summary>
     /// <param name="value">Number of harmonic markers</param>
     public void SetHarmonicMarkerCount(Int32 value) {
-        foreach (FftLineGraph frequencyView in this.FindChildControlsOfType<FftLineGraph>()) {
+        foreach (FftLineGraph frequencyView in ControlSearching.FindChildControlsOfType<FftLineGraph>(this)) {
             frequencyView.HarmonicMarkerCount = value;
         }
     }
 
     public void Save(BinaryWriter writer, Dictionary<String, Byte[]> metaframeByteData) {
-        writer.Write(Constants.SignalDisplayRangesFileSignature);
+        writer.Write(CoreConstants.SignalDisplayRangesFileSignature);
         writer.Write(0);
 
         RangeD? accelerationRange = _captureControlAndMiniAnalysisPanel.AccelerationRange;
@@ -169,7 +169,7 @@ internal sealed class VibrationView : UserControl {
     public void Load(BinaryReader reader, VibrationSettings settings, NvhFileVersion fileVersion, AppendedFileDataReader fileData) {
         String token = reader.ReadString();
         switch (token) {
-            case Constants.SignalDisplayRangesFileSignature: {
+            case CoreConstants.SignalDisplayRangesFileSignature: {
                 LoadSignalDisplayAndStartPositionRange(reader, settings, true);
                 LoadAccelerationRange(reader);
                 LoadAccelRangeProperties(reader, fileVersion);
@@ -177,7 +177,7 @@ internal sealed class VibrationView : UserControl {
                 ScrollToSavedScreenLocation(reader);
                 break;
             }
-            case Constants.FrequencyDisplayRangesFileSignature: {
+            case CoreConstants.FrequencyDisplayRangesFileSignature: {
                 LoadSignalDisplayAndStartPositionRange(reader, settings, true);
                 LoadAccelerationRange(reader);
                 LoadAccelRangeProperties(reader, fileVersion);
@@ -185,12 +185,12 @@ internal sealed class VibrationView : UserControl {
                 ScrollToSavedScreenLocation(reader);
                 break;
             }
-            case Constants.SignalDisplayRangeFileSignature: {
+            case CoreConstants.SignalDisplayRangeFileSignature: {
                 LoadSignalDisplayAndStartPositionRange(reader, settings, true);
                 _captureControlAndMiniAnalysisPanel.ReinitialiseBindings();
                 break;
             }
-            case Constants.FrequencyViewRangeFileSignature: {
+            case CoreConstants.FrequencyViewRangeFileSignature: {
                 LoadSignalDisplayAndStartPositionRange(reader, settings, false);
                 _captureControlAndMiniAnalysisPanel.ReinitialiseBindings();
                 break;
@@ -332,7 +332,7 @@ internal sealed class VibrationView : UserControl {
 
     internal void OnTransmissionGearChanged(TransmissionGearType gearType) {
         _audioStyleControls.SetGearControlsLocked((gearType == TransmissionGearType.Automatic) ||
-                                                  (gearType == TransmissionGearType.Cvt));
+                                                  (gearType == TransmissionGearType.CVT));
     }
 
     internal void SetCaptureState(Boolean enabled) {
@@ -509,7 +509,7 @@ internal sealed class VibrationView : UserControl {
     }
 
     private void ToggleRoadSpeedUnits() {
-        Option roadSpeedOption = SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnits");
+        Option roadSpeedOption = SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit);
         RoadSpeedBase roadSpeed = roadSpeedOption.Value is RoadSpeedMph
                                       ? new RoadSpeedKph(0.0)
                                       : new RoadSpeedMph(0.0);
@@ -625,7 +625,7 @@ internal sealed class VibrationView : UserControl {
     /// <summary>Attempts to load a displayed range from a binary destination.</summary>
     /// <param name="reader">Data source.</param>
     private void LoadSignalDisplayAndStartPositionRange(BinaryReader reader, VibrationSettings settings, Boolean isBinaryVersion2OrLater) {
-        var currentUnit = (Unit?) SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnits").Value;
+        var currentUnit = (Unit?) SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit).Value;
         UnitBase currentUnits = currentUnit?.Base ?? RoadSpeedUnits.Kph;
         if (isBinaryVersion2OrLater) {
             Int32 savedRangesCount = reader.ReadInt32();

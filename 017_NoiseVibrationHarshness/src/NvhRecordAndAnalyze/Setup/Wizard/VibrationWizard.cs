@@ -390,7 +390,7 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
         staticRpmConfigurationStageView.MoveToTab += OnMoveToTab;
 
         completedStageStep.AddFinishHandler( CompletedStageStep_Finish );
-        completedStageStep.NextStep = WizardStepsType.Finished.ToStringAttr();
+        completedStageStep.NextStep = "WizardComplete"; // no step has this name: the wizard finishes here
 
         var steps = new List<BaseStep>
                     {
@@ -447,13 +447,13 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
 
         if (vibrationSettings.Converter is not null && vibrationSettings.Converter.ChannelCount() == 2)
         {
-            UpdateSensorSetup( e.SelectedInterface == InterfaceSelection.Legacy );
+            UpdateSensorSetup( e.SelectedInterface == InterfaceSelection.SingleButton );
             return;
         }
 
         switch (e.SelectedInterface)
         {
-            case InterfaceSelection.Demo:
+            case InterfaceSelection.ThreeButton:
                 if (sensorSelectionStep is not null)
                 {
                     sensorSelectionStep.IsVisible = true;
@@ -472,7 +472,7 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
                 vibrationSettings.NvhHardwareConfiguration.SensorSetup = SensorSetup.ThreeAxisMic;
                 break;
 
-            case InterfaceSelection.Legacy:
+            case InterfaceSelection.SingleButton:
                 if (sensorSelectionStep is not null)
                 {
                     sensorSelectionStep.IsVisible = true;
@@ -491,7 +491,7 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
                 vibrationSettings.NvhHardwareConfiguration.SensorSetup = SensorSetup.Sensor_6_Axis;
                 break;
 
-            case InterfaceSelection.VehicleCommunication:
+            case InterfaceSelection.BncPlusAccelerometer:
             case InterfaceSelection.None:
                 if (sensorSelectionStep is not null)
                 {
@@ -657,9 +657,9 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
 
     private List<NVHBox> GetNvhBoxesOnDisplay()
     {
-        var container = vibrationAnalyser.FindChildControlOfType<NVHBoxContainer>();
+        var container = MelnoZa.Common.Controls.ControlSearching.FindChildControlOfType<NVHBoxContainer>(vibrationAnalyser);
         return container is not null
-                   ? container.FindChildControlsOfType<NVHBox>()
+                   ? MelnoZa.Common.Controls.ControlSearching.FindChildControlsOfType<NVHBox>(container)
                    : [];
     }
 

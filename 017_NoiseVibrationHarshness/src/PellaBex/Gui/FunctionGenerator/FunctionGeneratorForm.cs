@@ -16,7 +16,7 @@ namespace NoiseVibrationHarshness.Gui.FunctionGenerator;
 
 public class FunctionGeneratorForm : Form
 {
-    private readonly Vibrations.FunctionGenerator
+    private readonly FunctionGenerator
         functionGenerator;
 
     private readonly VibrationController
@@ -91,7 +91,7 @@ public class FunctionGeneratorForm : Form
     private Label frequencyOutOfRangeLabel;
 
     public FunctionGeneratorForm(
-        Vibrations.FunctionGenerator functionGenerator, 
+        FunctionGenerator functionGenerator, 
         VibrationController vibrationController)
     {
         InitializeComponent();
@@ -121,7 +121,7 @@ public class FunctionGeneratorForm : Form
         Icon = AppResources.GetIcon("FunctionGenerator");
 
         minFrequencyInHz =
-            Vibrations.FunctionGenerator.MinSupportedFrequencyInHz;
+            FunctionGenerator.MinSupportedFrequencyInHz;
 
         maxFrequencyInHz =
             Math.Min(
@@ -364,7 +364,7 @@ public class FunctionGeneratorForm : Form
                 new VibrationComboBoxItem(vibration.Tag, vibration));
         }
 
-        vibrationComboBox.DisplayMember = nameof(VibrationComboBoxItem.DisplayName);
+        vibrationComboBox.DisplayMember = nameof(VibrationComboBoxItem.DisplayText);
 
         vibrationComboBox.ValueMember = nameof(VibrationComboBoxItem.Vibration);
 

@@ -11,6 +11,7 @@ using NoiseVibrationHarshness.Vibrations;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Views.PowertrainEditor;
 using SettingChangedEventArgs = MelnoZa.Common.Settings.SettingChangedEventArgs;
+using Binding = System.Windows.Data.Binding;
 
 namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 

@@ -31,7 +31,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
             return;
         }
         DiscardFrequencyMask();
-        ReadOnlyCollection<byte>? frequencyMaskDataBytes = appendedFileDataReader.GetEmbeddedFileData("FFTFrequencyMask", false);
+        ReadOnlyCollection<byte>? frequencyMaskDataBytes = appendedFileDataReader.GetEmbeddedFileData(nameof(FrequencyMask), false);
         if (frequencyMaskDataBytes is null)
         {
             return;

@@ -73,7 +73,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
             }
             foreach (PointD pd in gearChange.Data.Take<PointD>(gearChange.DataLength))
             {
-                if (!((Range)signal.RangeX).Excludes(pd.X))
+                if (!((BrivaVik.Ranges.Range)signal.RangeX).Excludes(pd.X))
                 {
                     double num = signal.GetY(pd.X);
                     if (!double.IsNaN(num))

@@ -152,11 +152,11 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
         {
             TransmissionGearType transmissionGearType = _model.Transmission.GearType;
 
-            if (transmissionGearType == NoiseVibrationHarshness.Vibrations.TransmissionGearType.ZeroToSixParametricGear && TachometerInputType.UsesVehicleCommunicationInterface())
+            if (transmissionGearType == NoiseVibrationHarshness.Vibrations.TransmissionGearType.Manual && TachometerInputType.UsesVehicleCommunicationInterface())
             {
                 return true;
             }
-            if (transmissionGearType == NoiseVibrationHarshness.Vibrations.TransmissionGearType.HybridElectricVehicle)
+            if (transmissionGearType == NoiseVibrationHarshness.Vibrations.TransmissionGearType.Hybrid)
             {
                 return true;
             }

@@ -14,6 +14,7 @@ using Velbebex.Collections.Generic;
 using Velbebex.Common;
 using Velbebex.VehicleCommunications;
 using Velbebex.VehicleCommunications.Iso22900.Files;
+using VehiclePduDefinitionsFile = Velbebex.VehicleCommunications.Iso22900.Files.VehiclePduDefinitionsFile;
 using Velbebex.VehicleCommunications.VciCommon;
 using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Settings;
@@ -80,11 +81,11 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
                 var vehicleTypes = serviceProvider.GetRequiredService<VehicleTypeDefinitions>().VehicleTypesDefinitions;
                 return SelectedVehicleCommunicationInterfaceDescriptor is
                     {
-                        CustomVehicleType: VciCustomVehicleTypes.ObdDynamic,
-                        VehicleTypeDefinitions: not null
+                        CustomVehicleType: CustomVehicleInterfaceType.J2534
                     }
+                    && vehicleTypes is not null
                     && !vehicleTypes.ContainsVciConnectableVehicle(SelectedVehicleCommunicationInterfaceDescriptor)
-                    || SelectedVehicleCommunicationInterfaceDescriptor is { CustomVehicleType: VciCustomVehicleTypes.VehiclePduDefinitonsFile }
+                    || SelectedVehicleCommunicationInterfaceDescriptor is { CustomVehicleType: CustomVehicleInterfaceType.ISO22900 }
                     && VehiclePduDefinitionsFile.VehiclePduDefinitionsManager.Current.PduDefinitions is null;
             }
         }
@@ -110,7 +111,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
             itc.ApiChanged += this.tachController_ApiChanged;
             if (Apis.Count > 0)
                 SelectedApi = Apis.First();
-            VehicleCommunicationInterfaceDescriptors.CollectionChanged += this.vehicleCommunicationInterfaceDescriptors_CollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)VehicleCommunicationInterfaceDescriptors).CollectionChanged += this.vehicleCommunicationInterfaceDescriptors_CollectionChanged;
             Protocols.ListChanged += this.protocols_ListChanged;
             if (VehicleCommunicationInterfaceDescriptors.Count > 0)
                 SelectedVehicleCommunicationInterfaceDescriptor = VehicleCommunicationInterfaceDescriptors.First();
@@ -143,7 +144,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
             {
                 // do not notify protocol change on this mode
             }
-            else if (value is VehicleCommunicationInterfaceApiDescriptor)
+            else if (value is IVehicleCommunicationInterfaceApiDescriptor)
             {
                 OnPropertyChanged(nameof(ProtocolSelectorEnabled));
                 ProtocolConnectionSelected = true;
@@ -190,7 +191,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
 
         bool CanExecuteConnectVci()
         {
-            return TachController.VciConnectedState == VciConnectedStates.Disconnected &&
+            return TachController.VciConnectedState == VciConnectedState.Disconnected &&
                    SelectedVehicleCommunicationInterfaceDescriptor is not null &&
                    (!ProtocolConnectionSelected || SelectedProtocol is not null) &&
                    (ProtocolConnectionSelected || (SelectedVehicleType is not null || SelectedPduVehicle is not null));
@@ -207,8 +208,8 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
         bool CanExecuteDisconnectVci()
         {
             ITachController itc = TachController;
-            return itc.VciConnectedState == VciConnectedStates.Connected || itc.VciConnectedState ==
-                VciConnectedStates.ConnectionPending;
+            return itc.VciConnectedState == VciConnectedState.Connected || itc.VciConnectedState ==
+                VciConnectedState.Connecting;
         }
 
         void tachController_VciConnectedStateChanged(object? sender, EventArgs e)

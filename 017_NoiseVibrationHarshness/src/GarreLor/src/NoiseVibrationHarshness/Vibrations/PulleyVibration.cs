@@ -71,7 +71,7 @@ public abstract class PulleyVibration : Vibration
             double value = pulleyValue.Value;
 
             double num2;
-            if (powertrain.Engine.PulleyValues.PulleyValuesMeasurementType != PulleyValuesMeasurementType.PulleyDiameterRatio)
+            if (powertrain.Engine.PulleyValues.PulleyValuesMeasurementType != PulleyValuesMeasurementType.Diameter)
             {
                 if (pulleyDiameterRatio == ConstantProvider.GetDouble(1))
                 {

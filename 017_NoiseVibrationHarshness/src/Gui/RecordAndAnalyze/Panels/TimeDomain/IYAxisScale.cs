@@ -16,8 +16,12 @@ internal interface IYAxisScale
     RangeD SetFirstChannelRange(RangeD range);
 
     void Dispose();
+}
 
-    protected static double ComputeValueFromPixel(int pixel, Rectangle bounds, RangeD range)
+// the static helper of IYAxisScale (.NET Framework allows no static members in an interface)
+internal static class YAxisScale
+{
+    internal static double ComputeValueFromPixel(int pixel, Rectangle bounds, RangeD range)
     {
         double unitsPerPixel = range.Length / bounds.Height;
         int offset = bounds.Bottom - pixel;

@@ -95,7 +95,7 @@ public class ObdiiTimeDomainSubGraph : SignalViewGearChange, IYAxisScale
     public void DetermineMaximumAndMinimumRanges()
     {
         double pad;
-        var range = new RangeD(ObdiiCustomPid.MinValue, ObdiiCustomPid.MaxValue);
+        var range = new RangeD(ObdiiCustomPid.GetMinValue(), ObdiiCustomPid.GetMaxValue());
 
         pad = Math.Round(range.Length * 0.5);
         MaximumRange = new RangeD(range.Low - pad, range.High + pad);
@@ -244,8 +244,8 @@ public class ObdiiTimeDomainSubGraph : SignalViewGearChange, IYAxisScale
         Point start = zoomDragStart.Value;
         Rectangle bounds = channelRectangle;
 
-        startYValue = IYAxisScale.ComputeValueFromPixel(start.Y, bounds, zoomPreviousRange);
-        currentYValue = IYAxisScale.ComputeValueFromPixel(p.Y, bounds, zoomPreviousRange);
+        startYValue = YAxisScale.ComputeValueFromPixel(start.Y, bounds, zoomPreviousRange);
+        currentYValue = YAxisScale.ComputeValueFromPixel(p.Y, bounds, zoomPreviousRange);
 
         double dif;
 
@@ -258,7 +258,7 @@ public class ObdiiTimeDomainSubGraph : SignalViewGearChange, IYAxisScale
             dif = startYValue - currentYValue;
         }
 
-        var lowAdjusted = ObdiiCustomPid.MinValue == 0.0 ? MinimumRange.Low : Math.Min(0.0, zoomPreviousRange.Low - dif);
+        var lowAdjusted = ObdiiCustomPid.GetMinValue() == 0.0 ? MinimumRange.Low : Math.Min(0.0, zoomPreviousRange.Low - dif);
         var highAdjusted = Math.Max(0.0, zoomPreviousRange.High + dif);
         r = new RangeD(lowAdjusted, highAdjusted);
 

@@ -1,4 +1,3 @@
-using Velbebex.Common.Interfaces;
 using BrivaVik.Controls;
 using BrivaVik.Ranges;
 using System;
@@ -14,6 +13,16 @@ internal sealed class SelectionMarker : VerticalLine, IVisible, IDisposable
     private SolidBrush brush;
     private bool visible;
     private Color foreColor;
+
+    /// <summary>A marker at <paramref name="dbValue"/> on the time axis.</summary>
+    public SelectionMarker(double dbValue) : base(dbValue)
+    {
+        this.dbValue = dbValue;
+        this.foreColor = base.foreColor;
+        this.pen = new Pen(this.foreColor);
+        this.brush = new SolidBrush(this.foreColor);
+        this.visible = true;
+    }
 
     public bool Visible
     {

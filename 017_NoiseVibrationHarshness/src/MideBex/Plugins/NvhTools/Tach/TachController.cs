@@ -265,7 +265,7 @@ public class TachController : ITachController, IDisposable
 		{
 			return pduVehicleId;
 		}
-		private set
+		set
 		{
 			pduVehicleId = value;
 		}
@@ -465,7 +465,7 @@ public class TachController : ITachController, IDisposable
 				}
 				((Signal1)tachSignal).WriteC(optronicSignal.Data);
 				((Signal1)tachSignal).UnwrapC();
-				double num = ((tachSignal.RangeY.Length < 20) ? 0.0 : Frequency.Measurement(SignalF.Convert(tachSignal)));
+				double num = ((tachSignal.RangeY.Length < 20) ? 0.0 : Velbebex.Automotive.SignalMeasurements.Frequency.Measurement(SignalF.Convert(tachSignal)));
 				num2 = 60.0 * num / PulsesPerRevolution;
 				if (double.IsNaN(num2))
 				{
@@ -537,7 +537,7 @@ public class TachController : ITachController, IDisposable
 		int num = XmlDocumentTools.ReadElement<int>(channelOptionsNode, "RpmTachInputType", 0);
 		if (!EnumTools.CastsToValidEnumValue<TachInputType>(num))
 		{
-			throw new DamagedOrCorruptFileException("RpmTachInputType has a corrupt integer value.");
+			throw new System.IO.InvalidDataException("RpmTachInputType has a corrupt integer value.");
 		}
 		TachInputType tachInputType = (TachInputType)num;
 		if (tachInputType == TachInputType.VehicleCommunicationInterface)
@@ -605,8 +605,8 @@ public class TachController : ITachController, IDisposable
 		bool result = false;
 		switch (powertrain.Transmission.GearType)
 		{
-		case TransmissionGearType.ContinuouslyVariable:
-		case TransmissionGearType.SingleSpeed:
+		case TransmissionGearType.CVT:
+		case TransmissionGearType.Hybrid:
 			result = true;
 			break;
 		}
@@ -624,7 +624,7 @@ public class TachController : ITachController, IDisposable
 
 	private static VehicleSpeed ConvertToDisplayUnits(VehicleSpeed a)
 	{
-		object value = SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnits").Value;
+		object value = SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit).Value;
 		bool num = value is RoadSpeedMph;
 		bool flag = value is RoadSpeedKph;
 		if (a.UnitsAreKilometersPerHour && num)
@@ -721,7 +721,7 @@ public class TachController : ITachController, IDisposable
 			OnRpmReceived(e.Value);
 			return;
 		}
-		if (valueType != Iso22900MessageUpdateEventArgs.DataType.RoadSpeedUnitsFloat)
+		if (valueType != Iso22900MessageUpdateEventArgs.DataType.RoadSpeed)
 		{
 			return;
 		}
@@ -780,7 +780,7 @@ public class TachController : ITachController, IDisposable
 		VciCommunicationHandlerConstructorArguments constructorArguments = new VciCommunicationHandlerConstructorArguments
 		{
 			CustomObdiiStoringClass = vibrationSettings.CustomObdiiStoringClass,
-			RunningCnhiOemVersionOfApplication = runningCnhiOemVersion,
+			RunningValvivelOemVersionOfApplication = runningCnhiOemVersion,
 			AdvancedConfiguration = advancedConfiguration,
 			ObdiiVinCaptureEnabled = enableObdVinCapture,
 			WwhObdVinCaptureEnabled = enableWwhObdVinCapture,

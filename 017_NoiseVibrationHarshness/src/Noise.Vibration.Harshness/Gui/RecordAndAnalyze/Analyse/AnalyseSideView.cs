@@ -30,6 +30,20 @@ internal abstract partial class PrintableAnalysisControl : UserControl, IVibrati
     set { context = value; }
   }
 
+  // the panel's ranges, as the IVibrationChannel names them: the displayed (acceleration) range, the scaled
+  // (microphone) range, the frequency range and the page range
+  public FrequencyTrackerPanel Unit { get => Context; set => Context = value; }
+
+  public string Label => ReportTitle;
+
+  public BrivaVik.Ranges.RangeD DisplayRange { get => XAxisRange; set => XAxisRange = value; }
+
+  public BrivaVik.Ranges.RangeD ScaledRange { get => YAxisRange; set => YAxisRange = value; }
+
+  public BrivaVik.Ranges.RangeD MinimumRange { get => ZAxisRange; set => ZAxisRange = value; }
+
+  public BrivaVik.Ranges.RangeD MaximumRange { get => PageRange; set => PageRange = value; }
+
   #region User setting properties
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
   public virtual BrivaVik.Ranges.RangeD XAxisRange
@@ -112,6 +126,12 @@ internal abstract partial class PrintableAnalysisControl : UserControl, IVibrati
     return 0 == 1;
   }
 
+  public virtual bool TryGetDisplayRange(out BrivaVik.Ranges.RangeD limits)
+  {
+    limits = null;
+    return false;
+  }
+
   public virtual bool TryGetScaledRange(out BrivaVik.Ranges.RangeD limits)
   {
     limits = null;
@@ -145,7 +165,7 @@ internal abstract partial class PrintableAnalysisControl : UserControl, IVibrati
   }
 
   public abstract string SectionName { get; }
-  public abstract void UpdateMap(VibrationAnalyserAllChannelResults correctedResults, Request request);
+  public abstract void ApplyResults(VibrationAnalyserAllChannelResults correctedResults, Request request);
   public abstract void Reset2();
 
   public abstract bool TryApplyRequest(NumericRange<double> selection, float maxFrequency, bool psOrder, DataRequest request);

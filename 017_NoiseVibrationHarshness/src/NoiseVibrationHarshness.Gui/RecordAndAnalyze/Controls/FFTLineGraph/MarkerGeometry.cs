@@ -275,7 +275,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
 
         private static string DifferenceMarkerValueString(Tuple<double, double> values, Axis axis)
         {
-            return $"d:{axis.Units.Create(values.Item1).DifferenceString(axis.Units.Create(values.Item2))}";
+            return $"d:{NumericFormatter.DifferenceString(axis.Units.Create(values.Item1), axis.Units.Create(values.Item2))}";
         }
 
         private static string DifferenceMarkerValueString(Tuple<double, double> values, IEnumerable<Axis> axes)
@@ -286,7 +286,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
                 {
                     var mappedValues = (axes.First().Range.MappingToRange(axis.Range).Invoke(values.Item1), axes.First().Range.MappingToRange(axis.Range).Invoke(values.Item2));
 
-                    return $"d:{axis.Units.Create(mappedValues.Item1).DifferenceString(axis.Units.Create(mappedValues.Item2))}";
+                    return $"d:{NumericFormatter.DifferenceString(axis.Units.Create(mappedValues.Item1), axis.Units.Create(mappedValues.Item2))}";
                 })
                 .Distinct();
             var axesStringJoined = string.Join(Environment.NewLine, axesString);

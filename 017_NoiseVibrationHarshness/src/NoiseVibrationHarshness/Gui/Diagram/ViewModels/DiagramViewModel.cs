@@ -32,9 +32,9 @@ public class DiagramViewModel : ObservableObject
 		{
 			if (!EqualityComparer<Image>.Default.Equals(carImage, value))
 			{
-				OnPropertyChanging(PropertyChangingArgsCache.CachedChangingArgs01);
+				OnPropertyChanging(nameof(CarImage));
 				carImage = value;
-				OnPropertyChanged(ObservablePropertyArgs.ChangeArgs001);
+				OnPropertyChanged(nameof(CarImage));
 			}
 		}
 	}
@@ -43,11 +43,11 @@ public class DiagramViewModel : ObservableObject
 	{
 		vibrationTables =
 		[
-			new VibrationTable(VibrationType.Engine),
-			new VibrationTable(VibrationType.Wheel),
-			new VibrationTable(VibrationType.Tire),
-			new VibrationTable(VibrationType.Drivetrain),
-			new VibrationTable(VibrationType.Alternator)
+			new VibrationTable(VibrationType.EngineSpeed),
+			new VibrationTable(VibrationType.WheelVibration),
+			new VibrationTable(VibrationType.FrontWheelVibration),
+			new VibrationTable(VibrationType.PropshaftVibration),
+			new VibrationTable(VibrationType.AlternatorPully)
 		];
 	}
 

@@ -259,6 +259,47 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
             }
         }
 
+        /// <summary>
+        /// Fills the set-up list with <paramref name="items"/> (the set-ups the settings offer when null and the list
+        /// is empty) and selects <paramref name="selectedItem"/>; <paramref name="resetGraphRange"/> resets the graph
+        /// range when the selection changes the set-up.
+        /// </summary>
+        private void UpdateModeItems(List<SensorSetupItem>? items, SensorSetupItem? selectedItem, bool resetGraphRange)
+        {
+            if (items is null && comboBoxMode.Items.Count == 0)
+            {
+                items = GetVibrationSettings()?.AllAvailableSensorSetups.ToList();
+            }
+
+            if (items is not null)
+            {
+                comboBoxMode.BeginUpdate();
+                comboBoxMode.Items.Clear();
+                comboBoxMode.Items.AddRange(items.ToArray());
+                comboBoxMode.EndUpdate();
+            }
+
+            SensorSetupItem? toSelect = selectedItem is null
+                ? null
+                : comboBoxMode.Items.Cast<SensorSetupItem>().FirstOrDefault(i => i.SensorSetup == selectedItem.SensorSetup);
+
+            if (!Equals(comboBoxMode.SelectedItem, toSelect))
+            {
+                resetGraphRangeOnSetupChange = resetGraphRange;
+                comboBoxMode.SelectedItem = toSelect;
+            }
+        }
+
+        /// <summary>Makes the interface boxes and the interface count show the hardware configuration.</summary>
+        private void UpdateControls()
+        {
+            if (nvhBoxConfiguration == null)
+                return;
+
+            nvhBoxContainer.MakeNvhBoxControlsReflectConfigurations(nvhBoxConfiguration.NvhBoxConfigurations);
+            SetNumberOfInterfacesUpDownVisibility();
+        }
+
         private void SetNumberOfInterfacesUpDownVisibility()
         {
             if (nvhBoxConfiguration == null)

@@ -32,6 +32,13 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls
       fIdleTimer.Interval = 456;
     }
 
+    /// <summary>Stops waiting and hides the busy panel.</summary>
+    public void CloseForm()
+    {
+      fIdleTimer.Stop();
+      Visible = false;
+    }
+
     protected override void Dispose(bool disposing)
     {
       if (disposing)

@@ -112,7 +112,7 @@ internal sealed partial class FftGraphPanel
 		GetGraph().Reset();
 		base.Reset2();
 	}
-	public override bool GetMaxMinAccelRange(out RangeD range)
+	public override bool TryGetDisplayRange(out RangeD range)
 	{
 		range = GetGraph().GetMaxMinAccelRange();
 		return range is not null;

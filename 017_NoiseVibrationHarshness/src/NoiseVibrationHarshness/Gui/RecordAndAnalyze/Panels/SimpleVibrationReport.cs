@@ -210,7 +210,7 @@ internal sealed partial class VibrationReportPanel : ResultsControlBase
         listViewKnown.Items.Clear();
     }
 
-    public override bool TryGetAccelerationRange( out RangeD range )
+    public override bool TryGetDisplayRange( out RangeD range )
     {
         var max = 1.0;
         if ( graphControlKnown.Enabled )
@@ -463,7 +463,7 @@ internal sealed partial class VibrationReportPanel : ResultsControlBase
                     if ( vChannel.IsMathResult == false )
                     {
                         var myHeaderTexts = vChannel.ChannelTitle.Split( '\n' );
-                        var myHeaders = myHeaderTexts.Select( a => new SimpleVibrationReport.TextColorPair { Text = a, Color = Control.DefaultForeColor } ).ToList();
+                        var myHeaders = myHeaderTexts.Select( a => new NoiseVibrationHarshness.Gui.RecordAndAnalyze.Panels.SimpleVibrationReport.TextColorPair { Text = a, Color = Control.DefaultForeColor } ).ToList();
                         // The first header line gets the channel's color.
                         myHeaders[0].Color = vChannel.LineColor;
 

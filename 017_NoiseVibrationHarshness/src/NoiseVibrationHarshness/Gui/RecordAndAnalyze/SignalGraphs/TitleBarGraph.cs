@@ -271,7 +271,7 @@ internal sealed class VibrationTablePanel : Panel
         };
         componentsPanel.Controls.Add(titleLabel);
 
-        descriptionLabel = new Label() { AutoSize = true, Font = Velbebex.Common.Drawing.Fonts.StandardFont() };
+        descriptionLabel = new Label() { AutoSize = true, Font = Velbebex.Common.Drawing.Fonts.StandardFont(StandardFontSize.Normal) };
         componentsPanel.Controls.Add(descriptionLabel);
 
         componentsPanel.Parent = this;

@@ -13,6 +13,7 @@ namespace NoiseVibrationHarshness.Gui.ChannelSetup
     using Velbebex.Windows.Forms;
     using TorleLia;
     using BrivaVik.Units;
+    using NoiseVibrationHarshness.Gui.RecordAndAnalyze;
 
     public class ChannelOptions : UserControl, IChannelOptions
     {

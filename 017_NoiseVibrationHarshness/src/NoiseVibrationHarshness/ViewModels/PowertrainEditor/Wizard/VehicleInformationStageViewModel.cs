@@ -107,8 +107,8 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 	partial void OnSelectedModelChanged(string value)
 	{
 		var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
-		if (options.Contains(nameof(NvhSettings.LastSelectedModel)))
-			options.Option(nameof(NvhSettings.LastSelectedModel)).Value = SelectedModel;
+		if (options.Contains("LastSelectedModel"))
+			options.Option("LastSelectedModel").Value = SelectedModel;
 		modelCodes.Clear();
 		if (SelectedMake != null && SelectedModel != null)
 		{
@@ -121,8 +121,8 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 	partial void OnSelectedMakeChanged(string value)
 	{
 		var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
-		if (options.Contains(nameof(NvhSettings.LastSelectedMake)))
-			options.Option(nameof(NvhSettings.LastSelectedMake)).Value = SelectedMake;
+		if (options.Contains("LastSelectedMake"))
+			options.Option("LastSelectedMake").Value = SelectedMake;
 		models.Clear();
 		if (SelectedMake != null)
 		{

@@ -23,7 +23,7 @@ public sealed class EcuConfigurationStageViewModel : ObservableObject, IDisposab
     public IVehicleCommunicationInterfaceDescriptor? SelectedVci => GetController().VehicleCommunicationInterfaceDescriptor;
     public bool VehicleTypeSelected => GetController().UseVehicleTypeSelection;
     public TachInputType TachometerInputType => GetController().TachometerInputType;
-    public bool DpduInterfaceSelected => (int?)GetController().VehicleCommunicationInterfaceDescriptor?.CustomVehicleType == (int)VehicleType.Custom;
+    public bool DpduInterfaceSelected => GetController().VehicleCommunicationInterfaceDescriptor?.CustomVehicleType == CustomVehicleInterfaceType.ISO22900;
 
     private ITachController GetController() => _serviceProvider.GetRequiredService<ITachController>();
     private void TachInput_Changed(object? sender, EventArgs e) => OnPropertyChanged(nameof(TachometerInputType));

@@ -11,6 +11,7 @@ using System.Windows.Forms.Integration;
 using TSWizards;
 using System;
 using NoiseVibrationHarshness.Properties;
+using NoiseVibrationHarshness.Tach;
 
 namespace NoiseVibrationHarshness.Views.Tachometer.Wizard
 {
@@ -63,7 +64,7 @@ namespace NoiseVibrationHarshness.Views.Tachometer.Wizard
 
             if (DataContext != null)
             {
-                if (DataContext.TachometerInputType != NVHTachometerInputType.Analog)
+                if (DataContext.TachometerInputType != TachInputType.Analog)
                 {
                     Wizard?.MoveStep(e.Direction, null);
                 }

@@ -8,6 +8,7 @@ using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.Gui;
 using NoiseVibrationHarshness.Gui.Wizards.Stages;
 using NoiseVibrationHarshness.ViewModels.Tachometer.Wizard;
+using NoiseVibrationHarshness.Tach;
 
 namespace NoiseVibrationHarshness.Views.Tachometer.Wizard;
 
@@ -67,7 +68,7 @@ public class EcuConfigurationStageView : BaseStepNoHelp, IMoveToTabNotifier
         base.OnShowStep(e);
         if (DataContext is not null)
         {
-            if (DataContext.TachometerInputType != TachometerInputType.Vci)
+            if (DataContext.TachometerInputType != TachInputType.Vci)
             {
                 Wizard?.MoveStep(e.Direction);
             }

@@ -42,7 +42,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
         public SensorInput()
         {
             IsIepe = false;
-            SensorOrientation = SensorOrientation.Other;
+            SensorOrientation = SensorOrientation.Unspecified;
             Notes = string.Empty;
         }
 
@@ -96,9 +96,9 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
 
         public double EngineMin => -EngineMax;
 
-        public bool ThreeAxis => ThreeAxisType == ThreeAxisType.Standard;
+        public bool ThreeAxis => ThreeAxisType == ThreeAxisType.OneScopeChannelPerAxis;
 
-        public bool TriAxial => ThreeAxisType == ThreeAxisType.TriAxial;
+        public bool TriAxial => ThreeAxisType == ThreeAxisType.SingleMultiplexedScopeChannel;
 
         public ThreeAxisType ThreeAxisType
         {
@@ -132,7 +132,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
 
         public SensorOrientation SensorOrientation
         {
-            get => IsMicrophone ? SensorOrientation.Other : sensorOrientation;
+            get => IsMicrophone ? SensorOrientation.Unspecified : sensorOrientation;
             set => sensorOrientation = value;
         }
 
@@ -146,7 +146,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
                                         Resources.SensorInput_SimpleMicrophoneName)
                                     || IsBncPlusMicrophone;
         
-        public bool IsBncPlusMicrophone => this.SensorType() == SensorTypes.Microphone;
+        public bool IsBncPlusMicrophone => this.SensorType() == SensorNumbers.BncPlusMicrophone;
 
         public static SensorInput LoadFromXml(XmlNode node, List<SensorInput> sensors)
         {
@@ -165,7 +165,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
 
             if (nonEmptyCount == 0)
             {
-                var sensorType = XmlDocumentTools.ReadElement(node, "sensorType", (int)SensorTypes.Accelerometer);
+                var sensorType = XmlDocumentTools.ReadElement(node, "sensorType", (int)SensorNumbers.ThreeAxisAccelerometer);
                 sensor = sensors.Single(type => (int)type.SensorType() == sensorType);
             }
             else if (nonEmptyCount == 1)
@@ -182,7 +182,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
                         StringComparison.Ordinal));
             }
 
-            int orientationValue = XmlDocumentTools.ReadElement(node, "sensorOrientation", (int)SensorOrientation.Other);
+            int orientationValue = XmlDocumentTools.ReadElement(node, "sensorOrientation", (int)SensorOrientation.Unspecified);
             sensor.SensorOrientation = (SensorOrientation)orientationValue;
 
             string sensorNotes = XmlDocumentTools.ReadElement<string>(node, "notes") ?? string.Empty;
@@ -216,17 +216,17 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
             var cabinRange = new NumericRange<double>(CabinMin, CabinMax);
             if (testable)
             {
-                yield return new VoltageRange(engineRange, "Engine", LocationWithinVehicle.Engine);
-                yield return new VoltageRange(cabinRange, "Cabin", LocationWithinVehicle.Cabin);
+                yield return new VoltageRange(engineRange, "Engine", LocationWithinVehicle.EngineCompartment);
+                yield return new VoltageRange(cabinRange, "Cabin", LocationWithinVehicle.PassengerCompartment);
             }
             else
             {
                 yield return
                     new VoltageRange(engineRange, AppResources.GetString("General_OverallRange", false, false),
-                        LocationWithinVehicle.Engine);
+                        LocationWithinVehicle.EngineCompartment);
                 yield return
                     new VoltageRange(cabinRange, AppResources.GetString("General_CabinRange", false, false),
-                        LocationWithinVehicle.Cabin);
+                        LocationWithinVehicle.PassengerCompartment);
             }
         }
 

@@ -18,7 +18,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
         {
             try
             {
-                _frequencyMarkers.TryGetValue(id, out BobbingHarmonicMarker? frequencyPoint);
+                _frequencyMarkers.TryGetValue(id, out BobbingHarmonicMarker frequencyPoint);
 
                 frequencyPoint.Id = id;
                 frequencyPoint.Frequency = frequency;

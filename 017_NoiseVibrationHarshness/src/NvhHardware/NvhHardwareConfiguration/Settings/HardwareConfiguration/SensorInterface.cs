@@ -215,7 +215,7 @@ public class SensorInterface
 		List<SensorInput> exclusions = [];
 		
 		exclusions.AddRange(_supportedSensors
-			.Where(x => x.SensorType() == SensorNumbers.IepeCable)
+			.Where(x => x.SensorType() == SensorNumbers.IEPEAccelerometer)
 			.Select(x => x.DeepCopy()));
 		
 		if (_mode == NvhBoxMode.AccelCompatibleMode)
@@ -281,62 +281,62 @@ public class SensorInterface
 			new SensorInput
 			{
 				Name = standardSensor,
-				Number = SensorNumbers.CableSensorThreeAxisNovemtec,
+				Number = SensorNumbers.ThreeAxisAccelerometer,
 				IsIepe = true,
 				CabinMax = 5000,
 				EngineMax = 0,
-				ThreeAxisType = ThreeAxisType.TriAxial,
+				ThreeAxisType = ThreeAxisType.SingleMultiplexedScopeChannel,
 				SensorFrequencyResponse = 48,
 				CalibrationValue = 2,
 			},
 			new SensorInput
 			{
 				Name = bncMicrophoneName,
-				Number = SensorNumbers.BncMic,
+				Number = SensorNumbers.BncPlusMicrophone,
 				CabinMax = 5000,
 				EngineMax = 0,
-				ThreeAxisType = ThreeAxisType.TriAxial,
+				ThreeAxisType = ThreeAxisType.SingleMultiplexedScopeChannel,
 				SensorFrequencyResponse = 48,
 				CalibrationValue = 2,
 			},
 			new SensorInput
 			{
 				Name = bnc2MicLess,
-				Number = SensorNumbers.IgniterSensor,
+				Number = SensorNumbers.SingleAxisAccelerometer,
 				CabinMax = 5000,
 				EngineMax = 0,
-				ThreeAxisType = ThreeAxisType.SingleAxis,
+				ThreeAxisType = ThreeAxisType.NotApplicable,
 				SensorFrequencyResponse = 48,
 				CalibrationValue = 3,
 			},
 			new SensorInput
 			{
 				Name = microphoneName,
-				Number = SensorNumbers.MicroporeReference,
+				Number = SensorNumbers.Microphone,
 				CabinMax = 30,
 				EngineMax = 0,
-				ThreeAxisType = ThreeAxisType.SingleAxis,
+				ThreeAxisType = ThreeAxisType.NotApplicable,
 				SensorFrequencyResponse = 377,
 				CalibrationValue = 100,
 			},
 			new SensorInput
 			{
 				Name = igniterName,
-				Number = SensorNumbers.MicrophoneSensor,
+				Number = SensorNumbers.IEPEMicrophone,
 				IsIepe = true,
 				CabinMax = 5000,
 				EngineMax = 0,
-				ThreeAxisType = ThreeAxisType.SingleAxis,
+				ThreeAxisType = ThreeAxisType.NotApplicable,
 				SensorFrequencyResponse = 377,
 				CalibrationValue = 100,
 			},
 			new SensorInput
 			{
 				Name = "Reference sensor generic",
-				Number = SensorNumbers.IepeCable,
+				Number = SensorNumbers.IEPEAccelerometer,
 				CabinMax = 15.0,
 				EngineMax = 60.0,
-				ThreeAxisType = ThreeAxisType.MicrophoneArray,
+				ThreeAxisType = ThreeAxisType.NotApplicable,
 				SensorFrequencyResponse = 48,
 				MinSampleRate = 1024 * 4,
 				CalibrationValue = 0.38
@@ -347,7 +347,7 @@ public class SensorInterface
 				Number = SensorNumbers.CableTa144,
 				CabinMax = SoundPressureConverter.ConvertTa144VoltsToPascals(330),
 				EngineMax = SoundPressureConverter.ConvertTa144VoltsToPascals(0),
-				ThreeAxisType = ThreeAxisType.SingleAxis,
+				ThreeAxisType = ThreeAxisType.NotApplicable,
 				SensorFrequencyResponse = 377,
 				CalibrationValue = 100
 			},

@@ -15,22 +15,18 @@ public sealed partial class ConnectionStatusViewModel : ObservableObject, IDispo
 	private string? vehicleIdentificationNumber;
 	private bool disposed;
 
-	public bool VciInformationVisible => GetTachController().TachometerInputType == TachometerInputType.Vci;
+	public bool VciInformationVisible => GetTachController().TachometerInputType == TachInputType.Vci;
 
 	[ObservableProperty]
-	[ExcludeFromCodeCoverage]
 	public partial double EngineSpeed { get; private set; }
 
 	[ObservableProperty]
-	[ExcludeFromCodeCoverage]
 	public partial bool VciConnected { get; private set; }
 
 	[ObservableProperty]
-	[ExcludeFromCodeCoverage]
 	public partial bool VehicleConnected { get; private set; }
 
 	[ObservableProperty]
-	[ExcludeFromCodeCoverage]
 	public partial bool RunningInWizard { get; set; }
 
 	public string? VehicleIdentificationNumber
@@ -137,5 +133,14 @@ public sealed partial class ConnectionStatusViewModel : ObservableObject, IDispo
 		{
 			UpdateConnectionStatus(vciCommunicationHandler);
 		}
+	}
+
+	/// <summary>Shows what the handler is connected to: the interface, the vehicle and its VIN (nothing without a handler).</summary>
+	private void UpdateConnectionStatus(VciCommunicationHandler? handler)
+	{
+		VciConnected = handler?.IsVciConnected() ?? false;
+		VehicleConnected = handler?.IsVehicleConnected() ?? false;
+		VehicleCommunicationInterfaceName = handler?.VciName;
+		VehicleIdentificationNumber = handler?.VehicleIdentificationNumber;
 	}
 }

@@ -7,6 +7,7 @@ using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Panels.Diagram.ViewModels;
 using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Vibrations;
+using DiagramPanelViewModel = NoiseVibrationHarshness.Gui.Diagram.ViewModels.DiagramPanelViewModel;
 
 using Velbebex.Windows.Forms;
 
@@ -138,7 +139,7 @@ internal sealed class VibrationTablesPanel : Control
         HeaderText = headerText
     };
 
-    private static bool Is2DVibration(VibrationType type) => type is VibrationType.PlanetGear || type is VibrationType.InletValve;
+    private static bool Is2DVibration(VibrationType type) => type is VibrationType.WheelVibration || type is VibrationType.AlternatorPully;
 
     private void CombineAndShowTables()
     {
@@ -262,11 +263,11 @@ internal sealed class VibrationTablesPanel : Control
             this.backgroundTableLayoutPanel?.SetColumnSpan(panel, 2);
         }
 
-        AddTable(VibrationType.InletValve, 4, 1);
-        AddTable(VibrationType.PlanetGear, 4, 1);
-        AddTable(VibrationType.Engine, 0, 3);
-        AddTable(VibrationType.Tire, 1, 1);
-        AddTable(VibrationType.Propshaft, 4, 3);
+        AddTable(VibrationType.AlternatorPully, 4, 1);
+        AddTable(VibrationType.WheelVibration, 4, 1);
+        AddTable(VibrationType.EngineSpeed, 0, 3);
+        AddTable(VibrationType.FrontWheelVibration, 1, 1);
+        AddTable(VibrationType.PropshaftVibration, 4, 3);
     }
 
     private void VibrationTablesPanel_Click(object? sender, EventArgs e)

@@ -52,7 +52,7 @@ namespace NoiseVibrationHarshness
             NvhEnumLocalizationConverter enumConverter = new NvhEnumLocalizationConverter(typeof (NVHTab));
             analysisTab.Text = (string)enumConverter.ConvertTo(NVHTab.RecordAndAnalyze, typeof(string));
             settingsTab.Text = (string)enumConverter.ConvertTo(NVHTab.Comparisons, typeof(string));
-            testHistoryTab.Text = (string)enumConverter.ConvertTo(NVHTab.TestHistory, typeof(string));
+            contentTab.Text = (string)enumConverter.ConvertTo(NVHTab.TestHistory, typeof(string));
             calibrationTab.Text = (string)enumConverter.ConvertTo(NVHTab.VibrationViewer, typeof(string));
         }
 
@@ -111,10 +111,10 @@ namespace NoiseVibrationHarshness
         private void OnEditRequested(object sender, ConnectionEventArgs selection)
         {
             using (EditSelectedRegion editor = new EditSelectedRegion(
-                selection.GetMinimumX(), selection.GetMaximumX())
+                selection.GetMessageNumber(), selection.GetExpectedMessageNumber())
                 {
                     StartPosition = FormStartPosition.CenterParent,
-                    DesktopLocation = selection.GetDesktopLocation()
+                    DesktopLocation = selection.GetWindowLocation()
                 })
             {
                 if (editor.ShowDialog(HellCatHelp.MainForm) == DialogResult.OK)
@@ -219,7 +219,7 @@ namespace NoiseVibrationHarshness
                     config.UsesMicrophone == false && config.IsIepe == false 
                     && config.NvhBoxConfigurations.Count > 0 
                     && config.NvhBoxConfigurations.Count < 5 
-                    && config.NvhBoxConfigurations[0].NvhBoxMode == RP1210_NvhMode.A;
+                    && config.NvhBoxConfigurations[0].NvhBoxMode == NvhBoxMode.ThreeAxis;
                 jeriMenu.Visible = visibility;
             }
         }
@@ -231,7 +231,7 @@ namespace NoiseVibrationHarshness
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         private void OnGearTypeChanged(object sender, EventArgs e)
         {
-            analyserDisplay.OnTransmissionGearChanged(powertrain.Transmission.GearType);
+            analyserDisplay.OnTransmissionGearChanged(_powertrain.Transmission.GearType);
         }
 
         /// <summary>

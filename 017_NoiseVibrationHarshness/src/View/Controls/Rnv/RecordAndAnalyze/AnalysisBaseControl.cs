@@ -81,18 +81,18 @@ internal abstract class ResultsControlBase : PrintableAnalysisControl
 
 			CloseBusyFormOnUiThread();
 		}
-		cb(_currentRequest, DataReady);
+		cb(_currentRequest, ApplyResults);
 		return true;
 	}
 
-	public override void DataReady(VibrationAnalyserAllChannelResults data, Request request)
+	public override void ApplyResults(VibrationAnalyserAllChannelResults data, Request request)
 	{
 		lock (_requestLock)
 		{
 			if (IsHandleCreated && InvokeRequired)
 			{
 				// called from another thread, continue on the UI thread
-				BeginInvoke(new MethodInvoker(() => DataReady(data, request)));
+				BeginInvoke(new MethodInvoker(() => ApplyResults(data, request)));
 				return;
 			}
 
@@ -109,7 +109,7 @@ internal abstract class ResultsControlBase : PrintableAnalysisControl
 				DisplayResults(data);
 				if (IsBusy())
 				{
-					if (TryGetScaledXRange(out var xRange) && xRange.Length > 0)
+					if (TryGetDisplayRange(out var xRange) && xRange.Length > 0)
 						XAxisRange = xRange;
 					if (TryGetScaledRange(out var yRange) && yRange.Length > 0)
 						YAxisRange = yRange;

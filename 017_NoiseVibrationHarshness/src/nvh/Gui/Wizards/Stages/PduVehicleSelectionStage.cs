@@ -4,7 +4,7 @@ using MelnoZa.Common.WizardSteps;
 using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using NoiseVibrationHarshness.Tach;
-using Velbebex.VehicleCommunications.Iso22900.Files.VehiclePduDefinitionsFile;
+using VehiclePduDefinitionsFile = Velbebex.VehicleCommunications.Iso22900.Files.VehiclePduDefinitionsFile;
 using Velbebex.Windows.Controls;
 using TSWizards;
 
@@ -28,7 +28,7 @@ public class PduVehicleSelectionStage : BaseStepNoHelp, IMoveToTabNotifier
 
         StepTitle = Properties.Resources.Wizards_StepTitle;
 
-        var vehiclePduDefinitions = VehiclePduDefinitionsManager.Current.PduDefinitions;
+        var vehiclePduDefinitions = VehiclePduDefinitionsFile.VehiclePduDefinitionsManager.Current.PduDefinitions;
 
         var idList = new ObservableCollection<BreadcrumbGuidSelector.IdItem>();
         if (vehiclePduDefinitions?.VehicleCategories != null)
@@ -129,7 +129,7 @@ public class PduVehicleSelectionStage : BaseStepNoHelp, IMoveToTabNotifier
         else
         {
             SelectedVehicle =
-                VehiclePduDefinitionsManager
+                VehiclePduDefinitionsFile.VehiclePduDefinitionsManager
                     .Current
                     .PduDefinitions?.FindVehicle(_breadcrumbGuidSelector.SelectedItem.Id);
         }

@@ -12,7 +12,6 @@ using NoiseVibrationHarshness.Tach;
 using NoiseVibrationHarshness.Vibrations;
 using NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard;
 
-using static NoiseVibrationHarshness.Vibrations.VibrationAnalysisResults;
 
 internal sealed class GearingStageStep : BaseStepNoHelp, IDifferentialStageView
 {
@@ -80,7 +79,7 @@ internal sealed class GearingStageStep : BaseStepNoHelp, IDifferentialStageView
       tachController.TachInputChanged -= ConfigureTachOnTachRidersSettingsForm_TachInputChanged;
    }
 
-   public void SetTachometerInput(TachInputType tachInputType)
+   public void OnTachInputTypeChanged(TachInputType tachInputType)
    {
       var viewModelRef = ViewModel;
       if (viewModelRef is null)

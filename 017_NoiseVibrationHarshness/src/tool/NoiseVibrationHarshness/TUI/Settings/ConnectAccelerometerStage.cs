@@ -194,7 +194,7 @@ internal sealed class ConnectAccelerometerStep : BaseStepNoHelp, IMoveToTabNotif
         _label2.Name = "_label2";
         _label2.Size = new System.Drawing.Size(462, 22);
         _label2.TabIndex = 283;
-        _label2.Text = ResourceStrings.Wizards_PressNextToContinue;
+        _label2.Text = NoiseVibrationHarshness.Properties.Resources.Wizards_PressNextToContinue;
         _label2.TextAlign = System.Drawing.ContentAlignment.MiddleRight;
         // 
         // _equaliser

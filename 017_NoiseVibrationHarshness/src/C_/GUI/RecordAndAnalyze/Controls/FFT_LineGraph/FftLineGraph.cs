@@ -68,11 +68,11 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 
                 Cursor.Current = VelbebexCursors.HandClosed;
 
-                var firstChannel = channels.FirstSparseValueOrDefault(x => x.IsManuallyOperated);
+                var firstChannel = channels.FirstSparseValueOrDefault(x => x.Active);
 
                 if (firstChannel is not null)
                 {
-                    var channelInf = channels.FirstSparseValue(x => x.IsManuallyOperated);
+                    var channelInf = channels.FirstSparseValue(x => x.Active);
 
                     var xaxis = new Axis(RangeX, XAxisDisplayUnit);
 
@@ -261,7 +261,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         if (channel.Data == null || channel.Data.Data == null)
         {
             throw new ArgumentException(
-                        Program.Manager.GetString("FftLineGraphInvalidChannelDataForLimitsSelection")!, "channel");
+                        Properties.Resources.ResourceManager.GetString("FftLineGraphInvalidChannelDataForLimitsSelection")!, "channel");
         }
 
         var index = ((Signal)channel.Data).ConvertX(frequency);

@@ -402,7 +402,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
                 Active = false,
                 Orientation = Orientation.Horizontal,
                 Value = 1,
-                DisplayHarmonics = Harmonic.First | Harmonic.Second | Harmonic.Third | Harmonic.Fourth
+                DisplayHarmonics = 4
             }
         };
     }
@@ -442,7 +442,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
     private void ClearAllChannelCaches()
     {
         // Force draw-cache to be updated
-        channels.SparseValuesWithoutIndexes.WhereNotNull().ForEach(p => p.Draw_Cache.Reset());
+        channels.SparseValuesWithoutIndexes.WhereNotNull().ForEach(p => p.MarkSignalLinePointsAsOutdated());
     }
 
     /// <summary>

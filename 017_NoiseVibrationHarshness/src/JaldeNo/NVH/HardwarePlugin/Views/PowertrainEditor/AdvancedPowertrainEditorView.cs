@@ -143,7 +143,7 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
         }
     }
 
-    public bool IsMakeSelected => powertrainMakeComboBox.SelectedItem?.ToString() != Resources.PowertrainMake_Custom;
+    public bool IsVehicleSelected => powertrainMakeComboBox.SelectedItem?.ToString() != Resources.PowertrainMake_Custom;
 
     string IPowertrainEditor.Name
     {
@@ -242,6 +242,8 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
             _tireStage
         ];
     }
+    public void TabChanged(NVHTab oldTab, NVHTab newTab) { }
+
     public void DisposeWizardStages()
     {
         if (_tach is not null) _gearingStage?.UnsubscribeFromTach(_tach);

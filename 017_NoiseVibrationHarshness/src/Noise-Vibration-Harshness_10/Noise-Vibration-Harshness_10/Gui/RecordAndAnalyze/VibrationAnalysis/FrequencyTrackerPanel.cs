@@ -271,7 +271,7 @@ internal sealed partial class FrequencyTrackerPanel : UserControl, IRangeSelecto
                 results.Add(realControl.Name);
             }
         }
-        return new ArrayCollectionAdapter<string>(results.ToArray());
+        return Array.AsReadOnly(results.ToArray());
     }
 
     private string GetSelectedViewName()
@@ -611,7 +611,7 @@ internal sealed partial class FrequencyTrackerPanel : UserControl, IRangeSelecto
         foreach (var unit in vibrationSettings.GetAvailableDisplayModes())
         {
             var isCurrentMode = isFourChannelOnly
-                ? unit.DisplayMode == DisplayMode.Single
+                ? unit.DisplayMode == DisplayMode.SingleAxis
                 : vibrationSettings.CurrentDisplayMode == unit.DisplayMode;
             var menuItem = new ToolStripMenuItem(unit.NameForDisplayInUi)
             {
@@ -637,7 +637,7 @@ internal sealed partial class FrequencyTrackerPanel : UserControl, IRangeSelecto
         }
         if (checkedModeUnavailable)
         {
-            ChangeDisplayMode(DisplayMode.Single);
+            ChangeDisplayMode(DisplayMode.SingleAxis);
             RebuildContextMenus();
         }
     }
@@ -947,7 +947,7 @@ internal sealed partial class FrequencyTrackerPanel : UserControl, IRangeSelecto
 
     private void OnDisplayModeChanged(DisplayMode value)
     {
-        desiredDisplayMode = value == DisplayMode.VectorSum ? DisplayMode.Single : DisplayMode.VectorSum;
+        desiredDisplayMode = value == DisplayMode.VectorSum ? DisplayMode.SingleAxis : DisplayMode.VectorSum;
         string buttonText;
         string otherDisplayModeName;
         if (desiredDisplayMode == DisplayMode.VectorSum)

@@ -63,8 +63,8 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
     private double FindLowThreshold()
     {
         var smallestUnit = channels
-            .SparseSelect(x => x?.DisplayedUnit)
-            .FirstOrDefault(unit => unit is AccelerationUnit);
+            .SparseSelect(x => x?.YAxisUnits)
+            .FirstOrDefault(unit => unit is not null && Velbebex.Automotive.DSP.AccelerationUnitConverter.IsAcceleration(unit));
         
         return !IsDraggingPlot && smallestUnit is not null
             ? GraphScales.GetFftGraphLowThreshold(smallestUnit)
@@ -291,13 +291,13 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         
         var max = (int)Math.Ceiling(gridWidth);
         var unitShown = channels
-            .SparseSelect(channel => channel?.DisplayedUnit)
+            .SparseSelect(channel => channel?.YAxisUnits)
             .WhereNotNull()
             .Any(unit => unit == displayUnit);
         const int labelHeight = 8 * 5;
         var twoLabelsHigh = unitShown
             ? labelHeight * (channels.SparseCount(channel =>
-                channel?.IsActive == true && channel.DisplayedUnit == displayUnit) + 1)
+                channel?.Active == true && channel.YAxisUnits == displayUnit) + 1)
             : 0;
         var maxWidth = Math.Max(max, twoLabelsHigh);
         
@@ -340,13 +340,13 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         if (!visibleChannels.Any()) return;
         
         new MarkerGeometry(
-            userDefinedMarkers: userMarkers,
-            axis: axis,
-            channels: visibleChannels,
-            displayRange: layout.plotArea,
-            context: graphics,
-            mousePoint: PointToClient(MousePosition),
-            hoveredMarker: activeMarker).Render();
+            userMarkers,
+            axis,
+            visibleChannels,
+            layout.plotArea,
+            graphics,
+            PointToClient(MousePosition),
+            activeMarker).Render();
     }
 
     private double XPixelToValue(int x, RangeD rangeX)

@@ -42,13 +42,13 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 	private FftLineGraphChannel? FindFirstActiveChannel()
 	{
 		return channels.SparseValuesWhere(
-				(n) => n.GraphLineStyle == GraphLineStyle.Solid).FirstOrDefault(n => !n.UsesFftResults);
+				(n) => n.GraphLineStyle.DashStyle == System.Drawing.Drawing2D.DashStyle.Solid).FirstOrDefault(n => n.ReadOnly);
 	}
 
 	private FftLineGraphChannel? FindMatchingChannel()
 	{
 		return channels.SparseValuesWhere(
-				(n) => n.GraphLineStyle == GraphLineStyle.Solid).FirstOrDefault(n => n.UsesFftResults);
+				(n) => n.GraphLineStyle.DashStyle == System.Drawing.Drawing2D.DashStyle.Solid).FirstOrDefault(n => !n.ReadOnly);
 	}
 
 
@@ -62,7 +62,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 
 	private RangeD GetMaxChannelRange()
 	{
-		var range = channels.SparseSelect(x => x.FrequencyRange).Max(RangeComparerFactory.GetInstance()) ?? new RangeD(1, 0);
+		var range = channels.SparseSelect(x => x.Range).Max(RangeComparerFactory.GetInstance()) ?? new RangeD(1, 0);
 		return range;
 	}
 
@@ -99,7 +99,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 		RangeHistory.Push(new RangeD(RangeX));
 		RangeX = range;
 		IsZoomed = false;
-		channels.ForEachSparseValue(x => x.StopDrawWorker());
+		channels.ForEachSparseValue(x => x.MarkSignalLinePointsAsOutdated());
 		// Invalidate ALL the cache
 		InvalidateAllSignalDrawCache();
 	}

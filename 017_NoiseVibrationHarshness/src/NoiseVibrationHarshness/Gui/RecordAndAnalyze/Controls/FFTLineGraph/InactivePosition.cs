@@ -4,5 +4,11 @@ public enum InactivePosition
 {
     LowerLimit,
 
-    UpperLimit
+    UpperLimit,
+
+    // the other names the callers give the same values
+    Start = LowerLimit,
+    End = UpperLimit,
+    Low = LowerLimit,
+    High = UpperLimit
 }

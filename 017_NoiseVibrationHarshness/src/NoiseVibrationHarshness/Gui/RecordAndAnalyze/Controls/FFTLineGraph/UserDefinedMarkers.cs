@@ -4,6 +4,12 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
 {
     public class UserDefinedMarkers
     {
+        /// <summary>Markers whose members the caller sets after construction (as a loaded file gives them).</summary>
+        [System.Diagnostics.CodeAnalysis.SetsRequiredMembers]
+        public UserDefinedMarkers()
+        {
+        }
+
         public required Marker[] HorizontalMarkers { get; set; }
         public required Marker[] VerticalMarkers { get; set; }
 

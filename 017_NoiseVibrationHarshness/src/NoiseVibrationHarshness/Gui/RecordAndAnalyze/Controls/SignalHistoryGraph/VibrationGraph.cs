@@ -14,6 +14,8 @@ using Velbebex.Windows.Forms;
 using Velbebex.Windows.Forms.Cursors;
 using BrivaVik.Controls;
 using BrivaVik.Ranges;
+using NoiseVibrationHarshness;
+using Axis = BrivaVik.Controls.Axis;
 
 internal sealed class VibrationBarGraph : BarGraphView<Vibration>
 {

@@ -18,6 +18,9 @@ internal sealed class SignalContextMenu : ContextMenuStrip
     private static readonly CompositeFormat CannotExportMoreThanMaxErrorMessage = CompositeFormat.Parse(Resources.TimeSignalContextMenu_OnExport_Unable_to_export_this_amount_of_data_to__file__Try_selecting_a_smaller_area);
     private static readonly CompositeFormat RuntimeErrorMessage = CompositeFormat.Parse(Resources.TimeSignalContextMenu_UnableToSaveFileError);
 
+    /// <summary>What the WAV export menu puts before each channel's name.</summary>
+    internal const string ChannelsMenuItemAppendText = "Channel: ";
+
     private readonly VibrationSettings _vibrationSettings;
     private readonly InterfaceManager _interfManager;
     private readonly ToolStripMenuItem _removeMarkerToolStripStripMenuItem;
@@ -126,13 +129,13 @@ internal sealed class SignalContextMenu : ContextMenuStrip
         var channelsConfiguration = _vibrationSettings.ChannelsConfiguration;
         var activeChannelsConfiguration = channelsConfiguration.ConfigurationBehaviour.GetChannelsConfigurationThatIsActive();
 
-        _exportWavToolStripMenuItem.DropDownItems.OfType<IDisposable>().ToList().DisposeAll(null);
+        foreach (var item in _exportWavToolStripMenuItem.DropDownItems.OfType<IDisposable>().ToList()) item.Dispose();
         _exportWavToolStripMenuItem.DropDownItems.Clear();
         var menuItem = new ToolStripMenuItem(Resources.TimeSignalContextMenu_Eport_To_WAV_All, null, ExportWavAllToolStripMenuItemClicked) { AutoSize = true };
-        _exportWavToolStripMenuItem.DropDownItems.AddRange(menuItem, new ToolStripSeparator());
+        _exportWavToolStripMenuItem.DropDownItems.AddRange([menuItem, new ToolStripSeparator()]);
         foreach (var channel in activeChannelsConfiguration.SparseValuesWhere(p=>p.IsEnabled && p.IsNonStrobe))
         {
-            var toolStripMenuItem = new ToolStripMenuItem($"{NvhSignalPlotter.ChannelsMenuItemAppendText}{channelsConfiguration.GetChannelNameForDisplay(channel)}", null, ExportWavChannelToolStripMenuItemClicked) { Text = $"{NvhSignalPlotter.ChannelsMenuItemAppendText}{channelsConfiguration.GetChannelNameForDisplay(channel)}", AutoSize = true, Tag = channel };
+            var toolStripMenuItem = new ToolStripMenuItem($"{ChannelsMenuItemAppendText}{channelsConfiguration.GetChannelNameForDisplay(channel)}", null, ExportWavChannelToolStripMenuItemClicked) { Text = $"{ChannelsMenuItemAppendText}{channelsConfiguration.GetChannelNameForDisplay(channel)}", AutoSize = true, Tag = channel };
             _exportWavToolStripMenuItem.DropDownItems.Add(toolStripMenuItem);
         }
     }

@@ -25,14 +25,14 @@ internal sealed partial class FilterOptionsViewModel : ObservableObject
     [NotifyPropertyChangedFor(nameof(MinimumHighCutoff))]
     private int _lowCutoff;
 
-    public int MaximumLowCutoff => FilterType is Filter.BandPass or Filter.NotchStop
+    public int MaximumLowCutoff => FilterType is Filter.BandPass or Filter.BandReject
         ? HighCutoff - 1
         : 48;
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(MaximumLowCutoff))]
     private int _highCutoff;
-    public int MinimumHighCutoff => FilterType is Filter.BandPass or Filter.NotchStop
+    public int MinimumHighCutoff => FilterType is Filter.BandPass or Filter.BandReject
         ? LowCutoff + 1
         : 92;
 

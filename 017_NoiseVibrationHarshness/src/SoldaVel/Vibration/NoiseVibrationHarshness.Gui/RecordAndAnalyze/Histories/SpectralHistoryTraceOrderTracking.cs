@@ -145,7 +145,7 @@ internal sealed class OrderTrackingView : ResultsControlBase
         base.Reset2();
     }
 
-    public override bool OnAccelMaxMinRange(out RangeD ranges)
+    public override bool TryGetDisplayRange(out RangeD ranges)
     {
         ranges = m_GraphicsSpectrumOrderTracking.GetMaxMinAccelRange();
 
@@ -191,7 +191,7 @@ internal sealed class OrderTrackingView : ResultsControlBase
                 if (result != null)
                 {
                     var signal = m_SpeedDomain ? result.NormalizedRoadSpeedDisplay : result.NormalizedRpmDisplay;
-                    signal = signal.FillSections(Velbebex.Automotive.DSP.Resample.CosineResample.InterpolatePoint);
+                    signal = Velbebex.Automotive.SignalExtensions.FillSections(signal, Velbebex.Automotive.DSP.Resample.CosineResample.InterpolatePoint);
                     var boxIndex = VibrationAnalyserResultsHelpers.ConvertVibrationResultsChannelIndexToBoxIndex(
                         m_Settings, result.ChannelIndex);
 

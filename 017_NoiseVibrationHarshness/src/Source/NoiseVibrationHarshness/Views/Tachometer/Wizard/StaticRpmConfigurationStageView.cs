@@ -9,6 +9,7 @@ using NoiseVibrationHarshness.Properties;
 using NoiseVibrationHarshness.ViewModels.Tachometer;
 using NoiseVibrationHarshness.ViewModels.Tachometer.Wizard;
 using TSWizards;
+using NoiseVibrationHarshness.Tach;
 
 namespace NoiseVibrationHarshness.Views.Tachometer.Wizard;
 
@@ -49,7 +50,7 @@ public partial class StaticRpmConfigurationStageView : BaseStepNoHelp, IMoveToTa
 
         if (DataContext is not null)
         {
-            if (DataContext.TachometerInputType != TachometerInputType.StaticRpm)
+            if (DataContext.TachometerInputType != TachInputType.StaticRpm)
             {
                 Wizard?.MoveStep(e.Direction, null);
             }

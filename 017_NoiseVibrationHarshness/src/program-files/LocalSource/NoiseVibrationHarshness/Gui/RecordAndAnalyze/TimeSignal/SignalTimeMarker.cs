@@ -14,6 +14,18 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.TimeSignal
         private readonly Velbebex.Numerics.NumericRange<double> signalMark;
         private readonly System.Collections.Generic.List<System.Drawing.Rectangle> lastDrawnLocation;
 
+        /// <summary>A marker at the start of <paramref name="signalMark"/>.</summary>
+        public SignalTimeMarker(Velbebex.Numerics.NumericRange<double> signalMark) : base(signalMark.Start)
+        {
+            this.signalMark = signalMark;
+            time = signalMark.Start;
+            textFont = new System.Drawing.Font(System.Drawing.SystemFonts.DefaultFont.FontFamily, 8f);
+            textBrush = new System.Drawing.SolidBrush(System.Drawing.SystemColors.ControlText);
+            linePen = new System.Drawing.Pen(foreColor);
+            markBrush = new System.Drawing.SolidBrush(foreColor);
+            lastDrawnLocation = new System.Collections.Generic.List<System.Drawing.Rectangle>();
+        }
+
         public double Time
         {
             get { return time; }
@@ -78,13 +90,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.TimeSignal
             System.Drawing.Rectangle background, textRectangle, markRectangle;
             System.Drawing.Point markerPosition;
 
-            {
-                System.Runtime.CompilerServices.DefaultInterpolatedStringHandler handler =
-                    new System.Runtime.CompilerServices.DefaultInterpolatedStringHandler(
-                        ConstantProvider.GetInt32(0), ConstantProvider.GetInt32(1));
-                handler.AppendFormatted(Time, StringLookup.GetString(45953));
-                b = handler.ToStringAndClear();
-            }
+            b = Time.ToString(StringLookup.GetString(45953), System.Globalization.CultureInfo.CurrentCulture);
 
             c = graphics.MeasureString(b, textFont);
             //SignalTimeMarker 高度和宽度计算

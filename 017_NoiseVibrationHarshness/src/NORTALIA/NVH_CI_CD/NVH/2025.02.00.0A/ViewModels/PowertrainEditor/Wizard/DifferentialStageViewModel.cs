@@ -44,12 +44,15 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard
 
         public bool StageIsActive => FinalDriveRatiosEnabled || DifferentialRatioEnabled;
 
+        // the differential ratio turns the engine speed into wheel speed whenever a tachometer is used
+        public bool DifferentialRatioEnabled => vibrationSettings.UsingTach;
+
         public bool FinalDriveRatiosEnabled
         {
             get
             {
                 if (!transmission.DriveType.FrontWheelsAreDriven() &&
-                    powertrain.Engine.Position == EnginePosition.Longitudinal)
+                    powertrain.Engine.Position == EnginePosition.Front)
                 {
                     return false;
                 }

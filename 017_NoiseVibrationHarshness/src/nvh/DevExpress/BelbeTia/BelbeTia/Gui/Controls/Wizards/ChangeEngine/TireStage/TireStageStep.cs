@@ -114,6 +114,15 @@ sealed partial class TireStageStep: BaseStepNoHelp, IMoveToTabNotifier
         viewModel.UpdateRearTireWithFrontTire = myCheckBox.Checked;
     }
 
+    void TireEditorView_IsValidChanged(object sender, EventArgs e)
+    {
+        // the step can only be left forward with two valid tyre sizes
+        if (Wizard is not null)
+        {
+            Wizard.NextEnabled = rearTireEditorView.IsValid && frontTireEditorView.IsValid;
+        }
+    }
+
     void viewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         if (GetViewModel() == null)
