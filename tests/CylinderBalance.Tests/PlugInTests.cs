@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -74,7 +75,7 @@ namespace CylinderBalance.Tests
         }
 
         /// <summary>Saves a plug-in holding the results of a made crank signal and loads the file into another.</summary>
-        private static (CylinderBalanceTracker Saved, CylinderBalance Loaded) SaveAndLoad(Form form)
+        private static (CylinderBalanceTracker Saved, byte[] File, CylinderBalance Loaded) SaveAndLoad(Form form)
         {
             CylinderBalance saved = Open(form);
             All(saved).OfType<Button>().Single(b => b.Name == "btnCyl04").PerformClick();
@@ -91,16 +92,19 @@ namespace CylinderBalance.Tests
             CylinderBalance loaded = Open(form);
             loaded.LoadFromBinaryReader(new BinaryReader(file), new Version(3, 1), null, "test.pddata", LoadingProgressWindowsRequirements.None);
             Assert.Equal(file.Length, file.Position);
-            return (tracker, loaded);
+            return (tracker, file.ToArray(), loaded);
         }
 
         [Fact]
         public void SavedTestLoadsBackTheSame()
         {
             using var form = new Form();
-            var (tracker, loaded) = SaveAndLoad(form);
+            var (tracker, file, loaded) = SaveAndLoad(form);
 
             Assert.True(loaded.HasCapturedData);
+            var again = new MemoryStream();
+            loaded.SaveToBinaryWriter(new BinaryWriter(again), null);
+            Assert.Equal(file, again.ToArray());
             var back = Field<CylinderBalanceTracker>(loaded, "tracker");
             Assert.Equal(tracker.GetRpm(), back.GetRpm());
             Assert.Equal(tracker.GetLevel(), back.GetLevel());
@@ -113,6 +117,19 @@ namespace CylinderBalance.Tests
                 Assert.Equal(before[i].mv(), after[i].mv());
                 Assert.Equal(before[i].mt().Events, after[i].mt().Events);
             }
+        }
+
+        [Fact]
+        public void LoadedTestsReportPrintsToAPreview()
+        {
+            BatteryTest.Tests.PrinterStandIn.Load();
+            using var form = new Form();
+            var (_, _, loaded) = SaveAndLoad(form);
+
+            PrintDocument document = loaded.PrintDocument;
+            document.PrintController = new PreviewPrintController();
+            document.Print();
+            Assert.NotEmpty(((PreviewPrintController)document.PrintController).GetPreviewPageInfo());
         }
     }
 }
