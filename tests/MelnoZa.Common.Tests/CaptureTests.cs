@@ -28,12 +28,16 @@ namespace MelnoZa.Common.Tests
             Signal[] captured = null;
             using var done = new ManualResetEvent(false);
             controller.SetStreamingSignalHistoryUpdateCallBack(signals => { captured = signals; done.Set(); });
+            using var stopped = new AutoResetEvent(false);
+            controller.WaitHandle = stopped;
             var thread = new CaptureControllerStart(controller);
             thread.Start();
             controller.Start();
 
             bool filled = done.WaitOne(15000);
             controller.Stop();
+            // a watcher of the capture thread (a wizard step moving on) is told once it has stopped
+            Assert.True(stopped.WaitOne(5000), "the capture thread's stop was not signalled");
             controller.EndThread();
             thread.Join();
             scope.StopCapture();

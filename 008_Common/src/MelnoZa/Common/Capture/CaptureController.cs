@@ -288,7 +288,10 @@ public class CaptureController : IDisposable
                 using (myState.EnterScope())
                 {
                     if (myCaptureState == CaptureState.Stopping)
+                    {
                         SetState(CaptureState.Stopped);
+                        SetWaitHandle();
+                    }
                 }
 
                 myStartStopEvent.WaitOne(100);
