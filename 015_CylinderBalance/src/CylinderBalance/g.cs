@@ -15,12 +15,12 @@ internal sealed class ConverterController
 		return converter;
 	}
 
-	public void SetConverter(Velbebex.Devices.IConverter value)
+	public void mf(Velbebex.Devices.IConverter value)
 	{
 		converter = value;
 	}
 
-	public bool HasConverter()
+	public bool IsConnected()
 	{
 		return converter != null;
 	}
@@ -35,9 +35,9 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
 		double count = Math.Ceiling(e.TimeBase.Rate * duration);
 		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
@@ -64,9 +64,9 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Devices.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)2;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Streaming;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
 		double count = Math.Ceiling(e.TimeBase.Rate * duration);
 		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
@@ -93,9 +93,9 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Devices.ChannelCouplings)1);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Common.DalDefinitions.ChannelCouplings)1);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = (Velbebex.Devices.CaptureMode)1;
+		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = 2E+06;
 		e.TimeBase.Count = 50L;
 		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();

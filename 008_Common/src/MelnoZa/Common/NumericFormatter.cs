@@ -1,14 +1,14 @@
 namespace MelnoZa.Common;
 
 using Velbebex.Automotive.DSP;
-using Velbebex.Automotive.DSP.Order;
+using static Velbebex.Automotive.DSP.Order;
 using BrivaVik.Units;
 
 using static Velbebex.Interfaces.Formatting.NumericFormatting;
 
 public static class NumericFormatter
 {
-    public static string FormatValue(Unit value)
+    public static string FormatValue(this Unit value)
     {
         return GetFormat(value.Base).FormattedString(value);
     }
