@@ -1,12 +1,13 @@
-// Stand-in for MelnoZa.Common.Controls.Popup, which 008 (MelnoZa.Common) lacks and 011 and 017 use: a drop-down
-// that shows one control (a channel information list, the compensation values) beside another control.
-// The second argument of the constructor tells whether the popup may be resized with its content.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
 
 namespace MelnoZa.Common.Controls
 {
+    /// <summary>
+    /// A drop-down that shows one control (a channel information list, the compensation values) beside another
+    /// control; the second argument of the constructor tells whether it may be resized with its content.
+    /// </summary>
     public class Popup : ToolStripDropDown
     {
         private readonly Control content;
