@@ -1,3 +1,4 @@
+using Velbebex.Common.Types.Platform;
 using Velbebex.MVVM.IoC;
 
 namespace GarraRio.Wpf.Dialogs;
@@ -10,7 +11,6 @@ using System.Reflection;
 using System.Text;
 using System.Windows;
 using Velbebex.ViewModels.Dialogs;
-using Velbebex.Common.Types.Platform;
 
 /// <summary>
 /// Interaction logic for AboutBoxView.xaml

@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.Messengers;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -11,7 +12,6 @@ using Velbebex.Resources;
 using Velbebex.Services.Definitions;
 using Velbebex.Services.PopupService;
 using Velbebex.ViewModels.ChannelOptions.Probes;
-using Velbebex.ViewModels.Messengers;
 
 namespace GarraRio.Wpf.Controls.Buttons
 {

@@ -1,10 +1,10 @@
+using Velbebex.Services.WaveformNavigator;
 using System;
 using System.Globalization;
 using System.Windows.Data;
 using Velbebex.Common.Types;
 using Velbebex.Common.Types.Drawing;
 using Velbebex.Common.Types.WaveformNavigator;
-using Velbebex.Services.WaveformNavigator;
 
 namespace GarraRio.Wpf.WaveformNavigator;
 

@@ -1,8 +1,8 @@
+using Velbebex.Interfaces.Triggers;
 using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
-using Velbebex.Interfaces.Triggers;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,7 +1,7 @@
+using GarraRio.Wpf.Constants;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using GarraRio.Wpf.Constants;
 using GarraRio.Wpf.Controls.Buttons;
 using Velbebex.Common.Types.Drawing.Interfaces;
 using Velbebex.MVVM.Extensions;

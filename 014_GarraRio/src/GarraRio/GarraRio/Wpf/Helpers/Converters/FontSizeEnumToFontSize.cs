@@ -1,8 +1,8 @@
+using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.GarraRio.Reactive.SerialDecoding.Table;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

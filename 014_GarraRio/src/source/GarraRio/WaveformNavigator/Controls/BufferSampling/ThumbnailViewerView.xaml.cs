@@ -1,9 +1,9 @@
+using Velbebex.Services.WaveformNavigator;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Velbebex.Common.Types.WaveformNavigator;
 using Velbebex.MVVM.Extensions;
-using Velbebex.Services.WaveformNavigator;
 using Velbebex.ViewModels.WaveformNavigator;
 using DrawingSize = Velbebex.Common.Types.Drawing.Size;
 
@@ -65,7 +65,7 @@ internal partial class ThumbnailViewerView : UserControl
         if (DataContext is not ThumbnailViewerViewModel viewModel)
             return;
 
-        DrawingSize thumbnailSize = ThumbnailSizeToVelbebexSizeConverter.Convert(viewModel.ThumbnailSizeName);
+        DrawingSize thumbnailSize = Velbebex.Services.WaveformNavigator.ThumbnailSizeToVelbebexSizeConverter.Convert(viewModel.ThumbnailSizeName);
 
         int totalBufferNumber = viewModel.TotalBufferNumber;
         DrawingSize viewport = viewModel.ThumbnailMatrixDimensions;

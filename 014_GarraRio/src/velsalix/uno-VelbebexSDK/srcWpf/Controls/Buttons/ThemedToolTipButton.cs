@@ -54,6 +54,12 @@ namespace GarraRio.Wpf.Controls.Buttons
                 button.contextHelpPopup.HyperlinkId = e.NewValue as string;
         }
 
+        private static void HelpHyperlink_Changed(DependencyObject source, DependencyPropertyChangedEventArgs e)
+        {
+            if (source is ThemedToolTipButton button)
+                button.contextHelpPopup.IsHyperlinkVisible = e.NewValue is true;
+        }
+
         public string HelpTextResourceId
         {
             get => (string)GetValue(HelpTextResourceIdProperty);
@@ -100,7 +106,7 @@ namespace GarraRio.Wpf.Controls.Buttons
             DependencyProperty.Register(GetPropertyNameFromTypedExpression<ThemedToolTipButton>(x => x.PopupPlacementMode),
                                         typeof(PlacementMode),
                                         typeof(ThemedToolTipButton),
-                                        new PropertyMetadata(PlacementMode.BottomEdgeAlignedLeft));
+                                        new PropertyMetadata(PlacementMode.Bottom));
 
         public PlacementMode PopupPlacementMode
         {
