@@ -16,8 +16,8 @@ namespace Velbebex.Automotive
             float delta_x;
             float delta_t = 0;
             int i = start;
-            ret.Data=new float[s.Data.Length];
             ret = s.CloneEmpty();
+            ret.Data=new float[s.Data.Length];
             for (; i < s.Data.Length - start; i += 1)
             {
                 delta_x = s.Data[i - start] - s.Data[i];
