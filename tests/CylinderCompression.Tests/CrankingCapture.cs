@@ -13,7 +13,7 @@ internal static class CrankingCapture
 
     /// <param name="dips">dip depth in volts of each cylinder, in firing order</param>
     /// <param name="firstEvent">firing-order position of the first compression while cranking</param>
-    public static SignalS Voltage(double[] dips, double rpm = 250, int firstEvent = 0)
+    public static SignalS Voltage(double[] dips, double rpm = 250, int firstEvent = 0, double end = 9.5)
     {
         int n = dips.Length;
         double interval = 120.0 / rpm / n;
@@ -23,7 +23,7 @@ internal static class CrankingCapture
         {
             double t = i * SampleInterval;
             double v = 12.6;
-            if (t >= 1.0 && t < 9.5)
+            if (t >= 1.0 && t < end)
             {
                 double c = t - 1.0;
                 int k = (int)(c / interval);
@@ -31,9 +31,9 @@ internal static class CrankingCapture
                 double dip = dips[(k + firstEvent) % n];
                 v = 10.4 - dip * Math.Pow(Math.Sin(Math.PI * phase), 2) - (c < 0.05 ? 2.0 * (1 - c / 0.05) : 0);
             }
-            else if (t >= 9.5)
+            else if (t >= end)
             {
-                v = 12.6 - 0.8 * Math.Exp(-(t - 9.5) / 0.2);
+                v = 12.6 - 0.8 * Math.Exp(-(t - end) / 0.2);
             }
 
             v += (noise.NextDouble() - 0.5) * 0.01;
@@ -45,7 +45,7 @@ internal static class CrankingCapture
     }
 
     /// <summary>Pressure on the sensor cylinder: a pulse (1 V = 125 psi) at each of its compressions.</summary>
-    public static SignalS Pressure(int cylinders, int sensorPosition, double psi, double rpm = 250, int firstEvent = 0)
+    public static SignalS Pressure(int cylinders, int sensorPosition, double psi, double rpm = 250, int firstEvent = 0, double end = 9.5)
     {
         double interval = 120.0 / rpm / cylinders;
         var signal = new SignalS(11000, SampleInterval, 2.0 / 32767);
@@ -53,7 +53,7 @@ internal static class CrankingCapture
         {
             double t = i * SampleInterval;
             double v = 0;
-            if (t >= 1.0 && t < 9.5)
+            if (t >= 1.0 && t < end)
             {
                 double c = t - 1.0;
                 int k = (int)(c / interval);

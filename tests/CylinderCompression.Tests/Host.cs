@@ -1,32 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using MelnoZa;
+using MelnoZa.Common.Interfaces;
+using MelnoZa.Common.Options;
+using MelnoZa.Common.Security;
 using Velbebex;
-using Velbebex.Interfaces.Performance;
-using Velbebex.Performance.IPP.Array;
-using Velbebex.Performance.IPP.Filters;
-using Velbebex.Performance.IPP.Filters.States;
-using Velbebex.Performance.IPP.Levels;
-using Velbebex.Performance.IPP.Maths;
 
 /// <summary>
-/// What the host sets up before a plug-in runs: the managed IPP classes of 004 registered the way the
-/// host's Bootstrap does.
+/// What the host sets up before a plug-in runs: its Bootstrap registers the managed IPP classes of 004 and its
+/// ICommonOptions; the features are the host's own (read from its assembly, which a test run has not as the
+/// entry assembly). They grant no licence.
 /// </summary>
 internal static class Host
 {
     static Host()
     {
-        SimpleIoC.RegisterSingleton<IMathsConstant, MathsConstantIPP>();
-        SimpleIoC.RegisterSingleton<ILevels, LevelsIPP>();
-        SimpleIoC.RegisterSingleton<IArray, ArrayIPP>();
-        SimpleIoC.RegisterSingleton<IMaths, MathsIPP>();
-        SimpleIoC.RegisterSingleton<IFilters, IppFilters>();
-        SimpleIoC.RegisterMultiInstance<IFIR32State, FIR32State>();
-        SimpleIoC.RegisterMultiInstance<IFIR64State, FIR64State>();
-        SimpleIoC.RegisterMultiInstance<IFIR6432State, FIR6432State>();
-        SimpleIoC.RegisterMultiInstance<IFFT32State, FFT32State>();
-        SimpleIoC.RegisterSingleton<IWindowingFunctions, IntelIppWindowingFunctions>();
+        // the printer stand-in (stubs/cups, one preview printer), loaded before System.Drawing looks for CUPS
+        if (dlopen(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libcups.so.2"), 0x102) == IntPtr.Zero)
+        {
+            throw new InvalidOperationException("The printer stand-in is missing: run make -C stubs/cups before the tests.");
+        }
+
+        var features = new FeaturesLookup(typeof(HellCatMain).Assembly.GetManifestResourceStream("VelbebexFeatures.xml"), null);
+        typeof(FeaturesLookup).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static)
+            .SetValue(null, new Lazy<FeaturesLookup>(() => features));
+        Bootstrap.RegisterTypes();
     }
 
     public static void Ensure()
     {
     }
+
+    /// <summary>
+    /// Runs <paramref name="test"/> as the host runs a plug-in: on a window thread of its own, where the plug-in's
+    /// analysis reports back and the host's options are first made.
+    /// </summary>
+    public static void OnWindowThread(Action test)
+    {
+        Exception error = null;
+        var thread = new Thread(() =>
+        {
+            try
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+
+                // the paper a report was last printed on, which every report reads and writes: the host's options
+                // do not hold it yet (a gap of 001), so it is added here as the host would hold it
+                var options = (Dictionary<string, Option>)typeof(CommonOptions).GetField("_options", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(SimpleIoC.Current.Resolve<ICommonOptions>());
+                if (!options.ContainsKey("PageType"))
+                {
+                    options["PageType"] = new StringOption(string.Empty, string.Empty);
+                }
+
+                test();
+            }
+            catch (Exception e)
+            {
+                error = e;
+            }
+        });
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        thread.Join();
+        if (error != null)
+        {
+            ExceptionDispatchInfo.Capture(error).Throw();
+        }
+    }
+
+    [DllImport("libdl.so.2")]
+    private static extern IntPtr dlopen(string file, int mode);
 }

@@ -111,9 +111,9 @@ internal static class EmbeddedData
     {
         { 0, 0.65 },         // base threshold (relative)
         { 1, 0.85 },         // low threshold (relative): below it a cylinder fails
-        { 2, 0.75 },         // very low threshold (relative); weight of the median; start of the pressure peak search
+        { 2, 0.5 },          // very low threshold (relative); weight of the median; start of the pressure peak search
         { 3, 100.0 },        // percent; pressure low-pass corner (Hz)
-        { 4, 8.0 },          // capture length after cranking starts (s): the slow battery drop filter (1 Hz) needs 4 s of it; slope (V/s)
+        { 4, 10.0 },         // capture length after cranking starts (s): the slow battery drop filter (1 Hz) needs 4 s of it; slope (V/s)
         { 5, 0.0 },
         { 6, 1.0 },
         { 7, 0.95 },         // at or above: good
@@ -142,7 +142,7 @@ internal static class EmbeddedData
         { 36, 1000.0 },      // highest cranking speed (rpm)
         { 37, 0.01 },        // shortest gap between events (s); lowest relative value
         { 38, 125.0 },       // psi per volt of a 125 psi sensor
-        { 39, 0.95 },        // end of the pressure peak search
+        { 39, 0.6 },         // end of the pressure peak search: the events end 4 s (the slow battery drop filter) before the capture
         { 40, 0.05 },        // margin around the events (s)
         { 41, 0.5 },         // share of the strongest cylinders that sets 100 %
         { 42, 1.05 },
