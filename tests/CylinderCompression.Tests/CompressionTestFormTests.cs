@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CylinderCompression;
 using CylinderCompression.Analyser;
 using MelnoZa.Common;
+using MelnoZa.Common.Controls;
 using QuavoRix;
 using Velbebex.Devices;
 using Xunit;
@@ -19,14 +21,28 @@ public class CompressionTestFormTests
     static IEnumerable<Control> All(Control parent) =>
         parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
-    [Fact]
-    public void SavedCaptureLoadsAnalysesMapsByFiringOrderAndPrints() => Host.OnWindowThread(() =>
+    static CompressionTest Open(Form form)
     {
         IConverter scope = null;
         var plugIn = (CompressionTest)new CompressionTestPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => scope, v => scope = v));
-        using var form = new Form();
         form.Controls.Add(plugIn);
         form.Show();
+        return plugIn;
+    }
+
+    static void Load(CompressionTest plugIn, CompressionTestArguments args)
+    {
+        var file = new MemoryStream();
+        FileLoader.Save(new BinaryWriter(file), args);
+        file.Position = 0;
+        plugIn.LoadFromBinaryReader(new BinaryReader(file), new Version(1, 0), null, "test", LoadingProgressWindowsRequirements.None);
+    }
+
+    [Fact]
+    public void SavedCaptureLoadsAnalysesMapsByFiringOrderAndPrints() => Host.OnWindowThread(() =>
+    {
+        using var form = new Form();
+        var plugIn = Open(form);
 
         // OEM engine 2 (inline four, 1-3-4-2); pressure sensor on cylinder 1; cylinder 4 (third to fire) weak;
         // as the capture is taken: 1 s before cranking, then cranking up to its end
@@ -40,11 +56,7 @@ public class CompressionTestFormTests
             ChannelA = CrankingCapture.Voltage(new[] { 0.6, 0.6, 0.3, 0.6 }, end: 11),
             ChannelB = CrankingCapture.Pressure(4, 0, 150, end: 11),
         };
-        var file = new MemoryStream();
-        FileLoader.Save(new BinaryWriter(file), args);
-        file.Position = 0;
-
-        plugIn.LoadFromBinaryReader(new BinaryReader(file), new Version(1, 0), null, "test", LoadingProgressWindowsRequirements.None);
+        Load(plugIn, args);
         var end = DateTime.Now.AddSeconds(60);
         while (!plugIn.HasCopyData && DateTime.Now < end)
         {
@@ -61,6 +73,39 @@ public class CompressionTestFormTests
         document.PrintController = new PreviewPrintController();
         document.Print();
         Assert.NotEmpty(((PreviewPrintController)document.PrintController).GetPreviewPageInfo());
+        form.Close();
+    });
+
+    [Fact]
+    public void SettingsChosenOnTheScreenGoIntoTheTest() => Host.OnWindowThread(() =>
+    {
+        using var form = new Form();
+        var plugIn = Open(form);
+        Load(plugIn, new CompressionTestArguments { CylinderCount = 4, ChannelA = CrankingCapture.Voltage(new[] { 0.6, 0.6, 0.6, 0.6 }), ChannelB = CrankingCapture.Pressure(4, 0, 150) });
+
+        // the OEM engine (Compression.xml's fifth: inline six, 1-5-3-6-2-4), the pressure sensor on cylinder 3
+        All(plugIn).OfType<ComboBox>().Single(c => c.Name == "selectSensorCyl").SelectedIndex = 4;
+        All(plugIn).OfType<ButtonSelector>().Single(c => c.Name == "studBtn10").SelectedIndex = 3;
+
+        // the compensation popup, opened from the plug-in's menu: compression ratio 11.5
+        plugIn.Menu.PerformClick();
+        var popup = (Popup)typeof(CompensationPopupControls).GetField("_screen", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(typeof(CompressionTest).GetField("ctrlCompensationArgs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn));
+        Assert.True(popup.Visible);
+        var values = ((ToolStripControlHost)popup.Items[0]).Control;
+        All(values).OfType<NumericUpDown>().Single(n => n.Name == "numCompRatio").Value = 11.5m;
+        popup.Close();
+
+        var file = new MemoryStream();
+        plugIn.SaveToBinaryWriter(new BinaryWriter(file), null);
+        file.Position = 0;
+        var saved = FileLoader.Load(new BinaryReader(file), null, true);
+        Assert.Equal(5, saved.OemSelectionNumber);
+        Assert.Equal(6, saved.CylinderCount);
+        Assert.Equal("1-5-3-6-2-4", saved.FiringOrder.ToString());
+        Assert.Equal(2, saved.SensorCylinder);
+        Assert.True(saved.UsePressureSensor);
+        Assert.Equal(11.5, saved.CompressionRatio);
         form.Close();
     });
 }

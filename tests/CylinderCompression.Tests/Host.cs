@@ -38,42 +38,52 @@ internal static class Host
     }
 
     /// <summary>
-    /// Runs <paramref name="test"/> as the host runs a plug-in: on a window thread of its own, where the plug-in's
+    /// Runs <paramref name="test"/> as the host runs a plug-in: on its one window thread, where the plug-in's
     /// analysis reports back and the host's options are first made.
     /// </summary>
     public static void OnWindowThread(Action test)
     {
         Exception error = null;
-        var thread = new Thread(() =>
+        Window.Value.Invoke((Action)(() =>
         {
             try
             {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-
-                // the paper a report was last printed on, which every report reads and writes: the host's options
-                // do not hold it yet (a gap of 001), so it is added here as the host would hold it
-                var options = (Dictionary<string, Option>)typeof(CommonOptions).GetField("_options", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .GetValue(SimpleIoC.Current.Resolve<ICommonOptions>());
-                if (!options.ContainsKey("PageType"))
-                {
-                    options["PageType"] = new StringOption(string.Empty, string.Empty);
-                }
-
                 test();
             }
             catch (Exception e)
             {
                 error = e;
             }
-        });
-        thread.SetApartmentState(ApartmentState.STA);
-        thread.Start();
-        thread.Join();
+        }));
         if (error != null)
         {
             ExceptionDispatchInfo.Capture(error).Throw();
         }
     }
+
+    private static readonly Lazy<Control> Window = new Lazy<Control>(() =>
+    {
+        Control window = null;
+        var ready = new ManualResetEventSlim();
+        var thread = new Thread(() =>
+        {
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            window = new Control();
+            window.CreateControl();
+
+            // the paper a report was last printed on, which every report reads and writes: the host's options
+            // do not hold it yet (a gap of 001), so it is added here as the host would hold it
+            var options = (Dictionary<string, Option>)typeof(CommonOptions).GetField("_options", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(SimpleIoC.Current.Resolve<ICommonOptions>());
+            options["PageType"] = new StringOption(string.Empty, string.Empty);
+            ready.Set();
+            Application.Run();
+        }) { IsBackground = true };
+        thread.SetApartmentState(ApartmentState.STA);
+        thread.Start();
+        ready.Wait();
+        return window;
+    });
 
     [DllImport("libdl.so.2")]
     private static extern IntPtr dlopen(string file, int mode);
