@@ -190,6 +190,12 @@ namespace Velbebex.Services.Analytics
     /// <summary>Analytics are not sent anywhere: events go to the log.</summary>
     public static class AnalyticsReporter
     {
+        public static void PostEvent(string name, string description, System.Collections.Generic.IDictionary<string, object> parameters, bool immediate)
+        {
+            var values = parameters == null ? string.Empty : string.Join(", ", parameters.Select(p => $"{p.Key}={p.Value}"));
+            ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {description} {values}");
+        }
+
         public static void PostTimedEvent(string name, TimeSpan duration, string description)
         {
             ReactiveTracer.WriteLine(TraceLevel.Verbose, $"Analytics: {name} {duration.TotalMilliseconds:F0} ms ({description})");
@@ -228,5 +234,30 @@ namespace Velbebex.GarraRio.Reactive.Enums
         SignalGenerator,
         Streaming,
         Warning
+    }
+
+    /// <summary>The stages of bringing back a device that was lost.</summary>
+    public enum DeviceRecoveryStage
+    {
+        Disconnected,
+        Detecting,
+        Detected,
+        FindingRecoveryInstance,
+        WaitingForFirmwareLoad,
+        Recovering,
+        Success
+    }
+}
+
+namespace Velbebex.Interfaces.DalDefinitions
+{
+    /// <summary>How an input channel is coupled: AC or DC, into 1 MΩ or 50 Ω.</summary>
+    public enum Coupling
+    {
+        DcWithDcPath1MΩ,
+        AcWithCapacitance1MΩ,
+        DcTerminated,
+        AcTerminated,
+        DcWithAcPath1MΩ
     }
 }

@@ -1,7 +1,7 @@
+using Velbebex.Helpers.Measurements;
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.Helpers.Measurements;
 
 namespace GarraRio.Wpf.Measurements;
 

@@ -1,6 +1,6 @@
+using Velbebex.Common.DalDefinitions.Definitions;
 using System;
 using System.Windows.Data;
-using Velbebex.Common.DalDefinitions.Definitions;
 
 namespace GarraRio.Wpf.Helpers.Converters;
 

@@ -1,7 +1,7 @@
+using Velbebex.Interfaces.Timebase;
 using System;
 using System.Windows;
 using System.Windows.Data;
-using Velbebex.Interfaces.Timebase;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,9 +1,9 @@
+using Velbebex.TimeDomainWaveform.Model.Constants;
 using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Data;
 
-using Velbebex.TimeDomainWaveform.Model.Constants;
 
 namespace GarraRio.Wpf.Helpers.Converters;
 

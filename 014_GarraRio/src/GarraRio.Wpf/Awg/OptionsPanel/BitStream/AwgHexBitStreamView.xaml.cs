@@ -1,8 +1,8 @@
+using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using Velbebex.MVVM.Base;
-using Velbebex.ViewModels.Awg.OptionsPanel.BitStream;
 
 namespace GarraRio.Wpf.Awg.OptionsPanel.BitStream;
 

@@ -1,7 +1,7 @@
+using Velbebex.Interfaces.Triggers;
+using Velbebex.Helpers.Triggers;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Helpers.Triggers;
-using Velbebex.Interfaces.Triggers;
 
 namespace GarraRio.Wpf.Toolbars;
 

@@ -1,6 +1,6 @@
+using Velbebex.Common.DalDefinitions;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Common.DalDefinitions;
 using Velbebex.Services.Converters;
 
 namespace GarraRio.Wpf.ChannelOptions;

@@ -1,9 +1,9 @@
 namespace GarraRio.Wpf.SerialDecoding.Converter
 {
+    using Velbebex.GarraRio.Reactive.DataSources;
     using System;
     using System.Globalization;
     using System.Windows.Data;
-    using Velbebex.GarraRio.Reactive.DataSources;
     /// <summary>
     /// Converter to Determine the channel name based on the input.
     /// </summary>

@@ -1,10 +1,10 @@
+using Velbebex.Common.Types.DalDefinitions;
+using Velbebex.Common.ExtensionMethods;
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Velbebex.Common;
-using Velbebex.Common.ExtensionMethods;
 using Velbebex.Common.Types;
-using Velbebex.Common.Types.DalDefinitions;
 using Velbebex.Services.Definitions;
 
 namespace GarraRio.Wpf.Helpers.Converters

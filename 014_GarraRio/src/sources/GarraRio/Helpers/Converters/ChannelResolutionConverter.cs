@@ -1,10 +1,10 @@
+using Velbebex.GarraRio.Reactive.Channels;
 using System;
 using System.Globalization;
 using System.Windows.Data;
 using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using Velbebex.MVVM.WPF.Converters;
-using Velbebex.GarraRio.Reactive.Channels;
 using Velbebex.Services.Converters;
 
 namespace GarraRio.Wpf.Helpers.Converters

@@ -1,7 +1,7 @@
+using Velbebex.Services.WaveformNavigator;
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Services.WaveformNavigator;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,9 +1,9 @@
+using Velbebex.Interfaces.Probes;
+using Velbebex.Helpers.Probes;
 using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Velbebex.Helpers.Probes;
-using Velbebex.Interfaces.Probes;
 
 namespace GarraRio.Wpf.Helpers.Converters
 {

@@ -1,7 +1,7 @@
+using Velbebex.Helpers.SerialDecoding;
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Helpers.SerialDecoding;
 
 namespace GarraRio.Wpf.SerialDecoding.Converter;
 

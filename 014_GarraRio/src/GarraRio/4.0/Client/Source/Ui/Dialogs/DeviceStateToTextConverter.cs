@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Data;
 using Velbebex.GarraRio.Reactive.Enums;
-using GarraRio.Wpf.Resources;
+using static GarraRio.Wpf.Resources;
 
 namespace Converters
 {

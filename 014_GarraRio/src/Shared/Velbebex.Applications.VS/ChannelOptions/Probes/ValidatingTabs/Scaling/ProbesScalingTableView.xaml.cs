@@ -1,3 +1,4 @@
+using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 using System;
 using System.Diagnostics;
 using System.Linq;
@@ -9,7 +10,6 @@ using System.Windows.Input;
 using Converters;
 using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
-using Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling;
 
 namespace GarraRio.Wpf.ChannelOptions.Probes.ValidatingTabs.Scaling;
 

@@ -1,7 +1,7 @@
+using Velbebex.Helpers.Triggers;
 using System;
 using System.Globalization;
 using System.Windows.Data;
-using Velbebex.Helpers.Triggers;
 
 namespace GarraRio.Wpf.Triggers.Properties.Converters;
 
