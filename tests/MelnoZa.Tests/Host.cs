@@ -46,12 +46,13 @@ public sealed class Host : IDisposable
         }
     }
 
-    /// <summary>Gets a value indicating whether the active plug-in's view is shown.</summary>
-    public bool ActivationDone => Ui(() => Form.Controls.Find("ScopePanel", true)[0].Controls.Count == 1);
+    /// <summary>Gets a value indicating whether the active plug-in's view is shown and no dialog of its activation is open.</summary>
+    public bool ActivationDone => Ui(() => Form.Controls.Find("ScopePanel", true)[0].Controls.Count == 1 && !Application.OpenForms.Cast<Form>().Any(f => f != Form && f.Visible));
 
     /// <summary>Closes the dialogs a plug-in opens while it is activated until <paramref name="done"/>.</summary>
     public void CloseDialogsUntil(Func<bool> done)
     {
+        var held = 0;
         WaitUntil(() =>
         {
             Ui(() =>
@@ -61,7 +62,8 @@ public sealed class Host : IDisposable
                     dialog.Close();
                 }
             });
-            return done();
+            held = done() ? held + 1 : 0;
+            return held == 3;   // still done two polls later: no dialog of the activation was on its way
         });
     }
 
@@ -97,6 +99,32 @@ public sealed class Host : IDisposable
         Form.EndInvoke(clicked);
     }
 
+    /// <summary>
+    /// Clicks <paramref name="click"/> on the window's thread, then works each dialog it shows in turn: the first visible
+    /// one whose name or type name is the step's <c>Dialog</c>.
+    /// </summary>
+    public void DriveAll(Action click, params (string Dialog, Action<Form> Work)[] steps)
+    {
+        var clicked = Form.BeginInvoke(click);
+        foreach (var step in steps)
+        {
+            var dialog = WaitFor(() => Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != Form && f.Visible && (f.Name == step.Dialog || f.GetType().Name == step.Dialog))));
+            Ui(() => step.Work(dialog));
+            WaitUntil(() => Ui(() => !dialog.Visible));
+        }
+
+        Assert.True(clicked.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(20)), "the last dialog did not close");
+        Form.EndInvoke(clicked);
+    }
+
+    /// <summary>Types <paramref name="path"/> into a file dialog (Mono's own) and presses its Save or Open button.</summary>
+    public static void ChooseFile(Form dialog, string path)
+    {
+        var fileName = dialog.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && !c.Items.Cast<object>().Any(i => i.ToString().Contains("*.")));
+        fileName.Text = path;
+        dialog.Controls.OfType<Button>().Single(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+    }
+
     public static void WaitUntil(Func<bool> condition) => WaitFor(() => condition() ? (object)true : null);
 
     public static T WaitFor<T>(Func<T> value)
@@ -119,9 +147,10 @@ public sealed class Host : IDisposable
 
     public void Dispose()
     {
-        if (HellCatMain.MainForm != null && Thread.IsAlive)
+        var form = HellCatMain.MainForm;
+        if (form is { IsHandleCreated: true } && Thread.IsAlive)
         {
-            Form.BeginInvoke(new Action(Form.Close));
+            form.BeginInvoke(new Action(form.Close));
             Thread.Join(TimeSpan.FromSeconds(20));
         }
     }

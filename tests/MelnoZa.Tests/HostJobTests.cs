@@ -28,6 +28,19 @@ public sealed class HostJobTests
         this.host = host;
     }
 
+    private static readonly string SavedFile = Path.Combine(Host.DataHome, "saved.pddata");
+
+    /// <summary>Opens the test of the descriptor type named through its button, closing the dialogs it opens.</summary>
+    private IHellCatPlugInDescriptor Activate(string descriptorType)
+    {
+        var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == descriptorType);
+        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
+        try { host.CloseDialogsUntil(() => host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone); }
+        catch (TimeoutException) { if (clicked.IsCompleted) host.Form.EndInvoke(clicked); throw; }
+        return descriptor;
+    }
+
     [Fact]
     public void H01_StartShowsTheMaximisedWindowWithOneButtonPerPlugInOfTheFeatures()
     {
@@ -73,24 +86,38 @@ public sealed class HostJobTests
     [Fact]
     public void H03_TheScopeStandInIsOpenedAndShown()
     {
+        Activate("StarterTestPlugInDescriptor");   // a test that no missing licence keeps from the scope
         var device = Host.WaitFor(() => ScopeDeviceManager.Device);
         Host.WaitUntil(() => host.Ui(() => !host.Form.Controls.Find("StatusBar", false).OfType<StatusStrip>().Single().Items["progressBar"].Visible));
 
         Assert.True(device.IsConnected);
         Assert.Same(device, ScopeDeviceManager.Device);
-        var plugIn = host.PlugIn;
-        if (plugIn.ActiveScopePropertySupported)
-        {
-            // the property is write-only: the plug-in keeps the scope it was handed in a field of its own
-            var held = new List<object>();
-            for (var type = plugIn.GetType(); type != null; type = type.BaseType)
-            {
-                held.AddRange(type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly)
-                    .Where(f => typeof(IConverter).IsAssignableFrom(f.FieldType)).Select(f => f.GetValue(plugIn)));
-            }
 
-            Assert.Contains(device, held);
+        // the property is write-only: the plug-in keeps the scope it was handed in a field of its own or of its capture helper
+        var plugIn = host.PlugIn;
+        var helpers = Fields(plugIn, t => t.Assembly == plugIn.GetType().Assembly);
+        Assert.Contains(device, Fields(plugIn, typeof(IConverter).IsAssignableFrom).Concat(helpers.SelectMany(h => Fields(h, typeof(IConverter).IsAssignableFrom))));
+    }
+
+    private static IEnumerable<object> Fields(object owner, Func<Type, bool> ofType)
+    {
+        for (var type = owner?.GetType(); type != null; type = type.BaseType)
+        {
+            foreach (var field in type.GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly).Where(f => ofType(f.FieldType)))
+            {
+                yield return field.GetValue(owner);
+            }
         }
+    }
+
+    [Fact]
+    public void H08_CopyPutsTheTestsViewOnTheClipboard()
+    {
+        Activate("BatteryTestPlugInDescriptor");
+        host.Ui(() => Clipboard.Clear());
+        host.Ui(host.MenuItem("ToolsMenu", "ToolsSubItem").PerformClick);
+
+        Assert.True(host.Ui(() => Clipboard.ContainsText() || Clipboard.ContainsImage()));
     }
 
     [Fact]
@@ -222,6 +249,7 @@ public sealed class HostJobTests
                 dialog.Controls.Find("sendReportOnCrash", true).OfType<CheckBox>().Single().Checked = false;
                 dialog.Close();
             });
+            Host.WaitUntil(() => host.Ui(() => dialog.IsDisposed));   // its modal loop is over: closing the window now ends the program
 
             Assert.Equal("Rattle at 2000 rpm", Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(CommonOptions.Notes).Value);
             using (var trace = new StreamReader(new FileStream(Velbebex.Common.Tracer.TraceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))

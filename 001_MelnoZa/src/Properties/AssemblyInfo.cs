@@ -1,0 +1,11 @@
+// The host program's identity: read by the about box (product, title, copyright), the status bar and the
+// version block of the data files it saves (file version).
+using System.Reflection;
+
+[assembly: AssemblyTitle("HellCat")]
+[assembly: AssemblyDescription("Vehicle diagnostics")]
+[assembly: AssemblyProduct("HellCat")]
+[assembly: AssemblyCompany("Velbebex")]
+[assembly: AssemblyCopyright("Copyright (c) Velbebex")]
+[assembly: AssemblyVersion("1.0.0.0")]
+[assembly: AssemblyFileVersion("1.0.0.0")]
