@@ -111,6 +111,34 @@ public sealed class HostJobTests
     }
 
     [Fact]
+    public void H04_SavingWritesHeaderVersionOptionsPlugInDataAndAppendedFiles()
+    {
+        Activate("BatteryTestPlugInDescriptor");
+        host.DriveAll(host.MenuItem("FileMenu", "FileOpenItem").PerformClick,
+            ("DetailsForm", details =>
+            {
+                ((DetailsForm)details).VehicleId = "WHILLMANIMP000002";
+                ((DetailsForm)details).Notes = "Misfire check";
+                details.Controls.Find("btnOk", true).OfType<Button>().Single().PerformClick();
+            }),
+            ("DialogForm", dialog => Host.ChooseFile(dialog, SavedFile)));
+
+        using (var stream = File.OpenRead(SavedFile))
+        using (var reader = new BinaryReader(stream))
+        {
+            Assert.Equal("HellCatFile", reader.ReadString());
+            Assert.Equal(2, reader.ReadInt32());
+            Assert.Contains("<FileVersion>1.0.0.0</FileVersion>", reader.ReadString());
+            var options = Enumerable.Range(0, reader.ReadInt32()).Select(_ => (Key: reader.ReadString(), Value: reader.ReadString())).ToDictionary(o => o.Key, o => o.Value);
+            Assert.Equal("Misfire check", options[CommonOptions.Notes]);
+            Assert.Equal("WHILLMANIMP000002", options[CommonOptions.VehicleId]);
+            Assert.Equal(VehicleIdHashCreator.CreateHash("WHILLMANIMP000002", false).ToString(CultureInfo.InvariantCulture), options[CommonOptions.ShowCommandsText]);
+            Assert.Equal("StartTest", reader.ReadString());   // the battery test's own data, led by its file type
+            Assert.True(new AppendedFileDataReader(stream).StreamIsInAppendedDataFormat);
+        }
+    }
+
+    [Fact]
     public void H08_CopyPutsTheTestsViewOnTheClipboard()
     {
         Activate("BatteryTestPlugInDescriptor");

@@ -5,17 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-namespace Velbebex.Common.Properties
-{
-    /// <summary>The crash dialog's shared texts.</summary>
-    internal static class Resources
-    {
-        internal static string Support_Email_Address => "support@velbebex.example";
-
-        internal static string FileFilter_Zip => "Zip files (*.zip)";
-    }
-}
-
 namespace Velbebex.ErrorReporting.Properties
 {
     /// <summary>The crash reporter's texts.</summary>

@@ -47,7 +47,7 @@ namespace MelnoZa
 
     public static IHellCatPlugInDescriptor GetDescriptor(string name)
     {
-      return pluginDescriptors.First(e => IsNamed(e, name));
+      return pluginDescriptors.First(e => e.Name == name);
     }
 
     public static IHellCatPlugIn CreatePlugIn(string name, Property<IConverter> virtualScopeProperty)
@@ -74,16 +74,13 @@ namespace MelnoZa
       try
       {
         Tracer.WriteInfo("PlugInLoader.FindByName: " + name);
-        return pluginDescriptors.Any(e => IsNamed(e, name));
+        return pluginDescriptors.Any(e => e.Name == name);
       }
       finally
       {
         Tracer.WriteInfo("PlugInLoader.FindByName finishing");
       }
     }
-
-    // A plug-in's data begins with its file type: its descriptor's name, or its assembly's name (StarterTest)
-    private static bool IsNamed(IHellCatPlugInDescriptor descriptor, string name) => descriptor.Name == name || descriptor.GetType().Assembly.GetName().Name == name;
 
     private static List<IHellCatPlugInDescriptor> Create(IEnumerable<Assembly> assemblies)
     {

@@ -44,6 +44,7 @@ namespace MelnoZa
             _options[OptionConstants.MetaData.VTJ] = new StringOption(Resources.LocalizedString028(), string.Empty);
             _options[OptionConstants.MetaData.CarModel] = new CarModelOption(_options[OptionConstants.MetaData.CarMake] as CarMakeOption);
             _options[OptionConstants.MetaData.PhoneticVIN] = new BoolOption(string.Empty, false);
+            _options["PageType"] = new StringOption(string.Empty, string.Empty);   // the paper size the print documents last printed on
         }
 
         public bool Valid { get; set; }

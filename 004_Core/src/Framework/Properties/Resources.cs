@@ -10,4 +10,7 @@ public static class Resources
 
     /// <summary>File-dialog filter name of zip files.</summary>
     public static string FileFilter_Zip => "Zip files (*.zip)";
+
+    /// <summary>Where the crash dialog sends its reports by e-mail.</summary>
+    public static string Support_Email_Address => "support@velbebex.example";
 }
