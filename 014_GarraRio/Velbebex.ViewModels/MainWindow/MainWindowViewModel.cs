@@ -17,7 +17,17 @@ using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
 using Velbebex.Services.Layouts;
 using Velbebex.Services.Viewports;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.ExportDecoder;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.RunExternal;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Save;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Sounds;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.Masks;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.MeasurementLimit;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.SerialDecoding;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.DemoSignals;
+using Velbebex.ViewModels.SignalGenerator;
+using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using Velbebex.ViewModels.ConnectDetect;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.Printing;
@@ -94,6 +104,23 @@ namespace Velbebex.ViewModels.MainWindow
             MeasurementsOptions = new MeasurementsOptionsPanelViewModel(Measurements);
             WaveformNavigatorOptions = new WaveformNavigatorOptionsPanelViewModel(Navigator);
             SettingsOptions = new SettingsOptionsPanelViewModel();
+            ActionOptions = new ActionOptionsPanelViewModel(
+                new SaveCallbackLocationViewModel(Bootstrap.DataFolder), new SaveCallbackSavePreferenceViewModel(),
+                new RunExternalCallbackLocationViewModel(null), new RunExternalCallbackArgumentsViewModel(),
+                new SoundCallbackSoundPreferenceViewModel(), new SoundCustomFilePreferenceViewModel(null),
+                new ExportDecoderCallbackLocationViewModel(null), new ExportDecoderCallbackSourcesViewModel(SerialDecoders.Select(d => d.Name)),
+                new MaskEventSourcesViewModel(Masks.Select(m => m.Name)), new SerialDecoderEventSourcesViewModel(SerialDecoders.Select(d => d.Name)),
+                new MeasurementLimitEventSourcesViewModel(Measurements.AllLozenges.Select(l => l.Name)));
+
+            // The demo device's generators on the properties sheet; the arbitrary wave type opens the AWG
+            var signalGenerator = new SignalGeneratorBasicTabViewModel();
+            var demoSignalsGroup = new DemoSignalsGroupViewModel("Demo signals", Color.FromArgb(255, 148, 103, 189));
+            demoSignalsGroup.SetShowPanel(() => OptionsPanel.Toggle(DemoSignalsOptions));
+            var signalGeneratorGroup = new SignalGeneratorGroupViewModel("Signal generator", Color.FromArgb(255, 140, 86, 75));
+            signalGeneratorGroup.SetShowPanel(() => OptionsPanel.Toggle(SignalGeneratorOptions));
+            SignalGeneratorOptions = new SignalGeneratorOptionsPanelViewModel(signalGenerator);
+            Generators = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> { demoSignalsGroup, signalGeneratorGroup };
+            ShouldDispose(signalGenerator.AttachMethodUp(() => signalGenerator.WaveType, w => { if (w == "Arbitrary") OptionsPanel.CurrentOption = AwgOptions; }));
 
             // Tools
             CreateTools();
@@ -117,13 +144,15 @@ namespace Velbebex.ViewModels.MainWindow
             var bufferToolbar = new WaveformBufferToolbarViewModel();
             bufferToolbar.SetShowPanel(() => OptionsPanel.Toggle(WaveformNavigatorOptions));
             Favourites = new FavouritesToolbarTrayViewModel(tools.Values);
+            var captureMode = new CaptureModeToolbarViewModel();
+            ShouldDispose(captureMode.AttachMethodUp(() => captureMode.SelectedIndex, ShowCaptureMode));
             ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
             {
                 timebaseToolbar,
                 triggerToolbar,
                 bufferToolbar,
                 new ResolutionToolbarViewModel(),
-                new CaptureModeToolbarViewModel(),
+                captureMode,
                 new CapturePlaybackToolbarViewModel(),
                 new NotificationLogoToolbarViewModel(),
                 Favourites
@@ -195,6 +224,19 @@ namespace Velbebex.ViewModels.MainWindow
 
         public MoreToolsOptionsPanelViewModel MoreToolsOptions { get; }
 
+        public ActionOptionsPanelViewModel ActionOptions { get; }
+
+        public PersistenceOptionsPanelViewModel PersistenceOptions { get; } = new PersistenceOptionsPanelViewModel();
+
+        public DemoSignalsOptionsPanelViewModel DemoSignalsOptions { get; } = new DemoSignalsOptionsPanelViewModel();
+
+        public SignalGeneratorOptionsPanelViewModel SignalGeneratorOptions { get; }
+
+        public AwgOptionsPanelViewModel AwgOptions { get; } = new AwgOptionsPanelViewModel();
+
+        /// <summary>The demo signals and the signal generator of the device, on the properties sheet.</summary>
+        public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Generators { get; }
+
         public VehicleDetailsViewModel VehicleDetails { get; } = new VehicleDetailsViewModel();
 
         public PanelPosition PanelsPosition
@@ -263,7 +305,7 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new MasksToolbarViewModel(), () => OptionsPanel.Toggle(new MaskOptionsPanelViewModel(Channels[0].Name)));
             Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new SerialDecodingOptionsPanelViewModel()));
             Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
-            Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(new ActionOptionsPanelViewModel()));
+            Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
             Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
@@ -421,6 +463,15 @@ namespace Velbebex.ViewModels.MainWindow
             var viewport = MainViewportGrid.ViewportGrids[0].Viewports[0];
             foreach (var member in viewport.MemberHeaders.Where(m => !(m is GraphMemberHeaderViewModel)).ToArray())
                 viewport.MemberHeaders.Remove(member);
+        }
+
+        /// <summary>Scope, persistence or spectrum: the timebase panel shows the tabs of the mode; persistence opens its options.</summary>
+        private void ShowCaptureMode(int mode)
+        {
+            TimebaseOptions.ShowPersistenceTabs = mode == 1;
+            TimebaseOptions.ShowSpectrumTabs = mode == 2;
+            if (mode == 1)
+                OptionsPanel.CurrentOption = PersistenceOptions;
         }
 
         private void OnMachineChanged()
