@@ -93,6 +93,7 @@ namespace Velbebex.ViewModels.Graph
         public GraphViewModel(PPS.Application application)
         {
             this.application = application;
+            ZoomOverview = ShouldDispose(new ZoomOverviewViewModel(application));
             if (application != null)
             {
                 application.MachineChanged += Redraw;
@@ -143,6 +144,12 @@ namespace Velbebex.ViewModels.Graph
         public ICommand MouseEvent { get; }
 
         public ICommand MouseDoubleClick { get; }
+
+        /// <summary>The overview of the zoomed graph, shown in its floating box.</summary>
+        public ZoomOverviewViewModel ZoomOverview { get; }
+
+        /// <summary>The text annotations placed on the graph.</summary>
+        public System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel> Annotations { get; } = new System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel>();
 
         public ICommand WheelScrollEvent { get; }
 

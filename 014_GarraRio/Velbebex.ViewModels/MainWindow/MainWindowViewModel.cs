@@ -129,7 +129,7 @@ namespace Velbebex.ViewModels.MainWindow
             {
                 new MoreToolsGroupViewModel("MoreTools.Group.File", Tool<OpenDialogToolbarViewModel>(), Tool<SaveDialogToolbarViewModel>(), Tool<PrintToolbarViewModel>(), Tool<CopyAsImageToolbarViewModel>(), Tool<CopyAsTextToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Analysis", Tool<MeasurementsToolbarViewModel>(), Tool<RulersToolbarViewModel>(), Tool<MathChannelsToolbarViewModel>(), Tool<ReferenceWaveformToolbarViewModel>(), Tool<MasksToolbarViewModel>(), Tool<SerialDecodingToolbarViewModel>(), Tool<DeepMeasureToolbarViewModel>(), Tool<ActionsToolbarViewModel>()),
-                new MoreToolsGroupViewModel("MoreTools.Group.View", Tool<ViewportsToolbarViewModel>(), Tool<NotesToolbarViewModel>(), Tool<ConnectDetectToolbarViewModel>(), Tool<ChannelLabelsToolbarViewModel>(), Tool<FullscreenModeToolbarViewModel>(), Tool<WaveformManagerToolbarViewModel>(), Tool<WaveformLibraryToolbarViewModel>(), Tool<VelbebexAiToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.View", Tool<ViewportsToolbarViewModel>(), Tool<NotesToolbarViewModel>(), Tool<AnnotationsToolsPanelViewModel>(), Tool<ConnectDetectToolbarViewModel>(), Tool<ChannelLabelsToolbarViewModel>(), Tool<FullscreenModeToolbarViewModel>(), Tool<WaveformManagerToolbarViewModel>(), Tool<WaveformLibraryToolbarViewModel>(), Tool<VelbebexAiToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Setup", Tool<ConnectDeviceToolbarViewModel>(), Tool<AutoSetupToolbarViewModel>(), Tool<DefaultSetupToolbarViewModel>(), Tool<ResetConfigurationToolbarViewModel>(), Tool<SetupWizardToolbarViewModel>(), Tool<VehicleDetailsToolbarViewModel>(), Tool<InstrumentsToolbarViewModel>(), Tool<GuidedTestsToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Help", Tool<SettingsToolbarViewModel>(), Tool<HelpToolbarViewModel>(), Tool<SendFeedbackToolbarViewModel>(), Tool<AboutToolbarViewModel>())
             });
@@ -308,6 +308,7 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
             Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
+            Add(new AnnotationsToolsPanelViewModel(), () => Graph.Annotations.Add(new Velbebex.ViewModels.Annotations.TextAnnotationViewModel { ProportionalX = 0.5, ProportionalY = 0.5 }));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
             Add(new ChannelLabelsToolbarViewModel(), () => OptionsPanel.Toggle(ChannelOptions[Channels[0]]));
             Add(new FullscreenModeToolbarViewModel(), ToggleFullscreen);

@@ -376,6 +376,15 @@ namespace Velbebex.ViewModels.MoreTools.ToolsPanel
         }
     }
 
+    /// <summary>Places a text annotation on the graph.</summary>
+    public sealed class AnnotationsToolsPanelViewModel : ToolViewModelBase
+    {
+        public AnnotationsToolsPanelViewModel()
+            : base("Toolbars.Annotations.Label", "Icon.Annotations")
+        {
+        }
+    }
+
     public sealed class GuidedTestsToolsPanelViewModel : ToolViewModelBase
     {
         public GuidedTestsToolsPanelViewModel()
