@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reactive.Linq;
 using System.Reflection;
 
 using Velbebex.Common.Types.Events;
@@ -69,6 +70,10 @@ namespace Velbebex.ViewModels
 
         public static void Begin()
         {
+            // the theme follows the light or dark setting of the system
+            var themes = VelbebexIoC.Default.Resolve<Velbebex.Services.Themes.INativeThemeResolver>(nameof(Begin));
+            if (themes != null)
+                VelbebexIoC.Default.Resolve<IApplicationDisposables>(nameof(Begin))?.Add(themes.ConfiguredTheme.ObserveOn(VelbebexIoC.Default.Resolve<ISynchronizer>(nameof(Begin)).MainScheduler).Subscribe(t => Velbebex.Services.Themes.Theme.Instance.Setting = t));
             ReactiveTracer.WriteLine(TraceLevel.Info, "Application model started");
         }
 

@@ -103,6 +103,11 @@ namespace Velbebex.GarraRio
         public static void CreateDeviceController()
         {
             ReactiveTracer.WriteLine(TraceLevel.Info, "Device controller: demo device only");
+
+            // after the system resumes the controller looks for its devices again: the demo device stays
+            var sleepNotifier = Velbebex.MVVM.IoC.VelbebexIoC.Default.Resolve<Velbebex.Interfaces.ISleepNotifier>(nameof(CreateDeviceController));
+            if (sleepNotifier != null)
+                sleepNotifier.Wake += _ => ReactiveTracer.WriteLine(TraceLevel.Info, "Device controller: system resumed, demo device kept");
         }
 
         public static void CreateMcpController()

@@ -26,6 +26,7 @@ using Velbebex.ViewModels.Actions.ActionEvents.Options.MeasurementLimit;
 using Velbebex.ViewModels.Actions.ActionEvents.Options.SerialDecoding;
 using Velbebex.ViewModels.ChannelOptions;
 using Velbebex.ViewModels.DemoSignals;
+using Velbebex.ViewModels.DigitalChannels;
 using Velbebex.ViewModels.SignalGenerator;
 using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using Velbebex.ViewModels.ConnectDetect;
@@ -75,6 +76,7 @@ namespace Velbebex.ViewModels.MainWindow
 
         private readonly PPS.Application application = Velbebex.GarraRio.Bootstrap.CreateBindingManager().SetupDevices;
         private readonly Dictionary<Type, ToolViewModelBase> tools = new Dictionary<Type, ToolViewModelBase>();
+        private readonly DigitalPinsViewModel digitalPins;
         private bool toolboxCurrentlyBusy;
         private string lastFilePath;
 
@@ -121,6 +123,13 @@ namespace Velbebex.ViewModels.MainWindow
             SignalGeneratorOptions = new SignalGeneratorOptionsPanelViewModel(signalGenerator);
             Generators = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> { demoSignalsGroup, signalGeneratorGroup };
             ShouldDispose(signalGenerator.AttachMethodUp(() => signalGenerator.WaveType, w => { if (w == "Arbitrary") OptionsPanel.CurrentOption = AwgOptions; }));
+
+            // The digital inputs of the demo device (D0–D15) on the properties sheet; groups of them are added from their options
+            digitalPins = new DigitalPinsViewModel(16, AddDigitalGroup);
+            var digitalChannels = new DigitalChannelsGroupViewModel("Digital channels", Color.FromArgb(255, 23, 190, 207), digitalPins);
+            DigitalChannelsOptions = new DigitalChannelsOptionsPanelViewModel(digitalPins);
+            digitalChannels.SetShowPanel(() => OptionsPanel.Toggle(DigitalChannelsOptions));
+            DigitalChannels.Add(digitalChannels);
 
             // Tools
             CreateTools();
@@ -233,6 +242,8 @@ namespace Velbebex.ViewModels.MainWindow
         public SignalGeneratorOptionsPanelViewModel SignalGeneratorOptions { get; }
 
         public AwgOptionsPanelViewModel AwgOptions { get; } = new AwgOptionsPanelViewModel();
+
+        public DigitalChannelsOptionsPanelViewModel DigitalChannelsOptions { get; }
 
         /// <summary>The demo signals and the signal generator of the device, on the properties sheet.</summary>
         public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Generators { get; }
@@ -444,6 +455,16 @@ namespace Velbebex.ViewModels.MainWindow
             var demo = new DeviceItemViewModel("Demo", true, true, DeviceInstanceState.Ready, item => selection?.Open(item));
             selection = new DeviceSelectionViewModel(new[] { demo });
             Dialogs?.ShowModal(selection);
+        }
+
+        /// <summary>Adds a group of the digital inputs to the properties sheet and opens its options.</summary>
+        private void AddDigitalGroup()
+        {
+            var group = new DigitalGroupViewModel($"Group {DigitalGroups.Count + 1}", Color.FromArgb(255, 23, 190, 207), digitalPins.Pins);
+            var options = new DigitalGroupOptionsPanelViewModel(group);
+            group.SetShowPanel(() => OptionsPanel.Toggle(options));
+            DigitalGroups.Add(group);
+            OptionsPanel.CurrentOption = options;
         }
 
         private void ShowSetupWizard()

@@ -190,6 +190,122 @@ namespace Velbebex.ViewModels.DeepMeasure
     }
 }
 
+namespace Velbebex.ViewModels.DigitalChannels
+{
+    using Velbebex.ViewModels.Base;
+
+    /// <summary>One digital input of the device (D0, D1 …): its label and whether it is shown.</summary>
+    public sealed class DigitalPinViewModel : ViewModelBase
+    {
+        private string label;
+        private bool isEnabled;
+
+        public DigitalPinViewModel(int index)
+        {
+            Index = index;
+            label = $"D{index}";
+        }
+
+        public int Index { get; }
+
+        public string Label
+        {
+            get => label;
+            set => SetProperty(ref label, value);
+        }
+
+        public bool IsEnabled
+        {
+            get => isEnabled;
+            set => SetProperty(ref isEnabled, value);
+        }
+    }
+
+    /// <summary>The digital inputs on the options panel: each pin, and adding a group of pins.</summary>
+    public sealed class DigitalPinsViewModel : ViewModelBase
+    {
+        public DigitalPinsViewModel(int pinCount, Action addGroup)
+        {
+            Pins = new ObservableCollection<DigitalPinViewModel>(Enumerable.Range(0, pinCount).Select(i => new DigitalPinViewModel(i)));
+            AddGroup = new RelayCommand(() => addGroup?.Invoke());
+        }
+
+        public ObservableCollection<DigitalPinViewModel> Pins { get; }
+
+        public ICommand AddGroup { get; }
+    }
+
+    /// <summary>The digital inputs of the device on the properties sheet; <see cref="GroupViewModelBase.ShowPanel" /> opens their options.</summary>
+    public sealed class DigitalChannelsGroupViewModel : GroupViewModelBase
+    {
+        public DigitalChannelsGroupViewModel(string name, Color colour, DigitalPinsViewModel pins)
+            : base(name, colour)
+        {
+            Pins = pins;
+        }
+
+        public DigitalPinsViewModel Pins { get; }
+    }
+
+    /// <summary>A pin of the device, in a digital group or not.</summary>
+    public sealed class DigitalGroupPinViewModel : ViewModelBase
+    {
+        private bool isInGroup;
+
+        public DigitalGroupPinViewModel(DigitalPinViewModel pin)
+        {
+            Pin = pin;
+        }
+
+        public DigitalPinViewModel Pin { get; }
+
+        public bool IsInGroup
+        {
+            get => isInGroup;
+            set => SetProperty(ref isInGroup, value);
+        }
+    }
+
+    /// <summary>Digital inputs read together as one value: the pins in it, how it is drawn and its number format.</summary>
+    public sealed class DigitalGroupViewModel : GroupViewModelBase
+    {
+        private string drawStyle = "Bus";
+        private string numericFormat = "Hexadecimal";
+        private bool showChannels;
+
+        public DigitalGroupViewModel(string name, Color colour, IEnumerable<DigitalPinViewModel> pins)
+            : base(name, colour)
+        {
+            Pins = pins.Select(p => new DigitalGroupPinViewModel(p)).ToList();
+        }
+
+        public IReadOnlyList<DigitalGroupPinViewModel> Pins { get; }
+
+        public string[] DrawStyles { get; } = { "Bus", "Individual channels" };
+
+        public string DrawStyle
+        {
+            get => drawStyle;
+            set => SetProperty(ref drawStyle, value);
+        }
+
+        public string[] NumericFormats { get; } = { "Hexadecimal", "Binary", "Decimal", "Signed decimal" };
+
+        public string NumericFormat
+        {
+            get => numericFormat;
+            set => SetProperty(ref numericFormat, value);
+        }
+
+        /// <summary>Whether the pins of the group are drawn too, under the group.</summary>
+        public bool ShowChannels
+        {
+            get => showChannels;
+            set => SetProperty(ref showChannels, value);
+        }
+    }
+}
+
 namespace Velbebex.ViewModels.DemoSignals
 {
     using Velbebex.ViewModels.Base;

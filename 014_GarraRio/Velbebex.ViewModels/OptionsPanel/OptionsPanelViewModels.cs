@@ -494,10 +494,14 @@ namespace Velbebex.ViewModels.OptionsPanel
 
     public sealed class DigitalGroupOptionsPanelViewModel : OptionPageViewModel
     {
-        public DigitalGroupOptionsPanelViewModel(params ViewModelBase[] settings)
+        public DigitalGroupOptionsPanelViewModel(DigitalChannels.DigitalGroupViewModel group, params ViewModelBase[] settings)
             : base("OptionsPanel.DigitalGroup.Title", "Icon.DigitalChannels", settings)
         {
+            Group = group;
         }
+
+        /// <summary>The group whose name, pins, drawing and number format the panel sets.</summary>
+        public DigitalChannels.DigitalGroupViewModel Group { get; }
     }
 
     public sealed class PersistenceOptionsPanelViewModel : OptionPageViewModel
