@@ -13,6 +13,7 @@ using Velbebex.Helpers.Files;
 using Velbebex.Interfaces.Table;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
 using Velbebex.Services.Layouts;
@@ -44,6 +45,7 @@ using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SetupWizard;
+using Velbebex.ViewModels.Settings.Shortcuts;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.VehicleDetails;
@@ -144,6 +146,7 @@ namespace Velbebex.ViewModels.MainWindow
             });
             Tool<MoreToolsToolsPanelViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
             Tool<MoreToolsToolbarViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+            SettingsOptions.Settings.Add(RegisterShortcuts());
 
             // Toolbars along the top
             var timebaseToolbar = new TimebaseToolbarViewModel();
@@ -341,6 +344,23 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new AboutToolbarViewModel(), () => Dialogs?.ShowModal(new AboutBoxViewModel { DeviceModel = "Demo", Connected = false }));
             Tool<GuidedTestsToolbarViewModel>().IsEnabled = Tool<GuidedTestsToolsPanelViewModel>().IsEnabled =
                 Velbebex.Services.FeatureFlagging.FeatureFlag.IsEnabled(Velbebex.Services.FeatureFlagging.FeatureName.Guided);
+        }
+
+        /// <summary>Gives tools their keys (the main window hands its keys to the keyboard service); the settings list them.</summary>
+        private ShortcutsCategoryViewModel RegisterShortcuts()
+        {
+            var keyboard = VelbebexIoC.Default.Resolve<IKeyboardService>(nameof(MainWindowViewModel));
+            var shortcuts = new (KeyCombination Keys, string Description, ToolViewModelBase Tool)[]
+            {
+                (new KeyCombination(Key.O, ModifierKeys.Control), "Open a file", Tool<OpenDialogToolbarViewModel>()),
+                (new KeyCombination(Key.S, ModifierKeys.Control), "Save", Tool<SaveDialogToolbarViewModel>()),
+                (new KeyCombination(Key.P, ModifierKeys.Control), "Print", Tool<PrintToolbarViewModel>()),
+                (new KeyCombination(Key.F11, ModifierKeys.None), "Full screen", Tool<FullscreenModeToolbarViewModel>()),
+                (new KeyCombination(Key.F1, ModifierKeys.None), "Help", Tool<HelpToolbarViewModel>())
+            };
+            foreach (var shortcut in shortcuts)
+                keyboard?.Register(shortcut.Keys, () => shortcut.Tool.PressButton.Execute(null));
+            return new ShortcutsCategoryViewModel("Shortcuts", shortcuts.Select(s => new ShortcutsItemViewModel(s.Description, s.Keys.ToString())));
         }
 
         private enum ViewportMemberKind
