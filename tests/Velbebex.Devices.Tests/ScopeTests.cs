@@ -139,6 +139,16 @@ public sealed class ScopeTests : IDisposable
     }
 
     [Theory]
+    [MemberData(nameof(Families))]
+    public void ARangeBeyondTheUnitsTakesItsLargest(string family)
+    {
+        using IConverter scope = Open(family);
+        scope.Channel[0].SetInputRangeAndCoupling(new RangeD(-1450, 1430), ChannelCouplings.DC);  // cylinder balance's probe check
+
+        Assert.Equal(scope.Channel[0].AvailableRanges[^1], scope.Channel[0].Range);
+    }
+
+    [Theory]
     [InlineData(1000)]                                                        // battery and compression tests
     [InlineData(2e6)]                                                         // cylinder balance
     public void Ps4000AStreamsAtTheRatesThePlugInsAskWhileTheyPollForData(double rate)

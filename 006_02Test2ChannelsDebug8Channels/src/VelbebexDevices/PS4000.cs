@@ -307,7 +307,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 
         private ChannelRange ToHardwareRange(RangeD value)
         {
-            return Probe == null ? RangeTable.FindIncludingRange(value) : RangeTable.FindChannelRange(Probe.InvConvert(value));
+            return Probe == null ? RangeTable.FindIncludingRange(AvailableRanges[^1].Intersection(value)) : RangeTable.FindChannelRange(Probe.InvConvert(value));
         }
 
         private short ToDeviceValue(double voltage)

@@ -182,7 +182,7 @@ namespace Velbebex.Devices
 
             private ChannelRange ToHardwareRange(RangeD range)
             {
-                return Probe == null ? RangeTable.FindIncludingRange(range) : RangeTable.FindChannelRange(Probe.InvConvert(range));
+                return Probe == null ? RangeTable.FindIncludingRange(AvailableRanges[^1].Intersection(range)) : RangeTable.FindChannelRange(Probe.InvConvert(range));
             }
 
             private short ToSampleCode(double voltage)
