@@ -16,8 +16,8 @@ namespace MelnoZa.Common.Tests
     // Job H16: the options form edits a shared option; Preferences saves it and reads it back.
     public class OptionsTests
     {
-        /// <summary>The shared options as the host hands them in (the host's CommonOptions under the same keys).</summary>
-        private sealed class SharedOptions : ICommonOptions
+        /// <summary>The shared options as the host hands them in (the host's CommonOptions under the same keys; the "PageType" every report reads).</summary>
+        internal sealed class SharedOptions : ICommonOptions
         {
             private readonly Dictionary<string, Option> options = new Dictionary<string, Option>();
 
@@ -30,6 +30,7 @@ namespace MelnoZa.Common.Tests
                 options[OptionConstants.MeasuredValues.PressureUnit] = new UnitOption("Pressure", StaticUnits.Pressure);
                 options[OptionConstants.MetaData.CarMake] = make;
                 options[OptionConstants.MetaData.CarModel] = new CarModelOption(make);
+                options["PageType"] = new StringOption("PageType", string.Empty);
             }
 
             public bool Valid { get; set; }

@@ -18,7 +18,7 @@ using Font = System.Drawing.Font;
 
 namespace MelnoZa.Common {
     public class HellCatPrintDocument : System.Drawing.Printing.PrintDocument {
-        public const string FooterRightText = "<longdate>  Page:<page>";
+        public const string FooterRightText = "longdate  Page:pageno";
         public const string HeaderLeftText = "";
         public const string HeaderRightText = "";
         private readonly Dictionary<string, string> dictionary;
@@ -70,6 +70,8 @@ namespace MelnoZa.Common {
             Padding minimumMargin = new Padding(15, 15, 15, 15);
             RectangleF printableArea = base.DefaultPageSettings.PrintableArea;
             PaperSize paperSize = base.DefaultPageSettings.PaperSize;
+            if (printableArea.IsEmpty)
+                printableArea = new RectangleF(0, 0, paperSize.Width, paperSize.Height); // Mono leaves PrintableArea empty: the whole paper
             Padding printableMargin = new Padding(
                 (int)printableArea.Left,
                 (int)printableArea.Top,
