@@ -14,7 +14,7 @@ public partial class FftLineGraph
     /// <summary>The filter that ends the file dialogs' filter lists.</summary>
     private static class AtfLoaderConstants
     {
-        public const string AllFilesFilter = "|All files (*.*)|*.*";
+        public const string AllFilesFilter = "All files (*.*)|*.*";
     }
 
     /// <summary>Enables the frequency mask menu items that the current mask allows.</summary>

@@ -193,7 +193,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
         mainTabs = new System.Windows.Forms.TabControl();
         contentTab = new System.Windows.Forms.TabPage();
         settingsTab = new System.Windows.Forms.TabPage();
-        tachometerHost = new ElementHost();
+        tachometerHost = WpfSupport.IsAvailable ? CreateTachometerHost() : new Label { Text = NoiseVibrationHarshness.Properties.Resources.WpfSupport_ViewNotAvailable, TextAlign = System.Drawing.ContentAlignment.MiddleCenter };
         calibrationTab = new System.Windows.Forms.TabPage();
         contentPanel = new System.Windows.Forms.Panel();
         analysisTab = new System.Windows.Forms.TabPage();

@@ -124,8 +124,13 @@ namespace NoiseVibrationHarshness
             var view_model = new CalibrationWizardViewModel(
                 vibrationSettings, 
                 captureController);
-            calibrationWizard = new CalibrationWizardView(view_model);
-            calibrationWizard.SetWin32Owner(this);
+            if (!WpfSupport.IsAvailable)
+            {
+                MessageBox.Show(this, Resources.WpfSupport_ViewNotAvailable, Resources.VibrationAnalyser_SetupToolbars_Calibrate);
+                return;
+            }
+
+            calibrationWizard = view_model;
 
             if (vibrationSettings.Converter is not null 
                 && (int)calibrationWizard.Channel.GetNumber() > vibrationSettings.Converter.ChannelCount())
@@ -143,7 +148,8 @@ namespace NoiseVibrationHarshness
             }
             
             view_model.ResetCaptureControl += OnViewDeactivated;
-            calibrationWizard.ShowDialog();
+            ShowCalibrationWizardView(view_model);
+            calibrationWizard = null;
             return;
         }
 
@@ -326,16 +332,8 @@ namespace NoiseVibrationHarshness
         { 
             Tracer.WriteInfo(NoiseVibrationHarshnessStrings.NewMethodEnteredTracePoint);
             
-            var advanced_options_view = 
-                GetServiceProvider().GetRequiredService<AdvancedOptionsView>();
-
-            advanced_options_view.SetWin32Owner(this);
-            advanced_options_view.AddDefaultsReset(OnHistoryRefresh);
-
-            if (advanced_options_view.ShowDialog() is true)
+            if (WpfSupport.IsAvailable && ShowAdvancedOptionsView())
                 SaveCustomSettings(new EmptyFeatureInitializer());
-            
-            advanced_options_view.RemoveDefaultsReset(OnHistoryRefresh);
         }
     }
 }

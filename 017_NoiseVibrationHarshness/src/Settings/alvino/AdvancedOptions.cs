@@ -38,6 +38,14 @@ namespace NoiseVibrationHarshness.Settings
 		private bool cjb;
 		private double cjc = 100.0;
 		private readonly Lock cjd = new Lock();
+
+		/// <summary>
+		/// The options with the defaults of the features (FFT bin count, wizard, road speed, frequency of interest).
+		/// </summary>
+		public AdvancedOptions(MelnoZa.Common.Security.FeaturesLookup featuresLookup)
+			: base(featuresLookup)
+		{
+		}
 		private readonly float[] _scanTimes = new float[5] { 0.3f, 0.5f, 1f, 2f, 3f };
 		private bool cje;
 		private bool cjf;
@@ -437,10 +445,10 @@ namespace NoiseVibrationHarshness.Settings
 		public override void SetDefaultValues()
 		{
 			base.SetDefaultValues();
-			SetFeatureValue(FftCount, "FFTBinCount");
-			SetFeatureValue(EnableNvhWizard, "NVHWizard");
-			SetFeatureValue(CalculateRoadSpeed, "CalculateRoadSpeed");
-			SetFeatureValue(MaxFrequencyOfInterestValue, "MaxFreqOfInterest");
+			SetFeatureValue(FftCount);
+			SetFeatureValue(EnableNvhWizard);
+			SetFeatureValue(CalculateRoadSpeed);
+			SetFeatureValue(MaxFrequencyOfInterestValue);
 		}
 
 		public void SaveXML(XmlWriter writer)

@@ -115,7 +115,7 @@ public class NvhHardwareConfiguration
             }
 
             SensorSetup = SensorSetup.NoiseMeasurement;
-            UpdateConfiguration([new ModeInterfaceAndSensor(NvhBoxMode.None, Dia.Microphone, "Microphone")]);
+            UpdateConfiguration([new ModeInterfaceAndSensor(NvhBoxMode.None, Dia.Microphone, Dia.InternalMicrophone)]);
         }
     }
 

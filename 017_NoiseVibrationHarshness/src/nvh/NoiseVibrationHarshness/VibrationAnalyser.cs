@@ -81,7 +81,8 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 	private readonly VibrationSettings vibrationSettings;
 	private readonly InterfaceManager interfaceManager;
 	private readonly ChannelOptions channelOptions;
-	private readonly TachometerView tachometerView;
+	// the tachometer page (WPF; null under Mono, see WpfSupport)
+	private readonly object? tachometerView;
 
 	private IConverter? activeScope = null;
 
@@ -89,7 +90,8 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 	private FunctionGeneratorForm functionGeneratorForm = null!;
 	private FunctionGenerator functionGenerator = null!;
 	private VciCommunicationHandler? vciHandler = null!;
-	private CalibrationWizardView calibrationWizard = null!;
+	// the calibration wizard being shown (its view is WPF)
+	private NoiseVibrationHarshness.ViewModels.Dialogs.CalibrationWizardViewModel? calibrationWizard;
 
 	private bool isGraphRangeReset;
 	private bool isCaptureStarted;
@@ -135,7 +137,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 	private Panel contentPanel = null!;
 	private TabPage calibrationTab = null!;
 	private ToolStrip toolStrip = null!;
-	private ElementHost tachometerHost = null!;
+	private Control tachometerHost = null!;
 	private IHost host = null!;
 	private readonly Lock syncLock = new();
 
@@ -168,7 +170,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 		_powertrain = GetServiceProvider().GetRequiredService<IPowertrain>();
 		interfaceManager = GetServiceProvider().GetRequiredService<InterfaceManager>();
 		channelOptions = GetServiceProvider().GetRequiredService<ChannelOptions>();
-		tachometerView = GetServiceProvider().GetRequiredService<TachometerView>();
+		tachometerView = WpfSupport.IsAvailable ? CreateTachometerView() : null;
 
 		var vciApiDetector = GetServiceProvider().GetRequiredService<VciApiDetector>();
 		vciApiDetector.Rp1210VciDetectionEnabled = oemFeatures.Rp1210VciDetectionEnabled;
@@ -188,7 +190,10 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 		InitializeComponent();
 
 		LocalizeTabTexts();
-		tachometerHost.Child = tachometerView;
+		if (tachometerView is not null)
+		{
+			ShowTachometerView();
+		}
 
 		exportSupport = new AtfxFileExporter(GetServiceProvider(), this);
 		deferredInitialisation = ConfigureChannelOptions;

@@ -92,17 +92,9 @@ namespace NoiseVibrationHarshness
                 services.AddSingleton<NoiseVibrationHarshness.Settings.AdvancedOptions>();
                 services.AddSingleton<VehicleTypeDefinitions>();
 
-                if (OemSettings.UsePanelPowertrainEditor)
+                if (OemSettings.UsePanelPowertrainEditor && WpfSupport.IsAvailable)
                 {
-                    services.AddTransient<PanelPowertrainEditorView>();
-                    services.AddTransient<InternalCombustionEnginePanelView>();
-                    services.AddTransient<TirePanelView>();
-                    services.AddSingleton<IPowertrainEditor, PanelPowertrainEditorViewHost>();
-                    services.AddTransient<DrivetrainPanelView>();
-                    services.AddTransient<PanelPowertrainEditorViewModel>();
-                    services.AddTransient<InternalCombustionEnginePanelViewModel>();
-                    services.AddTransient<TirePanelViewModel>();
-                    services.AddTransient<DrivetrainPanelViewModel>();
+                    ConfigurePanelPowertrainEditor(services);
                 }
                 else
                 {
@@ -121,43 +113,26 @@ namespace NoiseVibrationHarshness
 
                 services.AddTransient<ChannelOptions>();
 
-                services.AddTransient<TachometerView>();
                 services.AddTransient<TachometerViewModel>();
-                services.AddTransient<StaticRpmConfigurationView>();
                 services.AddTransient<StaticRpmConfigurationViewModel>();
-                services.AddTransient<AnalogSignalConfigurationView>();
                 services.AddTransient<AnalogSignalConfigurationViewModel>();
-                services.AddTransient<ReferenceSpeedSourceSelectorView>();
                 services.AddTransient<ReferenceSpeedSourceSelectorViewModel>();
-                services.AddTransient<ConnectionStatusView>();
                 services.AddTransient<ConnectionStatusViewModel>();
-                services.AddTransient<EcuDataConfigurationView>();
                 services.AddTransient<EcuDataConfigurationViewModel>();
 
                 services.AddTransient<EngineEditorViewModel>();
                 services.AddTransient<TireEditorViewModel>();
 
-                services.AddTransient<TachometerSelectionStageView>();
                 services.AddTransient<TachometerSelectionStageViewModel>();
-                services.AddTransient<DiagnosticConnectStageView>();
                 services.AddTransient<DiagnosticConnectStageViewModel>();
-                services.AddTransient<EcuConfigurationStageView>();
                 services.AddTransient<EcuConfigurationStageViewModel>();
-                services.AddTransient<AnalogSignalConfigurationStageView>();
                 services.AddTransient<AnalogSignalConfigurationStageViewModel>();
-                services.AddTransient<StaticRpmConfigurationStageView>();
                 services.AddTransient<StaticRpmConfigurationStageViewModel>();
 
-                services.AddTransient<FilterOptionsView>();
                 services.AddTransient<FilterOptionsViewModel>();
                 services.AddTransient<FeatureOptionsViewModel>();
-                services.AddTransient<FeatureOptionsView>();
-                services.AddTransient<VehicleCommunicationsOptionsView>();
                 services.AddTransient<VehicleCommunicationsOptionsViewModel>();
-                services.AddTransient<AdvancedOptionsView>();
-                services.AddTransient<FFTOptionsView>();
                 services.AddTransient<FFTOptionsViewModel>();
-                services.AddTransient<GraphOptionsView>();
                 services.AddTransient<GraphOptionsViewModel>();
 
                 services.AddTransient<DrivetrainInformationStageViewModel>();
@@ -174,6 +149,49 @@ namespace NoiseVibrationHarshness
                 services.AddTransient<ConnectAccelerometerStep>();
                 services.AddTransient<SensorSelectionStep>();
                 services.AddTransient<CompletedStageStep>();
+
+                if (WpfSupport.IsAvailable)
+                {
+                    ConfigureWpfViews(services);
+                }
+            }
+
+            /// <summary>The WPF views, and the WinForms wizard stages that host them (not under Mono: see <see cref="WpfSupport"/>).</summary>
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            private static void ConfigureWpfViews(IServiceCollection services)
+            {
+            services.AddTransient<TachometerView>();
+            services.AddTransient<StaticRpmConfigurationView>();
+            services.AddTransient<AnalogSignalConfigurationView>();
+            services.AddTransient<ReferenceSpeedSourceSelectorView>();
+            services.AddTransient<ConnectionStatusView>();
+            services.AddTransient<EcuDataConfigurationView>();
+            services.AddTransient<TachometerSelectionStageView>();
+            services.AddTransient<DiagnosticConnectStageView>();
+            services.AddTransient<EcuConfigurationStageView>();
+            services.AddTransient<AnalogSignalConfigurationStageView>();
+            services.AddTransient<StaticRpmConfigurationStageView>();
+            services.AddTransient<FilterOptionsView>();
+            services.AddTransient<FeatureOptionsView>();
+            services.AddTransient<VehicleCommunicationsOptionsView>();
+            services.AddTransient<AdvancedOptionsView>();
+            services.AddTransient<FFTOptionsView>();
+            services.AddTransient<GraphOptionsView>();
+            }
+
+            /// <summary>The powertrain editor of WPF panels (not under Mono: see <see cref="WpfSupport"/>).</summary>
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            private static void ConfigurePanelPowertrainEditor(IServiceCollection services)
+            {
+                services.AddTransient<PanelPowertrainEditorView>();
+                services.AddTransient<InternalCombustionEnginePanelView>();
+                services.AddTransient<TirePanelView>();
+                services.AddSingleton<IPowertrainEditor, PanelPowertrainEditorViewHost>();
+                services.AddTransient<DrivetrainPanelView>();
+                services.AddTransient<PanelPowertrainEditorViewModel>();
+                services.AddTransient<InternalCombustionEnginePanelViewModel>();
+                services.AddTransient<TirePanelViewModel>();
+                services.AddTransient<DrivetrainPanelViewModel>();
             }
         }
     }

@@ -4720,6 +4720,12 @@ namespace NoiseVibrationHarshness.Properties {
             }
         }
         
+        public static string WpfSupport_ViewNotAvailable {
+            get {
+                return ResourceManager.GetString("WpfSupport_ViewNotAvailable", resourceCulture);
+            }
+        }
+        
         public static string VibrationWizard_Name {
             get {
                 return ResourceManager.GetString("VibrationWizard_Name", resourceCulture);

@@ -23,23 +23,23 @@ public sealed partial class PowertrainEditorViewModel : ObservableObject, IDispo
         AdvancedOptions advancedOptions)
     {
         ActivePowertrain = powertrain;
+        _settings = vibrationSettings;
+        _advancedOptions = advancedOptions;
         EngineEditorViewModel = new EngineEditorViewModel(oemFeatures, ActivePowertrain);
+
+        // the tyre editors first: the tyre stage works on them
+        FrontTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: false);
+        RearTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: true);
 
         TireStageViewModel = new TireStageViewModel(ActivePowertrain, FrontTireEditorViewModel, RearTireEditorViewModel);
         DrivetrainStageViewModel = new DrivetrainInformationStageViewModel(ActivePowertrain);
         GearingStageViewModel = new GearingStageViewModel(ActivePowertrain, _settings, _advancedOptions);
 
-        _settings = vibrationSettings;
         _settings.SettingChanged += AnalysisSettingsSettingChanged;
-
-        _advancedOptions = advancedOptions;
 
         powertrain.Transmission.TransmissionChangedLegacy += OnTransmissionChanged;
 
         DifferentialStageViewModel = new DifferentialStageViewModel(ActivePowertrain, _settings, _advancedOptions);
-
-        FrontTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: false);
-        RearTireEditorViewModel = new TireEditorViewModel(ActivePowertrain, _settings, isRear: true);
 
         powertrain.Engine.EngineChangedLegacy += OnEngineChanged;
 

@@ -578,7 +578,7 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 		// 
 		// _rearDiffRatioDecimalUpDown
 		// 
-		_rearDiffRatioDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, "ActivePowertrain.RearDifferentialRatio", true));
+		_rearDiffRatioDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, nameof(PowertrainEditorViewModel.DifferentialRatio), true));
 		_rearDiffRatioDecimalUpDown.DecimalPlaces = 2;
 		_rearDiffRatioDecimalUpDown.Dock = DockStyle.Left;
 		_rearDiffRatioDecimalUpDown.Location = new System.Drawing.Point(4, 158);
@@ -628,7 +628,7 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 		// 
 		// _finalDriveRatioDecimalUpDown
 		// 
-		_finalDriveRatioDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, "ActivePowertrain.FinalDriveRatio", true));
+		_finalDriveRatioDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, nameof(PowertrainEditorViewModel.FinalDriveRatio), true));
 		_finalDriveRatioDecimalUpDown.DecimalPlaces = 2;
 		_finalDriveRatioDecimalUpDown.Dock = DockStyle.Left;
 		_finalDriveRatioDecimalUpDown.Location = new System.Drawing.Point(4, 158);
@@ -768,7 +768,7 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 		// _tireTurnCorrectionFactorDecimalUpDown
 		// 
 		_tireTurnCorrectionFactorDecimalUpDown.Anchor = AnchorStyles.Left;
-		_tireTurnCorrectionFactorDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, "ActivePowertrain.Engine.Idle", true));
+		_tireTurnCorrectionFactorDecimalUpDown.DataBindings.Add(new Binding("Value", _bindingSource, nameof(PowertrainEditorViewModel.TireCorrectionFactor), true));
 		_tireTurnCorrectionFactorDecimalUpDown.DecimalPlaces = 3;
 		_tireTurnCorrectionFactorDecimalUpDown.Increment = new decimal(new int[] { 1, 0, 0, 196608 });
 		_tireTurnCorrectionFactorDecimalUpDown.Location = new System.Drawing.Point(285, 286);

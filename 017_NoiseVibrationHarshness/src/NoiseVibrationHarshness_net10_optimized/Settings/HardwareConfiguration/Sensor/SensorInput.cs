@@ -155,7 +155,10 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
                 throw new ArgumentException(Resources.SensorInput_ArrayIsEmpty, nameof(sensors));
             }
 
-            var nameSpecifics = XmlDocumentTools.ReadElement<string>(node, "name")?.Split() ?? [];
+            // the name as written (older files hold only the sensor type, or a name to match by its start)
+            var fullName = XmlDocumentTools.ReadElement<string>(node, "name");
+            var named = string.IsNullOrEmpty(fullName) ? null : sensors.FirstOrDefault(s => s.Name == fullName);
+            var nameSpecifics = named is not null ? [] : fullName?.Split() ?? [];
             // Extra whitespace, which might have been present for layout reasons in the XML,
             // yields empty entries in the split.
             // ReSharper disable once SimplifyLinqExpressionUseAll
@@ -163,15 +166,21 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
 
             SensorInput sensor;
 
-            if (nonEmptyCount == 0)
+            if (named is not null)
             {
+                sensor = named;
+            }
+            else if (nonEmptyCount == 0)
+            {
+                // several sensors can share a type: the first of the list (the plug-in's own) stands for it
                 var sensorType = XmlDocumentTools.ReadElement(node, "sensorType", (int)SensorNumbers.ThreeAxisAccelerometer);
-                sensor = sensors.Single(type => (int)type.SensorType() == sensorType);
+                sensor = sensors.First(type => (int)type.SensorType() == sensorType);
             }
             else if (nonEmptyCount == 1)
             {
+                var start = nameSpecifics.First(a => !string.IsNullOrEmpty(a));
                 sensor = sensors.Single(type => type.Name.StartsWith(
-                    nameSpecifics.First().Substring(0, 12), StringComparison.Ordinal));
+                    start.Substring(0, Math.Min(12, start.Length)), StringComparison.Ordinal));
             }
             else
             {
@@ -246,6 +255,7 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
 
         public void SaveAsXml(XmlWriter writer)
         {
+            XmlDocumentTools.WriteElement(writer, "name", Name);
             XmlDocumentTools.WriteElement(writer, "sensorType", (int)this.SensorType());
             XmlDocumentTools.WriteElement(writer, "notes", Notes);
             XmlDocumentTools.WriteElement(writer, "sensorOrientation", (int)this.SensorOrientation);

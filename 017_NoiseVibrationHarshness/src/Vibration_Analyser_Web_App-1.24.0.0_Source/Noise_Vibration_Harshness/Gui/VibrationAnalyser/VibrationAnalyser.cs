@@ -255,9 +255,11 @@ namespace NoiseVibrationHarshness
             interfaceManager.Stop(false);
             LoadAudioFileViewModel viewModel = new LoadAudioFileViewModel();
             viewModel.SignalCreated += OnSignalCreated;
-            LoadAudioFileView window = new LoadAudioFileView(viewModel);
-            window.SetWin32Owner(this);
-            window.ShowDialog();
+            if (WpfSupport.IsAvailable)
+            {
+                ShowLoadAudioFileView(viewModel);
+            }
+
             viewModel.SignalCreated -= OnSignalCreated;
         }
 
