@@ -115,7 +115,7 @@ internal static class ConstantProvider
         [177] = 177,
         [178] = 178,
         [179] = 179,
-        [180] = 2, // two decimal places
+        [180] = 131072, // decimal flags: two decimal places (scale 2 in bits 16-23)
         [181] = 181,
         [182] = 182,
         [183] = 183,
@@ -343,7 +343,7 @@ internal static class ConstantProvider
         [67] = 26, // qdIepeBnc
         [68] = 27, // Microphone
         [69] = 28, // VelbebexMems
-        [70] = 29, // NvhProbe
+        [70] = 33, // Accelerometer (the set-up wizard asks for the channels that allow it)
         [71] = 100, // refresh interval (ms)
     };
 

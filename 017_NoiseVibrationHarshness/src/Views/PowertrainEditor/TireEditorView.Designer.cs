@@ -52,7 +52,7 @@ partial class TireEditorView
         // 
         // tyreSelectionTextBox1
         // 
-        this.tyreSelectionTextBox1.DataBindings.Add(new System.Windows.Forms.Binding("Tyre", this.tireWidthBindingSource, "Tyre", true));
+        this.tyreSelectionTextBox1.DataBindings.Add(new System.Windows.Forms.Binding("Tyre", this.tireWidthBindingSource, "Tire", true));
         this.tyreSelectionTextBox1.ErrorProvider = this.errorProvider1;
         this.tyreSelectionTextBox1.Location = new System.Drawing.Point(53, 91);
         this.tyreSelectionTextBox1.Margin = new System.Windows.Forms.Padding(4, 4, 228, 4);
@@ -69,7 +69,7 @@ partial class TireEditorView
         // label1
         // 
         this.label1.BackColor = System.Drawing.Color.Transparent;
-        this.label1.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.tireWidthBindingSource, "TypeLabel", true));
+        this.label1.DataBindings.Add(new System.Windows.Forms.Binding("Text", this.tireWidthBindingSource, "DiameterText", true));
         this.label1.ImeMode = System.Windows.Forms.ImeMode.NoControl;
         this.label1.Location = new System.Drawing.Point(4, 296);
         this.label1.Margin = new System.Windows.Forms.Padding(4, 0, 4, 0);

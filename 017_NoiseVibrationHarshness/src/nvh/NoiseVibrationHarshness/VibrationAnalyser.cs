@@ -182,6 +182,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 		Disposed += OnViewActivated;
 		AllowedIntelligentProbes = GetServiceProvider().GetRequiredService<AllowedIntelligentProbes>();
 		AllowedIntelligentProbes.SetAllowedProbesForAllChannelsToNoProbe();
+		AllowedIntelligentProbes.AllowProbesOnAnyChannel(BncPlusProbesSupportedForStrobeRpmDetection);
 		if (oemFeatures.UseAdvancedPowertrainEditor)
 		{
 			MaximumNumberOfGearsSupported = ConstantProvider.GetInt32(54);

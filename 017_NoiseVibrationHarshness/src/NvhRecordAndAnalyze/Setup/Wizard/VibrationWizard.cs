@@ -372,6 +372,37 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
         sensorPlacementStep = serviceProvider.GetRequiredService<SensorPlacementStep>();
         sensorPlacementStep.MoveToTab += OnMoveToTab;
 
+        completedStageStep.AddFinishHandler( CompletedStageStep_Finish );
+        completedStageStep.NextStep = "WizardComplete"; // no step has this name: the wizard finishes here
+
+        var steps = new List<BaseStep>
+                    {
+                        welcomeStep,
+                        psConnectStage,
+                        channelSelectionStage,
+                        sensorSelectionStep,
+                        connectAccelerometerStep,
+                        sensorPlacementStep
+                    };
+
+        // the tacho stages host WPF views: without WPF (under Mono) the wizard goes on to the powertrain
+        if (WpfSupport.IsAvailable)
+        {
+            steps.AddRange( LoadTachometerStages() );
+        }
+
+        steps.AddRange( powertrainEditor.GetWizardStages( OnMoveToTab, tachController ) );
+        steps.Add( completedStageStep );
+
+        this.InitializeWizardSteps( steps, Resources.Wizards_StepTitle );
+        tachometerSteps.AddRange( steps.OfType<IDifferentialStageView>() );
+
+        OnTachInputTypeChanged( tachController!.TachometerInputType );
+    }
+
+    [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
+    private IEnumerable<BaseStep> LoadTachometerStages()
+    {
         tachometerSelectionStageView = serviceProvider.GetRequiredService<TachometerSelectionStageView>();
         tachometerSelectionStageView.MoveToTab += OnMoveToTab;
 
@@ -389,31 +420,14 @@ internal sealed class NvhSetupWizard : BaseWizard, IVehicleTypeWizard
         staticRpmConfigurationStageView = serviceProvider.GetRequiredService<StaticRpmConfigurationStageView>();
         staticRpmConfigurationStageView.MoveToTab += OnMoveToTab;
 
-        completedStageStep.AddFinishHandler( CompletedStageStep_Finish );
-        completedStageStep.NextStep = "WizardComplete"; // no step has this name: the wizard finishes here
-
-        var steps = new List<BaseStep>
-                    {
-                        welcomeStep,
-                        psConnectStage,
-                        channelSelectionStage,
-                        sensorSelectionStep,
-                        connectAccelerometerStep,
-                        sensorPlacementStep,
-                        tachometerSelectionStageView,
-                        ecuConfigurationStageView,
-                        diagnosticConnectStageView,
-                        analogSignalConfigurationStageView,
-                        staticRpmConfigurationStageView
-                    };
-
-        steps.AddRange( powertrainEditor.GetWizardStages( OnMoveToTab, tachController ) );
-        steps.Add( completedStageStep );
-
-        this.InitializeWizardSteps( steps, Resources.Wizards_StepTitle );
-        tachometerSteps.AddRange( steps.OfType<IDifferentialStageView>() );
-
-        OnTachInputTypeChanged( tachController!.TachometerInputType );
+        return new BaseStep[]
+               {
+                   tachometerSelectionStageView,
+                   ecuConfigurationStageView,
+                   diagnosticConnectStageView,
+                   analogSignalConfigurationStageView,
+                   staticRpmConfigurationStageView
+               };
     }
 
     private bool HasConnectedProbe( IEnumerable<ScopeChannelIndex> channels, VelbebexConnectProbe probe )

@@ -39,6 +39,15 @@ public class DiagramViewModel : ObservableObject
 		}
 	}
 
+	private bool backgroundVisible = true;
+
+	/// <summary>Whether the diagram's background panel (the car and the vibration tables on it) shows.</summary>
+	public bool BackgroundVisible
+	{
+		get => backgroundVisible;
+		set => SetProperty(ref backgroundVisible, value);
+	}
+
 	public DiagramViewModel()
 	{
 		vibrationTables =
