@@ -15,6 +15,8 @@ namespace TSWizards
 
         public BaseStep()
         {
+            // as a designer's InitializeComponent does: a derived step's OnLayout runs before its own fields are set
+            SuspendLayout();
             Description = new Label
             {
                 Name = "Description",
@@ -23,6 +25,7 @@ namespace TSWizards
                 Text = "StepDescription"
             };
             Controls.Add(Description);
+            ResumeLayout(false);
         }
 
         /// <summary>Raised each time the step is shown.</summary>

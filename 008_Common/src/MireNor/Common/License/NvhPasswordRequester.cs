@@ -32,6 +32,13 @@ namespace MelnoZa.Common.License
                 return;
             }
 
+            ShowPasswordDialog();
+        }
+
+        // a method of its own: the runtime loads the (WPF) dialog type when it first compiles a method naming it
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void ShowPasswordDialog()
+        {
             passwordDialog = new PasswordInputDialog(
                 owner,
                 Resources.Message_ConnectBncPlusOrEnterLicenseKey,
