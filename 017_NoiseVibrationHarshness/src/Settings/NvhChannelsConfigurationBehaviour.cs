@@ -655,7 +655,8 @@ public partial class NvhChannelsConfigurationBehaviour(
     }
     else
     {
-      if (GlobalTools.EnumValueCount<NoiseVibrationHarshness.Settings.HardwareConfiguration.NvhBoxMode>() != 4)
+      // the four box modes of the first design, the single-axis inputs since added, and the names callers give them
+      if (GlobalTools.EnumValueCount<NoiseVibrationHarshness.Settings.HardwareConfiguration.NvhBoxMode>() != 35)
       {
         throw new InternalImplementationException(NoiseVibrationHarshness.Properties.Resources.InternalProgrammingError_ChangedNvhBoxModeDefinition);
       }

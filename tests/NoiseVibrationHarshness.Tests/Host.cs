@@ -1,0 +1,118 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using MelnoZa;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NoiseVibrationHarshness.Tests
+{
+    /// <summary>
+    /// The host program as its user starts it (<c>HellCatMain.Main</c> as the entry assembly, on its own thread,
+    /// with a user data folder of its own): it finds the plug-in in its features list and shows it from its start
+    /// page. The tests work the windows through <see cref="Ui"/>.
+    /// </summary>
+    public sealed class Host : IDisposable
+    {
+        public static readonly string DataHome = Path.Combine(Path.GetTempPath(), "nvh-tests-" + Guid.NewGuid().ToString("N"));
+
+        public Host()
+        {
+            Directory.CreateDirectory(DataHome);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+            // the user has asked not to be prompted for a licence key again (the prompt is WPF, which Mono lacks);
+            // the scope stays unlicensed for NVH
+            MelnoZa.Common.Preferences.Instance[MelnoZa.Common.Constants.DoNotShowNvhKeyRequestDialogWhenScopeIsNotLicensed] = bool.TrueString;
+            Thread = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa")) { IsBackground = true };
+            Thread.SetApartmentState(ApartmentState.STA);
+            Thread.Start();
+            WaitUntil(() => HellCatMain.MainForm is { IsHandleCreated: true, Visible: true });
+            Form = HellCatMain.MainForm;
+        }
+
+        public MainForm Form { get; }
+
+        public Thread Thread { get; }
+
+        public void Ui(Action action) => Ui<object>(() => { action(); return null; });
+
+        /// <summary>Runs <paramref name="func"/> on the window's thread (once its handle is made again, should a dialog have it remade).</summary>
+        public T Ui<T>(Func<T> func)
+        {
+            WaitUntil(() => Form.IsHandleCreated);
+            return (T)Form.Invoke(func);
+        }
+
+        /// <summary>The plug-in the host shows, once it is the NVH plug-in.</summary>
+        public VibrationAnalyser PlugIn => Ui(() => typeof(MainForm).GetField("plugIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Form) as VibrationAnalyser);
+
+        /// <summary>
+        /// Opens the NVH plug-in with its button on the host's start page (once), handing each dialog its
+        /// activation shows (the setup wizard) to <paramref name="dialog"/>, or closing it.
+        /// </summary>
+        public VibrationAnalyser OpenPlugIn(Action<Form> dialog = null)
+        {
+            if (PlugIn is { } open)
+            {
+                return open;
+            }
+
+            var clicked = Form.BeginInvoke(new Action(() => Form.Controls.Find("LayoutPanel", true)[0].Controls.OfType<Button>()
+                .Single(b => b.Text == PlugInLoader.PluginDescriptors.OfType<VibrationAnalyserDescriptor>().Single().Title).PerformClick()));
+            WaitUntil(() =>
+            {
+                Ui(() =>
+                {
+                    foreach (var shown in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Visible).ToArray())
+                    {
+                        (dialog ?? (f => f.Close()))(shown);
+                    }
+                });
+                return clicked.IsCompleted;
+            });
+            Form.EndInvoke(clicked);
+            return PlugIn;
+        }
+
+        public static IEnumerable<Control> All(Control parent) =>
+            parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+
+        public static void WaitUntil(Func<bool> condition, int seconds = 30) => WaitFor(() => condition() ? (object)true : null, seconds);
+
+        public static T WaitFor<T>(Func<T> value, int seconds = 30)
+            where T : class
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (DateTime.UtcNow < end)
+            {
+                var result = value();
+                if (result != null)
+                {
+                    return result;
+                }
+
+                Thread.Sleep(50);
+            }
+
+            throw new TimeoutException("Waited in vain.");
+        }
+
+        public void Dispose()
+        {
+            if (HellCatMain.MainForm != null && Thread.IsAlive)
+            {
+                Form.BeginInvoke(new Action(Form.Close));
+                Thread.Join(TimeSpan.FromSeconds(20));
+            }
+        }
+    }
+
+    [CollectionDefinition("host")]
+    public sealed class HostCollection : ICollectionFixture<Host>
+    {
+    }
+}
