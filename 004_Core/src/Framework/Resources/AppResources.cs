@@ -164,7 +164,17 @@ namespace Velbebex.Common
             {
                 if (!managersByAssembly.TryGetValue(assembly, out managers))
                 {
-                    managers = AppResourceManager.CreateManagers(assembly, null).ToList();
+                    try
+                    {
+                        managers = AppResourceManager.CreateManagers(assembly, null).ToList();
+                    }
+                    catch (Exception exception) when (exception is FileNotFoundException or FileLoadException or TypeLoadException)
+                    {
+                        // an assembly whose attributes name one that cannot be loaded (under Mono, those of a
+                        // WPF library) has no resources to look in
+                        managers = new List<ResourceManager>();
+                    }
+
                     managersByAssembly[assembly] = managers;
                 }
             }
