@@ -473,6 +473,7 @@ namespace QuavoRix
 
             XmlSerializer ser = new XmlSerializer(typeof(T));
             ser.Serialize(tempWriter, value, emptyNamespace);
+            tempWriter.Dispose(); // written out before it is read back, and not flushed into the closed stream later
             stream.Position = 0L;
 
             using (StreamReader sr = new StreamReader(stream))

@@ -287,14 +287,14 @@ public class Transmission : BaseSettings, IDisposable
         var node = reader.SelectSingleNode("Transmission");
         if (node is not null)
         {
-            Code = node.ReadElement<string>(GetXmlName(Code, "NullTransmissionCodeType"))
-                ?? GetDefaultValue(Code, "NullTransmissionCodeType");
+            Code = node.ReadElement<string>(GetXmlName(Code, nameof(Code)))
+                ?? GetDefaultValue(Code, nameof(Code));
             DriveType = node.ReadElementAsEnum(
-                GetXmlName(DriveType, "RearWheelDrive"),
-                GetDefaultValue(DriveType, "RearWheelDrive"));
+                GetXmlName(DriveType, nameof(DriveType)),
+                GetDefaultValue(DriveType, nameof(DriveType)));
             GearType = node.ReadElementAsEnum(
-                GetXmlName(GearType, "TransmissionGearType"),
-                GetDefaultValue(GearType, "TransmissionGearType"));
+                GetXmlName(GearType, nameof(GearType)),
+                GetDefaultValue(GearType, nameof(GearType)));
 
             var endGearRatiosNode = node.SelectSingleNode("EndGearRatios");
             var endGearRatioNodes = endGearRatiosNode?.SelectNodes("GearRatio1to5");

@@ -171,7 +171,7 @@ namespace NoiseVibrationHarshness.Settings
 			{
 				if (value < 256 || value > 1048576)
 				{
-					value = GetFeatureValue(FftCount, "FFTBinCount");
+					value = GetFeatureValue(FftCount, nameof(FftCount));
 				}
 				ChangeSetting(ref cir, value, "FFTBinCount");
 			}
@@ -465,17 +465,17 @@ namespace NoiseVibrationHarshness.Settings
 			HarmonicMarkerCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(HarmonicMarkerCount, "HarmonicMarkerCount"), GetDefaultValue(HarmonicMarkerCount, "HarmonicMarkerCount"));
 			SplWeighting = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(SplWeighting, "SplWeighting"), GetDefaultValue(SplWeighting, "SplWeighting"));
 			VehicleScanInterval = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(VehicleScanInterval, "VehicleScanInterval"), GetDefaultValue(VehicleScanInterval, "VehicleScanInterval"));
-			Window = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(Window, "WindowType"), GetDefaultValue(Window, "WindowType"));
+			Window = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(Window, nameof(Window)), GetDefaultValue(Window, nameof(Window)));
 			DisplayAdvancedPowertrainConfiguration = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(DisplayAdvancedPowertrainConfiguration, "DisplayAdvancedPowertrainConfiguration"), GetDefaultValue(DisplayAdvancedPowertrainConfiguration, "DisplayAdvancedPowertrainConfiguration"));
 			DisplayVehicleDiagram = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(DisplayVehicleDiagram, "DisplayVehicleDiagram"), GetDefaultValue(DisplayVehicleDiagram, "DisplayVehicleDiagram"));
-			ScanTimeIndex = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(ScanTimeIndex, "scantime"), GetDefaultValue(ScanTimeIndex, "scantime"));
+			ScanTimeIndex = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(ScanTimeIndex, nameof(ScanTimeIndex)), GetDefaultValue(ScanTimeIndex, nameof(ScanTimeIndex)));
 			AdvancedMode = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(AdvancedMode, "AdvancedMode"), GetDefaultValue(AdvancedMode, "AdvancedMode"));
 			CalculateRoadSpeed = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(CalculateRoadSpeed, "CalculateRoadSpeed"), GetFeatureValue(CalculateRoadSpeed, "CalculateRoadSpeed"));
 			HighThreshold = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(HighThreshold, "HighThreshold"), GetDefaultValue(HighThreshold, "HighThreshold"));
 			EnableNvhWizard = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(EnableNvhWizard, "EnableNvhWizard"), GetFeatureValue(EnableNvhWizard, "EnableNvhWizard"));
-			FftCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(FftCount, "FFTCount"), GetFeatureValue(FftCount, "FFTCount"));
+			FftCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(FftCount, nameof(FftCount)), GetFeatureValue(FftCount, nameof(FftCount)));
 			LowThreshold = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(LowThreshold, "LowThreshold"), GetDefaultValue(LowThreshold, "LowThreshold"));
-			AccelerationUnitType = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(AccelerationUnitType, "GScale"), GetDefaultValue(AccelerationUnitType, "GScale"));
+			AccelerationUnitType = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(AccelerationUnitType, nameof(AccelerationUnitType)), GetDefaultValue(AccelerationUnitType, nameof(AccelerationUnitType)));
 			string xmlName = GetXmlName(FilterType, "FilterType");
 			if (XmlDocumentTools.NodeExists(xmlNode, GetXmlName(FilterType, "FilterType")))
 			{
@@ -501,8 +501,8 @@ namespace NoiseVibrationHarshness.Settings
 			{
 				FilterType = Filter.None;
 			}
-			MaxFrequencyOfInterestValue = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(MaxFrequencyOfInterestValue, "MaxFreqOfInterest"), GetFeatureValue(MaxFrequencyOfInterestValue, "MaxFreqOfInterest"));
-			MaxFrequencyOfInterestUnits = (char)XmlDocumentTools.ReadElement(xmlNode, "MaxFreqOfInterestUnits", (byte)GetDefaultValue(MaxFrequencyOfInterestUnits, "MaxFreqOfInterestUnits"));
+			MaxFrequencyOfInterestValue = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(MaxFrequencyOfInterestValue, nameof(MaxFrequencyOfInterestValue)), GetFeatureValue(MaxFrequencyOfInterestValue, nameof(MaxFrequencyOfInterestValue)));
+			MaxFrequencyOfInterestUnits = (char)XmlDocumentTools.ReadElement(xmlNode, "MaxFreqOfInterestUnits", (byte)GetDefaultValue(MaxFrequencyOfInterestUnits, nameof(MaxFrequencyOfInterestUnits)));
 		}
 	}
 }
