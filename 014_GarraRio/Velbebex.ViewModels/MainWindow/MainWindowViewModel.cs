@@ -13,11 +13,23 @@ using Velbebex.Helpers.Files;
 using Velbebex.Interfaces.Table;
 using Velbebex.MVVM.Base;
 using Velbebex.MVVM.Commands;
+using Velbebex.MVVM.Interfaces;
 using Velbebex.MVVM.IoC;
 using Velbebex.Services.Dialogs;
 using Velbebex.Services.Layouts;
 using Velbebex.Services.Viewports;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.ExportDecoder;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.RunExternal;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Save;
+using Velbebex.ViewModels.Actions.ActionCallbacks.CallbackItems.Options.Sounds;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.Masks;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.MeasurementLimit;
+using Velbebex.ViewModels.Actions.ActionEvents.Options.SerialDecoding;
 using Velbebex.ViewModels.ChannelOptions;
+using Velbebex.ViewModels.DemoSignals;
+using Velbebex.ViewModels.DigitalChannels;
+using Velbebex.ViewModels.SignalGenerator;
+using Velbebex.ViewModels.SignalGenerator.OptionsPanel.BasicTab;
 using Velbebex.ViewModels.ConnectDetect;
 using Velbebex.ViewModels.Dialogs;
 using Velbebex.ViewModels.Dialogs.Printing;
@@ -33,6 +45,7 @@ using Velbebex.ViewModels.SaveFileProcess;
 using Velbebex.ViewModels.Notes;
 using Velbebex.ViewModels.OptionsPanel;
 using Velbebex.ViewModels.SetupWizard;
+using Velbebex.ViewModels.Settings.Shortcuts;
 using Velbebex.ViewModels.Timebase;
 using Velbebex.ViewModels.Toolbars;
 using Velbebex.ViewModels.VehicleDetails;
@@ -65,6 +78,7 @@ namespace Velbebex.ViewModels.MainWindow
 
         private readonly PPS.Application application = Velbebex.GarraRio.Bootstrap.CreateBindingManager().SetupDevices;
         private readonly Dictionary<Type, ToolViewModelBase> tools = new Dictionary<Type, ToolViewModelBase>();
+        private readonly DigitalPinsViewModel digitalPins;
         private bool toolboxCurrentlyBusy;
         private string lastFilePath;
 
@@ -94,6 +108,30 @@ namespace Velbebex.ViewModels.MainWindow
             MeasurementsOptions = new MeasurementsOptionsPanelViewModel(Measurements);
             WaveformNavigatorOptions = new WaveformNavigatorOptionsPanelViewModel(Navigator);
             SettingsOptions = new SettingsOptionsPanelViewModel();
+            ActionOptions = new ActionOptionsPanelViewModel(
+                new SaveCallbackLocationViewModel(Bootstrap.DataFolder), new SaveCallbackSavePreferenceViewModel(),
+                new RunExternalCallbackLocationViewModel(null), new RunExternalCallbackArgumentsViewModel(),
+                new SoundCallbackSoundPreferenceViewModel(), new SoundCustomFilePreferenceViewModel(null),
+                new ExportDecoderCallbackLocationViewModel(null), new ExportDecoderCallbackSourcesViewModel(SerialDecoders.Select(d => d.Name)),
+                new MaskEventSourcesViewModel(Masks.Select(m => m.Name)), new SerialDecoderEventSourcesViewModel(SerialDecoders.Select(d => d.Name)),
+                new MeasurementLimitEventSourcesViewModel(Measurements.AllLozenges.Select(l => l.Name)));
+
+            // The demo device's generators on the properties sheet; the arbitrary wave type opens the AWG
+            var signalGenerator = new SignalGeneratorBasicTabViewModel();
+            var demoSignalsGroup = new DemoSignalsGroupViewModel("Demo signals", Color.FromArgb(255, 148, 103, 189));
+            demoSignalsGroup.SetShowPanel(() => OptionsPanel.Toggle(DemoSignalsOptions));
+            var signalGeneratorGroup = new SignalGeneratorGroupViewModel("Signal generator", Color.FromArgb(255, 140, 86, 75));
+            signalGeneratorGroup.SetShowPanel(() => OptionsPanel.Toggle(SignalGeneratorOptions));
+            SignalGeneratorOptions = new SignalGeneratorOptionsPanelViewModel(signalGenerator);
+            Generators = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> { demoSignalsGroup, signalGeneratorGroup };
+            ShouldDispose(signalGenerator.AttachMethodUp(() => signalGenerator.WaveType, w => { if (w == "Arbitrary") OptionsPanel.CurrentOption = AwgOptions; }));
+
+            // The digital inputs of the demo device (D0–D15) on the properties sheet; groups of them are added from their options
+            digitalPins = new DigitalPinsViewModel(16, AddDigitalGroup);
+            var digitalChannels = new DigitalChannelsGroupViewModel("Digital channels", Color.FromArgb(255, 23, 190, 207), digitalPins);
+            DigitalChannelsOptions = new DigitalChannelsOptionsPanelViewModel(digitalPins);
+            digitalChannels.SetShowPanel(() => OptionsPanel.Toggle(DigitalChannelsOptions));
+            DigitalChannels.Add(digitalChannels);
 
             // Tools
             CreateTools();
@@ -102,12 +140,13 @@ namespace Velbebex.ViewModels.MainWindow
             {
                 new MoreToolsGroupViewModel("MoreTools.Group.File", Tool<OpenDialogToolbarViewModel>(), Tool<SaveDialogToolbarViewModel>(), Tool<PrintToolbarViewModel>(), Tool<CopyAsImageToolbarViewModel>(), Tool<CopyAsTextToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Analysis", Tool<MeasurementsToolbarViewModel>(), Tool<RulersToolbarViewModel>(), Tool<MathChannelsToolbarViewModel>(), Tool<ReferenceWaveformToolbarViewModel>(), Tool<MasksToolbarViewModel>(), Tool<SerialDecodingToolbarViewModel>(), Tool<DeepMeasureToolbarViewModel>(), Tool<ActionsToolbarViewModel>()),
-                new MoreToolsGroupViewModel("MoreTools.Group.View", Tool<ViewportsToolbarViewModel>(), Tool<NotesToolbarViewModel>(), Tool<ConnectDetectToolbarViewModel>(), Tool<ChannelLabelsToolbarViewModel>(), Tool<FullscreenModeToolbarViewModel>(), Tool<WaveformManagerToolbarViewModel>(), Tool<WaveformLibraryToolbarViewModel>(), Tool<VelbebexAiToolbarViewModel>()),
+                new MoreToolsGroupViewModel("MoreTools.Group.View", Tool<ViewportsToolbarViewModel>(), Tool<NotesToolbarViewModel>(), Tool<AnnotationsToolsPanelViewModel>(), Tool<ConnectDetectToolbarViewModel>(), Tool<ChannelLabelsToolbarViewModel>(), Tool<FullscreenModeToolbarViewModel>(), Tool<WaveformManagerToolbarViewModel>(), Tool<WaveformLibraryToolbarViewModel>(), Tool<VelbebexAiToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Setup", Tool<ConnectDeviceToolbarViewModel>(), Tool<AutoSetupToolbarViewModel>(), Tool<DefaultSetupToolbarViewModel>(), Tool<ResetConfigurationToolbarViewModel>(), Tool<SetupWizardToolbarViewModel>(), Tool<VehicleDetailsToolbarViewModel>(), Tool<InstrumentsToolbarViewModel>(), Tool<GuidedTestsToolbarViewModel>()),
                 new MoreToolsGroupViewModel("MoreTools.Group.Help", Tool<SettingsToolbarViewModel>(), Tool<HelpToolbarViewModel>(), Tool<SendFeedbackToolbarViewModel>(), Tool<AboutToolbarViewModel>())
             });
             Tool<MoreToolsToolsPanelViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
             Tool<MoreToolsToolbarViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+            SettingsOptions.Settings.Add(RegisterShortcuts());
 
             // Toolbars along the top
             var timebaseToolbar = new TimebaseToolbarViewModel();
@@ -117,13 +156,15 @@ namespace Velbebex.ViewModels.MainWindow
             var bufferToolbar = new WaveformBufferToolbarViewModel();
             bufferToolbar.SetShowPanel(() => OptionsPanel.Toggle(WaveformNavigatorOptions));
             Favourites = new FavouritesToolbarTrayViewModel(tools.Values);
+            var captureMode = new CaptureModeToolbarViewModel();
+            ShouldDispose(captureMode.AttachMethodUp(() => captureMode.SelectedIndex, ShowCaptureMode));
             ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
             {
                 timebaseToolbar,
                 triggerToolbar,
                 bufferToolbar,
                 new ResolutionToolbarViewModel(),
-                new CaptureModeToolbarViewModel(),
+                captureMode,
                 new CapturePlaybackToolbarViewModel(),
                 new NotificationLogoToolbarViewModel(),
                 Favourites
@@ -195,6 +236,21 @@ namespace Velbebex.ViewModels.MainWindow
 
         public MoreToolsOptionsPanelViewModel MoreToolsOptions { get; }
 
+        public ActionOptionsPanelViewModel ActionOptions { get; }
+
+        public PersistenceOptionsPanelViewModel PersistenceOptions { get; } = new PersistenceOptionsPanelViewModel();
+
+        public DemoSignalsOptionsPanelViewModel DemoSignalsOptions { get; } = new DemoSignalsOptionsPanelViewModel();
+
+        public SignalGeneratorOptionsPanelViewModel SignalGeneratorOptions { get; }
+
+        public AwgOptionsPanelViewModel AwgOptions { get; } = new AwgOptionsPanelViewModel();
+
+        public DigitalChannelsOptionsPanelViewModel DigitalChannelsOptions { get; }
+
+        /// <summary>The demo signals and the signal generator of the device, on the properties sheet.</summary>
+        public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Generators { get; }
+
         public VehicleDetailsViewModel VehicleDetails { get; } = new VehicleDetailsViewModel();
 
         public PanelPosition PanelsPosition
@@ -263,9 +319,10 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new MasksToolbarViewModel(), () => OptionsPanel.Toggle(new MaskOptionsPanelViewModel(Channels[0].Name)));
             Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new SerialDecodingOptionsPanelViewModel()));
             Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
-            Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(new ActionOptionsPanelViewModel()));
+            Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
             Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
+            Add(new AnnotationsToolsPanelViewModel(), () => Graph.Annotations.Add(new Velbebex.ViewModels.Annotations.TextAnnotationViewModel { ProportionalX = 0.5, ProportionalY = 0.5 }));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
             Add(new ChannelLabelsToolbarViewModel(), () => OptionsPanel.Toggle(ChannelOptions[Channels[0]]));
             Add(new FullscreenModeToolbarViewModel(), ToggleFullscreen);
@@ -287,6 +344,23 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new AboutToolbarViewModel(), () => Dialogs?.ShowModal(new AboutBoxViewModel { DeviceModel = "Demo", Connected = false }));
             Tool<GuidedTestsToolbarViewModel>().IsEnabled = Tool<GuidedTestsToolsPanelViewModel>().IsEnabled =
                 Velbebex.Services.FeatureFlagging.FeatureFlag.IsEnabled(Velbebex.Services.FeatureFlagging.FeatureName.Guided);
+        }
+
+        /// <summary>Gives tools their keys (the main window hands its keys to the keyboard service); the settings list them.</summary>
+        private ShortcutsCategoryViewModel RegisterShortcuts()
+        {
+            var keyboard = VelbebexIoC.Default.Resolve<IKeyboardService>(nameof(MainWindowViewModel));
+            var shortcuts = new (KeyCombination Keys, string Description, ToolViewModelBase Tool)[]
+            {
+                (new KeyCombination(Key.O, ModifierKeys.Control), "Open a file", Tool<OpenDialogToolbarViewModel>()),
+                (new KeyCombination(Key.S, ModifierKeys.Control), "Save", Tool<SaveDialogToolbarViewModel>()),
+                (new KeyCombination(Key.P, ModifierKeys.Control), "Print", Tool<PrintToolbarViewModel>()),
+                (new KeyCombination(Key.F11, ModifierKeys.None), "Full screen", Tool<FullscreenModeToolbarViewModel>()),
+                (new KeyCombination(Key.F1, ModifierKeys.None), "Help", Tool<HelpToolbarViewModel>())
+            };
+            foreach (var shortcut in shortcuts)
+                keyboard?.Register(shortcut.Keys, () => shortcut.Tool.PressButton.Execute(null));
+            return new ShortcutsCategoryViewModel("Shortcuts", shortcuts.Select(s => new ShortcutsItemViewModel(s.Description, s.Keys.ToString())));
         }
 
         private enum ViewportMemberKind
@@ -403,6 +477,16 @@ namespace Velbebex.ViewModels.MainWindow
             Dialogs?.ShowModal(selection);
         }
 
+        /// <summary>Adds a group of the digital inputs to the properties sheet and opens its options.</summary>
+        private void AddDigitalGroup()
+        {
+            var group = new DigitalGroupViewModel($"Group {DigitalGroups.Count + 1}", Color.FromArgb(255, 23, 190, 207), digitalPins.Pins);
+            var options = new DigitalGroupOptionsPanelViewModel(group);
+            group.SetShowPanel(() => OptionsPanel.Toggle(options));
+            DigitalGroups.Add(group);
+            OptionsPanel.CurrentOption = options;
+        }
+
         private void ShowSetupWizard()
         {
             Dialogs?.ShowModal(new SetupWizardViewModel(new[]
@@ -421,6 +505,15 @@ namespace Velbebex.ViewModels.MainWindow
             var viewport = MainViewportGrid.ViewportGrids[0].Viewports[0];
             foreach (var member in viewport.MemberHeaders.Where(m => !(m is GraphMemberHeaderViewModel)).ToArray())
                 viewport.MemberHeaders.Remove(member);
+        }
+
+        /// <summary>Scope, persistence or spectrum: the timebase panel shows the tabs of the mode; persistence opens its options.</summary>
+        private void ShowCaptureMode(int mode)
+        {
+            TimebaseOptions.ShowPersistenceTabs = mode == 1;
+            TimebaseOptions.ShowSpectrumTabs = mode == 2;
+            if (mode == 1)
+                OptionsPanel.CurrentOption = PersistenceOptions;
         }
 
         private void OnMachineChanged()

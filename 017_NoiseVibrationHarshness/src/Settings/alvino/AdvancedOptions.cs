@@ -38,6 +38,14 @@ namespace NoiseVibrationHarshness.Settings
 		private bool cjb;
 		private double cjc = 100.0;
 		private readonly Lock cjd = new Lock();
+
+		/// <summary>
+		/// The options with the defaults of the features (FFT bin count, wizard, road speed, frequency of interest).
+		/// </summary>
+		public AdvancedOptions(MelnoZa.Common.Security.FeaturesLookup featuresLookup)
+			: base(featuresLookup)
+		{
+		}
 		private readonly float[] _scanTimes = new float[5] { 0.3f, 0.5f, 1f, 2f, 3f };
 		private bool cje;
 		private bool cjf;
@@ -163,7 +171,7 @@ namespace NoiseVibrationHarshness.Settings
 			{
 				if (value < 256 || value > 1048576)
 				{
-					value = GetFeatureValue(FftCount, "FFTBinCount");
+					value = GetFeatureValue(FftCount, nameof(FftCount));
 				}
 				ChangeSetting(ref cir, value, "FFTBinCount");
 			}
@@ -437,10 +445,10 @@ namespace NoiseVibrationHarshness.Settings
 		public override void SetDefaultValues()
 		{
 			base.SetDefaultValues();
-			SetFeatureValue(FftCount, "FFTBinCount");
-			SetFeatureValue(EnableNvhWizard, "NVHWizard");
-			SetFeatureValue(CalculateRoadSpeed, "CalculateRoadSpeed");
-			SetFeatureValue(MaxFrequencyOfInterestValue, "MaxFreqOfInterest");
+			SetFeatureValue(FftCount);
+			SetFeatureValue(EnableNvhWizard);
+			SetFeatureValue(CalculateRoadSpeed);
+			SetFeatureValue(MaxFrequencyOfInterestValue);
 		}
 
 		public void SaveXML(XmlWriter writer)
@@ -457,17 +465,17 @@ namespace NoiseVibrationHarshness.Settings
 			HarmonicMarkerCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(HarmonicMarkerCount, "HarmonicMarkerCount"), GetDefaultValue(HarmonicMarkerCount, "HarmonicMarkerCount"));
 			SplWeighting = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(SplWeighting, "SplWeighting"), GetDefaultValue(SplWeighting, "SplWeighting"));
 			VehicleScanInterval = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(VehicleScanInterval, "VehicleScanInterval"), GetDefaultValue(VehicleScanInterval, "VehicleScanInterval"));
-			Window = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(Window, "WindowType"), GetDefaultValue(Window, "WindowType"));
+			Window = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(Window, nameof(Window)), GetDefaultValue(Window, nameof(Window)));
 			DisplayAdvancedPowertrainConfiguration = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(DisplayAdvancedPowertrainConfiguration, "DisplayAdvancedPowertrainConfiguration"), GetDefaultValue(DisplayAdvancedPowertrainConfiguration, "DisplayAdvancedPowertrainConfiguration"));
 			DisplayVehicleDiagram = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(DisplayVehicleDiagram, "DisplayVehicleDiagram"), GetDefaultValue(DisplayVehicleDiagram, "DisplayVehicleDiagram"));
-			ScanTimeIndex = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(ScanTimeIndex, "scantime"), GetDefaultValue(ScanTimeIndex, "scantime"));
+			ScanTimeIndex = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(ScanTimeIndex, nameof(ScanTimeIndex)), GetDefaultValue(ScanTimeIndex, nameof(ScanTimeIndex)));
 			AdvancedMode = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(AdvancedMode, "AdvancedMode"), GetDefaultValue(AdvancedMode, "AdvancedMode"));
 			CalculateRoadSpeed = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(CalculateRoadSpeed, "CalculateRoadSpeed"), GetFeatureValue(CalculateRoadSpeed, "CalculateRoadSpeed"));
 			HighThreshold = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(HighThreshold, "HighThreshold"), GetDefaultValue(HighThreshold, "HighThreshold"));
 			EnableNvhWizard = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(EnableNvhWizard, "EnableNvhWizard"), GetFeatureValue(EnableNvhWizard, "EnableNvhWizard"));
-			FftCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(FftCount, "FFTCount"), GetFeatureValue(FftCount, "FFTCount"));
+			FftCount = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(FftCount, nameof(FftCount)), GetFeatureValue(FftCount, nameof(FftCount)));
 			LowThreshold = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(LowThreshold, "LowThreshold"), GetDefaultValue(LowThreshold, "LowThreshold"));
-			AccelerationUnitType = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(AccelerationUnitType, "GScale"), GetDefaultValue(AccelerationUnitType, "GScale"));
+			AccelerationUnitType = XmlDocumentTools.ReadElementAsEnum(xmlNode, GetXmlName(AccelerationUnitType, nameof(AccelerationUnitType)), GetDefaultValue(AccelerationUnitType, nameof(AccelerationUnitType)));
 			string xmlName = GetXmlName(FilterType, "FilterType");
 			if (XmlDocumentTools.NodeExists(xmlNode, GetXmlName(FilterType, "FilterType")))
 			{
@@ -493,8 +501,8 @@ namespace NoiseVibrationHarshness.Settings
 			{
 				FilterType = Filter.None;
 			}
-			MaxFrequencyOfInterestValue = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(MaxFrequencyOfInterestValue, "MaxFreqOfInterest"), GetFeatureValue(MaxFrequencyOfInterestValue, "MaxFreqOfInterest"));
-			MaxFrequencyOfInterestUnits = (char)XmlDocumentTools.ReadElement(xmlNode, "MaxFreqOfInterestUnits", (byte)GetDefaultValue(MaxFrequencyOfInterestUnits, "MaxFreqOfInterestUnits"));
+			MaxFrequencyOfInterestValue = XmlDocumentTools.ReadElement(xmlNode, GetXmlName(MaxFrequencyOfInterestValue, nameof(MaxFrequencyOfInterestValue)), GetFeatureValue(MaxFrequencyOfInterestValue, nameof(MaxFrequencyOfInterestValue)));
+			MaxFrequencyOfInterestUnits = (char)XmlDocumentTools.ReadElement(xmlNode, "MaxFreqOfInterestUnits", (byte)GetDefaultValue(MaxFrequencyOfInterestUnits, nameof(MaxFrequencyOfInterestUnits)));
 		}
 	}
 }
