@@ -133,9 +133,23 @@ public sealed class HostJobTests
             Assert.Equal("Misfire check", options[CommonOptions.Notes]);
             Assert.Equal("WHILLMANIMP000002", options[CommonOptions.VehicleId]);
             Assert.Equal(VehicleIdHashCreator.CreateHash("WHILLMANIMP000002", false).ToString(CultureInfo.InvariantCulture), options[CommonOptions.ShowCommandsText]);
-            Assert.Equal("StartTest", reader.ReadString());   // the battery test's own data, led by its file type
+            Assert.Equal("Battery Test", reader.ReadString());   // the battery test's own data, led by its plug-in's name
             Assert.True(new AppendedFileDataReader(stream).StreamIsInAppendedDataFormat);
         }
+    }
+
+    [Fact]
+    public void H05_OpeningASavedFileStartsItsPlugInWithTheSavedOptions()
+    {
+        Activate("StarterTestPlugInDescriptor");
+        var clicked = host.Form.BeginInvoke(new Action(host.MenuItem("FileMenu", "FileNewItem").PerformClick));
+        var dialog = Host.WaitFor(() => host.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm")));
+        host.Ui(() => Host.ChooseFile(dialog, SavedFile));
+        host.CloseDialogsUntil(() => clicked.IsCompleted && host.ActivationDone);
+        host.Form.EndInvoke(clicked);
+
+        Assert.Equal("Battery Test", host.PlugIn.Descriptor.Name);
+        Assert.Equal("WHILLMANIMP000002", host.Ui(() => Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(CommonOptions.VehicleId).Value));
     }
 
     [Fact]

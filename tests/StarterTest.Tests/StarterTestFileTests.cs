@@ -23,7 +23,7 @@ namespace StarterTest.Tests
             return new StarterTestForm(new StarterTestPlugInDescriptor(), new Property<IConverter>(() => none, c => none = c));
         }
 
-        // The plug-in data as StarterTestSerializer writes it: "StarterTest" 1.0, time, event log, two signals
+        // The plug-in data as StarterTestSerializer writes it: its name, 1.0, time, event log, two signals
         private static byte[] Written(bool metaHeader)
         {
             var start = StarterTestAnalyserTests.Start(60, 0.4f, 120f);
@@ -40,7 +40,7 @@ namespace StarterTest.Tests
                     writer.Write("Testmake");
                 }
 
-                writer.Write("StarterTest");
+                writer.Write("Zalnodex AT Starter Test 2.1");
                 writer.Write(1);
                 writer.Write(0);
                 writer.Write(new DateTime(2024, 5, 6, 7, 8, 9).ToBinary());
@@ -82,12 +82,12 @@ namespace StarterTest.Tests
         public void OtherFilesAreRefused()
         {
             byte[] file = Written(false);
-            file[1] = (byte)'X';  // "XtarterTest"
+            file[1] = (byte)'X';  // "Xalnodex AT Starter Test 2.1"
             using var plugIn = NewPlugIn();
             Assert.Throws<StreamDecodingException>(() => plugIn.LoadFromBinaryReader(new BinaryReader(new MemoryStream(file)), new Version(1, 0), null, "", default));
 
             file = Written(false);
-            file[12 + 4] = 1;  // version 1.1
+            file[1 + 28 + 4] = 1;  // version 1.1, after the name and the major version
             var refused = Assert.Throws<MelnoZa.Common.Loading.FileVersionNotSupportedException>(() => plugIn.LoadFromBinaryReader(new BinaryReader(new MemoryStream(file)), new Version(1, 0), null, "", default));
             Assert.Contains("1.1", refused.Message);
         }

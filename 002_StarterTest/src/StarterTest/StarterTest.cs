@@ -18,7 +18,7 @@ using MelnoZa.Common.Properties;
 
 internal static class StarterTestSerializer
 {
-	private const string FileTypeString = "StarterTest";
+	private const string FileTypeString = "Zalnodex AT Starter Test 2.1";
 
 	private static readonly CompositeFormat CouldNotLoadFromStreamFormat = CompositeFormat.Parse(Resources.CouldNotLoadFromStream);
 	private static readonly CompositeFormat FileVersionNotSupportedFormat = CompositeFormat.Parse(Resources.Message_FileVersionNotSupport);

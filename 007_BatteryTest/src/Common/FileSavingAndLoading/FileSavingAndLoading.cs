@@ -14,7 +14,7 @@ namespace BatteryTest
 {
     public static class FileSavingAndLoading
     {
-        private const string FileHeader = "StartTest";
+        private const string FileHeader = "Battery Test";
 
         private const int ReservedFlagCount = 8;
 

@@ -15,7 +15,7 @@ namespace CylinderCompression
     /// </summary>
     public static class FileLoader
     {
-        private const String CompressionTest = "CompressionTest";
+        private const String CompressionTest = "CYLINDER COMPRESSION TEST";
 
         public static CompressionTestArguments Load(
             BinaryReader br,

@@ -33,8 +33,8 @@ namespace MelnoZa.Common.Options
 
         public override object DefaultValue
         {
-            get { return null; }
-            set { throw new NotSupportedException(); }
+            get { return this.defaultValue; }
+            set { this.defaultValue = value; }
         }
 
         public override object? Value
@@ -154,6 +154,7 @@ namespace MelnoZa.Common.Options
         VehicleModelComboBox? modelCombo;
         Make? make;
         Model? model;
+        object? defaultValue;
         // Used by DIspose pattern
         private bool disposed;
     }
