@@ -592,7 +592,7 @@ public class TachController : ITachController, IDisposable
 
 	private static UnitBase GetRoadSpeedUnits()
 	{
-		Unit unit = (Unit)SimpleIoC.Current.Resolve<ICommonOptions>().Option("Unit").Value;
+		Unit unit = (Unit)SimpleIoC.Current.Resolve<ICommonOptions>().Option("RoadSpeedUnit").Value;
 		if (unit == null)
 		{
 			return RoadSpeedUnits.Kph;
