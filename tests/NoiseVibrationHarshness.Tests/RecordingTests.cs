@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Reflection;
+using BrivaVik.Signals;
+using MelnoZa.Common.Interfaces;
+using NoiseVibrationHarshness.ViewModels.Dialogs;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class RecordingTests
+    {
+        private readonly Host host;
+
+        public RecordingTests(Host host) => this.host = host;
+
+        /// <summary>Writes a mono 16-bit WAV file of <paramref name="seconds"/> of a sine of <paramref name="hertz"/>.</summary>
+        internal static string MakeWav(double hertz, int rate, double seconds)
+        {
+            string path = Path.Combine(Host.DataHome, $"tone{hertz}.wav");
+            int n = (int)(rate * seconds);
+            using var w = new BinaryWriter(File.Create(path));
+            w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
+            w.Write(16); w.Write((short)1); w.Write((short)1); w.Write(rate); w.Write(2 * rate); w.Write((short)2); w.Write((short)16);
+            w.Write("data".ToCharArray()); w.Write(2 * n);
+            for (int i = 0; i < n; i++)
+            {
+                w.Write((short)(16000 * Math.Sin(2 * Math.PI * hertz * i / rate)));
+            }
+
+            return path;
+        }
+
+        // N13: the audio file dialog's model reads the WAV file (as its Open command does once the file is
+        // chosen) and its Create command hands on a signal of it (the WPF window cannot load under Mono).
+        [Fact]
+        public void N13_AnAudioFileBecomesASignal()
+        {
+            host.OpenPlugIn();
+            var signal = host.Ui(() =>
+            {
+                var model = new LoadAudioFileViewModel();
+                typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(MakeWav(100, 8000, 0.5)));
+                model.FileOpened = true;
+                SignalCreatedEventArgs created = null;
+                model.SignalCreated += (s, e) => created = e;
+                model.CreateSignalCommand.Execute(null);
+                return created;
+            });
+
+            Assert.Equal(8000, signal.SampleRate);
+            var samples = (SignalS)signal.Signal;
+            Assert.Equal(4000, samples.Length);
+            Assert.Equal(1f / 8000, samples.ScaleX);
+            Assert.Equal((short)(16000 * Math.Sin(2 * Math.PI * 100 * 20 / 8000)), samples.Data[20]);
+        }
+    }
+}
