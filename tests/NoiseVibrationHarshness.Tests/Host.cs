@@ -69,13 +69,29 @@ namespace NoiseVibrationHarshness.Tests
                 {
                     foreach (var shown in Application.OpenForms.Cast<Form>().Where(f => f != Form && f.Visible).ToArray())
                     {
-                        (dialog ?? (f => f.Close()))(shown);
+                        (dialog ?? CloseAfterSetupWizardStep)(shown);
                     }
                 });
                 return clicked.IsCompleted;
             });
             Form.EndInvoke(clicked);
             return PlugIn;
+        }
+
+        /// <summary>The steps the set-up wizard showed as the plug-in opened: its first, and the one its "new test" button led to.</summary>
+        public List<string> SetupWizardSteps { get; } = new List<string>();
+
+        private void CloseAfterSetupWizardStep(Form shown)
+        {
+            if (shown is TSWizards.BaseWizard wizard && SetupWizardSteps.Count == 0)
+            {
+                TSWizards.BaseStep Step() => All(wizard).OfType<TSWizards.BaseStep>().First(s => s.Wizard != null && s.Visible);
+                SetupWizardSteps.Add(Step().Name);
+                ((Button)Step().Controls.Find("button1", true)[0]).PerformClick(); // "new test"
+                SetupWizardSteps.Add(Step().Name);
+            }
+
+            shown.Close();
         }
 
         public static IEnumerable<Control> All(Control parent) =>

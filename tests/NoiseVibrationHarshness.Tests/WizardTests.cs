@@ -1,0 +1,23 @@
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class WizardTests
+    {
+        private readonly Host host;
+
+        public WizardTests(Host host) => this.host = host;
+
+        // N2: opening the plug-in shows its set-up wizard on the welcome step; its "new test" button moves on to the next step.
+        [Fact]
+        public void N02_TheSetupWizardOpensAndMovesOnFromItsWelcome()
+        {
+            host.OpenPlugIn();
+
+            Assert.Equal(2, host.SetupWizardSteps.Count);
+            Assert.Equal("WelcomeStep", host.SetupWizardSteps[0]);
+            Assert.NotEqual("WelcomeStep", host.SetupWizardSteps[1]);
+        }
+    }
+}
