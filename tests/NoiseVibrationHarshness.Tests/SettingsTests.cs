@@ -2,6 +2,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Settings;
+using NoiseVibrationHarshness.Settings.HardwareConfiguration;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -33,6 +34,24 @@ namespace NoiseVibrationHarshness.Tests
             bool loaded = host.Ui(() => (bool)typeof(VibrationAnalyser).GetMethod("TryLoadCustomSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null));
             Assert.True(loaded);
             Assert.Equal(3, options.ScanTimeIndex);
+        }
+
+        // N7: the channel set-up's hardware configuration is saved with the settings and read back with the scope.
+        [Fact]
+        public void N07_TheHardwareConfigurationSavesAndLoads()
+        {
+            var plugIn = host.OpenPlugIn();
+            var hardware = host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration);
+            var chosen = host.Ui(() => hardware.SensorSetup) == SensorSetup.SingleAxis ? SensorSetup.ThreeAxis : SensorSetup.SingleAxis;
+
+            host.Ui(() => hardware.SensorSetup = chosen);
+            host.Ui(() => plugIn.Menu.DropDownItems[0].PerformClick());
+            host.Ui(() => hardware.SensorSetup = chosen == SensorSetup.SingleAxis ? SensorSetup.ThreeAxis : SensorSetup.SingleAxis);
+            Assert.NotEqual(chosen, host.Ui(() => hardware.SensorSetup));
+            bool loaded = host.Ui(() => (bool)typeof(VibrationAnalyser).GetMethod("TryLoadChannelSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null));
+
+            Assert.True(loaded);
+            Assert.Equal(chosen, host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration.SensorSetup));
         }
     }
 }
