@@ -194,7 +194,7 @@ public partial class ObdiiControllerPopUp : Form, IVciCommunicationHandlerListen
 
         list.AddRange(customFunctions);
 
-        list.SaveAsXml(writer, "NoiseVibrationPidCreator", ObdiiPropertySet.All);
+        list.SaveAsXml(writer, "velbebex_obdii_pid_profile", ObdiiPropertySet.All);
     }
 
     private static DialogResult ShowExportDialog(out string fileName)
@@ -232,7 +232,7 @@ public partial class ObdiiControllerPopUp : Form, IVciCommunicationHandlerListen
     {
         using XmlWriter writer = XmlWriter.Create(stream);
 
-        writer.WriteStartElement("root");
+        writer.WriteStartElement("velbebex_exported_ecu_messaging_configuration");
 
         CreatePidAsXml(writer, customFunctions);
 

@@ -1,0 +1,42 @@
+using System;
+using System.Collections;
+using System.Drawing.Printing;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class PrintTests
+    {
+        private readonly Host host;
+
+        public PrintTests(Host host) => this.host = host;
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        // N17: the plug-in's report (the active analysis view, the channel information and the time view) prints to a preview.
+        [Fact]
+        public void N17_TheReportPrintsToAPreview()
+        {
+            // the printer stand-in (stubs/cups) before System.Drawing looks for CUPS
+            Assert.NotEqual(IntPtr.Zero, dlopen(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libcups.so.2"), 0x102));
+            var plugIn = host.OpenPlugIn();
+
+            var (parts, pages) = host.Ui(() =>
+            {
+                var document = plugIn.PrintDocument;
+                document.PrintController = new PreviewPrintController();
+                document.Print();
+                var printables = (IList)document.GetType().GetField("_mParts", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(document);
+                return (printables.Count, ((PreviewPrintController)document.PrintController).GetPreviewPageInfo());
+            });
+
+            Assert.Equal(3, parts);
+            Assert.Single(pages);
+        }
+    }
+}
