@@ -56,5 +56,24 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(1f / 8000, samples.ScaleX);
             Assert.Equal((short)(16000 * Math.Sin(2 * Math.PI * 100 * 20 / 8000)), samples.Data[20]);
         }
+    
+        // N3: with the host's (unlicensed) scope stand-in connected, Record is refused by the licence check: no capture starts.
+        [Fact]
+        public void N03_RecordingIsRefusedOnAnUnlicensedScope()
+        {
+            var plugIn = host.OpenPlugIn();
+            var device = Host.WaitFor(() => MelnoZa.ScopeDeviceManager.Device);
+            object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+            var capture = Field(plugIn, "captureController");
+            Host.WaitUntil(() => host.Ui(() => capture.GetType().GetProperty("ScopeDevice").GetValue(capture)) == device);
+            Assert.True(device.IsConnected);
+            object wanted() => Field(capture, "wantedCaptureState");
+            var before = wanted();
+
+            host.Ui(plugIn.StartCapture);
+
+            Assert.False(host.Ui(() => ((InterfaceManager)Field(plugIn, "interfaceManager")).Capturing));
+            Assert.Equal(before, wanted());
+        }
     }
 }
