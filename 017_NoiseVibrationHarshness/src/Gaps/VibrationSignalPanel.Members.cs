@@ -18,16 +18,11 @@ internal sealed partial class VibrationSignalPanel
     }
 
     /// <summary>
-    /// Moves the selection marker and the RPM/road-speed band to the selected range, or, with no selection,
-    /// just repaints the graph (the stored markers are drawn by the graph itself).
+    /// Repaints the graph with its markers (the stored markers are drawn by the graph itself). It does not move
+    /// the selection marker: <see cref="UpdateTimeMarkerFromNewViewRange"/> ends by calling this.
     /// </summary>
     private void UpdateMarkerDisplay()
     {
-        if (_interfaceManager.CurrentSelection is not null && !_interfaceManager.SignalHistory.Signals.AllElementsHoldDefaultValue)
-        {
-            UpdateTimeMarkerFromNewViewRange(GetSelectedRange());
-        }
-
         MainGraph.Invalidate();
     }
 
