@@ -52,9 +52,13 @@ using Velbebex.ViewModels.VehicleDetails;
 using Velbebex.ViewModels.VelbebexAi.Screens;
 using Velbebex.ViewModels.Viewports;
 using Velbebex.ViewModels.Viewports.GraphMember;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Awg;
+using Velbebex.ViewModels.Viewports.UtilityViewports.ChannelLabels;
 using Velbebex.ViewModels.Viewports.UtilityViewports.ConnectDetect;
+using Velbebex.ViewModels.Viewports.UtilityViewports.Masks;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Measurements;
 using Velbebex.ViewModels.Viewports.UtilityViewports.Notes;
+using Velbebex.ViewModels.Viewports.UtilityViewports.SerialDecoding;
 using Velbebex.ViewModels.Viewports.UtilityViewports.VelbebexAi;
 using Velbebex.ViewModels.Viewports.UtilityViewports.WaveformNavigator;
 using Velbebex.ViewModels.WaveformNavigator;
@@ -124,7 +128,7 @@ namespace Velbebex.ViewModels.MainWindow
             signalGeneratorGroup.SetShowPanel(() => OptionsPanel.Toggle(SignalGeneratorOptions));
             SignalGeneratorOptions = new SignalGeneratorOptionsPanelViewModel(signalGenerator);
             Generators = new ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> { demoSignalsGroup, signalGeneratorGroup };
-            ShouldDispose(signalGenerator.AttachMethodUp(() => signalGenerator.WaveType, w => { if (w == "Arbitrary") OptionsPanel.CurrentOption = AwgOptions; }));
+            ShouldDispose(signalGenerator.AttachMethodUp(() => signalGenerator.WaveType, w => { if (w == "Arbitrary") { ShowMember(ViewportMemberKind.Awg, null); OptionsPanel.CurrentOption = AwgOptions; } }));
 
             // The digital inputs of the demo device (D0–D15) on the properties sheet; groups of them are added from their options
             digitalPins = new DigitalPinsViewModel(16, AddDigitalGroup);
@@ -316,15 +320,15 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel())));
             Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(new MathLibraryOptionsPanelViewModel()));
             Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(new ReferenceWaveformOptionsPanelViewModel()));
-            Add(new MasksToolbarViewModel(), () => OptionsPanel.Toggle(new MaskOptionsPanelViewModel(Channels[0].Name)));
-            Add(new SerialDecodingToolbarViewModel(), () => OptionsPanel.Toggle(new SerialDecodingOptionsPanelViewModel()));
+            Add(new MasksToolbarViewModel(), () => ShowMember(ViewportMemberKind.Masks, new MaskOptionsPanelViewModel(Channels[0].Name)));
+            Add(new SerialDecodingToolbarViewModel(), () => ShowMember(ViewportMemberKind.SerialDecodingTable, new SerialDecodingOptionsPanelViewModel()));
             Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
             Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
             Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
             Add(new AnnotationsToolsPanelViewModel(), () => Graph.Annotations.Add(new Velbebex.ViewModels.Annotations.TextAnnotationViewModel { ProportionalX = 0.5, ProportionalY = 0.5 }));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
-            Add(new ChannelLabelsToolbarViewModel(), () => OptionsPanel.Toggle(ChannelOptions[Channels[0]]));
+            Add(new ChannelLabelsToolbarViewModel(), () => ShowMember(ViewportMemberKind.ChannelLabels, null));
             Add(new FullscreenModeToolbarViewModel(), ToggleFullscreen);
             Add(new WaveformManagerToolbarViewModel(), () => ShowMember(ViewportMemberKind.Navigator, WaveformNavigatorOptions));
             Add(new WaveformLibraryToolbarViewModel(), ShowOpenDialog);
@@ -369,7 +373,11 @@ namespace Velbebex.ViewModels.MainWindow
             Notes,
             ConnectDetect,
             Navigator,
-            Assistant
+            Assistant,
+            Masks,
+            Awg,
+            ChannelLabels,
+            SerialDecodingTable
         }
 
         /// <summary>Shows a member (measurements, notes …) in the main viewport, once, and its options when it has some.</summary>
@@ -382,6 +390,10 @@ namespace Velbebex.ViewModels.MainWindow
                 ViewportMemberKind.Notes => existing.OfType<NotesMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new NotesMemberHeaderViewModel(Notes),
                 ViewportMemberKind.ConnectDetect => existing.OfType<ConnectDetectMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ConnectDetectMemberHeaderViewModel(ConnectDetect),
                 ViewportMemberKind.Navigator => existing.OfType<ThumbnailViewerMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ThumbnailViewerMemberHeaderViewModel(Navigator),
+                ViewportMemberKind.Masks => existing.OfType<MasksMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new MasksMemberHeaderViewModel(new Velbebex.ViewModels.Masks.MasksGraphViewModel()),
+                ViewportMemberKind.Awg => existing.OfType<AwgMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new AwgMemberHeaderViewModel(new Velbebex.ViewModels.Awg.AwgGraphViewModel()),
+                ViewportMemberKind.ChannelLabels => existing.OfType<ChannelLabelsMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ChannelLabelsMemberHeaderViewModel(new ChannelLabelsViewportMemberViewModel(Channels)),
+                ViewportMemberKind.SerialDecodingTable => existing.OfType<SerialDecodingTableMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new SerialDecodingTableMemberHeaderViewModel(new Velbebex.ViewModels.SerialDecoding.Table.SerialDecodingTableViewModel(VelbebexIoC.Default.Resolve<ITableBackendStore>(nameof(MainWindowViewModel)))),
                 _ => existing.OfType<VelbebexAiMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new VelbebexAiMemberHeaderViewModel(Assistant)
             };
             if (!existing.Contains(member))
