@@ -1,3 +1,4 @@
+using Velbebex.MVVM.IoC;
 using Velbebex.MVVM.Resources;
 using System.Windows;
 using Velbebex.ViewModels;
@@ -10,7 +11,7 @@ namespace GarraRio.Wpf.OptionsPanel
 	/// </summary>
 	internal sealed partial class MaskOptionsPanelView : OptionPanelControl
     {
-        private readonly Localizer rf;
+        private readonly Localizer rf = VelbebexIoC.Default.Resolve<Localizer>(nameof(MaskOptionsPanelView));
 
 		public MaskOptionsPanelView() : base(false)
 		{
