@@ -122,7 +122,8 @@ static class SignalHistorySerializer
                 modified.UnwrapC();
 
                 // We are not going to save the entire array, only the snippet up to the end of the samples.
-                modified.TruncateRight(signalS.Data.Length - signalS.Length);
+                if (signalS.Data.Length > signalS.Length) // TruncateRight refuses to cut nothing from an empty channel
+                    modified.TruncateRight(signalS.Data.Length - signalS.Length);
 
                 var filename = temporarySignalFilenames[i];
                 entries[i] = SaveSignalToFile(modified, filename);

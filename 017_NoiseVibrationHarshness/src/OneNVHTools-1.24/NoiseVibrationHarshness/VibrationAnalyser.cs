@@ -271,8 +271,10 @@ namespace NoiseVibrationHarshness
             var speed_unit = (Unit)SimpleIoC.Current.Resolve<ICommonOptions>().Option(StringLookup.itb(22113)).Value;
             UnitBase speed_unit_base = speed_unit?.Base ?? TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Kph;
 
+            var signals = new SparseArray<Signal>(null, 0) { null, args.Signal };
+            signals.ExpandOnWrite = true; // as the history's own array: the channels it lacks read as empty (saving reads each channel)
             SetSignalHistory(new SignalHistory(
-                new SparseArray<Signal>(null, 0) { null, args.Signal },
+                signals,
                 ConstantProvider.ith(31),
                 vibrationSettings,
                 GetTachController(),
