@@ -22,9 +22,6 @@ namespace NoiseVibrationHarshness.Tests
             var plugIn = host.OpenPlugIn();
             var history = host.Ui(() =>
             {
-                // the user's frequency unit is Hz by its save id (the options' default 'f' names no unit in BrivaVik's table)
-                ((NoiseVibrationHarshness.Settings.AdvancedOptions)typeof(VibrationAnalyser).GetField("advancedOptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn))
-                    .MaxFrequencyOfInterestUnits = BrivaVik.Units.FrequencyBase.Instance.SaveID;
                 var model = new LoadAudioFileViewModel();
                 typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
                     .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(100, 8000, 0.5)));

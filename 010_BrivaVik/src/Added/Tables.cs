@@ -189,7 +189,7 @@ internal static class UnitIds
 	public const char IM_231 = 'N';   // inductance
 	public const char IM_241 = 'W';   // magnetic flux
 	public const char IS_020 = 'p';   // cycles per minute
-	public const char IS_221 = 'z';   // hertz
+	public const char IS_221 = 'f';   // hertz (the NVH options' default frequency unit 'f')
 	public const char IS_222 = 'r';   // revolutions per minute
 }
 
