@@ -23,6 +23,12 @@ public sealed class Host : IDisposable
 
     public Host()
     {
+        // the printer stand-in (stubs/cups, one preview printer), loaded before System.Drawing looks for CUPS
+        if (dlopen(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libcups.so.2"), 0x102) == IntPtr.Zero)
+        {
+            throw new InvalidOperationException("The printer stand-in is missing: run make -C stubs/cups before the tests.");
+        }
+
         Directory.CreateDirectory(DataHome);
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
         Start();
@@ -144,6 +150,9 @@ public sealed class Host : IDisposable
 
         throw new TimeoutException("Waited in vain.");
     }
+
+    [System.Runtime.InteropServices.DllImport("libdl.so.2")]
+    private static extern IntPtr dlopen(string file, int mode);
 
     public void Dispose()
     {

@@ -153,6 +153,61 @@ public sealed class HostJobTests
     }
 
     [Fact]
+    public void H07_AnOpenedTestPreviewsAndPrintsItsReportWithTheVehicleDetails()
+    {
+        // a compression test that holds a capture (cylinder 4 weak), saved through the host
+        var file = Path.Combine(Host.DataHome, "compression.pddata");
+        Activate("CompressionTestPlugInDescriptor");
+        var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
+        host.Ui(() =>
+        {
+            var data = new MemoryStream();
+            CylinderCompression.FileLoader.Save(new BinaryWriter(data), new CylinderCompression.Analyser.CompressionTestArguments
+            {
+                IsOem = true, OemSelectionNumber = 2, CylinderCount = 4, ChannelA = CrankingCapture.Voltage(new[] { 0.6, 0.6, 0.3, 0.6 }, end: 11),
+            });
+            data.Position = 0;
+            host.PlugIn.LoadFromBinaryReader(new BinaryReader(data), new Version(1, 0), null, "test", LoadingProgressWindowsRequirements.None);
+            options.Option(CommonOptions.VehicleId).Value = "WHILLMANIMP000007";
+            host.Form.SavePdDataFile(file);
+            options.Option(CommonOptions.VehicleId).Value = string.Empty;
+        });
+        var opened = host.Form.BeginInvoke(new Action(host.MenuItem("FileMenu", "FileNewItem").PerformClick));
+        var dialog = Host.WaitFor(() => host.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm")));
+        host.Ui(() => Host.ChooseFile(dialog, file));
+        host.CloseDialogsUntil(() => opened.IsCompleted && host.ActivationDone && host.PlugIn.HasCopyData);
+        host.Form.EndInvoke(opened);
+
+        // print preview: the report's pages, with the vehicle details of the file
+        var clicked = host.Form.BeginInvoke(new Action(host.MenuItem("FileMenu", "FileExitItem").PerformClick));
+        var preview = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(f => f.Visible)));
+        var pages = Host.WaitFor(() => host.Ui(() => (System.Drawing.Printing.PreviewPageInfo[])typeof(PrintPreviewControl).GetField("page_infos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(preview.PrintPreviewControl)));
+        var document = host.Ui(() => (HellCatPrintDocument)preview.Document);
+        host.Ui(preview.Close);
+        Assert.True(clicked.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(20)));
+        host.Form.EndInvoke(clicked);
+
+        Assert.Equal("CompressionPrintDocument", document.GetType().Name);
+        Assert.Single(pages);
+        Assert.Equal("WHILLMANIMP000007", document.VehicleId);
+
+        // printing: the print dialog's OK sends the same pages to the printer (the stand-in keeps the job)
+        var printed = Directory.CreateDirectory(Path.Combine(Host.DataHome, "printed")).FullName;
+        Environment.SetEnvironmentVariable("CUPS_STUB_OUTPUT", printed);
+        host.DriveAll(host.MenuItem("FileMenu", "FileCloseItem").PerformClick, ("DialogForm", dialog => ((Button)dialog.AcceptButton).PerformClick()));
+        var job = File.ReadAllText(Directory.GetFiles(printed).Single());
+        Assert.Contains("%%Pages: " + pages.Length + "\n", job);
+
+        // another test asks before the report's data is lost
+        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => b.Text == "Starter"));
+        var switched = host.Form.BeginInvoke(new Action(button.PerformClick));
+        var warning = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<Velbebex.Common.Controls.Skinned.MessageBox>().FirstOrDefault(f => f.Visible)));
+        host.Ui(() => warning.DialogResult = DialogResult.Yes);
+        host.CloseDialogsUntil(() => switched.IsCompleted && host.PlugIn.Descriptor.Title == "Starter" && host.ActivationDone);
+        host.Form.EndInvoke(switched);
+    }
+
+    [Fact]
     public void H08_CopyPutsTheTestsViewOnTheClipboard()
     {
         Activate("BatteryTestPlugInDescriptor");

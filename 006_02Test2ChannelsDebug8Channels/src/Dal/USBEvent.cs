@@ -15,10 +15,18 @@ namespace Velbebex.Common.Dal
         }
 
         public USBEvent(EventType type)
-            : base(new WqlEventQuery(type == EventType.Creation ? "__InstanceCreationEvent" : "__InstanceDeletionEvent",
-                                     TimeSpan.FromSeconds(2),
-                                     "TargetInstance ISA 'Win32_USBControllerDevice'"))
         {
+            try
+            {
+                Query = new WqlEventQuery(type == EventType.Creation ? "__InstanceCreationEvent" : "__InstanceDeletionEvent",
+                                          TimeSpan.FromSeconds(2),
+                                          "TargetInstance ISA 'Win32_USBControllerDevice'");
+            }
+            catch
+            {
+                GC.SuppressFinalize(this);      // a watcher without WMI (Mono) is not left to its finalizer, which throws
+                throw;
+            }
         }
     }
 }
