@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using BrivaVik.Signals;
 using MelnoZa.Common;
@@ -14,6 +15,10 @@ namespace NoiseVibrationHarshness.Tests
 
         public SaveLoadTests(Host host) => this.host = host;
 
+        // The version block the host stamps on a saved file. The NVH reader takes pulley speeds and custom pulleys only
+        // from files of 1.12.1.3934 on, and its writer always writes them; the host's own stamp (1.0.0.0) predates that.
+        private static readonly System.Version HostVersion = new System.Version(1, 12, 1, 3934);
+
         // N5 (its start): a recording made from an audio file is handed to the plug-in as its signal history and
         // shown (the time view's marker update and the selection marker's move called each other without end).
         [Fact]
@@ -24,7 +29,7 @@ namespace NoiseVibrationHarshness.Tests
             {
                 var model = new LoadAudioFileViewModel();
                 typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(100, 8000, 0.5)));
+                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(200, 8000, 0.5)));
                 model.FileOpened = true;
                 model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { s, e });
                 model.CreateSignalCommand.Execute(null);
@@ -34,23 +39,28 @@ namespace NoiseVibrationHarshness.Tests
 
             var samples = (SignalS)history.Signals[1];
             Assert.Equal(4000, samples.Length);
-            Assert.Equal((short)(16000 * System.Math.Sin(2 * System.Math.PI * 100 * 20 / 8000)), samples.Data[20]);
+            Assert.Equal((short)(16000 * System.Math.Sin(2 * System.Math.PI * 200 * 20 / 8000)), samples.Data[20]);
 
-            // N5 (its save): the plug-in writes the history as the host saves a test: its header (format 4.45), the
-            // settings XML, then one signal per vibration channel. (Loading it back still fails: the display channels
-            // the settings name, 1 to 4, are not among the channels the loaded hardware configuration enables.)
-            var reader = host.Ui(() =>
-            {
-                var stream = new System.IO.MemoryStream();
-                Assert.Equal(SavePdDataFileResult.Success, plugIn.SaveToBinaryWriter(new System.IO.BinaryWriter(stream), new System.Collections.Generic.Dictionary<string, byte[]>()));
-                stream.Position = 0;
-                return new System.IO.BinaryReader(stream);
-            });
+            // N5 (its save and load): the plug-in writes the history as the host saves a test: its header (format
+            // 4.45), the settings XML, then one signal per vibration channel; loading that stream gives the history back
+            // (the load runs on a task while the hidden progress window's dialog waits for it).
+            var stream = new System.IO.MemoryStream();
+            host.Ui(() => Assert.Equal(SavePdDataFileResult.Success, plugIn.SaveToBinaryWriter(new System.IO.BinaryWriter(stream), new System.Collections.Generic.Dictionary<string, byte[]>())));
+            var reader = new System.IO.BinaryReader(new System.IO.MemoryStream(stream.ToArray()));
 
             Assert.Equal(plugIn.Descriptor.Name, reader.ReadString());
             Assert.Equal(new[] { 4, 45 }, new[] { reader.ReadInt32(), reader.ReadInt32() });
             Assert.StartsWith("<NvhPluginSettings>", reader.ReadString());
             Assert.True(reader.ReadInt32() >= 2); // channel B and the empty channels beside it
+
+            var loaded = host.Ui(() =>
+            {
+                var saved = new System.IO.MemoryStream(stream.ToArray());
+                plugIn.LoadFromBinaryReader(new System.IO.BinaryReader(saved), HostVersion, new AppendedFileDataReader(saved), "test.pddata", LoadingProgressWindowsRequirements.None);
+                return (SignalS)((InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn)).SignalHistory.Signals[1];
+            });
+            Assert.NotSame(samples, loaded);
+            Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
         }
     }
 }

@@ -133,7 +133,7 @@ static class SignalHistorySerializer
 
     private static void WriteBinaryStreamFromEntry(BinaryWriter writer, SavedSignalFile savedEntry)
     {
-        writer.Write("SavedSignalEntry");
+        writer.Write("TorleLia0"); // the tag SignalS reads its compressed form under (Signal.LoadOne)
         writer.Write((byte)1);
         writer.Write((byte)3);
 

@@ -196,11 +196,11 @@ public class Transmission : BaseSettings, IDisposable
             writer.Write(GearRatios[i]);
         }
 
-        writer.Write(4);
-        writer.Write(DifferentialRatio);
-        writer.Write(FinalDriveRatio5to6);
+        writer.Write(4); // the four ratios in the order ReadBinary takes them
         writer.Write(FinalDriveRatio1to4);
+        writer.Write(FinalDriveRatio5to6);
         writer.Write(TransferRatio);
+        writer.Write(DifferentialRatio);
         writer.Write((int)GearType);
     }
 
@@ -250,12 +250,12 @@ public class Transmission : BaseSettings, IDisposable
             FinalDriveRatio5to6 = reader.ReadDouble();
         }
 
-        if (count > 5)
+        if (count > 2)
         {
             TransferRatio = reader.ReadDouble();
         }
 
-        if (count > 6)
+        if (count > 3)
         {
             DifferentialRatio = reader.ReadDouble();
         }

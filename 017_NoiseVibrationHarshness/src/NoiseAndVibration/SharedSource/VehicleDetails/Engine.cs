@@ -101,12 +101,12 @@ public class Engine : BaseSettings
 
     public void WriteBinary(BinaryWriter writer)
     {
-        writer.Write(Code);
-        writer.Write((int)Type);
+        writer.Write(Code); // in the order ReadBinary takes them
         writer.Write((int)Position);
-        this.PulleyValues.WriteBinary(writer);
+        writer.Write((int)Type);
         writer.Write(CylinderCount);
         writer.Write((int)Configuration);
+        this.PulleyValues.WriteBinary(writer);
     }
 
     public void WriteXml(XmlWriter writer)

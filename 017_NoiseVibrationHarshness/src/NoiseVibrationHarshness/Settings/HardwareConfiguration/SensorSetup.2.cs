@@ -41,7 +41,7 @@ public enum SensorSetup
     NoiseMeasurementLegacy = BncPlusMicrophone,
     SingleMicrophone = BncPlusMicrophone,
     Channel1Mic2Accel = TriaxialPlusBncPlusMicrophone,
-    AccelerometerMicrophone = TriaxialPlusBncPlusMicrophone,
+    AccelerometerMicrophone = ThreeAxisPlusSingle, // the set-up whose second box is a three-axis one (a file loads it back as such)
     VehicleOneAndTwo = BncPlus,
     SEGS = BncPlus
 }
