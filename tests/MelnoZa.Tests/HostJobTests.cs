@@ -128,7 +128,7 @@ public sealed class HostJobTests
         {
             Assert.Equal("HellCatFile", reader.ReadString());
             Assert.Equal(2, reader.ReadInt32());
-            Assert.Contains("<FileVersion>1.0.0.0</FileVersion>", reader.ReadString());
+            Assert.Contains("<FileVersion>1.12.1.3934</FileVersion>", reader.ReadString());
             var options = Enumerable.Range(0, reader.ReadInt32()).Select(_ => (Key: reader.ReadString(), Value: reader.ReadString())).ToDictionary(o => o.Key, o => o.Value);
             Assert.Equal("Misfire check", options[CommonOptions.Notes]);
             Assert.Equal("WHILLMANIMP000002", options[CommonOptions.VehicleId]);

@@ -15,9 +15,8 @@ namespace NoiseVibrationHarshness.Tests
 
         public SaveLoadTests(Host host) => this.host = host;
 
-        // The version block the host stamps on a saved file. The NVH reader takes pulley speeds and custom pulleys only
-        // from files of 1.12.1.3934 on, and its writer always writes them; the host's own stamp (1.0.0.0) predates that.
-        private static readonly System.Version HostVersion = new System.Version(1, 12, 1, 3934);
+        // The version block the host stamps on a saved file (its file version), which the host passes to the loader.
+        private static readonly System.Version HostVersion = new System.Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(MelnoZa.MainForm).Assembly.Location).FileVersion);
 
         // N5 (its start): a recording made from an audio file is handed to the plug-in as its signal history and
         // shown (the time view's marker update and the selection marker's move called each other without end).

@@ -8,4 +8,4 @@ using System.Reflection;
 [assembly: AssemblyCompany("Velbebex")]
 [assembly: AssemblyCopyright("Copyright (c) Velbebex")]
 [assembly: AssemblyVersion("1.0.0.0")]
-[assembly: AssemblyFileVersion("1.0.0.0")]
+[assembly: AssemblyFileVersion("1.12.1.3934")]   // the first version whose files hold the pulley speeds the NVH plug-in writes
