@@ -529,7 +529,8 @@ namespace NoiseVibrationHarshness
                         }
                         finally
                         {
-                            loadTask.Dispose();
+                            if (loadTask.IsCompleted) // the task closes the dialog from its last line, so it may still be ending here
+                                loadTask.Dispose();
                         }
                     }
                     finally

@@ -24,17 +24,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N05_ARecordingIsTakenIntoTheSignalHistory()
         {
             var plugIn = host.OpenPlugIn();
-            var history = host.Ui(() =>
-            {
-                var model = new LoadAudioFileViewModel();
-                typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(200, 8000, 0.5)));
-                model.FileOpened = true;
-                model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { s, e });
-                model.CreateSignalCommand.Execute(null);
-                plugIn.Refresh();
-                return ((InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn)).SignalHistory;
-            });
+            var history = HandRecording(plugIn);
 
             var samples = (SignalS)history.Signals[1];
             Assert.Equal(4000, samples.Length);
@@ -60,6 +50,37 @@ namespace NoiseVibrationHarshness.Tests
             });
             Assert.NotSame(samples, loaded);
             Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
+        }
+
+        private History.SignalHistory HandRecording(VibrationAnalyser plugIn) => host.Ui(() =>
+        {
+            var model = new LoadAudioFileViewModel();
+            typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(200, 8000, 0.5)));
+            model.FileOpened = true;
+            model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { s, e });
+            model.CreateSignalCommand.Execute(null);
+            plugIn.Refresh();
+            return ((InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn)).SignalHistory;
+        });
+
+        // N16 (H6, File > Export): the plug-in's export support writes the recording as an .atfx file (the application
+        // model) with its samples beside it.
+        [Fact]
+        public void N16_TheRecordingIsExportedAsAtfx()
+        {
+            var plugIn = host.OpenPlugIn();
+            HandRecording(plugIn);
+            var path = System.IO.Path.Combine(Host.DataHome, "export.atfx");
+            var export = plugIn.FileExportSupport;
+
+            host.Ui(() => export.Export(path, export.GetFileExportFormats()[0], true));
+
+            var atfx = System.IO.File.ReadAllText(path);
+            Assert.Contains("AoMeasurementQuantity", atfx); // the application model
+            var values = System.IO.Directory.GetFiles(Host.DataHome, "export.*").Where(f => f != path).ToArray();
+            Assert.NotEmpty(values);
+            Assert.True(new System.IO.FileInfo(values[0]).Length >= 4000 * 2);
         }
     }
 }

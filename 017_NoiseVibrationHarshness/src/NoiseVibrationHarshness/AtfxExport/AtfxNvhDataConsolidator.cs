@@ -169,20 +169,21 @@ public static class AtfxNvhDataConsolidator
         ScopeChannelIndex[] validVibrationScopeChannelIndexes = [.. validVibrationChannelIndexes.Select(settings.ChannelsConfiguration.GetChannelIndexFromChannelNumber)];
         SignalHistory signalHistory = interfaceManager.SignalHistory;
 
-        var firstNvhSignal = (SignalS)signalHistory.Signals[(int)validVibrationScopeChannelIndexes[0]];
+        // a channel nothing was recorded on holds no signal (a recording from an audio file fills channel B only)
+        var firstNvhSignal = validVibrationScopeChannelIndexes.Select(i => signalHistory.Signals[(int)i] as SignalS).FirstOrDefault(s => s != null);
 
-        double timeOfFirstSampleInSeconds = firstNvhSignal.Data.Length > 0
+        double timeOfFirstSampleInSeconds = firstNvhSignal?.Data.Length > 0
             ? firstNvhSignal.ConvertX(0)
             : 0;
-        double timeOfSecondSampleInSeconds = firstNvhSignal.Data.Length > 1
+        double timeOfSecondSampleInSeconds = firstNvhSignal?.Data.Length > 1
             ? firstNvhSignal.ConvertX(1)
             : timeOfFirstSampleInSeconds + (1.0 / signalHistory.SampleRate);
         int largestSampleBufferLength = 0;
 
         for (int i = 0; i < validVibrationChannelIndexes.Count; i++)
         {
-            var nvhSignal = (SignalS)signalHistory.Signals[(int)validVibrationScopeChannelIndexes[i]];
-            largestSampleBufferLength = Math.Max(largestSampleBufferLength, nvhSignal.Data.Length);
+            var nvhSignal = signalHistory.Signals[(int)validVibrationScopeChannelIndexes[i]] as SignalS;
+            largestSampleBufferLength = Math.Max(largestSampleBufferLength, nvhSignal?.Data.Length ?? 0);
         }
 
         return new SampleTimeInformation(timeOfFirstSampleInSeconds, timeOfSecondSampleInSeconds, largestSampleBufferLength);
@@ -318,6 +319,8 @@ public static class AtfxNvhDataConsolidator
             int nvhBoxIndex = channelsConfiguration.ConfigurationBehaviour
                 .GetNvhInterfaceBoxIndex(channelTagNumber);
             SignalS signalS = (SignalS)signalHistory.Signals[(int)scopeChannelIndex];
+            if (signalS == null)
+                continue; // nothing was recorded on this channel
             int sampleLength = signalS.Data.Length;
             var underlyingDoubles = new List<double>(sampleLength);
             var conversionUnits = vibrationSettings.GetConversionUnits(validVibrationScopeChannelIndexes[i], true);
