@@ -1,32 +1,5 @@
 // Newer library types that first-commit files of the host use and .NET Framework 4.8 lacks (no package serves them).
 
-namespace System.Text
-{
-    /// <summary>A parsed composite format string (.NET 8); used here as the format string it holds.</summary>
-    internal sealed class CompositeFormat
-    {
-        private CompositeFormat(string format)
-        {
-            Format = format;
-        }
-
-        public string Format { get; }
-
-        public static CompositeFormat Parse(string format)
-        {
-            if (format == null)
-            {
-                throw new ArgumentNullException(nameof(format));
-            }
-
-            string.Format(Globalization.CultureInfo.InvariantCulture, format, new object[32]);
-            return new CompositeFormat(format);
-        }
-
-        public static implicit operator string(CompositeFormat format) => format?.Format;
-    }
-}
-
 namespace System.Text.RegularExpressions
 {
     /// <summary>Marks a regular expression made at build time (.NET 7); the patterns are made in <c>GeneratedRegexes.cs</c>.</summary>

@@ -1,8 +1,8 @@
 // Stands in for .NET 8's System.Text.CompositeFormat, which .NET Framework 4.8 lacks: a format string checked
-// once and handed to string.Format, which takes it as the format string.
+// once and handed to string.Format, which takes it as the format string. One copy for the host and its plug-ins.
 namespace System.Text
 {
-    internal sealed class CompositeFormat
+    public sealed class CompositeFormat
     {
         private CompositeFormat(string format)
         {
@@ -14,9 +14,10 @@ namespace System.Text
         public static CompositeFormat Parse(string format)
         {
             ArgumentNullException.ThrowIfNull(format);
+            string.Format(Globalization.CultureInfo.InvariantCulture, format, new object[32]);
             return new CompositeFormat(format);
         }
 
-        public static implicit operator string(CompositeFormat compositeFormat) => compositeFormat.Format;
+        public static implicit operator string(CompositeFormat format) => format?.Format;
     }
 }
