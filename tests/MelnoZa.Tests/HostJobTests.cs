@@ -153,6 +153,45 @@ public sealed class HostJobTests
     }
 
     [Fact]
+    public void H06_ExportWritesTheRecordingOfTheNvhTestAsAtfx()
+    {
+        // NVH, the plug-in with an export format: its licence prompt (WPF) is declined as its user did before
+        Preferences.Instance[Constants.DoNotShowNvhKeyRequestDialogWhenScopeIsNotLicensed] = bool.TrueString;
+        Activate("VibrationAnalyserDescriptor");
+        var wav = Path.Combine(Host.DataHome, "tone.wav");   // 0.5 s of 200 Hz at 8 kHz, 16 bit mono
+        using (var writer = new NAudio.Wave.WaveFileWriter(wav, new NAudio.Wave.WaveFormat(8000, 16, 1)))
+        {
+            for (var i = 0; i < 4000; i++) writer.WriteSample((float)(0.5 * Math.Sin(2 * Math.PI * 200 * i / 8000)));
+        }
+
+        // the recording, as the audio file dialog's model hands it to the plug-in (its WPF window cannot load under Mono)
+        host.Ui(() =>
+        {
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var model = new NoiseVibrationHarshness.ViewModels.Dialogs.LoadAudioFileViewModel();
+            model.GetType().GetField("audioData", flags).SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(wav));
+            model.FileOpened = true;
+            model.SignalCreated += (s, e) => host.PlugIn.GetType().GetMethod("OnSignalCreated", flags).Invoke(host.PlugIn, new[] { s, e });
+            model.CreateSignalCommand.Execute(null);
+        });
+
+        var path = Path.Combine(Host.DataHome, "exported.atfx");
+        host.DriveAll(host.MenuItem("FileMenu", "FileSaveAsItem").PerformClick, ("DialogForm", dialog => Host.ChooseFile(dialog, path)));
+
+        // the application model, naming the component file beside it that holds each column of the recording's 4000 samples at 8 kHz
+        var atfx = System.Xml.Linq.XDocument.Load(path).Descendants().ToLookup(e => e.Name.LocalName);
+        Assert.Contains(atfx["basename"], e => e.Value == "AoMeasurementQuantity");
+        Assert.Equal("exported.sig", atfx["filename"].Single().Value);
+        Assert.Equal(1.0 / 8000, double.Parse(atfx["time_string"].Single().Value.Split('*')[1], CultureInfo.InvariantCulture), 9);
+        int Value(System.Xml.Linq.XElement component, string name) => (int)component.Elements().Single(e => e.Name.LocalName == name);
+        var columns = atfx["component"].Select(c => (Count: Value(c, "item_count"), End: Value(c, "start_offset") + Value(c, "item_count") * Value(c, "bytes_per_value"))).ToArray();
+        Assert.NotEmpty(columns);
+        Assert.All(columns, c => Assert.Equal(4000, c.Count));
+        Assert.Equal(columns.Max(c => c.End), new FileInfo(Path.Combine(Host.DataHome, "exported.sig")).Length);
+        SwitchAnsweringYes("Starter");   // the recording is left behind
+    }
+
+    [Fact]
     public void H07_AnOpenedTestPreviewsAndPrintsItsReportWithTheVehicleDetails()
     {
         // a compression test that holds a capture (cylinder 4 weak), saved through the host
@@ -199,11 +238,17 @@ public sealed class HostJobTests
         Assert.Contains("%%Pages: " + pages.Length + "\n", job);
 
         // another test asks before the report's data is lost
-        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => b.Text == "Starter"));
+        SwitchAnsweringYes("Starter");
+    }
+
+    /// <summary>Opens the test titled <paramref name="title"/>, answering Yes to the question whether the data held may be lost.</summary>
+    private void SwitchAnsweringYes(string title)
+    {
+        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => b.Text == title));
         var switched = host.Form.BeginInvoke(new Action(button.PerformClick));
         var warning = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<Velbebex.Common.Controls.Skinned.MessageBox>().FirstOrDefault(f => f.Visible)));
         host.Ui(() => warning.DialogResult = DialogResult.Yes);
-        host.CloseDialogsUntil(() => switched.IsCompleted && host.PlugIn.Descriptor.Title == "Starter" && host.ActivationDone);
+        host.CloseDialogsUntil(() => switched.IsCompleted && host.PlugIn.Descriptor.Title == title && host.ActivationDone);
         host.Form.EndInvoke(switched);
     }
 

@@ -83,6 +83,7 @@ public class LongRunningOperationWithFeedbackToUser
                         indicatorForm.Shown += (_, _) => task.Start();
 
                         indicatorForm.ShowDialog(FormToCenterMessageOn);
+                        task.Wait(); // the task closes the dialog from its last line, so it may still be ending here
                     }
                     finally
                     {
