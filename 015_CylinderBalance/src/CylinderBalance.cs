@@ -521,7 +521,7 @@ namespace CylinderBalance
         {
             if (Control.InvokeRequired)
             {
-                Control.Invoke(new MethodInvoker(() => captureController_BlockModeUpdateEvent(sender, e)));
+                Control.BeginInvoke(new MethodInvoker(() => captureController_BlockModeUpdateEvent(sender, e)));
                 return;
             }
 

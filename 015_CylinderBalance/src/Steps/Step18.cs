@@ -67,8 +67,8 @@ namespace CylinderBalance {
                 mCaptureController.Stop();
                 mCaptureController.CurrentCaptureMode = default(CaptureController.CaptureMode);
                 mCaptureController.WaitHandle = SyncHandle;
-                StartLiveCapture(mShowDwellWarning);
                 mConverter.ConfigureProbeCheck();
+                StartLiveCapture(mShowDwellWarning);
                 Step18WalkThroughLabel.Visible = false;
             }
         }
@@ -274,7 +274,7 @@ namespace CylinderBalance {
                 SignalF.Convert(lSignalArray[0]));
             try {
                 if (InvokeRequired) {
-                    Invoke(new VoltageUpdateDelegate(ShowDwellReading), lVoltage);
+                    BeginInvoke(new VoltageUpdateDelegate(ShowDwellReading), lVoltage);
                 }
             }
             catch(Exception ex){
