@@ -4,8 +4,10 @@ using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using MelnoZa.Common;
+using MelnoZa.Common.Capture;
 using QuavoRix;
 using TSWizards;
 using Velbebex.Automotive;
@@ -74,6 +76,60 @@ namespace CylinderBalance.Tests
             Assert.False(nextEnabled);
         }
 
+        [Fact]
+        public void WithAScopeTheSetupWizardMovesOnToTheCapture()
+        {
+            using var form = new Form();
+            CylinderBalance plugIn = Open(form);
+            var scope = new PS4000();
+            AsyncOpenResult<PS4000> open = scope.BeginOpen();
+            while (!open.IsCompleted)
+            {
+                Application.DoEvents();
+            }
+            scope.EndOpen(open);
+            plugIn.ActiveScope = scope;                                          // the host hands its scope in
+            var capture = Field<CaptureController>(plugIn, "captureController");
+            bool stuck = false;                                                  // a Next stuck waiting for the capture to stop is let go
+            using var watchdog = new System.Threading.Timer(_ => { stuck = true; capture.SetWaitHandle(); }, null, 30000, Timeout.Infinite);
+            var shown = new List<string>();
+            var timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += (sender, e) =>
+            {
+                var wizard = Application.OpenForms.OfType<CylinderBalanceWizard>().FirstOrDefault(w => w.Visible);
+                if (wizard == null)
+                {
+                    return;
+                }
+                shown.Add(All(wizard).OfType<BaseStep>().First(s => s.Wizard != null).GetType().Name);
+                if (shown.Last() == nameof(VoltageCaptureStep))
+                {
+                    Thread.Sleep(300);    // busy past an update: Next comes while a live reading waits for this thread
+                }
+                string button = shown.Last() == nameof(CaptureStep) || shown.Count == 6 ? "Cancel" : "Next";
+                All(wizard).OfType<Button>().Single(b => b.Name == button).PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                All(plugIn).OfType<Button>().Single(b => b.Name == "btnConnection").PerformClick();
+            }
+            finally
+            {
+                timer.Stop();
+                watchdog.Change(Timeout.Infinite, Timeout.Infinite);
+                capture.EndThread();                                             // the plug-in's capture thread ends before its scope
+                while (Field<CaptureControllerStart>(plugIn, "captureControllerStart").Running)
+                {
+                    Application.DoEvents();                                      // what it may still hand this thread
+                }
+                scope.Close();
+            }
+
+            Assert.False(stuck);
+            Assert.Equal(new[] { "WarningStage", "VoltageCaptureStep", "CylinderBalanceStep", nameof(CaptureStep) }, shown);
+        }
+
         /// <summary>Saves a plug-in holding the results of a made crank signal and loads the file into another.</summary>
         private static (CylinderBalanceTracker Saved, byte[] File, CylinderBalance Loaded) SaveAndLoad(Form form)
         {
@@ -95,6 +151,23 @@ namespace CylinderBalance.Tests
             return (tracker, file.ToArray(), loaded);
         }
 
+        /// <summary>
+        /// The file with the time each saved signal's gzip header stamps (bytes 4 to 7 after its magic) cleared: two
+        /// saves a second apart differ only there.
+        /// </summary>
+        private static byte[] WithoutSaveTimes(byte[] file)
+        {
+            var copy = (byte[])file.Clone();
+            for (int i = 0; i + 8 <= copy.Length; i++)
+            {
+                if (copy[i] == 0x1f && copy[i + 1] == 0x8b && copy[i + 2] == 8)
+                {
+                    Array.Clear(copy, i + 4, 4);
+                }
+            }
+            return copy;
+        }
+
         [Fact]
         public void SavedTestLoadsBackTheSame()
         {
@@ -104,7 +177,7 @@ namespace CylinderBalance.Tests
             Assert.True(loaded.HasCapturedData);
             var again = new MemoryStream();
             loaded.SaveToBinaryWriter(new BinaryWriter(again), null);
-            Assert.Equal(file, again.ToArray());
+            Assert.Equal(WithoutSaveTimes(file), WithoutSaveTimes(again.ToArray()));
             var back = Field<CylinderBalanceTracker>(loaded, "tracker");
             Assert.Equal(tracker.GetRpm(), back.GetRpm());
             Assert.Equal(tracker.GetLevel(), back.GetLevel());
