@@ -46,7 +46,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
                 foreach (XmlNode node in powertrainHashCodes)
                 {
                     if (node.Attributes == null) continue;
-                    var nodeatt = node.Attributes.GetNamedItem("FileId");
+                    var nodeatt = node.Attributes.GetNamedItem("Configuration");
                     if (nodeatt == null) continue;
                     if (Convert.ToInt32(nodeatt.InnerText, System.Globalization.CultureInfo.InvariantCulture) !=
                         powertrainCollectionLoad.GetHashCode(powertrain)) continue;
@@ -82,7 +82,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
                 foreach (XmlNode node in powertrainHashCodes)
                 {
                     if (node.Attributes == null) continue;
-                    var nodeatt = node.Attributes.GetNamedItem("FileId");
+                    var nodeatt = node.Attributes.GetNamedItem("Configuration");
                     if (nodeatt == null) continue;
                     if (Convert.ToInt32(nodeatt.InnerText, System.Globalization.CultureInfo.InvariantCulture) !=
                         powertrainCollectionLoad.GetHashCode(powertrain)) continue;
@@ -267,7 +267,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
                     foreach (XmlNode node in xPowertrains)
                     {
                         if (node.Attributes == null) continue;
-                        var nodeatt = node.Attributes.GetNamedItem("FileId");
+                        var nodeatt = node.Attributes.GetNamedItem("Configuration");
                         if (nodeatt == null) continue;
                         if (Convert.ToInt32(nodeatt.InnerText, System.Globalization.CultureInfo.InvariantCulture) !=
                             plLoad.GetHashCode(p)) continue;
@@ -317,11 +317,11 @@ namespace NoiseVibrationHarshness.VehicleDetails
             }
         }
 
-        // return null if <database><PowertrainCollectionHashCodes> doesn't exist
+        // return null if <database> doesn't exist
         private static XmlNodeList? LoadPowerTrainHashes(XmlNode doc)
         {
-            var xPowertrains = doc.SelectSingleNode("database/PowertrainCollectionHashCodes");
-            return xPowertrains?.SelectNodes("HashCode");
+            var xPowertrains = doc.SelectSingleNode("database");
+            return xPowertrains?.SelectNodes("Configuration"); // the element Powertrain.WriteXml writes, its hash in the attribute of the same name
         }
 
         private static int[] LoadHashCodes(XmlDocument doc)

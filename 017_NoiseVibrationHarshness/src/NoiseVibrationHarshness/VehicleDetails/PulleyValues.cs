@@ -231,13 +231,13 @@ namespace NoiseVibrationHarshness.VehicleDetails
             {
                 this.suppressChanged = true;
 
-                this.PulleyValuesMeasurementType = selectSingleNode.ReadAttributeAsEnum(this.GetXmlName(this.PulleyValuesMeasurementType, "MeasurementType"),
-                                                                                        this.GetDefaultValue(this.PulleyValuesMeasurementType, "MeasurementType"));
+                this.PulleyValuesMeasurementType = selectSingleNode.ReadAttributeAsEnum(this.GetXmlName(this.PulleyValuesMeasurementType, nameof(PulleyValuesMeasurementType)),
+                                                                                        this.GetDefaultValue(this.PulleyValuesMeasurementType, nameof(PulleyValuesMeasurementType)));
 
                 this.PulleyValuesMeasurementType = GetFixedUpMeasurementType(this.PulleyValuesMeasurementType);
                 this.Crankshaft =
-                    selectSingleNode.ReadElement(this.GetXmlName(this.Crankshaft, "Crank"),
-                                                 this.GetDefaultValue(this.Crankshaft, "Crank"));
+                    selectSingleNode.ReadElement(this.GetXmlName(this.Crankshaft, nameof(Crankshaft)),
+                                                 this.GetDefaultValue(this.Crankshaft, nameof(Crankshaft)));
 
                 this.WaterPump =
                     selectSingleNode.ReadElement(this.GetXmlName(this.WaterPump, "WaterPump"),
@@ -248,12 +248,12 @@ namespace NoiseVibrationHarshness.VehicleDetails
                                                  this.GetDefaultValue(this.Alternator, "Alternator"));
 
                 this.PowerSteering =
-                    selectSingleNode.ReadElement(this.GetXmlName(this.PowerSteering, "PowerSteeringPump"),
-                                                 this.GetDefaultValue(this.PowerSteering, "PowerSteeringPump"));
+                    selectSingleNode.ReadElement(this.GetXmlName(this.PowerSteering, nameof(PowerSteering)),
+                                                 this.GetDefaultValue(this.PowerSteering, nameof(PowerSteering)));
 
                 this.AirCompressor =
-                    selectSingleNode.ReadElement(this.GetXmlName(this.AirCompressor, "ACPump"),
-                                                 this.GetDefaultValue(this.AirCompressor, "ACPump"));
+                    selectSingleNode.ReadElement(this.GetXmlName(this.AirCompressor, nameof(AirCompressor)),
+                                                 this.GetDefaultValue(this.AirCompressor, nameof(AirCompressor)));
 
                 this.CustomPulleys.ReadXml(selectSingleNode);
 

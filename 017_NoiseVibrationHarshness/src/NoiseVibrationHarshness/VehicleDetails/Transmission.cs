@@ -206,14 +206,14 @@ public class Transmission : BaseSettings, IDisposable
 
     public void WriteXml(XmlWriter writer)
     {
-        writer.WriteStartElement("TransmissionLayout");
+        writer.WriteStartElement("Transmission"); // the names ReadXml reads
 
         WriteAllValuesToXml(writer);
 
         writer.WriteStartElement("EndGearRatios");
         for (int i = 0; i < GearRatios.Count; i++)
         {
-            writer.WriteStartElement("GearRatio");
+            writer.WriteStartElement("GearRatio1to5");
             writer.WriteString(GearRatios[i].ToString(CultureInfo.InvariantCulture));
             writer.WriteEndElement();
         }
@@ -335,15 +335,15 @@ public class Transmission : BaseSettings, IDisposable
                     }
                 }
 
-                GearRatios.Clear();
-                GearRatios.AddRange([.. gearRatios]);
-
                 var endGearRatioArray = endGearRatios.ToArray();
                 DifferentialRatio = endGearRatioArray[6];
                 FinalDriveRatio1to4 = endGearRatioArray[0];
                 FinalDriveRatio5to6 = endGearRatioArray[1];
                 TransferRatio = endGearRatioArray[5];
             }
+
+            GearRatios.Clear(); // the gears of either layout
+            GearRatios.AddRange([.. gearRatios]);
 
             _eventHandler?.Invoke(this, EventArgs.Empty);
         }

@@ -145,7 +145,18 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
             Tracer.WriteInfo("Connection string: " + connectionString);
 
-            using (var connection = new OleDbConnection(connectionString))
+            OleDbConnection connection;
+            try
+            {
+                connection = new OleDbConnection(connectionString);
+            }
+            catch (NotImplementedException exception) // Mono has no OLE DB: its connection throws as it is made
+            {
+                Tracer.WriteException(exception, true);
+                return null;
+            }
+
+            using (connection)
             {
                 try
                 {

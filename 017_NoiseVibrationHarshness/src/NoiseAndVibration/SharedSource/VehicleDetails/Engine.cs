@@ -111,10 +111,10 @@ public class Engine : BaseSettings
 
     public void WriteXml(XmlWriter writer)
     {
-        writer.WriteStartElement(nameof(Engine));
-        this.PulleyValues.WriteXml(writer);
-        writer.WriteEndElement();
+        writer.WriteStartElement(nameof(Engine)); // the values inside the Engine element, the pulleys beside it, where ReadXml looks for them
         base.WriteAllValuesToXml(writer);
+        writer.WriteEndElement();
+        this.PulleyValues.WriteXml(writer);
     }
 
     public void ReadBinary(BinaryReader reader, int minor, NvhFileVersion fileVersion)
@@ -137,11 +137,11 @@ public class Engine : BaseSettings
         XmlNode? engineNode = reader.SelectSingleNode(nameof(Engine));
         if (engineNode != null)
         {
-            Code = XmlDocumentTools.ReadElement<string>(engineNode, GetXmlName(Code, nameof(code))) ?? GetDefaultValue(Code, nameof(code));
-            Type = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Type, nameof(engine)), GetDefaultValue(Type, nameof(engine)));
-            CylinderCount = XmlDocumentTools.ReadElement(engineNode, GetXmlName(CylinderCount, nameof(cylinders)), GetDefaultValue(CylinderCount, nameof(cylinders)));
-            Configuration = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Configuration, nameof(configuration)), GetDefaultValue(Configuration, nameof(configuration)));
-            Position = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Position, nameof(position)), GetDefaultValue(Position, nameof(position)));
+            Code = XmlDocumentTools.ReadElement<string>(engineNode, GetXmlName(Code, nameof(Code))) ?? GetDefaultValue(Code, nameof(Code));
+            Type = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Type, nameof(Type)), GetDefaultValue(Type, nameof(Type)));
+            CylinderCount = XmlDocumentTools.ReadElement(engineNode, GetXmlName(CylinderCount, nameof(CylinderCount)), GetDefaultValue(CylinderCount, nameof(CylinderCount)));
+            Configuration = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Configuration, nameof(Configuration)), GetDefaultValue(Configuration, nameof(Configuration)));
+            Position = XmlDocumentTools.ReadElementAsEnum(engineNode, GetXmlName(Position, nameof(Position)), GetDefaultValue(Position, nameof(Position)));
         }
 
         this.PulleyValues.ReadXml(reader);
