@@ -145,18 +145,14 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
             Tracer.WriteInfo("Connection string: " + connectionString);
 
-            OleDbConnection connection;
-            try
+            if (Type.GetType("Mono.Runtime") is not null)
             {
-                connection = new OleDbConnection(connectionString);
-            }
-            catch (NotImplementedException exception) // Mono has no OLE DB: its connection throws as it is made
-            {
-                Tracer.WriteException(exception, true);
+                // Mono's OleDb is a shell: each member throws NotImplementedException, the connection's finalizer too (which ends the process)
+                Tracer.WriteInfo("No OLE DB provider under Mono");
                 return null;
             }
 
-            using (connection)
+            using (var connection = new OleDbConnection(connectionString))
             {
                 try
                 {
