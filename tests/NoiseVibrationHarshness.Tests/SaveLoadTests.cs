@@ -24,7 +24,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N05_ARecordingIsTakenIntoTheSignalHistory()
         {
             var plugIn = host.OpenPlugIn();
-            var history = HandRecording(plugIn);
+            var history = HandRecording(host, plugIn);
 
             var samples = (SignalS)history.Signals[1];
             Assert.Equal(4000, samples.Length);
@@ -52,7 +52,7 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
         }
 
-        private History.SignalHistory HandRecording(VibrationAnalyser plugIn) => host.Ui(() =>
+        internal static History.SignalHistory HandRecording(Host host, VibrationAnalyser plugIn) => host.Ui(() =>
         {
             var model = new LoadAudioFileViewModel();
             typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
@@ -70,7 +70,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N16_TheRecordingIsExportedAsAtfx()
         {
             var plugIn = host.OpenPlugIn();
-            HandRecording(plugIn);
+            HandRecording(host, plugIn);
             var path = System.IO.Path.Combine(Host.DataHome, "export.atfx");
             var export = plugIn.FileExportSupport;
 

@@ -297,7 +297,7 @@ namespace NoiseVibrationHarshness
                     : null;
                 GetTachController().Update(strobeSignal);
 
-                if (interfaceManager.Capturing)
+                if (!interfaceManager.Capturing) // the history takes the blocks while recording (as it takes the rpm), not while idle or playing back
                 {
                     return;
                 }

@@ -28,7 +28,7 @@ namespace NoiseVibrationHarshness.AnalyserUnit
             SignalF averagedSig = new SignalF(averageCnt, sig.ScaleX);
 
             int reductions = (int)(ratio < 1 ? Math.Floor(averageCnt * ratio) : averageCnt);
-            averagedSig.Data = new float[reductions];
+            averagedSig.Data = new float[averageCnt]; // the bins up to the frequency of interest, which the copy below takes (reductions would hold fewer)
 
             sig.Invalidate();
 

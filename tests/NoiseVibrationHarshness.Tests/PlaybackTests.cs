@@ -1,0 +1,58 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BrivaVik.Signals;
+using MelnoZa.Common.Interfaces;
+using NAudio.Wave;
+using NoiseVibrationHarshness.Gui;
+using NoiseVibrationHarshness.Gui.RecordAndAnalyze;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class PlaybackTests
+    {
+        private readonly Host host;
+
+        public PlaybackTests(Host host) => this.host = host;
+
+        // N15: Play moves the view through a made recording (0.5 s of a 200 Hz tone, from 1 s on) a quarter second
+        // every quarter second, and settles at its end; the sound player makes of the tone the 44.1 kHz samples,
+        // at full scale, that it hands to the output as a WAV stream (the output itself, NAudio's WaveOutEvent,
+        // needs winmm.dll, which Mono lacks).
+        [Fact]
+        public void N15_PlayingBackARecording()
+        {
+            var plugIn = host.OpenPlugIn();
+            var history = SaveLoadTests.HandRecording(host, plugIn);
+            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+            var times = new List<double>();
+            manager.SignalHistorysSelectedTimeOrDurationChanged += (s, e) => { lock (times) times.Add(e.Time); };
+
+            host.Ui(() => Host.All(plugIn).OfType<AudioStyleControls>().Single().Controls.OfType<ToolStrip>()
+                .SelectMany(t => t.Items.Cast<ToolStripItem>()).Single(i => i.Name == "PlayForwards").PerformClick());
+            Host.WaitUntil(() => { lock (times) return times.Count > 0 && !manager.Playing; });
+
+            Assert.Equal(new[] { 0, 0.25, 0.5, 0.75, 1, 1.25, 1 }, times);
+
+            var microphone = new List<SignalF> { new SignalF((SignalS)history.Signals[1]) };
+            var sound = (short[])typeof(SignalHistorySoundPlayer).GetMethod("GenerateSoundData", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { microphone, 44100, 16000.0 }); // the tone's peak, which the player scales to full
+            var wav = new MemoryStream();
+            Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.SaveAudioToWav(new NAudio.Utils.IgnoreDisposeStream(wav), sound, sound.Length, 44100);
+            wav.Position = 0;
+            var samples = new WaveFileReader(wav).ToSampleProvider();
+            var played = new float[22100];
+
+            Assert.InRange(samples.Read(played, 0, played.Length), 22050, 22051); // half a second (the scale of time is a float)
+            for (int i = 0; i < 22050; i += 7)
+            {
+                Assert.Equal(Math.Sin(2 * Math.PI * 200 * i / 44100), played[i], 0.01); // the 8 kHz tone, interpolated
+            }
+        }
+    }
+}
