@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Settings;
 using NoiseVibrationHarshness.Settings.HardwareConfiguration;
+using NoiseVibrationHarshness.VehicleDetails;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -52,6 +53,25 @@ namespace NoiseVibrationHarshness.Tests
 
             Assert.True(loaded);
             Assert.Equal(chosen, host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration.SensorSetup));
+        }
+
+        // N6 with N8: the vehicle in the powertrain editor is saved with the settings and read back (the editor
+        // looked for an element of another name than the one the powertrain writes).
+        [Fact]
+        public void N06_TheEditorsVehicleSavesAndLoadsWithTheSettings()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var powertrain = (IPowertrain)services.GetService(typeof(IPowertrain));
+            host.Ui(() => { powertrain.Model.Make = "Savedmake"; powertrain.Engine.CylinderCount = 6; powertrain.FrontTire = new Tire(205, 55, 16, new DataTypes.TireCorrectionFactorsLookup(1.0)); });
+            host.Ui(() => plugIn.Menu.DropDownItems[0].PerformClick());
+
+            host.Ui(() => { powertrain.Model.Make = "Other"; powertrain.Engine.CylinderCount = 3; });
+            Assert.True(host.Ui(() => (bool)typeof(VibrationAnalyser).GetMethod("TryLoadCustomSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null)));
+
+            Assert.Equal("Savedmake", powertrain.Model.Make);
+            Assert.Equal(6, powertrain.Engine.CylinderCount);
+            Assert.Equal("205/55 R16", powertrain.FrontTire.ToString());
         }
     }
 }

@@ -102,7 +102,7 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 	/// <inheritdoc />
 	public void LoadFromXml(XmlNode node)
 	{
-		var powertrainNodes = node.SelectNodes("ActivePowertrain");
+		var powertrainNodes = node.SelectNodes("Configuration"); // the element Powertrain.WriteXml writes in SaveXml
 		if (powertrainNodes is not null)
 		{
 			XmlElement? powertrain = null;
