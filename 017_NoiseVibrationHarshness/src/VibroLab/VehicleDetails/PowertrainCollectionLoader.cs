@@ -145,6 +145,13 @@ namespace NoiseVibrationHarshness.VehicleDetails
 
             Tracer.WriteInfo("Connection string: " + connectionString);
 
+            if (Type.GetType("Mono.Runtime") is not null)
+            {
+                // Mono's OleDb is a shell: each member throws NotImplementedException, the connection's finalizer too (which ends the process)
+                Tracer.WriteInfo("No OLE DB provider under Mono");
+                return null;
+            }
+
             using (var connection = new OleDbConnection(connectionString))
             {
                 try
