@@ -12,10 +12,6 @@ public enum NvhBoxMode
     Iepe,
 
     // the other inputs an interface box can be set to
-    Analog,
-    Frequency2595,
-    Frequency5965,
-    Canon,
     ConditionMonitoring,
     PsvSteroMode,
     Both,
@@ -44,6 +40,10 @@ public enum NvhBoxMode
     Microphone = BncPlusMicrophone,
     Noise = BncPlusMicrophone,
     OneOscilloscopeChannel = BncPlusMicrophone,
+    Analog = SingleAxis, // the ATFX export's names: one channel a box,
+    Frequency2595 = ThreeAxis, // the boxes of several channels (linked into one data set a box),
+    Frequency5965 = TriAxial,
+    Canon = BncPlusMicrophone, // and a microphone
     BncAcceleration = Iepe,
     BncPlusMainChannel = Iepe
 }
