@@ -80,7 +80,7 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Contains("AoMeasurementQuantity", atfx); // the application model
             var values = System.IO.Directory.GetFiles(Host.DataHome, "export.*").Where(f => f != path).ToArray();
             Assert.NotEmpty(values);
-            Assert.True(new System.IO.FileInfo(values[0]).Length >= 4000 * 2);
+            Assert.Equal(4000 * (8 + 8 + 4 + 8), new System.IO.FileInfo(values[0]).Length); // rpm, road speed, gear and the recorded channel
         }
     }
 }
