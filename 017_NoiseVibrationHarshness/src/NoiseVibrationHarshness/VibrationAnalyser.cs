@@ -138,7 +138,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 
         internal bool IsMatchingFileExtension(FileExportFormat f)
         {
-            return string.Equals(f.FileFormatExtension, "csv", StringComparison.OrdinalIgnoreCase);
+            return string.Equals(f.FileFormatExtension, Properties.Resources.AtfxExtensionWithFileSeparator, StringComparison.OrdinalIgnoreCase);
         }
 
         internal bool IsConnectedAndIdentified(IDeviceProbeStatus? status)

@@ -42,13 +42,13 @@ namespace NoiseVibrationHarshness.DataRangeExporter
 			var duration = selection.Duration;
 			History.SignalHistory history = InterfaceManager.SignalHistory;
 
-			var signals = history.SubSignalSectionAtTime(time, duration, false, out _, out _).WhereNotNull().Select(x => new SignalS(x)).ToArray();
+			var signals = history.SubSignalSectionAtTime(time, duration, false, out _, out _);
             cancellationToken.ThrowIfCancellationRequested();
 
             ScopeChannelIndex channel_index = VibrationSettings.ChannelsConfiguration.GetChannelIndexFromChannelTag(channelTag);
-			SignalS signal = signals[(int)channel_index];
+			SignalS signal = signals[(int)channel_index] is { } section ? new SignalS(section) : null; // a channel nothing was recorded on gives an empty file
 
-			double sampleSeconds = signal.ScaleX;
+			double sampleSeconds = signal?.ScaleX ?? 1.0 / history.SampleRateInHzForAudioExports;
 			double sampleHz = 1.0 / sampleSeconds;
 
             var sampleRateInHz = history.SampleRateInHzForAudioExports;

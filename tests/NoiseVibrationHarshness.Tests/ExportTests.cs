@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using BrivaVik.Signals;
+using MelnoZa.Common;
+using MelnoZa.Common.Interfaces;
+using NoiseVibrationHarshness.DataRangeExporter;
+using NoiseVibrationHarshness.ViewModels.Dialogs;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class ExportTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        private readonly Host host;
+
+        public ExportTests(Host host) => this.host = host;
+
+        // N16 (the time view's menu: Export to CSV, to WAV (a channel, or all in a zip), to PDDATA): with 1.5 s to 3.5 s
+        // of a recording of 251 Hz at 8 kHz selected (an audio file's recording starts at 1 s), each exporter the menu
+        // makes writes the samples of that range.
+        [Fact]
+        public void N16_EachRangeExportWritesTheSelectedRange()
+        {
+            var plugIn = host.OpenPlugIn();
+            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
+            var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", Private).GetValue(plugIn);
+            host.Ui(() =>
+            {
+                var model = new LoadAudioFileViewModel();
+                typeof(LoadAudioFileViewModel).GetField("audioData", Private)
+                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(251, 8000, 3)));
+                model.FileOpened = true;
+                model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", Private).Invoke(plugIn, new[] { s, e });
+                model.CreateSignalCommand.Execute(null);
+                manager.ScrollData(1.5, 2);
+            });
+            var recorded = (SignalS)manager.SignalHistory.Signals[1];
+            short Recorded(int i) => recorded.Data[recorded.ConvertX(1.5) + i];
+            string Export(IDataRangeExporter exporter, string name)
+            {
+                var path = Path.Combine(Host.DataHome, name);
+                exporter.CreateFile(path, _ => { }, CancellationToken.None);
+                return path;
+            }
+
+            var csv = File.ReadAllLines(Export(new CsvDataRangeExporter(manager, settings), "range.csv")).Skip(1).Select(l => l.Split(',')).ToArray();
+            Assert.InRange(csv.Length, 15999, 16000);
+            Assert.Equal(1.5, double.Parse(csv[0][0]), 3);
+            Assert.All(Enumerable.Range(0, 100), i => Assert.Equal(Recorded(i), short.Parse(csv[i][2])));
+
+            var wav = Export(new WavDataRangeExporter(manager, settings, ChannelTag.FromInt32(2)), "range.wav");
+            using (var reader = new NAudio.Wave.WaveFileReader(wav))
+            {
+                Assert.InRange(reader.SampleCount, csv.Length, csv.Length + 1); // resampled from the float step's 7999.9996 Hz to 8 kHz
+                var samples = Enumerable.Range(0, 100).Select(_ => reader.ReadNextSampleFrame()[0]).ToArray();
+                Assert.All(Enumerable.Range(0, 100), i => Assert.Equal(Recorded(i) / 16000.0, samples[i], 0.002)); // normalized to the range's peak
+            }
+
+            using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Export(new WavZipDataRangeExporter(manager, settings), "range.zip")))
+            {
+                var entries = zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().ToDictionary(e => e.Name, e => e.Size); // one per active channel, named by its number
+                Assert.Equal(new[] { "range_1.wav", "range_2.wav", "range_3.wav", "range_4.wav" }, entries.Keys);
+                Assert.Equal(new FileInfo(wav).Length, entries["range_2.wav"]);
+            }
+
+            // PDDATA: the range the exporter gives the plug-in's save (the menu hands it on for the host's save) holds its samples, from time 0
+            var range = new PddataDataRangeExporter(manager, settings).GetSavableSignalHistoryForSelectedRegion(CancellationToken.None);
+            var rangeB = (SignalS)range.Signals[1];
+            Assert.Equal(csv.Length, rangeB.Length);
+            Assert.Equal(0, rangeB.OffsetX);
+            Assert.All(Enumerable.Range(0, 100), i => Assert.Equal(Recorded(i), rangeB.Data[i]));
+            host.Ui(() =>
+            {
+                typeof(VibrationAnalyser).GetField("savableHistoryFactory", Private).SetValue(plugIn, (Func<CancellationToken, History.ISignalHistorySavable>)(_ => range));
+                Assert.Equal(SavePdDataFileResult.Success, plugIn.SaveToBinaryWriter(new BinaryWriter(new MemoryStream()), new System.Collections.Generic.Dictionary<string, byte[]>()));
+                plugIn.SaveCompleted();
+            });
+        }
+    }
+}
