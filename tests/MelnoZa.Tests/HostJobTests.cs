@@ -188,6 +188,7 @@ public sealed class HostJobTests
         Assert.NotEmpty(columns);
         Assert.All(columns, c => Assert.Equal(4000, c.Count));
         Assert.Equal(columns.Max(c => c.End), new FileInfo(Path.Combine(Host.DataHome, "exported.sig")).Length);
+        host.Ui(() => host.Form.SavePdDataFile(NvhFile));   // converted from the command line in H12
         SwitchAnsweringYes("Starter");   // the recording is left behind
     }
 
@@ -372,7 +373,7 @@ public sealed class HostJobTests
     }
 
     [Fact]
-    public void H12_AStartWithNotesAndTheTestSwitchLoadsTheNotesAndReportsTheTestException()
+    public void H12_TheCommandLineLoadsNotesReportsTheTestExceptionAndConvertsAnNvhTestToAtfx()
     {
         if (host.Thread.IsAlive)
         {
@@ -404,5 +405,15 @@ public sealed class HostJobTests
             host.Ui(host.Form.Close);
             Assert.True(host.Thread.Join(TimeSpan.FromSeconds(20)));
         }
+
+        // "atfx <in> <out>": the NVH test saved in H06 is converted with no window and the program ends
+        var converted = Path.Combine(Host.DataHome, "converted.atfx");
+        var conversion = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", new[] { "atfx", NvhFile, converted })) { IsBackground = true };
+        conversion.SetApartmentState(ApartmentState.STA);
+        conversion.Start();
+        Assert.True(conversion.Join(TimeSpan.FromSeconds(60)));
+        Assert.Contains("AoMeasurementQuantity", File.ReadAllText(converted));
     }
+
+    private static string NvhFile => Path.Combine(Host.DataHome, "nvh.pddata");
 }
