@@ -373,7 +373,7 @@ public sealed class HostJobTests
     }
 
     [Fact]
-    public void H12_TheCommandLineLoadsNotesReportsTheTestExceptionAndConvertsAnNvhTestToAtfx()
+    public void H12_TheCommandLineStartsThePlugInLoadsNotesReportsTheTestExceptionAndConvertsToAtfx()
     {
         if (host.Thread.IsAlive)
         {
@@ -383,7 +383,7 @@ public sealed class HostJobTests
 
         var notes = Path.Combine(Host.DataHome, "notes.txt");
         File.WriteAllText(notes, "Rattle at 2000 rpm");
-        host.Start(".NOTES=" + notes, "/test");
+        host.Start(".NOTES=" + notes, ".NVH=Battery Test", "/test");
         try
         {
             var dialog = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.Visible && f.Name == "ExceptionPrimaryDialog")));
@@ -395,6 +395,7 @@ public sealed class HostJobTests
             Host.WaitUntil(() => host.Ui(() => dialog.IsDisposed));   // its modal loop is over: closing the window now ends the program
 
             Assert.Equal("Rattle at 2000 rpm", Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(CommonOptions.Notes).Value);
+            Assert.Equal("Battery Test", host.PlugIn.Descriptor.Name);   // the plug-in ".NVH=" names is started
             using (var trace = new StreamReader(new FileStream(Velbebex.Common.Tracer.TraceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 Assert.Contains("Test exception thrown on the user interface thread (/t).", trace.ReadToEnd());
