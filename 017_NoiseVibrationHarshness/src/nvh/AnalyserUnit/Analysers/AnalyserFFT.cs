@@ -24,11 +24,9 @@ namespace NoiseVibrationHarshness.AnalyserUnit
             SignalF sig = fftunit.ForwardTransform2(signal, fftWindowingType,fftMaxFrequencyOfInterest.Units);
 
             int averageCnt = sig.ConvertX(Math.Min( fftMaxFrequencyOfInterest.Frequency,sig.RangeX.High));
-            double ratio = fftMaxFrequencyOfInterest.Frequency / sig.RangeX.High;
             SignalF averagedSig = new SignalF(averageCnt, sig.ScaleX);
 
-            int reductions = (int)(ratio < 1 ? Math.Floor(averageCnt * ratio) : averageCnt);
-            averagedSig.Data = new float[averageCnt]; // the bins up to the frequency of interest, which the copy below takes (reductions would hold fewer)
+            averagedSig.Data = new float[averageCnt]; // the bins up to the frequency of interest, which the copy below takes
 
             sig.Invalidate();
 
