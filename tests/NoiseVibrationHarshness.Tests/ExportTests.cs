@@ -5,9 +5,7 @@ using System.Reflection;
 using System.Threading;
 using BrivaVik.Signals;
 using MelnoZa.Common;
-using MelnoZa.Common.Interfaces;
 using NoiseVibrationHarshness.DataRangeExporter;
-using NoiseVibrationHarshness.ViewModels.Dialogs;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -29,16 +27,8 @@ namespace NoiseVibrationHarshness.Tests
             var plugIn = host.OpenPlugIn();
             var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
             var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", Private).GetValue(plugIn);
-            host.Ui(() =>
-            {
-                var model = new LoadAudioFileViewModel();
-                typeof(LoadAudioFileViewModel).GetField("audioData", Private)
-                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(251, 8000, 3)));
-                model.FileOpened = true;
-                model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", Private).Invoke(plugIn, new[] { s, e });
-                model.CreateSignalCommand.Execute(null);
-                manager.ScrollData(1.5, 2);
-            });
+            SaveLoadTests.HandRecording(host, plugIn, 251, 3);
+            host.Ui(() => manager.ScrollData(1.5, 2));
             var recorded = (SignalS)manager.SignalHistory.Signals[1];
             short Recorded(int i) => recorded.Data[recorded.ConvertX(1.5) + i];
             string Export(IDataRangeExporter exporter, string name)

@@ -52,11 +52,11 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
         }
 
-        internal static History.SignalHistory HandRecording(Host host, VibrationAnalyser plugIn) => host.Ui(() =>
+        internal static History.SignalHistory HandRecording(Host host, VibrationAnalyser plugIn, double hertz = 200, double seconds = 0.5) => host.Ui(() =>
         {
             var model = new LoadAudioFileViewModel();
             typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(200, 8000, 0.5)));
+                .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(RecordingTests.MakeWav(hertz, 8000, seconds)));
             model.FileOpened = true;
             model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { s, e });
             model.CreateSignalCommand.Execute(null);
