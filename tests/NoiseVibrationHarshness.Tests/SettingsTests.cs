@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Settings;
@@ -43,16 +44,17 @@ namespace NoiseVibrationHarshness.Tests
         {
             var plugIn = host.OpenPlugIn();
             var hardware = host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration);
-            var chosen = host.Ui(() => hardware.SensorSetup) == SensorSetup.SingleAxis ? SensorSetup.ThreeAxis : SensorSetup.SingleAxis;
+            foreach (var chosen in new[] { SensorSetup.ThreeAxis, SensorSetup.SingleAxis })
+            {
+                host.Ui(() => hardware.SensorSetup = chosen);
+                host.Ui(() => plugIn.Menu.DropDownItems[0].PerformClick());
+                host.Ui(() => hardware.SensorSetup = chosen == SensorSetup.SingleAxis ? SensorSetup.ThreeAxis : SensorSetup.SingleAxis);
+                bool loaded = host.Ui(() => (bool)typeof(VibrationAnalyser).GetMethod("TryLoadChannelSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null));
 
-            host.Ui(() => hardware.SensorSetup = chosen);
-            host.Ui(() => plugIn.Menu.DropDownItems[0].PerformClick());
-            host.Ui(() => hardware.SensorSetup = chosen == SensorSetup.SingleAxis ? SensorSetup.ThreeAxis : SensorSetup.SingleAxis);
-            Assert.NotEqual(chosen, host.Ui(() => hardware.SensorSetup));
-            bool loaded = host.Ui(() => (bool)typeof(VibrationAnalyser).GetMethod("TryLoadChannelSettings", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null));
-
-            Assert.True(loaded);
-            Assert.Equal(chosen, host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration.SensorSetup));
+                Assert.True(loaded);
+                Assert.Equal(chosen, host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration.SensorSetup));
+                Assert.Equal((NvhBoxMode)chosen, host.Ui(() => hardware.NvhBoxConfigurations.Single().NvhBoxMode)); // its one box, of the same axes
+            }
         }
 
         // N6 with N8: the vehicle in the powertrain editor is saved with the settings and read back (the editor

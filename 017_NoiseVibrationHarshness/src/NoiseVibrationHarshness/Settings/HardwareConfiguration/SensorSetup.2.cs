@@ -39,7 +39,7 @@ public enum SensorSetup
     BulldogPlusSingleChannel = BncPlusTriaxialPlusSingle,
     NoiseMeasurement = BncPlusMicrophone,
     NoiseMeasurementLegacy = BncPlusMicrophone,
-    SingleMicrophone = BncPlusMicrophone,
+    SingleMicrophone = ThreeAxis, // the loader's name for a set-up whose first box is a three-axis one
     Channel1Mic2Accel = TriaxialPlusBncPlusMicrophone,
     AccelerometerMicrophone = ThreeAxisPlusSingle, // the set-up whose second box is a three-axis one (a file loads it back as such)
     VehicleOneAndTwo = BncPlus,
