@@ -38,12 +38,15 @@ namespace NoiseVibrationHarshness.Tests
                 return path;
             }
 
-            var csv = File.ReadAllLines(Export(new CsvDataRangeExporter(manager, settings), "range.csv")).Skip(1).Select(l => l.Split(',')).ToArray();
+            var lines = File.ReadAllLines(Export(new CsvDataRangeExporter(manager, settings), "range.csv"));
+            int column = Array.FindIndex(lines[0].Split(','), h => h.Trim().StartsWith("2:")); // the microphone's channel
+            var csv = lines.Skip(1).Select(l => l.Split(',')).ToArray();
             Assert.InRange(csv.Length, 15999, 16000);
             Assert.Equal(1.5, double.Parse(csv[0][0]), 3);
-            Assert.All(Enumerable.Range(0, 100), i => Assert.Equal(Recorded(i), short.Parse(csv[i][2])));
+            Assert.All(Enumerable.Range(0, 100), i => Assert.Equal(Recorded(i), short.Parse(csv[i][column])));
 
-            var wav = Export(new WavDataRangeExporter(manager, settings, ChannelTag.FromInt32(2)), "range.wav");
+            var microphone = settings.ChannelsConfiguration.ConfigurationBehaviour.GetChannelsConfigurationThatIsActive().SparseValuesWhere(c => c.IsEnabled && c.IsNonStrobe).Single(); // the menu's one channel
+            var wav = Export(new WavDataRangeExporter(manager, settings, microphone), "range.wav");
             using (var reader = new NAudio.Wave.WaveFileReader(wav))
             {
                 Assert.InRange(reader.SampleCount, csv.Length, csv.Length + 1); // resampled from the float step's 7999.9996 Hz to 8 kHz
@@ -54,7 +57,7 @@ namespace NoiseVibrationHarshness.Tests
             using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(Export(new WavZipDataRangeExporter(manager, settings), "range.zip")))
             {
                 var entries = zip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>().ToDictionary(e => e.Name, e => e.Size); // one per active channel, named by its number
-                Assert.Equal(new[] { "range_1.wav", "range_2.wav", "range_3.wav", "range_4.wav" }, entries.Keys);
+                Assert.Equal(new[] { "range_2.wav" }, entries.Keys);
                 Assert.Equal(new FileInfo(wav).Length, entries["range_2.wav"]);
             }
 

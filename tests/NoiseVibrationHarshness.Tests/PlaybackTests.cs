@@ -21,9 +21,9 @@ namespace NoiseVibrationHarshness.Tests
         public PlaybackTests(Host host) => this.host = host;
 
         // N15: Play moves the view through a made recording (0.5 s of a 200 Hz tone, from 1 s on) a quarter second
-        // every quarter second, and settles at its end; the sound player makes of the tone the 44.1 kHz samples,
-        // at full scale, that it hands to the output as a WAV stream (the output itself, NAudio's WaveOutEvent,
-        // needs winmm.dll, which Mono lacks).
+        // every quarter second, sounding its microphone channel, and settles at its end; the sound player makes of
+        // the tone the 44.1 kHz samples, at full scale, that it hands to the output as a WAV stream (the output,
+        // NAudio's WaveOutEvent, plays into the winmm stand-in).
         [Fact]
         public void N15_PlayingBackARecording()
         {

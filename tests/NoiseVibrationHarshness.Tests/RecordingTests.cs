@@ -33,28 +33,18 @@ namespace NoiseVibrationHarshness.Tests
         }
 
         // N13: the audio file dialog's model reads the WAV file (as its Open command does once the file is
-        // chosen) and its Create command hands on a signal of it (the WPF window cannot load under Mono).
+        // chosen), its Create command hands on a signal of it, and the plug-in makes that its microphone's
+        // channel (the WPF window cannot load under Mono).
         [Fact]
         public void N13_AnAudioFileBecomesASignal()
         {
-            host.OpenPlugIn();
-            var signal = host.Ui(() =>
-            {
-                var model = new LoadAudioFileViewModel();
-                typeof(LoadAudioFileViewModel).GetField("audioData", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .SetValue(model, Velbebex.SimpleIoC.Current.Resolve<INAudioInstanceManager>().CreateInstance.CreateSignalFromFile(MakeWav(100, 8000, 0.5)));
-                model.FileOpened = true;
-                SignalCreatedEventArgs created = null;
-                model.SignalCreated += (s, e) => created = e;
-                model.CreateSignalCommand.Execute(null);
-                return created;
-            });
+            var history = SaveLoadTests.HandRecording(host, host.OpenPlugIn(), 100, 0.5);
 
-            Assert.Equal(8000, signal.SampleRate);
-            var samples = (SignalS)signal.Signal;
+            var samples = (SignalS)history.Signals[1];
             Assert.Equal(4000, samples.Length);
             Assert.Equal(1f / 8000, samples.ScaleX);
             Assert.Equal((short)(16000 * Math.Sin(2 * Math.PI * 100 * 20 / 8000)), samples.Data[20]);
+            Assert.Equal(16000, host.Ui(history.GetPeakTotalMicrophoneIntensity), 0);
         }
     
         // N3: with the host's (unlicensed) scope stand-in connected, Record is refused by the licence check: no capture starts.

@@ -17,12 +17,11 @@ public enum NvhBoxMode
     Both,
     SpeedMode,
 
-    // the sets of interfaces and sensors to offer (SensorInterface), and no mode
+    // the sets of interfaces and sensors to offer (SensorInterface)
     AccelCompatibleMode,
     MicrophoneCompatibleMode,
     Ta144CompatibleMode,
     General,
-    None,
 
     // the other names the callers give the same modes
     X = SingleAxis,
@@ -40,6 +39,7 @@ public enum NvhBoxMode
     Microphone = BncPlusMicrophone,
     Noise = BncPlusMicrophone,
     OneOscilloscopeChannel = BncPlusMicrophone,
+    None = BncPlusMicrophone, // the box of the microphone set-up (UsesMicrophone); the interface list reads every interface whatever the mode
     Analog = SingleAxis, // the ATFX export's names: one channel a box,
     Frequency2595 = ThreeAxis, // the boxes of several channels (linked into one data set a box),
     Frequency5965 = TriAxial,

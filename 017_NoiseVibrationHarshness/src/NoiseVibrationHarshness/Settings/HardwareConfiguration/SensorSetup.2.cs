@@ -37,7 +37,7 @@ public enum SensorSetup
     Formula = BncPlusTriaxial,
     TriaxialChannels = BncPlusTriaxial,
     BulldogPlusSingleChannel = BncPlusTriaxialPlusSingle,
-    NoiseMeasurement = BncPlusMicrophone,
+    NoiseMeasurement = SingleAxis, // one box, its microphone
     NoiseMeasurementLegacy = BncPlusMicrophone,
     SingleMicrophone = ThreeAxis, // the loader's name for a set-up whose first box is a three-axis one
     Channel1Mic2Accel = TriaxialPlusBncPlusMicrophone,
