@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MelnoZa;
@@ -75,6 +76,10 @@ namespace NoiseVibrationHarshness.Tests
                 return clicked.IsCompleted;
             });
             Form.EndInvoke(clicked);
+            // the scope stand-in opens on its own thread: once the plug-in has it, its licence check (which starts a new,
+            // empty capture on an unlicensed scope) is behind the test
+            var capture = typeof(VibrationAnalyser).GetField("captureController", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PlugIn);
+            WaitUntil(() => MelnoZa.ScopeDeviceManager.Device is { } device && Ui(() => capture.GetType().GetProperty("ScopeDevice").GetValue(capture)) == device);
             return PlugIn;
         }
 

@@ -52,10 +52,9 @@ namespace NoiseVibrationHarshness.Tests
         public void N03_RecordingIsRefusedOnAnUnlicensedScope()
         {
             var plugIn = host.OpenPlugIn();
-            var device = Host.WaitFor(() => MelnoZa.ScopeDeviceManager.Device);
+            var device = MelnoZa.ScopeDeviceManager.Device; // the plug-in's scope, once open
             object Field(object owner, string name) => owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
             var capture = Field(plugIn, "captureController");
-            Host.WaitUntil(() => host.Ui(() => capture.GetType().GetProperty("ScopeDevice").GetValue(capture)) == device);
             Assert.True(device.IsConnected);
             object wanted() => Field(capture, "wantedCaptureState");
             var before = wanted();
