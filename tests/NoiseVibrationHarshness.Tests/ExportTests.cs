@@ -61,7 +61,8 @@ namespace NoiseVibrationHarshness.Tests
                 Assert.Equal(new FileInfo(wav).Length, entries["range_2.wav"]);
             }
 
-            // PDDATA: the range the exporter gives the plug-in's save (the menu hands it on for the host's save) holds its samples, from time 0
+            // PDDATA: the range the exporter gives the plug-in's save (the menu hands it on for the host's save) holds its samples, from time 0, and the saved range loads back
+            var saved = new MemoryStream();
             var range = new PddataDataRangeExporter(manager, settings).GetSavableSignalHistoryForSelectedRegion(CancellationToken.None);
             var rangeB = (SignalS)range.Signals[1];
             Assert.Equal(csv.Length, rangeB.Length);
@@ -70,9 +71,16 @@ namespace NoiseVibrationHarshness.Tests
             host.Ui(() =>
             {
                 typeof(VibrationAnalyser).GetField("savableHistoryFactory", Private).SetValue(plugIn, (Func<CancellationToken, History.ISignalHistorySavable>)(_ => range));
-                Assert.Equal(SavePdDataFileResult.Success, plugIn.SaveToBinaryWriter(new BinaryWriter(new MemoryStream()), new System.Collections.Generic.Dictionary<string, byte[]>()));
+                Assert.Equal(SavePdDataFileResult.Success, plugIn.SaveToBinaryWriter(new BinaryWriter(saved), new System.Collections.Generic.Dictionary<string, byte[]>()));
                 plugIn.SaveCompleted();
             });
+            var loaded = host.Ui(() =>
+            {
+                var stream = new MemoryStream(saved.ToArray());
+                plugIn.LoadFromBinaryReader(new BinaryReader(stream), SaveLoadTests.HostVersion, new AppendedFileDataReader(stream), "range.pddata", LoadingProgressWindowsRequirements.None);
+                return (SignalS)manager.SignalHistory.Signals[1];
+            });
+            Assert.Equal(rangeB.Data, loaded.Data);
         }
     }
 }

@@ -16,7 +16,7 @@ namespace NoiseVibrationHarshness.Tests
         public SaveLoadTests(Host host) => this.host = host;
 
         // The version block the host stamps on a saved file (its file version), which the host passes to the loader.
-        private static readonly System.Version HostVersion = new System.Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(MelnoZa.MainForm).Assembly.Location).FileVersion);
+        internal static readonly System.Version HostVersion = new System.Version(System.Diagnostics.FileVersionInfo.GetVersionInfo(typeof(MelnoZa.MainForm).Assembly.Location).FileVersion);
 
         // N5 (its start): a recording made from an audio file is handed to the plug-in as its signal history and
         // shown (the time view's marker update and the selection marker's move called each other without end).
