@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Text;
+using NoiseVibrationHarshness.Tach;
+using QuavoRix.EventTypes;
+using Velbebex.Automotive.VehicleCommunicationInterface;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class TachTests
+    {
+        private readonly Host host;
+
+        public TachTests(Host host) => this.host = host;
+
+        // N9: with the tacho source "OBD via the vehicle interface" and the ELM327 adapter (stubs/elm327, on its
+        // pseudo-terminal) as the interface, the plug-in's tacho reports the engine speed the vehicle's engine ECU
+        // answers to OBD-II 01 0C: A and B of ((A * 256) + B) / 4.
+        [Fact]
+        public void N9_TheTachoReportsTheEngineSpeedTheEcuAnswersOverTheVehicleInterface()
+        {
+            const double ecuRpm = 1712.6;
+            var ab = (int)(ecuRpm * 4 + 0.5);
+            var expected = ((ab >> 8) * 256 + (ab & 0xFF)) / 4.0;
+            Environment.SetEnvironmentVariable("VCI_STUB_RPM", ecuRpm.ToString(CultureInfo.InvariantCulture));
+            var port = new StringBuilder(256);
+            Assert.Equal(0, elm327_start(port, port.Capacity));
+            var tach = (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.OpenPlugIn(), null);
+            var rpms = new ConcurrentQueue<double>();
+            EventHandler<ValueCapturedEventArgs<double>> captured = (_, e) => rpms.Enqueue(e.Data);
+            try
+            {
+                host.Ui(() =>
+                {
+                    tach.TachometerInputType = TachInputType.OBDScan;
+                    tach.VehicleCommunicationInterfaceDescriptor = new ElmInterfaceDescriptor(port.ToString());
+                    tach.RpmCaptured += captured;
+                    tach.ConnectVci();
+                });
+
+                Host.WaitUntil(() => rpms.Contains(expected));
+            }
+            finally
+            {
+                host.Ui(() =>
+                {
+                    tach.RpmCaptured -= captured;
+                    tach.DisconnectVci();
+                    tach.TachometerInputType = TachInputType.None;
+                });
+                elm327_stop();
+                Environment.SetEnvironmentVariable("VCI_STUB_RPM", null);
+            }
+        }
+
+        [DllImport("libelm327adapter")]
+        private static extern int elm327_start(StringBuilder port, int size);
+
+        [DllImport("libelm327adapter")]
+        private static extern void elm327_stop();
+    }
+}
