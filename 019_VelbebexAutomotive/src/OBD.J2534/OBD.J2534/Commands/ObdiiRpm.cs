@@ -19,9 +19,9 @@ public class ObdiiRpm : ObdiiBase<double>
 
     public override void InterpretRawResponseData(ReadOnlySpan<byte> response)
     {
-        if (response.Length >= 8 + 6)
+        if (response.Length >= 4)
         {
-            ushort raw = BinaryPrimitives.ReadUInt16BigEndian(response[8..]);
+            ushort raw = BinaryPrimitives.ReadUInt16BigEndian(response[2..]);
             Result = raw / 4d;
         }
     }

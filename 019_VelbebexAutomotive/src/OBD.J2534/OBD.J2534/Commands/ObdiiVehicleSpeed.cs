@@ -22,7 +22,7 @@ public class ObdiiVehicleSpeed : ObdiiBase<double>
 
     public override void InterpretRawResponseData(ReadOnlySpan<byte> response)
     {
-        Context.Variables["A"] = (int)response[8];
+        Context.Variables["A"] = (int)response[2];
 
         GenericExpression = Context.CompileGeneric<double>(Formula.Split(new[] { "  " }, StringSplitOptions.None)[0]);
 

@@ -27,7 +27,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 	internal WwhObdSession(IPassThruApi passThruApi, uint protocolId,
 		WwhObdIso15765AdvancedConfiguration configuration, J2534MessageSendingThrottle messageSendingThrottle)
 		: base(passThruApi, protocolId, messageSendingThrottle, configuration) {
-		int arraySize = 8;
+		int arraySize = 2;
 		List<byte> filledList = new (arraySize);
 		CollectionsMarshal.SetCount(filledList, arraySize);
 		Span<byte> listSpan = CollectionsMarshal.AsSpan(filledList);
@@ -150,7 +150,7 @@ internal sealed class WwhObdSession : Iso15765Base {
 							vehicleSpeed0x22.InterpretRawResponseData(wholemessage);
 							obdiiItems.Add(vehicleSpeed0x22);
 							break;
-						} else if (dataIdentifier.Type == WwhObdDidType.EngineSpeed && (responseData0x22.ResponseData.Length >= 8)) {
+						} else if (dataIdentifier.Type == WwhObdDidType.EngineSpeed && (responseData0x22.ResponseData.Length >= 2)) {
 							ObdiiRpm rpm0x22 = new ();
 							byte[] wholemessage = [.. _didRequestMessageHeader, .. responseData0x22.ResponseData];
 							wholemessage[0] = rpm0x22.TestModeInResponseMessage;
