@@ -22,11 +22,10 @@ namespace NoiseVibrationHarshness.Tests
         // pseudo-terminal) as the interface, the plug-in's tacho reports the engine speed the vehicle's engine ECU
         // answers to OBD-II 01 0C: A and B of ((A * 256) + B) / 4.
         [Fact]
-        public void N9_TheTachoReportsTheEngineSpeedTheEcuAnswersOverTheVehicleInterface()
+        public void N09_TheTachoReportsTheEngineSpeedTheEcuAnswersOverTheVehicleInterface()
         {
             const double ecuRpm = 1712.6;
-            var ab = (int)(ecuRpm * 4 + 0.5);
-            var expected = ((ab >> 8) * 256 + (ab & 0xFF)) / 4.0;
+            var expected = (int)(ecuRpm * 4 + 0.5) / 4.0; // A * 256 + B, the quarter revolutions a minute the ECU sends
             Environment.SetEnvironmentVariable("VCI_STUB_RPM", ecuRpm.ToString(CultureInfo.InvariantCulture));
             var port = new StringBuilder(256);
             Assert.Equal(0, elm327_start(port, port.Capacity));
