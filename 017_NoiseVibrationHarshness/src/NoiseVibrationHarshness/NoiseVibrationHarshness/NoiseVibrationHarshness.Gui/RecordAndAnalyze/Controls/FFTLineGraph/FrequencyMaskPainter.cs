@@ -309,7 +309,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
             }
 
             types[0] = (byte)PathPointType.Start;
-            types[lastIndex] = (byte)PathPointType.CloseSubpath;
+            types[lastIndex] = (byte)(PathPointType.Line | PathPointType.CloseSubpath);
 
             return new GraphicsPath(points, types);
         }
