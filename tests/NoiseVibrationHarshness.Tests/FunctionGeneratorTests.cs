@@ -1,8 +1,10 @@
+using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
 using NAudio.Wave;
-using NoiseVibrationHarshness.Tach;
-using NAudio.Wave.SampleProviders;
 using NoiseVibrationHarshness.Gui.FunctionGenerator;
 using Xunit;
 
@@ -15,34 +17,38 @@ namespace NoiseVibrationHarshness.Tests
 
         public FunctionGeneratorTests(Host host) => this.host = host;
 
-        // N14: the function generator, on the plug-in's tacho controller, plays a tone of its frequency and records it to WAV.
+        // N14: the plug-in's Function generator menu command (enabled on a licensed scope) starts the plug-in's generator
+        // and shows its form; the form's frequency box and mute button set the generator, whose sound output (recorded to
+        // WAV while it plays) is a tone of that frequency.
         [Fact]
         public void N14_TheGeneratedToneHasItsFrequency()
         {
             var plugIn = host.OpenPlugIn();
-            var tach = host.Ui(() => (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null));
-            using var generator = new FunctionGenerator(tach) { FrequencyInHz = 1000, Muted = false };
+            host.Ui(() => typeof(VibrationAnalyser).GetMethod("ToggleFunctionGenerator", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { null, EventArgs.Empty }));
+            var form = host.Ui(() => Application.OpenForms.OfType<FunctionGeneratorForm>().Single(f => f.Visible));
+            var generator = plugIn.FunctionGenerator;
+            host.Ui(() =>
+            {
+                ((NumericUpDown)form.Controls.Find("frequencyInHzNumericUpDown", true)[0]).Value = 1000;
+                ((Button)form.Controls.Find("muteButton", true)[0]).PerformClick();
+            });
+            Assert.Equal(1000f, generator.FrequencyInHz);
+            Assert.True(generator.Active);
+            Assert.False(generator.Muted);
+
             var wav = new MemoryStream();
             generator.BeginWaveFileCapture(new NAudio.Utils.IgnoreDisposeStream(wav));
-
-            int rate = generator.WaveFormat.SampleRate;
-            var samples = new float[rate];
-            new WaveToSampleProvider(generator).Read(samples, 0, rate);
+            Thread.Sleep(1500);
+            host.Ui(form.Close); // hidden: the generator stops
+            Assert.False(generator.Active);
             generator.StopWaveFileCapturing();
 
-            int rising = 0;
-            for (int i = 1; i < rate; i++)
-            {
-                if (samples[i - 1] < 0 && samples[i] >= 0)
-                {
-                    rising++;
-                }
-            }
-
-            Assert.InRange(rising, 999, 1001);
             wav.Position = 0;
             using var reader = new WaveFileReader(wav);
-            Assert.Equal(rate, reader.SampleCount);
+            var samples = Enumerable.Range(0, (int)reader.SampleCount).Select(_ => reader.ReadNextSampleFrame()[0]).ToArray();
+            Assert.True(samples.Length > reader.WaveFormat.SampleRate / 2, "less than half a second was played");
+            int rising = Enumerable.Range(1, samples.Length - 1).Count(i => samples[i - 1] < 0 && samples[i] >= 0);
+            Assert.InRange(rising * reader.WaveFormat.SampleRate / (double)samples.Length, 990, 1010);
         }
     }
 }
