@@ -69,8 +69,8 @@ public partial class FftLineGraph
     }
 
     /// <summary>
-    /// Draws the key of each channel: a short line in the channel's colour and dash beside the acceleration axis
-    /// label or the sound axis label, one below the other.
+    /// Draws each active channel's spectrum, and its key: a short line in the channel's colour and dash beside the
+    /// acceleration axis label or the sound axis label, one below the other.
     /// </summary>
     private sealed class MarkerPainter
     {
@@ -88,6 +88,7 @@ public partial class FftLineGraph
                 return;
             }
 
+            owner.DrawChannel(graphics, channel);
             bool accelerometer = channel.IsAccelerometerChannel();
             RectangleF bounds = accelerometer ? accelerometerBounds : micBounds;
             int row = accelerometer ? accelerometerCount++ : micCount++;

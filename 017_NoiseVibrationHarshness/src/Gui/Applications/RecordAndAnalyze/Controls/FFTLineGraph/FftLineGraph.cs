@@ -71,9 +71,9 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         layout.outerBounds.X = PlotOffset;
         layout.outerBounds.Y = 19;
         layout.outerBounds.Width = Width - (PlotOffset + 20);
-        layout.plotArea.X = layout.outerBounds.X - 25;
-        layout.plotArea.Y = layout.outerBounds.Y - 25;
-        layout.plotArea.Width = layout.outerBounds.Width + 25;
+        layout.plotArea.X = layout.outerBounds.X - 1;
+        layout.plotArea.Y = layout.outerBounds.Y - 1;
+        layout.plotArea.Width = layout.outerBounds.Width + 1;
 
         legendBounds = new Rectangle(0, (int)layout.outerBounds.Height, Width, 20);
         InvalidateAllSignalDrawCache();
@@ -108,7 +108,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         }
         hoverIndex = Height;
         layout.outerBounds.Height = Height - 40;
-        layout.plotArea.Height = layout.outerBounds.Height + 25;
+        layout.plotArea.Height = layout.outerBounds.Height + 1;
     }
 
     /// <summary>
@@ -249,7 +249,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         {
             // ...limit drawing to the plot area...
             RectangleF clipRect = layout.plotArea;
-            clipRect.Height = layout.plotArea.Height + 25;
+            clipRect.Height = layout.plotArea.Height + 1;
             clip.Intersect(clipRect);
             graphics.Clip = clip;
 

@@ -56,7 +56,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 	{
 		AxisLabelFont.Dispose();
 		using var family = new FontFamily("Microsoft Sans Serif");
-		var size = Width < 483 ? 47 : 159;
+		var size = Width < 400 ? 10 : 12;
 		AxisLabelFont = new Font(family, size, FontStyle.Bold, GraphicsUnit.Pixel);
 	}
 
