@@ -49,7 +49,7 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(new[] { 20.0, 180.0 }, graph.FrequencyMask.MaskPoints.Select(p => p.FrequencyValue));
             Assert.Equal(new[] { 50.0, 50.0 }, graph.FrequencyMask.MaskPoints.Select(p => p.LimitYValue));
 
-            // the painter the graph paints it with (the graph's own plot layout is off its control), over the graph's channels and frequency range, on a plot of 200 x 100 pixels
+            // the painter the graph paints it with, over the graph's channels and frequency range, on a plot of 200 x 100 pixels
             var range = graph.RangeX;
             using var plot = host.Ui(() =>
             {

@@ -1,0 +1,47 @@
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph;
+using Velbebex.Collections.Generic.SparseArrayTools;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class GraphTests
+    {
+        private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+        private readonly Host host;
+
+        public GraphTests(Host host) => this.host = host;
+
+        // N16: the frequency view's graph lays its plot area out inside the control, and the control painted into a
+        // bitmap shows the microphone's spectrum in its plot area near the recorded tone's frequency.
+        [Fact]
+        public void N16_TheSpectrumIsPaintedInsideTheGraph()
+        {
+            var plugIn = host.OpenPlugIn();
+            SaveLoadTests.HandRecording(host, plugIn, 100, 3);
+            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
+            host.Ui(() => manager.ScrollData(1.5, 2));
+            var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
+            var channels = (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph);
+            var spectrum = Host.WaitFor(() => host.Ui(() => channels.SparseValuesWithoutIndexes.FirstOrDefault(c => c?.Active == true)));
+
+            using var bitmap = host.Ui(() =>
+            {
+                var image = new Bitmap(graph.Width, graph.Height);
+                graph.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+                return image;
+            });
+            var layout = typeof(FftLineGraph).GetField("layout", Private).GetValue(graph);
+            var plot = Rectangle.Round((RectangleF)layout.GetType().GetField("plotArea").GetValue(layout));
+            Assert.True(new Rectangle(Point.Empty, bitmap.Size).Contains(plot), $"plot area {plot} off the graph {bitmap.Size}");
+
+            var range = graph.RangeX;
+            int x = plot.X + (int)(plot.Width * (100 - range.Low) / (range.High - range.Low));
+            var pixels = Enumerable.Range(x - 20, 40).SelectMany(i => Enumerable.Range(plot.Top + 1, plot.Height - 2).Select(j => bitmap.GetPixel(i, j).ToArgb()));
+            Assert.Contains(spectrum.GraphLineStyle.Color.ToArgb(), pixels);
+        }
+    }
+}
