@@ -15,18 +15,23 @@ namespace NoiseVibrationHarshness.Tests
 
         public GraphTests(Host host) => this.host = host;
 
+        /// <summary>Records 3 s of a tone of <paramref name="hertz"/>, selects 1.5 s to 3.5 s, and waits for the frequency graph's microphone spectrum.</summary>
+        internal static (FftLineGraph Graph, FftLineGraphChannel Spectrum) Spectrum(Host host, VibrationAnalyser plugIn, double hertz)
+        {
+            SaveLoadTests.HandRecording(host, plugIn, hertz, 3);
+            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
+            host.Ui(() => manager.ScrollData(1.5, 2));
+            var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
+            var channels = (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph);
+            return (graph, Host.WaitFor(() => host.Ui(() => channels.SparseValuesWithoutIndexes.FirstOrDefault(c => c?.Active == true))));
+        }
+
         // N16: the frequency view's graph lays its plot area out inside the control, and the control painted into a
         // bitmap shows the microphone's spectrum in its plot area near the recorded tone's frequency.
         [Fact]
         public void N16_TheSpectrumIsPaintedInsideTheGraph()
         {
-            var plugIn = host.OpenPlugIn();
-            SaveLoadTests.HandRecording(host, plugIn, 100, 3);
-            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
-            host.Ui(() => manager.ScrollData(1.5, 2));
-            var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
-            var channels = (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph);
-            var spectrum = Host.WaitFor(() => host.Ui(() => channels.SparseValuesWithoutIndexes.FirstOrDefault(c => c?.Active == true)));
+            var (graph, spectrum) = Spectrum(host, host.OpenPlugIn(), 100);
 
             using var bitmap = host.Ui(() =>
             {

@@ -25,12 +25,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N16_AMaskCsvImportsAndIsPainted()
         {
             var plugIn = host.OpenPlugIn();
-            SaveLoadTests.HandRecording(host, plugIn, 251, 3);
-            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
-            host.Ui(() => manager.ScrollData(1.5, 2));
-            var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
-            var channels = (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph);
-            var spectrum = Host.WaitFor(() => host.Ui(() => channels.SparseValuesWithoutIndexes.FirstOrDefault(c => c?.Active == true))); // in dB(SPL)
+            var (graph, spectrum) = GraphTests.Spectrum(host, plugIn, 251); // in dB(SPL)
             var path = Path.Combine(Host.DataHome, "mask.csv");
             File.WriteAllText(path, "Frequency (Hz),Limit (dBL)\r\n20,50\r\n\r\n180,50\r\n");
 
@@ -55,7 +50,7 @@ namespace NoiseVibrationHarshness.Tests
             {
                 var bitmap = new Bitmap(200, 100);
                 using var graphics = Graphics.FromImage(bitmap);
-                new FrequencyMaskPainter(graph.FrequencyMask, channels, graph.XAxisDisplayUnit, range.Low, range.High).Paint(graphics, new RectangleF(0, 0, 200, 100));
+                new FrequencyMaskPainter(graph.FrequencyMask, (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph), graph.XAxisDisplayUnit, range.Low, range.High).Paint(graphics, new RectangleF(0, 0, 200, 100));
                 return bitmap;
             });
             int X(double hertz) => (int)(200 * (hertz - range.Low) / (range.High - range.Low));
