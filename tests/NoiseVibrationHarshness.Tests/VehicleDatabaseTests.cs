@@ -1,7 +1,11 @@
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using NoiseVibrationHarshness.Gui.NVHDatabase;
 using NoiseVibrationHarshness.DataTypes;
 using NoiseVibrationHarshness.Settings;
+using NoiseVibrationHarshness.ViewModels.PowertrainEditor;
 using NoiseVibrationHarshness.VehicleDetails;
 using NoiseVibrationHarshness.Vibrations;
 using Xunit;
@@ -40,6 +44,65 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(4, loaded.Engine.CylinderCount);
             Assert.Equal("225/40 R18", loaded.FrontTire.ToString());
             Assert.Equal("245/35 R19", loaded.RearTire.ToString());
+        }
+
+        // N8, the editor the OEM flag UseAdvancedPowertrainEditor chooses: a new vehicle entered through its "new vehicle"
+        // button is saved in the user database, with no "already exists" message.
+        [Fact]
+        public void N08_TheAdvancedEditorSavesANewVehicleInTheUserDatabase()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var settings = services.GetRequiredService<VibrationSettings>();
+            var form = host.Ui(() =>
+            {
+                // as the plug-in starts: the current vehicle is one of the database (other tests leave the shared one elsewhere)
+                var database = new PowertrainCollection(settings);
+                var current = new Powertrain(settings);
+                current.CopyFrom(database.First());
+                var viewModel = ActivatorUtilities.CreateInstance<AdvancedPowertrainEditorViewModel>(services, database, current);
+                var shown = new Form();
+                shown.Controls.Add((Control)ActivatorUtilities.CreateInstance(services, typeof(VibrationAnalyser).Assembly.GetType("AdvancedPowertrainEditorView"), viewModel));
+                shown.Show();
+                return shown;
+            });
+            var clicked = host.Form.BeginInvoke(new System.Action(() => ((Button)form.Controls.Find("newVehicleButton", true)[0]).PerformClick()));
+            var panel = Host.WaitFor(() => host.Ui(() => Application.OpenForms.OfType<AddNewVehicleDialog>().FirstOrDefault(f => f.Visible)?.Controls.OfType<CarMakeAndModelPanel>().Single()));
+            T Field<T>(string name) => (T)typeof(CarMakeAndModelPanel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel);
+            host.Ui(() =>
+            {
+                Field<ComboBox>("_make").Text = "Advmake";
+                Field<TextBox>("_model").Text = "Coupe";
+                Field<TextBox>("_modelCode").Text = "AC-2";
+                Field<NumericUpDown>("_cylinders").Value = 6;
+                Field<NumericUpDown>("_gears").Value = 6;
+                Field<TextBox>("_frontTire").Text = "650"; // a diameter: Tire.Validate refuses "225/40R18" (its pattern asks for "//")
+                Field<TextBox>("_rearTire").Text = "660";
+            });
+            host.Form.BeginInvoke(new System.Action(() => Field<Button>("_add").PerformClick()));
+            var messages = new System.Collections.Generic.List<string>();
+            Host.WaitUntil(() =>
+            {
+                host.Ui(() =>
+                {
+                    foreach (var other in Application.OpenForms.Cast<Form>().Where(f => f != host.Form && f != form && !(f is AddNewVehicleDialog) && f.Visible).ToArray())
+                    {
+                        messages.Add(other.Text);
+                        other.Close();
+                    }
+                });
+                return clicked.IsCompleted;
+            });
+            host.Ui(() => form.Close());
+
+            Assert.Empty(messages);
+            var loaded = new PowertrainCollection(settings).Find("Advmake");
+            Assert.NotNull(loaded);
+            Assert.Equal("Coupe", loaded.Model.Name);
+            Assert.Equal(6, loaded.Engine.CylinderCount);
+            Assert.Equal(new[] { 3.58, 2.02, 1.35, 1.0, 0.81, 1.0 }, loaded.Transmission.GearRatios.ToArray());
+            Assert.Equal(Tire.Create("650", settings.TireCorrectionFactorLookup).ToString(), loaded.FrontTire.ToString());
+            Assert.Equal(Tire.Create("660", settings.TireCorrectionFactorLookup).ToString(), loaded.RearTire.ToString());
         }
     }
 }

@@ -40,7 +40,7 @@ internal static class StringLookup
         [10299] = "",
         [10338] = "_rearTyreSelectionTextBox",
         [10370] = "RearTire",
-        [10393] = "Tire",
+        [10393] = "Tyre",
         [10425] = "Front tire",
         [10541] = "label47",
         [10571] = "GearRatio4",

@@ -13,8 +13,8 @@ namespace NoiseVibrationHarshness.Gui.NVHDatabase;
 /// <summary>
 /// Enters a new vehicle for the user database: make, model, model code and year, the engine (type, layout,
 /// cylinders), the gearbox (type, gear ratios, final drive, transfer and differential ratios) and the tyre
-/// sizes. <see cref="NewVehicleCreated"/> is raised with the new powertrain as sender once it is valid and
-/// stored in the database (saved to the user database file); <see cref="Cancelled"/> when the user gives up.
+/// sizes. <see cref="NewVehicleCreated"/> is raised with the new powertrain as sender once it is valid (the editor
+/// that opened the dialog checks it is new and stores it); <see cref="Cancelled"/> when the user gives up.
 /// </summary>
 public sealed class CarMakeAndModelPanel : UserControl
 {
@@ -107,7 +107,7 @@ public sealed class CarMakeAndModelPanel : UserControl
     /// <summary>Raised when the user cancels.</summary>
     public event EventHandler? Cancelled;
 
-    /// <summary>Raised with the new <see cref="IPowertrain"/> as sender once it is in the database.</summary>
+    /// <summary>Raised with the new <see cref="IPowertrain"/> as sender once it is valid.</summary>
     public event EventHandler? NewVehicleCreated;
 
     /// <summary>Builds the vehicle from the entries, or gives the reason it cannot be built.</summary>
@@ -141,7 +141,7 @@ public sealed class CarMakeAndModelPanel : UserControl
             Tire.Create(_rearTire.Text.Trim(), _tireCorrectionFactorsLookup));
 
         error = powertrain.Validate();
-        return error is null ? powertrain : null;
+        return string.IsNullOrEmpty(error) ? powertrain : null;
     }
 
     private void OnAddClick(object? sender, EventArgs e)
@@ -155,8 +155,6 @@ public sealed class CarMakeAndModelPanel : UserControl
                 return;
             }
 
-            _database.AddDistinct(powertrain);
-            _database.SaveXml();
             NewVehicleCreated?.Invoke(powertrain, EventArgs.Empty);
         }
         catch (Exception exception) when (exception is InvalidOperationException or ArgumentException or System.IO.IOException or UnauthorizedAccessException)

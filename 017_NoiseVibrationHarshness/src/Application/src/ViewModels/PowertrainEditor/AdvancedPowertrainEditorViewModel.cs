@@ -91,7 +91,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
     [ObservableProperty]
     private string _selectedMake;
     [ObservableProperty]
-    private int _year = 1802;
+    private int _year = ConstantProvider.ith(248);
     [ObservableProperty]
     private double _crankshaftPulley;
     [ObservableProperty]

@@ -348,6 +348,10 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
                 MessageBox.Show(Resources.DatabaseUserControl_NewVehicleCreated_The_car_details_already_exist,
                     Resources.DatabaseUserControl_NewVehicleCreated_Error_Adding_Car);
             }
+            else
+            {
+                GetViewModel().PowertrainDatabase.SaveXml();
+            }
         }
     }
     private void SetDisplayText()
