@@ -25,7 +25,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N16_EachRangeExportWritesTheSelectedRange()
         {
             var plugIn = host.OpenPlugIn();
-            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
+            var manager = Host.Manager(plugIn);
             var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", Private).GetValue(plugIn);
             SaveLoadTests.HandRecording(host, plugIn, 251, 3);
             host.Ui(() => manager.ScrollData(1.5, 2));

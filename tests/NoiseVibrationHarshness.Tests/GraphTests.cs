@@ -19,7 +19,7 @@ namespace NoiseVibrationHarshness.Tests
         internal static (FftLineGraph Graph, FftLineGraphChannel Spectrum) Spectrum(Host host, VibrationAnalyser plugIn, double hertz)
         {
             SaveLoadTests.HandRecording(host, plugIn, hertz, 3);
-            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", Private).GetValue(plugIn);
+            var manager = Host.Manager(plugIn);
             host.Ui(() => manager.ScrollData(1.5, 2));
             var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
             var channels = (SparseArray<FftLineGraphChannel>)typeof(FftLineGraph).GetField("channels", Private).GetValue(graph);

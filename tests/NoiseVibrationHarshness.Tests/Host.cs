@@ -48,6 +48,10 @@ namespace NoiseVibrationHarshness.Tests
             return (T)Form.Invoke(func);
         }
 
+        /// <summary>The plug-in's interface manager (its signal history, selection and playback).</summary>
+        public static InterfaceManager Manager(VibrationAnalyser plugIn) =>
+            (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+
         /// <summary>The plug-in the host shows, once it is the NVH plug-in.</summary>
         public VibrationAnalyser PlugIn => Ui(() => typeof(MainForm).GetField("plugIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Form) as VibrationAnalyser);
 

@@ -29,7 +29,7 @@ namespace NoiseVibrationHarshness.Tests
         {
             var plugIn = host.OpenPlugIn();
             var history = SaveLoadTests.HandRecording(host, plugIn);
-            var manager = (InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+            var manager = Host.Manager(plugIn);
             var times = new List<double>();
             manager.SignalHistorysSelectedTimeOrDurationChanged += (s, e) => { lock (times) times.Add(e.Time); };
 

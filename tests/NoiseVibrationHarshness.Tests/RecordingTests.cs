@@ -61,7 +61,7 @@ namespace NoiseVibrationHarshness.Tests
 
             host.Ui(plugIn.StartCapture);
 
-            Assert.False(host.Ui(() => ((InterfaceManager)Field(plugIn, "interfaceManager")).Capturing));
+            Assert.False(host.Ui(() => Host.Manager(plugIn).Capturing));
             Assert.Equal(before, wanted());
         }
     }

@@ -46,7 +46,7 @@ namespace NoiseVibrationHarshness.Tests
             {
                 var saved = new System.IO.MemoryStream(stream.ToArray());
                 plugIn.LoadFromBinaryReader(new System.IO.BinaryReader(saved), HostVersion, new AppendedFileDataReader(saved), "test.pddata", LoadingProgressWindowsRequirements.None);
-                return (SignalS)((InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn)).SignalHistory.Signals[1];
+                return (SignalS)Host.Manager(plugIn).SignalHistory.Signals[1];
             });
             Assert.NotSame(samples, loaded);
             Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
@@ -61,7 +61,7 @@ namespace NoiseVibrationHarshness.Tests
             model.SignalCreated += (s, e) => typeof(VibrationAnalyser).GetMethod("OnSignalCreated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, new object[] { s, e });
             model.CreateSignalCommand.Execute(null);
             plugIn.Refresh();
-            return ((InterfaceManager)typeof(VibrationAnalyser).GetField("interfaceManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn)).SignalHistory;
+            return Host.Manager(plugIn).SignalHistory;
         });
 
         // N16 (H6, File > Export): the plug-in's export support writes the recording as an .atfx file (the application
