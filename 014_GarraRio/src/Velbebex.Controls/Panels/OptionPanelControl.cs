@@ -53,8 +53,9 @@ namespace GarraRio.Wpf.OptionsPanel
                 }
 
                 base.OnPropertyChanged(e);
-                if (!this.isSuspended)
+                if (this.isSuspended)
                 {
+                    this.isSuspended = false;
                     this.processingDisabled.Dispose();
                     this.InvalidateVisual();
                 }
