@@ -74,6 +74,18 @@ namespace PPS
         }
 
         public FileLoader FileLoader { get; }
+
+        // The capture settings the toolbars and the options panels set (the stand-in captures nothing with them)
+        public Setting<double> TimePerDivision { get; } = new Setting<double>(1e-3);
+
+        public Setting<Velbebex.Interfaces.Triggers.TriggerMode> TriggerMode { get; } = new Setting<Velbebex.Interfaces.Triggers.TriggerMode>(Velbebex.Interfaces.Triggers.TriggerMode.Auto);
+
+        public Setting<Velbebex.Common.DalDefinitions.Definitions.Resolution> Resolution { get; } = new Setting<Velbebex.Common.DalDefinitions.Definitions.Resolution>(Velbebex.Common.DalDefinitions.Definitions.Resolution.Bits8);
+
+        /// <summary>Scope, persistence or spectrum (0, 1, 2).</summary>
+        public Setting<int> CaptureMode { get; } = new Setting<int>(0);
+
+        public Setting<bool> IsRunning { get; } = new Setting<bool>(false);
     }
 
     public sealed class Setting<T>

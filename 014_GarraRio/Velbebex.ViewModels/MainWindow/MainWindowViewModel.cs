@@ -153,7 +153,7 @@ namespace Velbebex.ViewModels.MainWindow
             SettingsOptions.Settings.Add(RegisterShortcuts());
 
             // Toolbars along the top
-            var timebaseToolbar = new TimebaseToolbarViewModel();
+            var timebaseToolbar = new TimebaseToolbarViewModel(Timebase);
             timebaseToolbar.SetShowPanel(() => OptionsPanel.Toggle(TimebaseOptions));
             var triggerToolbar = new TriggerOptionsToolbarViewModel();
             triggerToolbar.SetShowPanel(() => OptionsPanel.Toggle(TriggerOptions));
@@ -162,14 +162,23 @@ namespace Velbebex.ViewModels.MainWindow
             Favourites = new FavouritesToolbarTrayViewModel(tools.Values);
             var captureMode = new CaptureModeToolbarViewModel();
             ShouldDispose(captureMode.AttachMethodUp(() => captureMode.SelectedIndex, ShowCaptureMode));
+
+            // The toolbars and the options panels set the device's settings in the back end's model
+            var device = application.DeviceSetup;
+            ShouldDispose(Timebase.AttachMethodUp(() => Timebase.Current, t => device.TimePerDivision.CurrentValue = t.Value));
+            ShouldDispose(triggerToolbar.AttachMethodUp(() => triggerToolbar.SelectedIndex, i => device.TriggerMode.CurrentValue = (Velbebex.Interfaces.Triggers.TriggerMode)i));
+            var resolution = new ResolutionToolbarViewModel();
+            ShouldDispose(resolution.AttachMethodUp(() => resolution.SelectedIndex, i => device.Resolution.CurrentValue = (Velbebex.Common.DalDefinitions.Definitions.Resolution)int.Parse(resolution.Choices[i].Split(' ')[0])));
+            var playback = new CapturePlaybackToolbarViewModel();
+            ShouldDispose(playback.AttachMethodUp(() => playback.IsRunning, running => device.IsRunning.CurrentValue = Navigator.IsRunning = running));
             ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
             {
                 timebaseToolbar,
                 triggerToolbar,
                 bufferToolbar,
-                new ResolutionToolbarViewModel(),
+                resolution,
                 captureMode,
-                new CapturePlaybackToolbarViewModel(),
+                playback,
                 new NotificationLogoToolbarViewModel(),
                 Favourites
             });
@@ -522,6 +531,7 @@ namespace Velbebex.ViewModels.MainWindow
         /// <summary>Scope, persistence or spectrum: the timebase panel shows the tabs of the mode; persistence opens its options.</summary>
         private void ShowCaptureMode(int mode)
         {
+            application.DeviceSetup.CaptureMode.CurrentValue = mode;
             TimebaseOptions.ShowPersistenceTabs = mode == 1;
             TimebaseOptions.ShowSpectrumTabs = mode == 2;
             if (mode == 1)

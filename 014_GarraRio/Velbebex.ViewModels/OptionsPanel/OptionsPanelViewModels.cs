@@ -244,35 +244,43 @@ namespace Velbebex.ViewModels.Toolbars
             if (!CanStep(direction))
                 return;
             DoStep(direction);
+            Refresh();
+        }
+
+        /// <summary>Shows the value again and whether it can be stepped.</summary>
+        protected void Refresh()
+        {
             RaisePropertyChanged(nameof(ValueText));
             ((RelayCommand)UpCommand).RaiseCanExecuteChanged();
             ((RelayCommand)DownCommand).RaiseCanExecuteChanged();
         }
     }
 
-    /// <summary>The time per division, in 1-2-5 steps from 1 ns to 5000 s.</summary>
+    /// <summary>The time per division: steps the collection time of the timebase options through its 1-2-5 choices.</summary>
     public sealed class TimebaseToolbarViewModel : SettingToolbarViewModelBase
     {
-        private const double MinIndex = -27;
-        private const double MaxIndex = 11;
-        private double index = OneTwoFiveScaler.ScaleValueToIndex(1e-3);
+        private readonly Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel timebase;
 
-        public TimebaseToolbarViewModel()
+        public TimebaseToolbarViewModel(Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel timebase)
             : base("Toolbars.Timebase.Label")
         {
+            this.timebase = timebase;
+            ShouldDispose(timebase.AttachMethodUp(() => timebase.Current, _ =>
+            {
+                RaisePropertyChanged(nameof(TimePerDivision));
+                Refresh();
+            }));
         }
 
-        public EngineeringNumber TimePerDivision => new EngineeringNumber(OneTwoFiveScaler.ScaleIndexToValue(index), EngineeringUnit.Seconds);
+        public EngineeringNumber TimePerDivision => timebase.Current;
 
         public override string ValueText => TimePerDivision.ToString(0, true, false) + " /div";
 
-        protected override bool CanStep(int direction) => index + direction >= MinIndex && index + direction <= MaxIndex;
+        private int Index => timebase.Choices.IndexOf(timebase.Current);
 
-        protected override void DoStep(int direction)
-        {
-            index += direction;
-            RaisePropertyChanged(nameof(TimePerDivision));
-        }
+        protected override bool CanStep(int direction) => Index + direction >= 0 && Index + direction < timebase.Choices.Count;
+
+        protected override void DoStep(int direction) => timebase.Current = timebase.Choices[Index + direction];
     }
 
     /// <summary>A setting that steps through a list of named choices.</summary>
