@@ -71,8 +71,11 @@ namespace PPS
             return image;
         }
 
-        /// <summary>The machine's buffers as traces over the grid.</summary>
-        public static IImage RenderMachine(Application application, int width, int height)
+        /// <summary>
+        ///     The machine's buffers as traces over the grid, zoomed in <paramref name="zoomX" /> times about the
+        ///     middle of the buffer and <paramref name="zoomY" /> times about the middle of the graph.
+        /// </summary>
+        public static IImage RenderMachine(Application application, int width, int height, double zoomX = 1.0, double zoomY = 1.0)
         {
             var image = RenderGrid(width, height);
             if (application?.CurrentMachine is not ScopeMachine machine)
@@ -85,13 +88,15 @@ namespace PPS
                     continue;
 
                 var colour = TraceColours[b % TraceColours.Length];
-                var lastY = -1;
+                var shown = samples.Length / zoomX;
+                var first = (samples.Length - shown) / 2;
+                int? lastY = null;
                 for (var x = 0; x < image.Width; x++)
                 {
-                    var sample = samples[(int)((long)x * samples.Length / image.Width)];
-                    var y = (image.Height - 1) - sample * (image.Height - 1) / 255;
-                    var from = lastY < 0 ? y : Math.Min(lastY, y);
-                    var to = lastY < 0 ? y : Math.Max(lastY, y);
+                    var sample = samples[Math.Min(samples.Length - 1, (int)(first + x * shown / image.Width))];
+                    var y = (int)Math.Max(-1, Math.Min(image.Height, Math.Round((image.Height - 1) / 2.0 - (sample - 127.5) * zoomY * (image.Height - 1) / 255)));
+                    var from = Math.Min(lastY ?? y, y);
+                    var to = Math.Max(lastY ?? y, y);
                     for (var yy = from; yy <= to; yy++)
                         image.SetPixel(x, yy, colour);
                     lastY = y;

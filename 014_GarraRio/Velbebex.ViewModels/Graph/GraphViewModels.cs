@@ -102,7 +102,14 @@ namespace Velbebex.ViewModels.Graph
 
             MouseEvent = new RelayCommand<MouseInput>(OnMouse);
             MouseDoubleClick = new RelayCommand<MouseInput>(_ => ClickInfoVisibility = !ClickInfoVisibility);
-            WheelScrollEvent = new RelayCommand<MouseInput>(_ => { });
+            // the wheel zooms the time axis in (away from the user) and out again
+            WheelScrollEvent = new RelayCommand<MouseInput>(input =>
+            {
+                if (input != null && input.WheelDelta != 0)
+                    (input.WheelDelta > 0 ? ZoomOverview.ZoomInX : ZoomOverview.ZoomOutX).Execute(null);
+            });
+            ShouldDispose(ZoomOverview.AttachMethodUp(() => ZoomOverview.ZoomX, _ => Redraw()));
+            ShouldDispose(ZoomOverview.AttachMethodUp(() => ZoomOverview.ZoomY, _ => Redraw()));
             EnterEvent = new RelayCommand(() => Cursor = Cursors.Cross);
             LeaveEvent = new RelayCommand(() =>
             {
@@ -163,7 +170,7 @@ namespace Velbebex.ViewModels.Graph
 
         public ICommand TouchLeaveEvent { get; }
 
-        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height);
+        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height, ZoomOverview.ZoomX, ZoomOverview.ZoomY);
 
         private void OnMouse(MouseInput input)
         {
@@ -251,10 +258,22 @@ namespace Velbebex.ViewModels.Masks
 {
     using Velbebex.ViewModels.Graph;
 
-    /// <summary>The graph of the mask editor: the grid the mask is drawn over.</summary>
+    /// <summary>The graph of the mask editor: the current machine's traces the mask is drawn over, redrawn when another file is loaded.</summary>
     public sealed class MasksGraphViewModel : GraphImageViewModelBase
     {
-        protected override IImage Render(int width, int height) => PPS.Renderer.RenderGrid(width, height);
+        private readonly PPS.Application application;
+
+        public MasksGraphViewModel(PPS.Application application)
+        {
+            this.application = application;
+            if (application != null)
+            {
+                application.MachineChanged += Redraw;
+                ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => application.MachineChanged -= Redraw));
+            }
+        }
+
+        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height);
     }
 }
 
