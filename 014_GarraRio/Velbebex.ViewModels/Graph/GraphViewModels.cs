@@ -155,6 +155,15 @@ namespace Velbebex.ViewModels.Graph
         /// <summary>The overview of the zoomed graph, shown in its floating box.</summary>
         public ZoomOverviewViewModel ZoomOverview { get; }
 
+        private SingleRulerMeasurementViewModel rulerMeasurement;
+
+        /// <summary>The positions of the time rulers, shown in the ruler measurement box.</summary>
+        public SingleRulerMeasurementViewModel RulerMeasurement
+        {
+            get => rulerMeasurement;
+            set => SetProperty(ref rulerMeasurement, value);
+        }
+
         /// <summary>The text annotations placed on the graph.</summary>
         public System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel> Annotations { get; } = new System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel>();
 
@@ -354,6 +363,9 @@ namespace Velbebex.ViewModels.Awg
         public ICommand TouchDown { get; }
 
         public ICommand TouchUp { get; }
+
+        /// <summary>The overview of the whole arbitrary waveform, shown in its floating box over the graph.</summary>
+        public Velbebex.ViewModels.Awg.ZoomOverview.AwgZoomOverviewGraphViewModel ZoomOverview { get; } = new Velbebex.ViewModels.Awg.ZoomOverview.AwgZoomOverviewGraphViewModel();
 
         protected override IImage Render(int width, int height) => PPS.Renderer.RenderGrid(width, height);
     }

@@ -112,6 +112,22 @@ namespace Velbebex.ViewModels.MainWindow
             MeasurementsOptions = new MeasurementsOptionsPanelViewModel(Measurements);
             WaveformNavigatorOptions = new WaveformNavigatorOptionsPanelViewModel(Navigator);
             SettingsOptions = new SettingsOptionsPanelViewModel();
+
+            // The pages of the analysis tools, made once with their settings; the library's maths channels
+            // and the reference waveforms added join the properties sheet
+            var zero = new Velbebex.Common.Types.Engineering.EngineeringNumber(0, Velbebex.Common.Types.Engineering.EngineeringUnit.Seconds);
+            Graph.RulerMeasurement = new SingleRulerMeasurementViewModel(zero, Timebase.Current, new Velbebex.Common.Types.Ranges.Range<Velbebex.Common.Types.Engineering.EngineeringNumber>(zero, new Velbebex.Common.Types.Engineering.EngineeringNumber(10 * Timebase.Current.Value, Velbebex.Common.Types.Engineering.EngineeringUnit.Seconds)));
+            RulersOptions = new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel());
+            var library = new[] { "A+B", "A-B", "A*B", "-A" }.Select(f => new Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel(f, f, null)).ToArray();
+            foreach (var channel in library)
+                ShouldDispose(channel.AttachMethodUp(() => channel.Active, active => ShowMathsChannel(channel, active)));
+            MathsOptions = new MathLibraryOptionsPanelViewModel(library);
+            ReferenceOptions = new ReferenceWaveformOptionsPanelViewModel(new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddSectionViewModel(Channels.Select(c => c.Name), AddReferenceWaveform));
+            DeepMeasureOptions = new DeepMeasureOptionsPanelViewModel();
+            ViewportsOptions = new ViewportsOptionsPanelViewModel(Channels.Select(c => new Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel.DataSourceToggleItemViewModel(c.Name, c.Colour) { IsSelected = true }).ToArray());
+            InstrumentsOptions = new InstrumentsOptionsPanelViewModel();
+            MaskOptions = new MaskOptionsPanelViewModel(Channels[0].Name);
+            SerialDecodingOptions = new SerialDecodingOptionsPanelViewModel();
             ActionOptions = new ActionOptionsPanelViewModel(
                 new SaveCallbackLocationViewModel(Bootstrap.DataFolder), new SaveCallbackSavePreferenceViewModel(),
                 new RunExternalCallbackLocationViewModel(null), new RunExternalCallbackArgumentsViewModel(),
@@ -251,6 +267,22 @@ namespace Velbebex.ViewModels.MainWindow
 
         public ActionOptionsPanelViewModel ActionOptions { get; }
 
+        public RulersOptionsPanelViewModel RulersOptions { get; }
+
+        public MathLibraryOptionsPanelViewModel MathsOptions { get; }
+
+        public ReferenceWaveformOptionsPanelViewModel ReferenceOptions { get; }
+
+        public DeepMeasureOptionsPanelViewModel DeepMeasureOptions { get; }
+
+        public ViewportsOptionsPanelViewModel ViewportsOptions { get; }
+
+        public InstrumentsOptionsPanelViewModel InstrumentsOptions { get; }
+
+        public MaskOptionsPanelViewModel MaskOptions { get; }
+
+        public SerialDecodingOptionsPanelViewModel SerialDecodingOptions { get; }
+
         public PersistenceOptionsPanelViewModel PersistenceOptions { get; } = new PersistenceOptionsPanelViewModel();
 
         public DemoSignalsOptionsPanelViewModel DemoSignalsOptions { get; } = new DemoSignalsOptionsPanelViewModel();
@@ -326,14 +358,27 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new CopyAsTextToolbarViewModel(), CopyAsText);
             Add(new MeasurementsToolbarViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions), true);
             Add(new MeasurementsToolsPanelViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions));
-            Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel())));
-            Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(new MathLibraryOptionsPanelViewModel()));
-            Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(new ReferenceWaveformOptionsPanelViewModel()));
-            Add(new MasksToolbarViewModel(), () => ShowMember(ViewportMemberKind.Masks, new MaskOptionsPanelViewModel(Channels[0].Name)));
-            Add(new SerialDecodingToolbarViewModel(), () => ShowMember(ViewportMemberKind.SerialDecodingTable, new SerialDecodingOptionsPanelViewModel()));
-            Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
+            Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(RulersOptions));
+            Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(MathsOptions));
+            Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(ReferenceOptions));
+            Add(new MasksToolbarViewModel(), () =>
+            {
+                AddFirst(Masks, () => new Velbebex.ViewModels.Masks.MaskGroupViewModel($"Mask on {Channels[0].Name}", Channels[0].Colour), MaskOptions);
+                ShowMember(ViewportMemberKind.Masks, MaskOptions);
+            });
+            Add(new SerialDecodingToolbarViewModel(), () =>
+            {
+                AddFirst(SerialDecoders, () => new Velbebex.ViewModels.SerialDecoding.SerialDecoderGroupViewModel($"Decoder on {Channels[0].Name}", Channels[0].Colour), SerialDecodingOptions)
+                    ?.SetShowEditor(() => OptionsPanel.Toggle(SerialDecodingOptions));
+                ShowMember(ViewportMemberKind.SerialDecodingTable, SerialDecodingOptions);
+            });
+            Add(new DeepMeasureToolbarViewModel(), () =>
+            {
+                AddFirst(DeepMeasures, () => new Velbebex.ViewModels.DeepMeasure.DeepMeasureGroupViewModel($"DeepMeasure on {Channels[0].Name}", Channels[0].Colour), DeepMeasureOptions);
+                OptionsPanel.Toggle(DeepMeasureOptions);
+            });
             Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
-            Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
+            Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(ViewportsOptions));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
             Add(new AnnotationsToolsPanelViewModel(), () => Graph.Annotations.Add(new Velbebex.ViewModels.Annotations.TextAnnotationViewModel { ProportionalX = 0.5, ProportionalY = 0.5 }));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
@@ -348,9 +393,9 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new ResetConfigurationToolbarViewModel(), DefaultSetup);
             Add(new SetupWizardToolbarViewModel(), ShowSetupWizard);
             Add(new VehicleDetailsToolbarViewModel(), () => Dialogs?.ShowModal(VehicleDetails));
-            Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
-            Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
-            Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
+            Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
+            Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
+            Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
             Add(new SettingsToolbarViewModel(), () => OptionsPanel.Toggle(SettingsOptions));
             Add(new HelpToolbarViewModel(), () => Dialogs?.ShowModal(new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Information, "Help.Text")));
             Add(new SendFeedbackToolbarViewModel(), () => Dialogs?.ShowModal(new FeedbackDialogViewModel(_ => { })));
@@ -496,6 +541,47 @@ namespace Velbebex.ViewModels.MainWindow
             var demo = new DeviceItemViewModel("Demo", true, true, DeviceInstanceState.Ready, item => selection?.Open(item));
             selection = new DeviceSelectionViewModel(new[] { demo });
             Dialogs?.ShowModal(selection);
+        }
+
+        /// <summary>
+        ///     Adds the first item of a tool (mask, decoder, DeepMeasure) to its group of the properties sheet, the
+        ///     item opening the tool's options; returns it, or null when the group has one already.
+        /// </summary>
+        private T AddFirst<T>(ObservableCollection<T> groups, Func<T> create, ViewModelBase options) where T : Velbebex.ViewModels.Base.GroupViewModelBase
+        {
+            if (groups.Count > 0)
+                return null;
+            var group = create();
+            group.SetShowPanel(() => OptionsPanel.Toggle(options));
+            groups.Add(group);
+            return group;
+        }
+
+        /// <summary>A maths channel of the library made active joins the properties sheet; made inactive, it leaves it.</summary>
+        private void ShowMathsChannel(Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel channel, bool active)
+        {
+            var existing = MathsChannels.FirstOrDefault(m => m.Name == channel.Name);
+            if (!active)
+            {
+                if (existing != null)
+                    MathsChannels.Remove(existing);
+                return;
+            }
+
+            if (existing != null)
+                return;
+            var group = new Velbebex.ViewModels.MathsChannels.MathsChannelGroupViewModel(channel.Name, Color.FromArgb(255, 227, 119, 194));
+            group.SetShowPanel(() => OptionsPanel.Toggle(MathsOptions));
+            MathsChannels.Add(group);
+        }
+
+        /// <summary>Adds a reference waveform of the channel <paramref name="source" /> to the properties sheet.</summary>
+        private void AddReferenceWaveform(string source)
+        {
+            var channel = Channels.FirstOrDefault(c => c.Name == source);
+            var group = new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel($"Reference {ReferenceWaveforms.Count + 1} ({source})", channel?.Colour ?? Color.FromArgb(255, 127, 127, 127));
+            group.SetShowPanel(() => OptionsPanel.Toggle(ReferenceOptions));
+            ReferenceWaveforms.Add(group);
         }
 
         /// <summary>Adds a group of the digital inputs to the properties sheet and opens its options.</summary>

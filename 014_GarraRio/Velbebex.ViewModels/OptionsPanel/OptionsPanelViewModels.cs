@@ -124,7 +124,11 @@ namespace Velbebex.ViewModels.OptionsPanel
             this.channelColor = channelColor;
             Selected = new RelayCommand(() => IsSelected = true);
             Unselected = new RelayCommand(() => IsSelected = false);
+            Probe = new Velbebex.ViewModels.ChannelOptions.Probes.ChannelProbeOptionViewModel(new[] { "x1", "x10", "x20", "x100" }.Select(p => new Velbebex.ViewModels.ChannelOptions.Probes.ProbeIdentifier(p)));
         }
+
+        /// <summary>The probe chosen for the channel, on the probes tab.</summary>
+        public Velbebex.ViewModels.ChannelOptions.Probes.ChannelProbeOptionViewModel Probe { get; }
 
         public string ChannelName
         {
