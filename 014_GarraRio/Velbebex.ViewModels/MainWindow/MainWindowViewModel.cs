@@ -187,6 +187,7 @@ namespace Velbebex.ViewModels.MainWindow
             ShouldDispose(resolution.AttachMethodUp(() => resolution.SelectedIndex, i => device.Resolution.CurrentValue = (Velbebex.Common.DalDefinitions.Definitions.Resolution)int.Parse(resolution.Choices[i].Split(' ')[0])));
             var playback = new CapturePlaybackToolbarViewModel();
             ShouldDispose(playback.AttachMethodUp(() => playback.IsRunning, running => device.IsRunning.CurrentValue = Navigator.IsRunning = running));
+            ShouldDispose(bufferToolbar.AttachMethodUp(() => bufferToolbar.Buffer, b => Navigator.SelectedBufferIndex = b - 1));
             ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
             {
                 timebaseToolbar,
@@ -575,11 +576,11 @@ namespace Velbebex.ViewModels.MainWindow
             MathsChannels.Add(group);
         }
 
-        /// <summary>Adds a reference waveform of the channel <paramref name="source" /> to the properties sheet.</summary>
+        /// <summary>Adds a reference waveform of the channel <paramref name="source" /> (the add button names none: the first) to the properties sheet.</summary>
         private void AddReferenceWaveform(string source)
         {
-            var channel = Channels.FirstOrDefault(c => c.Name == source);
-            var group = new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel($"Reference {ReferenceWaveforms.Count + 1} ({source})", channel?.Colour ?? Color.FromArgb(255, 127, 127, 127));
+            var channel = Channels.FirstOrDefault(c => c.Name == source) ?? Channels[0];
+            var group = new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel($"Reference {ReferenceWaveforms.Count + 1} ({channel.Name})", channel.Colour);
             group.SetShowPanel(() => OptionsPanel.Toggle(ReferenceOptions));
             ReferenceWaveforms.Add(group);
         }

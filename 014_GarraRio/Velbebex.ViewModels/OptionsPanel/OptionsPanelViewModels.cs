@@ -345,7 +345,11 @@ namespace Velbebex.ViewModels.Toolbars
 
         protected override bool CanStep(int direction) => buffer + direction >= 1 && buffer + direction <= BufferCount;
 
-        protected override void DoStep(int direction) => buffer += direction;
+        protected override void DoStep(int direction)
+        {
+            buffer += direction;
+            RaisePropertyChanged(nameof(Buffer));
+        }
     }
 
     public sealed class ResolutionToolbarViewModel : ChoiceToolbarViewModelBase
