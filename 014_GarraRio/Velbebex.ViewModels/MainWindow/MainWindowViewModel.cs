@@ -127,7 +127,10 @@ namespace Velbebex.ViewModels.MainWindow
             ViewportsOptions = new ViewportsOptionsPanelViewModel(Channels.Select(c => new Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel.DataSourceToggleItemViewModel(c.Name, c.Colour) { IsSelected = true }).ToArray());
             InstrumentsOptions = new InstrumentsOptionsPanelViewModel();
             MaskOptions = new MaskOptionsPanelViewModel(Channels[0].Name);
-            SerialDecodingOptions = new SerialDecodingOptionsPanelViewModel();
+            SerialDecodingOptions = new SerialDecodingOptionsPanelViewModel(
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Protocol", "UART", new[] { "UART", "SPI", "I2C", "CAN", "LIN" }),
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Source", Channels[0].Name, Channels.Select(c => c.Name)),
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Baud rate", "9600"));
             ActionOptions = new ActionOptionsPanelViewModel(
                 new SaveCallbackLocationViewModel(Bootstrap.DataFolder), new SaveCallbackSavePreferenceViewModel(),
                 new RunExternalCallbackLocationViewModel(null), new RunExternalCallbackArgumentsViewModel(),
