@@ -169,6 +169,7 @@ namespace Velbebex.ViewModels.MainWindow
             });
             Tool<MoreToolsToolsPanelViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
             Tool<MoreToolsToolbarViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+            SettingsOptions.Settings.Add(new Velbebex.ViewModels.Settings.SettingsLanguageViewModel(new[] { "English" }, "English"));
             SettingsOptions.Settings.Add(RegisterShortcuts());
 
             // Toolbars along the top
