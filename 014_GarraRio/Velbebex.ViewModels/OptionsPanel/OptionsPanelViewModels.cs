@@ -337,7 +337,20 @@ namespace Velbebex.ViewModels.Toolbars
         {
         }
 
-        public int BufferCount { get; set; } = 1;
+        private int bufferCount = 1;
+
+        /// <summary>The buffers captured (those of the file loaded), shown from the first; the steps follow it.</summary>
+        public int BufferCount
+        {
+            get => bufferCount;
+            set
+            {
+                bufferCount = value;
+                buffer = 1;
+                RaisePropertyChanged(nameof(Buffer));
+                Refresh();
+            }
+        }
 
         public int Buffer => buffer;
 
