@@ -102,7 +102,14 @@ namespace Velbebex.ViewModels.Graph
 
             MouseEvent = new RelayCommand<MouseInput>(OnMouse);
             MouseDoubleClick = new RelayCommand<MouseInput>(_ => ClickInfoVisibility = !ClickInfoVisibility);
-            WheelScrollEvent = new RelayCommand<MouseInput>(_ => { });
+            // the wheel zooms the time axis in (away from the user) and out again
+            WheelScrollEvent = new RelayCommand<MouseInput>(input =>
+            {
+                if (input != null && input.WheelDelta != 0)
+                    (input.WheelDelta > 0 ? ZoomOverview.ZoomInX : ZoomOverview.ZoomOutX).Execute(null);
+            });
+            ShouldDispose(ZoomOverview.AttachMethodUp(() => ZoomOverview.ZoomX, _ => Redraw()));
+            ShouldDispose(ZoomOverview.AttachMethodUp(() => ZoomOverview.ZoomY, _ => Redraw()));
             EnterEvent = new RelayCommand(() => Cursor = Cursors.Cross);
             LeaveEvent = new RelayCommand(() =>
             {
@@ -148,6 +155,15 @@ namespace Velbebex.ViewModels.Graph
         /// <summary>The overview of the zoomed graph, shown in its floating box.</summary>
         public ZoomOverviewViewModel ZoomOverview { get; }
 
+        private SingleRulerMeasurementViewModel rulerMeasurement;
+
+        /// <summary>The positions of the time rulers, shown in the ruler measurement box.</summary>
+        public SingleRulerMeasurementViewModel RulerMeasurement
+        {
+            get => rulerMeasurement;
+            set => SetProperty(ref rulerMeasurement, value);
+        }
+
         /// <summary>The text annotations placed on the graph.</summary>
         public System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel> Annotations { get; } = new System.Collections.ObjectModel.ObservableCollection<Velbebex.ViewModels.Annotations.TextAnnotationViewModel>();
 
@@ -163,7 +179,7 @@ namespace Velbebex.ViewModels.Graph
 
         public ICommand TouchLeaveEvent { get; }
 
-        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height);
+        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height, ZoomOverview.ZoomX, ZoomOverview.ZoomY);
 
         private void OnMouse(MouseInput input)
         {
@@ -251,10 +267,22 @@ namespace Velbebex.ViewModels.Masks
 {
     using Velbebex.ViewModels.Graph;
 
-    /// <summary>The graph of the mask editor: the grid the mask is drawn over.</summary>
+    /// <summary>The graph of the mask editor: the current machine's traces the mask is drawn over, redrawn when another file is loaded.</summary>
     public sealed class MasksGraphViewModel : GraphImageViewModelBase
     {
-        protected override IImage Render(int width, int height) => PPS.Renderer.RenderGrid(width, height);
+        private readonly PPS.Application application;
+
+        public MasksGraphViewModel(PPS.Application application)
+        {
+            this.application = application;
+            if (application != null)
+            {
+                application.MachineChanged += Redraw;
+                ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => application.MachineChanged -= Redraw));
+            }
+        }
+
+        protected override IImage Render(int width, int height) => PPS.Renderer.RenderMachine(application, width, height);
     }
 }
 
@@ -335,6 +363,9 @@ namespace Velbebex.ViewModels.Awg
         public ICommand TouchDown { get; }
 
         public ICommand TouchUp { get; }
+
+        /// <summary>The overview of the whole arbitrary waveform, shown in its floating box over the graph.</summary>
+        public Velbebex.ViewModels.Awg.ZoomOverview.AwgZoomOverviewGraphViewModel ZoomOverview { get; } = new Velbebex.ViewModels.Awg.ZoomOverview.AwgZoomOverviewGraphViewModel();
 
         protected override IImage Render(int width, int height) => PPS.Renderer.RenderGrid(width, height);
     }

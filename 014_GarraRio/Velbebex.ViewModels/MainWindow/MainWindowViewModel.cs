@@ -112,6 +112,25 @@ namespace Velbebex.ViewModels.MainWindow
             MeasurementsOptions = new MeasurementsOptionsPanelViewModel(Measurements);
             WaveformNavigatorOptions = new WaveformNavigatorOptionsPanelViewModel(Navigator);
             SettingsOptions = new SettingsOptionsPanelViewModel();
+
+            // The pages of the analysis tools, made once with their settings; the library's maths channels
+            // and the reference waveforms added join the properties sheet
+            var zero = new Velbebex.Common.Types.Engineering.EngineeringNumber(0, Velbebex.Common.Types.Engineering.EngineeringUnit.Seconds);
+            Graph.RulerMeasurement = new SingleRulerMeasurementViewModel(zero, Timebase.Current, new Velbebex.Common.Types.Ranges.Range<Velbebex.Common.Types.Engineering.EngineeringNumber>(zero, new Velbebex.Common.Types.Engineering.EngineeringNumber(10 * Timebase.Current.Value, Velbebex.Common.Types.Engineering.EngineeringUnit.Seconds)));
+            RulersOptions = new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel());
+            var library = new[] { "A+B", "A-B", "A*B", "-A" }.Select(f => new Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel(f, f, null)).ToArray();
+            foreach (var channel in library)
+                ShouldDispose(channel.AttachMethodUp(() => channel.Active, active => ShowMathsChannel(channel, active)));
+            MathsOptions = new MathLibraryOptionsPanelViewModel(library);
+            ReferenceOptions = new ReferenceWaveformOptionsPanelViewModel(new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformAddSectionViewModel(Channels.Select(c => c.Name), AddReferenceWaveform));
+            DeepMeasureOptions = new DeepMeasureOptionsPanelViewModel();
+            ViewportsOptions = new ViewportsOptionsPanelViewModel(Channels.Select(c => new Velbebex.ViewModels.Viewports.UtilityViewports.ViewChannel.DataSourceToggleItemViewModel(c.Name, c.Colour) { IsSelected = true }).ToArray());
+            InstrumentsOptions = new InstrumentsOptionsPanelViewModel();
+            MaskOptions = new MaskOptionsPanelViewModel(Channels[0].Name);
+            SerialDecodingOptions = new SerialDecodingOptionsPanelViewModel(
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Protocol", "UART", new[] { "UART", "SPI", "I2C", "CAN", "LIN" }),
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Source", Channels[0].Name, Channels.Select(c => c.Name)),
+                new Velbebex.ViewModels.SerialDecoding.Wizard.Configuration.AdvancedOptions.AdvancedOptionItemViewModel("Baud rate", "9600"));
             ActionOptions = new ActionOptionsPanelViewModel(
                 new SaveCallbackLocationViewModel(Bootstrap.DataFolder), new SaveCallbackSavePreferenceViewModel(),
                 new RunExternalCallbackLocationViewModel(null), new RunExternalCallbackArgumentsViewModel(),
@@ -150,10 +169,11 @@ namespace Velbebex.ViewModels.MainWindow
             });
             Tool<MoreToolsToolsPanelViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
             Tool<MoreToolsToolbarViewModel>().SetAction(() => OptionsPanel.Toggle(MoreToolsOptions));
+            SettingsOptions.Settings.Add(new Velbebex.ViewModels.Settings.SettingsLanguageViewModel(new[] { "English" }, "English"));
             SettingsOptions.Settings.Add(RegisterShortcuts());
 
             // Toolbars along the top
-            var timebaseToolbar = new TimebaseToolbarViewModel();
+            var timebaseToolbar = new TimebaseToolbarViewModel(Timebase);
             timebaseToolbar.SetShowPanel(() => OptionsPanel.Toggle(TimebaseOptions));
             var triggerToolbar = new TriggerOptionsToolbarViewModel();
             triggerToolbar.SetShowPanel(() => OptionsPanel.Toggle(TriggerOptions));
@@ -162,14 +182,24 @@ namespace Velbebex.ViewModels.MainWindow
             Favourites = new FavouritesToolbarTrayViewModel(tools.Values);
             var captureMode = new CaptureModeToolbarViewModel();
             ShouldDispose(captureMode.AttachMethodUp(() => captureMode.SelectedIndex, ShowCaptureMode));
+
+            // The toolbars and the options panels set the device's settings in the back end's model
+            var device = application.DeviceSetup;
+            ShouldDispose(Timebase.AttachMethodUp(() => Timebase.Current, t => device.TimePerDivision.CurrentValue = t.Value));
+            ShouldDispose(triggerToolbar.AttachMethodUp(() => triggerToolbar.SelectedIndex, i => device.TriggerMode.CurrentValue = (Velbebex.Interfaces.Triggers.TriggerMode)i));
+            var resolution = new ResolutionToolbarViewModel();
+            ShouldDispose(resolution.AttachMethodUp(() => resolution.SelectedIndex, i => device.Resolution.CurrentValue = (Velbebex.Common.DalDefinitions.Definitions.Resolution)int.Parse(resolution.Choices[i].Split(' ')[0])));
+            var playback = new CapturePlaybackToolbarViewModel();
+            ShouldDispose(playback.AttachMethodUp(() => playback.IsRunning, running => device.IsRunning.CurrentValue = Navigator.IsRunning = running));
+            ShouldDispose(bufferToolbar.AttachMethodUp(() => bufferToolbar.Buffer, b => Navigator.SelectedBufferIndex = b - 1));
             ToolbarTray = new ToolbarTrayViewModel(new ViewModelBase[]
             {
                 timebaseToolbar,
                 triggerToolbar,
                 bufferToolbar,
-                new ResolutionToolbarViewModel(),
+                resolution,
                 captureMode,
-                new CapturePlaybackToolbarViewModel(),
+                playback,
                 new NotificationLogoToolbarViewModel(),
                 Favourites
             });
@@ -241,6 +271,22 @@ namespace Velbebex.ViewModels.MainWindow
         public MoreToolsOptionsPanelViewModel MoreToolsOptions { get; }
 
         public ActionOptionsPanelViewModel ActionOptions { get; }
+
+        public RulersOptionsPanelViewModel RulersOptions { get; }
+
+        public MathLibraryOptionsPanelViewModel MathsOptions { get; }
+
+        public ReferenceWaveformOptionsPanelViewModel ReferenceOptions { get; }
+
+        public DeepMeasureOptionsPanelViewModel DeepMeasureOptions { get; }
+
+        public ViewportsOptionsPanelViewModel ViewportsOptions { get; }
+
+        public InstrumentsOptionsPanelViewModel InstrumentsOptions { get; }
+
+        public MaskOptionsPanelViewModel MaskOptions { get; }
+
+        public SerialDecodingOptionsPanelViewModel SerialDecodingOptions { get; }
 
         public PersistenceOptionsPanelViewModel PersistenceOptions { get; } = new PersistenceOptionsPanelViewModel();
 
@@ -317,14 +363,27 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new CopyAsTextToolbarViewModel(), CopyAsText);
             Add(new MeasurementsToolbarViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions), true);
             Add(new MeasurementsToolsPanelViewModel(), () => ShowMember(ViewportMemberKind.Measurements, MeasurementsOptions));
-            Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(new RulersOptionsPanelViewModel(new Velbebex.ViewModels.Rulers.PhaseRulersViewModel())));
-            Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(new MathLibraryOptionsPanelViewModel()));
-            Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(new ReferenceWaveformOptionsPanelViewModel()));
-            Add(new MasksToolbarViewModel(), () => ShowMember(ViewportMemberKind.Masks, new MaskOptionsPanelViewModel(Channels[0].Name)));
-            Add(new SerialDecodingToolbarViewModel(), () => ShowMember(ViewportMemberKind.SerialDecodingTable, new SerialDecodingOptionsPanelViewModel()));
-            Add(new DeepMeasureToolbarViewModel(), () => OptionsPanel.Toggle(new DeepMeasureOptionsPanelViewModel()));
+            Add(new RulersToolbarViewModel(), () => OptionsPanel.Toggle(RulersOptions));
+            Add(new MathChannelsToolbarViewModel(), () => OptionsPanel.Toggle(MathsOptions));
+            Add(new ReferenceWaveformToolbarViewModel(), () => OptionsPanel.Toggle(ReferenceOptions));
+            Add(new MasksToolbarViewModel(), () =>
+            {
+                AddFirst(Masks, () => new Velbebex.ViewModels.Masks.MaskGroupViewModel($"Mask on {Channels[0].Name}", Channels[0].Colour), MaskOptions);
+                ShowMember(ViewportMemberKind.Masks, MaskOptions);
+            });
+            Add(new SerialDecodingToolbarViewModel(), () =>
+            {
+                AddFirst(SerialDecoders, () => new Velbebex.ViewModels.SerialDecoding.SerialDecoderGroupViewModel($"Decoder on {Channels[0].Name}", Channels[0].Colour), SerialDecodingOptions)
+                    ?.SetShowEditor(() => OptionsPanel.Toggle(SerialDecodingOptions));
+                ShowMember(ViewportMemberKind.SerialDecodingTable, SerialDecodingOptions);
+            });
+            Add(new DeepMeasureToolbarViewModel(), () =>
+            {
+                AddFirst(DeepMeasures, () => new Velbebex.ViewModels.DeepMeasure.DeepMeasureGroupViewModel($"DeepMeasure on {Channels[0].Name}", Channels[0].Colour), DeepMeasureOptions);
+                OptionsPanel.Toggle(DeepMeasureOptions);
+            });
             Add(new ActionsToolbarViewModel(), () => OptionsPanel.Toggle(ActionOptions));
-            Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(new ViewportsOptionsPanelViewModel()));
+            Add(new ViewportsToolbarViewModel(), () => OptionsPanel.Toggle(ViewportsOptions));
             Add(new NotesToolbarViewModel(), () => ShowMember(ViewportMemberKind.Notes, null));
             Add(new AnnotationsToolsPanelViewModel(), () => Graph.Annotations.Add(new Velbebex.ViewModels.Annotations.TextAnnotationViewModel { ProportionalX = 0.5, ProportionalY = 0.5 }));
             Add(new ConnectDetectToolbarViewModel(), () => ShowMember(ViewportMemberKind.ConnectDetect, null));
@@ -339,9 +398,9 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new ResetConfigurationToolbarViewModel(), DefaultSetup);
             Add(new SetupWizardToolbarViewModel(), ShowSetupWizard);
             Add(new VehicleDetailsToolbarViewModel(), () => Dialogs?.ShowModal(VehicleDetails));
-            Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
-            Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
-            Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(new InstrumentsOptionsPanelViewModel()));
+            Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
+            Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
+            Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
             Add(new SettingsToolbarViewModel(), () => OptionsPanel.Toggle(SettingsOptions));
             Add(new HelpToolbarViewModel(), () => Dialogs?.ShowModal(new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Information, "Help.Text")));
             Add(new SendFeedbackToolbarViewModel(), () => Dialogs?.ShowModal(new FeedbackDialogViewModel(_ => { })));
@@ -390,7 +449,7 @@ namespace Velbebex.ViewModels.MainWindow
                 ViewportMemberKind.Notes => existing.OfType<NotesMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new NotesMemberHeaderViewModel(Notes),
                 ViewportMemberKind.ConnectDetect => existing.OfType<ConnectDetectMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ConnectDetectMemberHeaderViewModel(ConnectDetect),
                 ViewportMemberKind.Navigator => existing.OfType<ThumbnailViewerMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ThumbnailViewerMemberHeaderViewModel(Navigator),
-                ViewportMemberKind.Masks => existing.OfType<MasksMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new MasksMemberHeaderViewModel(new Velbebex.ViewModels.Masks.MasksGraphViewModel()),
+                ViewportMemberKind.Masks => existing.OfType<MasksMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new MasksMemberHeaderViewModel(new Velbebex.ViewModels.Masks.MasksGraphViewModel(application)),
                 ViewportMemberKind.Awg => existing.OfType<AwgMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new AwgMemberHeaderViewModel(new Velbebex.ViewModels.Awg.AwgGraphViewModel()),
                 ViewportMemberKind.ChannelLabels => existing.OfType<ChannelLabelsMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new ChannelLabelsMemberHeaderViewModel(new ChannelLabelsViewportMemberViewModel(Channels)),
                 ViewportMemberKind.SerialDecodingTable => existing.OfType<SerialDecodingTableMemberHeaderViewModel>().FirstOrDefault() ?? (MemberHeaderViewModel)new SerialDecodingTableMemberHeaderViewModel(new Velbebex.ViewModels.SerialDecoding.Table.SerialDecodingTableViewModel(VelbebexIoC.Default.Resolve<ITableBackendStore>(nameof(MainWindowViewModel)))),
@@ -489,6 +548,47 @@ namespace Velbebex.ViewModels.MainWindow
             Dialogs?.ShowModal(selection);
         }
 
+        /// <summary>
+        ///     Adds the first item of a tool (mask, decoder, DeepMeasure) to its group of the properties sheet, the
+        ///     item opening the tool's options; returns it, or null when the group has one already.
+        /// </summary>
+        private T AddFirst<T>(ObservableCollection<T> groups, Func<T> create, ViewModelBase options) where T : Velbebex.ViewModels.Base.GroupViewModelBase
+        {
+            if (groups.Count > 0)
+                return null;
+            var group = create();
+            group.SetShowPanel(() => OptionsPanel.Toggle(options));
+            groups.Add(group);
+            return group;
+        }
+
+        /// <summary>A maths channel of the library made active joins the properties sheet; made inactive, it leaves it.</summary>
+        private void ShowMathsChannel(Velbebex.ViewModels.MathsChannels.MathLibraryChannelViewModel channel, bool active)
+        {
+            var existing = MathsChannels.FirstOrDefault(m => m.Name == channel.Name);
+            if (!active)
+            {
+                if (existing != null)
+                    MathsChannels.Remove(existing);
+                return;
+            }
+
+            if (existing != null)
+                return;
+            var group = new Velbebex.ViewModels.MathsChannels.MathsChannelGroupViewModel(channel.Name, Color.FromArgb(255, 227, 119, 194));
+            group.SetShowPanel(() => OptionsPanel.Toggle(MathsOptions));
+            MathsChannels.Add(group);
+        }
+
+        /// <summary>Adds a reference waveform of the channel <paramref name="source" /> (the add button names none: the first) to the properties sheet.</summary>
+        private void AddReferenceWaveform(string source)
+        {
+            var channel = Channels.FirstOrDefault(c => c.Name == source) ?? Channels[0];
+            var group = new Velbebex.ViewModels.ReferenceWaveforms.ReferenceWaveformGroupViewModel($"Reference {ReferenceWaveforms.Count + 1} ({channel.Name})", channel.Colour);
+            group.SetShowPanel(() => OptionsPanel.Toggle(ReferenceOptions));
+            ReferenceWaveforms.Add(group);
+        }
+
         /// <summary>Adds a group of the digital inputs to the properties sheet and opens its options.</summary>
         private void AddDigitalGroup()
         {
@@ -522,6 +622,7 @@ namespace Velbebex.ViewModels.MainWindow
         /// <summary>Scope, persistence or spectrum: the timebase panel shows the tabs of the mode; persistence opens its options.</summary>
         private void ShowCaptureMode(int mode)
         {
+            application.DeviceSetup.CaptureMode.CurrentValue = mode;
             TimebaseOptions.ShowPersistenceTabs = mode == 1;
             TimebaseOptions.ShowSpectrumTabs = mode == 2;
             if (mode == 1)

@@ -124,7 +124,11 @@ namespace Velbebex.ViewModels.OptionsPanel
             this.channelColor = channelColor;
             Selected = new RelayCommand(() => IsSelected = true);
             Unselected = new RelayCommand(() => IsSelected = false);
+            Probe = new Velbebex.ViewModels.ChannelOptions.Probes.ChannelProbeOptionViewModel(new[] { "x1", "x10", "x20", "x100" }.Select(p => new Velbebex.ViewModels.ChannelOptions.Probes.ProbeIdentifier(p)));
         }
+
+        /// <summary>The probe chosen for the channel, on the probes tab.</summary>
+        public Velbebex.ViewModels.ChannelOptions.Probes.ChannelProbeOptionViewModel Probe { get; }
 
         public string ChannelName
         {
@@ -244,35 +248,43 @@ namespace Velbebex.ViewModels.Toolbars
             if (!CanStep(direction))
                 return;
             DoStep(direction);
+            Refresh();
+        }
+
+        /// <summary>Shows the value again and whether it can be stepped.</summary>
+        protected void Refresh()
+        {
             RaisePropertyChanged(nameof(ValueText));
             ((RelayCommand)UpCommand).RaiseCanExecuteChanged();
             ((RelayCommand)DownCommand).RaiseCanExecuteChanged();
         }
     }
 
-    /// <summary>The time per division, in 1-2-5 steps from 1 ns to 5000 s.</summary>
+    /// <summary>The time per division: steps the collection time of the timebase options through its 1-2-5 choices.</summary>
     public sealed class TimebaseToolbarViewModel : SettingToolbarViewModelBase
     {
-        private const double MinIndex = -27;
-        private const double MaxIndex = 11;
-        private double index = OneTwoFiveScaler.ScaleValueToIndex(1e-3);
+        private readonly Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel timebase;
 
-        public TimebaseToolbarViewModel()
+        public TimebaseToolbarViewModel(Velbebex.ViewModels.Timebase.TimebaseCollectionConfigViewModel timebase)
             : base("Toolbars.Timebase.Label")
         {
+            this.timebase = timebase;
+            ShouldDispose(timebase.AttachMethodUp(() => timebase.Current, _ =>
+            {
+                RaisePropertyChanged(nameof(TimePerDivision));
+                Refresh();
+            }));
         }
 
-        public EngineeringNumber TimePerDivision => new EngineeringNumber(OneTwoFiveScaler.ScaleIndexToValue(index), EngineeringUnit.Seconds);
+        public EngineeringNumber TimePerDivision => timebase.Current;
 
         public override string ValueText => TimePerDivision.ToString(0, true, false) + " /div";
 
-        protected override bool CanStep(int direction) => index + direction >= MinIndex && index + direction <= MaxIndex;
+        private int Index => timebase.Choices.IndexOf(timebase.Current);
 
-        protected override void DoStep(int direction)
-        {
-            index += direction;
-            RaisePropertyChanged(nameof(TimePerDivision));
-        }
+        protected override bool CanStep(int direction) => Index + direction >= 0 && Index + direction < timebase.Choices.Count;
+
+        protected override void DoStep(int direction) => timebase.Current = timebase.Choices[Index + direction];
     }
 
     /// <summary>A setting that steps through a list of named choices.</summary>
@@ -325,7 +337,20 @@ namespace Velbebex.ViewModels.Toolbars
         {
         }
 
-        public int BufferCount { get; set; } = 1;
+        private int bufferCount = 1;
+
+        /// <summary>The buffers captured (those of the file loaded), shown from the first; the steps follow it.</summary>
+        public int BufferCount
+        {
+            get => bufferCount;
+            set
+            {
+                bufferCount = value;
+                buffer = 1;
+                RaisePropertyChanged(nameof(Buffer));
+                Refresh();
+            }
+        }
 
         public int Buffer => buffer;
 
@@ -333,7 +358,11 @@ namespace Velbebex.ViewModels.Toolbars
 
         protected override bool CanStep(int direction) => buffer + direction >= 1 && buffer + direction <= BufferCount;
 
-        protected override void DoStep(int direction) => buffer += direction;
+        protected override void DoStep(int direction)
+        {
+            buffer += direction;
+            RaisePropertyChanged(nameof(Buffer));
+        }
     }
 
     public sealed class ResolutionToolbarViewModel : ChoiceToolbarViewModelBase
