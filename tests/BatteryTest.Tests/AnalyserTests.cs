@@ -56,6 +56,17 @@ public sealed class AnalyserTests
         Assert.Equal(profile.ChargingCurrent, analyser.ChargingCurrent.Value, 0.3);
     }
 
+    [Fact]
+    public void ACrankShorterThanTheResistanceWindowGivesTheBatteryResistanceAndCapacity()
+    {
+        var profile = new CrankingProfile { CrankStop = 5.0 };                  // a 2 s crank
+        BatteryTestAnalyser analyser = Analyse(profile, 800, false, null);
+
+        Assert.Empty(analyser.Errors);
+        Assert.Equal(profile.Resistance, analyser.BatteryResistance.Value, 0.0002);
+        Assert.False(analyser.CapacityEric.Error);
+    }
+
     [Theory]
     [InlineData(12.72, 0.008, 800, BatteryCondition.Good, TestResult.Good)]         // 86 % of its rating, 78 % charged
     [InlineData(12.72, 0.020, 800, BatteryCondition.Replace, TestResult.Bad)]       // 276 A: 34 % of its rating

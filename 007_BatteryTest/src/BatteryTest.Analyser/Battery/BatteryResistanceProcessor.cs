@@ -54,7 +54,7 @@ namespace BatteryTest.Analyser.Battery
 
         public void Run(BatteryTestAnalyser analyzer)
         {
-            if (analyzer.InitialVoltage.Error || analyzer.Signals.BatteryVoltageLP == null || analyzer.Signals.BatteryCurrentLP == null || analyzer.CrankingTimes.Start == null)
+            if (analyzer.InitialVoltage.Error || analyzer.Signals.BatteryVoltageLP == null || analyzer.Signals.BatteryCurrentLP == null || analyzer.CrankingTimes.Start == null || analyzer.CrankingTimes.Stop == null)
                 return;
 
             SignalF inititial_resistance = (analyzer.InitialVoltage.Value - analyzer.Signals.BatteryVoltageLP) / analyzer.Signals.BatteryCurrentLP;
@@ -62,7 +62,7 @@ namespace BatteryTest.Analyser.Battery
             switch ((int)analyzer.Args.BatterySystemVoltage)
             {
                 case 12:
-                    this.Value = SignalF.Range(inititial_resistance, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Start.Value + 2.5).Low;
+                    this.Value = SignalF.Range(inititial_resistance, analyzer.CrankingTimes.Start.Value, Math.Min(analyzer.CrankingTimes.Start.Value + 2.5, analyzer.CrankingTimes.Stop.Value - 0.1)).Low;
                     break;
                 case 24:
                     this.Value = SignalF.Range(inititial_resistance, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Start.Value + 1.5).Low;
