@@ -70,9 +70,9 @@ public sealed class FormTests : IDisposable
     }
 
     [Fact]
-    public void ACaptureThroughTheControllerReachesTheAnalysis()
+    public void ACaptureThroughTheControllerReachesTheAnalysisWithOrWithoutTheExtendedDrop()
     {
-        var scoped = new CrankingProfile { Interval = 0.0005 };
+        var scoped = new CrankingProfile { Interval = 0.0005, CrankStop = 5.0 };          // a 2 s crank
         string wave = Path.Combine(Path.GetTempPath(), $"battery-wave-{Guid.NewGuid():N}.csv");
         File.WriteAllLines(wave, scoped.ScopeRows(1000));
         Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", wave);
@@ -92,6 +92,23 @@ public sealed class FormTests : IDisposable
             Assert.Equal(scoped.Emf, Number(Row("Initial voltage")[1]), 1);
             Assert.Equal("Good", Row("Battery condition")[1]);
             Assert.StartsWith("Charging", Row("Charging status")[1]);
+            Assert.Equal("8.00 m\u03A9", Row("Battery resistance")[1]);
+
+            // the extended drop turned on after the capture analyses the two extra voltages it took
+            using var failed = Answer<Form>(box => box.Close(), box => box.Text == "Battery test analysis failed");
+            Answer<OptionsForm>(dialog =>
+            {
+                dialog.Options[0].Value = true;
+                dialog.DialogResult = DialogResult.OK;
+            });
+            form.Menu.PerformClick();
+            WaitUntil(() => Results.Items.Count == 19 && form.Enabled, 30);
+            Assert.Equal("1.50 m\u03A9", Row("Ground path resistance")[1]);
+            Assert.EndsWith(" m\u03A9", Row("Starter motor true resistance")[1]);
+
+            // the four channels are kept over the same time
+            BatteryTestArgs saved = FileSavingAndLoading.Load(new BinaryReader(new MemoryStream(Write(w => form.SaveToBinaryWriter(w, null)))));
+            Assert.All(saved.ExtraVoltage, v => Assert.Equal((saved.BatteryVoltage.RangeX.Low, saved.BatteryVoltage.Length), (v.RangeX.Low, v.Length)));
         }
         finally
         {
@@ -247,13 +264,13 @@ public sealed class FormTests : IDisposable
         return scope;
     }
 
-    /// <summary>Answers the next dialog of type <typeparamref name="T"/> once it shows.</summary>
-    private static void Answer<T>(Action<T> answer) where T : Form
+    /// <summary>Answers the next dialog of type <typeparamref name="T"/> (that <paramref name="which"/> picks) once it shows.</summary>
+    private static System.Windows.Forms.Timer Answer<T>(Action<T> answer, Func<T, bool> which = null) where T : Form
     {
         var timer = new System.Windows.Forms.Timer { Interval = 50 };
         timer.Tick += (s, e) =>
         {
-            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
+            T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible && (which == null || which(d)));
             if (dialog != null)
             {
                 timer.Dispose();
@@ -261,6 +278,7 @@ public sealed class FormTests : IDisposable
             }
         };
         timer.Start();
+        return timer;
     }
 
     private static void WaitUntil(Func<bool> done, int seconds)

@@ -171,9 +171,11 @@ sealed partial class RealtimeCaptureController : IDisposable
                     if (signals[2] != null)
                         signals[2].OffsetX = offset;
                     extraSignals[0] = (Signal1)signals[2];
+                    extraSignals[0]?.Truncate(start, end);
                     if (signals[3] != null)
                         signals[3].OffsetX = offset;
                     extraSignals[1] = (Signal1)signals[3];
+                    extraSignals[1]?.Truncate(start, end);
                 }
                 this.form.UpdateSignalView(primarySignal, secondarySignal, extraSignals);
             }

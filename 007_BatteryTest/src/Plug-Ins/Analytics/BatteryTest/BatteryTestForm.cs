@@ -226,10 +226,7 @@ namespace BatteryTest
       _captureArgs.CaptureTime = DateTime.Now;
       _captureArgs.BatteryVoltage = _captureManager.GetPrimarySignal();
       _captureArgs.BatteryCurrent = _captureManager.GetSecondarySignal();
-      if (_captureArgs.ExtendedDrop)
-      {
-        _captureArgs.ExtraVoltage = _captureManager.GetExtraSignals();
-      }
+      _captureArgs.ExtraVoltage = _captureManager.GetExtraSignals();
       StartAnalysis();
     }
 
