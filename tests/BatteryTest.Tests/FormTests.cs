@@ -6,6 +6,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using BatteryTest.Analyser;
@@ -159,24 +160,29 @@ public sealed class FormTests : IDisposable
     }
 
     [Fact]
-    public void TheResultsCopyAsText()
+    public void TheResultsReadInTheirUnitsAndCopyAsShown()
     {
         Load(Write(w => FileSavingAndLoading.Save(w, CapturedArgs())));
+        AnalyseAgain(19);
         AnalyseAgain(19);
 
         form.CopyToClipboard();
         string text = Clipboard.GetText();
 
         Assert.Contains("Initial voltage  12.72 V", text);
+        Assert.Single(Regex.Matches(text, "Initial voltage"));                 // the analysis shown, not each one made
         Assert.Contains("Starter motor true resistance", text);
+        Assert.All(Results.Items.Cast<ListViewItem>().Where(i => i.Text == "Cranking capacity"), i => Assert.EndsWith(" CCA", i.SubItems[1].Text));
+        Assert.Matches(@"^\d+\.\d\d m?V$", Row("Ground path maximum voltage drop")[1]);
+        Assert.Equal("22\u00B0C", Find<NumericUpDown>("_ambientTemperatureNumeric").Text);
     }
 
     [Fact]
-    public void TheReportPrintsToAPreview()
+    public void TheReportPrintsToAPreviewAndLeavesAFailedStepBlankAsTheScreenDoes()
     {
         PrinterStandIn.Load();
         Assert.Null(form.PrintDocument);                                       // nothing captured yet
-        Load(Write(w => FileSavingAndLoading.Save(w, CapturedArgs())));
+        Load(Write(w => FileSavingAndLoading.Save(w, CapturedArgs(new CrankingProfile { EngineStarts = false }))));
         AnalyseAgain(19);
 
         using HellCatPrintDocument report = form.PrintDocument;
@@ -185,6 +191,10 @@ public sealed class FormTests : IDisposable
         report.Print();
 
         Assert.NotEmpty(preview.GetPreviewPageInfo());
+        var charging = (SimpleControls.SimpleContainer)report.GetType().GetMethod("BuildResultsPanel", Private).Invoke(report, null);
+        string[] printed = ((SimpleControls.SimpleLabel)charging.Controls.ElementAt(1)).Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+        Assert.Equal(string.Empty, Row("Charging current")[1]);
+        Assert.Equal(string.Empty, printed[Array.IndexOf(((SimpleControls.SimpleLabel)charging.Controls.ElementAt(0)).Text.Split(new[] { Environment.NewLine }, StringSplitOptions.None), "Charging current")]);
     }
 
     [Fact]

@@ -39,6 +39,6 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 			ParseEditText();
 		}
 		ChangingText = true;
-		((Control)this).Text = $"{GetPrefix()}:{((NumericUpDown)this).Value}{GetSuffix()}";
+		((Control)this).Text = $"{GetPrefix()}{((NumericUpDown)this).Value}{GetSuffix()}";
 	}
 }

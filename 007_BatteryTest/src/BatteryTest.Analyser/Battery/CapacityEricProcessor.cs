@@ -35,7 +35,7 @@ namespace BatteryTest.Analyser.Battery
         {
             get
             {
-                return ((int)(this.Value)).ToString() + " %";
+                return ((int)(this.Value)).ToString() + " CCA";
             }
         }
 

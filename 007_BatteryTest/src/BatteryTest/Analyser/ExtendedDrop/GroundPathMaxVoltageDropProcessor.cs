@@ -33,7 +33,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
 
     public string StringValue
     {
-      get => (new Velbebex.Common.EngineeringNumber(Convert.ToSingle(Value), Velbebex.Common.EngineeringUnit.Volts).ToString(0));
+      get => (new Velbebex.Common.EngineeringNumber(Convert.ToSingle(Value), Velbebex.Common.EngineeringUnit.Volts).ToString(2));
     }
 
     public double Value

@@ -221,7 +221,7 @@ internal sealed class BatteryReportPrintDocument : HellCatPrintDocument
             if (step is IStepDetails stepDetails)
             {
                 text += stepDetails.Description + Environment.NewLine;
-                comment += stepDetails.StringValue + Environment.NewLine;
+                comment += (stepDetails.Error ? string.Empty : stepDetails.StringValue) + Environment.NewLine;
 
                 if (step is ICommentedStep commentedStep)
                 {
@@ -250,7 +250,7 @@ internal sealed class BatteryReportPrintDocument : HellCatPrintDocument
             if (step is IStepDetails stepDetails)
             {
                 text += stepDetails.Description + Environment.NewLine;
-                comment += stepDetails.StringValue + Environment.NewLine;
+                comment += (stepDetails.Error ? string.Empty : stepDetails.StringValue) + Environment.NewLine;
 
                 if (step is ICommentedStep commentedStep)
                 {
@@ -279,7 +279,7 @@ internal sealed class BatteryReportPrintDocument : HellCatPrintDocument
             if (step is IStepDetails stepDetails)
             {
                 text += stepDetails.Description + Environment.NewLine;
-                comment += stepDetails.StringValue + Environment.NewLine;
+                comment += (stepDetails.Error ? string.Empty : stepDetails.StringValue) + Environment.NewLine;
 
                 if (step is ICommentedStep commentedStep)
                 {
@@ -311,7 +311,7 @@ internal sealed class BatteryReportPrintDocument : HellCatPrintDocument
                 if (item is IStepDetails stepDetails)
                 {
                     text += stepDetails.Description + Environment.NewLine;
-                    comment += stepDetails.StringValue + Environment.NewLine;
+                    comment += (stepDetails.Error ? string.Empty : stepDetails.StringValue) + Environment.NewLine;
 
                     if (item is ICommentedStep commentedStep)
                     {

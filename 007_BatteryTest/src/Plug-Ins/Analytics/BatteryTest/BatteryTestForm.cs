@@ -211,6 +211,8 @@ namespace BatteryTest
     {
       _signalView.Clear();
       _textView.Items.Clear();
+      foreach (ListViewGroup group in _textView.Groups)
+        group.Items.Clear();
       ClearMarkers();
     }
 
