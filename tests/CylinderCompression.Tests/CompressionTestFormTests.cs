@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -69,10 +70,13 @@ public class CompressionTestFormTests
         Assert.True(bars[3].Value < 0.85);
         Assert.Contains(All(plugIn).OfType<Label>(), l => l.Text == "Result: FAIL");
 
+        // the report's bar graph shows the bars: the good cylinders' green and the weak one's colour
         var document = plugIn.PrintDocument;
         document.PrintController = new PreviewPrintController();
         document.Print();
-        Assert.NotEmpty(((PreviewPrintController)document.PrintController).GetPreviewPageInfo());
+        var page = new Bitmap(Assert.Single(((PreviewPrintController)document.PrintController).GetPreviewPageInfo()).Image);
+        var colours = Enumerable.Range(0, page.Width * page.Height).Select(i => page.GetPixel(i % page.Width, i / page.Width).ToArgb()).ToList();
+        Assert.All(bars, b => Assert.True(colours.Count(c => c == b.Color.ToArgb()) > 100, b.Caption));
         form.Close();
     });
 
@@ -93,6 +97,8 @@ public class CompressionTestFormTests
             .GetValue(typeof(CompressionTest).GetField("ctrlCompensationArgs", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn));
         Assert.True(popup.Visible);
         var values = ((ToolStripControlHost)popup.Items[0]).Control;
+        Assert.Equal("Use pressure sensor", All(values).OfType<Label>().Single(l => l.Name == "labelSensor").Text);
+        Assert.Equal("Engine capacity", All(values).OfType<Label>().Single(l => l.Name == "labelCylinderDisplacementEngine").Text);
         All(values).OfType<NumericUpDown>().Single(n => n.Name == "numCompRatio").Value = 11.5m;
         popup.Close();
 

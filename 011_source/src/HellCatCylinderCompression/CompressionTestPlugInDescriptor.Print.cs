@@ -45,7 +45,7 @@ sealed class CompressionPrintDocument : HellCatPrintDocument
         main.Paint();
 
         Point pt = result.PointToRoot(new Point(0, result.Size.Height));
-        rect = new Rectangle(main.Location.X, main.Location.Y + pt.Y, main.Size.Width, 85);
+        rect = new Rectangle(main.Location.X, main.Location.Y + pt.Y, main.Size.Width, main.Size.Height - pt.Y);
 
         e.Graphics.Clip = new Region(rect);
 
