@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using BrivaVik.Signals;
 
 /// <summary>
@@ -13,11 +15,11 @@ internal static class CrankingCapture
 
     /// <param name="dips">dip depth in volts of each cylinder, in firing order</param>
     /// <param name="firstEvent">firing-order position of the first compression while cranking</param>
-    public static SignalS Voltage(double[] dips, double rpm = 250, int firstEvent = 0, double end = 9.5)
+    public static SignalS Voltage(double[] dips, double rpm = 250, int firstEvent = 0, double end = 9.5, int samples = 11000)
     {
         int n = dips.Length;
         double interval = 120.0 / rpm / n;
-        var signal = new SignalS(11000, SampleInterval, VoltsPerCount);
+        var signal = new SignalS(samples, SampleInterval, VoltsPerCount);
         var noise = new Random(7);
         for (int i = 0; i < signal.Data.Length; i++)
         {
@@ -43,6 +45,11 @@ internal static class CrankingCapture
         signal.Invalidate();
         return signal;
     }
+
+    /// <summary>The rows of the scope stand-in's waveform file: the sample interval, then the voltage on channel A.</summary>
+    public static string[] ScopeRows(SignalS voltage) =>
+        new[] { SampleInterval.ToString("R", CultureInfo.InvariantCulture) }
+            .Concat(voltage.Data.Select(v => (v * VoltsPerCount).ToString("R", CultureInfo.InvariantCulture) + ",0")).ToArray();
 
     /// <summary>Pressure on the sensor cylinder: a pulse (1 V = 125 psi) at each of its compressions.</summary>
     public static SignalS Pressure(int cylinders, int sensorPosition, double psi, double rpm = 250, int firstEvent = 0, double end = 9.5)

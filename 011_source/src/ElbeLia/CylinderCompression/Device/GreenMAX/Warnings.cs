@@ -189,14 +189,14 @@ internal sealed class CompressionMonitor : SignalProcessorBase
 
                 double thresholdValue = System.Math.Abs(BrivaVik.Signals.Signal.Average(Signals[0]));
                 double minValue = signals[0].RangeY.Low;
+                Signals[0].Concatenate(signals[0]);
+                Signals[1].Concatenate(signals[1]);
                 if (!(minValue < thresholdValue) || !(thresholdValue - minValue > EmbeddedData.GetDouble(20)))
                 {
                     Status = global::CylinderCompression.Properties.Resources.GetResourceText56();
                     return;
                 }
 
-                Signals[0].Concatenate(signals[0]);
-                Signals[1].Concatenate(signals[1]);
                 if (!(Signals[0].RangeX.Length > EmbeddedData.GetDouble(6)))
                 {
                     return;
