@@ -211,6 +211,8 @@ namespace BatteryTest
     {
       _signalView.Clear();
       _textView.Items.Clear();
+      foreach (ListViewGroup group in _textView.Groups)
+        group.Items.Clear();
       ClearMarkers();
     }
 
@@ -226,10 +228,7 @@ namespace BatteryTest
       _captureArgs.CaptureTime = DateTime.Now;
       _captureArgs.BatteryVoltage = _captureManager.GetPrimarySignal();
       _captureArgs.BatteryCurrent = _captureManager.GetSecondarySignal();
-      if (_captureArgs.ExtendedDrop)
-      {
-        _captureArgs.ExtraVoltage = _captureManager.GetExtraSignals();
-      }
+      _captureArgs.ExtraVoltage = _captureManager.GetExtraSignals();
       StartAnalysis();
     }
 
