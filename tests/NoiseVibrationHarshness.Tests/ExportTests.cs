@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using BrivaVik.Signals;
 using MelnoZa.Common;
 using NoiseVibrationHarshness.DataRangeExporter;
@@ -81,6 +82,37 @@ namespace NoiseVibrationHarshness.Tests
                 return (SignalS)manager.SignalHistory.Signals[1];
             });
             Assert.Equal(rangeB.Data, loaded.Data);
+        }
+
+        // N16: the time view's menu "To CSV" on the selected range, through its save dialog: the export ends with no
+        // alert and the file holds a row per sample (the export task started before the progress window had a handle,
+        // so the exporter's first progress report to it threw, and the file kept its header alone)
+        [Fact]
+        public void N16_TheTimeViewsCsvExportWritesTheRange()
+        {
+            var plugIn = host.OpenPlugIn();
+            SaveLoadTests.HandRecording(host, plugIn, 251, 3);
+            host.Ui(() => Host.Manager(plugIn).ScrollData(1.5, 2));
+            var view = host.Ui(() => Host.All(plugIn).First(c => c.GetType().Name == "VibrationSignalPanel"));
+            var menu = view.GetType().GetField("timeSignalContextMenu", Private).GetValue(view);
+            var item = (ToolStripMenuItem)menu.GetType().GetField("_exportCsvToolStripMenuItem", Private).GetValue(menu);
+            var path = Path.Combine(Host.DataHome, "menu.csv");
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("de-DE"); // a decimal comma: the exporter warns of it at once, its first report
+
+            var clicked = host.Form.BeginInvoke(new Action(item.PerformClick));
+            var dialog = Host.WaitFor(() => host.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)));
+            host.Ui(() =>
+            {
+                dialog.Controls.OfType<ComboBox>().Single(c => c.GetType() == typeof(ComboBox) && !c.Items.Cast<object>().Any(i => i.ToString().Contains("*."))).Text = path;
+                dialog.Controls.OfType<Button>().Single(b => b.Text == "Save").PerformClick();
+            });
+            bool ended = clicked.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30));
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+            Assert.True(ended, "the export did not end");
+            host.Form.EndInvoke(clicked);
+
+            Assert.Empty(host.Ui(() => Application.OpenForms.Cast<Form>().Where(f => f != host.Form && f.Visible).Select(f => f.Text).ToArray()));
+            Assert.InRange(File.ReadAllLines(path).Length, 16000, 16001); // the header and the range's samples
         }
     }
 }

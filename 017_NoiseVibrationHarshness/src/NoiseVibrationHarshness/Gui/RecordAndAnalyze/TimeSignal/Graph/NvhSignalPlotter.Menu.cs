@@ -205,7 +205,7 @@ internal sealed class SignalContextMenu : ContextMenuStrip
             cts.Cancel();
         };
 
-        using var exportThread = new Task(() =>
+        var exportThread = new Task(() =>
         {
             try
             {
@@ -234,7 +234,7 @@ internal sealed class SignalContextMenu : ContextMenuStrip
 
         GetCancelCallback()(false);
 
-        exportThread.Start();
+        indicatorForm.Shown += (_, _) => exportThread.Start();
         indicatorForm.ShowDialog();
 
         if (cancelled)
