@@ -30,7 +30,7 @@ namespace AtfxTools
         public static void CreateParentDirectoryIfNecessary(string filename)
         {
             var directory = Path.GetDirectoryName(filename);
-            if (directory is not null)
+            if (!string.IsNullOrEmpty(directory))
             {
                 Directory.CreateDirectory(directory);
             }

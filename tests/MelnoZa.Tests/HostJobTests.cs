@@ -407,13 +407,17 @@ public sealed class HostJobTests
             Assert.True(host.Thread.Join(TimeSpan.FromSeconds(20)));
         }
 
-        // "atfx <in> <out>": the NVH test saved in H06 is converted with no window and the program ends
-        var converted = Path.Combine(Host.DataHome, "converted.atfx");
-        var conversion = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", new[] { "atfx", NvhFile, converted })) { IsBackground = true };
+        // "atfx <in> <out>": the NVH test saved in H06 is converted with no window and the program ends; the output is
+        // named relative to the working folder, as typed in a shell
+        var folder = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = Host.DataHome;
+        var conversion = new Thread(() => AppDomain.CurrentDomain.ExecuteAssemblyByName("MelnoZa", new[] { "atfx", NvhFile, "converted.atfx" })) { IsBackground = true };
         conversion.SetApartmentState(ApartmentState.STA);
         conversion.Start();
-        Assert.True(conversion.Join(TimeSpan.FromSeconds(60)));
-        Assert.Contains("AoMeasurementQuantity", File.ReadAllText(converted));
+        bool ended = conversion.Join(TimeSpan.FromSeconds(60));
+        Environment.CurrentDirectory = folder;
+        Assert.True(ended);
+        Assert.Contains("AoMeasurementQuantity", File.ReadAllText(Path.Combine(Host.DataHome, "converted.atfx")));
     }
 
     private static string NvhFile => Path.Combine(Host.DataHome, "nvh.pddata");
