@@ -20,6 +20,18 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("225/40 R18", tire.ToString());
         }
 
+        // N8: a metric size typed in the vehicle editors gives width, profile and rim (the pattern asked for "//" where
+        // the slash and spaces go, and Create read groups it did not name)
+        [Theory]
+        [InlineData("225/40R18", 225, 40, 18)]
+        [InlineData("225/40 R18", 225, 40, 18)]
+        public void TyreSizesAreRead(string size, int width, int profile, double rim)
+        {
+            Assert.True(Tire.Validate(size));
+            var tire = Tire.Create(size, new TireCorrectionFactorsLookup(1.0));
+            Assert.Equal((width, profile, rim), (tire.Width, tire.Profile, tire.RimDiameter));
+        }
+
         [Fact]
         public void TyreSizesWithoutACorrectionTakeTheDefaultFactor()
         {

@@ -76,8 +76,8 @@ namespace NoiseVibrationHarshness.Tests
                 Field<TextBox>("_modelCode").Text = "AC-2";
                 Field<NumericUpDown>("_cylinders").Value = 6;
                 Field<NumericUpDown>("_gears").Value = 6;
-                Field<TextBox>("_frontTire").Text = "650"; // a diameter: Tire.Validate refuses "225/40R18" (its pattern asks for "//")
-                Field<TextBox>("_rearTire").Text = "660";
+                Field<TextBox>("_frontTire").Text = "225/40R18";
+                Field<TextBox>("_rearTire").Text = "31x10.5R15";
             });
             host.Form.BeginInvoke(new System.Action(() => Field<Button>("_add").PerformClick()));
             var messages = new System.Collections.Generic.List<string>();
@@ -101,8 +101,8 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("Coupe", loaded.Model.Name);
             Assert.Equal(6, loaded.Engine.CylinderCount);
             Assert.Equal(new[] { 3.58, 2.02, 1.35, 1.0, 0.81, 1.0 }, loaded.Transmission.GearRatios.ToArray());
-            Assert.Equal(Tire.Create("650", settings.TireCorrectionFactorLookup).ToString(), loaded.FrontTire.ToString());
-            Assert.Equal(Tire.Create("660", settings.TireCorrectionFactorLookup).ToString(), loaded.RearTire.ToString());
+            Assert.Equal("225/40 R18", loaded.FrontTire.ToString());
+            Assert.Equal(Tire.Create("31x10.5R15", settings.TireCorrectionFactorLookup).ToString(), loaded.RearTire.ToString());
         }
     }
 }

@@ -39,8 +39,8 @@ namespace NoiseVibrationHarshness.VehicleDetails
         }
 
         private static readonly string DecimalSeparator = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator == "," ? "," : NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
-        private static readonly Regex trioTireRegex = new Regex("([A-Za-z0-9]*)(//s*)([a-zA-Z]*)(//s*)([0-9]*)" +
-                                                             DecimalSeparator + "?([0-9]*)(\\s*)(R|x|X)(//s*)([0-9]*" + DecimalSeparator + "?[0-9]*)",
+        private static readonly Regex trioTireRegex = new Regex("(?<firstNumber>[0-9]*)(/?\\s*)([a-zA-Z]*)(\\s*)(?<secondNumber>[0-9]*)" +
+                                                             DecimalSeparator + "?([0-9]*)(\\s*)(R|x|X)(\\s*)(?<thirdNumber>[0-9]*" + DecimalSeparator + "?[0-9]*)",
                                (RegexOptions)ConstantProvider.ith(54));
         private static readonly Regex diameterOnlyRegex = new Regex("^(100|[1-9][0-9][0-9][0-9]|[1-9][0-9][0-9]|[1-9][0-9]?(" +
                                     DecimalSeparator + "[0-9]+)?)$");
