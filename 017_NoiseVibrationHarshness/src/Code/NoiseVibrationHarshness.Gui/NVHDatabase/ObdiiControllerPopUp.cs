@@ -386,7 +386,7 @@ public partial class ObdiiControllerPopUp : Form, IVciCommunicationHandlerListen
         grid.SelectionChanged -= DataGridView_SelectionChanged;
         grid.DataSource = null;
         grid.Columns.Clear();
-        grid.DataSource = list;
+        grid.DataSource = list.ToArray(); // an array: Mono takes the columns of a list from its first item, whose PID class the others do not share
         grid.SelectionChanged += DataGridView_SelectionChanged;
     }
 
