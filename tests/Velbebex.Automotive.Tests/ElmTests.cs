@@ -3,6 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using Velbebex.Automotive.OBD;
+using Velbebex.Automotive.OBD.ELM327;
 using Velbebex.Automotive.VehicleCommunicationInterface;
 using Xunit;
 
@@ -34,6 +35,19 @@ public sealed class ElmTests : IDisposable
         Assert.Equal(Vehicle.Rpm, values["Engine speed"]);
         Assert.Equal(Vehicle.SpeedKph, values["Road speed"]);
         Assert.Equal("ELM327 v1.5", handler.VciName);
+    }
+
+    // N18: the VIN request (09 02) over the adapter gives the message's bytes, 49 02 01 and the VIN's 17 characters, from
+    // the ELM327's multi-frame form (its byte count "014", then frames "0: ...", "1: ...", read as hex bytes, threw)
+    [Fact]
+    public void TheVinRequestReadsTheMultiFrameAnswer()
+    {
+        var descriptor = new ElmInterfaceDescriptor(port);
+        using var elm = ElmInterface.ConnectToVehicleCommunicationInterface(new VciAndProtocol(descriptor, descriptor.SelectableProtocols.Single()));
+
+        var answer = elm.SendPidRequest(new Velbebex.Automotive.OBD.Commands.ObdiiVin());
+
+        Assert.Equal(new byte[] { 0x49, 0x02, 0x01 }.Concat(Encoding.ASCII.GetBytes(Vehicle.Vin)), answer);
     }
 
     [DllImport("libelm327adapter")]

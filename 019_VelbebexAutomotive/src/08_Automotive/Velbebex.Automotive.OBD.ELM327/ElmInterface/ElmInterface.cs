@@ -252,8 +252,11 @@ public sealed class ElmInterface : ObdiiVehicleCommunicationInterface
 
             foreach (var line in response)
             {
+                if (line.Length == 3 && response.Length > 1)
+                    continue; // the byte count ("014") before the indexed frames ("0: 49 02 01 ...") of a multi-frame answer
+
                 var lineList = new List<byte>();
-                var hexStrings = line.Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+                var hexStrings = line.Substring(line.IndexOf(_lineResponseSeparator, StringComparison.Ordinal) + 1).Split(" ".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (var hexString in hexStrings)
                     lineList.Add(byte.Parse(hexString, System.Globalization.NumberStyles.AllowHexSpecifier,
