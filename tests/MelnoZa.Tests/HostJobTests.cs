@@ -84,6 +84,19 @@ public sealed class HostJobTests
     }
 
     [Fact]
+    public void H02_ATestsStartUpWizardOpensAgainOnItsFirstStepFromItsSetupButton()
+    {
+        Activate("CylinderBalancePlugInDescriptor");   // its start-up wizard is closed as Cancel closes it
+        var setup = host.Ui(() => host.PlugIn.Control.Controls.Find("btnConnection", true).OfType<Button>().Single());
+
+        host.DriveAll(setup.PerformClick, ("CylinderBalanceWizard", wizard =>
+        {
+            Assert.Single(wizard.Controls.Find("PanelStep", true).Single().Controls.Cast<Control>(), step => step.Name == "WarningStage");
+            wizard.Close();
+        }));
+    }
+
+    [Fact]
     public void H03_TheScopeStandInIsOpenedAndShown()
     {
         Activate("StarterTestPlugInDescriptor");   // a test that no missing licence keeps from the scope

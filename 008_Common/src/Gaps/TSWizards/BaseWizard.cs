@@ -35,6 +35,7 @@ namespace TSWizards
         private readonly StepCollection steps = new StepCollection();
         private BaseStep currentStep;
         private string title = string.Empty;
+        private bool stepsLoaded;
 
         public BaseWizard()
         {
@@ -277,7 +278,11 @@ namespace TSWizards
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            OnLoadSteps(EventArgs.Empty);
+            if (!stepsLoaded)
+            {
+                stepsLoaded = true;
+                OnLoadSteps(EventArgs.Empty);
+            }
             if (steps.Contains(FirstStepName))
             {
                 ShowStep(FirstStepName, StepDirection.Forward);
