@@ -91,6 +91,21 @@ namespace MelnoZa.Common
             base.SetVisibleCore(value && !keepHidden);
         }
 
+        /// <summary>
+        /// Disposed while its ShowDialog still runs (the plug-ins close and dispose it from a handler of the dialog), it is
+        /// only closed: Mono's modal loop ends on a closed form that keeps its handle, and a disposed one keeps the loop
+        /// running, with the disposed form as the owner of every menu opened after it.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Modal)
+            {
+                Close();
+                return;
+            }
+            base.Dispose(disposing);
+        }
+
         private void OnCancelClick(object sender, EventArgs e)
         {
             Cancel?.Invoke(this, EventArgs.Empty);
