@@ -1,3 +1,5 @@
+// Stands in for the TSWizards wizard library (BaseWizard, BaseStep and their step list and event data), outside code
+// that the host's and plug-ins' wizards derive from and that the source does not hold. Compiled into MelnoZa.Common.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
