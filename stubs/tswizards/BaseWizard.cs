@@ -1,3 +1,5 @@
+// Stands in for the TSWizards wizard library (BaseWizard, BaseStep and their step list and event data), outside code
+// that the host's and plug-ins' wizards derive from and that the source does not hold. Compiled into MelnoZa.Common.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -35,6 +37,7 @@ namespace TSWizards
         private readonly StepCollection steps = new StepCollection();
         private BaseStep currentStep;
         private string title = string.Empty;
+        private bool stepsLoaded;
 
         public BaseWizard()
         {
@@ -277,7 +280,11 @@ namespace TSWizards
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            OnLoadSteps(EventArgs.Empty);
+            if (!stepsLoaded)
+            {
+                stepsLoaded = true;
+                OnLoadSteps(EventArgs.Empty);
+            }
             if (steps.Contains(FirstStepName))
             {
                 ShowStep(FirstStepName, StepDirection.Forward);
