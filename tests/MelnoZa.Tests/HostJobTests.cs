@@ -282,6 +282,7 @@ public sealed class HostJobTests
         host.Drive<Form>(host.MenuItem("FileMenu", "ViewMenuItem").PerformClick, "PreferencesForm", preferences =>
         {
             var system = preferences.Controls.Find("_measurementSystemCombobox", true).OfType<ComboBox>().Single();
+            Assert.Equal(new[] { "\u00B0C", "\u00B0F" }, preferences.Controls.Find("_temperatureTypeCombobox", true).OfType<ComboBox>().Single().Items.Cast<object>().Select(i => i.ToString()));
             system.SelectedItem = system.Items.Cast<MeasurementSystemItem>().First(i => i.Value == MeasurementSystems.US);
             preferences.Controls.Find("_okButton", true).OfType<Button>().Single().PerformClick();
         });
