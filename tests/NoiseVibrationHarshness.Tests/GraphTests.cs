@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph;
 using Velbebex.Collections.Generic.SparseArrayTools;
 using Xunit;
@@ -26,6 +27,29 @@ namespace NoiseVibrationHarshness.Tests
             return (graph, Host.WaitFor(() => host.Ui(() => channels.SparseValuesWithoutIndexes.FirstOrDefault(c => c?.Active == true))));
         }
 
+        internal static Rectangle PlotArea(FftLineGraph graph)
+        {
+            var layout = typeof(FftLineGraph).GetField("layout", Private).GetValue(graph);
+            return Rectangle.Round((RectangleF)layout.GetType().GetField("plotArea").GetValue(layout));
+        }
+
+        // N4: the mouse moved over the spectrum graph finds the marker handle under it: the horizontal markers start
+        // inactive, their handles at the start of the frequency axis, where the cursor offers to drag one (asking an
+        // inactive marker for its handle's centre threw, which ended the program).
+        [Fact]
+        public void N04_TheMouseOverTheSpectrumFindsAnInactiveMarkersHandle()
+        {
+            var (graph, _) = Spectrum(host, host.OpenPlugIn(), 100);
+            var plot = PlotArea(graph);
+
+            var cursor = host.Ui(() =>
+            {
+                typeof(FftLineGraph).GetMethod("OnMouseMove", Private).Invoke(graph, new object[] { new MouseEventArgs(MouseButtons.None, 0, plot.Left - 10, plot.Bottom - 5, 0) });
+                return graph.Cursor;
+            });
+            Assert.Equal(Cursors.VSplit, cursor);
+        }
+
         // N16: the frequency view's graph lays its plot area out inside the control, and the control painted into a
         // bitmap shows the microphone's spectrum in its plot area near the recorded tone's frequency.
         [Fact]
@@ -39,8 +63,7 @@ namespace NoiseVibrationHarshness.Tests
                 graph.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
                 return image;
             });
-            var layout = typeof(FftLineGraph).GetField("layout", Private).GetValue(graph);
-            var plot = Rectangle.Round((RectangleF)layout.GetType().GetField("plotArea").GetValue(layout));
+            var plot = PlotArea(graph);
             Assert.True(new Rectangle(Point.Empty, bitmap.Size).Contains(plot), $"plot area {plot} off the graph {bitmap.Size}");
 
             var range = graph.RangeX;

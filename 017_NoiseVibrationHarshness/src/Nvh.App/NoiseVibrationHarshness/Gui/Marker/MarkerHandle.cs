@@ -29,7 +29,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
 
         public PointF? HandleCentre(Axis axis, RectangleF graphArea)
         {
-            if (Marker is not HarmonicMarker && !Marker.Active)
+            if (Marker is HarmonicMarker && !Marker.Active)
                 return null;
 
             double frequency = Marker.DisplayValueOnAxis(axis);
