@@ -52,6 +52,23 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(samples.Data.Take(4000), loaded.Data.Take(4000));
         }
 
+        // N5 (a saved test opened, and the scope reaching the plug-in after it, as when the program starts with the
+        // file on its command line): the test's recording stays (the licence check of the unlicensed scope started a
+        // new, empty capture, which left the time view empty and its menu disabled).
+        [Fact]
+        public void N05_AnOpenedTestKeepsItsRecordingWhenTheScopeArrives()
+        {
+            var plugIn = host.OpenPlugIn();
+            HandRecording(host, plugIn, 200, 3);
+            var path = System.IO.Path.Combine(Host.DataHome, "opened.pddata");
+            host.Ui(() => host.Form.SavePdDataFile(path));
+
+            host.Ui(() => typeof(MelnoZa.MainForm).GetMethod("LoadFileFromCommandLine", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.Form, new object[] { new CommandLineParser(new[] { path }) }));
+            host.Ui(() => plugIn.ActiveScope = MelnoZa.ScopeDeviceManager.Device);
+
+            Assert.Equal(24000, host.Ui(() => Host.Manager(plugIn).SignalHistory.Signals[1]?.Length));
+        }
+
         internal static History.SignalHistory HandRecording(Host host, VibrationAnalyser plugIn, double hertz = 200, double seconds = 0.5) => host.Ui(() =>
         {
             var model = new LoadAudioFileViewModel();

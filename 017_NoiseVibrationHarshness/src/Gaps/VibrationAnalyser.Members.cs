@@ -48,12 +48,12 @@ public partial class VibrationAnalyser
         ApplyDeviceSetup();
     }
 
-    /// <summary>Applies the licence read when the scope was chosen, and starts a new capture when it allows none.</summary>
+    /// <summary>Applies the licence read when the scope was chosen, and starts a new capture when it allows none (a test opened from a file stays).</summary>
     private void ResetHistoryForViewsDueToLicensingChoice(LicenseState? licenseState)
     {
         ApplyLicenseState(licenseState);
 
-        if (licenseState is { } state && !state.HasAnyPermission())
+        if (licenseState is { } state && !state.HasAnyPermission() && !RecordedDataOriginatedWithAFileLoadOperation)
         {
             ResetCapture();
         }
