@@ -21,7 +21,6 @@ namespace MelnoZa.Common.Tests
             scope.Channel[0].Enabled = true;
             scope.CaptureMode = CaptureMode.Streaming;
             scope.TimeBase.Set(10000, 1000);
-            scope.StartCapture();
 
             using var controller = new CaptureController(0.1) { Converter = scope, UpdateInterval = 10 };
             controller.CurrentCaptureMode = CaptureController.CaptureMode.Streaming;

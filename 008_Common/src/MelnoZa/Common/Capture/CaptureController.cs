@@ -459,6 +459,10 @@ public class CaptureController : IDisposable
         {
             if (myConverter is not null)
             {
+                // Streaming reads from a running scope: start it, as the block mode does after each block
+                if (myConverter.State == Velbebex.Devices.DeviceStates.Open)
+                    myConverter.StartCapture();
+
                 Signal[]? signals = myConverter.GetData();
 
                 if (signals is not null)
