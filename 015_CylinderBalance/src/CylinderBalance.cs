@@ -1382,7 +1382,7 @@ namespace CylinderBalance
                              StringResources.LookupString(31979), StringResources.LookupString(31943), ConstantTables.GetInt(19));
             int cylinderCount = Persistence.CylinderCount;
             cylinderSelector.SetCylinder(cylinderCount);
-            captureTime = ConstantTables.GetDouble(10);
+            captureTime = ConstantTables.GetDouble(0);
             triggerType = default(TriggerTypes);
             extendedRange = true;
             showWizardOnStart = true;

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using BrivaVik.Signals;
 
 namespace CylinderBalance.Tests
@@ -34,6 +36,27 @@ namespace CylinderBalance.Tests
             var signal = new SignalF { Data = data, ScaleX = 1.0 / SampleRate };
             signal.Invalidate();
             return SignalS.Convert(signal);
+        }
+
+        /// <summary>
+        /// The scope stand-in's rows (sample interval, then volts) of the battery's AC ripple while the engine cranks:
+        /// the starter's commutator ripple (48 per revolution) whose pace follows the engine speed, which each
+        /// cylinder's compression slows by its part of <paramref name="rpm"/>.
+        /// </summary>
+        public static IEnumerable<string> BatteryRipple(double rpm, double[] compression, double seconds)
+        {
+            const double rate = 20000.0;
+            yield return (1.0 / rate).ToString(CultureInfo.InvariantCulture);
+            double revs = 0.0, commutator = 0.0;
+            for (int i = 0; i < seconds * rate; i++)
+            {
+                double firing = revs * compression.Length / 2.0;
+                double rise = Math.Sin(Math.PI * (firing - (int)firing));
+                double speed = rpm / 60.0 * (1.0 + compression[(int)firing % compression.Length] * (rise * rise - 0.5));
+                yield return (0.1 * Math.Sin(2.0 * Math.PI * commutator)).ToString("F5", CultureInfo.InvariantCulture);
+                revs += speed / rate;
+                commutator += speed * 48.0 / rate;
+            }
         }
     }
 }

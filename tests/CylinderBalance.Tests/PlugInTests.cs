@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using BrivaVik.Signals;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
 using QuavoRix;
@@ -76,11 +77,8 @@ namespace CylinderBalance.Tests
             Assert.False(nextEnabled);
         }
 
-        [Fact]
-        public void WithAScopeTheSetupWizardMovesOnToTheCapture()
+        private static PS4000 OpenScope()
         {
-            using var form = new Form();
-            CylinderBalance plugIn = Open(form);
             var scope = new PS4000();
             AsyncOpenResult<PS4000> open = scope.BeginOpen();
             while (!open.IsCompleted)
@@ -88,6 +86,26 @@ namespace CylinderBalance.Tests
                 Application.DoEvents();
             }
             scope.EndOpen(open);
+            return scope;
+        }
+
+        /// <summary>Ends the plug-in's capture thread before its scope closes.</summary>
+        private static void Close(CylinderBalance plugIn, PS4000 scope)
+        {
+            Field<CaptureController>(plugIn, "captureController").EndThread();
+            while (Field<CaptureControllerStart>(plugIn, "captureControllerStart").Running)
+            {
+                Application.DoEvents();                                          // what it may still hand this thread
+            }
+            scope.Close();
+        }
+
+        [Fact]
+        public void WithAScopeTheSetupWizardMovesOnToTheCapture()
+        {
+            using var form = new Form();
+            CylinderBalance plugIn = Open(form);
+            PS4000 scope = OpenScope();
             plugIn.ActiveScope = scope;                                          // the host hands its scope in
             var capture = Field<CaptureController>(plugIn, "captureController");
             bool stuck = false;                                                  // a Next stuck waiting for the capture to stop is let go
@@ -118,29 +136,69 @@ namespace CylinderBalance.Tests
             {
                 timer.Stop();
                 watchdog.Change(Timeout.Infinite, Timeout.Infinite);
-                capture.EndThread();                                             // the plug-in's capture thread ends before its scope
-                while (Field<CaptureControllerStart>(plugIn, "captureControllerStart").Running)
-                {
-                    Application.DoEvents();                                      // what it may still hand this thread
-                }
-                scope.Close();
+                Close(plugIn, scope);
             }
 
             Assert.False(stuck);
             Assert.Equal(new[] { "WarningStage", "VoltageCaptureStep", "CylinderBalanceStep", nameof(CaptureStep) }, shown);
         }
 
-        /// <summary>Saves a plug-in holding the results of a made crank signal and loads the file into another.</summary>
-        private static (CylinderBalanceTracker Saved, byte[] File, CylinderBalance Loaded) SaveAndLoad(Form form)
+        /// <summary>
+        /// Starts and stops a capture from the plug-in's own button, the scope giving the battery ripple of a four-cylinder
+        /// engine cranking at 250 rpm whose third cylinder compresses least; returns the last battery analysis.
+        /// </summary>
+        private static CylinderBalanceAnalyzeResult Capture(CylinderBalance plugIn)
+        {
+            All(plugIn).OfType<Button>().Single(b => b.Name == "btnCyl04").PerformClick();
+            string wave = Path.Combine(Path.GetTempPath(), $"cylinder-ripple-{Guid.NewGuid():N}.csv");
+            File.WriteAllLines(wave, CrankSignals.BatteryRipple(250, new[] { 0.5, 0.5, 0.2, 0.5 }, 6));
+            Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", wave);
+            PS4000 scope = OpenScope();
+            var stuck = new System.Windows.Forms.Timer { Interval = 30000 };     // a capture that never fills is let go
+            stuck.Tick += (sender, e) => Application.OpenForms.OfType<IndicatorForm>().ToList().ForEach(f => f.Close());
+            try
+            {
+                plugIn.ActiveScope = scope;
+                Button start = All(plugIn).OfType<Button>().Single(b => b.Name == "btnStart");
+                stuck.Start();
+                start.PerformClick();                                            // returns when the capture has filled
+                DateTime end = DateTime.Now.AddSeconds(10);
+                while (Field<CylinderBalanceTracker>(plugIn, "tracker").GetResults() == null && DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                }
+                start.PerformClick();
+                return Field<CylinderBalanceAnalyzeResult>(plugIn, "analysisResult_Battery");
+            }
+            finally
+            {
+                stuck.Dispose();
+                Close(plugIn, scope);
+                Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", null);
+                File.Delete(wave);
+            }
+        }
+
+        [Fact]
+        public void CapturedBatteryRippleGivesTheWeakCylinderTheLowestContribution()
+        {
+            using var form = new Form();
+            CylinderBalance plugIn = Open(form);
+            CylinderBalanceAnalyzeResult result = Capture(plugIn);
+
+            Assert.Null(result.Exception);
+            Assert.InRange(result.Rpm, 235, 260);
+            Assert.InRange(Field<CylinderBalanceTracker>(plugIn, "tracker").GetRpm(), 235, 260);
+            float[] contributions = result.Cylinder.Select(c => c.Average).OrderBy(a => a).ToArray();
+            Assert.Equal(4, contributions.Length);
+            Assert.True(contributions[0] < 0.7 * contributions[1], string.Join(" ", contributions));
+        }
+
+        /// <summary>Saves a plug-in holding the results of a capture and loads the file into another.</summary>
+        private static (CylinderBalance Saved, CylinderBalance Loaded) SaveAndLoad(Form form)
         {
             CylinderBalance saved = Open(form);
-            All(saved).OfType<Button>().Single(b => b.Name == "btnCyl04").PerformClick();
-            // the results a capture leaves (the plug-in's battery analysis cannot run yet, see the issue note)
-            var result = new CylinderBalanceAnalyzer(InputSignal.CrankSensor, 4)
-                .Analyze(new CylinderBalanceAnalyzeArgs(CrankSignals.Make(250, new[] { 0.12, 0.12, 0.05, 0.12 }, 12, 29), null, TriggerTypes.None, 4));
-            var tracker = new CylinderBalanceTracker(4);
-            tracker.Analyze(result, true);
-            typeof(CylinderBalance).GetField("tracker", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(saved, tracker);
+            Capture(saved);
 
             var file = new MemoryStream();
             saved.SaveToBinaryWriter(new BinaryWriter(file), null);
@@ -148,36 +206,19 @@ namespace CylinderBalance.Tests
             CylinderBalance loaded = Open(form);
             loaded.LoadFromBinaryReader(new BinaryReader(file), new Version(3, 1), null, "test.pddata", LoadingProgressWindowsRequirements.None);
             Assert.Equal(file.Length, file.Position);
-            return (tracker, file.ToArray(), loaded);
-        }
-
-        /// <summary>
-        /// The file with the time each saved signal's gzip header stamps (bytes 4 to 7 after its magic) cleared: two
-        /// saves a second apart differ only there.
-        /// </summary>
-        private static byte[] WithoutSaveTimes(byte[] file)
-        {
-            var copy = (byte[])file.Clone();
-            for (int i = 0; i + 8 <= copy.Length; i++)
-            {
-                if (copy[i] == 0x1f && copy[i + 1] == 0x8b && copy[i + 2] == 8)
-                {
-                    Array.Clear(copy, i + 4, 4);
-                }
-            }
-            return copy;
+            return (saved, loaded);
         }
 
         [Fact]
         public void SavedTestLoadsBackTheSame()
         {
             using var form = new Form();
-            var (tracker, file, loaded) = SaveAndLoad(form);
+            var (saved, loaded) = SaveAndLoad(form);
 
             Assert.True(loaded.HasCapturedData);
-            var again = new MemoryStream();
-            loaded.SaveToBinaryWriter(new BinaryWriter(again), null);
-            Assert.Equal(WithoutSaveTimes(file), WithoutSaveTimes(again.ToArray()));
+            // the captured ripple comes back for replay
+            Assert.Equal(Field<CaptureController>(saved, "captureController").TimeSignalLoop.History(0).Data, Field<SignalS>(loaded, "signalBattery").Data);
+            var tracker = Field<CylinderBalanceTracker>(saved, "tracker");
             var back = Field<CylinderBalanceTracker>(loaded, "tracker");
             Assert.Equal(tracker.GetRpm(), back.GetRpm());
             Assert.Equal(tracker.GetLevel(), back.GetLevel());
@@ -197,7 +238,7 @@ namespace CylinderBalance.Tests
         {
             BatteryTest.Tests.PrinterStandIn.Load();
             using var form = new Form();
-            var (_, _, loaded) = SaveAndLoad(form);
+            var (_, loaded) = SaveAndLoad(form);
 
             PrintDocument document = loaded.PrintDocument;
             document.PrintController = new PreviewPrintController();
