@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BrivaVik.Signals;
+using MelnoZa;
 using MelnoZa.Common;
 using MelnoZa.Common.Capture;
 using QuavoRix;
@@ -103,14 +104,18 @@ namespace CylinderBalance.Tests
         [Fact]
         public void WithAScopeTheSetupWizardMovesOnToTheCapture()
         {
-            using var form = new Form();
-            CylinderBalance plugIn = Open(form);
-            PS4000 scope = OpenScope();
-            plugIn.ActiveScope = scope;                                          // the host hands its scope in
-            var capture = Field<CaptureController>(plugIn, "captureController");
+            using var host = new MainForm(new CommandLineParser(new string[0]));  // the host as it starts: it opens the scope stand-in
+            host.Show();
+            while (ScopeDeviceManager.Device == null)
+            {
+                Application.DoEvents();
+            }
+            CylinderBalance plugIn = null;
+            CaptureController capture = null;
             bool stuck = false;                                                  // a Next stuck waiting for the capture to stop is let go
-            using var watchdog = new System.Threading.Timer(_ => { stuck = true; capture.SetWaitHandle(); }, null, 30000, Timeout.Infinite);
+            using var watchdog = new System.Threading.Timer(_ => { stuck = true; capture?.SetWaitHandle(); }, null, 30000, Timeout.Infinite);
             var shown = new List<string>();
+            bool? connectedAtStart = null;
             var timer = new System.Windows.Forms.Timer { Interval = 300 };
             timer.Tick += (sender, e) =>
             {
@@ -119,6 +124,9 @@ namespace CylinderBalance.Tests
                 {
                     return;
                 }
+                plugIn = wizard.GetCylinderBalance();
+                capture = Field<CaptureController>(plugIn, "captureController");
+                connectedAtStart ??= plugIn.DeviceConnected;                    // what the first step's viability check reads
                 shown.Add(All(wizard).OfType<BaseStep>().First(s => s.Wizard != null).GetType().Name);
                 if (shown.Last() == nameof(VoltageCaptureStep))
                 {
@@ -130,16 +138,23 @@ namespace CylinderBalance.Tests
             timer.Start();
             try
             {
-                All(plugIn).OfType<Button>().Single(b => b.Name == "btnConnection").PerformClick();
+                // the plug-in's button on the host's start page: the plug-in shows its wizard once it has the host's scope
+                host.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == new CylinderBalancePlugInDescriptor().Name).PerformClick();
             }
             finally
             {
                 timer.Stop();
                 watchdog.Change(Timeout.Infinite, Timeout.Infinite);
-                Close(plugIn, scope);
+                capture?.EndThread();                                            // the plug-in's capture thread ends before its scope
+                while (plugIn != null && Field<CaptureControllerStart>(plugIn, "captureControllerStart").Running)
+                {
+                    Application.DoEvents();                                      // what it may still hand this thread
+                }
+                host.Close();
             }
 
             Assert.False(stuck);
+            Assert.True(connectedAtStart);
             Assert.Equal(new[] { "WarningStage", "VoltageCaptureStep", "CylinderBalanceStep", nameof(CaptureStep) }, shown);
         }
 

@@ -90,12 +90,16 @@ namespace NoiseVibrationHarshness.Tests
         /// <summary>The steps the set-up wizard showed as the plug-in opened: its first, and the one its "new test" button led to.</summary>
         public List<string> SetupWizardSteps { get; } = new List<string>();
 
+        /// <summary>Whether the set-up wizard's welcome step offered to skip to the recording (it does once it has the scope).</summary>
+        public bool SetupWizardSkipEnabled { get; private set; }
+
         private void CloseAfterSetupWizardStep(Form shown)
         {
             if (shown is TSWizards.BaseWizard wizard && SetupWizardSteps.Count == 0)
             {
                 TSWizards.BaseStep Step() => All(wizard).OfType<TSWizards.BaseStep>().First(s => s.Wizard != null && s.Visible);
                 SetupWizardSteps.Add(Step().Name);
+                SetupWizardSkipEnabled = Step().Controls.Find("button3", true)[0].Enabled;
                 ((Button)Step().Controls.Find("button1", true)[0]).PerformClick(); // "new test"
                 SetupWizardSteps.Add(Step().Name);
             }

@@ -9,7 +9,8 @@ namespace NoiseVibrationHarshness.Tests
 
         public WizardTests(Host host) => this.host = host;
 
-        // N2: opening the plug-in shows its set-up wizard on the welcome step; its "new test" button moves on to the next step.
+        // N2: opening the plug-in with its button shows its set-up wizard, once the plug-in has the host's scope, on the
+        // welcome step, which offers to skip to the recording; its "new test" button moves on to the next step.
         [Fact]
         public void N02_TheSetupWizardOpensAndMovesOnFromItsWelcome()
         {
@@ -17,6 +18,7 @@ namespace NoiseVibrationHarshness.Tests
 
             Assert.Equal(2, host.SetupWizardSteps.Count);
             Assert.Equal("WelcomeStep", host.SetupWizardSteps[0]);
+            Assert.True(host.SetupWizardSkipEnabled);
             Assert.NotEqual("WelcomeStep", host.SetupWizardSteps[1]);
         }
     }

@@ -21,9 +21,9 @@ public partial class MainForm : Form, IFileSavable
             isClosing = true;
             var IPlugIn = ((IHellCatPlugIn?)null);
             IPlugIn = PlugInLoader.CreatePlugIn(strPlugInPath, GetActiveScopeProperty());
-            IPlugIn.PostSetUpFinalize();
             UnloadPlugIn();
             ActivatePlugIn(IPlugIn);
+            IPlugIn.PostSetUpFinalize();
             isClosing = false;
         }
     }
