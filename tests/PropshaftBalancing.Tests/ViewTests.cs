@@ -67,6 +67,32 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void ConfigurationMenuShowsOncePerActivationAndAgainFromThePlugInsMenu()
+        {
+            var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+            var shown = 0;
+            using var timer = new Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                var menu = Application.OpenForms.OfType<OemBalanceSelection>().FirstOrDefault(m => m.Visible);
+                if (menu != null)
+                {
+                    shown++;
+                    menu.Close();
+                }
+            };
+            timer.Start();
+
+            for (var i = 0; i < 6; i++)
+            {
+                _ = plugIn.Control;                                              // as the host reads it while activating
+            }
+            Assert.Equal(1, shown);
+            plugIn.Menu.DropDownItems[0].PerformClick();
+            Assert.Equal(2, shown);
+        }
+
+        [Fact]
         public void ConfigurationEditorMakesTheConfigurationChosen()
         {
             using var editor = new BalanceSelection(StandardBalancingConfigurations.Default);

@@ -34,6 +34,7 @@ public abstract class BaseBalancePlugIn : HellCatPlugIn, IConverterChanged, IPro
     private bool mDisposed;
     private readonly Lock mGenericUiLock = new ();
     private bool mInitialised;
+    private bool mMenuShown;
 
     protected BaseBalancePlugIn(IHellCatPlugInDescriptor descriptor, Property<IConverter> virtualScopeProperty)
         : base(descriptor, virtualScopeProperty)
@@ -79,7 +80,12 @@ public abstract class BaseBalancePlugIn : HellCatPlugIn, IConverterChanged, IPro
         {
             lock (mGenericUiLock)
             {
-                OnPlugInMenuClicked(this, EventArgs.Empty);
+                // the host reads Control several times as it activates the plug-in: the menu shows on the first
+                if (!mMenuShown)
+                {
+                    mMenuShown = true;
+                    OnPlugInMenuClicked(this, EventArgs.Empty);
+                }
 
                 if (mActiveConverter != null && mGenericUi.Analyser != null)
                     mGenericUi.Analyser.Controller.Converter = mActiveConverter;
