@@ -178,6 +178,23 @@ namespace PropshaftBalancing.Tests
         public static void Install()
         {
         }
+
+        /// <summary>Runs <paramref name="action"/> with the host's own features file in place of the empty one.</summary>
+        public static void WithTheHostsOwn(Action action)
+        {
+            var field = typeof(MelnoZa.Common.Security.FeaturesLookup).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var empty = field.GetValue(null);
+            var features = new MelnoZa.Common.Security.FeaturesLookup(typeof(HostFeatures).Assembly.GetManifestResourceStream("VelbebexFeatures.xml"), null);
+            field.SetValue(null, new Lazy<MelnoZa.Common.Security.FeaturesLookup>(() => features));
+            try
+            {
+                action();
+            }
+            finally
+            {
+                field.SetValue(null, empty);
+            }
+        }
     }
 }
 

@@ -30,7 +30,7 @@ namespace PropshaftBalancing.Tests
         }
 
         /// <summary>Clicks, once the OEM menu shows, the buttons whose tags pass the tests in turn.</summary>
-        private static Timer ClickThroughMenu(params Func<object, bool>[] buttons)
+        internal static Timer ClickThroughMenu(params Func<object, bool>[] buttons)
         {
             var next = 0;
             var timer = new Timer { Interval = 200 };

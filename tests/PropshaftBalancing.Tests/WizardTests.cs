@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Windows.Forms;
 using MelnoZa.Common;
+using QuavoRix;
+using Velbebex.Devices;
+using Timer = System.Windows.Forms.Timer;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Device;
 using PropshaftBalancing.Wizard;
@@ -24,6 +27,29 @@ namespace PropshaftBalancing.Tests
             var probes = new AllowedIntelligentProbes();
             probes.AllowProbesOnAnyChannel(Velbebex.Interfaces.DalDefinitions.VelbebexConnectProbe.qdIepeBnc);
             return new(null, config, new BalanceDeviceController(StrobeInitialisation.SetUpDeviceNoTrigger, _ => true), probes);
+        }
+
+        [Fact]
+        public void AConfigurationChosenInTheOemMenuIsSetUpThroughTheWizard()
+        {
+            string[] steps = null;
+            HostFeatures.WithTheHostsOwn(() =>
+            {
+                var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+                using var menu = ViewTests.ClickThroughMenu(tag => tag is BalancingCategory { Description: "Strobe_Balancing" },
+                                                            tag => tag is NutStrobeBalancingConfig);
+                using var timer = new Timer { Interval = 200 };
+                timer.Tick += (_, _) =>
+                {
+                    var wizard = Application.OpenForms.OfType<BalanceSetupWizard>().FirstOrDefault(w => w.Visible);
+                    steps ??= wizard?.GetNamesOfFirstStepThroughToLastStep().ToArray();
+                    wizard?.Close();
+                };
+                timer.Start();
+                _ = plugIn.Control;
+            });
+
+            Assert.Equal(["PSConnectStage", "InterfaceSelectionStage"], steps.Take(2));
         }
 
         [Fact]

@@ -18,7 +18,7 @@ internal sealed class BalanceInterplayPlugIn : BaseBalancePlugIn
 
     public BalanceInterplayPlugIn(IHellCatPlugInDescriptor pd, Property<IConverter> p)
         : base(pd, p) =>
-        AllowedIntelligentProbes = new AllowedIntelligentProbes([VelbebexConnectProbe.VhmPlus], [VelbebexConnectProbe.Hs4Plus], [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe],
+        AllowedIntelligentProbes = new AllowedIntelligentProbes([VelbebexConnectProbe.VhmPlus, VelbebexConnectProbe.qdIepeBnc], [VelbebexConnectProbe.Hs4Plus, VelbebexConnectProbe.qdIepeBnc], [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe],
             [VelbebexConnectProbe.VhmPlus], [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe], [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe],
             [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe], [VelbebexConnectProbe.M4PropShaftP156OptiPlusProbe]);
 
