@@ -30,7 +30,7 @@ namespace PropshaftBalancing.Tests
         }
 
         /// <summary>Clicks, once the OEM menu shows, the buttons whose tags pass the tests in turn.</summary>
-        private static Timer ClickThroughMenu(params Func<object, bool>[] buttons)
+        internal static Timer ClickThroughMenu(params Func<object, bool>[] buttons)
         {
             var next = 0;
             var timer = new Timer { Interval = 200 };
@@ -64,6 +64,32 @@ namespace PropshaftBalancing.Tests
             Assert.Equal(6, ((INutPlacementBalanceConfig)analyser.Config).NumberOfPositions);
             Assert.Equal(4, view.Controls.Find("_tblAnalyserUI", true).Single().Controls.OfType<ActiveButton>().Count());
             Assert.Equal(analyser.Config.DesiredRPMRange, view.Controls.Find("_balancingRun", true).OfType<BalancingRunControl>().Single().DesiredRPMRange);
+        }
+
+        [Fact]
+        public void ConfigurationMenuShowsOncePerActivationAndAgainFromThePlugInsMenu()
+        {
+            var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+            var shown = 0;
+            using var timer = new Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                var menu = Application.OpenForms.OfType<OemBalanceSelection>().FirstOrDefault(m => m.Visible);
+                if (menu != null)
+                {
+                    shown++;
+                    menu.Close();
+                }
+            };
+            timer.Start();
+
+            for (var i = 0; i < 6; i++)
+            {
+                _ = plugIn.Control;                                              // as the host reads it while activating
+            }
+            Assert.Equal(1, shown);
+            plugIn.Menu.DropDownItems[0].PerformClick();
+            Assert.Equal(2, shown);
         }
 
         [Fact]
