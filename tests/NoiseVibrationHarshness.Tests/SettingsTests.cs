@@ -55,6 +55,8 @@ namespace NoiseVibrationHarshness.Tests
                 Assert.Equal(chosen, host.Ui(() => Field<VibrationSettings>(plugIn, "vibrationSettings").NvhHardwareConfiguration.SensorSetup));
                 Assert.Equal((NvhBoxMode)chosen, host.Ui(() => hardware.NvhBoxConfigurations.Single().NvhBoxMode)); // its one box, of the same axes
             }
+            var mode = host.Ui(() => Host.All(host.Form).OfType<ComboBox>().Single(c => c.Name == "comboBoxMode"));
+            Assert.Contains("Single axis", host.Ui(() => mode.Items.Cast<object>().Select(mode.GetItemText).ToList())); // the set-up's name, not its item's ToString
         }
 
         // N6 with N8: the vehicle in the powertrain editor is saved with the settings and read back (the editor
