@@ -35,6 +35,7 @@ public sealed class ElmTests : IDisposable
         Assert.Equal(Vehicle.Rpm, values["Engine speed"]);
         Assert.Equal(Vehicle.SpeedKph, values["Road speed"]);
         Assert.Equal("ELM327 v1.5", handler.VciName);
+        Assert.Equal(Vehicle.Vin, handler.VehicleIdentificationNumber);
     }
 
     // N18: the VIN request (09 02) over the adapter gives the message's bytes, 49 02 01 and the VIN's 17 characters, from

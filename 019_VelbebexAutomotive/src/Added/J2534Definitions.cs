@@ -9,7 +9,7 @@ namespace Velbebex.Automotive.OBD
         SAE_J1850_VPW = ObdiiProtocol.SAEJ1850VPW,
         ISO9141_2 = ObdiiProtocol.ISO9141,
         ISO14230_4_KWP_REQUEST_RESPONSE = ObdiiProtocol.ISO14230,
-        ISO15765 = ObdiiProtocol.Iso15765_11bit
+        ISO15765 = ObdiiProtocol.ISO15765
     }
 }
 

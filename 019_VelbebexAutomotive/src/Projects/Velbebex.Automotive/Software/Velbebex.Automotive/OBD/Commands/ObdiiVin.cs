@@ -62,6 +62,7 @@ namespace Velbebex.Automotive.OBD.Commands
                     }
                     Result = Encoding.ASCII.GetString(trimmed0);
                     break;
+                case ObdiiProtocol.ISO15765:
                 case ObdiiProtocol.Iso15765_29bit:
                     try
                     {
