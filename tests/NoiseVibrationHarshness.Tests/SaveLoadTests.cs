@@ -67,6 +67,16 @@ namespace NoiseVibrationHarshness.Tests
             host.Ui(() => plugIn.ActiveScope = MelnoZa.ScopeDeviceManager.Device);
 
             Assert.Equal(24000, host.Ui(() => Host.Manager(plugIn).SignalHistory.Signals[1]?.Length));
+
+            // and the time view plots it: its microphone trace (the audio file's channel) holds the recording's peaks up to
+            // its end (the overview signal made from a whole recording was empty, so the view drew nothing)
+            var plotted = host.Ui(() =>
+            {
+                var view = Host.All(plugIn).First(c => c.GetType().Name == "VibrationSignalPanel");
+                return (SignalS)((BrivaVik.Controls.SignalView)view.GetType().GetField("MainGraph", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view)).Channel[1].Signal;
+            });
+            Assert.Equal(new[] { 16000, -16000 }, new int[] { plotted.Data.Take(plotted.Length).Max(), plotted.Data.Take(plotted.Length).Min() });
+            Assert.Equal(host.Ui(() => Host.Manager(plugIn).SignalHistory.Signals[1].RangeX.High), plotted.RangeX.High, 2);
         }
 
         internal static History.SignalHistory HandRecording(Host host, VibrationAnalyser plugIn, double hertz = 200, double seconds = 0.5) => host.Ui(() =>

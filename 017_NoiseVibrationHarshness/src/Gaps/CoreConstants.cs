@@ -32,8 +32,8 @@ internal static class CoreConstants
     /// <summary>The calibration value of the microphone signals (their samples are in pascals already).</summary>
     public const double MicCalibrationValue = 1.0;
 
-    /// <summary>Seconds per minute: the overview signals are scaled in minutes.</summary>
-    public const double MinutesToSeconds = 60.0;
+    /// <summary>The values an overview signal holds per aggregated block (its maximum and minimum): its sample interval is the block's time over this.</summary>
+    public const double MinutesToSeconds = 2.0;
 
     /// <summary>The section signatures of the view state that is saved with the data.</summary>
     public const string SignalDisplayRangesFileSignature = "SignalDisplayRanges";

@@ -337,7 +337,7 @@ namespace NoiseVibrationHarshness.History
             var scaleX = firstSignal.ScaleX;
 
             var range = 7 * scaleX;
-            var unitScaler = _maximumSignalTimeInSeconds / range;
+            var unitScaler = range / scaleX;
             return unitScaler < 1 ? 1 : (int)unitScaler;
         }
 
