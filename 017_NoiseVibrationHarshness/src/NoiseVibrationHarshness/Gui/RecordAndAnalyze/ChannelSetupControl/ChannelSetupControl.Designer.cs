@@ -34,7 +34,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
 			// comboBoxMode
 			// 
 			comboBoxMode.Anchor = AnchorStyles.Left;
-			comboBoxMode.DisplayMember = "SensorSetupLongDescription";
+			comboBoxMode.DisplayMember = "Text";
 			comboBoxMode.DropDownStyle = ComboBoxStyle.DropDownList;
 			comboBoxMode.FormattingEnabled = true;
 			comboBoxMode.Location = new Point(24, 3);
