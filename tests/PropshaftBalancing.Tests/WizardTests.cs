@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using MelnoZa.Common;
 using QuavoRix;
 using Velbebex.Devices;
+using PropshaftBalancing.Controls;
 using Timer = System.Windows.Forms.Timer;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Device;
@@ -33,9 +36,18 @@ namespace PropshaftBalancing.Tests
         public void AConfigurationChosenInTheOemMenuIsSetUpThroughTheWizard()
         {
             string[] steps = null;
+            var shown = new List<string>();
+            Exception error = null;
+            Environment.SetEnvironmentVariable("SCOPE_STUB_PROBES", "A:26");
+            using var scope = new PS4000A();
+            var opening = scope.BeginOpen();
+            System.Threading.SpinWait.SpinUntil(() => opening.IsCompleted, 10000);
+            scope.EndOpen(opening);
+            Environment.SetEnvironmentVariable("SCOPE_STUB_PROBES", null);
             HostFeatures.WithTheHostsOwn(() =>
             {
-                var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+                var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => scope, _ => { }));
+                plugIn.ActiveScope = scope;
                 using var menu = ViewTests.ClickThroughMenu(tag => tag is BalancingCategory { Description: "Strobe_Balancing" },
                                                             tag => tag is NutStrobeBalancingConfig);
                 using var timer = new Timer { Interval = 200 };
@@ -43,13 +55,34 @@ namespace PropshaftBalancing.Tests
                 {
                     var wizard = Application.OpenForms.OfType<BalanceSetupWizard>().FirstOrDefault(w => w.Visible);
                     steps ??= wizard?.GetNamesOfFirstStepThroughToLastStep().ToArray();
-                    wizard?.Close();
+                    var step = steps?.FirstOrDefault(name => wizard?.GetStep(name).Parent != null);
+                    if (step == null)
+                        return;
+                    shown.Add(step);
+                    if (step == "RPMStage")
+                    {
+                        ((CheckBox)wizard.GetStep(step).Controls.Find("checkBox1", true).Single()).Checked = true;
+                        wizard.GetStep(step).Controls.Find("tb_SetRPM", true).Single().Text = "1800";
+                    }
+                    try
+                    {
+                        ((Button)wizard.Controls.Find("Next", true).Single()).PerformClick();   // as the user clicks Next on each step
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                        wizard.Close();
+                    }
                 };
                 timer.Start();
-                _ = plugIn.Control;
-            });
+                var view = (GenericBalancingUI)plugIn.Control;
 
-            Assert.Equal(["PSConnectStage", "InterfaceSelectionStage"], steps.Take(2));
+                Assert.Null(error);
+                Assert.Equal(["PSConnectStage", "InterfaceSelectionStage"], steps.Take(2));
+                Assert.Equal(["OptoSignalStrengthStage", "MountOptoStage", "NutPlacementConfigStage", "NoOfBoltsStage", "BalancingNotesStage", "RPMStage", "BalanceCopmletedStep"],
+                             shown.Distinct().SkipWhile(name => name != "OptoSignalStrengthStage"));
+                Assert.Equal(1800, view.Analyser.Config.DesiredRPM);
+            });
         }
 
         [Fact]

@@ -29,7 +29,9 @@ namespace PropshaftBalancing.Device
 
             try
             {
+                converter.StopCapture();
                 setUp(converter);
+                converter.StartCapture();
             }
             catch (ConverterException e)
             {
