@@ -59,11 +59,8 @@ namespace PropshaftBalancing.Tests
                     if (step == null)
                         return;
                     shown.Add(step);
-                    if (step == "RPMStage")
-                    {
-                        ((CheckBox)wizard.GetStep(step).Controls.Find("checkBox1", true).Single()).Checked = true;
-                        wizard.GetStep(step).Controls.Find("tb_SetRPM", true).Single().Text = "1800";
-                    }
+                    if (step == "RPMStage" && wizard.GetStep(step).Controls.Find("tb_SetRPM", true).Single().Text == "" && shown.Count(name => name == step) < 100)
+                        return;                                                          // waits for the speed measured from the strobe
                     try
                     {
                         ((Button)wizard.Controls.Find("Next", true).Single()).PerformClick();   // as the user clicks Next on each step
@@ -81,7 +78,7 @@ namespace PropshaftBalancing.Tests
                 Assert.Equal(["PSConnectStage", "InterfaceSelectionStage"], steps.Take(2));
                 Assert.Equal(["OptoSignalStrengthStage", "MountOptoStage", "NutPlacementConfigStage", "NoOfBoltsStage", "BalancingNotesStage", "RPMStage", "BalanceCopmletedStep"],
                              shown.Distinct().SkipWhile(name => name != "OptoSignalStrengthStage"));
-                Assert.Equal(1800, view.Analyser.Config.DesiredRPM);
+                Assert.InRange(view.Analyser.Config.DesiredRPM, 8950, 9050);            // the stand-in's strobe channel C: 150 Hz
             });
         }
 
