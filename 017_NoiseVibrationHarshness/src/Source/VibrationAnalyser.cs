@@ -184,7 +184,6 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
             analysisMenuItem?.Dispose();
             calibrateMenuItem?.Dispose();
             analysisEngine.Dispose();
-            GetHost()?.Dispose();
 
             if (components != null)
             {
