@@ -496,7 +496,7 @@ namespace CylinderBalance
             else if (analyzeSignal == AnalyzeSignal.CrankSensor)
             {
                 signalCrankSensor = SignalS.Convert(signals[0]);
-                signal = SignalS.Convert(signals[1]);
+                signal = signals.Length > 1 ? SignalS.Convert(signals[1]) : null;
             }
             else if (analyzeSignal == AnalyzeSignal.BatteryAcRipple)
             {
@@ -760,10 +760,12 @@ namespace CylinderBalance
 
         private void CreateOptionsForm()
         {
-            new EnumOption<AnalyzeSignal>(Resources.ResourceText18(), Resources.GetResourceManager()).RemoveType(Resources.ResourceText2());
+            EnumOption<AnalyzeSignal> analyzeSignalOption = new EnumOption<AnalyzeSignal>(Resources.ResourceText18(), Resources.GetResourceManager());
+            analyzeSignalOption.RemoveType(Resources.ResourceText2());
 
-            Option[] options = new Option[1];
+            Option[] options = new Option[2];
             options[0] = new BoolOption(Resources.ResourceText91(), true);
+            options[1] = analyzeSignalOption;
             optionsForm = new OptionsForm(Descriptor.Title + StringResources.LookupString(25134) + Resources.ResourceText44(), options);
         }
 
@@ -837,7 +839,7 @@ namespace CylinderBalance
                         batteryResult = analyzerBattery.Analyze(new CylinderBalanceAnalyzeArgs(signalBattery, signal, triggerType, CylinderSelector.CylinderCount, firingOrder));
                     }
                 }
-                else if (analyzeSignal == AnalyzeSignal.CrankSensor || analyzeSignal == AnalyzeSignal.Both)
+                if (analyzeSignal == AnalyzeSignal.CrankSensor || analyzeSignal == AnalyzeSignal.Both)
                 {
                     if (analyzerCrankSensor != null)
                     {
@@ -863,6 +865,7 @@ namespace CylinderBalance
         private void UpdateOptionsForm()
         {
             optionsForm.Options[0].Value = showWizardOnStart;
+            optionsForm.Options[1].Value = analyzeSignal;
         }
 
         private void menuOptions_Click(object sender, EventArgs e)
@@ -887,6 +890,7 @@ namespace CylinderBalance
             {
                 Application.DoEvents();
                 showWizardOnStart = (bool)optionsForm.Options[0].Value;
+                analyzeSignal = (AnalyzeSignal)optionsForm.Options[1].Value;
                 ApplyOptions();
             }
         }

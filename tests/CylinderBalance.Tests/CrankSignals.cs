@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using BrivaVik.Signals;
 
 namespace CylinderBalance.Tests
@@ -37,6 +38,11 @@ namespace CylinderBalance.Tests
             signal.Invalidate();
             return SignalS.Convert(signal);
         }
+
+        /// <summary>The scope stand-in's rows (sample interval, then volts) of a signal <see cref="Make"/> made.</summary>
+        public static IEnumerable<string> Rows(SignalS signal) =>
+            new[] { (1.0 / SampleRate).ToString(CultureInfo.InvariantCulture) }
+                .Concat(SignalF.Convert(signal).Data.Select(v => (0.25 * v).ToString("F5", CultureInfo.InvariantCulture)));
 
         /// <summary>
         /// The scope stand-in's rows (sample interval, then volts) of the battery's AC ripple while the engine cranks:

@@ -181,11 +181,11 @@ namespace CylinderBalance.Tests
         /// Starts and stops a capture from the plug-in's own button, the scope giving the battery ripple of a four-cylinder
         /// engine cranking at 250 rpm whose third cylinder compresses least; returns the last battery analysis.
         /// </summary>
-        private static CylinderBalanceAnalyzeResult Capture(CylinderBalance plugIn)
+        private static CylinderBalanceAnalyzeResult Capture(CylinderBalance plugIn, IEnumerable<string> rows = null)
         {
             All(plugIn).OfType<Button>().Single(b => b.Name == "btnCyl04").PerformClick();
             string wave = Path.Combine(Path.GetTempPath(), $"cylinder-ripple-{Guid.NewGuid():N}.csv");
-            File.WriteAllLines(wave, CrankSignals.BatteryRipple(250, new[] { 0.5, 0.5, 0.2, 0.5 }, 6));
+            File.WriteAllLines(wave, rows ?? CrankSignals.BatteryRipple(250, new[] { 0.5, 0.5, 0.2, 0.5 }, 6));
             Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", wave);
             PS4000 scope = OpenScope();
             var stuck = new System.Windows.Forms.Timer { Interval = 30000 };     // a capture that never fills is let go
@@ -226,6 +226,32 @@ namespace CylinderBalance.Tests
             float[] contributions = result.Cylinder.Select(c => c.Average).OrderBy(a => a).ToArray();
             Assert.Equal(4, contributions.Length);
             Assert.True(contributions[0] < 0.7 * contributions[1], string.Join(" ", contributions));
+        }
+
+        [Fact]
+        public void CrankSensorChosenInTheOptionsIsCapturedAndAnalysed()
+        {
+            using var form = new Form();
+            CylinderBalance plugIn = Open(form);
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                OptionsForm options = Application.OpenForms.OfType<OptionsForm>().FirstOrDefault(f => f.Visible);
+                if (options != null)
+                {
+                    ComboBox choice = All(options).OfType<ComboBox>().Single();
+                    choice.SelectedIndex = choice.Items.IndexOf("CrankSensor");
+                    All(options).OfType<Button>().Single(b => b.Name == "btnOk").PerformClick();
+                }
+            };
+            timer.Start();
+            plugIn.Menu.PerformClick();
+            timer.Stop();
+            Capture(plugIn, CrankSignals.Rows(CrankSignals.Make(250, new[] { 0.12, 0.12, 0.05, 0.12 }, 12, -1)));
+
+            CylinderBalanceAnalyzeResult result = Field<CylinderBalanceAnalyzeResult>(plugIn, "analysisResult_CrankSensor");
+            Assert.Null(result.Exception);
+            Assert.InRange(result.Rpm, 250, 280);
         }
 
         /// <summary>Saves a plug-in holding the results of a capture and loads the file into another.</summary>
