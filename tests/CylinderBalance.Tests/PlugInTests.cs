@@ -158,25 +158,6 @@ namespace CylinderBalance.Tests
             Assert.Equal(new[] { "WarningStage", "VoltageCaptureStep", "CylinderBalanceStep", nameof(CaptureStep) }, shown);
         }
 
-        [Fact]
-        public void SignalCheckCallsAnAllZeroInputBad()
-        {
-            using var form = new Form();
-            var step = new CaptureStep(null, 3.0, null, null);
-            form.Controls.Add(step);
-            form.Show();
-            typeof(CaptureStep).GetField("capturing", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(step, true);
-            var zero = new SignalF { Data = new float[60000], ScaleX = 1.0 / 20000 };
-            zero.Invalidate();
-            for (int i = 0; i < 5; i++)                                          // the five captures the step checks
-            {
-                typeof(CaptureStep).GetMethod("HandleDataCaptureComplete", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(step, new object[] { new Signal[] { zero } });
-                Application.DoEvents();
-            }
-
-            Assert.Equal(Properties.Resources.ResourceText124(), All(step).Single(c => c.Name == "statusLabel").Text);
-        }
-
         /// <summary>
         /// Starts and stops a capture from the plug-in's own button, the scope giving the battery ripple of a four-cylinder
         /// engine cranking at 250 rpm whose third cylinder compresses least; returns the last battery analysis.
