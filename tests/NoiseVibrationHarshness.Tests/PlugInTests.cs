@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Gui.ChannelSetup;
@@ -23,6 +25,33 @@ namespace NoiseVibrationHarshness.Tests
             Assert.All(pages, p => Assert.False(string.IsNullOrEmpty(p.Text)));
             Assert.Contains(pages, p => host.Ui(() => Host.All(p).Any(c => c.GetType().Name == "VibrationView")));
             Assert.Contains(pages, p => host.Ui(() => Host.All(p).OfType<ChannelOptions>().Any()));
+        }
+
+        // H14: the program closed with the plug-in open ends (here the program a command-line conversion starts: it
+        // opens a saved test in the plug-in, exports it and exits); the plug-in's generic host, stopped but never
+        // disposed, held the process about a minute ("Waiting for the host to be disposed").
+        [Fact]
+        public void H14_TheProgramEndsWhenClosedWithThePlugInOpen()
+        {
+            var plugIn = host.OpenPlugIn();
+            SaveLoadTests.HandRecording(host, plugIn);
+            var saved = Path.Combine(Host.DataHome, "exit.pddata");
+            host.Ui(() => host.Form.SavePdDataFile(saved));
+            host.Ui(MelnoZa.Common.Preferences.Instance.Save); // the licence-prompt preference, for the program started below
+
+            var start = new ProcessStartInfo("mono", $"\"{typeof(MelnoZa.MainForm).Assembly.Location}\" atfx \"{saved}\" \"{Path.ChangeExtension(saved, ".atfx")}\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using var program = Process.Start(start);
+            bool ended = program.WaitForExit(30000);
+            if (!ended)
+            {
+                program.Kill();
+            }
+
+            Assert.True(ended, "the program still runs 30 s after it was closed");
         }
     }
 }

@@ -184,6 +184,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
             analysisMenuItem?.Dispose();
             calibrateMenuItem?.Dispose();
             analysisEngine.Dispose();
+            GetHost()?.Dispose();
 
             if (components != null)
             {
