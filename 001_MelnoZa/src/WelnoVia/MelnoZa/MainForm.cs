@@ -132,6 +132,7 @@ public partial class MainForm : Form, IFileSavable
             }
 
             plugIn.Dispose();
+            plugIn = null;   // ActivatePlugIn unloads again: the disposed plug-in is not unloaded twice
         }
     }
 
