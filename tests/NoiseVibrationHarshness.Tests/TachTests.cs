@@ -26,34 +26,52 @@ namespace NoiseVibrationHarshness.Tests
         {
             const double ecuRpm = 1712.6;
             var expected = (int)(ecuRpm * 4 + 0.5) / 4.0; // A * 256 + B, the quarter revolutions a minute the ECU sends
-            Environment.SetEnvironmentVariable("VCI_STUB_RPM", ecuRpm.ToString(CultureInfo.InvariantCulture));
-            var port = new StringBuilder(256);
-            Assert.Equal(0, elm327_start(port, port.Capacity));
-            var tach = (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(host.OpenPlugIn(), null);
             var rpms = new ConcurrentQueue<double>();
             EventHandler<ValueCapturedEventArgs<double>> captured = (_, e) => rpms.Enqueue(e.Data);
+            OverElm327(host, host.OpenPlugIn(), "VCI_STUB_RPM", ecuRpm.ToString(CultureInfo.InvariantCulture), tach =>
+            {
+                host.Ui(() => tach.RpmCaptured += captured);
+                try
+                {
+                    Host.WaitUntil(() => rpms.Contains(expected));
+                }
+                finally
+                {
+                    host.Ui(() => tach.RpmCaptured -= captured);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Runs <paramref name="test"/> with the plug-in's tacho source "OBD via the vehicle interface" connected to the
+        /// ELM327 adapter (stubs/elm327, on its pseudo-terminal), the stand-in vehicle's <paramref name="setting"/> set to
+        /// <paramref name="value"/> meanwhile.
+        /// </summary>
+        internal static void OverElm327(Host host, VibrationAnalyser plugIn, string setting, string value, Action<ITachController> test)
+        {
+            Environment.SetEnvironmentVariable(setting, value);
+            var port = new StringBuilder(256);
+            Assert.Equal(0, elm327_start(port, port.Capacity));
+            var tach = (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
             try
             {
                 host.Ui(() =>
                 {
                     tach.TachometerInputType = TachInputType.OBDScan;
                     tach.VehicleCommunicationInterfaceDescriptor = new ElmInterfaceDescriptor(port.ToString());
-                    tach.RpmCaptured += captured;
                     tach.ConnectVci();
                 });
-
-                Host.WaitUntil(() => rpms.Contains(expected));
+                test(tach);
             }
             finally
             {
                 host.Ui(() =>
                 {
-                    tach.RpmCaptured -= captured;
                     tach.DisconnectVci();
                     tach.TachometerInputType = TachInputType.None;
                 });
                 elm327_stop();
-                Environment.SetEnvironmentVariable("VCI_STUB_RPM", null);
+                Environment.SetEnvironmentVariable(setting, null);
             }
         }
 

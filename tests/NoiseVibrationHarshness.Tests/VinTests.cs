@@ -1,12 +1,7 @@
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Text;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Gui;
-using NoiseVibrationHarshness.Tach;
-using Velbebex.Automotive.VehicleCommunicationInterface;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -25,19 +20,9 @@ namespace NoiseVibrationHarshness.Tests
         public void N18_TheAcquiredVinIsOfferedAndTaken()
         {
             const string acquired = "1VBTEST4567890123";
-            Environment.SetEnvironmentVariable("VCI_STUB_VIN", acquired);
-            var port = new StringBuilder(256);
-            Assert.Equal(0, elm327_start(port, port.Capacity));
             var plugIn = host.OpenPlugIn();
-            var tach = (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
-            try
+            TachTests.OverElm327(host, plugIn, "VCI_STUB_VIN", acquired, _ =>
             {
-                host.Ui(() =>
-                {
-                    tach.TachometerInputType = TachInputType.OBDScan;
-                    tach.VehicleCommunicationInterfaceDescriptor = new ElmInterfaceDescriptor(port.ToString());
-                    tach.ConnectVci();
-                });
                 Host.WaitUntil(() => plugIn.Vin == acquired);
 
                 var asked = host.Form.BeginInvoke(new Func<bool>(() => plugIn.UseAcquiredVin("ENTERED0000000000")));
@@ -47,23 +32,7 @@ namespace NoiseVibrationHarshness.Tests
 
                 Assert.Equal(new[] { "ENTERED0000000000", acquired }, shown);
                 Assert.True((bool)host.Form.EndInvoke(asked));
-            }
-            finally
-            {
-                host.Ui(() =>
-                {
-                    tach.DisconnectVci();
-                    tach.TachometerInputType = TachInputType.None;
-                });
-                elm327_stop();
-                Environment.SetEnvironmentVariable("VCI_STUB_VIN", null);
-            }
+            });
         }
-
-        [DllImport("libelm327adapter")]
-        private static extern int elm327_start(StringBuilder port, int size);
-
-        [DllImport("libelm327adapter")]
-        private static extern void elm327_stop();
     }
 }
