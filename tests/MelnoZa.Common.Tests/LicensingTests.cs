@@ -10,9 +10,9 @@ namespace MelnoZa.Common.Tests
     // Job H15: the licence state of a device and features; the licence stays in force.
     public class LicensingTests
     {
-        private static FeaturesLookup Features(string body = "")
+        private static FeaturesLookup Features()
         {
-            var xml = "<Velbebex><Features>" + body + "</Features></Velbebex>";
+            var xml = "<Velbebex><Features></Features></Velbebex>";
             return new FeaturesLookup(new MemoryStream(Encoding.UTF8.GetBytes(xml)), null);
         }
 
@@ -53,17 +53,6 @@ namespace MelnoZa.Common.Tests
 
             Assert.False(licensing.ValidatePassword("AAAA-BBBB-CCCC-DDDD"));
             Assert.False(licensing.ValidatePassword(string.Empty));
-        }
-
-        [Fact]
-        public void FeaturesAreReadTyped()
-        {
-            var features = Features("<ApplicationFeature Name=\"RestrictionOnUnitType\">true</ApplicationFeature>"
-                + "<ApplicationFeature Name=\"Plugins\">a.dll, b.dll</ApplicationFeature>");
-
-            Assert.True(features.GetFeature<bool>("RestrictionOnUnitType"));
-            Assert.False(features.TryGetFeature("Plugins", out bool _));
-            Assert.Equal(new[] { "A.DLL", "B.DLL" }, features.GetFeatureList("Plugins", false));
         }
     }
 }

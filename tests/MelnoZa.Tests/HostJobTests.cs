@@ -201,6 +201,7 @@ public sealed class HostJobTests
         Assert.NotEmpty(columns);
         Assert.All(columns, c => Assert.Equal(4000, c.Count));
         Assert.Equal(columns.Max(c => c.End), new FileInfo(Path.Combine(Host.DataHome, "exported.sig")).Length);
+        Assert.Equal(4000 * (8 + 8 + 4 + 8), new FileInfo(Path.Combine(Host.DataHome, "exported.sig")).Length);   // rpm, road speed, gear and the recorded channel
         host.Ui(() => host.Form.SavePdDataFile(NvhFile));   // converted from the command line in H12
         SwitchAnsweringYes("Starter");   // the recording is left behind
     }

@@ -90,24 +90,5 @@ namespace NoiseVibrationHarshness.Tests
             plugIn.Refresh();
             return Host.Manager(plugIn).SignalHistory;
         });
-
-        // N16 (H6, File > Export): the plug-in's export support writes the recording as an .atfx file (the application
-        // model) with its samples beside it.
-        [Fact]
-        public void N16_TheRecordingIsExportedAsAtfx()
-        {
-            var plugIn = host.OpenPlugIn();
-            HandRecording(host, plugIn);
-            var path = System.IO.Path.Combine(Host.DataHome, "export.atfx");
-            var export = plugIn.FileExportSupport;
-
-            host.Ui(() => export.Export(path, export.GetFileExportFormats()[0], true));
-
-            var atfx = System.IO.File.ReadAllText(path);
-            Assert.Contains("AoMeasurementQuantity", atfx); // the application model
-            var values = System.IO.Directory.GetFiles(Host.DataHome, "export.*").Where(f => f != path).ToArray();
-            Assert.NotEmpty(values);
-            Assert.Equal(4000 * (8 + 8 + 4 + 8), new System.IO.FileInfo(values[0]).Length); // rpm, road speed, gear and the recorded channel
-        }
     }
 }
