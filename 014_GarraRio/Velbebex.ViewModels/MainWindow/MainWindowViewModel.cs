@@ -403,7 +403,8 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
             Add(new SettingsToolbarViewModel(), () => OptionsPanel.Toggle(SettingsOptions));
             Add(new HelpToolbarViewModel(), () => Dialogs?.ShowModal(new MessageViewModel(Velbebex.Common.Types.Messaging.MessageType.Information, "Help.Text")));
-            Add(new SendFeedbackToolbarViewModel(), () => Dialogs?.ShowModal(new FeedbackDialogViewModel(_ => { })));
+            Add(new SendFeedbackToolbarViewModel(), () => Dialogs?.ShowModal(new FeedbackDialogViewModel(feedback => Velbebex.Services.Analytics.AnalyticsReporter.PostEvent("Feedback", feedback.Feedback_Description,
+                new Dictionary<string, object> { ["Title"] = feedback.Feedback_Title, ["From"] = feedback.Feedback_FromAddress }, true))));
             Add(new AboutToolbarViewModel(), () => Dialogs?.ShowModal(new AboutBoxViewModel { DeviceModel = "Demo", Connected = false }));
             Tool<GuidedTestsToolbarViewModel>().IsEnabled = Tool<GuidedTestsToolsPanelViewModel>().IsEnabled =
                 Velbebex.Services.FeatureFlagging.FeatureFlag.IsEnabled(Velbebex.Services.FeatureFlagging.FeatureName.Guided);

@@ -179,6 +179,7 @@ namespace Converters
             iviewLocator.Register<UpdateDialogViewModel, GarraRio.Wpf.Dialogs.UpdateDialogView>();
             iviewLocator.Register<ReferenceWaveformAddSectionViewModel, GarraRio.Wpf.ReferenceWaveforms.ReferenceWaveformManageSectionView>();
             iviewLocator.Register<DeviceSelectionViewModel, GarraRio.Wpf.Dialogs.DeviceSelectionView>();
+            iviewLocator.Register<AboutBoxViewModel, GarraRio.Wpf.Dialogs.AboutBoxView>();
             iviewLocator.Register<UsageStatisticsNotificationViewModel, GarraRio.Wpf.Dialogs.UsageStatisticsNotificationView>();
             iviewLocator.Register<OvervoltageResetConfirmationViewModel, GarraRio.Wpf.Dialogs.Overvoltage.OvervoltageResetConfirmationView>();
             bool useExtendedVehicleDetails = FeatureFlag.GetValue(FeatureName.ExtendedVehicleDetails) != string.Empty

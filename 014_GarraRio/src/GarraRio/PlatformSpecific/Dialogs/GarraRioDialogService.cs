@@ -67,6 +67,10 @@ namespace Converters
             }
 
             var dialog = Synchronizer.InvokeOnMainThreadAsync(BuildView).Result;
+            if (dialog is FrameworkElement element and not Window)
+            {
+                dialog = Synchronizer.InvokeOnMainThreadAsync(() => new GarraRio.Wpf.Controls.DialogHostWindow(element, viewModel)).Result;
+            }
 
             //--------------------------------------------------------------------------------------
             if (dialog is Window window)
