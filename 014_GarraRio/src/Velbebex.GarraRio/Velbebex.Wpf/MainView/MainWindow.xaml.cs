@@ -129,6 +129,10 @@ namespace GarraRio.Wpf.MainView
                 return;
             }
 
+            base.OnClosing(e);
+            if (e.Cancel)
+                return;
+
             _lightboxOpeningSubscription?.Dispose();
             _lightboxClosingSubscription?.Dispose();
             _subscriptions.Dispose();
@@ -229,6 +233,9 @@ namespace GarraRio.Wpf.MainView
 
         private void OnClosingInternal(CancelEventArgs e, bool forceExit = false)
         {
+            if (_shouldExit)
+                return;
+
             if (forceExit)
             {
                 e.Cancel = _shouldExit == false;
