@@ -202,7 +202,7 @@ namespace PPS
                     if (File.Exists(filePath))
                         File.SetAttributes(filePath, FileAttributes.Normal);
 
-                    using (var archive = ZipFile.Open(filePath, ZipArchiveMode.Create))
+                    using (var archive = new ZipArchive(File.Create(filePath), ZipArchiveMode.Create))
                         foreach (var id in options.RequestedBuffers.BufferIds)
                         {
                             var level = options.CompressionType == CompressionAlgorithm.None ? CompressionLevel.NoCompression : CompressionSettings.ToLevel(options.CompressionLevel);
