@@ -116,6 +116,9 @@ namespace GarraRio.Wpf
             AnalyticsReporter.PostTimedEvent("ShowMainView", DateTime.Now - t1, "Main view has shown");
 
             Velbebex.GarraRio.Firmware.FirmwareManager.OpenFirmwareDialog(LogArgs, MainWindowViewModel.SetupDialogs, BindingManager.SetupDevices.DeviceSetup);
+
+            if (LogArgs != null)
+                ProcessStartupArguments(LogArgs);
         }
 
         void ShutdownAfterCommandLine()
