@@ -301,7 +301,7 @@ namespace Velbebex.ViewModels.MainWindow
         /// <summary>The demo signals and the signal generator of the device, on the properties sheet.</summary>
         public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Generators { get; }
 
-        public VehicleDetailsViewModel VehicleDetails { get; } = new VehicleDetailsViewModel();
+        public VehicleDetailsViewModel VehicleDetails { get; } = new ExtendedVehicleDetailsViewModel();
 
         public PanelPosition PanelsPosition
         {
