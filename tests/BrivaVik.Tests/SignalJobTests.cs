@@ -180,6 +180,21 @@ namespace BrivaVik.Tests
         }
 
         [Fact]
+        public void NormalisedHighPassKeepsToneAboveCornerAndStopsToneBelow()
+        {
+            const double fs = 10000;
+            SignalF above = Sine(3000, 0.7, fs, 2000), below = Sine(50, 0.7, fs, 2000);
+
+            var d = new SignalF(FilterD.HighPass(500, fs).Run(new SignalD(above)));
+            var dLow = new SignalF(FilterD.HighPass(500, fs).Run(new SignalD(below)));
+
+            Assert.InRange(Rms(FilterF.HighPass(500, fs).Run(above).Data, 100), 0.45, 0.55);
+            Assert.InRange(Rms(d.Data, 100), 0.45, 0.55);
+            Assert.True(Rms(FilterF.HighPass(500, fs).Run(below).Data, 100) < 0.05, "50 Hz passed a 500 Hz high-pass (float)");
+            Assert.True(Rms(dLow.Data, 100) < 0.05, "50 Hz passed a 500 Hz high-pass (double)");
+        }
+
+        [Fact]
         public void SpectrumOfSinePeaksAtItsFrequency()
         {
             const double fs = 8192;

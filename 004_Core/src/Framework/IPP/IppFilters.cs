@@ -6,7 +6,8 @@ namespace Velbebex.Performance.IPP.Filters
     /// <summary>
     /// FIR filter design by the windowed ideal response (as ippsFIRGen*), and biased correlation, in managed code.
     /// The frequencies are relative to the sampling rate (0 .. 0.5). With <c>normalise</c> the taps are scaled to
-    /// unit gain in the pass band: at 0 (lowpass, bandstop), at 0.5 (highpass) or at the band centre (bandpass).
+    /// unit gain in the pass band: at 0 (lowpass, bandstop), at 0.5 (highpass) or at the band centre (bandpass, and
+    /// highpass with an even number of taps, which has no gain at 0.5).
     /// </summary>
     public class IppFilters : IFilters
     {
@@ -24,7 +25,7 @@ namespace Velbebex.Performance.IPP.Filters
             Design(taps, windowType, (n, m) => Ideal(0.5, n - m) - Ideal(relativeFrequency, n - m));
             if (normalise)
             {
-                Normalise(taps, 0.5);
+                Normalise(taps, taps.Length % 2 == 0 ? (relativeFrequency + 0.5) / 2 : 0.5);
             }
         }
 
