@@ -195,6 +195,32 @@ public sealed class ScopeTests : IDisposable
         Assert.Equal(-0.5, a.GetValue(120), 4);
     }
 
+    [Theory]
+    [InlineData("PS4000", TriggerThresholdDirection.Falling)]
+    public void BlockCaptureIsCentredOnTheCrossingInTheAskedDirection(string family, TriggerThresholdDirection direction)
+    {
+        using IConverter scope = Open(family);
+        const double rate = 10000;
+        File.WriteAllLines(csv, new[] { (1 / rate).ToString("R", CultureInfo.InvariantCulture) }.Concat(Enumerable.Range(0, 200)
+            .Select(k => (2.5 * Math.Sin(2 * Math.PI * 50 * k / rate)).ToString("R", CultureInfo.InvariantCulture))));
+        Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", csv);
+        scope.Channel[0].SetInputRangeAndCoupling(new RangeD(-5, 5), ChannelCouplings.DC);
+        scope.Channel[0].Enable();
+        scope.TimeBase.Set(rate, 400);
+        scope.CaptureMode = CaptureMode.Block;
+        scope.Trigger.Source = scope.Channel[0];
+        scope.Trigger.Mode = direction;
+        scope.Trigger.Value = -2;
+        scope.Trigger.AutoTrigger = 0;
+
+        scope.StartCapture();
+        WaitUntil(() => scope.State == DeviceStates.Open);
+        var a = (Signal1)scope.GetData()[0];
+
+        double before = a.GetValue(199), at = a.GetValue(200);   // the first half of the block is before the trigger
+        Assert.True(direction == TriggerThresholdDirection.Rising ? before < -2 && at >= -2 : before > -2 && at <= -2, $"{before} V, {at} V");
+    }
+
     [Fact]
     public void Ps4000AReportsTheIntelligentProbeOnEachChannel()
     {

@@ -235,7 +235,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 
         internal ThresholdDirection GetThresholdDirection()
         {
-            switch (thresholdDirection)
+            switch (owner.TriggerSettings!.TriggerThresholdDirection)
             {
                 case TriggerThresholdDirection.Rising:
                     return ThresholdDirection.Rising;
