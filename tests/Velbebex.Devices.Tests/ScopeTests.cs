@@ -197,6 +197,8 @@ public sealed class ScopeTests : IDisposable
 
     [Theory]
     [InlineData("PS4000", TriggerThresholdDirection.Falling)]
+    [InlineData("PS4000A", TriggerThresholdDirection.Rising)]
+    [InlineData("PS4000A", TriggerThresholdDirection.Falling)]
     public void BlockCaptureIsCentredOnTheCrossingInTheAskedDirection(string family, TriggerThresholdDirection direction)
     {
         using IConverter scope = Open(family);

@@ -258,7 +258,6 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
                 lock (BaseDevice.DriverLock)
                 {
                     CheckDriverStatus(DriverApi.SetTriggerChannelDirections(Handle, new[] { direction }, (short)ConstantProvider.GetInt32(1)));
-                    CheckDriverStatus(DriverApi.SetTriggerChannelProperties(Handle, new[] { condition }, (short)ConstantProvider.GetInt32(1), (BOOL)(ConstantProvider.GetInt32(0) != 0), ConstantProvider.GetInt32(0)));
                 }
             }
             catch (Exception exception)
