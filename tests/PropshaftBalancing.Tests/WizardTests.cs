@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using MelnoZa.Common;
@@ -38,6 +40,10 @@ namespace PropshaftBalancing.Tests
             string[] steps = null;
             var shown = new List<string>();
             Exception error = null;
+            string wave = Path.Combine(Path.GetTempPath(), $"strobe-{Guid.NewGuid():N}.csv");   // 1, 1, 2.5 and 1 V at 50 Hz x channel: the strobe on C crosses the plug-in's 1.5 V trigger level
+            File.WriteAllLines(wave, new[] { "1.6E-05" }.Concat(Enumerable.Range(0, 1250).Select(k => string.Join(",",
+                new[] { 1, 1, 2.5, 1 }.Select((volts, c) => (volts * Math.Sin(2 * Math.PI * 50 * (c + 1) * k * 1.6e-5)).ToString(CultureInfo.InvariantCulture))))));
+            Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", wave);
             Environment.SetEnvironmentVariable("SCOPE_STUB_PROBES", "A:26");
             using var scope = new PS4000A();
             var opening = scope.BeginOpen();
@@ -78,8 +84,10 @@ namespace PropshaftBalancing.Tests
                 Assert.Equal(["PSConnectStage", "InterfaceSelectionStage"], steps.Take(2));
                 Assert.Equal(["OptoSignalStrengthStage", "MountOptoStage", "NutPlacementConfigStage", "NoOfBoltsStage", "BalancingNotesStage", "RPMStage", "BalanceCopmletedStep"],
                              shown.Distinct().SkipWhile(name => name != "OptoSignalStrengthStage"));
-                Assert.InRange(view.Analyser.Config.DesiredRPM, 8950, 9050);            // the stand-in's strobe channel C: 150 Hz
+                Assert.InRange(view.Analyser.Config.DesiredRPM, 8950, 9050);            // the strobe channel C: 150 Hz
             });
+            Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", null);
+            File.Delete(wave);
         }
 
         [Fact]
