@@ -36,7 +36,7 @@ public sealed class HostJobTests
         var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == descriptorType);
         var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
         var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
-        try { host.CloseDialogsUntil(() => host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone); }
+        try { host.CloseDialogsUntil(() => host.PlugIn?.Descriptor.Name == descriptor.Name && host.ActivationDone); }
         catch (TimeoutException) { if (clicked.IsCompleted) host.Form.EndInvoke(clicked); throw; }
         return descriptor;
     }
@@ -94,6 +94,23 @@ public sealed class HostJobTests
             Assert.Single(wizard.Controls.Find("PanelStep", true).Single().Controls.Cast<Control>(), step => step.Name == "WarningStage");
             wizard.Close();
         }));
+    }
+
+    [Fact]
+    public void H02_AnActivationThatFailsUnloadsThePlugInAndLeavesTheButtonsWorking()
+    {
+        // NVH's licence prompt (WPF) cannot load under Mono: its activation fails; the plug-in's threads end with its disposal
+        var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == "VibrationAnalyserDescriptor");
+        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        int RequestThreads() => Directory.GetDirectories("/proc/self/task").Count(t => { try { return File.ReadAllText(Path.Combine(t, "comm")).StartsWith("RequestThread", StringComparison.Ordinal); } catch (IOException) { return false; } });
+        var before = RequestThreads();
+        var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
+        host.CloseDialogsUntil(() => clicked.IsCompleted);
+        Assert.IsType<TypeLoadException>(Assert.Throws<System.Reflection.TargetInvocationException>(() => host.Form.EndInvoke(clicked)).InnerException);
+
+        Host.WaitUntil(() => RequestThreads() == before);   // the analysis threads of the plug-in made for the button
+        Assert.Null(host.PlugIn);
+        Activate("StarterTestPlugInDescriptor");
     }
 
     [Fact]

@@ -22,7 +22,16 @@ public partial class MainForm : Form, IFileSavable
             var IPlugIn = ((IHellCatPlugIn?)null);
             IPlugIn = PlugInLoader.CreatePlugIn(strPlugInPath, GetActiveScopeProperty());
             UnloadPlugIn();
-            ActivatePlugIn(IPlugIn);
+            try
+            {
+                ActivatePlugIn(IPlugIn);
+            }
+            catch
+            {
+                UnloadPlugIn();   // a plug-in whose activation failed is not in the window, whose disposal disposes the one shown: its threads would keep the program running
+                isClosing = false;
+                throw;
+            }
             IPlugIn.PostSetUpFinalize();
             isClosing = false;
         }
