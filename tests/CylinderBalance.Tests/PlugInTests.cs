@@ -102,8 +102,16 @@ namespace CylinderBalance.Tests
         }
 
         [Fact]
-        public void WithAScopeTheSetupWizardMovesOnToTheCapture()
+        public void WithAScopeTheSetupWizardMovesOnToTheCaptureWhoseSignalCheckJudgesTheInput()
         {
+            // the scope first reads an all-zero input, then the battery ripple of a 250 rpm crank with a weak cylinder
+            string zero = Path.Combine(Path.GetTempPath(), $"cylinder-zero-{Guid.NewGuid():N}.csv");
+            string ripple = Path.Combine(Path.GetTempPath(), $"cylinder-ripple-{Guid.NewGuid():N}.csv");
+            File.WriteAllLines(zero, new[] { "5E-05" }.Concat(Enumerable.Repeat("0", 40000)));
+            File.WriteAllLines(ripple, CrankSignals.BatteryRipple(250, new[] { 0.5, 0.5, 0.2, 0.5 }, 6));
+            Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", zero);
+            var verdicts = new List<string>();
+            DateTime? tryAgainAt = null;
             using var host = new MainForm(new CommandLineParser(new string[0]));  // the host as it starts: it opens the scope stand-in
             host.Show();
             while (ScopeDeviceManager.Device == null)
@@ -113,7 +121,7 @@ namespace CylinderBalance.Tests
             CylinderBalance plugIn = null;
             CaptureController capture = null;
             bool stuck = false;                                                  // a Next stuck waiting for the capture to stop is let go
-            using var watchdog = new System.Threading.Timer(_ => { stuck = true; capture?.SetWaitHandle(); }, null, 30000, Timeout.Infinite);
+            using var watchdog = new System.Threading.Timer(_ => { stuck = true; capture?.SetWaitHandle(); }, null, 60000, Timeout.Infinite);
             var shown = new List<string>();
             bool? connectedAtStart = null;
             var timer = new System.Windows.Forms.Timer { Interval = 300 };
@@ -123,6 +131,31 @@ namespace CylinderBalance.Tests
                 if (wizard == null)
                 {
                     return;
+                }
+                if (All(wizard).OfType<CaptureStep>().SingleOrDefault(s => s.Wizard != null) is CaptureStep check && !stuck)
+                {
+                    string status = All(check).Single(c => c.Name == "statusLabel").Text;
+                    if (status == Properties.Resources.ResourceText122())
+                    {
+                        return;                                                  // the signal check's five captures are not in yet
+                    }
+                    if (verdicts.Count == 0)
+                    {
+                        verdicts.Add(status);
+                        Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", ripple);  // the next blocks capture the crank
+                        tryAgainAt = DateTime.Now.AddSeconds(3);                 // once the block under way is in
+                        return;
+                    }
+                    if (tryAgainAt != null)
+                    {
+                        if (DateTime.Now > tryAgainAt)
+                        {
+                            tryAgainAt = null;
+                            All(check).OfType<Button>().Single(b => b.Name == "tryAgainButton").PerformClick();
+                        }
+                        return;
+                    }
+                    verdicts.Add(status);
                 }
                 plugIn = wizard.GetCylinderBalance();
                 capture = Field<CaptureController>(plugIn, "captureController");
@@ -151,11 +184,15 @@ namespace CylinderBalance.Tests
                     Application.DoEvents();                                      // what it may still hand this thread
                 }
                 host.Close();
+                Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", null);
+                File.Delete(zero);
+                File.Delete(ripple);
             }
 
             Assert.False(stuck);
             Assert.True(connectedAtStart);
             Assert.Equal(new[] { "WarningStage", "VoltageCaptureStep", "CylinderBalanceStep", nameof(CaptureStep) }, shown);
+            Assert.Equal(new[] { Properties.Resources.ResourceText124(), Properties.Resources.ResourceText123() }, verdicts);
         }
 
         /// <summary>

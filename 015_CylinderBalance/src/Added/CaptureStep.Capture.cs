@@ -32,6 +32,10 @@ internal sealed partial class CaptureStep
         }
 
         CylinderBalanceAnalysis.AnalysisOutput output = CylinderBalanceAnalysis.Analyze(result);
+        if (result.Exception != null)
+        {
+            output.SetCylinderVariation(double.NaN);   // a failed analysis has no figures, not zeros the step takes for a good signal
+        }
         BeginInvoke(new MethodInvoker(() =>
         {
             if (capturing)

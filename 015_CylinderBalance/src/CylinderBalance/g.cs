@@ -53,6 +53,7 @@ internal sealed class ConverterController
 			e.TimeBase.Rate = e.TimeBase.Count / duration;
 		}
 		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+		e.StartCapture();
 	}
 
 	public void ConfigureStreamingCapture(double duration)

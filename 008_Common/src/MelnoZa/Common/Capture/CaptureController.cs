@@ -425,7 +425,7 @@ public class CaptureController : IDisposable
                 BlockModeUpdateEvent?.Invoke(this, EventArgs.Empty);
 
                 // Need to call for data
-                if (myConverter.State != Velbebex.Devices.DeviceStates.Disconnected)
+                if (myConverter.State != Velbebex.Devices.DeviceStates.Disconnected && myConverter.State != Velbebex.Devices.DeviceStates.Running)   // a block is read once captured
                 {
                     Signal[]? signals = myConverter.GetData();
 
