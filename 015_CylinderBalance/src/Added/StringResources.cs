@@ -33,7 +33,7 @@ internal static class StringResources
         { 25802, "FindAlignmentOffset" },
         { 25809, "SignalMath" },
         { 25825, "First virtual trigger: " },
-        { 25874, "%" },
+        { 25874, "0" },           // the bar graph's number format; the percentage unit adds its "%"
         { 25876, "0.0" },
         { 25880, "sig" },
         { 25899, "result" },
