@@ -301,7 +301,7 @@ namespace Velbebex.ViewModels.MainWindow
         /// <summary>The demo signals and the signal generator of the device, on the properties sheet.</summary>
         public ObservableCollection<Velbebex.ViewModels.Base.GroupViewModelBase> Generators { get; }
 
-        public VehicleDetailsViewModel VehicleDetails { get; } = new ExtendedVehicleDetailsViewModel();
+        public VehicleDetailsViewModel VehicleDetails { get; private set; } = new ExtendedVehicleDetailsViewModel();
 
         public PanelPosition PanelsPosition
         {
@@ -397,7 +397,15 @@ namespace Velbebex.ViewModels.MainWindow
             Add(new DefaultSetupToolbarViewModel(), DefaultSetup);
             Add(new ResetConfigurationToolbarViewModel(), DefaultSetup);
             Add(new SetupWizardToolbarViewModel(), ShowSetupWizard);
-            Add(new VehicleDetailsToolbarViewModel(), () => Dialogs?.ShowModal(VehicleDetails));
+            Add(new VehicleDetailsToolbarViewModel(), () =>
+            {
+                if (VehicleDetails.IsDisposed && VehicleDetails is ExtendedVehicleDetailsViewModel last)   // the dialog that closed disposed it: the next one shows what was entered
+                {
+                    VehicleDetails = new ExtendedVehicleDetailsViewModel { Make = last.Make, Model = last.Model, Year = last.Year, Vin = last.Vin, Registration = last.Registration,
+                        Notes = last.Notes, VehicleType = last.VehicleType, Engine = last.Engine, Mileage = last.Mileage, Technician = last.Technician };
+                }
+                Dialogs?.ShowModal(VehicleDetails);
+            });
             Add(new InstrumentsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
             Add(new GuidedTestsToolbarViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
             Add(new GuidedTestsToolsPanelViewModel(), () => OptionsPanel.Toggle(InstrumentsOptions));
