@@ -30,11 +30,15 @@ public sealed class HostJobTests
 
     private static readonly string SavedFile = Path.Combine(Host.DataHome, "saved.pddata");
 
+    /// <summary>The plug-in's button on the host's start page.</summary>
+    private Button PlugInButton(IHellCatPlugInDescriptor descriptor) =>
+        host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+
     /// <summary>Opens the test of the descriptor type named through its button, closing the dialogs it opens.</summary>
     private IHellCatPlugInDescriptor Activate(string descriptorType)
     {
         var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == descriptorType);
-        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        var button = PlugInButton(descriptor);
         var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
         try { host.CloseDialogsUntil(() => host.PlugIn?.Descriptor.Name == descriptor.Name && host.ActivationDone); }
         catch (TimeoutException) { if (clicked.IsCompleted) host.Form.EndInvoke(clicked); throw; }
@@ -65,7 +69,7 @@ public sealed class HostJobTests
     public void H02_APlugInButtonOpensItsTestWithItsMenu()
     {
         var descriptor = PlugInLoader.PluginDescriptors.First();
-        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        var button = PlugInButton(descriptor);
         host.Form.BeginInvoke(new Action(button.PerformClick));
         host.CloseDialogsUntil(() => host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone);
 
@@ -101,7 +105,7 @@ public sealed class HostJobTests
     {
         // NVH's licence prompt (WPF) cannot load under Mono: its activation fails; the plug-in's threads end with its disposal
         var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == "VibrationAnalyserDescriptor");
-        var button = host.Ui(() => host.Form.Controls.Find("LayoutPanel", false)[0].Controls.OfType<Button>().Single(b => (string)b.Tag == descriptor.Name));
+        var button = PlugInButton(descriptor);
         int RequestThreads() => Directory.GetDirectories("/proc/self/task").Count(t => { try { return File.ReadAllText(Path.Combine(t, "comm")).StartsWith("RequestThread", StringComparison.Ordinal); } catch (IOException) { return false; } });
         var before = RequestThreads();
         var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
