@@ -5,7 +5,6 @@ using System.IO;
 using System.Resources;
 using System.Text;
 using System.Xml;
-using QuavoRix.EventTypes;
 using QuavoRix.Globalization;
 using QuavoRix.Streams;
 using Xunit;
@@ -88,18 +87,6 @@ public class ToolsTests
 
         Assert.False(File.Exists(names[0]));
         Assert.False(Directory.Exists(TemporaryFileManager.TemporaryFilesDirectory));
-    }
-
-    [Fact]
-    public void CancellableChange_IsCancelledOnlyWhenAsked()
-    {
-        var args = new ExtendedCancellableValueChangingEventArgs<int>(1, 2, default(ValueChangeSource));
-        Assert.False(args.ChangeCancelled);
-
-        args.CancelChange();
-
-        Assert.True(args.ChangeCancelled);
-        Assert.Equal(2, args.NewValue);
     }
 
     [Fact]

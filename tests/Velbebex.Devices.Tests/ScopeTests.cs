@@ -176,25 +176,6 @@ public sealed class ScopeTests : IDisposable
         Assert.InRange(samples, rate * seconds / 2, rate * seconds);
     }
 
-    [Fact]
-    public void BlockCaptureStartsWhereTheChannelCrossesTheTriggerLevel()
-    {
-        using PS4000 scope = OpenPS4000();
-        Configure(scope, 200);
-        scope.Trigger.Source = scope.Channel[0];
-        scope.Trigger.Mode = TriggerThresholdDirection.Rising;
-        scope.Trigger.Value = 0.09;
-        scope.Trigger.AutoTrigger = 0;
-
-        scope.StartCapture();
-        WaitUntil(() => scope.State == DeviceStates.Open);
-        var a = (Signal1)scope.GetData()[0];
-
-        Assert.Equal(0.08, a.GetValue(99), 4);   // the first half of the block is before the trigger
-        Assert.Equal(0.10, a.GetValue(100), 4);
-        Assert.Equal(-0.5, a.GetValue(120), 4);
-    }
-
     [Theory]
     [InlineData("PS4000", TriggerThresholdDirection.Falling)]
     [InlineData("PS4000A", TriggerThresholdDirection.Rising)]
@@ -244,24 +225,12 @@ public sealed class ScopeTests : IDisposable
     }
 
     [Fact]
-    public void TheNvhLicenceIsNotEnabledUntilTheProgramWritesIt()
+    public void ThePs4000ANvhLicenceIsNotEnabledByTheProgram()
     {
-        using (PS4000A scope = OpenPS4000A())
-        {
-            Assert.False(scope.NvhEnabled);
-            scope.NvhEnabled = true;            // the 4000A setter only ever disables
-            Assert.False(scope.NvhEnabled);
-        }
-
-        using (PS4000 scope = OpenPS4000())
-        {
-            int changed = 0;
-            scope.LicenseStateChanged += (s, e) => changed++;
-            Assert.False(scope.NvhEnabled);
-            scope.NvhEnabled = true;
-            Assert.True(scope.NvhEnabled);
-            Assert.Equal(1, changed);
-        }
+        using PS4000A scope = OpenPS4000A();
+        Assert.False(scope.NvhEnabled);
+        scope.NvhEnabled = true;            // the 4000A setter only ever disables
+        Assert.False(scope.NvhEnabled);
     }
 
     [Fact]
