@@ -75,7 +75,7 @@ namespace BrivaVik.Signals
 		public static SignalF operator / ( SignalF s0, SignalF s1 )
 		{
 			SignalF val = s0.Clone();
-			for ( int i = 0; i < val.data.Length; i++ )
+			for ( int i = 0; i < System.Math.Min( val.data.Length, s1.data.Length ); i++ )
 				val.data[i] /= s1.data[i];
 			val.Invalidate();
 			return val;
@@ -912,7 +912,7 @@ namespace BrivaVik.Signals
 		/// <summary>Adds another signal to this instance.</summary>
 		public void Add ( SignalF s )
 		{
-			for ( int i = 0; i < data.Length; i += 1 )
+			for ( int i = 0; i < System.Math.Min( data.Length, s.data.Length ); i += 1 )
 			{
 				data[i] += s.data[i];
 			}
@@ -923,7 +923,7 @@ namespace BrivaVik.Signals
 		/// <summary>Subtracts another signal from this instance.</summary>
 		public void Subtract ( SignalF s )
 		{
-			for ( int i = 0; i < data.Length; i += 1 )
+			for ( int i = 0; i < System.Math.Min( data.Length, s.data.Length ); i += 1 )
 			{
 				data[i] -= s.data[i];
 			}
