@@ -73,7 +73,13 @@ public sealed class FormTests : IDisposable
     [Fact]
     public void ACaptureThroughTheControllerReachesTheAnalysisWithOrWithoutTheExtendedDrop()
     {
-        var scoped = new CrankingProfile { Interval = 0.0005, CrankStop = 5.0 };          // a 2 s crank
+        // a 1.8 s crank of a 12.4 V, 10 mOhm battery, then charging at 14.4 V, 12 A with 0.08 V of ripple: the ripple's
+        // 1 s window cut from the voltage holds a sample more than the one cut from its low-pass (issue 41)
+        var scoped = new CrankingProfile
+        {
+            Interval = 0.0005, Emf = 12.4, Resistance = 0.010, CrankStart = 3.3, CrankStop = 5.1,
+            ChargingLevel = 14.4, ChargingCurrent = 12, AlternatorRipple = 0.08,
+        };
         string wave = Path.Combine(Path.GetTempPath(), $"battery-wave-{Guid.NewGuid():N}.csv");
         File.WriteAllLines(wave, scoped.ScopeRows(1000));
         Environment.SetEnvironmentVariable("SCOPE_STUB_WAVEFORM", wave);
@@ -83,6 +89,7 @@ public sealed class FormTests : IDisposable
             BehindTheLicence(scope);
             Button start = Find<Button>("_startStopButton");
             Assert.True(start.Enabled);
+            using var failed = Answer<Form>(box => box.Close(), box => box.Text == "Battery test analysis failed");
 
             start.PerformClick();
             Assert.Equal("Stop", start.Text);
@@ -91,12 +98,14 @@ public sealed class FormTests : IDisposable
             Assert.Equal("Start", start.Text);
             Assert.True(form.HasCapturedData);
             Assert.Equal(scoped.Emf, Number(Row("Initial voltage")[1]), 1);
-            Assert.Equal("Good", Row("Battery condition")[1]);
+            Assert.Equal("Marginal", Row("Battery condition")[1]);
             Assert.StartsWith("Charging", Row("Charging status")[1]);
-            Assert.Equal("8.00 m\u03A9", Row("Battery resistance")[1]);
+            Assert.Equal("10.00 m\u03A9", Row("Battery resistance")[1]);
+            Assert.EndsWith(" CCA", Row("Cranking capacity")[1]);
+            Assert.EndsWith(" m\u03A9", Row("Starter motor resistance")[1]);
+            Assert.EndsWith(" mV", Row("Charging ripple")[1]);
 
             // the extended drop turned on after the capture analyses the two extra voltages it took
-            using var failed = Answer<Form>(box => box.Close(), box => box.Text == "Battery test analysis failed");
             Answer<OptionsForm>(dialog =>
             {
                 dialog.Options[0].Value = true;
