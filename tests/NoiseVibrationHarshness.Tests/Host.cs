@@ -90,6 +90,9 @@ namespace NoiseVibrationHarshness.Tests
         /// <summary>The steps the set-up wizard showed as the plug-in opened: its first, and the one its "new test" button led to.</summary>
         public List<string> SetupWizardSteps { get; } = new List<string>();
 
+        /// <summary>The texts of the labels on the step the set-up wizard's "new test" button led to.</summary>
+        public List<string> SetupWizardTexts { get; } = new List<string>();
+
         /// <summary>Whether the set-up wizard's welcome step offered to skip to the recording (it does once it has the scope).</summary>
         public bool SetupWizardSkipEnabled { get; private set; }
 
@@ -102,6 +105,7 @@ namespace NoiseVibrationHarshness.Tests
                 SetupWizardSkipEnabled = Step().Controls.Find("button3", true)[0].Enabled;
                 ((Button)Step().Controls.Find("button1", true)[0]).PerformClick(); // "new test"
                 SetupWizardSteps.Add(Step().Name);
+                SetupWizardTexts.AddRange(All(Step()).OfType<Label>().Select(l => l.Text));
             }
 
             shown.Close();

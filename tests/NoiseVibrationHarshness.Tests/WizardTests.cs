@@ -10,7 +10,8 @@ namespace NoiseVibrationHarshness.Tests
         public WizardTests(Host host) => this.host = host;
 
         // N2: opening the plug-in with its button shows its set-up wizard, once the plug-in has the host's scope, on the
-        // welcome step, which offers to skip to the recording; its "new test" button moves on to the next step.
+        // welcome step, which offers to skip to the recording; its "new test" button moves on to the scope step, which
+        // says in words that it has no scope for NVH (the host's scope stand-in is not licensed for it).
         [Fact]
         public void N02_TheSetupWizardOpensAndMovesOnFromItsWelcome()
         {
@@ -19,7 +20,9 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(2, host.SetupWizardSteps.Count);
             Assert.Equal("WelcomeStep", host.SetupWizardSteps[0]);
             Assert.True(host.SetupWizardSkipEnabled);
-            Assert.NotEqual("WelcomeStep", host.SetupWizardSteps[1]);
+            Assert.Equal("PSConnectStage", host.SetupWizardSteps[1]);
+            Assert.Contains("GarraRio not detected", host.SetupWizardTexts);
+            Assert.Contains("Searching for a GarraRio scope...", host.SetupWizardTexts);
         }
     }
 }
