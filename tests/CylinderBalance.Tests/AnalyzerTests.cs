@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using BrivaVik.Signals;
 using Velbebex.Automotive;
 using Xunit;
@@ -38,6 +40,22 @@ namespace CylinderBalance.Tests
             Assert.Equal(1, result.Cylinder[(weak + 3) % 4].MisfireCount);
             // the filters' start-up gives no event: none climbs far above its cylinder's pushes
             Assert.True(result.VariationMaxValue < 1.5, result.VariationMaxValue.ToString());
+        }
+
+        [Fact]
+        public void EvenTwelveCylinderRippleGivesTwelveEvenBarsAndNoWarning()
+        {
+            // the tracker shows an analysis only if its balance score (crossings of the engine speed's slope) reaches 0.1
+            float[] volts = CrankSignals.BatteryRipple(220, Enumerable.Repeat(0.5, 12).ToArray(), 3).Skip(1).Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray();
+            var ripple = new SignalF { Data = volts, ScaleX = 1.0 / 20000 };
+            ripple.Invalidate();
+            var tracker = new CylinderBalanceTracker(12);
+            tracker.Analyze(new CylinderBalanceAnalyzer(InputSignal.Battery, 12).Analyze(new CylinderBalanceAnalyzeArgs(SignalS.Convert(ripple), null, TriggerTypes.None, 12)), false);
+
+            Assert.Null(tracker.GetWarning());
+            Assert.InRange(tracker.GetRpm(), 200, 225);
+            Assert.Equal(12, tracker.GetResults().Length);
+            Assert.All(tracker.GetResults(), c => Assert.InRange(c.mt().Average, 0.8, 1.0));
         }
 
         [Fact]

@@ -144,7 +144,8 @@ public class PerformanceTests
         Assert.Equal((-9f, 5f), (min, max));
         Assert.Equal((-3, 12), ((int)smin, (int)smax));
         Assert.Equal((4, 5f), (index, top));
-        Assert.Equal(3f, crossings);
+        Assert.Equal(6f, crossings);
+        Assert.Equal(new[] { 4f, -5f, 5f, -6f, 14f, -11f, -4f, 6f }, new IppFilters().ConvBiased(data, new[] { -1f, 1f }, 1));
         Assert.Equal(new[] { 3f, 4f }, roots);
         Assert.Equal(new[] { 1f, 2f }, dB);
         Assert.Equal(data.Average(), maths.Mean(0, data.Length, data), 5);

@@ -4,7 +4,7 @@ using Velbebex.Interfaces.Performance;
 namespace Velbebex.Performance.IPP.Filters
 {
     /// <summary>
-    /// FIR filter design by the windowed ideal response (as ippsFIRGen*), and biased correlation, in managed code.
+    /// FIR filter design by the windowed ideal response (as ippsFIRGen*), and biased linear convolution (as ippsConvBiased), in managed code.
     /// The frequencies are relative to the sampling rate (0 .. 0.5). With <c>normalise</c> the taps are scaled to
     /// unit gain in the pass band: at 0 (lowpass, bandstop), at 0.5 (highpass) or at the band centre (bandpass, and
     /// highpass with an even number of taps, which has no gain at 0.5).
@@ -65,14 +65,14 @@ namespace Velbebex.Performance.IPP.Filters
                 double sum = 0;
                 for (int n = 0; n < src1.Length; n++)
                 {
-                    int j = n + k + lowLag;
+                    int j = k + lowLag - n;
                     if (j >= 0 && j < src2.Length)
                     {
                         sum += src1[n] * (double)src2[j];
                     }
                 }
 
-                result[k] = (float)(sum / src1.Length);
+                result[k] = (float)sum;
             }
 
             return result;

@@ -231,7 +231,7 @@ namespace Velbebex.Performance.IPP.Levels
             count = 0;
             for (int i = 1; i < length; i++)
             {
-                if (values[i - 1] < 0 && values[i] >= 0)
+                if ((values[i - 1] < 0) != (values[i] < 0))
                 {
                     count++;
                 }

@@ -116,7 +116,7 @@ namespace Velbebex.Interfaces.Performance
         /// <summary>srcDst[i] = max(src[i], srcDst[i]).</summary>
         void MaxEvery(float[] src, float[] srcDst);
 
-        /// <summary>The number of positive-going transitions through zero in the first <paramref name="length"/> values.</summary>
+        /// <summary>The number of sign changes in the first <paramref name="length"/> values (as ippsZeroCrossing with ippZCR: a value >= 0 counts as positive).</summary>
         void ZeroCrossingIppZCR(float[] values, int length, out float count);
     }
 
@@ -132,7 +132,7 @@ namespace Velbebex.Interfaces.Performance
         void ApplyBartlettWindowing(float[] data);
     }
 
-    /// <summary>FIR filter design and correlation.</summary>
+    /// <summary>FIR filter design and convolution.</summary>
     public interface IFilters
     {
         /// <summary>Designs a lowpass FIR filter; <paramref name="relativeFrequency"/> is the cut-off over the sampling rate (0 .. 0.5).</summary>
@@ -144,7 +144,7 @@ namespace Velbebex.Interfaces.Performance
 
         void FIRGenBandstop(double relativeLowFrequency, double relativeHighFrequency, double[] taps, WindowType windowType, bool normalise);
 
-        /// <summary>The biased cross-correlation r[k] = Σ src1[n]·src2[n + k + lowLag] / src1.Length, k = 0 .. src1.Length − 1.</summary>
+        /// <summary>The linear convolution from element <paramref name="lowLag"/> on (as ippsConvBiased): r[k] = Σ src1[n]·src2[k + lowLag − n], k = 0 .. src1.Length − 1.</summary>
         float[] ConvBiased(float[] src1, float[] src2, int lowLag);
     }
 
