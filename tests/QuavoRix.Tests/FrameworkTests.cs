@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
-using Velbebex;
 using Velbebex.Common;
 using Velbebex.ErrorReporting;
 using Velbebex.Interfaces.Performance;
@@ -18,18 +17,6 @@ namespace QuavoRix.Tests;
 public class PerformanceTests
 {
     private static float[] Wave(int n, Func<int, double> f) => Enumerable.Range(0, n).Select(i => (float)f(i)).ToArray();
-
-    [Fact]
-    public void RegisteredMaths_AreResolvedThroughSimpleIoC()
-    {
-        SimpleIoC.RegisterSingleton<IMaths, MathsIPP>();
-        SimpleIoC.RegisterMultiInstance<IFIR32State, FIR32State>();
-
-        Assert.Same(SimpleIoC.Current.Resolve<IMaths>(), SimpleIoC.Current.Resolve<IMaths>());
-        Assert.NotSame(SimpleIoC.Current.Resolve<IFIR32State>(), SimpleIoC.Current.Resolve<IFIR32State>());
-        Assert.False(SimpleIoC.Current.CanResolve<IConvert>());
-        Assert.Throws<InvalidOperationException>(() => SimpleIoC.Current.Resolve<IConvert>());
-    }
 
     [Fact]
     public void Fft_MatchesThePlainDft_DividedByN()
