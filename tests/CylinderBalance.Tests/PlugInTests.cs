@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
@@ -321,7 +322,13 @@ namespace CylinderBalance.Tests
             PrintDocument document = loaded.PrintDocument;
             document.PrintController = new PreviewPrintController();
             document.Print();
-            Assert.NotEmpty(((PreviewPrintController)document.PrintController).GetPreviewPageInfo());
+            PreviewPageInfo page = ((PreviewPrintController)document.PrintController).GetPreviewPageInfo().Single();
+
+            // the bars stand on the page: the rows that hold their colours span more than a quarter of its height
+            var image = (Bitmap)page.Image;
+            int[] barRows = Enumerable.Range(0, image.Height).Where(y => Enumerable.Range(0, image.Width / 4).Select(x => image.GetPixel(x * 4, y))
+                .Any(c => c.B < 40 && (c.R > 200 || c.G > 90) && Math.Abs(c.R - c.G) > 60)).ToArray();
+            Assert.True(barRows.Length > 0 && barRows.Last() - barRows.First() > image.Height / 4, $"bars over rows {barRows.FirstOrDefault()}..{barRows.LastOrDefault()} of {image.Height}");
         }
     }
 }

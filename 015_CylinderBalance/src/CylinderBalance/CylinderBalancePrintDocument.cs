@@ -39,18 +39,18 @@ sealed class BalanceReportPrintDocument : HellCatPrintDocument
         header.Size = rootControl.Size;
         header.AutoSizeHeight = true;
 
+        // print out this header
+        rootControl.Paint();
+
         // header rect, get bounding rect of header box, so we can calculate the boundingrect for the scope
         // print screen image.
         Point pt = rootControl.Location;
         int x = pt.X;
         pt = rootControl.Location;
         int num2 = pt.Y;
-        pt = title.PointToRoot(new Point(0, title.Size.Height));
+        pt = subTitle.PointToRoot(new Point(0, subTitle.Size.Height));
         int y = num2 + pt.Y;
-        Rectangle boundingRect = new Rectangle(x, y, rootControl.Size.Width, 0x34);
-
-        // print out this header
-        rootControl.Paint();
+        Rectangle boundingRect = new Rectangle(x, y, rootControl.Size.Width, rootControl.Size.Height - pt.Y);
 
         // contents
         e.Graphics.Clip = new Region(boundingRect);
