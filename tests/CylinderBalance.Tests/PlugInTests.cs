@@ -301,6 +301,7 @@ namespace CylinderBalance.Tests
             var back = Field<CylinderBalanceTracker>(loaded, "tracker");
             Assert.Equal(tracker.GetRpm(), back.GetRpm());
             Assert.Equal(tracker.GetLevel(), back.GetLevel());
+            Assert.False(back.IsNoiseDetected());                               // the report's signal quality: not noise
             CylinderSpec[] before = tracker.GetResults();
             CylinderSpec[] after = back.GetResults();
             Assert.Equal(4, after.Length);

@@ -71,7 +71,7 @@ internal static class ConstantTables
         { 11, 1.2 },         // extended bar graph range
         { 12, 0.4 },         // bar width; spacing quantile
         { 13, 2.0 },         // wizard capture time (s); means averaged in the score; smallest trigger range
-        { 14, 0.05 },        // noise level; trigger range margin
+        { 14, 1.0 },         // noise: below this contribution and misfire part; trigger range margin (to the smallest range, 2)
         { 15, 200.0 },       // first guess of the cranking speed (rpm)
         { 16, 120.0 },       // seconds per minute x revolutions per cycle (4-stroke)
         { 17, 10.0 },        // rpm tolerance; spacing variation (%); spectrum band (Hz)
