@@ -46,7 +46,7 @@ namespace CylinderBalance.Controls
         public double Value
         {
             get { return value; }
-            set { this.value = value; }
+            set { this.value = value; Invalidate(); }
         }
 
         private bool lm;
