@@ -292,6 +292,10 @@ public partial class MainForm
 			{
 				printDoc.VehicleModel = model.Make.Name + " " + model.Name;
 			}
+			else if (conf.Option(CommonOptions.VehicleMake).Value is VehicleLibrary.Make make)
+			{
+				printDoc.VehicleModel = make.Name;
+			}
 			printDoc.VehicleYear = conf.Option(CommonOptions.VehicleYear).Value?.ToString() ?? string.Empty;
 			printDoc.VehicleId = conf.Option(CommonOptions.VehicleId).Value?.ToString() ?? string.Empty;
 			printDoc.VehicleIdCameFromObd = GetVehicleIdCameFromObd(conf, printDoc.VehicleId);
