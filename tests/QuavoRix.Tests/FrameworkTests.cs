@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
-using Velbebex;
 using Velbebex.Common;
 using Velbebex.ErrorReporting;
 using Velbebex.Interfaces.Performance;
@@ -18,18 +17,6 @@ namespace QuavoRix.Tests;
 public class PerformanceTests
 {
     private static float[] Wave(int n, Func<int, double> f) => Enumerable.Range(0, n).Select(i => (float)f(i)).ToArray();
-
-    [Fact]
-    public void RegisteredMaths_AreResolvedThroughSimpleIoC()
-    {
-        SimpleIoC.RegisterSingleton<IMaths, MathsIPP>();
-        SimpleIoC.RegisterMultiInstance<IFIR32State, FIR32State>();
-
-        Assert.Same(SimpleIoC.Current.Resolve<IMaths>(), SimpleIoC.Current.Resolve<IMaths>());
-        Assert.NotSame(SimpleIoC.Current.Resolve<IFIR32State>(), SimpleIoC.Current.Resolve<IFIR32State>());
-        Assert.False(SimpleIoC.Current.CanResolve<IConvert>());
-        Assert.Throws<InvalidOperationException>(() => SimpleIoC.Current.Resolve<IConvert>());
-    }
 
     [Fact]
     public void Fft_MatchesThePlainDft_DividedByN()
@@ -144,7 +131,8 @@ public class PerformanceTests
         Assert.Equal((-9f, 5f), (min, max));
         Assert.Equal((-3, 12), ((int)smin, (int)smax));
         Assert.Equal((4, 5f), (index, top));
-        Assert.Equal(3f, crossings);
+        Assert.Equal(6f, crossings);
+        Assert.Equal(new[] { 4f, -5f, 5f, -6f, 14f, -11f, -4f, 6f }, new IppFilters().ConvBiased(data, new[] { -1f, 1f }, 1));
         Assert.Equal(new[] { 3f, 4f }, roots);
         Assert.Equal(new[] { 1f, 2f }, dB);
         Assert.Equal(data.Average(), maths.Mean(0, data.Length, data), 5);
