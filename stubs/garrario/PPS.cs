@@ -1,6 +1,6 @@
 // Stand-in for the GarraRio back end (the obfuscated "PPS" application model and scope machine), which is
-// not part of this source. It holds one demo scope machine, loads a data file into it (the file's bytes as
-// its captured buffers) and saves them again through the save process, so that the start, file-open and
+// not part of this source. It holds one demo scope machine, loads a data file that it saved (one zip entry
+// per captured buffer) and saves the buffers again through the save process, so that the start, file-open and
 // command-line conversion paths of GarraRio.Wpf run. It does not capture or interpret waveforms.
 using System;
 using System.Collections.Generic;
@@ -148,24 +148,28 @@ namespace PPS
 
         /// <summary>
         ///     Loads the file of <paramref name="settings" />. Returns false when the file was loaded at once
-        ///     (the loaded machine becomes the current one), true when it was not: the file is missing or of a
-        ///     type that this loader does not know, and the current machine stays.
+        ///     (the loaded machine becomes the current one), true when it was not: the file is missing, or is not
+        ///     a data file that this stand-in saved (the only files it can read), and the current machine stays.
         /// </summary>
         public bool LoadFile(LoadFileSettings settings, ref GarraRioFileType fileType, bool showErrors)
         {
             fileType = FileTypes.FromPath(settings.FilePath);
-            if (fileType == GarraRioFileType.Unknown || !File.Exists(settings.FilePath))
+            var buffers = fileType == GarraRioFileType.PsData && File.Exists(settings.FilePath) ? ReadBuffers(settings.FilePath) : null;
+            if (buffers == null)
                 return true;
 
-            application.CurrentMachine = new ScopeMachine(Path.GetFileNameWithoutExtension(settings.FilePath), ReadBuffers(settings.FilePath));
+            application.CurrentMachine = new ScopeMachine(Path.GetFileNameWithoutExtension(settings.FilePath), buffers);
             return false;
         }
 
+        /// <summary>The buffers of a data file that the save process wrote; null for any other file.</summary>
         private static byte[][] ReadBuffers(string path)
         {
             try
             {
                 using var archive = ZipFile.OpenRead(path);
+                if (archive.Entries.Any(e => e.FullName.Length != 9 || !e.FullName.StartsWith("buffer", StringComparison.Ordinal) || !e.FullName.Skip(6).All(char.IsDigit)))
+                    return null;
                 return archive.Entries.OrderBy(e => e.FullName).Select(e =>
                 {
                     using var stream = e.Open();
@@ -176,7 +180,7 @@ namespace PPS
             }
             catch (InvalidDataException)
             {
-                return new[] { File.ReadAllBytes(path) };
+                return null;
             }
         }
     }
