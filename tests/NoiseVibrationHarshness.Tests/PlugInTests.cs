@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NoiseVibrationHarshness.Gui.ChannelSetup;
 using Xunit;
@@ -25,6 +26,14 @@ namespace NoiseVibrationHarshness.Tests
             Assert.All(pages, p => Assert.False(string.IsNullOrEmpty(p.Text)));
             Assert.Contains(pages, p => host.Ui(() => Host.All(p).Any(c => c.GetType().Name == "VibrationView")));
             Assert.Contains(pages, p => host.Ui(() => Host.All(p).OfType<ChannelOptions>().Any()));
+
+            // each box of the channel set-up says where to connect its sensor: its line names the sensor it shows
+            // (the line's texts, written for this build, had no placeholders and read 'Generic format')
+            string Text(NVHBox box, string field) => host.Ui(() => ((Control)typeof(NVHBox).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box)).Text);
+            var boxes = host.Ui(() => Host.All(plugIn).OfType<NVHBox>().ToList());
+            Assert.NotEmpty(boxes);
+            Assert.All(boxes, box => Assert.StartsWith("Connect ", Text(box, "interfaceConnectionLabel")));
+            Assert.All(boxes, box => Assert.Contains(Text(box, "sensorComboBox"), Text(box, "interfaceConnectionLabel")));
         }
 
         // H14: the program closed with the plug-in open ends (here the program a command-line conversion starts: it
