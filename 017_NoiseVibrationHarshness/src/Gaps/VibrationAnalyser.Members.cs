@@ -38,7 +38,7 @@ public partial class VibrationAnalyser
 
         if (overRangeChannels.Length > 0)
         {
-            ShowMessageOnApplicationsStatusBar($"{Properties.Resources.Message_Device_Not_Connected}: {string.Join(", ", overRangeChannels)}");
+            ShowMessageOnApplicationsStatusBar($"Input over range on channel {string.Join(", ", overRangeChannels)}");
         }
     }
 
