@@ -168,7 +168,7 @@ namespace PPS
             try
             {
                 using var archive = ZipFile.OpenRead(path);
-                if (archive.Entries.Any(e => e.FullName.Length != 9 || !e.FullName.StartsWith("buffer", StringComparison.Ordinal) || !e.FullName.Skip(6).All(char.IsDigit)))
+                if (archive.Entries.Any(e => !System.Text.RegularExpressions.Regex.IsMatch(e.FullName, @"^buffer\d{3}\z")))   // the names the save below writes
                     return null;
                 return archive.Entries.OrderBy(e => e.FullName).Select(e =>
                 {
