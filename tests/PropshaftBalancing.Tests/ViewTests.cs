@@ -4,6 +4,7 @@ using System.Drawing.Printing;
 using System.Linq;
 using System.Windows.Forms;
 using MelnoZa.Common;
+using PropshaftBalancing.Analyser.NoPhase;
 using PropshaftBalancing.Analyser.Strobe;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Config.Interfaces;
@@ -48,22 +49,27 @@ namespace PropshaftBalancing.Tests
             return timer;
         }
 
-        [Fact]
-        public void ConfigurationChosenInTheOemMenuSetsTheAnalyser()
+        [Theory]
+        [InlineData("Strobe_Balancing", typeof(StrobeBalanceAnalyser), 6, 4)]
+        [InlineData("Balancing_without_Strobe", typeof(NoPhaseBalanceAnalyser), 4, 6)]   // after its warning
+        public void ConfigurationChosenInTheOemMenuSetsTheAnalyser(string category, Type analyserType, int positions, int steps)
         {
             var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
-            using var timer = ClickThroughMenu(tag => tag is BalancingCategory { Description: "Strobe_Balancing" },
-                                               tag => tag is NutStrobeBalancingConfig);
+            using var timer = ClickThroughMenu(tag => tag is BalancingCategory c && c.Description == category,
+                                               tag => tag is NutBalancingConfig);
+            using var warning = new Timer { Interval = 200 };
+            warning.Tick += (_, _) => Application.OpenForms.OfType<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm")?.AcceptButton?.PerformClick();
+            warning.Start();
 
             var view = Assert.IsType<GenericBalancingUI>(plugIn.Control);
             using var host = new Form();
             host.Controls.Add(view);
             host.Show();
 
-            var analyser = Assert.IsType<StrobeBalanceAnalyser>(view.Analyser);
-            Assert.Equal(6, ((INutPlacementBalanceConfig)analyser.Config).NumberOfPositions);
-            Assert.Equal(4, view.Controls.Find("_tblAnalyserUI", true).Single().Controls.OfType<ActiveButton>().Count());
-            Assert.Equal(analyser.Config.DesiredRPMRange, view.Controls.Find("_balancingRun", true).OfType<BalancingRunControl>().Single().DesiredRPMRange);
+            Assert.IsType(analyserType, view.Analyser);
+            Assert.Equal(positions, ((INutPlacementBalanceConfig)view.Analyser.Config).NumberOfPositions);
+            Assert.Equal(steps, view.Controls.Find("_tblAnalyserUI", true).Single().Controls.OfType<ActiveButton>().Count());
+            Assert.Equal(view.Analyser.Config.DesiredRPMRange, view.Controls.Find("_balancingRun", true).OfType<BalancingRunControl>().Single().DesiredRPMRange);
         }
 
         [Fact]
