@@ -25,6 +25,9 @@ namespace Velbebex.Windows.Forms
         {
             if (this.DropDownStyle == ComboBoxStyle.DropDownList)
             {
+                if (this.DroppedDown) // a pick in the open list is asked about when it closes (Mono commits before)
+                    return;
+
                 if (lastSelectedIndexValueByUser != this.SelectedIndex)
                 {
                     if (IsUserIndexChangeConfirmed())
@@ -57,7 +60,7 @@ namespace Velbebex.Windows.Forms
         {
             if (this.DropDownStyle == ComboBoxStyle.DropDownList)
             {
-                if (changingSelectedIndexProgrammatically)
+                if (changingSelectedIndexProgrammatically || this.DroppedDown)
                     return;
 
                 if (lastSelectedIndexValueByUser != this.SelectedIndex)
@@ -71,6 +74,17 @@ namespace Velbebex.Windows.Forms
                 base.OnSelectedIndexChanged(e);
             }
 
+        }
+
+        protected override void OnDropDownClosed(EventArgs e)
+        {
+            base.OnDropDownClosed(e);
+
+            if (this.DropDownStyle == ComboBoxStyle.DropDownList)
+            {
+                OnSelectionChangeCommitted(e);
+                OnSelectedIndexChanged(e);
+            }
         }
 
         protected override void OnEnter(EventArgs e)

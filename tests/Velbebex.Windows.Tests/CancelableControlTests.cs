@@ -106,13 +106,52 @@ public class CancelableComboBoxTests
     }
 
     // On a pick Windows moves the list's selection, then sends CBN_SELENDOK (SelectionChangeCommitted) and then
-    // CBN_SELCHANGE (SelectedIndexChanged). Mono raises the two the other way round, so the control never gets to ask
-    // there; the test moves Mono's selection (ComboBox.selected_index) and raises the two in the Windows order.
+    // CBN_SELCHANGE (SelectedIndexChanged). Mono raises the two the other way round (the next test); this one moves
+    // Mono's selection (ComboBox.selected_index) and raises the two in the Windows order.
     private static void PickAsWindowsDoes(ComboBox comboBox, int index)
     {
         const BindingFlags nonPublic = BindingFlags.NonPublic | BindingFlags.Instance;
         typeof(ComboBox).GetField("selected_index", nonPublic)!.SetValue(comboBox, index);
         typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", nonPublic)!.Invoke(comboBox, [EventArgs.Empty]);
         typeof(ComboBox).GetMethod("OnSelectedIndexChanged", nonPublic)!.Invoke(comboBox, [EventArgs.Empty]);
+    }
+
+    // A click in Mono's open list: SelectedIndexChanged, then SelectionChangeCommitted, then the list closes. The
+    // control asks (a prompt closes the list), then takes the pick, its owner's handler running, or puts it back.
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ComboBoxAsksBeforeAPickClickedInMonosOpenList(bool cancel)
+    {
+        using var form = new Form();
+        var comboBox = new CancelableComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
+        form.Controls.Add(comboBox);
+        comboBox.Items.AddRange(["first", "second", "third"]);
+        comboBox.SelectedIndex = 0;
+        form.Show();
+        ComboBoxChangedCancelableEventArgs? asked = null;
+        int committed = 0, indexChanged = 0;
+        comboBox.UserIndexChangeConfirmation += (_, e) =>
+        {
+            asked = e;
+            comboBox.DroppedDown = false; // as a prompt does
+            e.Cancel = cancel;
+        };
+        comboBox.SelectionChangeCommitted += (_, _) => committed++;
+        comboBox.SelectedIndexChanged += (_, _) => indexChanged++;
+
+        comboBox.DroppedDown = true;
+        const BindingFlags nonPublic = BindingFlags.NonPublic | BindingFlags.Instance;
+        var list = typeof(ComboBox).GetField("listbox_ctrl", nonPublic)!.GetValue(comboBox);
+        list.GetType().GetMethod("OnMouseUp", nonPublic)!
+            .Invoke(list, [new MouseEventArgs(MouseButtons.Left, 1, 5, comboBox.ItemHeight * 2 + 5, 0)]); // on 'third'
+
+        Assert.NotNull(asked);
+        Assert.Equal(0, asked!.ChangingFromIndex);
+        Assert.Equal(2, asked.ChangingToIndex);
+        Assert.False(comboBox.DroppedDown);
+        Assert.Equal(cancel ? 0 : 2, comboBox.SelectedIndex);
+        Assert.Equal(cancel ? 0 : 1, committed);
+        Assert.Equal(cancel ? 0 : 1, indexChanged);
     }
 }
