@@ -291,7 +291,7 @@ namespace NoiseVibrationHarshness
             if (this.analysisHost != null)
             {
                 this.analysisHost.Close();
-                this.analysisHost.Dispose();
+                this.analysisHost?.Dispose(); // null when Close raised FormClosed at once (Mono), which came here again
             }
 
             this.analysisHost = wizardForm;

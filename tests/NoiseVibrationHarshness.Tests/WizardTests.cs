@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -23,6 +25,27 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("PSConnectStage", host.SetupWizardSteps[1]);
             Assert.Contains("GarraRio not detected", host.SetupWizardTexts);
             Assert.Contains("Searching for a GarraRio scope...", host.SetupWizardTexts);
+        }
+
+        // N2: the welcome step's "skip the set-up" leads to the completed step, which shows the Record and analyze tab;
+        // its Finish closes the wizard (under Mono, Close raises FormClosed at once, which hands the wizard back again).
+        [Fact]
+        public void N02_SkippingTheSetUpFinishesOnTheRecordAndAnalyzeTab()
+        {
+            var plugIn = host.OpenPlugIn();
+            host.Ui(() =>
+            {
+                const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
+                var wizard = (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
+                var capture = typeof(VibrationAnalyser).GetField("captureController", Inner).GetValue(plugIn);
+                wizard.GetType().GetMethod("SetConverter", Inner).Invoke(wizard, new[] { capture.GetType().GetProperty("ScopeDevice").GetValue(capture) });
+                wizard.Show();
+                ((Button)wizard.Controls.Find("button3", true)[0]).PerformClick(); // skip the set-up
+                Assert.Equal(3, ((TabControl)typeof(VibrationAnalyser).GetField("mainTabs", Inner).GetValue(plugIn)).SelectedIndex);
+                ((Button)wizard.Controls.Find("Next", true)[0]).PerformClick(); // Finish
+                Assert.False(wizard.Visible);
+            });
         }
     }
 }

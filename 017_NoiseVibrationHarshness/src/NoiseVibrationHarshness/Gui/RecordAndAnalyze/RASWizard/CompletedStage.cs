@@ -96,7 +96,7 @@ internal sealed class CompletedStageStep : BaseStepNoHelp, IMoveToTabNotifier
 	protected override void OnShowStep(ShowStepEventArgs args)
 	{
 		base.OnShowStep(args);
-		InvokeMoveToTabEvent((NVHTab)6);
+		InvokeMoveToTabEvent(NVHTab.RecordAnalyse);
 	}
 
 	private void lnk_Help_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
