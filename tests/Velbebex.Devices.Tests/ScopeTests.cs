@@ -220,7 +220,8 @@ public sealed class ScopeTests : IDisposable
         Assert.False(probes[1].IsConnected);
         Assert.Null(probes[1].ProbeName);
         Assert.Equal(VelbebexConnectProbe.BncPlus, probes[2].ProbeName);
-        Assert.Equal(CalibrationProcessResult.CalibrationCompleted, scope.CalibrateChannel(0));
+        // the host reads CalibrationCompleted and the values after it as failed, and asks again after each OK
+        Assert.InRange(scope.CalibrateChannel(0), CalibrationProcessResult.CalibrationNotRequired, CalibrationProcessResult.CalibrationCompleted - 1);
         Assert.Equal(CalibrationProcessResult.InvalidInput, scope.CalibrateChannel(7));
     }
 

@@ -225,7 +225,7 @@ namespace Velbebex.Common.Dal.DeviceProbes
                 return CalibrationProcessResult.CalibrationNotRequired;
 
             return device.CalibrateProbe(channel) == StandardDriverStatusCode.Ok
-                ? CalibrationProcessResult.CalibrationCompleted
+                ? CalibrationProcessResult.CalibrationSucceeded
                 : CalibrationProcessResult.CalibrationFailed;
         }
     }

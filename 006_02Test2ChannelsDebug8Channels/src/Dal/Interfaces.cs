@@ -62,14 +62,15 @@ namespace Velbebex.Interfaces.DalDefinitions
 namespace Velbebex.Interfaces.DalDefinitions.Probes
 {
     /// <summary>
-    /// Outcome of calibrating an intelligent probe.
+    /// Outcome of calibrating an intelligent probe; the host reads CalibrationCompleted and the values after it as failed.
     /// </summary>
     public enum CalibrationProcessResult
     {
         InvalidInput = 0,
         CalibrationNotRequired,
-        CalibrationFailed,
+        CalibrationSucceeded,
         CalibrationCompleted,
+        CalibrationFailed,
         CalibrationProcessResultCount,
     }
 }
