@@ -18,7 +18,6 @@ namespace PropshaftBalancing.Wizard.Stages
             layout.Controls.Add(new PictureBox { Image = Resources.Optocoupler, SizeMode = PictureBoxSizeMode.Zoom, Dock = DockStyle.Fill }, 0, 1);
             Controls.Add(layout);
             Controls.SetChildIndex(layout, 0);
-            Controls.SetChildIndex(Description, 0);
         }
     }
 
