@@ -91,6 +91,26 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void TheMountOpticalSensorAndFlangeStepsShowTheirTextsBelowTheDescriptionLine()
+        {
+            using var wizard = Wizard((NutStrobeBalancingConfig)StandardBalancingConfigurations.M156Prop);
+            foreach (var step in new[] { wizard.GetStep("MountOptoStage"), wizard.GetStep("NutPlacementConfigStage") })
+            {
+                step.Size = new System.Drawing.Size(500, 300);                   // as the wizard's step panel docks it
+                var description = step.Controls.Find("Description", false).Single();
+                IEnumerable<Control> texts(Control c) => c.Controls.Cast<Control>().Where(k => k != description)
+                    .SelectMany(k => k is Label or CheckBox && k.Text != "" ? [k] : texts(k));
+                foreach (var text in texts(step))
+                {
+                    var at = text.Bounds;
+                    for (var parent = text.Parent; parent != step; parent = parent.Parent)
+                        at.Offset(parent.Location);
+                    Assert.True(at.Top >= description.Bottom && at.Bottom <= step.Height, $"{step.Name}: '{text.Text}' at {at}");
+                }
+            }
+        }
+
+        [Fact]
         public void WizardTakesTheWeightStagesOfTheConfigurationAndSetsItsSpeed()
         {
             var nuts = (NutStrobeBalancingConfig)StandardBalancingConfigurations.M156Prop;
