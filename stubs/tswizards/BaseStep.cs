@@ -58,7 +58,7 @@ namespace TSWizards
         public string StepDescription
         {
             get { return Description.Text; }
-            set { Description.Text = value; }
+            set { Description.Text = value; Description.Visible = !string.IsNullOrEmpty(value); } // an empty line hides nothing under it
         }
 
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
