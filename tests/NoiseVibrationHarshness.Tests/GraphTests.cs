@@ -71,5 +71,38 @@ namespace NoiseVibrationHarshness.Tests
             var pixels = Enumerable.Range(x - 20, 40).SelectMany(i => Enumerable.Range(plot.Top + 1, plot.Height - 2).Select(j => bitmap.GetPixel(i, j).ToArgb()));
             Assert.Contains(spectrum.GraphLineStyle.Color.ToArgb(), pixels);
         }
+
+        // N4: results the analysis thread hands to the bar graph view before it has a window are shown once it gets one,
+        // on the window's thread (Mono answers InvokeRequired false for a control without a handle, so the thread filled
+        // the bars while the UI thread painted them: 'Collection was modified' as the Bar graph button was pressed).
+        [Fact]
+        public void N04_TheBarGraphTakesTheAnalysisOnTheWindowsThread()
+        {
+            var plugIn = host.OpenPlugIn();
+            Spectrum(host, plugIn, 180);
+            var fft = host.Ui(() => Host.All(plugIn).First(c => c.GetType().Name == "FftGraphPanel"));
+            var results = Host.WaitFor(() => host.Ui(() => fft.GetType().BaseType.GetMethod("GetCurrentResults", Private).Invoke(fft, null) as AnalyserUnit.VibrationAnalyserAllChannelResults)
+                is { } r && r.FftResultsForCurrentDisplayMode.Any(c => c != null) ? r : null);
+            var panel = host.Ui(() =>
+            {
+                var view = (Control)System.Activator.CreateInstance(typeof(VibrationAnalyser).Assembly.GetType("VibrationReportPanel"));
+                view.Visible = false;
+                host.Form.Controls.Add(view);
+                return view;
+            });
+            var graph = panel.GetType().GetField("graphControlKnown", Private).GetValue(panel);
+            var data = (BrivaVik.IChangeable)graph.GetType().GetProperty("Data").GetValue(graph);
+            var threads = new System.Collections.Concurrent.ConcurrentBag<int>();
+            data.Changed += (s, e) => threads.Add(System.Threading.Thread.CurrentThread.ManagedThreadId);
+
+            var analysis = new System.Threading.Thread(() => panel.GetType().GetMethod("ApplyResults").Invoke(panel, new object[] { results, new Request(new Velbebex.Numerics.NumericRange<double>(1.5, 3.5)) }));
+            analysis.Start();
+            analysis.Join();
+            host.Ui(() => panel.Visible = true);
+            host.Ui(() => host.Form.Controls.Remove(panel));
+
+            Assert.NotEmpty(threads);
+            Assert.All(threads, t => Assert.Equal(host.Thread.ManagedThreadId, t));
+        }
     }
 }

@@ -42,6 +42,10 @@ internal abstract class ResultsControlBase : PrintableAnalysisControl
 
 	#region Methods
 
+	// as .NET answers it, also where Mono answers false: without a handle, and while the handle is being made (in
+	// OnHandleCreated); the analysis thread then filled the view's bars while the UI thread filled and painted them
+	private new bool InvokeRequired => base.InvokeRequired || TopLevelControl is { InvokeRequired: true };
+
 	protected VibrationAnalyserAllChannelResults? GetCurrentResults()
 	{
 		return _analysisResults;
