@@ -98,6 +98,7 @@ namespace PropshaftBalancing.Tests
             {
                 step.Size = new System.Drawing.Size(500, 300);                   // as the wizard's step panel docks it
                 var description = step.Controls.Find("Description", false).Single();
+                var top = description.Text == "" ? 0 : description.Bottom;      // an empty description line is hidden
                 IEnumerable<Control> texts(Control c) => c.Controls.Cast<Control>().Where(k => k != description)
                     .SelectMany(k => k is Label or CheckBox && k.Text != "" ? [k] : texts(k));
                 foreach (var text in texts(step))
@@ -105,7 +106,7 @@ namespace PropshaftBalancing.Tests
                     var at = text.Bounds;
                     for (var parent = text.Parent; parent != step; parent = parent.Parent)
                         at.Offset(parent.Location);
-                    Assert.True(at.Top >= description.Bottom && at.Bottom <= step.Height, $"{step.Name}: '{text.Text}' at {at}");
+                    Assert.True(at.Top >= top && at.Bottom <= step.Height, $"{step.Name}: '{text.Text}' at {at}");
                 }
             }
         }
