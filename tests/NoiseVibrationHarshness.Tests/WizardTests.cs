@@ -38,8 +38,7 @@ namespace NoiseVibrationHarshness.Tests
                 const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
                 typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
                 var wizard = (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
-                var capture = typeof(VibrationAnalyser).GetField("captureController", Inner).GetValue(plugIn);
-                wizard.GetType().GetMethod("SetConverter", Inner).Invoke(wizard, new[] { capture.GetType().GetProperty("ScopeDevice").GetValue(capture) });
+                wizard.GetType().GetMethod("SetConverter", Inner).Invoke(wizard, new object[] { MelnoZa.ScopeDeviceManager.Device }); // the plug-in's scope (OpenPlugIn waits for it)
                 wizard.Show();
                 ((Button)wizard.Controls.Find("button3", true)[0]).PerformClick(); // skip the set-up
                 Assert.Equal(3, ((TabControl)typeof(VibrationAnalyser).GetField("mainTabs", Inner).GetValue(plugIn)).SelectedIndex);
