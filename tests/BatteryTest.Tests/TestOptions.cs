@@ -17,7 +17,7 @@ internal sealed class TestOptions : ICommonOptions
     public bool Valid { get; set; } = true;
     public int Count => options.Count;
     public IEnumerable<string> Keys => options.Keys;
-    public MeasurementSystems MeasurementSystemValue => MeasurementSystems.International;
+    public MeasurementSystems MeasurementSystemValue => MeasurementSystems.Metric;
     public Option Option(string key) => options.TryGetValue(key, out Option o) ? o : null;
     public bool Contains(string optionName) => options.ContainsKey(optionName);
 

@@ -304,16 +304,17 @@ public sealed class HostJobTests
         host.Drive<Form>(host.MenuItem("FileMenu", "ViewMenuItem").PerformClick, "PreferencesForm", preferences =>
         {
             var system = preferences.Controls.Find("_measurementSystemCombobox", true).OfType<ComboBox>().Single();
+            Assert.Equal(system.Items.Count, system.Items.Cast<MeasurementSystemItem>().Select(i => i.Value).Distinct().Count());
             Assert.Equal(new[] { "\u00B0C", "\u00B0F" }, preferences.Controls.Find("_temperatureTypeCombobox", true).OfType<ComboBox>().Single().Items.Cast<object>().Select(i => i.ToString()));
-            system.SelectedItem = system.Items.Cast<MeasurementSystemItem>().First(i => i.Value == MeasurementSystems.US);
+            system.SelectedItem = system.Items.Cast<MeasurementSystemItem>().First(i => i.Value == MeasurementSystems.Imperial);
             preferences.Controls.Find("_okButton", true).OfType<Button>().Single().PerformClick();
         });
 
         var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
-        Assert.Equal(MeasurementSystems.US, options.Option(UserPreferenceKeywords.MeasurementSystem).Value);
+        Assert.Equal(MeasurementSystems.Imperial, options.Option(UserPreferenceKeywords.MeasurementSystem).Value);
         Assert.Same(TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Mph, ((BrivaVik.Units.Unit)options.Option(UserPreferenceKeywords.AppSpeedUnits).Value).Base);
         Assert.Same(BrivaVik.Units.StaticUnits.TemperatureF, ((BrivaVik.Units.Unit)options.Option(UserPreferenceKeywords.AppTemperatureUnits).Value).Base);
-        Assert.Equal(MeasurementSystems.US.ToString(), Preferences.Instance[UserPreferenceKeywords.MeasurementSystem]);
+        Assert.Equal(MeasurementSystems.Imperial.ToString(), Preferences.Instance[UserPreferenceKeywords.MeasurementSystem]);
     }
 
     [Fact]
@@ -404,7 +405,7 @@ public sealed class HostJobTests
         Assert.True(File.Exists(Path.Combine(Host.UserData, Constants.KeyVehicleLibraryFilename)));
         var log = System.Xml.Linq.XDocument.Load(Directory.GetFiles(Host.UserData, "RvdTrace-*.xml").Single());
         Assert.Contains(log.Root.Elements("Connection"), e => e.Value.Contains("deviceSerial=" + serial));
-        Assert.Contains("<MeasurementSystem>" + MeasurementSystems.US + "</MeasurementSystem>", File.ReadAllText(Path.Combine(Host.UserData, "Preferences.xml")));
+        Assert.Contains("<MeasurementSystem>" + MeasurementSystems.Imperial + "</MeasurementSystem>", File.ReadAllText(Path.Combine(Host.UserData, "Preferences.xml")));
         Assert.Contains("Hillman", File.ReadAllText(Path.Combine(Host.UserData, Constants.KeyVehicleLibraryFilename)));
     }
 

@@ -61,7 +61,7 @@ namespace MelnoZa
 
                 if (!result.HasValue || result.Value == MeasurementSystems.Default)
                 {
-                    result = RegionInfo.CurrentRegion.IsMetric ? MeasurementSystems.International : MeasurementSystems.Imperial;
+                    result = RegionInfo.CurrentRegion.IsMetric ? MeasurementSystems.Metric : MeasurementSystems.Imperial;
                 }
 
                 return result.Value;

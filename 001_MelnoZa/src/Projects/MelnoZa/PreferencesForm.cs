@@ -193,7 +193,7 @@ public partial class PreferencesForm :
                         MeasurementSystems.Metric;
                 } else {
                     measurementSystems =
-                        MeasurementSystems.US;
+                        MeasurementSystems.Imperial;
                 }
 
                 Tracer.WriteInfo(
@@ -215,7 +215,7 @@ public partial class PreferencesForm :
 
                     break;
 
-                case MeasurementSystems.US:
+                case MeasurementSystems.Imperial:
                     _temperatureTypeCombobox.SelectedItem =
                         StaticUnits.TemperatureF;
 

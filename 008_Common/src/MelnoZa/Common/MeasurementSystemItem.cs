@@ -21,7 +21,7 @@ public class MeasurementSystemItem
             case MeasurementSystems.UserDefined:
                 retval = Properties.Resources.MeasurementSystems_UserDefined;
                 break;
-            case MeasurementSystems.ComputerDefault:
+            case MeasurementSystems.Default:
                 retval = Resources.MeasurementSystems_Default +
                     " (" + (RegionInfo.CurrentRegion.IsMetric ? Resources.MeasurementSystems_Metric : Resources.MeasurementSystems_Imperial) + ")";
                 break;

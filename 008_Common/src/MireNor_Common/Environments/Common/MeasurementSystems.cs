@@ -21,9 +21,6 @@ namespace MelnoZa.Common
       /// Imperial, scopes with a choice will probably use F and inches/feet/feet per second.
       /// </summary>
       Imperial = 1,
-      Invalid = -3,
-      ComputerDefault = Default,
-      International = Metric,
-      US = Imperial
+      Invalid = -3
    }
 }

@@ -48,7 +48,7 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 			}
 			var diameter = tire.Diameter;
 			var uom = "mm";
-			if (Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().MeasurementSystemValue == MeasurementSystems.US)
+			if (Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().MeasurementSystemValue == MeasurementSystems.Imperial)
 			{
 				diameter = diameter * MILIMETER_TO_INCH_FACTOR;
 				uom = "in";
