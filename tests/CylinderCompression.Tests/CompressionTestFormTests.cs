@@ -114,4 +114,16 @@ public class CompressionTestFormTests
         Assert.Equal(11.5, saved.CompressionRatio);
         form.Close();
     });
+
+    [Fact]
+    public void SignalBeforeACaptureShowsTheEmptyView() => Host.OnWindowThread(() =>
+    {
+        using var form = new Form();
+        var plugIn = Open(form);
+        All(plugIn).OfType<Button>().Single(b => b.Text == "Signal").PerformClick();
+        var view = All(plugIn).OfType<CylinderCompression.Controls.CompressionSignalView>().Single();
+        Assert.True(view.Height > 0);
+        view.DrawToBitmap(new Bitmap(view.Width, view.Height), view.ClientRectangle);
+        form.Close();
+    });
 }

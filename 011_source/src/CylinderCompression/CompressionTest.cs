@@ -1319,7 +1319,7 @@ namespace CylinderCompression
             this.view.Grid = grid;
             this.view.GridVisible = true;
             this.view.Location = new Point(0, 0);
-            this.view.MasterYAxis = 1;
+            this.view.MasterYAxis = 0;
             this.view.MouseMode = MouseModes.PanX_PanY_ZoomAnywhere;
             this.view.MouseZooming = ScrollBars.None;
             this.view.Name = "signalView1";
