@@ -40,7 +40,7 @@ namespace NoiseVibrationHarshness.Tests
             }
 
             var lines = File.ReadAllLines(Export(new CsvDataRangeExporter(manager, settings), "range.csv"));
-            int column = Array.FindIndex(lines[0].Split(','), h => h.Trim().StartsWith("2:")); // the microphone's channel
+            int column = Array.FindIndex(lines[0].Split(','), h => h.Trim().StartsWith("Channel 2")); // the microphone's channel
             var csv = lines.Skip(1).Select(l => l.Split(',')).ToArray();
             Assert.InRange(csv.Length, 15999, 16000);
             Assert.Equal(1.5, double.Parse(csv[0][0]), 3);

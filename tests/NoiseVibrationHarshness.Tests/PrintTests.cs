@@ -38,5 +38,16 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(3, parts);
             Assert.Single(pages);
         }
+
+        // N17: a channel's results are named by the channel: the name that titles its graph on the report's first page
+        // (and its column in a CSV export) read "2: disabled" for the microphone, an enabled channel.
+        [Fact]
+        public void N17_AChannelsResultsAreNamedByTheChannel()
+        {
+            var plugIn = host.OpenPlugIn();
+            var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+
+            Assert.Equal("Channel 2", host.Ui(() => settings.ChannelsConfiguration.ConfigurationBehaviour.GetChannelDisplayNameForResults(new MelnoZa.Common.ScopeChannelIndex(1), false)));
+        }
     }
 }
