@@ -36,6 +36,29 @@ namespace NoiseVibrationHarshness.Tests
             Assert.All(boxes, box => Assert.Contains(Text(box, "sensorComboBox"), Text(box, "interfaceConnectionLabel")));
         }
 
+        // N1 (the record and analyse toolbar): Channel info opens the channel list at its size: the drop-down (written for
+        // this build) kept the size the list had before it was filled (4 x 9 pixels) and its host left the list where it
+        // centred it in that, half its height above the top
+        [Fact]
+        public void N01_ChannelInfoShowsTheChannelList()
+        {
+            var plugIn = host.OpenPlugIn();
+
+            var (popup, list) = host.Ui(() =>
+            {
+                Host.All(plugIn).OfType<Gui.AudioStyleControls>().Single().Controls.OfType<ToolStrip>().Single().Items["ChannelInformation"].PerformClick();
+                var view = Host.All(plugIn).First(c => c.GetType().Name == "VibrationView");
+                Control Field(string name) => (Control)view.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
+                var shown = (Field("_channelInfoPopup").Bounds, Field("_channelInfoForm").Bounds);
+                ((ToolStripDropDown)Field("_channelInfoPopup")).Close();
+                return shown;
+            });
+
+            Assert.True(list.Height > 50, $"the list is {list}");
+            Assert.Equal(list.Size, popup.Size);
+            Assert.Equal(System.Drawing.Point.Empty, list.Location);
+        }
+
         // H14: the program closed with the plug-in open ends (here the program a command-line conversion starts: it
         // opens a saved test in the plug-in, exports it and exits); the plug-in's generic host, stopped but never
         // disposed, held the process about a minute ("Waiting for the host to be disposed").

@@ -6,7 +6,7 @@ namespace MelnoZa.Common.Controls
 {
     /// <summary>
     /// A drop-down that shows one control (a channel information list, the compensation values) beside another
-    /// control; the second argument of the constructor tells whether it may be resized with its content.
+    /// control, at the size that control takes as it fills itself; the constructor's second argument is kept as Resizable.
     /// </summary>
     public class Popup : ToolStripDropDown
     {
@@ -24,6 +24,7 @@ namespace MelnoZa.Common.Controls
             var host = new ToolStripControlHost(content) { AutoSize = false, Padding = Padding.Empty, Margin = Padding.Empty };
             Items.Add(host);
             Size = content.Size;
+            content.SizeChanged += (sender, e) => Size = content.Size;
             content.Disposed += (sender, e) => Close();
         }
 
@@ -37,6 +38,7 @@ namespace MelnoZa.Common.Controls
             if (Items.Count > 0)
             {
                 Items[0].Size = Size;
+                content.Location = Point.Empty;
             }
         }
 
