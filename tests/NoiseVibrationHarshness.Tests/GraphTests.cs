@@ -72,6 +72,27 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Contains(spectrum.GraphLineStyle.Color.ToArgb(), pixels);
         }
 
+        // N4: the Time domain view shows the selection's recording: its graph's time axis spans the graph's signal (the
+        // graphs do not scale themselves, and the axis stayed at 0 to 1 s, before the recording: an empty graph).
+        [Fact]
+        public void N04_TheTimeDomainGraphsAxisSpansItsSignal()
+        {
+            var plugIn = host.OpenPlugIn();
+            Spectrum(host, plugIn, 180);
+            RadioButton View(string name) => Host.All(plugIn).OfType<RadioButton>().Single(b => b.Name == name);
+            host.Ui(() => View("timeDomainRadioButton").Checked = true);
+            try
+            {
+                var graph = Host.WaitFor(() => host.Ui(() => Host.All(plugIn).OfType<BrivaVik.Controls.SignalView>().FirstOrDefault(g => g.GetType().Name == "YAxisRangeControl" && g.Channel[0].Signal != null)));
+                var (axis, signal) = host.Ui(() => (graph.RangeX, graph.Channel[0].Signal.RangeX));
+                Assert.Equal(new[] { signal.Low, signal.High }, new[] { axis.Low, axis.High });
+            }
+            finally
+            {
+                host.Ui(() => View("frequencyRadioButton").Checked = true);
+            }
+        }
+
         // N4: results the analysis thread hands to the bar graph view before it has a window are shown once it gets one,
         // on the window's thread (Mono answers InvokeRequired false for a control without a handle, so the thread filled
         // the bars while the UI thread painted them: 'Collection was modified' as the Bar graph button was pressed).

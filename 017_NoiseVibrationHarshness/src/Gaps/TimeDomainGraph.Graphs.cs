@@ -44,6 +44,7 @@ internal sealed partial class TimeDomainGraph
         foreach (var graph in gears.OfType<YAxisRangeControl>())
         {
             graph.Channel[0].Signal = signals?.FirstOrDefault(signal => signal.Label == graph.Title.Text)?.Data;
+            graph.RangeX = graph.TotalRangeX; // the graphs do not scale themselves (SetTimeDomainSignalViewAppearance)
         }
 
         foreach (var graph in gears.OfType<ObdiiTimeDomainSubGraph>())
