@@ -291,7 +291,10 @@ namespace NoiseVibrationHarshness
             if (this.analysisHost != null)
             {
                 this.analysisHost.Close();
-                this.analysisHost?.Dispose(); // null when Close raised FormClosed at once (Mono), which came here again
+                if (this.analysisHost?.Modal == false) // null when Close raised FormClosed at once (Mono), which came here again; a wizard inside its ShowDialog is disposed by ShowSetupDialog when that returns
+                {
+                    this.analysisHost.Dispose();
+                }
             }
 
             this.analysisHost = wizardForm;

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -45,6 +47,27 @@ namespace NoiseVibrationHarshness.Tests
                 ((Button)wizard.Controls.Find("Next", true)[0]).PerformClick(); // Finish
                 Assert.False(wizard.Visible);
             });
+        }
+
+        // N2: "Load a saved test" closes the wizard and runs the host's Open inside the click (its file dialog is
+        // cancelled here); the wizard's ShowDialog then returns. Disposed inside its ShowDialog, Mono's wizard waited
+        // for a quit message that the Open's own message pumping took: the host froze.
+        [Fact]
+        public void N02_LoadingASavedTestFromTheWizardEndsItsDialog()
+        {
+            var plugIn = host.OpenPlugIn();
+            const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
+            var wizard = host.Ui(() =>
+            {
+                typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
+                return (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
+            });
+            var shown = host.Form.BeginInvoke(new Action(() => typeof(VibrationAnalyser).GetMethod("ShowSetupDialog", Inner).Invoke(plugIn, null)));
+            Host.WaitUntil(() => host.Ui(() => wizard.Visible));
+            host.Form.BeginInvoke(new Action(() => ((Button)wizard.Controls.Find("button2", true)[0]).PerformClick())); // load a saved test
+            Host.WaitUntil(() => host.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm")) is { } files
+                && host.Form.BeginInvoke(new Action(files.Close)) != null);
+            Host.WaitUntil(() => shown.IsCompleted, 10);
         }
     }
 }

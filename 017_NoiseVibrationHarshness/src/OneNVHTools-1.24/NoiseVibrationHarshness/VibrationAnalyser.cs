@@ -233,7 +233,8 @@ namespace NoiseVibrationHarshness
                 && advancedOptions.EnableNvhWizard
                 && !ErrorMessageHandler.SuppressGraphicalUserInterface)
             {
-                GetWizardForm().ShowDialog(this);
+                using (var wizard = GetWizardForm()) // disposed once shown: Mono's ShowDialog may never end for a dialog disposed inside it
+                    wizard.ShowDialog(this);
                 return;
             }
 
