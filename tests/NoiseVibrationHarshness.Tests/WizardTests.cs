@@ -11,7 +11,16 @@ namespace NoiseVibrationHarshness.Tests
     {
         private readonly Host host;
 
+        private const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
+
         public WizardTests(Host host) => this.host = host;
+
+        // the plug-in's set-up wizard, made as the plug-in makes it (on the window's thread)
+        private static Form RunSetupWizard(object plugIn)
+        {
+            typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
+            return (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
+        }
 
         // N2: opening the plug-in with its button shows its set-up wizard, once the plug-in has the host's scope, on the
         // welcome step, which offers to skip to the recording; its "new test" button moves on to the scope step, which
@@ -37,9 +46,7 @@ namespace NoiseVibrationHarshness.Tests
             var plugIn = host.OpenPlugIn();
             host.Ui(() =>
             {
-                const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
-                typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
-                var wizard = (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
+                var wizard = RunSetupWizard(plugIn);
                 wizard.GetType().GetMethod("SetConverter", Inner).Invoke(wizard, new object[] { MelnoZa.ScopeDeviceManager.Device }); // the plug-in's scope (OpenPlugIn waits for it)
                 wizard.Show();
                 ((Button)wizard.Controls.Find("button3", true)[0]).PerformClick(); // skip the set-up
@@ -56,12 +63,7 @@ namespace NoiseVibrationHarshness.Tests
         public void N02_LoadingASavedTestFromTheWizardEndsItsDialog()
         {
             var plugIn = host.OpenPlugIn();
-            const BindingFlags Inner = BindingFlags.NonPublic | BindingFlags.Instance;
-            var wizard = host.Ui(() =>
-            {
-                typeof(VibrationAnalyser).GetMethod("RunSetupWizard", Inner).Invoke(plugIn, null);
-                return (Form)typeof(VibrationAnalyser).GetMethod("GetWizardForm", Inner).Invoke(plugIn, null);
-            });
+            var wizard = host.Ui(() => RunSetupWizard(plugIn));
             var shown = host.Form.BeginInvoke(new Action(() => typeof(VibrationAnalyser).GetMethod("ShowSetupDialog", Inner).Invoke(plugIn, null)));
             Host.WaitUntil(() => host.Ui(() => wizard.Visible));
             host.Form.BeginInvoke(new Action(() => ((Button)wizard.Controls.Find("button2", true)[0]).PerformClick())); // load a saved test
