@@ -91,10 +91,10 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
-        public void TheMountOpticalSensorAndFlangeStepsShowTheirTextsBelowTheDescriptionLine()
+        public void TheMountOpticalSensorFlangeAndSignalStrengthStepsShowTheirTextsBelowTheDescriptionLine()
         {
             using var wizard = Wizard((NutStrobeBalancingConfig)StandardBalancingConfigurations.M156Prop);
-            foreach (var step in new[] { wizard.GetStep("MountOptoStage"), wizard.GetStep("NutPlacementConfigStage") })
+            foreach (var step in new[] { "MountOptoStage", "NutPlacementConfigStage", "SensorSignalStrengthStageBalancing" }.Select(wizard.GetStep))
             {
                 step.Size = new System.Drawing.Size(500, 300);                   // as the wizard's step panel docks it
                 var description = step.Controls.Find("Description", false).Single();
