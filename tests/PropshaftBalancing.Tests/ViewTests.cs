@@ -73,6 +73,46 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void OemMenuListsOnlyWizardConfigurationsAndLeadsToTheEditorLaidOutOnItsWholeForm()
+        {
+            var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
+            var lists = new List<string[]>();
+            Rectangle root = default;
+            Size client = default;
+            using var timer = new Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                if (Application.OpenForms.OfType<BalanceSelection>().FirstOrDefault(f => f.Visible) is { } editor)
+                {
+                    (root, client) = (Find<TableLayoutPanel>(editor, "tlpnlRoot").Bounds, editor.ClientSize);
+                    Find<RadioButton>(editor, "rbFreeStartingPoint").Checked = true;
+                    Find<Button>(editor, "btnOk").PerformClick();
+                }
+                else if (Application.OpenForms.OfType<OemBalanceSelection>().FirstOrDefault(f => f.Visible) is { } menu)
+                {
+                    var buttons = menu.Controls.OfType<TableLayoutPanel>().Single().Controls.OfType<Button>().Where(b => b.Tag != null).ToList();
+                    lists.Add(buttons.Select(b => b.Text.Trim()).ToArray());
+                    if (lists.Count == 1)
+                        buttons.First(b => b.Tag is BalancingCategory { Description: "Strobe_Balancing" }).PerformClick();
+                    else if (lists.Count == 2)
+                        menu.CancelButton.PerformClick();                               // back to the categories
+                    else if (buttons.FirstOrDefault(b => b.Tag is AdvancedCategory) is { } advanced)
+                        advanced.PerformClick();
+                    else
+                        menu.Close();
+                }
+            };
+            timer.Start();
+
+            var view = Assert.IsType<GenericBalancingUI>(plugIn.Control);
+
+            Assert.Equal(["Strobe Balancing", "Balancing without Strobe", "Advanced"], lists[0]);
+            Assert.Equal(["Nuts on 6 flange bolts", "Jubilee clip"], lists[1]);
+            Assert.Equal(new Rectangle(Point.Empty, client), root);
+            Assert.IsType<FreeStrobeBalanceConfig>(view.Analyser.Config);
+        }
+
+        [Fact]
         public void ConfigurationMenuShowsOncePerActivationAndAgainFromThePlugInsMenu()
         {
             var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
