@@ -1874,7 +1874,7 @@ namespace BrivaVik.Controls
         {
             Rectangle client = ClientRectangle;
             // default paint background
-            PaintSignalViewBackground(g, area, client);
+            PaintSignalViewBackground(g, area, area);
 
             foreach (SimpleControl seControl in simpleControls)
             {
