@@ -41,13 +41,13 @@ internal sealed class VibrationPrintDocument : HellCatPrintDocument
         bool skipOffset = false;
         bool needsSecondPage = false;
 
-        root.Paint();
-
         layout = new DividingLayout(root, System.Windows.Forms.Orientation.Vertical, "Vibration", heading, null)
         {
             AutoSizeHeight = true,
             Size = new Size(root.Size.Width, root.PreferredHeight),
         };
+
+        root.Paint();
 
         availableHeight = root.Size.Height - heading.Size.Height;
 
