@@ -18,7 +18,7 @@ namespace NoiseVibrationHarshness.Tests
         /// <summary>Writes a mono 16-bit WAV file of <paramref name="seconds"/> of a sine of <paramref name="hertz"/>.</summary>
         internal static string MakeWav(double hertz, int rate, double seconds)
         {
-            string path = Path.Combine(Host.DataHome, $"tone{hertz}.wav");
+            string path = Path.Combine(Host.DataHome, $"tone{hertz}-{Guid.NewGuid():N}.wav"); // a reader of an earlier test's file may still hold it
             int n = (int)(rate * seconds);
             using var w = new BinaryWriter(File.Create(path));
             w.Write("RIFF".ToCharArray()); w.Write(36 + 2 * n); w.Write("WAVEfmt ".ToCharArray());
