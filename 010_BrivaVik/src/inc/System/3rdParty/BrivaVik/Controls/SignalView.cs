@@ -1872,7 +1872,6 @@ namespace BrivaVik.Controls
 
         protected void PaintSignalView(Graphics g, Rectangle area)
         {
-            Rectangle client = ClientRectangle;
             // default paint background
             PaintSignalViewBackground(g, area, area);
 
