@@ -66,9 +66,10 @@ internal static class LogFormat
     {
         ArgumentNullException.ThrowIfNull(entry);
 
-        return "logEntry version=\"" + SchemaVersion20 + "\" time=\"" + FormatTimestamp(entry.GetTimestamp()) + "\">" +
+        return "<logEntry version=\"" + SchemaVersion20 + "\" time=\"" + FormatTimestamp(entry.GetTimestamp()) + "\">" +
                "<action>" +
-               FormatWithAttributes(entry.GetAction().ToString("G"), entry.GetAttributes());
+               FormatWithAttributes(entry.GetAction().ToString("G"), entry.GetAttributes()) +
+               "</action></logEntry>";
     }
 
     public static string WrapQuoted(string content)
