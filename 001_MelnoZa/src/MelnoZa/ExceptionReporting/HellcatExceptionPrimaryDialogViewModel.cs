@@ -89,18 +89,17 @@ namespace MelnoZa.ExceptionReporting
                     byte[] responseBytes = client.UploadData(serverUri, bin.ReadBytes((int)exceptionReporter.OutputFile.Length));
 
                     // Did it work?. Should result in an HTTP 200 if sucessful (not just a bool parse)
-                    bool.Parse(client.Encoding.GetString(responseBytes));
+                    if (bool.TryParse(client.Encoding.GetString(responseBytes), out bool accepted) && !accepted)
+                        throw new WebException("Crash report upload was not accepted by the server");
 
 					// Go back to start of stream in case user saves the report later
 					exceptionReporter.OutputFile.Seek(0, SeekOrigin.Begin);
 				}
-            }
-            catch (Exception)
-            {
-            }
-            finally
-            {
                 OnCloseRequested?.Invoke();
+            }
+            catch (Exception ex)
+            {
+                Tracer.WriteError("HellcatExceptionPrimaryDialog", $"Failed to send crash report: {ex.Message}", file: false);
             }
         }
 
