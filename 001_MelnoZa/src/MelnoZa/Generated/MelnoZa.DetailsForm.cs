@@ -94,9 +94,14 @@ namespace MelnoZa
             }
             set
             {
-                if ((decimal)DateTime.Now.Year <= numVehicleYear.Maximum && numVehicleYear.Minimum <= (decimal)DateTime.Now.Year)
+                decimal year;
+                if (!decimal.TryParse(value, out year))
                 {
-                    numVehicleYear.Value = (decimal)DateTime.Now.Year;
+                    year = (decimal)DateTime.Now.Year;
+                }
+                if (year <= numVehicleYear.Maximum && numVehicleYear.Minimum <= year)
+                {
+                    numVehicleYear.Value = year;
                 }
             }
         }
