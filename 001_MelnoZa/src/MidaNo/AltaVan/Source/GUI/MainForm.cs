@@ -179,6 +179,10 @@ namespace MelnoZa
 
                             plugIn?.LoadFromBinaryReader(reader, LoadedVersion, appendedReader, parser.FilenameForLoading, requirements);
                         }
+                        else
+                        {
+                            throw new Exception(string.Format(CultureInfo.CurrentCulture, DisconnectFormat, header));
+                        }
                     }
                 }
 
