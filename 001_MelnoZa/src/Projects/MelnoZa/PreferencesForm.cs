@@ -612,7 +612,7 @@ public partial class PreferencesForm :
 
         var
         openFileDialog =
-            new OpenFileDialog();
+            new FolderBrowserDialog();
 
         try {
             if(openFileDialog.ShowDialog(this) ==
@@ -620,9 +620,9 @@ public partial class PreferencesForm :
                 if(_diagLogDirectoryCombobox.Items.Count ==
                     1) {
                     _diagLogDirectoryCombobox.Items.Add(
-                        openFileDialog.FileName);
+                        openFileDialog.SelectedPath);
                 } else {
-                    _diagLogDirectoryCombobox.Items[1] = openFileDialog.FileName;
+                    _diagLogDirectoryCombobox.Items[1] = openFileDialog.SelectedPath;
                 }
 
                 _diagLogDirectoryCombobox.SelectedIndex =
