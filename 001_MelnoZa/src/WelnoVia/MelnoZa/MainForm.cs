@@ -113,6 +113,7 @@ public partial class MainForm : Form, IFileSavable
                                 if (currentItem.Text == newItem.Text)
                                 {
                                     removableItems.Add(currentItem);
+                                    startFound = true;
                                 }
                                 else
                                 {
@@ -283,10 +284,7 @@ public partial class MainForm : Form, IFileSavable
             }
             else
             {
-                plugIn = lastActivePlugin;
-
-                if (plugIn is not null)
-                    BottomToolStripPanel.Controls.Add(plugIn.Control);
+                plugIn = IPlugIn;   // the previous plug-in was disposed while unloading; this one is disposed at the next unload
 
                 return;
             }
