@@ -243,6 +243,7 @@ sealed class CaptureController : IDisposable
 
         _timer.Enabled = false;
         SetProgress(false);
+        _form?.Close();
 
         if (_converter is not null)
         {
@@ -269,7 +270,7 @@ sealed class CaptureController : IDisposable
                 var timeStart = Math.Max(0, _startTriggeringTime - 0.2);
                 _channelA = (Signal1)data[0];
                 var timeFinish = timeStart + GetWindow();
-                _channelA.Truncate(timeStart, timeFinish);
+                _channelA?.Truncate(timeStart, timeFinish);
 
                 if (data[1] is not null)
                 {
@@ -277,7 +278,7 @@ sealed class CaptureController : IDisposable
                 }
 
                 _channelB = (Signal1)data[1];
-                _channelB.Truncate(timeStart, timeFinish);
+                _channelB?.Truncate(timeStart, timeFinish);
             }
             catch (ConverterDisconnectedException)
             {
@@ -424,8 +425,8 @@ sealed class CaptureController : IDisposable
                         StopProcessing();
                         _form?.Close();
                         RunDataAvailableCallback(
-                            SignalF.Convert(_channelA),
-                            SignalF.Convert(_channelB));
+                            _channelA is null ? null : SignalF.Convert(_channelA),
+                            _channelB is null ? null : SignalF.Convert(_channelB));
                         break;
                     }
             }
