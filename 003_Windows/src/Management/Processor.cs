@@ -114,7 +114,9 @@ public class Processor
    ///   Gets a value indicating when the object was installed.
    /// </summary>
    public DateTime InstallDate =>
-      (DateTime)_managementObject.Properties["InstallDate"].Value;
+      _managementObject.Properties["InstallDate"].Value is string installDate
+         ? ManagementDateTimeConverter.ToDateTime(installDate)
+         : default;
 
    /// <summary>
    ///   Gets the size of the level 2 processor cache.
