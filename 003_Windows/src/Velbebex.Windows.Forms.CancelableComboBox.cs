@@ -90,6 +90,7 @@ namespace Velbebex.Windows.Forms
         protected override void OnEnter(EventArgs e)
         {
             lastSelectedIndexValueByUser = this.SelectedIndex;
+            base.OnEnter(e);
         }
 
         protected virtual void OnUserIndexChangeConfirmation(ComboBoxChangedCancelableEventArgs e)
