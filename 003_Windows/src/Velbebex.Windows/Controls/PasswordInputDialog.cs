@@ -31,6 +31,7 @@ public partial class PasswordInputDialog : Window
         this.Title = title;
         this.DoNotShowAgain.Visibility = doNotShowAgainVisible ? Visibility.Visible : Visibility.Collapsed;
         this.passwordValidator = passwordValidator;
+        this.Closed += (_, _) => this.dialogResponse?.Invoke(false);
         ElementHost.EnableModelessKeyboardInterop(this);
     }
 
@@ -61,6 +62,7 @@ public partial class PasswordInputDialog : Window
     public void Cancel()
     {
         this.dialogResponse?.Invoke(false);
+        this.dialogResponse = null;
         this.Close();
     }
 
@@ -74,6 +76,7 @@ public partial class PasswordInputDialog : Window
         }
 
         this.dialogResponse?.Invoke(true);
+        this.dialogResponse = null;
         this.Close();
     }
 
