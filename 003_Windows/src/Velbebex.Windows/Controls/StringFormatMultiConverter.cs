@@ -35,7 +35,7 @@ public class StringFormatMultiConverter : IMultiValueConverter
     {
         if (value is string textString && targetTypes.Length > 0)
         {
-            if (double.TryParse(new string(textString.Where(c => char.IsDigit(c) || '-' == c || c == '.').ToArray()), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, culture, out double num))
+            if (double.TryParse(new string(textString.Where(c => char.IsDigit(c) || '-' == c || culture.NumberFormat.NumberDecimalSeparator.Contains(c)).ToArray()), NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, culture, out double num))
             return [num, Binding.DoNothing];
         }
         return [Binding.DoNothing, Binding.DoNothing];
