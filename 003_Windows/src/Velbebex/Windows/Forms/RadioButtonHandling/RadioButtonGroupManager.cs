@@ -125,9 +125,9 @@ public class RadioButtonGroupManager<T>
     {
         ArgumentNullException.ThrowIfNull(radioButton);
 
-        if (CurrentlyCheckedRadioButton == null)
+        if (_radioButtons.Count == 0)
             throw new InvalidOperationException(
-                $"This method cannot finish running before {nameof(CurrentlyCheckedRadioButton)} is never null.\nThis is what the {nameof(AddRadioButton)} method does.");
+                $"This method cannot finish running before a radio button has been added to the group.\nThis is what the {nameof(AddRadioButton)} method does.");
 
         var isNewlySelected = false;
         if (!_radioButtons.Contains(radioButton))
