@@ -104,7 +104,7 @@ public static class ControlExtensions {
     private static IEnumerable<T> GetAllControls<T>(Control a, List<Control>? b = null) where T : Control {
         b ??= [];
         foreach(Control control in a.Controls) {
-            if(control.GetType() == typeof(T)) {
+            if(control is T) {
                 b.Add(control);
             }
             if(control.Controls.Count > 0) {
