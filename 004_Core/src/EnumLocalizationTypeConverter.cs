@@ -156,7 +156,7 @@ public abstract class EnumLocalizationTypeConverter : EnumConverter
             }
 
             var label = _rm.GetString(field.Name, culture);
-            if (string.Equals(field.Name, label, StringComparison.InvariantCultureIgnoreCase))
+            if (string.Equals(localizedValue, label, StringComparison.InvariantCultureIgnoreCase))
             {
                 return field.GetValue(field.Name)!;
             }
