@@ -13,7 +13,7 @@ namespace System.Text
 
         public static CompositeFormat Parse(string format)
         {
-            ArgumentNullException.ThrowIfNull(format);
+            if (format == null) throw new ArgumentNullException(nameof(format));
             string.Format(Globalization.CultureInfo.InvariantCulture, format, new object[32]);
             return new CompositeFormat(format);
         }
