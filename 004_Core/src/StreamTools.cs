@@ -18,13 +18,6 @@ public partial class DisposeActionStream : WrapperBaseStream
         {
             Stream stream = WrappedStream;
 
-            if (_afterStreamDisposedAction == null)
-            {
-            }
-            else
-            {
-                _afterStreamDisposedAction(stream);
-            }
             WrappedStream = null!;
             bool isCallbackErrorProcessed = false;
             bool isExceptionHandled = false;
@@ -42,6 +35,16 @@ public partial class DisposeActionStream : WrapperBaseStream
                 }
                 if (!isExceptionHandled)
                     throw;
+            }
+            finally
+            {
+                if (_afterStreamDisposedAction == null)
+                {
+                }
+                else
+                {
+                    _afterStreamDisposedAction(stream);
+                }
             }
             if ((!isCallbackErrorProcessed) && (_afterStreamWasDisposedCallback != null))
                 _afterStreamWasDisposedCallback(stream, null, ref isExceptionHandled);
