@@ -36,6 +36,11 @@ namespace QuavoRix
         private static Mutex? s_temporaryFilesDirectoryMutex;
 
         /// <summary>
+        /// Set when a named mutex could not be opened or created.
+        /// </summary>
+        private static bool s_mutexCreationFailed;
+
+        /// <summary>
         /// Absolute path to the temporary folder for the current-user-current-user Velbebex.
         /// </summary>
         private static readonly string s_velbebexTemporaryDirectory;
@@ -351,6 +356,7 @@ namespace QuavoRix
                 /////
                 ///// The mutex could not be opened or created, so it can't be acquired.
                 /////
+                s_mutexCreationFailed = true;
                 return result;
             }
 
@@ -406,7 +412,14 @@ namespace QuavoRix
                     ///// Try to own the mutex for this candidate number.
                     ///// If it's already held by another application instance then we'll go around again.
                     /////
+                    s_mutexCreationFailed = false;
                     s_temporaryFilesDirectoryMutex = TryAcquireMutex(CreateMutexName(candidateId));
+
+                    if (s_temporaryFilesDirectoryMutex is null && s_mutexCreationFailed)
+                    {
+                        TemporaryFilesDirectory = s_userTemporaryDirectory;
+                        return;
+                    }
 
                     if (s_temporaryFilesDirectoryMutex is not null)
                     {
