@@ -171,15 +171,16 @@ namespace QuavoRix
             where T : struct, IConvertible
         {
             XmlNode? n = node?.SelectSingleNode(path);
+            string? text = n?.InnerText;
 
-            if (n is not null && Type.GetTypeCode(typeof(T)) == System.TypeCode.Boolean)
+            if (text is not null && Type.GetTypeCode(typeof(T)) == System.TypeCode.Boolean)
             {
-                n.InnerText = n.InnerText.Replace('0', 'f');
+                text = text == "0" ? bool.FalseString : text;
             }
 
-            if ((n is not null) && (!string.IsNullOrEmpty(n.InnerText)))
+            if ((n is not null) && (!string.IsNullOrEmpty(text)))
             {
-                return (T)System.Convert.ChangeType(n.InnerText, typeof(T), CultureInfo.InvariantCulture);
+                return (T)System.Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
             }
 
             return defaultValue;
