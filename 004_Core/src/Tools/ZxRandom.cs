@@ -22,7 +22,7 @@ namespace QuavoRix
         /// </param>
         public ZxRandom(int seed = 0)
         {
-            if (seed >= 0 && seed <= (int)(8*65536))
+            if (seed >= 0 && seed < (1 << 30))
             {
                 if (seed == 0)
                 {
