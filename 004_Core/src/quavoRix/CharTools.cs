@@ -82,7 +82,7 @@ namespace QuavoRix
 		/// </returns>
 		public static int HexValue(this char value)
 		{
-			if (value.IsDigit())
+			if (value.IsWithinRange('0', '9'))
 				return (value - '0') + 0;
 
 			if (value.IsUppercaseAToF())
