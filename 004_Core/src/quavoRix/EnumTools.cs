@@ -157,7 +157,7 @@ namespace QuavoRix
 		public static T GetAttributeOfType<T>(this Enum value)
 			where T : Attribute
 			=>
-				value.GetType().GetMember(value.ToString()).First().GetCustomAttributes(typeof(T), false) is { Length: > 0 } attribs
+				value.GetType().GetMember(value.ToString()).FirstOrDefault()?.GetCustomAttributes(typeof(T), false) is { Length: > 0 } attribs
 				? (T)attribs.First()
 				: default!;
 	}
