@@ -271,7 +271,10 @@ public class CsvReader : IDisposable
         else if (baseValue is EndOfLineCsvValue)
         {
           // We read to the end of the line.
-          return true;
+          if (lineValues.Count > 0)
+          {
+            return true;
+          }
         }
         else if (baseValue is EndOfStreamCsvValue)
         {
@@ -281,7 +284,7 @@ public class CsvReader : IDisposable
       }
     }
 
-    return true;
+    return lineValues.Count > 0;
   }
 
   /// <summary>
