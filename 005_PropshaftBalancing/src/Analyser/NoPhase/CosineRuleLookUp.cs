@@ -39,10 +39,10 @@ public class CosineRuleLookUp
         }
 
         var keys = _lookUpTable.Keys.ToList();
-        var closestKey = 1000.0;
+        var closestKey = double.NaN;
         foreach (var key in keys)
         {
-            if (Math.Abs(key - r) < Math.Abs(closestKey - r))
+            if (double.IsNaN(closestKey) || Math.Abs(key - r) < Math.Abs(closestKey - r))
             {
                 closestKey = key;
             }
