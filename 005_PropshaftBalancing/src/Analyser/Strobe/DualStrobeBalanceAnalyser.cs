@@ -119,7 +119,7 @@ namespace PropshaftBalancing.Analyser.Strobe
             }
 
             CurrentPhasePoints[BalancingVectorType.Measurement] = new BalancingVector(BalancingVectorType.Measurement, GetWeightCalculator().Transform(vector), false, null);
-            CurrentPhasePoints2[BalancingVectorType.Measurement] = new BalancingVector(BalancingVectorType.Measurement, GetWeightCalculator().Transform(vector2), false, null);
+            CurrentPhasePoints2[BalancingVectorType.Measurement] = new BalancingVector(BalancingVectorType.Measurement, calculatorC.Transform(vector2), false, null);
 
             if (!Running || !WithinRpmRange || GetCapturedData().Count >= Config.NumberOfCaptures)
             {
@@ -243,7 +243,7 @@ namespace PropshaftBalancing.Analyser.Strobe
             SetInitialVector(GetAverageVector());
             previousAverageVector2 = averageVector2;
             CurrentPhasePoints[BalancingVectorType.Initial] = new BalancingVector(BalancingVectorType.Initial, GetWeightCalculator().Transform(GetInitialVector()), false, null);
-            CurrentPhasePoints2[BalancingVectorType.Initial] = new BalancingVector(BalancingVectorType.Initial, calculatorC.Transform(GetInitialVector()), false, null);
+            CurrentPhasePoints2[BalancingVectorType.Initial] = new BalancingVector(BalancingVectorType.Initial, calculatorC.Transform(averageVector2), false, null);
             return true;
         }
 
@@ -424,11 +424,11 @@ namespace PropshaftBalancing.Analyser.Strobe
             Vector current = GetWeightCalculator().TransformScaled(GetAverageVector());
             CurrentPhasePoints[BalancingVectorType.Verification] = new BalancingVector(BalancingVectorType.Verification, GetWeightCalculator().Transform(GetAverageVector()), false, null);
 
-            Vector current2 = GetWeightCalculator().TransformScaled(averageVector2);
+            Vector current2 = calculatorC.TransformScaled(averageVector2);
             CurrentPhasePoints2[BalancingVectorType.Verification] = new BalancingVector(BalancingVectorType.Verification, calculatorC.Transform(averageVector2), false, null);
 
             Vector finalVector = GetWeightCalculator().TransformScaled(GetFinalVector());
-            Vector previous2 = GetWeightCalculator().TransformScaled(previousAverageVector2);
+            Vector previous2 = calculatorC.TransformScaled(previousAverageVector2);
             double change = finalVector.Magnitude - current.Magnitude;
             double change2 = previous2.Magnitude - current2.Magnitude;
 
