@@ -11,7 +11,7 @@ public static class NoPhaseResultAverager
         double overall;
         while (!Stabilised(results, tolerance, out overall))
         {
-            results.Sort((left, right) => (left - overall).CompareTo(right - overall));
+            results.Sort((left, right) => Math.Abs(right - overall).CompareTo(Math.Abs(left - overall)));
             results.RemoveAt(0);
         }
         
