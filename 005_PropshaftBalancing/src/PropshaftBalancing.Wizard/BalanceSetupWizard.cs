@@ -158,6 +158,12 @@ public partial class BalanceSetupWizard : BaseWizard
             _plugIn.ConverterChanged += UpdateConverter;
         }
 
+        IConverter? converter = _controller.Converter;
+        if (converter is not null)
+        {
+            converter.IntelligentProbeStateChanged += DoInspectionProbeConnectedChanged;
+        }
+
         _controller.NewMinMax += _signalStrengthAccelerometerStage.SetVibrationSignalQuality;
         _controller.NewData += _signalStrengthOptoStage.ProcessNewData;
         _controller.NewData += _rpmStage.ProcessNewData;
