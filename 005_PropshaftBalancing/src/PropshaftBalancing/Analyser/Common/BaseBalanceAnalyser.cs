@@ -600,7 +600,7 @@ public abstract partial class BaseBalanceAnalyser : IBalanceAnalyser, INotifyPro
     /// </summary>
     private void RefreshResults()
     {
-        if (VibrationSignalValid && (StrobeSignalValid || Config is not IStrobeBalanceConfig))
+        if (!(VibrationSignalValid && (StrobeSignalValid || Config is not IStrobeBalanceConfig)))
         {
             return;
         }
