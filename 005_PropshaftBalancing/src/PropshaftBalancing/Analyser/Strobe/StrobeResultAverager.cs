@@ -38,7 +38,7 @@ public static class StrobeResultAverager
         while (!CalculateAveragePhase(results, tolerance, out phase))
         {
             // sort by deviation from the average phase
-            results.Sort((x, y) => (x.Phase - phase).CompareTo(y.Phase - phase));
+            results.Sort((x, y) => y.PhaseDifference(Vector.PolarVector(phase, 1)).CompareTo(x.PhaseDifference(Vector.PolarVector(phase, 1))));
 
             // remove the protruding edge
             results.RemoveAt(0);
