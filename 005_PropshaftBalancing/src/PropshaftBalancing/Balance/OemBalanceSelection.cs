@@ -213,6 +213,8 @@ public partial class OemBalanceSelection : Form
             if (string.IsNullOrEmpty(category.WarningText) == false)
             {
                 var warningText = AppResources.GetString(category.WarningText, true, false);
+                if (string.IsNullOrWhiteSpace(warningText))
+                    warningText = category.WarningText;
 
                 result = MessageBox.Show(this, FormatText(warningText), HC_CommonProperties.Message_Warning, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
             }
