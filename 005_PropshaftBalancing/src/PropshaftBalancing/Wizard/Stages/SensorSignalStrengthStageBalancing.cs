@@ -64,6 +64,7 @@ namespace PropshaftBalancing.Wizard.Stages
                     OnNext();
                 else
                     OnBack();
+                return;
             }
 
             // Lets update the sensor on the label here to be consistent
