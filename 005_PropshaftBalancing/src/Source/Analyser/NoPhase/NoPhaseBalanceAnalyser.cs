@@ -115,6 +115,7 @@ namespace PropshaftBalancing.Analyser.NoPhase
                                 noPhaseControl.ShowWeightPosition(WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.FormatImbalanceNoScale(Config.InbalanceLowThresh), removeTrialWeightText,
                                     WeightPlacement.WeightPlacementDescription);
                                 hasPrintData = true;
+                                return true;
                             }
 
                             noPhaseControl.ShowCalibrationError(removeTrialWeightText, WeightPlacement.FormatImbalance(imbalanceVector.Magnitude), WeightPlacement.WeightPlacementDescription);
