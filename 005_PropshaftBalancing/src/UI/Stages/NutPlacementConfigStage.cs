@@ -26,6 +26,7 @@ public partial class NutPlacementConfigStage : MelnoZa.Common.WizardSteps.BaseSt
         numDialHeight.ValueChanged += numDialHeight_ValueChanged;
         if (config.Diameter > 0.0) {
             numBeamDiameter.Value = (decimal) (config.Diameter * 1000.0);
+            numDialHeight.Value = numBeamDiameter.Value * (1M / 2M);
             }
         numBeamDiameter.ValueChanged += numBeamDiameter_ValueChanged;
         }
