@@ -524,7 +524,7 @@ namespace PropshaftBalancing.Controls
             int Top;
             top = r.Y + (r.Height - height);
             rectangle2 = new(r.X + 1, top, r.Width - 1, height);
-            brush = new LinearGradientBrush(new Rectangle(r.X + 1, r.Y, r.Width - 1, r.Height), Color.Green, Color.LightGreen, LinearGradientMode.Vertical);
+            brush = new LinearGradientBrush(new Rectangle(r.X + 1, r.Y, Math.Max(1, r.Width - 1), r.Height), Color.Green, Color.LightGreen, LinearGradientMode.Vertical);
             try
             {
                 e.FillRectangle(brush, rectangle2);
