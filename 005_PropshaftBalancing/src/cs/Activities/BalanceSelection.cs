@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows.Forms;
 using PropshaftBalancing.Config;
 using PropshaftBalancing.Config.Interfaces;
@@ -61,7 +62,7 @@ public partial class BalanceSelection : Form, BalanceSelectionStrategy
         for (int i = 0; i < original.AvailableWeights.Length; i++)
         {
             var weight = original.AvailableWeights[i];
-            tbAvailableWeights.Text += $"{weight}, ";
+            tbAvailableWeights.Text += FormattableString.Invariant($"{weight}, ");
         }
         tbAvailableWeights.Text = tbAvailableWeights.Text.Trim(' ', ',');
 
@@ -130,7 +131,7 @@ public partial class BalanceSelection : Form, BalanceSelectionStrategy
         double[] availableWeights;
         try
         {
-            availableWeights = Array.ConvertAll(availableWeightsStrings, Convert.ToDouble);
+            availableWeights = Array.ConvertAll(availableWeightsStrings, s => Convert.ToDouble(s, CultureInfo.InvariantCulture));
         }
         catch (Exception)
         {
