@@ -156,6 +156,8 @@ namespace Velbebex.Common.Dal.DeviceProbes
         private readonly ReplaySubject<VelbebexConnectStatusUpdate> probes = new ReplaySubject<VelbebexConnectStatusUpdate>(1);
         private readonly ProbeInteractions callback;
         private readonly int channelCount;
+        private readonly object gate = new object();
+        private bool disposed;
 
         public DeviceProbeModel(DeviceHandle handle, int channelCount, IConverter device, bool userActions)
         {
@@ -177,8 +179,14 @@ namespace Velbebex.Common.Dal.DeviceProbes
 
         public void Dispose()
         {
-            probes.OnCompleted();
-            probes.Dispose();
+            lock (gate)
+            {
+                if (disposed)
+                    return;
+                disposed = true;
+                probes.OnCompleted();
+                probes.Dispose();
+            }
         }
 
         private void OnProbeInteractions(DriverHandle handle, StandardDriverStatusCode status, IntPtr report, uint probeCount)
@@ -193,7 +201,11 @@ namespace Velbebex.Common.Dal.DeviceProbes
                 var probe = (UserProbeInteraction)Marshal.PtrToStructure(report + i * size, typeof(UserProbeInteraction));
                 states[i] = new DeviceProbeStatus(probe);
             }
-            probes.OnNext(new VelbebexConnectStatusUpdate(states));
+            lock (gate)
+            {
+                if (!disposed)
+                    probes.OnNext(new VelbebexConnectStatusUpdate(states));
+            }
         }
     }
 
