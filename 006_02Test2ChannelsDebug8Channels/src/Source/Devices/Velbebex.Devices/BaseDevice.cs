@@ -321,8 +321,7 @@ namespace Velbebex.Devices {
         ///     Gets a value that indicates whether the device is connected.
         /// </summary>
         public bool IsConnected => _state == DeviceStates.Ready ||
-                                   _state == DeviceStates.Running ||
-                                   _state == DeviceStates.Disconnected;
+                                   _state == DeviceStates.Running;
 
         /// <summary>
         ///     Gets a value that indicates whether there are less than three
