@@ -211,6 +211,7 @@ namespace Velbebex.Common.DalDefinitions
         public enum ReportedTimeUnits
         {
             FemtoSeconds = 0,
+            PicoSeconds = 1,
             NanoSeconds = 2,
             MicroSeconds = 3,
             MilliSeconds = 4,

@@ -59,7 +59,7 @@ namespace Velbebex.Devices
 		        }
 		        else if (interval.Prefix == SIPrefix.Nano)
 		        {
-		            timeUnits = Definitions.ReportedTimeUnits.FemtoSeconds;
+		            timeUnits = Definitions.ReportedTimeUnits.PicoSeconds;
 		        }
 		        else if (interval.Prefix == SIPrefix.Milli)
 		        {
