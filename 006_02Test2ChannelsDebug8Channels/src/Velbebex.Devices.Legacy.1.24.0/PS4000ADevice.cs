@@ -257,7 +257,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
                 condition.LowerThreshold2 = (short)(autoTrigger.Value * ConstantProvider.GetScale(6));
                 lock (BaseDevice.DriverLock)
                 {
-                    CheckDriverStatus(DriverApi.SetTriggerChannelDirections(Handle, new[] { direction }, (short)ConstantProvider.GetInt32(1)));
+                    status = CheckDriverStatus(DriverApi.SetTriggerChannelDirections(Handle, new[] { direction }, (short)ConstantProvider.GetInt32(1)));
                 }
             }
             catch (Exception exception)
