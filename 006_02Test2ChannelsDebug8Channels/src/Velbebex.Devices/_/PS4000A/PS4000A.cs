@@ -121,7 +121,10 @@ namespace Velbebex.Devices
                     unit = ReportedTimeUnits.MicroSeconds;
                 }
                 else if (range.Prefix == SIPrefix.NoPrefix)
+                {
+                    sampleInterval = (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale);
                     unit = ReportedTimeUnits.Seconds;
+                }
                 else if (range.Prefix == SIPrefix.Kilo)
                     unit = ReportedTimeUnits.MinutesSeconds;
                 else
