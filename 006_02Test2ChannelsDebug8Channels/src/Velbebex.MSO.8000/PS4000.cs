@@ -453,11 +453,9 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
     {
         var count = 0;
 
-        if (channels[0].Enabled)
-            count += 1;
-
-        if (channels[1].Enabled)
-            count += 1;
+        for (var index = 0; index < channels.Length; index += 1)
+            if (channels[index].Enabled)
+                count += 1;
 
         return count;
     }
