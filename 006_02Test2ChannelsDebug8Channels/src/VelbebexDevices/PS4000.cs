@@ -161,6 +161,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
                     newProbe.GetProbeKind() == PS4000Probes.VibrationSensor)
                 {
                     SetChannelRange((ChannelRange)((int)GetChannelRange() + IntegerLookup.GetInt(1081)));
+                    ApplyChannelSettings();
                     return;
                 }
 
@@ -168,6 +169,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
                     previousProbe.GetProbeKind() == PS4000Probes.VibrationSensor)
                 {
                     SetChannelRange((ChannelRange)((int)GetChannelRange() - IntegerLookup.GetInt(1081)));
+                    ApplyChannelSettings();
                 }
             }
         }
@@ -273,8 +275,9 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
         public void SetInputRangeAndCoupling(RangeD range,
             ChannelCouplings coupling)
         {
-            HardwareRange = RangeTable.GetRange(ToHardwareRange(range));
             SetAcCoupled(coupling == ChannelCouplings.AC);
+            HardwareRange = RangeTable.GetRange(ToHardwareRange(range));
+            ApplyChannelSettings();
         }
 
         /// <inheritdoc Cref="IChannel"/>
