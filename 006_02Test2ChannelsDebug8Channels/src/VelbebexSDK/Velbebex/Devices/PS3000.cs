@@ -140,7 +140,7 @@ namespace Velbebex.Devices
             {
                 lock (lockObj)
                 {
-                    if (driverOpenInProgress)
+                    while (driverOpenInProgress)
                         Monitor.Wait(lockObj);
                     driverOpenInProgress = true;
                 }
@@ -802,6 +802,10 @@ namespace Velbebex.Devices
             if (channels[0].Enabled)
                 num++;
             if (channels[1].Enabled)
+                num++;
+            if (channels.Length > 2 && channels[2].Enabled)
+                num++;
+            if (channels.Length > 3 && channels[3].Enabled)
                 num++;
             return num;
         }
@@ -1552,7 +1556,10 @@ namespace Velbebex.Devices
                 if (interval.Prefix != SIPrefix.Micro)
                 {
                     if (interval.Prefix == SIPrefix.Nano)
+                    {
                         units = Definitions.ReportedTimeUnits.FemtoSeconds;
+                        sampleInterval *= 1000u;
+                    }
                     else if (interval.Prefix == SIPrefix.Milli)
                         units = Definitions.ReportedTimeUnits.MicroSeconds;
                     else if (interval.Prefix == SIPrefix.NoPrefix)
