@@ -71,7 +71,7 @@ namespace BatteryTest.Analyser.Battery
             }
             if (this.Value > 0.0005 && this.Value < 0.0025)
                 this.Result = TestResult.Good;
-            else if (this.Value > 0.0030 && this.Value < 0.0099)
+            else if (this.Value >= 0.0025 && this.Value < 0.0099)
                 this.Result = TestResult.Marginal;
             else
                 this.Result = TestResult.Bad;
