@@ -79,7 +79,8 @@ namespace BatteryTest.Analyser.Charging
         /// <param name="analyzer">The analyser holding the signals to operate on.</param>
         public void Run(BatteryTestAnalyser analyzer)
         {
-            if (analyzer.Signals.BatteryCurrentLLP == null || analyzer.CrankingTimes.Stop == null || analyzer.CrossingPoints.FullyCharging == null)
+            if (analyzer.Signals.BatteryCurrentLLP == null || analyzer.CrankingTimes.Stop == null || analyzer.CrossingPoints.FullyCharging == null
+                || analyzer.Signals.BatteryVoltage == null || analyzer.Signals.BatteryVoltageLP == null)
                 return;
 
             RangeD use = new RangeD(analyzer.CrossingPoints.FullyCharging.Value, Math.Min(analyzer.CrossingPoints.FullyCharging.Value + ConstantData.GetDouble(14), Math.Min(analyzer.Signals.BatteryVoltage.RangeX.High, analyzer.Signals.BatteryVoltageLP.RangeX.High)));
