@@ -83,16 +83,18 @@ namespace BatteryTest.Analyser.Charging
             RangeD use = new RangeD(analyzer.CrossingPoints.FullyCharging.Value, Math.Min(analyzer.CrossingPoints.FullyCharging.Value + ConstantData.GetDouble(14), Math.Min(analyzer.Signals.BatteryVoltage.RangeX.High, analyzer.Signals.BatteryVoltageLP.RangeX.High)));
 
             /* Calculate ripple voltage as difference between raw and preconditioned signal */
-            new SignalF(analyzer.Signals.BatteryVoltage, use.Low, use.High).Subtract(new SignalF(analyzer.Signals.BatteryVoltageLP, use.Low, use.High));
+            var ripple = new SignalF(analyzer.Signals.BatteryVoltage, use.Low, use.High);
+            ripple.Subtract(new SignalF(analyzer.Signals.BatteryVoltageLP, use.Low, use.High));
 
             double sum = ConstantData.GetDouble(8);
             int d = 0;
             RangeD[] segments = new RangeD[(int)(use.Length / ConstantData.GetDouble(46))];
+            if (segments.Length == 0) return;
 
             for (; d < segments.Length; d ++)
             {
                 double segmentStart = use.Low + d * ConstantData.GetDouble(46);
-                segments[d] = analyzer.Signals.BatteryVoltage.GetRangeY(segmentStart, segmentStart + ConstantData.GetDouble(46));
+                segments[d] = ripple.GetRangeY(segmentStart, segmentStart + ConstantData.GetDouble(46));
                 sum += segments[d].Length;
             }
 
