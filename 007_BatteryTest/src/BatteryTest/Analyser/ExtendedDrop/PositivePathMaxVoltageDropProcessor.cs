@@ -7,7 +7,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
 {
   public class PositivePathMaxVoltageDropProcessor : IValueStep, IStepDetails, IProcessingStep
   {
-    private bool _error;
+    private bool _error = true;
     private double value;
 
     public bool Error
