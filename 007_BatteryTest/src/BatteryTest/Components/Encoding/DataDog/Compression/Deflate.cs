@@ -320,8 +320,15 @@ sealed class InflaterUtil
 
         internal void ReadRawBytes(byte[] buffer, int offset, int count)
         {
-            int lenRead = stream.Read(buffer, offset, count);
-            BitsRead += lenRead << 3;
+            while (count > 0)
+            {
+                int lenRead = stream.Read(buffer, offset, count);
+                if (lenRead <= 0)
+                    throw new EndOfStreamException();
+                BitsRead += lenRead << 3;
+                offset += lenRead;
+                count -= lenRead;
+            }
         }
     }
 
@@ -354,7 +361,7 @@ sealed class InflaterUtil
             TotalWritten += count;
             if (count >= WindowSize)
             {
-                Array.Copy(data, offset, buffer, 0, WindowSize);
+                Array.Copy(data, offset + count - WindowSize, buffer, 0, WindowSize);
                 position = 0;
                 return;
             }
