@@ -142,7 +142,7 @@ namespace BatteryTest
                     try
                     {
                         batteryTestArgs.ExtraVoltage[num] = Signal.LoadOne(reader);
-                        if (batteryTestArgs.ExtraVoltage[num].Data.Length == 0 && reader.ReadBoolean())
+                        if (version < 6 && batteryTestArgs.ExtraVoltage[num].Data.Length == 0 && reader.ReadBoolean())
                         {
                             var num4 = reader.ReadInt32();
                             reader.BaseStream.Position += num4;
