@@ -57,7 +57,7 @@ namespace BatteryTest.AzureProxy
             using var client = new HttpClient();
 
             client.BaseAddress = new Uri(this.baseUrl);
-            var requestUri = this.baseUrl + "/api/blobs" + blobName;
+            var requestUri = this.baseUrl + "/api/blobs/" + blobName;
 
             using var form = new MultipartFormDataContent();
             using var fileStream = new MemoryStream(blobData);
