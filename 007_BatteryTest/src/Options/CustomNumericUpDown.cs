@@ -28,6 +28,7 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 
 	protected override void ValidateEditText()
 	{
+		RemoveAffixesFromText();
 		ParseEditText();
 		UpdateEditText();
 	}
@@ -36,9 +37,31 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 	{
 		if (UserEdit)
 		{
+			RemoveAffixesFromText();
 			ParseEditText();
 		}
 		ChangingText = true;
 		((Control)this).Text = $"{GetPrefix()}{((NumericUpDown)this).Value}{GetSuffix()}";
+	}
+
+	private void RemoveAffixesFromText()
+	{
+		string original = ((Control)this).Text ?? string.Empty;
+		string text = original;
+		string prefix = GetPrefix();
+		string suffix = GetSuffix();
+		if (!string.IsNullOrEmpty(prefix) && text.StartsWith(prefix, System.StringComparison.Ordinal))
+		{
+			text = text.Substring(prefix.Length);
+		}
+		if (!string.IsNullOrEmpty(suffix) && text.EndsWith(suffix, System.StringComparison.Ordinal))
+		{
+			text = text.Substring(0, text.Length - suffix.Length);
+		}
+		if (text != original)
+		{
+			ChangingText = true;
+			((Control)this).Text = text;
+		}
 	}
 }
