@@ -282,11 +282,11 @@ namespace BatteryTest
       {
         _signalView.Channel[3].Signal = batteryCurrent;
 
-        if (batteryVoltage.RangeY.Length < ConstantData.GetDouble(17))
+        if (batteryCurrent.RangeY.Length < ConstantData.GetDouble(17))
         {
           _signalView.Channel[3].AutoScaleY = false;
           _signalView.Channel[3].RangeY = new RangeD(ConstantData.GetDouble(1),
-                             Math.Max(batteryVoltage.RangeY.High + ConstantData.GetDouble(2), ConstantData.GetDouble(17)));
+                             Math.Max(batteryCurrent.RangeY.High + ConstantData.GetDouble(2), ConstantData.GetDouble(17)));
         }
         else
         {
@@ -533,7 +533,7 @@ namespace BatteryTest
       if (options != null)
       {
         UnitOption lengthUO = null;
-        if (options.TryGetOption<UnitOption>(Strings.IniFile_MeasurementAndMarkerUnit, out lengthUO))
+        if (options.TryGetOption<UnitOption>(Strings.IniFile_TemperatureUnit, out lengthUO))
         {
           lengthUO.Changed -= new EventHandler(this.OnTemporaryUnitsPreferenceChanged);
         }
