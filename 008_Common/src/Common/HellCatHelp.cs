@@ -73,7 +73,7 @@ namespace MelnoZa.Common
                 {
                     if (html[x] == '<' && html[x + 1] == 'a')
                         insideAhref = true;
-                    else if (insideAhref && html[x - 1] == '>' && html[x - 4] == 'a' && html[x - 6] == '<')
+                    else if (insideAhref && html[x - 1] == '>' && html[x - 2] == 'a' && html[x - 3] == '/' && html[x - 4] == '<')
                         insideAhref = false;
                 }
 
@@ -88,6 +88,7 @@ namespace MelnoZa.Common
         public static string GetPageTitle(string html)
         {
             bool insideTitle = false;
+            bool insideTitleTag = false;
             int x = 0;
             string retVal = null;
 
@@ -97,8 +98,13 @@ namespace MelnoZa.Common
                 if (x > 0)
                 {
                     if (testString2("<title", html, x - 1))
+                        insideTitleTag = true;
+                    else if (insideTitleTag && html[x - 1] == '>')
+                    {
+                        insideTitleTag = false;
                         insideTitle = true;
-                    else if (insideTitle && testString("</title>", html, x))
+                    }
+                    if (insideTitle && testString("</title>", html, x))
                         insideTitle = false;
                     if (insideTitle)
                         retVal += tmp;
@@ -137,7 +143,7 @@ namespace MelnoZa.Common
             bool retVal = false;
             bool match = false;
 
-            if ((start - pattern.Length) < 0)
+            if ((start - pattern.Length + 1) < 0)
                 return retVal;
 
             for (i = (pattern.Length - 1); i >= 0; i--)
