@@ -66,7 +66,7 @@ namespace MelnoZa.Common.Controls
         /// </summary>
         protected override void UpdateEditText()
         {
-            string text = new string(this.Text.ToCharArray().Where(static (char c) => char.IsDigit(c) || c.Equals('.')).ToArray());
+            string text = new string(this.Text.ToCharArray().Where(static (char c) => char.IsDigit(c) || CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.IndexOf(c) >= 0 || CultureInfo.CurrentCulture.NumberFormat.NegativeSign.IndexOf(c) >= 0).ToArray());
 
             if (decimal.TryParse(text, out decimal optValue))
                 Value = decimal.Round(Math.Min(Maximum, Math.Max(Minimum, optValue)), DecimalPlaces);
