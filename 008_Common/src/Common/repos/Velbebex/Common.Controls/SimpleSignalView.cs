@@ -674,6 +674,7 @@ namespace MelnoZa.Common
             {
                 if(signal is SignalS signalS)
                 {
+                    path.Dispose();
                     GraphicsPath created = paths[index] = CreatePath(signalS, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
@@ -687,6 +688,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalI signalI)
                 {
+                    path.Dispose();
                     GraphicsPath created = paths[index] = CreatePath(signalI, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
@@ -700,6 +702,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalF signalF)
                 {
+                    path.Dispose();
                     GraphicsPath created = paths[index] = CreatePath(signalF, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
@@ -713,6 +716,7 @@ namespace MelnoZa.Common
                 }
                 else if(signal is SignalD signalD)
                 {
+                    path.Dispose();
                     GraphicsPath created = paths[index] = CreatePath(signalD, offsetY, scaleY); // kept in paths[index] and drawn again on the next paint: not disposed here
                     {
                         if(created != null)
@@ -751,7 +755,6 @@ namespace MelnoZa.Common
         private GraphicsPath CreatePath(SignalS signal, Double offset, Double scale)
         {
             Rectangle bounds = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-            GraphicsPath path = new GraphicsPath();
 
             if(!signal.RangeX.Intersects(rangeX))
             {
@@ -771,6 +774,7 @@ namespace MelnoZa.Common
                 return null;
             }
 
+            GraphicsPath path = new GraphicsPath();
             RangeI columns = pixels;
             if(samples.Length > pixels.Length)
             {
@@ -829,7 +833,6 @@ namespace MelnoZa.Common
         private GraphicsPath CreatePath(SignalI signal, Double offset, Double scale)
         {
             Rectangle bounds = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-            GraphicsPath path = new GraphicsPath();
 
             if(!signal.RangeX.Intersects(rangeX))
             {
@@ -849,6 +852,7 @@ namespace MelnoZa.Common
                 return null;
             }
 
+            GraphicsPath path = new GraphicsPath();
             RangeI columns = pixels;
             if(samples.Length > pixels.Length)
             {
@@ -909,7 +913,6 @@ namespace MelnoZa.Common
             lock(signal)
             {
                 Rectangle bounds = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-                GraphicsPath path = new GraphicsPath();
 
                 if(!signal.RangeX.Intersects(rangeX))
                 {
@@ -929,6 +932,7 @@ namespace MelnoZa.Common
                     return null;
                 }
 
+                GraphicsPath path = new GraphicsPath();
                 RangeI columns = pixels;
                 if(samples.Length > pixels.Length)
                 {
@@ -990,7 +994,6 @@ namespace MelnoZa.Common
             lock(signal)
             {
                 Rectangle bounds = new Rectangle(ClientRectangle.Location, ClientRectangle.Size);
-                GraphicsPath path = new GraphicsPath();
 
                 if(!signal.RangeX.Intersects(rangeX))
                 {
@@ -1010,6 +1013,7 @@ namespace MelnoZa.Common
                     return null;
                 }
 
+                GraphicsPath path = new GraphicsPath();
                 RangeI columns = pixels;
                 if(samples.Length > pixels.Length)
                 {
