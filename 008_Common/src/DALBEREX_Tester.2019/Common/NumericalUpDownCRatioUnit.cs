@@ -89,9 +89,9 @@ namespace MelnoZa.Common.Controls
 
             /*****************************************************/
             //This checks the unit 
-            if (e.KeyChar == ':')
+            if (e.KeyChar == ':' && double.TryParse(RevCaseDivisorRegex().Replace(this.Text, String.Empty), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out double parsed))
             {
-                _DisplayUnit.Value = Convert.ToDouble(RevCaseDivisorRegex().Replace(this.Text, String.Empty), CultureInfo.CurrentCulture);
+                _DisplayUnit.Value = parsed;
 
                 this.Text = _DisplayUnit.Value.ToString(CultureInfo.CurrentCulture);
 
