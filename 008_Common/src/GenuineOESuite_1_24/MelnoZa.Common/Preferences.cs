@@ -200,16 +200,17 @@ namespace MelnoZa.Common
         }
 
         /// <summary>
-        ///     Gets the currently defined preference keys that end with "DoNotShowThisAgain".
+        ///     Gets the currently defined preference keys that start or end with "DoNotShowThisAgain".
         /// </summary>
-        /// <returns>The currently defined preference keys that end with DoNotShowThisAgain.</returns>
+        /// <returns>The currently defined preference keys that start or end with DoNotShowThisAgain.</returns>
         public IEnumerable<string> GetCurrentlyStoredDoNotShowThisAgainPreferenceKeys()
         {
             var result = new List<string>();
             foreach (var preference in _preferences.ToImmutableDictionary())
             {
                 if (preference.Key.ToLowerInvariant().EndsWith("DoNotShowThisAgain",
-                    StringComparison.OrdinalIgnoreCase))
+                    StringComparison.OrdinalIgnoreCase) ||
+                    preference.Key.StartsWith("DoNotShowThisAgain", StringComparison.OrdinalIgnoreCase))
                 {
                     result.Add(preference.Key);
                 }
