@@ -62,6 +62,8 @@ public class CapturingNotification : UserControl
                     if (!capturing)
                     {
                         pulseTimer.Stop();
+                        BackColor = Color.Gray;
+                        Refresh();
                     }
                 }
                 else
