@@ -204,7 +204,14 @@ namespace MelnoZa.Common
 				try
 				{
 					Stream.Position = pos.StartPosition;
-					Stream.Read(data, 0, (int)pos.Length);
+					int offset = 0;
+					while (offset < data.Length)
+					{
+						int n = Stream.Read(data, offset, data.Length - offset);
+						if (n <= 0)
+							return null;
+						offset += n;
+					}
 					var result = new ReadOnlyCollection<byte>(data);
 					if (retainInMemoryAfterReading)
 						m_cachedEmbeddedFiles[filename.ToUpperInvariant()] = result;
