@@ -40,14 +40,12 @@ namespace MelnoZa.Common.Capture
 
             if (!Running)
             {
-                _capturingThread = new System.Threading.Thread(_captureController.Run) { Name = _objectName };
+                _capturingThread = new System.Threading.Thread(_captureController.Run) { Name = _objectName, IsBackground = true };
                 _capturingThread.Start();
-                while (!_capturingThread.IsAlive)
+                while ((_capturingThread.ThreadState & System.Threading.ThreadState.Unstarted) != 0)
                 {
                     System.Threading.Thread.Sleep(0);
                 }
-
-                _capturingThread.IsBackground = true;
             }
         }
 
