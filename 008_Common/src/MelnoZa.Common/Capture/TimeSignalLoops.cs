@@ -73,9 +73,10 @@ namespace MelnoZa.Common.Capture
                 {
                     sbuf[i] = SignalLoop.Load(br);
                 }
-                catch (EndOfStreamException)
+                catch (EndOfStreamException ex)
                 {
                     Tracer.WriteInfo("File might corrupted.");
+                    throw new InvalidDataException("Stored data ends before all channels are read.", ex);
                 }
             }
 
