@@ -612,7 +612,7 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         foreach (var gradation in AccelAxisY.Values)
         {
             var pen  = Pens.Black;
-            offset = (int)(area.Bottom - gradation * area.Height / _axisYAccel.Range.Length);
+            offset = (int)(area.Bottom - (gradation - _axisYAccel.Range.Low) * area.Height / _axisYAccel.Range.Length);
 
             args.Graphics.DrawLine(pen, area.Left, offset, area.Right, offset);
         }
