@@ -280,7 +280,7 @@ namespace MelnoZa.Common {
                 System.Drawing.Point point = this.root.Location;
                 int top = content.PointToRoot(content.Location).Y + content.Size.Height + 50;
                 int width = this.root.Size.Width;
-                int height = content.PointToRoot(notes.Location).Y - (content.PointToRoot(content.Location).Y + content.Size.Height);
+                int height = content.PointToRoot(notes.Location).Y - top;
                 System.Drawing.Rectangle contentBounds = new System.Drawing.Rectangle(point.X, top, width, height);
 
                 bool hasMorePages;
