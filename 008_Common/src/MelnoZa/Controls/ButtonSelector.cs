@@ -140,7 +140,13 @@ public class ButtonSelector : Button
 
 	private void CreateItems()
 	{
+		Control[] oldItems = new Control[panel.Controls.Count];
+		panel.Controls.CopyTo(oldItems, 0);
 		panel.Controls.Clear();
+		foreach (Control oldItem in oldItems)
+		{
+			oldItem.Dispose();
+		}
 
 		// https://stackoverflow.com/questions/1421504/dynamically-adding-columns-to-a-tablelayoutpanel
 		panel.ColumnStyles.Clear();
