@@ -99,6 +99,7 @@ namespace MelnoZa.Common.Controls.MultimeterDisplay
         public void SetVoltage(double value)
         {
             this.voltageCurrent = new Voltage(value);
+            this.Invalidate();
         }
 
         protected override void OnPaint(PaintEventArgs e)
