@@ -1104,6 +1104,9 @@ namespace Velbebex.Common {
                                                                                 _ = xtr.Read();
                                                                             }
                                                                         }
+                                                                        else if (xtr.NodeType == XmlNodeType.Element) {
+                                                                            xtr.Skip();
+                                                                        }
                                                                     }
 
                                                                     xtr.ReadEndElement();
@@ -1188,6 +1191,9 @@ namespace Velbebex.Common {
                                                                                     engine.GetAttributes().Add(attributeName, attributeValue);
                                                                                 }
                                                                             }
+                                                                        }
+                                                                        else if (xtr.NodeType == XmlNodeType.Element) {
+                                                                            xtr.Skip();
                                                                         }
                                                                     }
 
@@ -1315,6 +1321,9 @@ namespace Velbebex.Common {
                                                 _ = xtr.Read();
                                             }
                                         }
+                                        else if (xtr.NodeType == XmlNodeType.Element) {
+                                            xtr.Skip();
+                                        }
                                     }
 
                                     xtr.ReadEndElement();
@@ -1330,6 +1339,10 @@ namespace Velbebex.Common {
                             _ = xtr.Read();
                         }
 
+                        xtr.MoveToContent();
+                    }
+                    else {
+                        xtr.Skip();
                         xtr.MoveToContent();
                     }
                 }
