@@ -51,7 +51,7 @@ public partial class PSConnectStage : BaseStepNoHelp
             }
             else if (e.Direction == Direction.Back)
             {
-                Wizard?.MoveNext();
+                Wizard?.MoveBack();
             }
             else
             {
