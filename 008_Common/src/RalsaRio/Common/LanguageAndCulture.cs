@@ -25,7 +25,7 @@ namespace MelnoZa.Common
             if (!string.IsNullOrEmpty(cultureName) && string.Equals(EnvironmentKeys.ValueForcedCultureLCIDOsDefault, cultureName, StringComparison.OrdinalIgnoreCase))
             {
                 DefaultCulture = forcedCultureLCID != null
-                    ? new CultureInfo(forcedCultureLCID)
+                    ? new CultureInfo(int.Parse(forcedCultureLCID, NumberStyles.Integer, CultureInfo.InvariantCulture))
                     : CultureInfo.InvariantCulture;
             }
 
