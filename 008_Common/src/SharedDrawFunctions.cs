@@ -58,8 +58,8 @@ public class SharedDrawFunctions
     // data goes from high going down, rect y is from top going down
     var startInRegion = selectedRegion.Y - dataRegion.Y;
     var scale = range.Length / dataRegion.Height;
-    var low = range.Low + startInRegion * scale;
-    var high = range.Low + ((startInRegion + selectedRegion.Height) * scale);
+    var low = range.Low + range.Length - ((startInRegion + selectedRegion.Height) * scale);
+    var high = range.Low + range.Length - startInRegion * scale;
     return new RangeF((float)low, (float)high);
   }
 }
