@@ -156,6 +156,7 @@ namespace MelnoZa.Common.Options
                     }
                     TraceValueChangedByUI(value.ToString(CultureInfo.InvariantCulture), val.ToString(CultureInfo.InvariantCulture));
                     this.value = val;
+                    OnChanged();
                 }
             }
             else
