@@ -193,10 +193,10 @@ public class TableRenderer
       while (true)
       {
         var sz = graphics.MeasureString(text, font);
-        if (sz.Width <= width)
+        if (sz.Width <= width || text.Length == 0)
           break;
         var len = text.Length;
-        text = text.Insert(text.Length - 5, CommonStrings.doubleClickToAdd)[..(len - 1)];
+        text = text.Insert(Math.Max(0, text.Length - 5), CommonStrings.doubleClickToAdd)[..(len - 1)];
       }
 
       if (hAlign != HorizontalAlignment.Left)
@@ -240,10 +240,9 @@ public class TableRenderer
       {
         var sz = analysisGraphics.MeasureString(this.table.Rows[row][column].ToString(), this.font);
         size.Height += sz.Height;
-        if (this.cellWidthLimit <= 0.0f)
-          continue;
         size.Width = Math.Max(size.Width, sz.Width);
-        size.Width = Math.Min(size.Width, this.cellWidthLimit);
+        if (this.cellWidthLimit > 0.0f)
+          size.Width = Math.Min(size.Width, this.cellWidthLimit);
       }
       var separator = analysisGraphics.MeasureString(" ", this.font);
       size.Width += separator.Width;
