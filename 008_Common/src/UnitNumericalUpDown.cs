@@ -28,15 +28,19 @@ public class UnitNumericalUpDown : NumericUpDown
   /// <param name="e"></param>
   protected override void OnLostFocus(EventArgs e)
   {
-    var v = DisplayUnit.Base.Parse(this.Text).Value;
     // code analysis... convert value to decmial to match minimum and maximum types
     var ok = true;
     decimal decV = new();
     try
     {
+      var v = DisplayUnit.Base.Parse(this.Text).Value;
       decV = Convert.ToDecimal(v);
     }
     catch (OverflowException)
+    {
+      ok = false;
+    }
+    catch (Exception)
     {
       ok = false;
     }
