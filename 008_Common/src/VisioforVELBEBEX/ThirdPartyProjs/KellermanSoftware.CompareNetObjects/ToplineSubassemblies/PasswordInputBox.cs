@@ -259,6 +259,15 @@ namespace MelnoZa.Common.Controls
             Dispose();
         }
 
+        private void PasswordInputBox_FormClosed(object? sender, FormClosedEventArgs e)
+        {
+            if (ibResult.ReturnCode == DialogResult.None)
+            {
+                ibResult = new InputBoxResult(DialogResult.Cancel, string.Empty, DoNotShowAgainCheckBox.Checked);
+                if (responseHandler != null) responseHandler(ibResult);
+            }
+        }
+
         private void ButtonCancel_Click(object? sender, EventArgs e)
         {
             ibResult = new InputBoxResult(DialogResult.Cancel, string.Empty, DoNotShowAgainCheckBox.Checked);
@@ -334,6 +343,7 @@ namespace MelnoZa.Common.Controls
             TextBoxInput.Name = "TextBoxInput";
             TextBoxInput.Size = new System.Drawing.Size(140, 23);
             TextBoxInput.TabIndex = 0;
+            TextBoxInput.UseSystemPasswordChar = true;
             TextBoxInput.KeyPress += new System.Windows.Forms.KeyPressEventHandler(TextBoxInput_KeyPress);
             // 
             // DoNotShowAgainCheckBox
@@ -363,6 +373,7 @@ namespace MelnoZa.Common.Controls
             Name = "PasswordInputBox";
             StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             TopMost = true;
+            FormClosed += new System.Windows.Forms.FormClosedEventHandler(PasswordInputBox_FormClosed);
             ResumeLayout(false);
             PerformLayout();
 
