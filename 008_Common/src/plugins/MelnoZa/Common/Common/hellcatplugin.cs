@@ -118,11 +118,14 @@ namespace MelnoZa.Common
         {
             get
             {
-                return VirtualScopeProperty.Value;
+                return VirtualScopeProperty?.Value;
             }
             set
             {
-                VirtualScopeProperty.Value = value;
+                if ( VirtualScopeProperty != null || value != null )
+                {
+                    VirtualScopeProperty.Value = value;
+                }
             }
         }
 
@@ -520,8 +523,8 @@ namespace MelnoZa.Common
 
                             bool calibrationFailed =
                                 calibration.HasValue && 
-                                calibration >= CalibrationProcessResult.CalibrationCompleted && 
-                                calibration <= CalibrationProcessResult.CalibrationProcessResultCount;
+                                calibration > CalibrationProcessResult.CalibrationCompleted && 
+                                calibration < CalibrationProcessResult.CalibrationProcessResultCount;
 
                             if ( !calibrationFailed )
                             {
