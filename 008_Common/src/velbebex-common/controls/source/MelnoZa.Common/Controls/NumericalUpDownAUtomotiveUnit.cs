@@ -85,7 +85,10 @@ namespace MelnoZa.Common.Controls
             base.OnKeyPress(e);
             if (e.KeyChar == (char)13) // 13 is the ASCII character code for enter 
             {
-                mui_displayUnit.Value = Convert.ToDouble(Format().Replace(this.Text, string.Empty), System.Globalization.CultureInfo.CurrentCulture);
+                if (double.TryParse(this.Text.Replace(mui_displayUnit.Unit, string.Empty), NumberStyles.Float | NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out double typedValue))
+                {
+                    mui_displayUnit.Value = typedValue;
+                }
                 this.Text = mui_displayUnit.Value.ToString(System.Globalization.CultureInfo.CurrentCulture); // Return to the value as a string
                 this.Text = mui_displayUnit.ToString(); // Set the Value in the textbox in the displayed unit    
             }
