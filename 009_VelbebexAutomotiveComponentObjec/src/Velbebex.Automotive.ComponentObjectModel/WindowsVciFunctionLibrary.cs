@@ -39,6 +39,7 @@ namespace Velbebex.VehicleCommunications.FunctionLibraries
                     {
                         Kernel32Imports.FreeLibrary(_hModule);
                         _hModule = IntPtr.Zero;
+                        _cache.Clear();
                     }
                     _assemblyFile = value;
                     _hModule = Kernel32Imports.LoadLibrary(_assemblyFile.FullName, IntPtr.Zero, 8);
