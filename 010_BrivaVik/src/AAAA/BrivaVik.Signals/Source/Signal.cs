@@ -231,7 +231,7 @@ namespace BrivaVik.Signals
 		{
 			string[] s = new string[]{
 				GetType().ToString(), "[", x.Unit.ToString(ConvertX(0)), ":",
-				x.Unit.ToString(ConvertX(Data.Length - 1)), ":", Data.Length.ToString(),
+				x.Unit.ToString(ConvertX(SampleCount - 1)), ":", Data.Length.ToString(),
 				"; ", y.Unit.ToString(RangeY.Low), ":", y.Unit.ToString(RangeY.High),
 				"]"};
 			return string.Concat(s);
@@ -886,13 +886,13 @@ namespace BrivaVik.Signals
 
 		protected void loadVer_1(XmlElement signalNode, Stream stream)
 		{
-			text = signalNode["signalText"].Value;
+			text = signalNode["signalText"].InnerText;
 			XmlNode sigAxisCenter = signalNode.SelectSingleNode("sigAxisCenter");
 			XmlNode sigAxisVoltage = signalNode.SelectSingleNode("sigAxisVoltage");
-			x.Scale = double.Parse(sigAxisCenter["scale"].Value);
-			x.Offset = double.Parse(sigAxisCenter["offset"].Value);
-			y.Scale = double.Parse(sigAxisVoltage["scale"].Value);
-			y.Offset = double.Parse(sigAxisVoltage["offset"].Value);
+			x.Scale = double.Parse(sigAxisCenter["scale"].InnerText);
+			x.Offset = double.Parse(sigAxisCenter["offset"].InnerText);
+			y.Scale = double.Parse(sigAxisVoltage["scale"].InnerText);
+			y.Offset = double.Parse(sigAxisVoltage["offset"].InnerText);
 			throw new NotImplementedException();
 		}
 
@@ -903,16 +903,16 @@ namespace BrivaVik.Signals
 			foreach(XmlElement e in dataNode.SelectNodes("stream"))
 			{
 				int pos;
-				pos = int.Parse(e["position"].Value);
+				pos = int.Parse(e["position"].InnerText);
 				switch(pos)
 				{
 					case -1:
-						stream.Seek(pos, SeekOrigin.End);
+						stream.Seek(0, SeekOrigin.End);
 						break;
 					case -2:
 						continue;
 					case -3:
-						stream.Seek(pos, SeekOrigin.Current);
+						stream.Seek(0, SeekOrigin.Current);
 						break;
 					default:
 						stream.Seek(pos, SeekOrigin.Begin);
@@ -933,10 +933,10 @@ namespace BrivaVik.Signals
 					default:
 						throw new BrivaVikException("Compression Method " + e["compression"].Value + " not supported");
 				}
-				int pos1 = int.Parse(e["sampleStart"].Value);
+				int pos1 = int.Parse(e["sampleStart"].InnerText);
 				byte[] buf = new byte[5000];
-				for(int j = pos1; cmpStream.Read(buf, 0, buf.Length) > 0; j += buf.Length)
-					System.Buffer.BlockCopy(buf, 0, dataArray, j, buf.Length);
+				for(int j = pos1, n; (n = cmpStream.Read(buf, 0, buf.Length)) > 0; j += n)
+					System.Buffer.BlockCopy(buf, 0, dataArray, j, n);
 			}
 		}
 	}
