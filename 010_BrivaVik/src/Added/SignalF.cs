@@ -810,11 +810,11 @@ namespace BrivaVik.Signals
 						float num3 = (float)rangeI.Length / (float)rangeI2.Length;
 						if (method == DrawingMethods.MinMax)
 						{
-							int num4 = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI3.Length * rangeI.Length);
+							int num4 = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI2.Length * rangeI.Length);
 							for ( int i = rangeI3.Low; i <= rangeI3.High; i += 1 )
 							{
 								int num5 = num4;
-								num4 = (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI3.Length * rangeI.Length);
+								num4 = System.Math.Min( (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI2.Length * rangeI.Length), data.Length - 1 );
 								RangeD rangeD = num2 + ArrayTools.Range( data, num5, num4 ) * num;
 								int low = (int)rangeD.Low;
 								int high = (int)rangeD.High;
@@ -938,6 +938,12 @@ namespace BrivaVik.Signals
 			ArrayTools.MultiplyI( data, (float)scale );
 			min *= scale;
 			max *= scale;
+			if (scale < 0)
+			{
+				double num = min;
+				min = max;
+				max = num;
+			}
 		}
 
 		/// <summary>Destructive stretch (changes xScale as well)</summary>
@@ -1209,7 +1215,7 @@ namespace BrivaVik.Signals
 			try
 			{
 				loadVer_1( signalNode, stream );
-				int num = int.Parse( signalNode["Length"].Value );
+				int num = int.Parse( signalNode["Length"].InnerText );
 				if (num > 0)
 				{
 					data = new float[num];
