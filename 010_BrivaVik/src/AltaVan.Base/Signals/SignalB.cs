@@ -173,7 +173,7 @@ namespace BrivaVik.Signals
 
 			bool kin = true;
 			for (int i = 1; i < l.Length; i++)
-				if (l[i-1].x.Scale != l[i].x.Scale || l[i-1].y.Scale != l[i].y.Scale)
+				if (l[i-1].x.Scale != l[i].x.Scale || l[i-1].y.Scale != l[i].y.Scale || l[i-1].y.Offset != l[i].y.Offset)
 				{
 					kin = false;
 					break;
@@ -218,7 +218,7 @@ namespace BrivaVik.Signals
 
 		public SignalB(SignalS s) : base(s)
 		{
-			y.Offset = s.OffsetY -= 128*s.ScaleY;
+			y.Offset = s.OffsetY - 128*s.ScaleY;
 
 			data = new byte[s.Data.Length];
 			dataArray = data;
@@ -257,13 +257,14 @@ namespace BrivaVik.Signals
 
 		public SignalB(SignalI s) : base(s)
 		{
-			y.Scale = s.ScaleY * 16;
+			y.Scale = s.ScaleY * 16777216;
+			y.Offset = s.OffsetY - 128*y.Scale;
 
 			data = new byte[s.Data.Length];
 			dataArray = data;
 
 			for (int i = 0; i < s.Data.Length; i++)
-				data[i] = (byte)((s.Data[i] >> 8));
+				data[i] = (byte)((s.Data[i] >> 24) + 128);
 
 			updated = false;
 		}
@@ -274,10 +275,11 @@ namespace BrivaVik.Signals
 			data = new byte[s.Data.Length];
 			dataArray = data;
 
-			y.Scale = max/128.0;
+			y.Offset = s.RangeY.Low;
+			y.Scale = (s.RangeY.High - s.RangeY.Low)/255.0;
 
 			for (int i = 0; i < s.Data.Length; i++)
-				data[i] = (byte)(s.Data[i]/ScaleY);
+				data[i] = (byte)Math.Round((s.GetValue(i) - y.Offset)/y.Scale);
 
 			updated = false;
 		}
@@ -285,14 +287,15 @@ namespace BrivaVik.Signals
 		public SignalB(SignalD s) : base(s)
 		{
 			double max = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
-			y.Scale = max/128.0;
+			y.Offset = s.RangeY.Low;
+			y.Scale = (s.RangeY.High - s.RangeY.Low)/255.0;
 
 			if (s.Data != null)
 			{
 				byte[] dt = data = new byte[s.Data.Length];
 				dataArray = dt;
 				for (int i = 0; i < s.Data.Length; i++)
-					dt[i] = (byte)(s.Data[i]/ScaleY);
+					dt[i] = (byte)Math.Round((s.GetValue(i) - y.Offset)/y.Scale);
 			}
 			updated = false;
 		}
@@ -700,7 +703,9 @@ namespace BrivaVik.Signals
 			if (numSamples < 1)
 				throw new ArgumentOutOfRangeException();
 
-			SignalB r = new SignalB(numSamples, x.Scale, y.Scale);
+			SignalB r = new SignalB(numSamples, x.Scale*data.Length/numSamples, y.Scale);
+			r.x.Offset = x.Offset;
+			r.y.Offset = y.Offset;
 			float oldSamplesPerXTick;
 			
 			if (numSamples < data.Length)
@@ -712,7 +717,7 @@ namespace BrivaVik.Signals
 
 				for (int x = 0; x < numSamples; x++)
 				{
-					r.data[x] = ArrayTools.Average(data, (int) ((x - 0.5f)*oldSamplesPerXTick), (int) ((x + 0.5f)*oldSamplesPerXTick));
+					r.data[x] = ArrayTools.Average(data, Math.Max(0, (int) ((x - 0.5f)*oldSamplesPerXTick)), (int) ((x + 0.5f)*oldSamplesPerXTick));
 					r.max = Math.Max(r.max, r.data[x]);
 					r.min = Math.Min(r.min, r.data[x]);
 				}
@@ -731,6 +736,12 @@ namespace BrivaVik.Signals
 					for (int j = begin; j <= end && j < numSamples; j++)
 						r.data[j] = (byte) (data[i] + (data[i + 1] - data[i])*(j - startInterp)/((float) numSamples/(data.Length - 1)));
 				}
+			}
+			else
+			{
+				Array.Copy(data, r.data, data.Length);
+				r.max = max;
+				r.min = min;
 			}
 			return r;
 		}
