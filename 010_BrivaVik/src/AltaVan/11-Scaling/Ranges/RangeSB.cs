@@ -105,7 +105,7 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
 
   [Browsable(true)]
   [Description("Length of the range")]
-  public sbyte Length => (sbyte) (this.kj - this.ki);
+  public byte Length => (byte) (this.kj - this.ki);
 
   public RangeSB(RangeSB r)
   {
@@ -248,7 +248,7 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
 
   double IRange.High => this.kj;
 
-  double IRange.Length => this.Length;
+  double IRange.Length => this.kj - this.ki;
 
   IRange IRange.Clone() => new RangeSB(this);
 
