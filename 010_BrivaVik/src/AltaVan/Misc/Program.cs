@@ -13,5 +13,9 @@ internal static class ErrorReporter
 				+ ex.GetType().Name, "Laufzeitfehler");
 			Application.Exit();
 		}
+		else
+		{
+			MessageBox.Show(ex.ToString(), "Fehler");
+		}
 	}
 }
