@@ -898,8 +898,9 @@ namespace BrivaVik.Signals
 		public override void Scale ( double scale )
 		{
 			ArrayTools.MultiplyI( data, scale );
-			min *= scale;
-			max *= scale;
+			double num = min * scale;
+			min = System.Math.Min( num, max * scale );
+			max = System.Math.Max( num, max * scale );
 		}
 
 		/// <summary>Destructive stretch (changes xScale as well)</summary>
@@ -1171,7 +1172,7 @@ namespace BrivaVik.Signals
 			try
 			{
 				loadVer_1( signalNode, stream );
-				int num = int.Parse( signalNode["Length"].Value );
+				int num = int.Parse( signalNode["Length"].InnerText );
 				if (num > 0)
 				{
 					data = new double[num];
