@@ -128,7 +128,7 @@ namespace BrivaVik.Signals
         }
       }
 
-      if (isConvertable) {
+      if (!isConvertable) {
         SignalD result = SignalD.Convert(l[0]);
         for(int i = 1; i < l.Length; i++) {
           result.Concatenate(SignalD.Convert(l[i]));
@@ -168,12 +168,12 @@ namespace BrivaVik.Signals
       updated = false;
     }
     public SignalSB(SignalI s) : base(s) {
-      y.Scale = s.ScaleY*Math.Pow(2,16);
+      y.Scale = s.ScaleY*Math.Pow(2,24);
 
       data = new sbyte[s.Data.Length];
       dataArray = data;
       for(int i = 0; i < s.Data.Length; i++) {
-        data[i] = (sbyte)(s.Data[i] >> 16);
+        data[i] = (sbyte)(s.Data[i] >> 24);
       }
       updated = false;
     }
@@ -497,7 +497,9 @@ namespace BrivaVik.Signals
     public SignalSB Resample(int numSamples) {
       if (numSamples < 1) throw new ArgumentOutOfRangeException();
 
-      SignalSB result = new SignalSB(numSamples,x.Scale,y.Scale);
+      SignalSB result = new SignalSB(numSamples,x.Scale*(double)data.Length/numSamples,y.Scale);
+      result.x.Offset = x.Offset;
+      result.y.Offset = y.Offset;
 
       if (numSamples == data.Length) {
         Array.Copy(data,result.data,numSamples);
