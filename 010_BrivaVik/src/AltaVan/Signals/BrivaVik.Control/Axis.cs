@@ -798,7 +798,7 @@ namespace BrivaVik.Controls
                 }
                 else
                 {
-                    var results = new double[(lastEvenResults.Length - 1) / 2];
+                    var results = new double[(lastEvenResults.Length + 1) / 2];
 
                     for (int i = 0; i < results.Length; i = i + 1)
                     {
@@ -928,7 +928,7 @@ namespace BrivaVik.Controls
             this.clientData_previous = this.GetClientData(this.ClientRectangle, this.range);
             this.Invalidate();
             this.OnValuesChanged(this, null);
-            this.Parent.InvalidateLayout();
+            this.Parent?.InvalidateLayout();
         }
 
         #region Value console
