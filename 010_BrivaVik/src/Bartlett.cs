@@ -18,7 +18,7 @@ public class BartlettWindow : Window {
     Apply(a);
     b = new double[a.Length];
     for (var i = 0; i < a.Length; i++)
-      b[i] = a[i];
+      b[i] = a[i] * amplitude;
     return b;
   }
   public override double[] ToArray(int length, double amplitude, int center, int width) {
