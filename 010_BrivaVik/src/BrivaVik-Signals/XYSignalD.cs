@@ -27,6 +27,8 @@ namespace BrivaVik.Signals
 		{
 			Array.Resize( ref data, newSize );
 			dataArray = data;
+			if ( dataLength > newSize )
+				dataLength = newSize;
 		}
 
 		protected PointD[] data;
