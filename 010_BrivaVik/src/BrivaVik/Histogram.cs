@@ -65,7 +65,7 @@ namespace BrivaVik
 
             return new SignalI(histogram){
                                             ScaleX = s.ScaleY,
-                                            OffsetX = s.OffsetX + s.ConvertY(ArrayUnit.All.Low),
+                                            OffsetX = s.ConvertY((short)ArrayUnit.All.Low),
                                             ScaleY = 1,
                                             OffsetY = 0
                                         };
@@ -224,13 +224,13 @@ namespace BrivaVik
             {
                 if (rangeF.Includes(d[i]))
                 {
-                    histogram[Math.Min((int)Math.Round((d[i] - offset) * bins / (rangeF.Length + 1)), bins - 1)]++;
+                    histogram[Math.Min((int)((d[i] - offset) * bins / rangeF.Length), bins - 1)]++;
                 }
             }
 
             return new SignalI(histogram)
             {
-                ScaleX = s.ScaleY * (rangeF.Length + 1) / bins,
+                ScaleX = s.ScaleY * rangeF.Length / bins,
                 OffsetX = s.OffsetY + offset,
                 ScaleY = 1,
                 OffsetY = 0
@@ -251,13 +251,13 @@ namespace BrivaVik
             {
                 if (rangeD.Includes(d[i]))
                 {
-                    histogram[Math.Min((int)Math.Round((d[i] - offset) * bins / (rangeD.Length + 1)), bins - 1)]++;
+                    histogram[Math.Min((int)((d[i] - offset) * bins / rangeD.Length), bins - 1)]++;
                 }
             }
 
             return new SignalI(histogram)
             {
-                ScaleX = s.ScaleY * (rangeD.Length + 1) / bins,
+                ScaleX = s.ScaleY * rangeD.Length / bins,
                 OffsetX = s.OffsetY + offset,
                 ScaleY = 1,
                 OffsetY = 0
