@@ -44,17 +44,17 @@ namespace BrivaVik.Units
 
 		public static Time operator ~(Frequency f)
         {
-			return new Time(1 / f.Value);
+			return new Time(1 / f._unitBase.ConvertToHz(f.Value));
         }
 
         public static Frequency operator +(Frequency f0, Frequency f1)
         {
-            return new Frequency(f0.Base,f0.Value + f1.Value);
+            return new Frequency(f0.Base,f0.Value + f0._unitBase.ConvertFromHz(f1._unitBase.ConvertToHz(f1.Value)));
         }
 
 		public static Frequency operator -(Frequency f0, Frequency f1)
         {
-			return new Frequency(f0.Base,f0.Value - f1.Value);
+			return new Frequency(f0.Base,f0.Value - f0._unitBase.ConvertFromHz(f1._unitBase.ConvertToHz(f1.Value)));
         }
         
         public static SIUnit operator /(Frequency f0, Frequency f1) 
@@ -69,7 +69,7 @@ namespace BrivaVik.Units
 		
 		public static explicit operator Time(Frequency f)
 		{
-			return new Time(1 / f.Value );			
+			return new Time(1 / f._unitBase.ConvertToHz(f.Value) );			
 		}
 		
 		public static implicit operator double(Frequency f)
