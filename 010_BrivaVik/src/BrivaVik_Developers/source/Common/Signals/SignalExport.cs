@@ -259,7 +259,7 @@ namespace BrivaVik.Signals {
 		}
 
 		private static string FormatPoint(XYSignalD signal, int index, char delimitor){
-			if(index<=0 || index>=signal.DataLength) return "\"\"" + delimitor + "\"\"";
+			if(index<0 || index>=signal.DataLength) return "\"\"" + delimitor + "\"\"";
 			return "\"" + signal.Data[index].X + "\"" + delimitor + "\"" + signal.Data[index].Y + "\"";
 		}
 		#endregion
@@ -303,7 +303,9 @@ namespace BrivaVik.Signals {
 				
 				sw.WriteLine(line);
 
-				for(int i=0; i<s[0].Data.Length; i++) {
+				int rows = 0;
+				foreach(Signal1 sig in s) rows = Math.Max(rows, sig.Data.Length);
+				for(int i=0; i<rows; i++) {
 					if(s[0].Data.Length > i)
 						line = (s[0].OffsetX + i*s[0].ScaleX).ToString() + delimitor + s[0].GetValue(i).ToString();
 					else
