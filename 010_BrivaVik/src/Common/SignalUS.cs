@@ -212,7 +212,7 @@ namespace BrivaVik.Signals
         {
             double r = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
             dataArray = data = new int[s.Data.Length];
-            ScaleY = r / 32000.0;
+            if (r > 0) ScaleY = r / 32000.0;
             for (int i = 0; i < s.Data.Length; i++) data[i] = (int)(s.Data[i] / ScaleY);
             updated = false;
         }
@@ -221,7 +221,7 @@ namespace BrivaVik.Signals
         {
             double r = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
             dataArray = data = new int[s.Data.Length];
-            ScaleY = r / 32000.0;
+            if (r > 0) ScaleY = r / 32000.0;
             for (int i = 0; i < s.Data.Length; i++) data[i] = (int)(s.Data[i] / ScaleY);
             updated = false;
         }
@@ -342,7 +342,7 @@ namespace BrivaVik.Signals
             bw.Write((byte)0);
             SaveData(bw);
 
-            if (data == null) bw.Write(0);
+            if (data == null || data.Length == 0) bw.Write(0);
             else
             {
                 bw.Write(data.Length);
@@ -508,8 +508,8 @@ namespace BrivaVik.Signals
 		public override void Resize(int newSize)
 		{
             UnwrapC();
-			dataArray = data;
 			System.Array.Resize(ref data, newSize);
+			dataArray = data;
 		}
 
         public double ConvertY(int s)
@@ -676,8 +676,8 @@ namespace BrivaVik.Signals
 			if (s.Data == null || s.Data.Length == 0) return;
 
 			int oldLength = data.Length;
-			dataArray = data;
 			Array.Resize(ref data, data.Length + s.data.Length);
+			dataArray = data;
 			Array.Copy(s.data, 0, data, oldLength, s.data.Length);
 			updated = false;
 		}
@@ -685,11 +685,13 @@ namespace BrivaVik.Signals
         public void Add(SignalI s)
         {
             ArrayTools.AddI(data, s.data);
+            updated = false;
         }
 
         public void Subtract(SignalI s)
         {
             ArrayTools.SubtractI(data, s.data);
+            updated = false;
         }
 
         public override void Scale(double scale)
@@ -708,7 +710,9 @@ namespace BrivaVik.Signals
             int cmax;
 
             if(newNs < 1) throw new ArgumentOutOfRangeException();
-            SignalI s = new SignalI(newNs, ScaleX, ScaleY);
+            SignalI s = new SignalI(newNs, ScaleX * data.Length / newNs, ScaleY);
+            s.OffsetX = OffsetX;
+            s.OffsetY = OffsetY;
 
 			if (newNs == data.Length)
 			{
@@ -738,7 +742,7 @@ namespace BrivaVik.Signals
                 s.data[0] = ArrayTools.Average(data, 0, (int)(scale / 2));
                 s.max = cmax = s.data[0];
                 s.min = cmax;
-                for (int j = 0; j < newNs; j++)
+                for (int j = 1; j < newNs; j++)
                 {
                     s.data[j] = ArrayTools.Average(data, (int)((j - 0.5f) * scale), (int)((j + 0.5f) * scale));
                 }
