@@ -106,7 +106,7 @@ public struct ComplexDouble : IComplex<double>, IComplex, IComparable, ICloneabl
   #endregion
   #region From IComparable
   int IComparable.CompareTo(object a) {
-    throw new Exception("0 are not comparable, hence no ordering.");
+    return CompareTo(a);
   }
   #endregion
   #region From ICloneable
