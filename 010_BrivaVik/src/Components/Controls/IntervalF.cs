@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using BrivaVik;
 using BrivaVik.Ranges;
 
@@ -48,14 +49,20 @@ namespace BrivaVik.Ranges
     }
     public static IntervalF operator * (IntervalF r, float v)
     {
+      if (v < 0)
+        return new IntervalF(r.highEndpointType, r.high*v, r.low*v, r.lowEndpointType);
       return new IntervalF(r.lowEndpointType, r.low*v, r.high*v, r.highEndpointType);
     }
     public static IntervalF operator * (float v, IntervalF r)
     {
+      if (v < 0)
+        return new IntervalF(r.highEndpointType, r.high*v, r.low*v, r.lowEndpointType);
       return new IntervalF(r.lowEndpointType, r.low*v, r.high*v, r.highEndpointType);
     }
     public static IntervalF operator / (IntervalF r, float v)
     {
+      if (v < 0)
+        return new IntervalF(r.highEndpointType, r.high/v, r.low/v, r.lowEndpointType);
       return new IntervalF(r.lowEndpointType, r.low/v, r.high/v, r.highEndpointType);
     }
     public static explicit operator RangeF (IntervalF r)
@@ -132,8 +139,8 @@ namespace BrivaVik.Ranges
         str = str.Substring(1, str.Length-2);
 
         string [] split = str.Split(',');
-        float parsedLow=float.Parse(split[0]);
-        float parsedHigh=float.Parse(split[1]);
+        float parsedLow=float.Parse(split[0], CultureInfo.InvariantCulture);
+        float parsedHigh=float.Parse(split[1], CultureInfo.InvariantCulture);
         low=parsedLow;
         high=parsedHigh;
       }
@@ -254,12 +261,12 @@ namespace BrivaVik.Ranges
     {
       object [] os = 
       {
-        low.ToString(),
+        low.ToString(CultureInfo.InvariantCulture),
         ',',
-        high.ToString(),
-        ']'
+        high.ToString(CultureInfo.InvariantCulture),
+        (highEndpointType==EndpointTypes.Open ? ')' : ']')
       };
-      return '['.ToString()
+      return (lowEndpointType==EndpointTypes.Open ? '(' : '[').ToString()
         +string.Concat(os);
     }
 
