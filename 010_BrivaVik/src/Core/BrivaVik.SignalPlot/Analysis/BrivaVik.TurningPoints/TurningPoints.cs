@@ -191,7 +191,7 @@ namespace BrivaVik.Measurements
 				(int)Math.Max((start - signal.OffsetX) / signal.ScaleX, 0),
 				(int)Math.Min(((end - signal.OffsetX) / signal.ScaleX), signal.Data.Length - 1),
 				out maxY, out maxX);
-			return new PointD(signal.OffsetX + maxX * signal.ScaleX, maxY * signal.ScaleY);
+			return new PointD(signal.OffsetX + maxX * signal.ScaleX, signal.OffsetY + maxY * signal.ScaleY);
 		}
 
 	    /// <summary>
@@ -228,7 +228,7 @@ namespace BrivaVik.Measurements
 			double maxY;
             int maxX;
             FindMaximum(signal.Data, signal.ConvertX(start), signal.ConvertX(end), out maxY, out maxX);
-            return new PointD(signal.OffsetX + maxX * signal.ScaleX, maxY * signal.ScaleY);
+            return new PointD(signal.OffsetX + maxX * signal.ScaleX, signal.OffsetY + maxY * signal.ScaleY);
 		}
 
         public static void FindMaximum<T>(T[] a, out T max, out int i) where T : IComparable
@@ -378,7 +378,7 @@ namespace BrivaVik.Measurements
 				(int)Math.Max((start - signal.OffsetX) / signal.ScaleX, 0),
 				(int)Math.Min(((end - signal.OffsetX) / signal.ScaleX), signal.Data.Length - 1),
 				out minY, out minX);
-			return new PointD(signal.OffsetX + minX*signal.ScaleX, minY*signal.ScaleY);
+			return new PointD(signal.OffsetX + minX*signal.ScaleX, signal.OffsetY + minY*signal.ScaleY);
 		}
 
 		public static PointD FindMinimum(SignalD signal, RangeD rangeX)
@@ -394,7 +394,7 @@ namespace BrivaVik.Measurements
                 (int)((start - signal.OffsetX)/signal.ScaleX),
                 (int)((end - signal.OffsetX) / signal.ScaleX),
                 out minY, out minX);
-			return new PointD(signal.OffsetX + minX * signal.ScaleX, minY * signal.ScaleY);
+			return new PointD(signal.OffsetX + minX * signal.ScaleX, signal.OffsetY + minY * signal.ScaleY);
 		}
 
         public static void FindMinimum(RangeS[] a, out Int16 min, out int i)
@@ -589,7 +589,7 @@ namespace BrivaVik.Measurements
                         //increase i
                         break;
                     case 1:
-                        points.Add(new PointD(s.ConvertX(i - 1), s.Data[i - 1]));
+                        points.Add(new PointD(s.ConvertX(i - 1), s.OffsetY + s.Data[i - 1] * s.ScaleY));
                         f = 2;
                         break;
                     case 2:
@@ -633,7 +633,7 @@ namespace BrivaVik.Measurements
 					case 1:
 						if (s.Data[i - 1] > minValue)
 						{
-							points.Add(new PointD(s.ConvertX(i - 1), s.Data[i - 1]));
+							points.Add(new PointD(s.ConvertX(i - 1), s.OffsetY + s.Data[i - 1] * s.ScaleY));
 						}
 						f = 2;
 						break;
