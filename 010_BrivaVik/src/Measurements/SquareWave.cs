@@ -47,11 +47,11 @@ public static class SquareWave
                 {
                     if(peaks.Length == 2)
                     {
-                        return new RangeD(peaks[0].X, peaks[1].X);
+                        return new RangeD(System.Math.Min(peaks[0].X, peaks[1].X), System.Math.Max(peaks[0].X, peaks[1].X));
                     }
                     else if(peaks[2].Y < 0.0162)
                     {
-                        return new RangeD(peaks[0].X, peaks[1].X);
+                        return new RangeD(System.Math.Min(peaks[0].X, peaks[1].X), System.Math.Max(peaks[0].X, peaks[1].X));
                     }
                 }
             }
