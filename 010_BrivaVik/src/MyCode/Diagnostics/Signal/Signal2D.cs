@@ -163,7 +163,7 @@ namespace BrivaVik.Signals
             RangeD ry = RangeY;
             RangeD r = new RangeD(ry.Limit(low), ry.Limit(high));
             int start = 0;
-            if (low != ry.Low) start = (int)((low - ry.Low) / y.Scale);
+            if (r.Low != ry.Low) start = (int)((r.Low - ry.Low) / y.Scale);
             int length = (int)(r.Length / y.Scale);
             double[,] results = new double[data.GetLength(0), length];
             for (int i = 0; i < data.GetLength(0); i++) {
@@ -171,7 +171,7 @@ namespace BrivaVik.Signals
                     results[i, j] = data[i, start + j];
                 }
             }
-            y.Offset = low;
+            y.Offset = r.Low;
             Data = results;
         }
 
@@ -187,7 +187,7 @@ namespace BrivaVik.Signals
         {
             Signal2D copy = new Signal2D(this, false);
             copy.data = new double[capacity, 0];
-            SampleCount = capacity;
+            copy.SampleCount = capacity;
             return copy;
         }
 
@@ -319,7 +319,7 @@ namespace BrivaVik.Signals
             RangeD ry = RangeY;
             RangeD r = new RangeD(ry.Limit(low), ry.Limit(high));
             int start = 0;
-            if (low != ry.Low) start = (int)((low - ry.Low) / y.Scale);
+            if (r.Low != ry.Low) start = (int)((r.Low - ry.Low) / y.Scale);
             int length = (int)(r.Length / y.Scale);
             float[,] results = new float[data.GetLength(0), length];
             for (int i = 0; i < data.GetLength(0); i++) {
@@ -327,7 +327,7 @@ namespace BrivaVik.Signals
                     results[i, j] = data[i, start + j];
                 }
             }
-            y.Offset = low;
+            y.Offset = r.Low;
             Data = results;
         }
 
@@ -343,7 +343,7 @@ namespace BrivaVik.Signals
         {
             Signal2F copy = new Signal2F(this, false);
             copy.data = new float[capacity, 0];
-            SampleCount = capacity;
+            copy.SampleCount = capacity;
             return copy;
         }
 
