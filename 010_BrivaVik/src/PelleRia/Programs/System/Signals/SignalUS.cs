@@ -203,6 +203,12 @@ namespace BrivaVik.Signals
                     b = false;
                     break;
                 }
+
+                if (l[i - 1].y.Offset != l[i].y.Offset)
+                {
+                    b = false;
+                    break;
+                }
             }
 
             if (b)
@@ -269,13 +275,14 @@ namespace BrivaVik.Signals
             : base(s)
         {
             y.Scale = s.ScaleY * 65536;
+            y.Offset -= 0x8000 * y.Scale;
 
             data = new ushort[s.Data.Length];
             dataArray = data;
 
             for (int i = 0; i < s.Data.Length; i++)
             {
-                data[i] = (ushort)(s.Data[i] >> 16);
+                data[i] = (ushort)((s.Data[i] >> 16) + 0x8000);
             }
 
             updated = false;
@@ -286,13 +293,14 @@ namespace BrivaVik.Signals
         {
             double m = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
             y.Scale = m / 32768;
+            y.Offset = -0x8000 * y.Scale;
 
             data = new ushort[s.Data.Length];
             dataArray = data;
 
             for (int i = 0; i < s.Data.Length; i++)
             {
-                data[i] = (ushort)(s.Data[i] / ScaleY);
+                data[i] = (ushort)Math.Min(65535d, s.Data[i] / ScaleY + 0x8000);
             }
 
             updated = false;
@@ -303,6 +311,7 @@ namespace BrivaVik.Signals
         {
             double m = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
             y.Scale = m / 32768;
+            y.Offset = -0x8000 * y.Scale;
 
             if (s.Data != null)
             {
@@ -311,7 +320,7 @@ namespace BrivaVik.Signals
 
                 for (int i = 0; i < s.Data.Length; i++)
                 {
-                    data[i] = (ushort)(s.Data[i] / ScaleY);
+                    data[i] = (ushort)Math.Min(65535d, s.Data[i] / ScaleY + 0x8000);
                 }
             }
 
@@ -720,6 +729,7 @@ namespace BrivaVik.Signals
         public void Add(SignalUS s)
         {
             ArrayTools.AddI(data, s.data);
+            updated = false;
         }
 
         public override void Add(double offset)
@@ -730,6 +740,7 @@ namespace BrivaVik.Signals
         public void Subtract(SignalUS s)
         {
             ArrayTools.SubtractI(data, s.data);
+            updated = false;
         }
 
         public override void Scale(double scale)
@@ -749,13 +760,15 @@ namespace BrivaVik.Signals
 
             SignalUS result;
             
-            result = new SignalUS(numSamples, x.Scale, y.Scale);
+            result = new SignalUS(numSamples, x.Scale * data.Length / numSamples, y.Scale);
+            result.x.Offset = x.Offset;
+            result.y.Offset = y.Offset;
             if (numSamples < data.Length)
             {
                 float delta = (float)data.Length / numSamples;
                 result.data[0] = ArrayTools.Average(data, 0, (int)(delta / 2f));
                 result.max = result.min = result.data[0];
-                for (int i = 0; i < numSamples; i++)
+                for (int i = 1; i < numSamples; i++)
                 {
                     result.data[i] = ArrayTools.Average(data, 
                         (int)((i - 0.5f) * delta), 
