@@ -82,7 +82,7 @@ namespace BrivaVik.Units
 		{
 			if (value == 0)
 				return BinaryPrefix.NoPrefix;
-			for (int i = BinaryPrefix.Prefixes.Length - 1; i > 0; i -= 1) {
+			for (int i = BinaryPrefix.Prefixes.Length - 1; i >= 0; i -= 1) {
 				if ((value % BinaryPrefix.Prefixes [i].Scale) == 0)
 					return BinaryPrefix.Prefixes [i];
 			}
