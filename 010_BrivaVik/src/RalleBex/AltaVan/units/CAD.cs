@@ -28,6 +28,7 @@ namespace BrivaVik.Units
 		
 		public CAD (Double value) : base (value)
 		{
+			this.style = Style.CAD360;
 		}
 		
 		public CAD (Double value, Style style) : base (value)
