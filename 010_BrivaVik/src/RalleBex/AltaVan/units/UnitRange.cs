@@ -30,6 +30,7 @@ namespace BrivaVik.Ranges
 		/// this.low and this.high will have unit type UnitRange.Unit.
 		/// </summary>
 		public UnitRange(double low, double high) {
+			this.unit = StaticUnits.Unit;
 			this.low = low;
 			this.high = high;
 		}
