@@ -35,7 +35,8 @@ public class RealDft : IDisposable {
   private void Dispose(bool disposing) {
     if (disposed) return;
     disposed = true;
-    pSpec.Dispose();
+    if (pSpec != null)
+      pSpec.Dispose();
   }
   #endregion
 
@@ -71,7 +72,7 @@ public class RealDft : IDisposable {
     SimpleIoC.Current.Resolve<IArray>().Copy32(hResult.AddrOfPinnedObject(), hData.AddrOfPinnedObject(), len);
     hData.Free();
     hResult.Free();
-    r.ScaleX = 0.5f/(s.ScaleX * r.Data.Length);
+    r.ScaleX = 1f/(s.ScaleX * s.Data.Length);
     return r;
   }
   public Ipp32fc[] Forward(float[] pSrc) {
