@@ -93,15 +93,19 @@ sealed class SimpleLine : SimpleControl {
 		this.Invalidate();
 	}
 	protected void OnColorChanged( EventArgs args ) {
+		this.linePen.Color = this.color;
+		this.Invalidate();
 	}
 	protected void OnWidthChanged( EventArgs args ) {
+		this.linePen.Width = this.width;
+		this.Invalidate();
 	}
 	protected override void OnPaint(PaintEventArgs args) {
 		switch ( this.style ) {
 			case LineStyle.Hidden:
 				break;
 			case LineStyle.Single:
-				args.Graphics.DrawLine( new Pen( ForeColor ), ClientRectangle.Left, ClientRectangle.Y + ClientRectangle.Height / 2, ClientRectangle.Right, ClientRectangle.Y + ClientRectangle.Height / 2 );
+				args.Graphics.DrawLine( this.linePen, ClientRectangle.Left, ClientRectangle.Y + ClientRectangle.Height / 2, ClientRectangle.Right, ClientRectangle.Y + ClientRectangle.Height / 2 );
 				break;
 			case LineStyle.Double:
 				break;
