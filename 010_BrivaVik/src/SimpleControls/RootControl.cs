@@ -179,6 +179,8 @@ namespace SimpleControls
 					Paint(new PaintEventArgs(graphics, rect));
 				}
 				graphics.Restore(state);
+				if (graphics != this.graphics)
+					graphics.Dispose();
 			}
 		}
 
