@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using BrivaVik.Units;
@@ -153,8 +154,8 @@ public static partial class UnitTools
             return false;
         }
         var s=m.Groups[1].ValueSpan;
-        string symbol=m.Groups[2].Value;
-        if (!double.TryParse(s, out var value))
+        string symbol=m.Groups[2].Value.Trim();
+        if (!double.TryParse(s.ToString().Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out var value))
         {
             output=null;
             return false;
