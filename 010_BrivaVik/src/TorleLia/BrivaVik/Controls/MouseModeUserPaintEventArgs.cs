@@ -17,11 +17,11 @@ namespace BrivaVik.Controls
         /// <summary>
         /// Point where mouse is now.
         /// </summary>
-        private Point MouseMoveScreen { get { return mouseMoveScreen; } }
+        public Point MouseMoveScreen { get { return mouseMoveScreen; } }
         private PointD mouseDownSignal;
-        private PointD MouseDownSignal { get { return mouseDownSignal; } }
+        public PointD MouseDownSignal { get { return mouseDownSignal; } }
         private PointD mouseMoveSignal;
-        private PointD MouseMoveSignal { get { return mouseMoveSignal; } }
+        public PointD MouseMoveSignal { get { return mouseMoveSignal; } }
 
         /// <summary>
         /// Constructs UserPaint event argumetn consisting of Graphics , canvas rectabgle and 
