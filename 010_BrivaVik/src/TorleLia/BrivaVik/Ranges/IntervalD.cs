@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 
 namespace BrivaVik.Ranges
@@ -199,8 +200,8 @@ namespace BrivaVik.Ranges
                 maxType = interpretEndpoint(str[str.Length - 1]);
                 str = str.Substring(1, str.Length - 2);
                 string[] strs = str.Split(',');
-                f0 = float.Parse(strs[0]);
-                f1 = float.Parse(strs[1]);
+                f0 = double.Parse(strs[0], CultureInfo.InvariantCulture);
+                f1 = double.Parse(strs[1], CultureInfo.InvariantCulture);
                 low = f0;
                 high = f1;
             }
@@ -372,7 +373,7 @@ namespace BrivaVik.Ranges
         /// <returns>String representation of this interval.</returns>
         public override string ToString()
         {
-            object[] tmp = ['[', low.ToString(), ',', high.ToString(), ']'];
+            object[] tmp = [minType == EndpointTypes.Closed ? '[' : '(', low.ToString(CultureInfo.InvariantCulture), ',', high.ToString(CultureInfo.InvariantCulture), maxType == EndpointTypes.Closed ? ']' : ')'];
             return string.Concat(tmp);
         }
 
@@ -432,7 +433,7 @@ namespace BrivaVik.Ranges
             {
                 return false;
             }
-            return true;
+            return Includes(a);
         }
 
         /// <summary>
@@ -472,7 +473,7 @@ namespace BrivaVik.Ranges
             {
                 return true;
             }
-            return false;
+            return Excludes(a);
         }
 
         /// <summary>
