@@ -25,7 +25,7 @@ namespace BrivaVik.Signals
         public static SignalD Phase(ZignalD s)
         {
             SignalD res = new SignalD(s.data.Length, s.RangeX);
-            for (int i = 0; i < s.data.Length; i += 2)
+            for (int i = 0; i < s.data.Length; i++)
                 res.Data[i] = Math.Atan2(s.Data[i].Im, s.Data[i].Re);
             res.Invalidate();
             return res;
@@ -33,7 +33,7 @@ namespace BrivaVik.Signals
         public static SignalD Real(ZignalD s)
         {
             SignalD res = new SignalD(s.data.Length, s.RangeX);
-            for (int i = 0; i < s.data.Length; i += 2)
+            for (int i = 0; i < s.data.Length; i++)
                 res.Data[i] = s.data[i].Re;
             res.Invalidate();
             return res;
@@ -41,7 +41,7 @@ namespace BrivaVik.Signals
         public static SignalD Imaginary(ZignalD s)
         {
             SignalD res = new SignalD(s.data.Length, s.RangeX);
-            for (int i = 0; i < s.data.Length; i += 2)
+            for (int i = 0; i < s.data.Length; i++)
                 res.Data[i] = s.data[i].Im;
             res.Invalidate();
             return res;
@@ -91,7 +91,7 @@ namespace BrivaVik.Signals
             : base(s)
         {
             dataArray = data = new ComplexDouble[s.Data.Length];
-            for (int i = 0; i < s.Data.Length; i += 2)
+            for (int i = 0; i < s.Data.Length; i++)
                 data[i] = (ComplexDouble)s.Data[i];
             this.updated = false;
         }
@@ -157,8 +157,8 @@ namespace BrivaVik.Signals
         protected override Signal cloneEmpty(int capacity)
         {
             ZignalD s = new ZignalD(this, false);
-            s.data = new ComplexDouble[capacity];
-            SampleCount = capacity;
+            s.dataArray = s.data = new ComplexDouble[capacity];
+            s.SampleCount = capacity;
             return s;
         }
         protected override Signal resample(int numSamples)
@@ -190,7 +190,7 @@ namespace BrivaVik.Signals
         public static SignalF Phase(ZignalF s, int len)
         {
             SignalF res = new SignalF(len, s.ScaleX);
-            for (int i = 0; i < len; i += 2)
+            for (int i = 0; i < len; i++)
                 res.Data[i] = (float)Math.Atan2(s.Data[i].Im, s.Data[i].Re);
             res.Invalidate();
             return res;
@@ -198,7 +198,7 @@ namespace BrivaVik.Signals
         public static SignalF Real(ZignalF s)
         {
             SignalF res = new SignalF(s.data.Length, s.RangeX);
-            for (int i = 0; i < s.data.Length; i += 2)
+            for (int i = 0; i < s.data.Length; i++)
                 res.Data[i] = s.data[i].Re;
             res.Invalidate();
             return res;
@@ -206,7 +206,7 @@ namespace BrivaVik.Signals
         public static SignalF Imaginary(ZignalF s)
         {
             SignalF res = new SignalF(s.data.Length, s.RangeX);
-            for (int i = 0; i < s.data.Length; i += 2)
+            for (int i = 0; i < s.data.Length; i++)
                 res.Data[i] = s.data[i].Im;
             res.Invalidate();
             return res;
@@ -258,7 +258,7 @@ namespace BrivaVik.Signals
             : base(s)
         {
             dataArray = data = new ComplexSingle[s.Data.Length];
-            for (int i = 0; i < s.Data.Length; i += 2)
+            for (int i = 0; i < s.Data.Length; i++)
                 data[i] = (ComplexSingle)s.Data[i];
             this.updated = false;
         }
@@ -322,8 +322,8 @@ namespace BrivaVik.Signals
         protected override Signal cloneEmpty(int capacity)
         {
             ZignalF s = new ZignalF(this, false);
-            s.data = new ComplexSingle[capacity];
-            SampleCount = capacity;
+            s.dataArray = s.data = new ComplexSingle[capacity];
+            s.SampleCount = capacity;
             return s;
         }
         protected override Signal resample(int numSamples)
