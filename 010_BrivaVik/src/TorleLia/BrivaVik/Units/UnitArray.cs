@@ -58,7 +58,7 @@ namespace BrivaVik.Units
 
 			if(format != null)
 			{
-				strArray[0] = "{0" + this.unitBase.ToString(this.array[0], this.format);
+				strArray[0] = "{" + this.unitBase.ToString(this.array[0], this.format);
 				for(i=1; i<this.array.Length; i+=1)
 				{
 					strArray[i] = "; " + this.unitBase.ToString(this.array[i], this.format);
@@ -66,7 +66,7 @@ namespace BrivaVik.Units
 			}
 			else
 			{
-				strArray[0] = "{0" + this.unitBase.ToString(this.array[0]);
+				strArray[0] = "{" + this.unitBase.ToString(this.array[0]);
 				for(i=1; i<this.array.Length; i+=1)
 				{
 					strArray[i] = "; " + this.unitBase.ToString(this.array[i]);
