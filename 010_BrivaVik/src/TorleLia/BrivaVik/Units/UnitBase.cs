@@ -113,7 +113,7 @@ namespace BrivaVik.Units
 		{
             UnitBase unitBase = null;
             string appUnit = string.Empty;
-            UnitBase preferred = StaticUnits.TemperatureF;
+            UnitBase preferred = this;
 
             str = str.Trim();
 
