@@ -242,7 +242,7 @@ namespace BrivaVik.Measurements
         }
         public static double[] Find(SignalS   s, double value, double thresholdY,                               CrossingTypes type)
         {
-            int[] indices = Find(s.Data, s.ConvertY(value), s.ConvertY(thresholdY), 0, s.ScaleY < 0 ? Invert(type) : type);
+            int[] indices = Find(s.Data, s.ConvertY(value), (short)Math.Round(Math.Abs(thresholdY / s.ScaleY)), 0, s.ScaleY < 0 ? Invert(type) : type);
             double[] result = new double[indices.Length];
             for (int i = 0; i < result.Length; i++)
                 result[i] = s.OffsetX + indices[i] * s.ScaleX;
@@ -250,7 +250,7 @@ namespace BrivaVik.Measurements
         }
         public static double[] Find(SignalS   s, double value, double thresholdY, double thresholdX,                 CrossingTypes type)
         {
-            int[] indices = Find(s.Data, s.ConvertY(value), s.ConvertY(thresholdY), (int)Math.Round(thresholdX / s.ScaleX), s.ScaleY < 0 ? Invert(type) : type);
+            int[] indices = Find(s.Data, s.ConvertY(value), (short)Math.Round(Math.Abs(thresholdY / s.ScaleY)), (int)Math.Round(thresholdX / s.ScaleX), s.ScaleY < 0 ? Invert(type) : type);
             double[] result = new double[indices.Length];
             for (int i = 0; i < result.Length; i++)
                 result[i] = s.OffsetX + indices[i] * s.ScaleX;
@@ -301,7 +301,7 @@ namespace BrivaVik.Measurements
         }
         public static double[] Find(SignalD   s, double value, double thresholdX, double thresholdY, CrossingTypes type)
         {
-            int[] indices = Find(s.Data, value, s.ScaleY < 0 ? Invert(type) : type);
+            int[] indices = Find(s.Data, value, thresholdX, (int)(thresholdY / s.ScaleX), s.ScaleY < 0 ? Invert(type) : type);
             double[] result = new double[indices.Length];
             for (int i = 0; i < result.Length; i++)
                 result[i] = s.OffsetX + indices[i] * s.ScaleX;
