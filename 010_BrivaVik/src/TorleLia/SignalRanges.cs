@@ -261,25 +261,25 @@ namespace BrivaVik.Ranges
         {
             if ( a.Low <= _high )
                 if ( a.High >= _low )
-                    return new RangeI( (int)Math.Max( _low, a.Low ), (int)Math.Min( _high, a.High ) );
+                    return new RangeL( (long)Math.Max( _low, a.Low ), (long)Math.Min( _high, a.High ) );
             throw new ArgumentOutOfRangeException( "r0", "The ranges don't intersect, cannot perform the intersection operation." );
         }
         IRange IRange.Union( IRange a )
         {
             if ( Range.UseStrictUnion == false )
-                return new RangeI( (int)Math.Min( _low, a.Low ), (int)Math.Max( _high, a.High ) );
+                return new RangeL( (long)Math.Min( _low, a.Low ), (long)Math.Max( _high, a.High ) );
             if ( a.Low <= _high )
                 if ( a.High >= _low )
-                    return new RangeI( (int)Math.Min( _low, a.Low ), (int)Math.Max( _high, a.High ) );
+                    return new RangeL( (long)Math.Min( _low, a.Low ), (long)Math.Max( _high, a.High ) );
             throw new ArgumentOutOfRangeException( "r0", "The ranges don't intersect, cannot perform the union operation." );
         }
         IRange IRange.Union( IRange a, bool strict )
         {
             if ( strict == false )
-                return new RangeI( (int)Math.Min( _low, a.Low ), (int)Math.Max( _high, a.High ) );
+                return new RangeL( (long)Math.Min( _low, a.Low ), (long)Math.Max( _high, a.High ) );
             if ( a.High >= _low )
                 if ( a.Low <= _high )
-                    return new RangeI( (int)Math.Min( _low, a.Low ), (int)Math.Max( _high, a.High ) );
+                    return new RangeL( (long)Math.Min( _low, a.Low ), (long)Math.Max( _high, a.High ) );
             throw new ArgumentOutOfRangeException( "r0", "The ranges don't intersect, cannot perform the union operation." );
         }
         // end IRange interface
