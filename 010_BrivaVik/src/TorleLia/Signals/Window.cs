@@ -7,9 +7,9 @@ namespace BrivaVik
             double[] w = new double[length];
             int width = length / 5;
             int i = width;
-            for (; i >= 0; i -= 2)
+            for (; i >= 0 && i < length; i--)
             {
-                double d; w[i] = d = amplitude * i / width; w[length - i - 2] = d;
+                double d; w[i] = d = width == 0 ? amplitude : amplitude * i / width; w[length - i - 1] = d;
             }
             return w;
         }
