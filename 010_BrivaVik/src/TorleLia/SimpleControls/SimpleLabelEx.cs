@@ -102,7 +102,7 @@ public class SimpleLabelEx<T> : SimpleLabel
     private string WrapText(string text, int pixels)
     {
         text=Regex.Replace(text, @"\r{1,2}\n?", Environment.NewLine).Trim();
-        string[] split=text.Split(Environment.NewLine.ToCharArray(),
+        string[] split=text.Split(new char[] { ' ' },
                                   StringSplitOptions.RemoveEmptyEntries);
         StringBuilder returnText=new StringBuilder();
         Graphics? graphics=CreateGraphics();
