@@ -128,7 +128,7 @@ namespace BrivaVik.Signals
       if(count >= dataArray.Length) {
         dataStart = 0;
         Array.Copy(values, offset + count - dataArray.Length, dataArray, dataStart, dataArray.Length);
-        SampleCount = dataArray.Length; x.Offset += count * x.Scale;
+        x.Offset += (SampleCount + count - dataArray.Length) * x.Scale; SampleCount = dataArray.Length;
         Invalidate(); return;
       }
 
@@ -167,7 +167,7 @@ namespace BrivaVik.Signals
       if(!RangeX.Includes(rangeX)) throw new ArgumentOutOfRangeException(StringResources.GetString(8149));
       var i = RangeI.Round((rangeX - x.Offset) / x.Scale) + dataStart;
       if(i.High >= dataArray.Length) {
-        return new[] { new RangeI(i.Low, dataArray.Length - 1), new RangeI(0, i.High - dataArray.Length + 1) };
+        return new[] { new RangeI(i.Low, dataArray.Length - 1), new RangeI(0, i.High - dataArray.Length) };
       }
       return new[] { i };
     }
