@@ -47,13 +47,13 @@ public static class Derive
         var halfcount = count / 2;
 
         float sum = 0f;
-        for (var i = start; i < halfcount; i += 1)
+        for (var i = start; i < start + halfcount; i += 1)
         {
             sum = sum + a[i];
         }
         var b = new float[a.Length];
 
-        for (var i = start; i < halfcount; i += 1)
+        for (var i = start; i < start + halfcount; i += 1)
         {
             sum = sum + a[i + halfcount];
             b[i] = sum / ((i - start) + halfcount + 1);
@@ -61,7 +61,7 @@ public static class Derive
 
         e = end - halfcount + 1;
 
-        for (var i = halfcount; i < e; i += 1)
+        for (var i = start + halfcount; i < e; i += 1)
         {
             sum = sum - a[i - halfcount];
             sum = sum + a[i + halfcount];
