@@ -10,9 +10,9 @@ namespace BrivaVik.Units
 		/// </summary>
 		/// <param name="u"/>
 		/// <returns/>
-		public static Resistance operator -(Power u)
+		public static Power operator -(Power u)
 		{
-			return new Resistance(-u.Value);
+			return new Power(-u.Value);
 		}
 		
 
