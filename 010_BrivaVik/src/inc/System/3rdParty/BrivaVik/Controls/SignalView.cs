@@ -1537,7 +1537,7 @@ namespace BrivaVik.Controls
                                             Point p2 = new Point(args.X - channelRectangle.X, args.Y - channelRectangle.Y);
                                             OnMouseModeUserPaint(new MouseModeUserPaintEventArgs(zoomingBufferGraphics,
                                                 new Rectangle(0, 0, zoomingBuffer.Width, zoomingBuffer.Height),
-                                                p1, p2, ClientToSignal(0, MouseDownPos), ClientToSignal(0, args.Location)));
+                                                p1, p2, ClientToSignal(0, MouseDownPos), ClientToSignal(0, LimitToScreen(args.Location))));
                                         }
                                         g.DrawImageUnscaledAndClipped(zoomingBuffer, channelRectangle);
                                     }
@@ -1590,10 +1590,10 @@ namespace BrivaVik.Controls
                 if (invalidated)
                 {
                     Refresh();
-                    if (CursorMoved != null)
-                    {
-                        CursorMoved(this, null);
-                    }
+                }
+                if (CursorMoved != null)
+                {
+                    CursorMoved(this, null);
                 }
             }
         }
@@ -1903,7 +1903,9 @@ namespace BrivaVik.Controls
                     try
                     {
                         creating_image = true;
+                        Bitmap oldPaintDataBMP = paintDataBMP;
                         paintDataBMP = ChannelAsBmp(channelRectangle);
+                        oldPaintDataBMP?.Dispose();
                     }
                     finally
                     {
