@@ -178,7 +178,7 @@ public struct RangeS : IRange<short>, IRange, IComparable<RangeS>, IComparable{
 		if( other.high <  this.high && other.low  < this.low) return 1;
 		if( other.high >  this.high && other.low  > this.low) return -1;
 
-		throw new NotImplementedException();
+		return this.low != other.low ? this.low.CompareTo(other.low) : this.high.CompareTo(other.high);
 	}
 
 
