@@ -22,7 +22,7 @@ namespace BrivaVik.Filters
             float f0x = (float)Math.Pow(f0, n);
             for (int x = 0; x < length; x++)
             {
-                float xx = IntPower(x, n);
+                float xx = (float)Math.Pow(x, n);
                 ret[x] = f0x / (f0x + xx);
             }
             return ret;
@@ -36,7 +36,7 @@ namespace BrivaVik.Filters
             float f0x = (float)Math.Pow(f0, n);
             for (int x = 0; x < length; x++)
             {
-                float xx = IntPower(x, n);
+                float xx = (float)Math.Pow(x, n);
                 ret[x] = f0x / (f0x + xx);
             }
             return ret;
@@ -50,7 +50,7 @@ namespace BrivaVik.Filters
             float f0x = (float)Math.Pow(f0, n);
             for (int x = 0; x < length; x++)
             {
-                float xx = IntPower(x, n);
+                float xx = (float)Math.Pow(x, n);
                 ret[x] = xx / (xx + f0x);
             }
             return ret;
@@ -64,7 +64,7 @@ namespace BrivaVik.Filters
             double f0x = Math.Pow(f0, n);
             for (int x = 0; x < length; x++)
             {
-                double xx = IntPower(x, n);
+                double xx = Math.Pow(x, n);
                 ret[x] = xx / (xx + f0x);
             }
             return ret;
