@@ -368,6 +368,9 @@ namespace CylinderCompression
             catch (ArgumentException)
             {
             }
+            catch (InvalidOperationException)
+            {
+            }
 
             return null;
         }
