@@ -144,7 +144,7 @@ namespace Velbebex.Collections.Generic
                 if(enumerators.Count != 0)
                 {
                     while(enumerators.Select(e => e.MoveNext()).Aggregate(true, (a, b) => a & b))
-                        yield return enumerators.Select(e => e.Current);
+                        yield return enumerators.Select(e => e.Current).ToArray();
                 }
             }
             finally
