@@ -577,6 +577,8 @@ public class SparseArray<T> : IList<T>, ICloneable
 				if(HasSparseValueBetweenIndexes(lowerBoundToCheck, upperBoundToCheck)) { return false; }
 			}
 
+			if(!destinationRangeMustBeEmpty && !allowItemReplacement && enumerator.Any(x => HasSparseValueAtIndex(x.Index + forwardOffset) && (x.Index + forwardOffset < sourceIndex || x.Index + forwardOffset > upperSourceBound))) { return false; }
+
 			// Clear the source slots
 			foreach(ArrayIndexAndValue<T> indexAndValue in enumerator) { this[indexAndValue.Index] = DefaultValue; }
 
