@@ -410,6 +410,7 @@ namespace Velbebex.Services.PopupService
 
             Hide(PopupState.Closed);
             closeCommand?.Execute(null);
+            ClosedOrDismissed?.Invoke();
         }
 
         protected void HandleDismissClick()
@@ -418,6 +419,7 @@ namespace Velbebex.Services.PopupService
                 return;
 
             Hide(PopupState.Normal);
+            ClosedOrDismissed?.Invoke();
         }
 
         protected void HandleUpdatePosition(List<IPopupPosition> popupPositions)
@@ -436,6 +438,7 @@ namespace Velbebex.Services.PopupService
             var popped = state == PopupState.Out;
             var windowSettings = new PopupSettingsBase(settings)
             {
+                Positions = settings.Positions ?? new List<IPopupPosition>(),
                 HasTitleBar = popped || settings.HasTitleBar,
                 CanGrab = popped,
                 CanLock = popped && settings.CanLock,

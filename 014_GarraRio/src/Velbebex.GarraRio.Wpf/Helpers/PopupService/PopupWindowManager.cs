@@ -143,15 +143,11 @@ internal sealed class PopupWindowManager : PopupWindowManagerBase
             }
         }
 
-        ClosedOrDismissed?.Invoke();
-
         this.HandleDismissClick();
     }
 
     private void HandleWinClosed()
     {
-        ClosedOrDismissed?.Invoke();
-
         this.HandleCloseClick();
     }
 }
