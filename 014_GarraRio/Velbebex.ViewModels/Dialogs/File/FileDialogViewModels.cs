@@ -212,7 +212,21 @@ namespace Velbebex.ViewModels.Dialogs.File
             Filename = filename;
             TypeFilters = typeFilters.ToList();
             SelectedType = TypeFilters.FirstOrDefault();
-            Execute = new RelayCommand<TaskCompletionSource<bool>>(c => c?.TrySetResult(!string.IsNullOrEmpty(FolderName) && action(this)));
+            Execute = new RelayCommand<TaskCompletionSource<bool>>(c =>
+            {
+                bool result;
+                try
+                {
+                    result = !string.IsNullOrEmpty(FolderName) && action(this);
+                }
+                catch (Exception exception)
+                {
+                    c?.TrySetException(exception);
+                    return;
+                }
+
+                c?.TrySetResult(result);
+            });
         }
 
         public string FolderName { get; set; }
