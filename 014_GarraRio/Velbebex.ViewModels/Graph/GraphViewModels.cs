@@ -217,6 +217,11 @@ namespace Velbebex.ViewModels.Graph
         public ZoomOverviewViewModel(PPS.Application application)
         {
             this.application = application;
+            if (application != null)
+            {
+                application.MachineChanged += Redraw;
+                ShouldDispose(System.Reactive.Disposables.Disposable.Create(() => application.MachineChanged -= Redraw));
+            }
             MouseEvent = new RelayCommand<MouseInput>(input =>
             {
                 if (input != null)
