@@ -40,24 +40,34 @@ namespace Velbebex.ViewModels.Graph
     {
         private EngineeringNumber first;
         private EngineeringNumber second;
+        private EngineeringNumber delta;
 
         public SingleRulerMeasurementViewModel(EngineeringNumber first, EngineeringNumber second, IRange<EngineeringNumber> range)
         {
             this.first = first;
             this.second = second;
+            delta = Delta;
             Range = range;
         }
 
         public EngineeringNumber First
         {
             get => first;
-            set => SetProperty(ref first, value);
+            set
+            {
+                if (SetProperty(ref first, value))
+                    SetProperty(ref delta, Delta, nameof(Delta));
+            }
         }
 
         public EngineeringNumber Second
         {
             get => second;
-            set => SetProperty(ref second, value);
+            set
+            {
+                if (SetProperty(ref second, value))
+                    SetProperty(ref delta, Delta, nameof(Delta));
+            }
         }
 
         public IRange<EngineeringNumber> Range { get; }
@@ -124,7 +134,13 @@ namespace Velbebex.ViewModels.ChannelOptions.Probes.ValidatingTabs.Scaling
             RebuildTableRows = new RelayCommand(() => Rows = new ObservableCollection<ScalingRow>(Rows.OrderBy(r => r.Input)));
         }
 
-        public ObservableCollection<ScalingRow> Rows { get; private set; } = new ObservableCollection<ScalingRow>();
+        private ObservableCollection<ScalingRow> rows = new ObservableCollection<ScalingRow>();
+
+        public ObservableCollection<ScalingRow> Rows
+        {
+            get => rows;
+            private set => SetProperty(ref rows, value);
+        }
 
         public ICommand RebuildTableRows { get; }
 
