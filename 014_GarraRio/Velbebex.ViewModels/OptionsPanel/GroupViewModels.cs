@@ -382,7 +382,12 @@ namespace Velbebex.ViewModels.MathsChannels.FormulaEditor
         public string Formula
         {
             get => formula;
-            set => SetProperty(ref formula, value ?? string.Empty);
+            set
+            {
+                SetProperty(ref formula, value ?? string.Empty);
+                SelectionStart = selectionStart;
+                SelectionLength = selectionLength;
+            }
         }
 
         public int SelectionStart
