@@ -83,7 +83,11 @@ namespace Velbebex.ViewModels.OptionsPanel
         public ViewModelBase CurrentOption
         {
             get => currentOption;
-            set => SetProperty(ref currentOption, value);
+            set
+            {
+                if (SetProperty(ref currentOption, value))
+                    RaisePropertyChanged(nameof(IsOpen));
+            }
         }
 
         public bool IsOpen => currentOption != null;
