@@ -50,12 +50,13 @@ namespace Velbebex.ViewModels.SetupWizard
     /// <summary>Walks the user through the setup steps with Back, Next and Finish; the state is kept in <see cref="SetupWizardProgress" />.</summary>
     public sealed class SetupWizardViewModel : ViewModelBase
     {
+        private static readonly SetupWizardProgress SessionProgress = new SetupWizardProgress();
         private readonly SetupWizardProgress state;
         private int currentIndex;
 
         public SetupWizardViewModel(IEnumerable<SetupWizardItemViewModel> steps)
         {
-            state = new SetupWizardProgress();
+            state = SessionProgress;
             Items = new ObservableCollection<SetupWizardItemViewModel>(steps);
             Back = new RelayCommand(() => Move(-1), () => currentIndex > 0);
             Next = new RelayCommand(() => Move(1), () => currentIndex < Items.Count - 1);
