@@ -30,7 +30,7 @@ namespace GarraRio.Wpf.Triggers.Properties.Converters
         return 0;
       }
 
-      return Math.Min(Math.Max(items.Count(), 1), 5) * width / 3;
+      return width / Math.Min(Math.Max(items.Count(), 1), 5);
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
