@@ -23,6 +23,17 @@ internal sealed partial class SingleRulerMeasurementView : UserControl
 
         DataContextChanged += OnDataContextChanged;
         Unloaded += Unload;
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        DataContextChanged -= OnDataContextChanged;
+        DataContextChanged += OnDataContextChanged;
+        Unloaded -= Unload;
+        Unloaded += Unload;
+
+        OnDataContextChanged(this, new DependencyPropertyChangedEventArgs(DataContextProperty, null, DataContext));
     }
 
     private void Unload(object sender, RoutedEventArgs e)
