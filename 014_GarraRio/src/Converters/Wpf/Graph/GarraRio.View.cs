@@ -104,7 +104,7 @@ internal sealed partial class MeasurementMainGridView : UserControl
 	}
 	private int GetRowCount()
 	{
-		if (statisticsPanel.Children.Count > ValueTable.GetInt(1))
+		if (statisticsPanel.Children.Count > ValueTable.GetInt(1) && MeasurementLozengeViewControls.ActualWidth > 0)
 		{
 			int count = viewModel.AllLozenges.Count;
 			double lozengeWidth = ValueTable.GetDouble(2);
