@@ -75,6 +75,10 @@ internal sealed partial class SerialDecodingTableView
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
+        this.Unloaded -= OnUnloaded;
+        this.Unloaded += OnUnloaded;
+        this.DataContextChanged -= OnDataContextChanged;
+        this.DataContextChanged += OnDataContextChanged;
         FontSize = DecoderTable.FontSize;
         ResizeRows();
         OnDataGridTargetUpdated(null!, null!);
@@ -84,7 +88,6 @@ internal sealed partial class SerialDecodingTableView
     {
         this.Unloaded -= OnUnloaded;
         this.DataContextChanged -= OnDataContextChanged;
-        this.Loaded -= OnLoaded;
     }
 
     private void SizeChange(object sender, SizeChangedEventArgs e) => ResizeControls(e.NewSize.Width);
