@@ -22,17 +22,39 @@ namespace GarraRio.Wpf.Controls
         protected ThemedImageBase(System.Action<System.Action> subscribe, System.Action<System.Action> unsubscribe)
         {
             subscribe?.Invoke(this.RefreshImage);
+            this.subscribe = subscribe;
             this.unsubscribe = unsubscribe;
+            this.isSubscribed = true;
             Unloaded += this.HandleUnloaded;
+            Loaded += this.HandleLoaded;
             this.RefreshImage();
         }
 
+        private readonly System.Action<System.Action> subscribe = null;
+
         private readonly System.Action<System.Action> unsubscribe = null;
+
+        private bool isSubscribed = false;
+
+        private void HandleLoaded(object sender, RoutedEventArgs e)
+        {
+            if (this.isSubscribed)
+            {
+                return;
+            }
+            this.subscribe?.Invoke(this.RefreshImage);
+            this.isSubscribed = true;
+            this.RefreshImage();
+        }
 
         private void HandleUnloaded(object sender, RoutedEventArgs e)
         {
+            if (!this.isSubscribed)
+            {
+                return;
+            }
             this.unsubscribe?.Invoke(this.RefreshImage);
-            Unloaded -= this.HandleUnloaded;
+            this.isSubscribed = false;
         }
         #endregion
         #region Properties
