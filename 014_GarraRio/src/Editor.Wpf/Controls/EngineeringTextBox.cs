@@ -239,7 +239,7 @@ namespace GarraRio.Wpf.Controls
         /// <param name="e">The <see cref="RoutedEventArgs"/> instance containing the event data.</param>
         private void HandleUnload(object sender, RoutedEventArgs e)
         {
-            if (viewModel != null)
+            if (observables.Count > 0)
             {
                 observables.Clear();
             }
