@@ -110,22 +110,31 @@ internal sealed class OptionsPanelTabItem : TabItem
         set => SetValue(IsInvertedProperty, value);
     }
 
+    private System.EventHandler? _isSelectedChangedHandler;
+
     private static void OnTabChangedCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         if (d is OptionsPanelTabItem optionsPanelTabItem)
         {
             ICommand? command = e.NewValue as ICommand;
+            var descriptor = System.ComponentModel.DependencyPropertyDescriptor.FromProperty(IsSelectedProperty, typeof(OptionsPanelTabItem));
+
+            if (optionsPanelTabItem._isSelectedChangedHandler != null)
+            {
+                descriptor.RemoveValueChanged(d, optionsPanelTabItem._isSelectedChangedHandler);
+                optionsPanelTabItem._isSelectedChangedHandler = null;
+            }
 
             if (command != null)
             {
-                System.ComponentModel.DependencyPropertyDescriptor.FromProperty(IsSelectedProperty, typeof(OptionsPanelTabItem))
-                    .AddValueChanged(d, (_, _) =>
+                optionsPanelTabItem._isSelectedChangedHandler = (_, _) =>
                     {
                         if (d is OptionsPanelTabItem tabItem && tabItem.IsSelected)
                         {
                             command.Execute(tabItem.TabLogName);
                         }
-                    });
+                    };
+                descriptor.AddValueChanged(d, optionsPanelTabItem._isSelectedChangedHandler);
             }
         }
     }
