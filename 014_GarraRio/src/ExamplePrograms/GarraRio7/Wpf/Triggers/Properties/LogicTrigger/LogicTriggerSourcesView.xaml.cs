@@ -89,6 +89,6 @@ namespace GarraRio.Wpf.Triggers.Properties.LogicTrigger
 		}
 		#endregion
 
-		private void OnAdd(object sender, MouseButtonEventArgs e) => e.Handled = Open();
+		private void OnAdd(object sender, MouseButtonEventArgs e) => e.Handled = !Open();
 	}
 }
