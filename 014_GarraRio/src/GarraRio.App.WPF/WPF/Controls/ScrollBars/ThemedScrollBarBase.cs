@@ -77,8 +77,8 @@ namespace GarraRio.Wpf.Controls.ScrollBars
                         var scrollBar = d as ThemedScrollBarBase;
                         if (scrollBar is null) return 0;
                         double d2 = Math.Max(Math.Min(scrollBar.Maximum, value), scrollBar.Minimum);
-                        RefreshAutomaticCommands(scrollBar);
                         scrollBar.currentValue = d2;
+                        RefreshAutomaticCommands(scrollBar);
                         return d2;
                     }));
 
@@ -177,8 +177,16 @@ namespace GarraRio.Wpf.Controls.ScrollBars
 
         void ThemedScrollBarBase_Loaded(object sender, RoutedEventArgs e)
         {
-            if (upCommand is not null) upCommand.CanExecuteChanged += UpCommand_CanExecuteChanged;
-            if (downCommand is not null) downCommand.CanExecuteChanged += DownCommand_CanExecuteChanged;
+            if (upCommand is not null)
+            {
+                upCommand.CanExecuteChanged -= UpCommand_CanExecuteChanged;
+                upCommand.CanExecuteChanged += UpCommand_CanExecuteChanged;
+            }
+            if (downCommand is not null)
+            {
+                downCommand.CanExecuteChanged -= DownCommand_CanExecuteChanged;
+                downCommand.CanExecuteChanged += DownCommand_CanExecuteChanged;
+            }
         }
 
         void ThemedScrollBarBase_Unloaded(object sender, RoutedEventArgs e)
