@@ -124,6 +124,18 @@ internal sealed class DeleteGroup : ContentControl
         _deleteButtonStackPanelClickHandler = new(deleteButton, () => DeleteCommand, () => DeleteCommandParameter);
         _deleteButtonStackPanelClickHandler?.AttachHandlers();
         Unloaded += (_, _) => _deleteButtonStackPanelClickHandler?.Dispose();
+        Loaded -= OnDeleteGroupLoaded;
+        Loaded += OnDeleteGroupLoaded;
+    }
+
+    private void OnDeleteGroupLoaded(object sender, RoutedEventArgs e)
+    {
+        _deleteButtonStackPanelClickHandler?.Dispose();
+
+        var deleteButton = VisualTreeQueries.FindDescendantByName<Button>(this, DeleteButtonName);
+
+        _deleteButtonStackPanelClickHandler = new(deleteButton, () => DeleteCommand, () => DeleteCommandParameter);
+        _deleteButtonStackPanelClickHandler?.AttachHandlers();
     }
     #endregion
 }
