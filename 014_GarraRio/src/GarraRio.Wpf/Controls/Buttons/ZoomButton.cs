@@ -39,7 +39,13 @@ internal sealed partial class ZoomButton : ImageButton
   {
     if (dependencyObject is ZoomButton zoomButton)
     {
-      zoomButton.UnregisterListener();
+      if (e.OldValue is ICommand oldCommand)
+      {
+        oldCommand.CanExecuteChanged -= zoomButton.OnCommandCanExecuteChanged;
+      }
+
+      zoomButton.RepeatService?.Dispose();
+      zoomButton.RepeatService = null;
     }
 
     if(dependencyObject is not ZoomButton bt || bt.RepeatCommand is null)
@@ -69,6 +75,13 @@ internal sealed partial class ZoomButton : ImageButton
     ImageMargin = ButtonImageMarginNone;
     SnapsToDevicePixels = true;
     Unloaded += (_, _) => UnregisterListener();
+    Loaded += (_, _) =>
+    {
+      if (RepeatCommand is not null && RepeatService is null)
+      {
+        CreateRepeatServiceFromCommand();
+      }
+    };
   }
 
   private void UnregisterListener()
@@ -80,6 +93,7 @@ internal sealed partial class ZoomButton : ImageButton
 
     RepeatCommand.CanExecuteChanged -= OnCommandCanExecuteChanged;
     RepeatService?.Dispose();
+    RepeatService = null;
   }
 
   private void OnCommandCanExecuteChanged(object? sender, EventArgs e) => CommandCanExecute = RepeatCommand?.CanExecute(parameter: null) ?? false;
