@@ -368,6 +368,7 @@ namespace GarraRio.Wpf.Controls.MultiState
             }
 
             miri.SubscribeToCultureChanges();
+            miri.UpdateLabelString();
         }
 
         /// <summary>
