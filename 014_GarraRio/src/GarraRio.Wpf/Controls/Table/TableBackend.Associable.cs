@@ -85,6 +85,7 @@ internal sealed class DataGridTableBackend : ITableBackend, IDisposable
         {
             RebuildColumns(_tableColumns);
             UpdateRows(_tableRows);
+            UpdateCanNavigateSearchResults(_searchResultIndexes);
         }
     }
 
@@ -165,7 +166,7 @@ internal sealed class DataGridTableBackend : ITableBackend, IDisposable
                 // The selection has moved away from the current result, so continue from the selected row.
                 var resultRow = previous
                     ? _searchResultIndexes.LastOrDefault(index => index <= _dataGrid.SelectedIndex)
-                    : _searchResultIndexes.FirstOrDefault(index => index >= _dataGrid.SelectedIndex);
+                    : _searchResultIndexes.FirstOrDefault(index => index >= _dataGrid.SelectedIndex, _searchResultIndexes[0]);
                 _searchResultsIndex = ArrayExtensions.IndexOf(_searchResultIndexes, resultRow);
             }
 
