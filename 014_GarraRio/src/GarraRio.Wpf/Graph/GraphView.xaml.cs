@@ -109,6 +109,7 @@ namespace GarraRio.Wpf.Graph
 
         private void Resize(double width, double height)
         {
+            if (viewModel == null) return;
             var width1 = Math.Ceiling(width * viewModel.ScaleFactorX);
             var height1 = Math.Ceiling(height * viewModel.ScaleFactorY);
 
