@@ -38,6 +38,16 @@ internal sealed partial class VelbebexAiChatScreenView : UserControl
     public VelbebexAiChatScreenView()
     {
         InitializeComponent();
+
+        Loaded += OnLoaded;
+    }
+
+    private void OnLoaded(object sender, RoutedEventArgs e)
+    {
+        if (_viewModel is not null)
+        {
+            Subscribe();
+        }
     }
 
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
@@ -54,12 +64,15 @@ internal sealed partial class VelbebexAiChatScreenView : UserControl
 
     private void Subscribe()
     {
-        _viewModel!.Messages.CollectionChanged += MessagesCollectionChanged;
+        _compositeDisposable.Clear();
+
+        VelbebexAiChatScreenViewModel viewModel = _viewModel!;
+        viewModel.Messages.CollectionChanged += MessagesCollectionChanged;
 
         _compositeDisposable.Add(
           Disposable.Create(() =>
           {
-              _viewModel.Messages.CollectionChanged -= MessagesCollectionChanged;
+              viewModel.Messages.CollectionChanged -= MessagesCollectionChanged;
           }));
     }
 
@@ -104,7 +117,7 @@ internal sealed partial class VelbebexAiChatScreenView : UserControl
     {
         Dispose(sender, e);
 
-        _compositeDisposable.Dispose();
+        _compositeDisposable.Clear();
     }
 
     private void ShowPopup()
