@@ -8,7 +8,7 @@ namespace Converters
     {
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if ((DeviceInstanceState)values[2] != DeviceInstanceState.Closed)
+            if (values[2] is DeviceInstanceState state && state != DeviceInstanceState.Closed)
             {
                 return values[1];
             }
