@@ -187,6 +187,24 @@ public sealed class HostJobTests
     }
 
     [Fact]
+    public void H05_OpeningAnOldFileOfATestThatIsNotInstalledIsReportedAndNotTakenAsLoaded()
+    {
+        Activate("StarterTestPlugInDescriptor");
+        var oldFile = Path.Combine(Host.DataHome, "old.pddata");
+        using (var writer = new BinaryWriter(File.Create(oldFile)))
+        {
+            writer.Write("Misfire Test");   // an old file starts with the name of its plug-in
+        }
+
+        var title = host.Ui(() => host.Form.Text);
+        host.DriveAll(host.MenuItem("FileMenu", "FileNewItem").PerformClick,
+            ("DialogForm", dialog => Host.ChooseFile(dialog, oldFile)),
+            ("MessageBoxForm", box => box.Close()));
+
+        Assert.Equal(title, host.Ui(() => host.Form.Text));
+    }
+
+    [Fact]
     public void H06_ExportWritesTheRecordingOfTheNvhTestAsAtfx()
     {
         // NVH, the plug-in with an export format: its licence prompt (WPF) is declined as its user did before
@@ -350,6 +368,17 @@ public sealed class HostJobTests
         });
         Assert.False(shownAsRead);
         Assert.False(MainForm.GetVehicleIdCameFromObd(options, "WHILLMANIMP000001"));
+    }
+
+    [Fact]
+    public void H10_VehicleDetailsEditedAgainKeepTheirYear()
+    {
+        var options = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>();
+        host.Ui(() => options.Option(CommonOptions.VehicleYear).Value = "1968");
+        host.Drive<DetailsForm>(host.MenuItem("DeviceMenu", "DeviceConnectItem").PerformClick, "DetailsForm", details =>
+            details.Controls.Find("btnOk", true).OfType<Button>().Single().PerformClick());
+
+        Assert.Equal("1968", options.Option(CommonOptions.VehicleYear).Value);
     }
 
     [Fact]
