@@ -102,7 +102,7 @@ namespace QuavoRix
 		/// </exception>
 		public static int ParseAsInt32(this char value)
 		{
-			if (value.IsDigit())
+			if (value.IsWithinRange('0', '9'))
 				return (value - '0') + 0;
 			throw new FormatException($"Cannot parse '{value}' as an Int32 number.");
 		}
