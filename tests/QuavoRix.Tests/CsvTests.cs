@@ -58,6 +58,16 @@ public class CsvTests
         Assert.False(semicolon.ReadLine(out string[] _));
     }
 
+    [Fact]
+    public void Reader_SkipsBlankLines_AndFindsNoLineInAnEmptyStream()
+    {
+        using var reader = Reader("a,b\n\n1,2\n");
+        Assert.Equal(new List<string[]> { new[] { "a", "b" }, new[] { "1", "2" } }, reader.ReadLines());
+
+        using var empty = Reader("");
+        Assert.False(empty.ReadLine());
+    }
+
     [Theory]
     [InlineData("a,\"bc\n", CsvError.MissingEndingQuote, 1)]
     [InlineData("a,b\"c\n", CsvError.OddNumberOfQuotes, 1)]

@@ -73,6 +73,16 @@ public class ToolsTests
     }
 
     [Fact]
+    public void XmlBooleanStoredAsZero_ReadsAsFalse_AndLeavesTheDocumentAlone()
+    {
+        var document = new XmlDocument();
+        document.LoadXml("<Settings><Enabled>0</Enabled></Settings>");
+
+        Assert.False(document.DocumentElement.ReadElement("Enabled", true));
+        Assert.Equal("0", document.DocumentElement.InnerText);
+    }
+
+    [Fact]
     public void TemporaryFiles_AreMadeInThisInstancesFolder_AndRemovedOnClosing()
     {
         var names = TemporaryFileManager.GetRandomTemporaryFilenames(2, true, ".tmp");
