@@ -40,6 +40,19 @@ public class RadioButtonGroupManagerTests
         Assert.Equal(Speed.Fast, changed.NewValue.Value);
     }
 
+    [Fact]
+    public void AClickAfterAllButtonsWereUncheckedChecksTheButton()
+    {
+        var (form, buttons, manager) = CreateGroup();
+        using var _ = form;
+
+        manager.CurrentValue = null;
+        ClickAsWindowsDoes(buttons[1]);
+
+        Assert.Equal(Speed.Medium, manager.CurrentValue);
+        Assert.Equal([false, true, false], buttons.Select(b => b.Checked));
+    }
+
     // With AutoCheck off (the manager turns it off) Windows raises Click and leaves Checked alone; Mono's
     // RadioButton.OnClick flips Checked first. The test raises Click the Windows way: Control.OnClick, called non-virtually.
     private static void ClickAsWindowsDoes(RadioButton radioButton)
