@@ -93,6 +93,25 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void DualStrobeAnalyserShowsTheInitialRunOfEachPlaneFromItsOwnSensor()
+        {
+            var shaft = new Shaft();
+            var config = Nuts(new DualNutStrobeBalancingConfig());
+            config.NumberOfPositions2 = 8;
+            config.StartNumber2 = 1;
+            var analyser = (DualStrobeBalanceAnalyser)BalancingAnalyserFactory.Create(a => a(), new TextView(), config);
+            var feed = new CaptureFeed(analyser);
+            var steps = analyser.StepController.Steps.ToList();
+
+            analyser.StepController.StartStep(steps[0]);
+            feed.FeedUntil(() => shaft.Vibration(Shaft.Weight(6, 100), Samples), () => shaft.Vibration(Shaft.Weight(9, 230), Samples), () => shaft.Strobe(Samples), () => steps[0].Finished);
+
+            var front = analyser.CurrentPhasePoints[BalancingVectorType.Initial].Vector;
+            var rear = analyser.CurrentPhasePoints2[BalancingVectorType.Initial].Vector;
+            Assert.InRange(rear.Magnitude / front.Magnitude, 1.4, 1.6);
+        }
+
+        [Fact]
         public void NoPhaseAnalyserFindsAKnownImbalanceFromThreeTrialRuns()
         {
             const int samples = NoPhaseInitialisation.NumSamples;
@@ -117,6 +136,40 @@ namespace PropshaftBalancing.Tests
             Assert.InRange(found.Magnitude, 7.6, 8.4);
             Assert.InRange(Degrees(found.Phase), 67, 73);
             Assert.Equal(["5"], analyser.WeightPlacementPoints.Where(p => !string.IsNullOrEmpty(p.Weight)).Select(p => p.Label));
+        }
+
+        [Fact]
+        public void NoPhaseAnalyserSaysAnImbalanceWithinToleranceNeedsNoMore()
+        {
+            const int samples = NoPhaseInitialisation.NumSamples;
+            var shaft = new Shaft();
+            var imbalance = Shaft.Weight(1, 70);
+            var config = Nuts(new NutNoPhaseBalanceConfig());
+            config.NumberOfCaptures = 1;
+            config.InbalanceLowThresh = 3;
+            var view = new TextView();
+            var analyser = (NoPhaseBalanceAnalyser)BalancingAnalyserFactory.Create(a => a(), view, config);
+            var feed = new CaptureFeed(analyser);
+            var steps = analyser.StepController.Steps.ToList();
+
+            analyser.StepController.StartStep(steps[0]);
+            feed.FeedUntil(() => shaft.Vibration(imbalance, samples), () => null, () => shaft.Strobe(samples), () => steps[0].Finished);
+            for (var trial = 1; trial <= 3; trial++)
+            {
+                analyser.StepController.StartStep(steps[trial]);
+                var withTrial = imbalance + Complex.FromPolarCoordinates(10, analyser.WeightPlacementPoints.Single(p => !string.IsNullOrEmpty(p.Weight)).Phase);
+                feed.FeedUntil(() => shaft.Vibration(withTrial, samples), () => null, () => shaft.Strobe(samples), () => steps[trial].Finished);
+            }
+
+            Assert.Contains("The imbalance is within tolerance:", view.Lines);
+        }
+
+        [Fact]
+        public void ThreePointCalibrationTakesThreeEqualTrialRuns()
+        {
+            var found = new ThreePointCalibration(2 * Math.PI / 3).CalcMagnitude(0, 10, 10, 10, 10, out _);
+
+            Assert.Equal(0, found.Magnitude);
         }
     }
 
