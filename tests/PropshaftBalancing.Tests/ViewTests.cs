@@ -73,6 +73,15 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void SpeedGaugePaintsWhenNarrow()
+        {
+            using var gauge = new BalancingRunControl { Size = new Size(20, 200) };
+            using var picture = new Bitmap(20, 200);
+
+            gauge.DrawToBitmap(picture, new Rectangle(0, 0, 20, 200));
+        }
+
+        [Fact]
         public void OemMenuListsOnlyWizardConfigurationsAndLeadsToTheEditorLaidOutOnItsWholeForm()
         {
             var plugIn = (HellCatPlugIn)new PropshaftBalancingPlugInDescriptor().CreatePlugIn(new Property<IConverter>(() => null, _ => { }));
