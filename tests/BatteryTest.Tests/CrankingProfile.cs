@@ -8,7 +8,7 @@ namespace BatteryTest.Tests;
 /// A start of an engine as the clamps see it: the battery rests at <see cref="Emf"/> volts, the starter cranks from
 /// <see cref="CrankStart"/> to <see cref="CrankStop"/> (inrush, then compression pulses of <see cref="Ripple"/> amps at 10 Hz)
 /// through the battery's internal resistance <see cref="Resistance"/>; then the alternator charges at
-/// <see cref="ChargingLevel"/> volts (with an overshoot and a 50 Hz ripple) and <see cref="ChargingCurrent"/> amps, or, when <see cref="EngineStarts"/> is false,
+/// <see cref="ChargingLevel"/> volts (with an overshoot and a 250 Hz ripple, above the low-pass of the analysis) and <see cref="ChargingCurrent"/> amps, or, when <see cref="EngineStarts"/> is false,
 /// the battery recovers towards its rest voltage.
 /// The extra voltages are the starter's positive terminal and the ground path, for the extended drop.
 /// </summary>
@@ -48,7 +48,7 @@ internal sealed class CrankingProfile
             return Emf - Resistance * Current(t);
         if (!EngineStarts)
             return Emf - 0.3 * Math.Exp(-(t - CrankStop) / 2);      // the battery recovers
-        return ChargingLevel + 0.4 * Math.Exp(-(t - CrankStop) / 0.5) + AlternatorRipple * Math.Sin(2 * Math.PI * 50 * t);
+        return ChargingLevel + 0.4 * Math.Exp(-(t - CrankStop) / 0.5) + AlternatorRipple * Math.Sin(2 * Math.PI * 250 * t);
     }
 
     public double StarterPositive(double t) => Voltage(t) - PositivePathResistance * Current(t);
