@@ -13,7 +13,7 @@ namespace Velbebex.Devices
             {
                 lock (initLock)
                 {
-                    if (initialized)
+                    while (initialized)
                         Monitor.Wait(initLock);
                     initialized = true;
                 }
