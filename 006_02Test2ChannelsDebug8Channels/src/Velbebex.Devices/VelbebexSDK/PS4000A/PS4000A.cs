@@ -47,7 +47,7 @@ namespace Velbebex.Devices
             {
                 lock (openSignal)
                 {
-                    if (isUnitOpen) Monitor.Wait(openSignal);
+                    while (isUnitOpen) Monitor.Wait(openSignal);
                     isUnitOpen = true;
                 }
             }
