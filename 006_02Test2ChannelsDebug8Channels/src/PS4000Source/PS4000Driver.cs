@@ -114,7 +114,7 @@ namespace Velbebex.Devices
 								status = CheckStatus(DriverApi.SetChannel(Handle,
 										(Definitions.Channel)i,
 										(BOOL)true,
-										(BOOL)ch.IsAcCoupled(),
+										(BOOL)!ch.IsAcCoupled(),
 										ch.GetChannelRange()));
 							}
 							else
