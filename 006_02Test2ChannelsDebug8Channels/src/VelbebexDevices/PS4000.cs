@@ -324,7 +324,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
             {
                 owner.CheckStatus(DriverApi.SetChannel(owner.Handle, (Channel)GetChannelIndex(),
                     true,
-                    IsAcCoupled(), GetChannelRange()));
+                    !IsAcCoupled(), GetChannelRange()));
             }
             else
             {
