@@ -176,6 +176,31 @@ public sealed class ScopeTests : IDisposable
         Assert.InRange(samples, rate * seconds / 2, rate * seconds);
     }
 
+    [Fact]
+    public void Ps4000StreamsAtARateWhoseIntervalIsInNanoseconds()
+    {
+        using PS4000 scope = OpenPS4000();
+        scope.Channel[0].SetInputRangeAndCoupling(new RangeD(-1, 1), ChannelCouplings.DC);
+        scope.Channel[0].Enable();
+        scope.Trigger.Source = new NoTriggerTriggerSource();
+        scope.CaptureMode = CaptureMode.Streaming;
+        scope.TimeBase.Set(2e6, 2000000);                                       // 500 ns
+
+        scope.StartCapture();
+        var clock = Stopwatch.StartNew();
+        long samples = 0;
+        WaitUntil(() =>
+        {
+            samples += ((Signal1)scope.GetData()[0]).Length;
+            Thread.Sleep(20);
+            return clock.Elapsed.TotalSeconds > 0.5;
+        });
+        double seconds = clock.Elapsed.TotalSeconds;
+        scope.StopCapture();
+
+        Assert.InRange(samples, 2e6 * seconds / 2, 2e6 * seconds);
+    }
+
     [Theory]
     [InlineData("PS4000", TriggerThresholdDirection.Falling)]
     [InlineData("PS4000A", TriggerThresholdDirection.Rising)]
