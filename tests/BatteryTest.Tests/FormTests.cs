@@ -169,6 +169,18 @@ public sealed class FormTests : IDisposable
     }
 
     [Fact]
+    public void ASavedTestWithoutOneExtraVoltageLoadsTheOtherBack()
+    {
+        BatteryTestArgs args = CapturedArgs();
+        args.ExtraVoltage[0] = null;                                            // the starter's positive terminal was not captured
+
+        BatteryTestArgs loaded = FileSavingAndLoading.Load(new BinaryReader(new MemoryStream(Write(w => FileSavingAndLoading.Save(w, args)))));
+
+        Assert.Null(loaded.ExtraVoltage[0]);
+        Assert.Equal(((BrivaVik.Signals.SignalS)args.ExtraVoltage[1]).Data, ((BrivaVik.Signals.SignalS)loaded.ExtraVoltage[1]).Data);
+    }
+
+    [Fact]
     public void TheResultsReadInTheirUnitsAndCopyAsShown()
     {
         Load(Write(w => FileSavingAndLoading.Save(w, CapturedArgs())));
