@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrivaVik.Signals;
 using BrivaVik.Units;
@@ -53,6 +54,31 @@ namespace MelnoZa.Common.Tests
                 Assert.True(VehicleLibrary.VehicleMakes.Exists("Testmake"));
                 Assert.Equal("Roadster", VehicleLibrary.FindModel("Testmake Roadster")?.Name);
                 Assert.Equal("Testmake", VehicleLibrary.Make.Parse("Testmake").ToString());
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void VehicleLibraryLoadsFilesWithElementsItDoesNotKnow()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "<?xml version=\"1.0\"?>\n<VehicleLibrary Version=\"2.0.0.0\">\n  <Makes>\n    <Make Name=\"Testmake\">\n      <Models>\n"
+                    + "        <Model Name=\"Roadster\">\n          <Engine Name=\"V8\" />\n          <Note />\n        </Model>\n        <Model Name=\"Coupe\" />\n      </Models>\n"
+                    + "      <Engines>\n        <Engine Name=\"V8\">\n          <Note />\n        </Engine>\n      </Engines>\n    </Make>\n  </Makes>\n</VehicleLibrary>\n");
+                Assert.True(Task.Run(() => VehicleLibrary.Load(file, false)).Wait(10000), "loading hangs");
+                Assert.Equal(1, VehicleLibrary.FindModel("Testmake Roadster")?.Engines.Count);
+                Assert.NotNull(VehicleLibrary.FindModel("Testmake Coupe"));
+
+                File.WriteAllText(file, "<?xml version=\"1.0\"?>\n<VehicleLibrary Version=\"1.0.0.0\">\n  <Comment />\n  <Makes>\n    <Make Name=\"Oldmake\">\n      <Note />\n"
+                    + "      <Models>\n        <Model>Saloon</Model>\n      </Models>\n    </Make>\n    <Make Name=\"Othermake\">\n      <Models>\n        <Model>Estate</Model>\n      </Models>\n    </Make>\n  </Makes>\n</VehicleLibrary>\n");
+                Assert.True(Task.Run(() => VehicleLibrary.Load(file, false)).Wait(10000), "loading hangs");
+                Assert.NotNull(VehicleLibrary.FindModel("Oldmake Saloon"));
+                Assert.NotNull(VehicleLibrary.FindModel("Othermake Estate"));
             }
             finally
             {
