@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.Text;
+using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Reflection;
+using MelnoZa.Common.Controls;
 using MelnoZa.Common.Interfaces;
 using MelnoZa.Common.Security;
 using Velbebex;
@@ -42,6 +44,23 @@ namespace MelnoZa.Common.Tests
 
             Assert.Equal(DateTime.Now.ToLongDateString() + "  Page:1", report.Footer);
             Assert.InRange(report.Content.Width, report.DefaultPageSettings.PaperSize.Width / 2, report.DefaultPageSettings.PaperSize.Width);
+        }
+
+        [Fact]
+        public void ReportTableShortensCellsTooWideForTheirColumn()
+        {
+            using var table = new DataTable();
+            table.Columns.Add("Vibration", typeof(string));
+            table.Rows.Add("Second order propshaft");
+            using var font = new Font(FontFamily.GenericSansSerif, 24);
+            using var bitmap = new Bitmap(400, 200);
+            using var graphics = Graphics.FromImage(bitmap);
+            var renderer = new TableRenderer(graphics, table, font, font);
+
+            renderer.Draw();
+
+            renderer.SetLimitedColumnWidth(0);
+            Assert.True(renderer.Size().Width > graphics.MeasureString("Second order propshaft", font).Width, "with no limit the column is narrower than its cell");
         }
     }
 }
