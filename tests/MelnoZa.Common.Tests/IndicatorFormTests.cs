@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using MelnoZa.Common.Controls;
 using Xunit;
 
 namespace MelnoZa.Common.Tests
@@ -24,6 +25,26 @@ namespace MelnoZa.Common.Tests
             shown.Start();
 
             Assert.True(shown.Join(TimeSpan.FromSeconds(10)), "the modal loop of the disposed window still runs");
+        }
+
+        [Fact]
+        public void PasswordBoxClosedFromItsTitleBarAnswersCancel()
+        {
+            PasswordInputBox.InputBoxResult result = default;
+            var shown = new Thread(() =>
+            {
+#pragma warning disable CS0618 // the Propshaft test's category password still opens this box
+                using var box = new PasswordInputBox();
+#pragma warning restore CS0618
+                box.Shown += (sender, e) => box.BeginInvoke(new Action(box.Close));
+                result = box.ShowDialog(null, "Please enter the password", "Password Required", false);
+            }) { IsBackground = true };
+            shown.SetApartmentState(ApartmentState.STA);
+            shown.Start();
+
+            Assert.True(shown.Join(TimeSpan.FromSeconds(10)), "the password box did not close");
+            Assert.Equal(DialogResult.Cancel, result.ReturnCode);
+            Assert.NotNull(result.Text);
         }
     }
 }
