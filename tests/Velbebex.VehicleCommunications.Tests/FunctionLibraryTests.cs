@@ -16,6 +16,10 @@ public class FunctionLibraryTests
     [ProcedureName("RP1210_NotExported")]
     private delegate short NotExported();
 
+    [UnmanagedFunctionPointer(CallingConvention.StdCall)]
+    [ProcedureName("RP1210_ClientDisconnect")]
+    private delegate short ClientDisconnect(short client);
+
     [Fact]
     public void LoadsTheVendorLibraryAndBindsItsFunctions()
     {
@@ -47,6 +51,18 @@ public class FunctionLibraryTests
         functions.Close();
         Assert.Null(functions.AssemblyFile);
         Assert.Throws<ModuleNotFoundException>(() => functions.GetDelegate<NotExported>(false));
+    }
+
+    [Fact]
+    public void AnotherLibraryOpenedGivesNoFunctionOfTheOneBefore()
+    {
+        using var functions = new WindowsVciFunctionLibrary();
+        functions.Open(new FileInfo(Stubs.Path("librp1210vehicle.so")));
+        Assert.NotNull(functions.GetDelegate<ClientDisconnect>());
+
+        functions.Open(new FileInfo(Stubs.Path("libdpduvehicle.so")));
+
+        Assert.Throws<ProcedureAddressNotFoundException>(() => functions.GetDelegate<ClientDisconnect>());
     }
 
     [Fact]
