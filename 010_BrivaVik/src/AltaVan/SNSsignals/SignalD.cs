@@ -772,11 +772,11 @@ namespace BrivaVik.Signals
 						float num3 = (float)rangeI.Length / (float)rangeI2.Length;
 						if (method == DrawingMethods.MinMax)
 						{
-							int num4 = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI3.Length * rangeI.Length);
+							int num4 = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI2.Length * rangeI.Length);
 							for ( int i = rangeI3.Low; i <= rangeI3.High; i += 1 )
 							{
 								int num5 = num4;
-								num4 = (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI3.Length * rangeI.Length);
+								num4 = System.Math.Min( (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI2.Length * rangeI.Length), data.Length - 1 );
 								RangeD rangeD = num2 + ArrayTools.Range( data, num5, num4 ) * num;
 								int low = (int)rangeD.Low;
 								int high = (int)rangeD.High;
