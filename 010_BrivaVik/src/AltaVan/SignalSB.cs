@@ -122,7 +122,7 @@ namespace BrivaVik.Signals
           isConvertable = false;
           break;
         }
-        if (l[i-1].y.Scale != l[i].y.Scale) {
+        if (l[i-1].y.Scale != l[i].y.Scale || l[i-1].y.Offset != l[i].y.Offset) {
           isConvertable = false;
           break;
         }
@@ -518,7 +518,7 @@ namespace BrivaVik.Signals
         result.max = result.min = result.data[0];
 
         for(int i = 0; i < numSamples; i++) {
-          result.data[i] = ArrayTools.Average(data,(int)((i-0.5)*ratio),(int)((i+0.5)*ratio));
+          result.data[i] = ArrayTools.Average(data,Math.Max(0,(int)((i-0.5)*ratio)),(int)((i+0.5)*ratio));
 
           result.max = Math.Max(result.max,result.data[i]);
           result.min = Math.Min(result.min,result.data[i]);
