@@ -918,7 +918,7 @@ namespace BrivaVik.Signals
 						stream.Seek(pos, SeekOrigin.Begin);
 						break;
 				}
-				string cmp = e["compression"].Value;
+				string cmp = e["compression"].InnerText;
 				Stream cmpStream;
 				switch(cmp)
 				{
@@ -931,7 +931,7 @@ namespace BrivaVik.Signals
 						cmpStream = new GZipInputStream(stream);
 						break;
 					default:
-						throw new BrivaVikException("Compression Method " + e["compression"].Value + " not supported");
+						throw new BrivaVikException("Compression Method " + cmp + " not supported");
 				}
 				int pos1 = int.Parse(e["sampleStart"].InnerText);
 				byte[] buf = new byte[5000];
