@@ -277,9 +277,9 @@ namespace BrivaVik.Ranges
         low.ToString(format),
         ',',
         high.ToString(format),
-        ']'
+        (highEndpointType==EndpointTypes.Open ? ')' : ']')
       };
-      return '['.ToString()
+      return (lowEndpointType==EndpointTypes.Open ? '(' : '[').ToString()
         +string.Concat(os);
     }
     #region IRange Members
