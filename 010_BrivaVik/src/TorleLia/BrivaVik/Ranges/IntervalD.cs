@@ -383,7 +383,7 @@ namespace BrivaVik.Ranges
         /// <returns>String representation of this interval.</returns>
         public string ToString(string format)
         {
-            object[] tmp = ['[', low.ToString(format), ',', high.ToString(format), ']'];
+            object[] tmp = [minType == EndpointTypes.Closed ? '[' : '(', low.ToString(format), ',', high.ToString(format), maxType == EndpointTypes.Closed ? ']' : ')'];
             return string.Concat(tmp);
         }
 
