@@ -51,6 +51,16 @@ public class SparseArrayTests
     }
 
     [Fact]
+    public void MoveItems_WithoutReplacement_LosesNoValueWhoseDestinationIsTaken()
+    {
+        var array = new[] { 1, 2, 0, 4 }.ToSparseArray(0);
+
+        array.MoveItems(0, 2, 2, false, false);
+
+        Assert.Equal(new[] { 1, 2, 4 }, array.ToArray().Where(v => v != 0).OrderBy(v => v));
+    }
+
+    [Fact]
     public void ForEachSparseValue_StopsWhenTheActionAsksToBreak()
     {
         var array = new[] { 0, 4, 0, 6, 8 }.ToSparseArray(0);
