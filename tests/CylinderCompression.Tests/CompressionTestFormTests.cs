@@ -116,6 +116,24 @@ public class CompressionTestFormTests
     });
 
     [Fact]
+    public void MalformedEngineFileOpensWithoutTheOemEngines() => Host.OnWindowThread(() =>
+    {
+        // an engine file beside the program that is cut short: the plug-in opens for any engine
+        File.WriteAllText("Compression.xml", "<ArrayOfPreDefinedEngine><PreDefinedEngine><Number>1");
+        try
+        {
+            using var form = new Form();
+            var plugIn = Open(form);
+            Assert.True(All(plugIn).OfType<Button>().Single(b => b.Name == "cylinderCountButton2").Visible);
+            form.Close();
+        }
+        finally
+        {
+            File.Delete("Compression.xml");
+        }
+    });
+
+    [Fact]
     public void SignalBeforeACaptureShowsTheEmptyView() => Host.OnWindowThread(() =>
     {
         using var form = new Form();
