@@ -40,13 +40,11 @@ namespace Velbebex.ViewModels.Graph
     {
         private EngineeringNumber first;
         private EngineeringNumber second;
-        private EngineeringNumber delta;
 
         public SingleRulerMeasurementViewModel(EngineeringNumber first, EngineeringNumber second, IRange<EngineeringNumber> range)
         {
             this.first = first;
             this.second = second;
-            delta = Delta;
             Range = range;
         }
 
@@ -56,7 +54,7 @@ namespace Velbebex.ViewModels.Graph
             set
             {
                 if (SetProperty(ref first, value))
-                    SetProperty(ref delta, Delta, nameof(Delta));
+                    RaisePropertyChanged(nameof(Delta));
             }
         }
 
@@ -66,7 +64,7 @@ namespace Velbebex.ViewModels.Graph
             set
             {
                 if (SetProperty(ref second, value))
-                    SetProperty(ref delta, Delta, nameof(Delta));
+                    RaisePropertyChanged(nameof(Delta));
             }
         }
 

@@ -271,7 +271,6 @@ namespace BrivaVik.Signals
 
 		public SignalB(SignalF s) : base(s)
 		{
-			double max = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
 			data = new byte[s.Data.Length];
 			dataArray = data;
 
@@ -286,7 +285,6 @@ namespace BrivaVik.Signals
 
 		public SignalB(SignalD s) : base(s)
 		{
-			double max = Math.Max(Math.Abs(s.RangeY.High), Math.Abs(s.RangeY.Low));
 			y.Offset = s.RangeY.Low;
 			y.Scale = (s.RangeY.High - s.RangeY.Low)/255.0;
 

@@ -70,21 +70,6 @@ namespace BrivaVik.Filters
             return ret;
         }
 
-        static int IntPower(int a, int b)
-        {
-            if (b == 0)
-                return 1;
-            else if (b == 1)
-                return a;
-            else if (b % 2 != 0)
-                return a * IntPower(a, b - 1);
-            else
-            {
-                int c = IntPower(a, b / 2);
-                return c * c;
-            }
-        }
-
         public FilterFunction(ButterworthKind function, FilterKind type, int order, double frequency)
         {
             this.function = function;
