@@ -36,10 +36,6 @@ public class UnitNumericalUpDown : NumericUpDown
       var v = DisplayUnit.Base.Parse(this.Text).Value;
       decV = Convert.ToDecimal(v);
     }
-    catch (OverflowException)
-    {
-      ok = false;
-    }
     catch (Exception)
     {
       ok = false;

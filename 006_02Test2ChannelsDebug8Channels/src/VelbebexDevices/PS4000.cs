@@ -275,8 +275,8 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
         public void SetInputRangeAndCoupling(RangeD range,
             ChannelCouplings coupling)
         {
-            SetAcCoupled(coupling == ChannelCouplings.AC);
             HardwareRange = RangeTable.GetRange(ToHardwareRange(range));
+            SetAcCoupled(coupling == ChannelCouplings.AC);
             ApplyChannelSettings();
         }
 

@@ -117,18 +117,15 @@ internal sealed class DeleteGroup : ContentControl
     #region Code
     public override void OnApplyTemplate()
     {
-        _deleteButtonStackPanelClickHandler?.Dispose();
-
-        var deleteButton = VisualTreeQueries.FindDescendantByName<Button>(this, DeleteButtonName);
-
-        _deleteButtonStackPanelClickHandler = new(deleteButton, () => DeleteCommand, () => DeleteCommandParameter);
-        _deleteButtonStackPanelClickHandler?.AttachHandlers();
+        AttachDeleteButtonHandler();
         Unloaded += (_, _) => _deleteButtonStackPanelClickHandler?.Dispose();
         Loaded -= OnDeleteGroupLoaded;
         Loaded += OnDeleteGroupLoaded;
     }
 
-    private void OnDeleteGroupLoaded(object sender, RoutedEventArgs e)
+    private void OnDeleteGroupLoaded(object sender, RoutedEventArgs e) => AttachDeleteButtonHandler();
+
+    private void AttachDeleteButtonHandler()
     {
         _deleteButtonStackPanelClickHandler?.Dispose();
 

@@ -799,14 +799,9 @@ namespace Velbebex.Devices
         private int GetEnabledChannelCount()
         {
             int num = 0;
-            if (channels[0].Enabled)
-                num++;
-            if (channels[1].Enabled)
-                num++;
-            if (channels.Length > 2 && channels[2].Enabled)
-                num++;
-            if (channels.Length > 3 && channels[3].Enabled)
-                num++;
+            for (int i = 0; i < channels.Length; i++)
+                if (channels[i].Enabled)
+                    num++;
             return num;
         }
 
