@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using BrivaVik.Signals;
@@ -11,12 +10,10 @@ namespace BrivaVik.Tests
     {
         public SignalExportTests() => Ipp.Register();
 
-        private static string TempFile() => Path.Combine(Path.GetTempPath(), "brivavik-" + Guid.NewGuid().ToString("N") + ".csv");
-
         [Fact]
         public void EverySampleOfALongerLaterSignalIsExported()
         {
-            string file = TempFile();
+            string file = SignalJobTests.TempFile(".csv");
             try
             {
                 SignalExport.ToDelimitedTextFile(file, ',', new SignalF(2, 1, new[] { 1f, 2f }), new SignalF(3, 1, new[] { 5f, 6f, 7f }));
@@ -35,7 +32,7 @@ namespace BrivaVik.Tests
             var xy = new XYSignalD();
             xy.AddSample(0.5, 3);
             xy.AddSample(1.5, 4);
-            string file = TempFile();
+            string file = SignalJobTests.TempFile(".csv");
             try
             {
                 SignalExport.ToDelimitedTextFile(file, ',', xy);

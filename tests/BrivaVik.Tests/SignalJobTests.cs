@@ -17,7 +17,7 @@ namespace BrivaVik.Tests
     {
         public SignalJobTests() => Ipp.Register();
 
-        private static string TempFile(string ext) => Path.Combine(Path.GetTempPath(), "brivavik-" + Guid.NewGuid().ToString("N") + ext);
+        internal static string TempFile(string ext) => Path.Combine(Path.GetTempPath(), "brivavik-" + Guid.NewGuid().ToString("N") + ext);
 
         private static SignalF Sine(double frequency, double amplitude, double fs, int n)
         {
