@@ -38,7 +38,7 @@ internal sealed partial class ChannelLabelsViewportMemberView
             {
                 if (vm != null)
                 {
-                    _viewModelBindings.Dispose();
+                    ChannelControl.listView.SizeChanged -= OnListViewSizeChanged;
                 }
             }
 
