@@ -151,20 +151,28 @@ internal sealed partial class UpDownGroup : ContentControl
         {
             _upCommand.CanExecuteChanged -= OnUpCommandCanExecuteChanged;
             UpRepeatService?.Dispose();
+            UpRepeatService = null;
         }
         if (_downCommand != null)
         {
             _downCommand.CanExecuteChanged -= OnDownCommandCanExecuteChanged;
             DownRepeatService?.Dispose();
+            DownRepeatService = null;
         }
     }
 
     private void OnLoaded(object sender, RoutedEventArgs e)
     {
         if (_upCommand != null)
+        {
             _upCommand.CanExecuteChanged += OnUpCommandCanExecuteChanged;
+            UpRepeatService ??= new RepeatInputService(_upCommand);
+        }
         if (_downCommand != null)
+        {
             _downCommand.CanExecuteChanged += OnDownCommandCanExecuteChanged;
+            DownRepeatService ??= new RepeatInputService(_downCommand);
+        }
     }
 
     private void OnUpCommandCanExecuteChanged(object? sender, EventArgs e) => UpCommandCanExecute = _upCommand?.CanExecute(null) ?? false;
