@@ -102,7 +102,7 @@ sealed class FileSoundPlayer : ISound, IDisposable {
 
     internal MediaPlayer CreateMediaPlayer() {
       var player = new MediaPlayer();
-      var uri = new Uri(SourcePath);
+      var uri = new Uri(Path.GetFullPath(SourcePath));
       player.Open(uri);
       player.MediaEnded += Owner.OnMediaFinished;
       player.MediaFailed += Owner.OnMediaFinished;
