@@ -25,7 +25,7 @@ namespace GarraRio.Wpf.Helpers.Converters
                 case AvailableFontOptions.Smallest:
                     return 6;
                 case AvailableFontOptions.Small:
-                    return 15;
+                    return 9;
                 case AvailableFontOptions.Medium:
                     return 12;
                 case AvailableFontOptions.Big:
