@@ -268,7 +268,7 @@ namespace Converters
             }
 
             //--------------------------------------------------------------------------------------
-            currentDialog.Filter = string.Join(";", filters);
+            currentDialog.Filter = string.Join("|", filters);
         }
     }
 }
