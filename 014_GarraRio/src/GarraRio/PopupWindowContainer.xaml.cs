@@ -145,7 +145,7 @@ namespace GarraRio.Wpf.Helpers.PopupService
 			get => (string) this.GetValue(PopupWindowContainer.PopupTitleProperty);
 		}
 
-		public static readonly DependencyProperty TitleIsResourceIdProperty = DependencyProperty.Register(ExpressionExtensions.GetPropertyNameFromTypedExpression<PopupWindowContainer>(x => x.TitleIsResourceId), typeof(bool), typeof(PopupWindowContainer), new PropertyMetadata(null));
+		public static readonly DependencyProperty TitleIsResourceIdProperty = DependencyProperty.Register(ExpressionExtensions.GetPropertyNameFromTypedExpression<PopupWindowContainer>(x => x.TitleIsResourceId), typeof(bool), typeof(PopupWindowContainer), new PropertyMetadata(false));
 		public bool TitleIsResourceId
 		{
 			set => this.SetValue(PopupWindowContainer.TitleIsResourceIdProperty, value);
