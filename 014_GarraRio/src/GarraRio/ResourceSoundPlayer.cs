@@ -87,6 +87,7 @@ sealed class ResourceSoundPlayer : ISound, IDisposable {
 
   public void Stop() {
     soundPlayer.Stop();
+    completionTimer?.Stop();
     var handler = playbackCompleted;
     if (handler == null) {
       return;
