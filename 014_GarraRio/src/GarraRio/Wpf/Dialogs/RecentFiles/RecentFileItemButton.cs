@@ -17,12 +17,6 @@ internal sealed class RecentFileItemButton : ColourImageLabelledButton
     public static DependencyProperty FileNameProperty;
     public static DependencyProperty LabelMaxHeightProperty;
 
-    #region Properties Fields
-
-    private double _labelMaxHeight;
-
-    #endregion
-
     #endregion
 
     #region Constructors
@@ -60,8 +54,8 @@ internal sealed class RecentFileItemButton : ColourImageLabelledButton
 
     public double LabelMaxHeight
     {
-        get => _labelMaxHeight;
-        set => _labelMaxHeight = value;
+        get => (double)GetValue(LabelMaxHeightProperty);
+        set => SetValue(LabelMaxHeightProperty, value);
     }
 
     #endregion
