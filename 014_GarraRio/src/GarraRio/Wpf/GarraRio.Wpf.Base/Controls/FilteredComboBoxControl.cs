@@ -27,6 +27,8 @@ internal sealed class FilteredComboBoxControl : ComboBox
     private readonly AutoCompleteListBoxComparer _comparer = new AutoCompleteListBoxComparer();
     private string _currentText = string.Empty;
     private string _previousText = string.Empty;
+    private System.Predicate<object> _chainedFilter;
+    private System.Predicate<object> _innerFilter;
 
     protected TextBox EditableTextBox => GetTemplateChild("PART_EditableTextBox") as TextBox;
 
@@ -72,10 +74,15 @@ internal sealed class FilteredComboBoxControl : ComboBox
 
     protected override void OnItemsSourceChanged(System.Collections.IEnumerable oldValue, System.Collections.IEnumerable newValue)
     {
+        var previousChained = _chainedFilter;
+        var previousInner = _innerFilter;
         if (newValue != null)
         {
             var view = CollectionViewSource.GetDefaultView(newValue);
-            view.Filter = (System.Predicate<object>)System.Delegate.Combine(view.Filter, new System.Predicate<object>(Filter));
+            var existing = view.Filter;
+            _innerFilter = existing;
+            _chainedFilter = o => (existing == null || existing(o)) && Filter(o);
+            view.Filter = _chainedFilter;
             _comparer.Filter = Text;
             if (view is ListCollectionView listView)
             {
@@ -86,9 +93,9 @@ internal sealed class FilteredComboBoxControl : ComboBox
         if (oldValue != null)
         {
             var view = CollectionViewSource.GetDefaultView(oldValue);
-            if (view != null)
+            if (view != null && previousChained != null && view.Filter == previousChained)
             {
-                view.Filter = (System.Predicate<object>)System.Delegate.Remove(view.Filter, new System.Predicate<object>(Filter));
+                view.Filter = previousInner;
             }
         }
 
