@@ -301,9 +301,9 @@ internal sealed partial class TextAnnotationView : UserControl, INotifyPropertyC
                     dragDeltaEventArgs.VerticalChange,
                     CurrentY,
                     Math.Max(TextBoxHeight, textBox.MinHeight),
-                    ValueTable.GetFloat(2));
+                    _parentAnnotationRectangle.Top + ValueTable.GetFloat(2));
 
-                CurrentY = Math.Max(ValueTable.GetDouble(7), newTop);
+                CurrentY = Math.Max(_parentAnnotationRectangle.Top + ValueTable.GetDouble(7), newTop);
 
                 newHeight = updatedNewHeight;
             }
