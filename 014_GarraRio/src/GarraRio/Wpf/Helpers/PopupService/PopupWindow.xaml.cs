@@ -1528,6 +1528,12 @@ namespace GarraRio.Wpf.Helpers.PopupService
             base.OnRenderSizeChanged(sizeInfo);
         }
 
+        protected override void OnClosed(EventArgs e)
+        {
+            DependencyPropertyDescriptor.FromProperty(ContentControl.ContentProperty, typeof(ContentControl)).RemoveValueChanged(BodyContentControl, OnBodyContentChanged);
+            base.OnClosed(e);
+        }
+
         public void Dispose()
         {
             Activated -= PopupWindow_OnActivated;
