@@ -144,7 +144,7 @@ internal sealed partial class MathsFormulaEntryView
 
         var rightOffsetForLastCharacter = Math.Max(0, this.viewModel!.SelectionStart - 1);
 
-        if (this.FormulaTextBox.Text[rightOffsetForLastCharacter] != ' ')
+        if (rightOffsetForLastCharacter >= this.FormulaTextBox.Text.Length || this.FormulaTextBox.Text[rightOffsetForLastCharacter] != ' ')
         {
             return;
         }
@@ -153,7 +153,7 @@ internal sealed partial class MathsFormulaEntryView
 
         var leftOffsetForLastCharacter = Math.Max(0, this.viewModel!.SelectionStart + this.viewModel.SelectionLength - 1);
 
-        if (this.FormulaTextBox.Text[leftOffsetForLastCharacter] != ' ')
+        if (leftOffsetForLastCharacter >= this.FormulaTextBox.Text.Length || this.FormulaTextBox.Text[leftOffsetForLastCharacter] != ' ')
         {
             return;
         }
