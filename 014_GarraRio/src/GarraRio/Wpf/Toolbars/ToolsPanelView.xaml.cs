@@ -35,6 +35,7 @@ internal sealed partial class ToolsPanelView
 
     private readonly CompositeDisposable _disposable = [];
     private ToolsPanelViewModel? _dataContext;
+    private readonly SerialDisposable _favouritesSubscription = new();
 
     #endregion
 
@@ -61,6 +62,7 @@ internal sealed partial class ToolsPanelView
 
     public ToolsPanelView()
     {
+        SetValue(FavouriteToolsPropertyKey, new ObservableCollection<ViewModelBase>());
         InitializeComponent();
 
         _disposable.Add(Observable
@@ -88,7 +90,7 @@ internal sealed partial class ToolsPanelView
                 if (_dataContext != null)
                 {
                     _dataContext.FilteredFavouritesList.CollectionChanged -= OnFavouritesChanged;
-                    _disposable.Clear();
+                    _favouritesSubscription.Disposable = null;
                 }
 
                 break;
@@ -97,13 +99,15 @@ internal sealed partial class ToolsPanelView
                 FavouriteTools.Add(vm.MoreToolsToolsPanelViewModel);
                 foreach (var tool in vm.FilteredFavouritesList.Reverse()) FavouriteTools.Add(tool);
 
-                _disposable.Add(Observable
+                var subscription = Observable
                     .FromEventPattern<NotifyCollectionChangedEventHandler, NotifyCollectionChangedEventArgs>(
                         x => vm.FilteredFavouritesList.CollectionChanged += x,
                         x => vm.FilteredFavouritesList.CollectionChanged -= x).Subscribe(e =>
-                        OnFavouritesChanged(e.Sender, e.EventArgs)));
+                        OnFavouritesChanged(e.Sender, e.EventArgs));
+                _favouritesSubscription.Disposable = subscription;
 
                 foreach (var item in _disposable) vm.ShouldDispose(item);
+                vm.ShouldDispose(subscription);
 
                 break;
         }
