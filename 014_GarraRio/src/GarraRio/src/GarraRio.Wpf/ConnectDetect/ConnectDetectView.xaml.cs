@@ -63,11 +63,16 @@ namespace GarraRio.Wpf.ConnectDetect
         private void SetRatio(object sender, RoutedEventArgs e)
         {
             var ratio = ValueTable.GetDouble(81) / this.ActualHeight;
-            _state!.RatioChangeRequest.Execute(ratio);
+            _state?.RatioChangeRequest.Execute(ratio);
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
+            if (_state is null)
+            {
+                return;
+            }
+
             var landscape = this.ActualHeight > this.ActualWidth; // row vs column ?
 
             var grid = VisualTreeQueries.FindDescendant<UniformGrid>(StatusesItemControl);
