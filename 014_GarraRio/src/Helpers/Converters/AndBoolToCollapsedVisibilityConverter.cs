@@ -28,7 +28,7 @@ internal sealed class AndBoolToCollapsedVisibilityConverter : IMultiValueConvert
 
             var result = parameter is null ?
                 boolValues.All((bool value) => value) :
-                System.Convert.ToString(int.Parse((string)parameter), 2)
+                System.Convert.ToString(System.Convert.ToInt32((string)parameter, 2), 2).PadLeft(boolValues.Length, '0')
                     .Select((char i) => i.Equals('1')).Reverse().ToArray()
                     .SequenceEqual(boolValues);
 
