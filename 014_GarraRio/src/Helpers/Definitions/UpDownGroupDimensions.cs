@@ -97,7 +97,7 @@ namespace GarraRio.Wpf.Helpers.Definitions
                 typeof(Thickness), typeof(UpDownGroupDimensions),
                 new PropertyMetadata(new Thickness(CornerRadii.CornerRadiusNormal, 0, CornerRadii.CornerRadiusNormal, 0)));
         public static DependencyProperty VirtualLozengeInternalMarginProperty = VirtualLozengeInternalMarginKey.DependencyProperty;
-        public int VirtualLozengeInternalMargin => (int)GetValue(VirtualLozengeInternalMarginProperty);
+        public int VirtualLozengeInternalMargin => (int)((Thickness)GetValue(VirtualLozengeInternalMarginProperty)).Left;
         #endregion
     }
 }
