@@ -222,9 +222,6 @@ namespace GarraRio.Wpf.Controls
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Loaded -= OnLoaded;
-            Unloaded -= OnUnloaded;
-
             if (DataContext is null)
                 return;
 
