@@ -166,6 +166,9 @@ namespace GarraRio.Wpf.WaveformNavigator {
         }
         
         private void OnXOffsetChanged(int xOffset) {
+            if (_matrixDimensions.Height < 1f) {
+                return;
+            }
             int column = xOffset / (int)_matrixDimensions.Height;
             if (_currentColumn == column) {
                 return;
