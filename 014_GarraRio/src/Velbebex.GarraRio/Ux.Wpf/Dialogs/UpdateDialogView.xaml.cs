@@ -54,7 +54,6 @@ internal sealed partial class UpdateDialogView : DismissableDialogWindow
         }
 
         closed = true;
-        Close();
         DialogResult = true;
     }
 
