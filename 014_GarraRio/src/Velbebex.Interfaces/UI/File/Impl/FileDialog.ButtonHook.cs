@@ -61,7 +61,7 @@ internal static class FileDialogExtensions
             return;
         }
 
-        User32_FileIO.SendMessage(hwndNativeBtn_, 0x0000, IntPtr.Zero, setText);
+        User32_FileIO.SendMessage(hwndNativeBtn_, 0x000C, IntPtr.Zero, setText);
     }
 
     /// <summary>
