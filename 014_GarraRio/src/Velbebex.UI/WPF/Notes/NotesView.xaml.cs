@@ -76,7 +76,7 @@ internal sealed partial class NotesView
         var margin = NotesText.Margin.Top + NotesText.Margin.Bottom;
         var desiredHeight = padding + margin + textWidth;
 
-        if (Math.Abs(desiredHeight - ActualHeight) < 1.0 / _drpi)
+        if (ActualHeight <= 0 || Math.Abs(desiredHeight - ActualHeight) < 1.0 / _drpi)
         {
             return;
         }
