@@ -95,7 +95,7 @@ namespace GarraRio.Wpf.Controls
                     NotComboPopupTextEntryBox.Text = autoCompleteListBoxListItem.Name;
                     SelectedItem = (Velbebex.Services.AutoCompleteListBox.AutoCompleteListBoxListItem)NotComboListView.SelectedItem;
                 }
-                FilteredCombo.AllowFilter = true;
+                FilteredCombo.AllowFilter = this.AllowFilter && !this.SimpleList;
                 this.NotComboListView.ScrollIntoView(this.NotComboListView.SelectedItem);
             }
             this.NotComboPopupTextEntryBox.Focus();
