@@ -79,6 +79,15 @@ internal sealed partial class ViewportGridView : Canvas
     private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
     {
         _subscriptions.Clear();
+        if (_dataContext != null)
+        {
+            _dataContext.Viewports.CollectionChanged -= OnCollectionChanged;
+            _dataContext.HorizontalSplitters.CollectionChanged -= OnSplittersChanged;
+            _dataContext.VerticalSplitters.CollectionChanged -= OnSplittersChanged;
+            RemoveViewports(base.Children.OfType<ViewportView>().Select((ViewportView x) => x.DataContext).ToArray());
+            RemoveSplitters(OfTypeViewportGridSplitterViews().Select((ViewportGridSplitterView x) => x.DataContext).ToArray());
+        }
+
         if (sender == null || e.NewValue is not ViewportGridViewModel viewportGridViewModel)
         {
             while (base.Children.Count > ValueTable.GetInt(1))
@@ -101,13 +110,13 @@ internal sealed partial class ViewportGridView : Canvas
         _dataContext.Viewports.CollectionChanged += OnCollectionChanged;
         _dataContext.HorizontalSplitters.CollectionChanged += OnSplittersChanged;
         _dataContext.VerticalSplitters.CollectionChanged += OnSplittersChanged;
-        _subscriptions.Add(Disposable.Create(ObserveDisposal));
+        ObserveDisposal();
         _subscriptions.Add(_eventPublisher.GetEvent<MakeViewTopmostEvent>().Subscribe(HandleMakeViewTopmost));
     }
 
     private void ObserveDisposal()
     {
-        _dataContext.WhenDisposing.ObserveOn(Synchronizer.MainScheduler).Subscribe(HandleDisposal);
+        _subscriptions.Add(_dataContext.WhenDisposing.ObserveOn(Synchronizer.MainScheduler).Subscribe(HandleDisposal));
     }
 
     private void HandleDisposal(IDisposable disposable)
@@ -115,7 +124,7 @@ internal sealed partial class ViewportGridView : Canvas
         _dataContext.Viewports.CollectionChanged -= OnCollectionChanged;
         _dataContext.HorizontalSplitters.CollectionChanged -= OnSplittersChanged;
         _dataContext.VerticalSplitters.CollectionChanged -= OnSplittersChanged;
-        _subscriptions.Dispose();
+        _subscriptions.Clear();
     }
 
     public static double GetValueAtIndex(int splitterIndex, double[] splitterPositions)
@@ -174,8 +183,11 @@ internal sealed partial class ViewportGridView : Canvas
                 AppendSplitters(e.NewItems);
                 break;
             case NotifyCollectionChangedAction.Remove:
-            case NotifyCollectionChangedAction.Reset:
                 RemoveSplitters(e.OldItems);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                RemoveSplitters(OfTypeViewportGridSplitterViews().Select((ViewportGridSplitterView x) => x.DataContext).ToArray());
+                ResizeSplitters();
                 break;
         }
 
@@ -337,8 +349,11 @@ internal sealed partial class ViewportGridView : Canvas
                 RenderViewports(e.NewItems);
                 break;
             case NotifyCollectionChangedAction.Remove:
-            case NotifyCollectionChangedAction.Reset:
                 RemoveViewports(e.OldItems);
+                break;
+            case NotifyCollectionChangedAction.Reset:
+                RemoveViewports(base.Children.OfType<ViewportView>().Select((ViewportView x) => x.DataContext).ToArray());
+                RenderViewports(_dataContext.Viewports.ToArray());
                 break;
         }
 
@@ -396,7 +411,7 @@ internal sealed partial class ViewportGridView : Canvas
         Velbebex.Common.Types.Drawing.Point lm = fitted.Location;
         Size ll = fitted.Span;
         int[] array = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.Y).ToArray();
-        int[] array2 = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.Y).ToArray();
+        int[] array2 = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.X).ToArray();
         int[] array3 = _dataContext.VerticalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
         int[] array4 = _dataContext.HorizontalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
         Velbebex.Common.Types.Drawing.Point viewport = fitted.Location;
