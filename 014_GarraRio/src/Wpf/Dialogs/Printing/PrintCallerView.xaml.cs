@@ -272,7 +272,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
             _printers.Clear();
             this._miniDialogPrinterPass.Clear();
 
-            using (var server = new PrintServer(PrintSystemDesiredAccess.AdministrateServer)) 
+            using (var server = new PrintServer()) 
             {
                 var queues =
                     server.GetPrintQueues(
@@ -284,7 +284,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
                 foreach (var printer in queues.OrderBy(queue => queue.Name))
                 {
                     _printers.Add(printer);
-                    _disposables.Add(Disposable.Create(() => printer.Dispose()));
+                    if (!_disposables.IsDisposed) _disposables.Add(Disposable.Create(() => printer.Dispose()));
                 }
 
                 if (_printers.Count <= 0) return;
@@ -339,7 +339,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
 
             _synchronizer.InvokeInBackground(() =>
             {
-                using (var server = new PrintServer(PrintSystemDesiredAccess.AdministrateServer))
+                using (var server = new PrintServer())
                 {
                     var queues =
                         server.GetPrintQueues(
@@ -361,7 +361,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
                 }
             });
 
-            probeTask.Task.Wait(2 ^ 5);
+            probeTask.Task.Wait(1 << 5);
 
             if (!probeTask.Task.IsCompleted) return false;
 
@@ -665,7 +665,7 @@ namespace GarraRio.Wpf.Dialogs.Printing
 
                 _synchronizer.InvokeInBackground(() => miniDialogTask.SetResult(_printerSettings.GetHdevmode()));
 
-                miniDialogTask.Task.Wait(2 ^ 5);
+                miniDialogTask.Task.Wait(1 << 5);
 
                 if (!miniDialogTask.Task.IsCompleted)
                 {
