@@ -150,11 +150,20 @@ namespace Converters
 
                 var deviceMatrix = popup.GetDeviceTransform(popup.FindPresenter().WorkingArea.Location);
                 var ownerMatrix = WindowGeometry.ComputeMatrix(popup.Owner);
-                var newPopupPosition = ConvertPointUsingMatrix(ComputeNewPopupPosition(settings, new GarraRio.Wpf.Helpers.PopupService.PopupWindow(settings)
+                var measureWindow = new GarraRio.Wpf.Helpers.PopupService.PopupWindow(settings)
                 {
                     Width = popup.Width * deviceMatrix.M11 / ownerMatrix.M11,
                     Height = popup.Height * deviceMatrix.M22 / ownerMatrix.M22
-                }), ownerMatrix);
+                };
+                Point newPopupPosition;
+                try
+                {
+                    newPopupPosition = ConvertPointUsingMatrix(ComputeNewPopupPosition(settings, measureWindow), ownerMatrix);
+                }
+                finally
+                {
+                    measureWindow.CloseWindow();
+                }
                 newPopupPosition = popup.CalculatePosition(newPopupPosition, null);
                 MoveAndResizeIfNeeded(settings, newPopupPosition, popup);
                 var windowPoint = popup.ToWindowPoint(newPopupPosition);
@@ -178,6 +187,8 @@ namespace Converters
             }
             catch (PositionNotResolvable)
             {
+                ResetParent(popup);
+                popup.CloseWindow();
                 return null;
             }
                 
