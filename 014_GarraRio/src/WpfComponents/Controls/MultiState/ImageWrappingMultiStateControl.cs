@@ -20,7 +20,7 @@ internal sealed class ImageWrappingMultiStateControl : WrappingMultiStateControl
 {
     #region Private Fields
 
-    private static readonly List<ThemedImage> _themedImages = [];
+    private readonly List<ThemedImage> _themedImages = [];
 
     private static readonly Dimensions _dimensions = new();
 
@@ -119,12 +119,13 @@ internal sealed class ImageWrappingMultiStateControl : WrappingMultiStateControl
     private static void ChangeState(
         DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-        if (e.NewValue is not ThemedIconState newState)
+        if (e.NewValue is not ThemedIconState newState
+            || d is not ImageWrappingMultiStateControl control)
         {
             return;
         }
 
-        foreach (ThemedImage image in _themedImages)
+        foreach (ThemedImage image in control._themedImages)
         {
             image.CurrentState = newState;
         }
