@@ -823,6 +823,8 @@ internal sealed partial class FloatingContainer
     {
         if (CanCollapse && !IsCollapsed)
         {
+            bodyPreviousWidth = Body.Width;
+            bodyPreviousHeight = Body.Height;
             IsCollapsed = true;
             Body.Width = CompactWidth;
             Body.Height = CompactHeight;
@@ -1286,7 +1288,7 @@ internal sealed partial class FloatingContainer
         get => Margin;
         set
         {
-            if (Body is not null)
+            if (Body is not null && _parent is not null)
             {
                 if (_parent.ActualWidth < AnchoredMargin.Left + ActualWidth)
                 {
