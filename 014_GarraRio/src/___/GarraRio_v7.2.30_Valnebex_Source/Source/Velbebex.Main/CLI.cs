@@ -82,7 +82,10 @@ sealed class FileConverter {
             }
             Log(StringTable.GetString(23054));
         }
-        else Log($"Unsaved {timeout.TotalSeconds}s after initiation.");
+        else {
+            Log($"Unsaved {timeout.TotalSeconds}s after initiation.");
+            return false;
+        }
         return true;
     }
 
