@@ -319,6 +319,7 @@ namespace GarraRio.Wpf.Viewports.Headers
 			Point nowPos = DpiExtensions.PointToScreenDevice(this, _touchDevice.GetTouchPoint(this).Position);
 
 			ev.Publish(new ViewsDropEvent((int) nowPos.X, (int) nowPos.Y, this));
+			_isTouchMove = false;
 			Tear();
 
 			Window win = Window.GetWindow(this);
