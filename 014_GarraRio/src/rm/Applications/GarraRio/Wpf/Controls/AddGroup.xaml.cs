@@ -63,13 +63,30 @@ internal sealed class AddGroup : ContentControl
 
 		AddGroup addGroup = (AddGroup)d;
 		Button button = VisualTreeQueries.FindDescendantByName<Button>(addGroup, UpButtonName);
+		if (button is null)
+		{
+			return;
+		}
+
 		addGroup.upButtonWrapper?.Dispose();
 		addGroup.upButtonWrapper = new ClickCommandBehavior(button, () => addGroup.UpCommand, () => addGroup.UpCommandParameter);
 		addGroup.upButtonWrapper.AttachHandlers();
 	}
 
+	public override void OnApplyTemplate()
+	{
+		base.OnApplyTemplate();
+		if (UpCommand is not null)
+		{
+			Button button = VisualTreeQueries.FindDescendantByName<Button>(this, UpButtonName);
+			upButtonWrapper?.Dispose();
+			upButtonWrapper = new ClickCommandBehavior(button, () => UpCommand, () => UpCommandParameter);
+			upButtonWrapper.AttachHandlers();
+		}
+	}
+
 	public void ReleaseBinding()
 	{
-		upButtonWrapper.Dispose();
+		upButtonWrapper?.Dispose();
 	}
 }
