@@ -49,6 +49,7 @@ namespace GarraRio.Wpf.Triggers {
         public TriggerTypeOptionView() {
             this.InitializeComponent();
             this.Unloaded += this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
             this.DataContextChanged += this.OnDataContextChanged;
         }
         
@@ -63,10 +64,28 @@ namespace GarraRio.Wpf.Triggers {
             }
 
             this.viewModel = (TriggerTypeOptionViewModel)e.NewValue;
-            this.Disposables.Add(this.viewModel.WhenPropertyChanged
+            this.SubscribeToViewModel();
+        }
+
+        /// <summary>
+        /// Subscribes to the view model property changes.
+        /// </summary>
+        private void SubscribeToViewModel() {
+            this.Disposables.Add(this.viewModel!.WhenPropertyChanged
                 .Where(x => string.IsNullOrEmpty(x) || x == global::Converters.StringTable.GetString(18762))
                 .ObserveOn(TriggerTypeOptionView.sync.MainScheduler)
                 .Subscribe(x => this.OnIsPopupVisibleChanged(this.viewModel.IsOptionsVisible)));
+        }
+
+        /// <summary>
+        /// Called when the view is loaded.
+        /// </summary>
+        /// <param name="sender">The sender.</param>
+        /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
+        private void OnLoaded(object sender, RoutedEventArgs e) {
+            if (this.viewModel is not null && this.Disposables.Count == 0) {
+                this.SubscribeToViewModel();
+            }
         }
         
         /// <summary>
@@ -89,7 +108,7 @@ namespace GarraRio.Wpf.Triggers {
         /// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
         private void OnUnloaded(object sender, RoutedEventArgs e) {
             this.OnPopupWindowClosed(sender, e);
-            this.Disposables.Dispose();
+            this.Disposables.Clear();
         }
         
         /// <summary>
