@@ -117,6 +117,11 @@ namespace GarraRio.Wpf.Viewports.Grid
 
         private void UnAttachViewportEvents()
         {
+            Overlay.DockPositionChanged     -=  OverlayDockPositionChanged;
+            Overlay.ViewportMemberChanged   -=  OverlayViewportMemberChanged;
+
+            _compositeSubscriptions.Clear();
+
             if (_viewModel == null) return;
             _viewModel.MemberHeaders.CollectionChanged -= ViewModel_MemberHeaders_CollectionChanged;
         }
@@ -134,8 +139,12 @@ namespace GarraRio.Wpf.Viewports.Grid
                         }
                         break;
 
-                    case NotifyCollectionChangedAction.Remove:
                     case NotifyCollectionChangedAction.Reset:
+                        HeadersPanel.Children.Clear();
+                        BodiesPanel .Children.Clear();
+                        break;
+
+                    case NotifyCollectionChangedAction.Remove:
                         foreach (MemberHeaderViewModel memberHeader in args.OldItems!.OfType<MemberHeaderViewModel>())
                         {
                             DetachMemberHeader(memberHeader);
@@ -301,7 +310,7 @@ namespace GarraRio.Wpf.Viewports.Grid
             Overlay.DockPositionChanged     -=  OverlayDockPositionChanged;
             Overlay.ViewportMemberChanged   -=  OverlayViewportMemberChanged;
 
-            _compositeSubscriptions.Dispose();
+            _compositeSubscriptions.Clear();
         }
     }
 }
