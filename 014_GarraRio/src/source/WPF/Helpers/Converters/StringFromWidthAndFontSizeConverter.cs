@@ -142,6 +142,8 @@ namespace GarraRio.Wpf.Helpers.Converters
                             return TextEllipsis.TrimTextToWidth(text, width, typeface, lineHeight, ellipsisPosition, culture);
                         }
                     }
+
+                    return text;
                 }
             }
 
