@@ -9,7 +9,7 @@ namespace GarraRio.Wpf.Helpers.Converters
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             if (values.Length == 3 && 
-                values[1].GetType() == values[2].GetType() &&
+                (values[1] == null || values[2] == null || values[1].GetType() == values[2].GetType()) &&
                 values[0] is bool isOutOfBounds)
             {
                 return isOutOfBounds ? values[1] : values[2];
