@@ -67,8 +67,24 @@ namespace GarraRio.Wpf.Viewports.Grid
                             AddGrid(grid);
                         }
                     break;
-                case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                 case System.Collections.Specialized.NotifyCollectionChangedAction.Reset:
+                    foreach (var entry in viewportGrids.ToList())
+                        {
+                            RemoveGrid(entry.ViewModel);
+                        }
+                    if (mainGrid is not null)
+                    {
+                        RemoveGrid(mainGrid);
+                    }
+                    if (viewModel is not null)
+                    {
+                        foreach (var grid in viewModel.ViewportGrids)
+                        {
+                            AddGrid(grid);
+                        }
+                    }
+                    break;
+                case System.Collections.Specialized.NotifyCollectionChangedAction.Remove:
                     foreach (var grid in e.OldItems!.OfType<ViewportGridViewModel>())
                         {
                             RemoveGrid(grid);
