@@ -454,7 +454,10 @@ namespace CylinderBalance
 
         private void scope_Disconnected(object sender, EventArgs e)
         {
-            scope.Disconnected -= new EventHandler(scope_Disconnected);
+            if (scope != null)
+            {
+                scope.Disconnected -= new EventHandler(scope_Disconnected);
+            }
             Control.Invoke(new MethodInvoker(CancelCapture));
             DeviceConnected = false;
             scope = null;
