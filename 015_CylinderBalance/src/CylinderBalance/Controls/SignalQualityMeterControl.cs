@@ -108,7 +108,7 @@ namespace CylinderBalance.Controls
             }
 
             // Prepare rectangle
-            double ratio = Math.Max(Value, Range) / Range;
+            double ratio = Math.Min(Value, Range) / Range;
             double x = Math.Max(Width * ratio, 10);
             Rectangle r = new Rectangle(0, 0, (int) x, Height);
 
