@@ -171,7 +171,7 @@ internal sealed class CylinderBalanceTracker
         lock (syncRoot)
         {
             int next = GetCycleCount() + 1;
-            SetCycleCount(next);
+            SetCycleCount(Math.Min(next, cylinderHistory[0].Count() - 1));
 
             if (next < cylinderHistory[0].Count())
             {
