@@ -26,7 +26,7 @@ namespace CylinderBalance
 			get
 			{
 				MinMaxEntry[] array = entries;
-				double num = 999.999;
+				double num = -999.999;
 				for (int i = 0; i < array.Length; i++)
 				{
 					MinMaxEntry entry = array[i];
@@ -44,7 +44,7 @@ namespace CylinderBalance
 			Velbebex.Common.Tracer.WriteInfo("Reset MinMax memory", "", true, false, "MinMaxRecorderSingle", "ResetMemory", 8);
 			for (int i = 0; i < entries.Length; i++)
 			{
-				entries[i] = new MinMaxEntry(999.999, -999.999);
+				entries[i] = new MinMaxEntry(-999.999, -999.999);
 			}
 		}
 
