@@ -556,8 +556,8 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
                 int start = FindEventStart(times, trigger, _squirts);
                 for (int cylinder = 0; cylinder < _squirts; cylinder++)
                 {
-                    int peak = start + cylinder + 1;
-                    int valley = start + cylinder;
+                    int peak = start + cylinder * 2 + 1;
+                    int valley = start + cylinder * 2;
                     result[cylinder][index] = Abs(times[peak].Y - times[valley].Y);
                 }
             }
