@@ -71,13 +71,14 @@ where T : struct, IComparable<T>, IEquatable<T>, IFormattable, IConvertible
     /// Determines whether the specified range intersects with the current instance.
     /// </summary>
     /// <remarks>This method uses the <see cref="Contains(T)"/> method internally to determine
-    /// whether the start or the end of the specified range lies within the current instance.</remarks>
+    /// whether the start or the end of the specified range lies within the current instance,
+    /// or the start of the current instance lies within the specified range.</remarks>
     /// <param name="range">The range to check for intersection.</param>
     /// <returns> <see langword="true"/> if the specified range intersects with the current instance;  otherwise, <see
     /// langword="false"/>.</returns>
     public bool Intersects(NumericRange<T> range)
     {
-        return Contains(range.Start) || Contains(range.End);
+        return Contains(range.Start) || Contains(range.End) || range.Contains(Start);
     }
 
     public override string ToString()
