@@ -36,6 +36,8 @@ namespace NoiseVibrationHarshness.Gui.TimeSignal
 
             var channel = VibrationSettings.ChannelsConfiguration.GetChannelIndexFromChannelTag(channelTag);
             var signalToExport = signals[(int)channel];
+            if (signalToExport == null)
+                throw new InvalidOperationException($"No signal recorded for channel {channelTag} in the current selection.");
 
             var currentHz = signalToExport.ScaleX;
             var targetHz = 1.0 / currentHz;
