@@ -36,7 +36,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
         private IVehicleCommunicationInterfaceApiDescriptor? selectedApi;
         [ObservableProperty, NotifyPropertyChangedFor(nameof(ProtocolSelectorEnabled)), NotifyCanExecuteChangedFor(nameof(ConnectVciCommand))]
         private bool protocolConnectionSelected = true;
-        [ObservableProperty, NotifyPropertyChangedFor(nameof(ProtocolSelectorEnabled))]
+        [ObservableProperty, NotifyPropertyChangedFor(nameof(ProtocolSelectorEnabled), nameof(VehicleTypeSelectionVisible))]
         private IVehicleCommunicationInterfaceDescriptor? selectedVehicleCommunicationInterfaceDescriptor;
         [ObservableProperty, NotifyCanExecuteChangedFor(nameof(ConnectVciCommand))]
         private string? selectedProtocol;
@@ -262,7 +262,7 @@ namespace NoiseVibrationHarshness.ViewModels.Tachometer
 
         void tachController_UseVehicleTypeSelectionChanged(object? sender, EventArgs e)
         {
-            if (sender is ITachController tc && tc.UseVehicleTypeSelection)
+            if (sender is ITachController tc && !tc.UseVehicleTypeSelection)
             {
                 ProtocolConnectionSelected = true;
                 // It is not necessary to change other values, because it has no effect if
