@@ -17,6 +17,8 @@ namespace NoiseVibrationHarshness.Gui;
 public class ChannelsOnScreenKey : Control
 {
 	private static bool isUpdateRqueeted;
+	private static int updateRequestCount;
+	private int handledRequestCount;
 
 
 	private DisplayMode? displayMode             = null;
@@ -60,6 +62,7 @@ public class ChannelsOnScreenKey : Control
 	public static void RequestUpdate()
 	{
 		isUpdateRqueeted  =  true;
+		++updateRequestCount;
 	}
 
 
@@ -160,9 +163,9 @@ public class ChannelsOnScreenKey : Control
 
 		UpdateDisplayMode();
 
-		if(isUpdateRqueeted)
+		if(handledRequestCount != updateRequestCount)
 		{
-			isUpdateRqueeted = false;
+			handledRequestCount = updateRequestCount;
 			UpdateList();
 		}
 	}
