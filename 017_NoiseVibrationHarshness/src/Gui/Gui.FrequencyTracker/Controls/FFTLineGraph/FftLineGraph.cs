@@ -304,7 +304,7 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph
             {
                 foreach (var marker in gqy)
                 {
-                    if (!Bounds.Contains(marker.Rect))
+                    if (!ClientRectangle.Contains(marker.Rect))
                     {
                         continue;
                     }
