@@ -75,7 +75,7 @@ public class ChannelsOnScreenKey : Control
         for (int i = 0; i < _channelColorsAndNames.Count; i++)
         {
             var (color, name) = _channelColorsAndNames[i];
-            var y = i * spacing + Padding.Top;
+            var y = i * (lineHeight + spacing) + Padding.Top;
             var lineCenter = y + lineHeight / 2;
             using var brush = new SolidBrush(color);
             g.FillEllipse(brush, new Rectangle(Padding.Left, lineCenter - radius, diameter, diameter));
