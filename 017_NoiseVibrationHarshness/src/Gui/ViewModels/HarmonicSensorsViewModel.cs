@@ -69,6 +69,8 @@ namespace NoiseVibrationHarshness.Gui.Diagram.ViewModels;
                 tableRows.Add(row);
             }
             Rows = tableRows;
+            Rows.ListChanged += RowsOnListChanged;
+            IsVisible = Rows.Any();
         }
 
         public VibrationType VibrationType { get; }
