@@ -104,10 +104,10 @@ public class SelectDrivetrain : UserControl
         // buttonFourWheelDrive
         // 
         buttonFourWheelDrive.ImeMode = ImeMode.NoControl;
-        buttonFourWheelDrive.Location = new Point(237, 442);
+        buttonFourWheelDrive.Location = new Point(225, 240);
         buttonFourWheelDrive.Margin = new Padding(4, 4, 4, 4);
         buttonFourWheelDrive.Name = "buttonFourWheelDrive";
-        buttonFourWheelDrive.Size = new Size(443, 153);
+        buttonFourWheelDrive.Size = new Size(219, 200);
         buttonFourWheelDrive.TabIndex = 126;
         buttonFourWheelDrive.Text = "4WD (Full-Time)";
         buttonFourWheelDrive.UseVisualStyleBackColor = true;
@@ -116,10 +116,10 @@ public class SelectDrivetrain : UserControl
         // buttonAllWheelDrive
         // 
         buttonAllWheelDrive.ImeMode = ImeMode.NoControl;
-        buttonAllWheelDrive.Location = new Point(237, 444);
+        buttonAllWheelDrive.Location = new Point(2, 240);
         buttonAllWheelDrive.Margin = new Padding(4, 4, 4, 4);
         buttonAllWheelDrive.Name = "buttonAllWheelDrive";
-        buttonAllWheelDrive.Size = new Size(443, 153);
+        buttonAllWheelDrive.Size = new Size(219, 200);
         buttonAllWheelDrive.TabIndex = 130;
         buttonAllWheelDrive.Text = "AWD (Automatic)";
         buttonAllWheelDrive.UseVisualStyleBackColor = true;
@@ -128,10 +128,10 @@ public class SelectDrivetrain : UserControl
         // buttonFrontWheelDrive
         // 
         buttonFrontWheelDrive.ImeMode = ImeMode.NoControl;
-        buttonFrontWheelDrive.Location = new Point(237, 319);
+        buttonFrontWheelDrive.Location = new Point(2, 30);
         buttonFrontWheelDrive.Margin = new Padding(4, 4, 4, 4);
         buttonFrontWheelDrive.Name = "buttonFrontWheelDrive";
-        buttonFrontWheelDrive.Size = new Size(443, 153);
+        buttonFrontWheelDrive.Size = new Size(219, 200);
         buttonFrontWheelDrive.TabIndex = 165;
         buttonFrontWheelDrive.Text = "FWD";
         buttonFrontWheelDrive.UseVisualStyleBackColor = true;
@@ -140,10 +140,10 @@ public class SelectDrivetrain : UserControl
         // buttonRearWheelDrive
         // 
         buttonRearWheelDrive.ImeMode = ImeMode.NoControl;
-        buttonRearWheelDrive.Location = new Point(237, 445);
+        buttonRearWheelDrive.Location = new Point(225, 30);
         buttonRearWheelDrive.Margin = new Padding(4, 4, 4, 4);
         buttonRearWheelDrive.Name = "buttonRearWheelDrive";
-        buttonRearWheelDrive.Size = new Size(443, 153);
+        buttonRearWheelDrive.Size = new Size(219, 200);
         buttonRearWheelDrive.TabIndex = 133;
         buttonRearWheelDrive.Text = "RWD";
         buttonRearWheelDrive.UseVisualStyleBackColor = true;
