@@ -730,7 +730,7 @@ public class TachController : ITachController, IDisposable
 		double val = e.Value;
 		if (requestedInMph)
 		{
-			val *= 2.23693633970170284127281612861203270936107635498046875;
+			val = new VehicleSpeed(val, RoadSpeedUnits.Kph).AsMilesPerHour.Value;
 		}
 		OnRoadSpeedReceived(val, unitBase);
 	}
