@@ -57,7 +57,8 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard
                     return false;
                 }
 
-                if (!transmission.DriveType.RearWheelsAreDriven())
+                if (!transmission.DriveType.RearWheelsAreDriven() &&
+                    powertrain.Engine.Position != EnginePosition.Front)
                 {
                     return false;
                 }
