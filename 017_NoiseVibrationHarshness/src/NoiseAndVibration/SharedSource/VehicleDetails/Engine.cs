@@ -81,11 +81,13 @@ public class Engine : BaseSettings
     public Engine(BinaryReader reader, int minor, NvhFileVersion fileVersion) : base(null)
     {
         this.ReadBinary(reader, minor, fileVersion);
+        this.PulleyValues.PulleyValuesChangedLegacy += PulleyValuesChanged;
     }
 
     public Engine(XmlElement reader) : base(null)
     {
         this.ReadXml(reader);
+        this.PulleyValues.PulleyValuesChangedLegacy += PulleyValuesChanged;
     }
 
     public void CopyFrom(Engine source)
