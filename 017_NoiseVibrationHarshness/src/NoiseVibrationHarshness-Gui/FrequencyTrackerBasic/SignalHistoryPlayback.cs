@@ -257,6 +257,7 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTrackerBasic
                 return;
             }
 
+            StopPlayback();
             m_EventHandleForPlaybackStop?.Dispose();
             m_SoundPlayer?.Dispose();
         }
