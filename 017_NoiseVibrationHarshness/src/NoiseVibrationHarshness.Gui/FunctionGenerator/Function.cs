@@ -35,6 +35,7 @@ public class FunctionGenerator : WaveProvider32, IDisposable
     private double _roadSpeedMph;
     private int _currentGear;
     private WaveFileWriter? _waveFileWriter;
+    private readonly object _waveFileLock = new();
 
     public FunctionGenerator(ITachController tachController)
     {
@@ -217,11 +218,14 @@ public class FunctionGenerator : WaveProvider32, IDisposable
 
     public void StopWaveFileCapturing()
     {
-        if (WaveFileCaptureActive)
+        lock (_waveFileLock)
         {
-            var writer = _waveFileWriter;
-            _waveFileWriter = null;
-            writer?.Dispose();
+            if (WaveFileCaptureActive)
+            {
+                var writer = _waveFileWriter;
+                _waveFileWriter = null;
+                writer?.Dispose();
+            }
         }
     }
 
@@ -319,7 +323,10 @@ public class FunctionGenerator : WaveProvider32, IDisposable
             buffer[offsetIndex + offset] = amplitude;
         }
 
-        _waveFileWriter?.WriteSamples(buffer, offset, sampleCount);
+        lock (_waveFileLock)
+        {
+            _waveFileWriter?.WriteSamples(buffer, offset, sampleCount);
+        }
         return sampleCount;
     }
 
