@@ -129,7 +129,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
             }
         }
 
-        private static float Height(RectangleF area) => (12.0f - 30) * area.Height;
+        private static float Height(RectangleF area) => 12.0f + 30;
 
         private static float FarthestFromBackground(RectangleF area) => 0.1f * area.Height;
 
