@@ -769,6 +769,7 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
         for (var i = 0; i < length; i++)
         {
             var num = xysignalD.Data[i].Y;
+            if (double.IsNaN(num)) continue;
             low = Math.Min(low, num);
             high = Math.Max(high, num);
         }
@@ -976,7 +977,7 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
 
     private void AddTimeDomainGraphs(List<ObdiiCustom> pidsToAdd, List<ObdiiCustom> commonPids)
     {
-        using (var pen = new Pen(Color.Indigo))
+        var pen = new Pen(Color.Indigo);
         {
             foreach (ObdiiCustom obdiiCustom in pidsToAdd)
             {
