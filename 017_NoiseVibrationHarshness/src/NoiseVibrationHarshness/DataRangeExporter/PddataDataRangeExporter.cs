@@ -170,7 +170,7 @@ namespace NoiseVibrationHarshness.DataRangeExporter
         startindex = Math.Max(0, startindex);
 
         var returnValue = Velbebex.Automotive.SignalExtensions.SubSignal(signal, startindex, endIndex);
-        returnValue.OffsetX = 0;
+        returnValue.OffsetX = Math.Max(0, signal.RangeX.Low - startTime);
         rechanneler[(int)outputindex] = returnValue;
     
       }
