@@ -48,7 +48,7 @@ public static class ScopeDeviceController
                     continue;
                 }
 
-                if (channelSetUpParameters.RpmChannel is false)
+                if (channelSetUpParameters.RpmChannel is true)
                 {
                     SetUpRpmChannel(c, channelSetUpParameters.ChannelIndex, channelSetUpParameters.Range, channelSetUpParameters.CurrentSource);
                     continue;
