@@ -64,6 +64,18 @@ namespace NoiseVibrationHarshness.Gui
         {
             currentOptions = settings.AdvancedOptions;
             currentSettings = settings;
+            UpdateThresholdMaximum();
+            SetSelectedFilter(GetFilterFromOptions(currentOptions));
+            var advancedOptions = currentOptions;
+            if (advancedOptions != null)
+            {
+                var low = (decimal)advancedOptions.LowThreshold;
+                var high = (decimal)advancedOptions.HighThreshold;
+                upDown1.Value = Math.Min(upDown1.Maximum, Math.Max(upDown1.Minimum, low));
+                upDown2.Value = Math.Min(upDown2.Maximum, Math.Max(upDown2.Minimum, high));
+            }
+            UpdateThresholdControls();
+            ValidateThresholds();
         }
         private static Filter GetFilterFromOptions(AdvancedOptions options)
         {
