@@ -105,13 +105,13 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls
                 Rectangle bounds = new Rectangle(x, y + (6 * lineSize), clumpWidth, clumpHeight);
                 g.DrawString(thisSummary.Notes, font, Brushes.Black, bounds);
 
-                if (i % MaxChannelsPerPage == 0)
+                if ((i + 1) % MaxChannelsPerPage != 0)
                 {
                     x += clumpWidth;
                     continue;
                 }
 
-                x -= clumpWidth;
+                x = area.X;
                 y += (area.Height / 5) - 12;
             }
         }
