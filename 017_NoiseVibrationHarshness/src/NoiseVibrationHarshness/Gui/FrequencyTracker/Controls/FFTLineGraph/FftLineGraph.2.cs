@@ -205,7 +205,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable {
         int index = ((Signal)channel.Data).ConvertX(x);
         float peak = channel.Data.Data[index];
         if (index > 1 && index < channel.Length - 1) {
-            for (int offset = -1; offset < 1; offset++) {
+            for (int offset = -1; offset <= 1; offset++) {
                 if (channel.Data.Data[index + offset] > peak) {
                     index += offset;
                 }
