@@ -385,7 +385,7 @@ namespace NoiseVibrationHarshness.Gui.NVHDatabase
                 var x = baseXOffset;
                 yPos += item.GapAbove;
                 var font = item.Bold ? boldFont : Font;
-                var size = e.Graphics.MeasureString(item.Text, font, new SizeF(width, baseXOffset + 1));
+                var size = e.Graphics.MeasureString(item.Text, font, new SizeF(width, float.MaxValue));
                 e.Graphics.DrawString(item.Text, font, brushForeColor, new RectangleF(x, yPos, size.Width, size.Height));
                 yPos += size.Height;
             }
