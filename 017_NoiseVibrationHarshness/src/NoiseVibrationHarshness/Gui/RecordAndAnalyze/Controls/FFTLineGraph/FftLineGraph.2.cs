@@ -148,7 +148,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 	private void LayoutZoomButtons()
 	{
 		var top = (int)layout.outerBounds.Y;
-		var left = (int)layout.outerBounds.Right - 14 - 5;
+		var left = (int)layout.outerBounds.Right - 41 * 2 - 5;
 		ZoomArea = new Rectangle(left, top, 41, 41);
 		UnzoomButtonArea = new Rectangle(left + 41, top, 41, 41);
 	}
@@ -159,8 +159,8 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 		if (!area.Contains(PointToClient(MousePosition)) && !pressed) return;
 		pressed |= (int)MouseButtons > 0;
 		using (Brush brush = new SolidBrush(pressed
-				? Color.FromArgb(151, 429, 332)
-				: Color.FromArgb(461, 531, 332)))
+				? Color.FromArgb(151, Math.Min(429, 255), Math.Min(332, 255))
+				: Color.FromArgb(Math.Min(461, 255), Math.Min(531, 255), Math.Min(332, 255))))
 			graphics.FillRectangle(
 					brush,
 					area);
@@ -176,12 +176,12 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 			Bitmap zoomImage)
 	{
 		DrawZoomButton(graphics, ZoomArea, IsZoomSelectionEnabled);
-		graphics.DrawImage(unzoomImage, UnzoomButtonArea);
-		graphics.DrawImage(zoomImage, ZoomArea);
 		DrawZoomButton(
 				graphics,
 				UnzoomButtonArea,
 				false);
+		graphics.DrawImage(unzoomImage, UnzoomButtonArea);
+		graphics.DrawImage(zoomImage, ZoomArea);
 	}
 
 	private void RecalculateLayout()
