@@ -378,7 +378,7 @@ internal sealed partial class VibrationReportPanel : ResultsControlBase
         var groupCount = combinedVibrationLists.Length;
 
         doTable( listViewKnown, groupCount );
-        doTable( listViewUnknown, 5 );
+        doTable( listViewUnknown, Generate_Known_And_Unknown_VibrationGroupList( fftResultsForCurrentDisplayModeArray, false ).Count() );
 
         if ( combinedUnitBaseList.Length > 0 )
         {
