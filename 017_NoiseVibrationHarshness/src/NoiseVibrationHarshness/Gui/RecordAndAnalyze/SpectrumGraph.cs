@@ -477,7 +477,11 @@ internal sealed partial class SpectrumGraph : UserControl, IPrintable
             var newPoints = new PointF[_frontSize.Width + 2];
             for (var i = 0; i < _frontSize.Width; i++)
             {
-                if (i * scale >= spectrum.Data.Length - 1f) break;
+                if (i * scale >= spectrum.Data.Length - 1f)
+                {
+                    newPoints[i + 1] = new PointF(i, Height + 1);
+                    continue;
+                }
                 var value = Velbebex.SimpleIoC.Current.Resolve<ILevels>().Max((int)(i * scale), (int)Math.Max(1f, scale), spectrum.Data);
                 value = Math.Max(0f, value - (float)amplitudeRange.Low);
                 newPoints[i + 1] = new PointF(i, Height - value * (float)(_frontSize.Height / amplitudeRange.Length));
