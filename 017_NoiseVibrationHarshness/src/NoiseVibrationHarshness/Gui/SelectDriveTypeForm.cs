@@ -87,7 +87,7 @@ namespace NoiseVibrationHarshness.Gui {
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(11F, 24F);
             this.AutoScaleMode = Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(261, 721);
+            this.ClientSize = new System.Drawing.Size(556, 721);
             this.Controls.Add(this.dt);
             this.Controls.Add(this.label1);
             this.FormBorderStyle = Forms.FormBorderStyle.FixedSingle;
