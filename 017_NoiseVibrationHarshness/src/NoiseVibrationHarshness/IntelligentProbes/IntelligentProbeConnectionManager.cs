@@ -72,6 +72,7 @@ namespace NoiseVibrationHarshness.IntelligentProbes
             using var enumerator = probeStatuses.WhereNotNull()
                 .GroupBy(a => a.ProbeName).GetEnumerator();
 
+            HashSet<VelbebexConnectProbe> reportedProbeTypes = new HashSet<VelbebexConnectProbe>();
             while (enumerator.MoveNext())
             {
                 IGrouping<VelbebexConnectProbe?, IDeviceProbeStatus> probeTypeStatuses = enumerator.Current;
@@ -83,9 +84,13 @@ namespace NoiseVibrationHarshness.IntelligentProbes
                 IntelligentProbeTypeConnectionInformation probeInformation = GetProbeInformation(probeType.Value, true);
                 if (probeInformation == null) throw new InternalImplementationException(StringLookup.itb(58638));
 
+                reportedProbeTypes.Add(probeType.Value);
                 probeInformation.ChannelIndices = probeTypeStatuses
                     .Where(a => a.IsConnected).Select(a => a.Channel);
             }
+
+            foreach (IntelligentProbeTypeConnectionInformation staleInformation in connectedProbesByType.Where(b => !reportedProbeTypes.Contains(b.ProbeType)))
+                staleInformation.ChannelIndices = staleInformation.ChannelIndices.Take(0);
         }
 
         private void UpdateChannelStatuses(IReadOnlyCollection<IDeviceProbeStatus> probeStatuses)
