@@ -64,7 +64,7 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph
             }
 
             // Check minimal Y (avoid over-ranges)
-            return y > y_min && y != 0.0 ? new RangeD(y_min, y * 1.0E10) : null;
+            return y > y_min && y != 0.0 ? new RangeD(y_min, y) : null;
         } // rangeYcalc
 
         /// <summary>
