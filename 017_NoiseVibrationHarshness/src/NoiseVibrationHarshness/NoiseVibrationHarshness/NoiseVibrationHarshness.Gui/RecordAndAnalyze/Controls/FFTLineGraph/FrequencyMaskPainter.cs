@@ -257,7 +257,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
             int toIndex = ToIndex();
             int fromIndex = FromIndex();
 
-            PointF[] pointsOnScreen = new PointF[toIndex - fromIndex + 4];
+            PointF[] pointsOnScreen = new PointF[toIndex - fromIndex + 3];
 
             var maskPoints = MaskPoints;
 
