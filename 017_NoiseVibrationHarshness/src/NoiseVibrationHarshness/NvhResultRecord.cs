@@ -77,7 +77,12 @@ internal sealed class VibrationSpectrumAnalyser : IDisposable
                 }
             }
 
-            AnalyserFFT analyser = new AnalyserFFT(fftUnit, advancedOptionsSettings.Window, new FrequencyValue(frequencyLimitInHz, FrequencyUnitFactory.Create(FrequencyBase.Instance.Symbol)));
+            FFTUnit unit;
+            using (resultsLock.EnterScope())
+            {
+                unit = fftUnit;
+            }
+            AnalyserFFT analyser = new AnalyserFFT(unit, advancedOptionsSettings.Window, new FrequencyValue(frequencyLimitInHz, FrequencyUnitFactory.Create(FrequencyBase.Instance.Symbol)));
 
             List<System.Threading.WaitHandle> waitHandles = new List<System.Threading.WaitHandle>();
 
@@ -120,6 +125,11 @@ internal sealed class VibrationSpectrumAnalyser : IDisposable
                         }
 
                         using Lock.Scope lkScope = resultsLock.EnterScope();
+
+                        if (unit != fftUnit)
+                        {
+                            return;
+                        }
 
                         if (scannedResults_CheckCache(sectionRange, index, channelResults))
                         {
@@ -324,8 +334,12 @@ internal sealed class VibrationSpectrumAnalyser : IDisposable
     {
         if (e.SettingName == AdvancedOptions.FftCountSetting)
         {
-            fftUnit?.Dispose();
-            fftUnit = new FFTUnit((int)((QuavoRix.EventTypes.ValueChangedEventArgs<object>)e).NewValue);
+            FFTUnit newUnit = new FFTUnit((int)((QuavoRix.EventTypes.ValueChangedEventArgs<object>)e).NewValue);
+            using (resultsLock.EnterScope())
+            {
+                fftUnit?.Dispose();
+                fftUnit = newUnit;
+            }
             ClearCache();
         }
     }
