@@ -78,6 +78,7 @@ public class SensorInterfaceManager
                 result.AddIfNotNull(GetDefaultInterfaceAndSensorForSensorSetupMode(SensorSetup.BncPlusMicrophone));
                 break;
             case SensorSetup.BncPlus:
+                result.AddIfNotNull(GetDefaultInterfaceAndSensorForSensorSetupMode(SensorSetup.BncPlus));
                 break;
             default:
                 throw new InvalidOperationException($"Invalid {nameof(SensorSetup)} {_sensorInputMode}");
