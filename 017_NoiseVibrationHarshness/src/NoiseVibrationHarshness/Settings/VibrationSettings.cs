@@ -325,7 +325,7 @@ namespace NoiseVibrationHarshness.Settings
 			{
 				return forTimeDomain?BrivaVik.Units.StaticUnits.Pressure:GetSoundPressureUnit(AdvancedOptions.SplWeighting);
 			}
-			return GetAccelerationUnit(AdvancedOptions.AccelerationUnitType,false);
+			return GetAccelerationUnit(AdvancedOptions.AccelerationUnitType,forTimeDomain);
 		}
 
 		/// <summary>Get all the <see cref="DeviceSetUpParameters"/> including sampling information and range for each of the individual channels.</summary>
