@@ -114,7 +114,7 @@ namespace NoiseVibrationHarshness.Settings
         {
             if (sensorInput.IsMicrophone)
             {
-                var lowerVoltage = voltageRange.Length / 2.0;
+                var lowerVoltage = units == VoltageRangeUnits.Sound ? voltageRange.Start : voltageRange.Length / 2.0;
                 var upperVoltage = voltageRange.End;
                 int lower;
                 int upper;
