@@ -354,7 +354,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
         {
             s = s.Trim().ToLowerInvariant();
 
-            return s == "diameter" ? PulleyValuesMeasurementType.Speed : PulleyValuesMeasurementType.Diameter;
+            return s == "rpm" ? PulleyValuesMeasurementType.Speed : PulleyValuesMeasurementType.Diameter;
         }
 
         private void CustomPulleys_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
