@@ -39,8 +39,8 @@ namespace NoiseVibrationHarshness.VehicleDetails
         }
 
         private static readonly string DecimalSeparator = NumberFormatInfo.CurrentInfo.NumberDecimalSeparator == "," ? "," : NumberFormatInfo.CurrentInfo.NumberDecimalSeparator;
-        private static readonly Regex trioTireRegex = new Regex("(?<firstNumber>[0-9]*)(/?\\s*)([a-zA-Z]*)(\\s*)(?<secondNumber>[0-9]*)" +
-                                                             DecimalSeparator + "?([0-9]*)(\\s*)(R|x|X)(\\s*)(?<thirdNumber>[0-9]*" + DecimalSeparator + "?[0-9]*)",
+        private static readonly Regex trioTireRegex = new Regex("(?<firstNumber>[0-9]+)(/?\\s*)([a-zA-Z]*)(\\s*)(?<secondNumber>[0-9]+)" +
+                                                             DecimalSeparator + "?([0-9]*)(\\s*)(R|x|X)(\\s*)(?<thirdNumber>[0-9]+" + DecimalSeparator + "?[0-9]*)",
                                (RegexOptions)ConstantProvider.ith(54));
         private static readonly Regex diameterOnlyRegex = new Regex("^(100|[1-9][0-9][0-9][0-9]|[1-9][0-9][0-9]|[1-9][0-9]?(" +
                                     DecimalSeparator + "[0-9]+)?)$");
@@ -95,7 +95,7 @@ namespace NoiseVibrationHarshness.VehicleDetails
             {
                 int width = Convert.ToInt32(trioMatch.Groups["firstNumber"].Value, CultureInfo.InvariantCulture);
                 int profile = Convert.ToInt32(trioMatch.Groups["secondNumber"].Value, CultureInfo.InvariantCulture);
-                double rim = Convert.ToDouble(trioMatch.Groups["thirdNumber"].Value, CultureInfo.InvariantCulture);
+                double rim = Convert.ToDouble(trioMatch.Groups["thirdNumber"].Value.Replace(DecimalSeparator, "."), CultureInfo.InvariantCulture);
                 return new Tire(width, profile, rim, tireCorrectionFactorsLookup);
             }
 
