@@ -65,6 +65,7 @@ public class Transmission : BaseSettings, IDisposable
         : this()
     {
         _gearRatios = [];
+        GearRatios.CollectionChanged += GearRatios_CollectionChanged;
         ReadBinary(reader, minor, fileVersion);
     }
 
@@ -72,6 +73,7 @@ public class Transmission : BaseSettings, IDisposable
         : this()
     {
         _gearRatios = [];
+        GearRatios.CollectionChanged += GearRatios_CollectionChanged;
         ReadXml(reader);
     }
 
