@@ -215,7 +215,8 @@ namespace NoiseVibrationHarshness
 
         private void LoadVehicleTypeDefinitions()
         {
-            if (VehicleTypeDefinitionsLoadedState == VehicleTypeDefinitionsLoadedState.NotLoaded)
+            if (VehicleTypeDefinitionsLoadedState == VehicleTypeDefinitionsLoadedState.NotLoaded ||
+                (VehicleTypeDefinitionsLoadedState == VehicleTypeDefinitionsLoadedState.Loaded && VehicleTypesDefinitions == null))
             {
                 string vehicleTypesFile = DefaultVehicleTypeDefinitionFileWithPath;
 
