@@ -55,7 +55,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
 
         foreach (Vibration vibration in GetVibrationController().AllVibrations())
         {
-            firingOrder = cylinderCount / 6f;
+            firingOrder = cylinderCount / 2f;
             bool onFiringOrder = Math.Abs(vibration.Order - firingOrder) < 0.001f;
 
             bool engineOrderEnabled = vibration is EngineOrderVibration && (onFiringOrder || (int)vibration.Order == 1);
