@@ -125,7 +125,7 @@ namespace NoiseVibrationHarshness.Vibrations
         public override double Calculate(double engineRpm, double roadSpeedInMph, int gear)
         {
             if (BaseVibration == null)
-                return FixedFrequency * CorrectionFactor * 2 * Math.PI;
+                return FixedFrequency * CorrectionFactor * 60;
 
             return BaseVibration.Calculate(engineRpm, roadSpeedInMph, gear) * CorrectionFactor;
         }
