@@ -44,6 +44,7 @@ public sealed partial class PowertrainEditorViewModel : ObservableObject, IDispo
         powertrain.Engine.EngineChangedLegacy += OnEngineChanged;
 
         OnEngineChanged(this, EventArgs.Empty);
+        OnTransmissionChanged(this, EventArgs.Empty);
     }
 
     public IPowertrain ActivePowertrain { get; }
