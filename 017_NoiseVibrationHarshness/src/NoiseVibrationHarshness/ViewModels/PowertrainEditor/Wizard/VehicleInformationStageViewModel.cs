@@ -46,6 +46,8 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 	private void OnPowertrainDatabaseChanged(object? sender, NotifyCollectionChangedEventArgs e)
 	{
 		OnPropertyChanged(nameof(PowertrainDatabase));
+		makes.Clear();
+		makes.AddRange(powertrainDatabase.GetMakes());
 		SelectedMake = e.Action == NotifyCollectionChangedAction.Add
 			? powertrainDatabase[e.NewStartingIndex].Model.Make
 			: powertrainDatabase.FirstOrDefault()?.Model.Make;
@@ -89,7 +91,7 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 		{
 			transmissionCodes.AddRange(powertrainDatabase.GetTransmissionCodes(SelectedEngineCode, SelectedModelCode));
 		}
-		SelectedTransmissionCode = TransmissionCodes[0];
+		SelectedTransmissionCode = TransmissionCodes.FirstOrDefault();
 		SelectMatchingPowertrain();
 	}
 
@@ -100,7 +102,7 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 		{
 			engineCodes.AddRange(powertrainDatabase.GetEngineCodes(SelectedModelCode, SelectedModel));
 		}
-		SelectedEngineCode = EngineCodes[0];
+		SelectedEngineCode = EngineCodes.FirstOrDefault();
 		SelectMatchingPowertrain();
 	}
 
@@ -114,7 +116,7 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 		{
 			modelCodes.AddRange(powertrainDatabase.GetModelCodes(SelectedMake, SelectedModel));
 		}
-		SelectedModelCode = ModelCodes[0];
+		SelectedModelCode = ModelCodes.FirstOrDefault();
 		SelectMatchingPowertrain();
 	}
 
@@ -128,7 +130,7 @@ public partial class VehicleInformationStageViewModel : ObservableObject {
 		{
 			models.AddRange(powertrainDatabase.GetModels(SelectedMake));
 		}
-		SelectedModel = Models[0];
+		SelectedModel = Models.FirstOrDefault();
 		SelectMatchingPowertrain();
 	}
 
