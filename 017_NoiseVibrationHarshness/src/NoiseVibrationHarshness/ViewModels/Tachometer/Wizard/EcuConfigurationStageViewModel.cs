@@ -27,7 +27,11 @@ public sealed class EcuConfigurationStageViewModel : ObservableObject, IDisposab
 
     private ITachController GetController() => _serviceProvider.GetRequiredService<ITachController>();
     private void TachInput_Changed(object? sender, EventArgs e) => OnPropertyChanged(nameof(TachometerInputType));
-    private void VehicleCommunicationInterfaceDescriptor_Changed(object? sender, EventArgs e) => OnPropertyChanged(nameof(SelectedVci));
+    private void VehicleCommunicationInterfaceDescriptor_Changed(object? sender, EventArgs e)
+    {
+        OnPropertyChanged(nameof(SelectedVci));
+        OnPropertyChanged(nameof(DpduInterfaceSelected));
+    }
     private void UseVehicleTypeSelection_Changed(object? sender, EventArgs e) => OnPropertyChanged(nameof(VehicleTypeSelected));
 
     public void Dispose()
