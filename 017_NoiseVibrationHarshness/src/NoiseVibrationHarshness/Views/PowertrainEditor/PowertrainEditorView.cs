@@ -94,6 +94,8 @@ internal sealed class PowertrainEditorView : UserControl, IPowertrainEditor
 			_finalDriveRatioTable.Visible = viewModel.FinalDriveRatioVisible;
 			_rearDiffRatioTable.Visible = viewModel.RearDifferentialRatioVisible;
 			SetEnginePosition(viewModel.EnginePosition);
+			UpdateTransmissionTypeBindings(viewModel.TransmissionDriveType);
+			_tableLayoutPanel23.BackgroundImage = viewModel.TransmissionDriveType.GetImage(viewModel.EnginePosition);
 
 			viewModel.PropertyChanged += OnViewModelPropertyChanged;
 		}
