@@ -206,6 +206,7 @@ namespace NoiseVibrationHarshness
                     if(this.ScopeDevice is null)
                     {
                         this.dataReadyCallbackFunction?.Invoke(null);
+                        this.stopEvent.Set();
                         continue;
                     }
                     try
