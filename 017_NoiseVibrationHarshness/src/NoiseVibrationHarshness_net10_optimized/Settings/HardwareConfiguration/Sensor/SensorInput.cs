@@ -184,10 +184,11 @@ namespace NoiseVibrationHarshness.Settings.HardwareConfiguration.Sensor
             }
             else
             {
-                sensor = nameSpecifics.First() == Resources.SensorInput_Microphone
+                var words = nameSpecifics.Where(a => !string.IsNullOrEmpty(a)).ToArray();
+                sensor = words.First() == Resources.SensorInput_Microphone
                     // ReSharper disable once StringLiteralTypo
-                    ? sensors.Single(type => type.Name == string.Join(' ', nameSpecifics))
-                    : sensors.Single(type => type.Name.StartsWith(nameSpecifics.First(),
+                    ? sensors.Single(type => type.Name == string.Join(' ', words))
+                    : sensors.Single(type => type.Name.StartsWith(words.First(),
                         StringComparison.Ordinal));
             }
 
