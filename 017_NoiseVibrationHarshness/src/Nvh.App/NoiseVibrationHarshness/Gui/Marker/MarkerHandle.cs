@@ -77,22 +77,22 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
             {
                 // Hit area around the handle only
                 return new RectangleF(
-                        handleCentre.X - 24 - 6,
-                        handleCentre.Y - 24 - 6,
+                        handleCentre.X - HandleSize - HitAreaBreadth / 2,
+                        handleCentre.Y - HandleSize - HitAreaBreadth / 2,
                         HandleSize * 2 + HitAreaBreadth, HandleSize * 2 + HitAreaBreadth
                     );
             }
             else if (Marker.Orientation == Orientation.Horizontal)
             {
                 return new RectangleF(
-                        handleCentre.X - 24 - 6, graphArea.Top,
+                        handleCentre.X - HandleSize - HitAreaBreadth / 2, graphArea.Top,
                         HandleSize * 2 + HitAreaBreadth, graphArea.Height + 2 * HandleSize + 6
                     );
             }
             else // Vertical
             {
                 return new RectangleF(
-                        handleCentre.X - HandleSize, handleCentre.Y - 24 - 6,
+                        handleCentre.X - HandleSize, handleCentre.Y - HandleSize - HitAreaBreadth / 2,
                         graphArea.Width + 2 * HandleSize + 6, HandleSize * 2 + HitAreaBreadth
                     );
             }
