@@ -76,6 +76,7 @@ public partial class EngineEditorViewModel : ObservableObject
 
         _userFilteredCylinders.Clear();
         _userFilteredCylinders.AddRange(cylinderCounts);
+        UserFilteredCylinderCounts.ResetBindings();
 
         if (SelectedCylinderCount != 0 && !cylinderCounts.Contains(SelectedCylinderCount) && UserFilteredCylinderCounts.Count > 0)
         {
