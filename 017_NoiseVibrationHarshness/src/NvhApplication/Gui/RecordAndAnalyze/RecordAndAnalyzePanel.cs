@@ -264,7 +264,7 @@ internal sealed class VibrationView : UserControl {
     }
 
     public void LoadXml(System.Xml.XmlNode framegrabberNode, LoadedXmlFileSource loadedXmlFileSource) {
-        XmlNode? scalarRange = framegrabberNode.SelectSingleNode("ScalarDisplayRange");
+        XmlNode? scalarRange = framegrabberNode.SelectSingleNode("ScalarDisplayRange") ?? framegrabberNode.SelectSingleNode("framegrabber");
         if (scalarRange != null) {
             _captureControlAndMiniAnalysisPanel.SetZoomRange(ParseRange(scalarRange, "PanelDisplayRange", _captureControlAndMiniAnalysisPanel.GetSelectedRange()));
             _captureControlAndMiniAnalysisPanel.HorizontalRange = ParseRange(scalarRange, "MicFrequencyRange", _captureControlAndMiniAnalysisPanel.HorizontalRange);
@@ -344,8 +344,8 @@ internal sealed class VibrationView : UserControl {
         if ((nodes == null) || (nodes.Count != 2)) {
             return lastValue;
         }
-        XmlNode? parsedLowFrequencyElement = nodes[0];
-        XmlNode? parsedHighFrequencyElement = nodes[1];
+        XmlNode? parsedLowFrequencyElement = nodes[1];
+        XmlNode? parsedHighFrequencyElement = nodes[0];
         if ((parsedLowFrequencyElement == null) || (parsedHighFrequencyElement == null)) {
             return lastValue;
         }
