@@ -44,10 +44,10 @@ namespace NoiseVibrationHarshness.Settings
 
             variant = featuresLookup.GetFeatureEnum<OemType>("Variant", OemType.Generic);
             usePanelPowertrainEditor = featuresLookup.GetFeature("UsePanelPowertrainEditor", false);
-            useAdvancedPowertrainEditor = featuresLookup.GetFeature("UseAdvancedPowertrainEditor", true) == false;
+            useAdvancedPowertrainEditor = featuresLookup.GetFeature("UseAdvancedPowertrainEditor", false);
             enableEnginePosition = featuresLookup.GetFeature("EnableEnginePosition", true);
             frequencyMasksEnabled = featuresLookup.GetFeature("FrequencyMasksEnabled", false);
-            displayUnknownVibrations = featuresLookup.GetFeature("DisplayUnknownVibrations", false) == false;
+            displayUnknownVibrations = featuresLookup.GetFeature("DisplayUnknownVibrations", true);
             allowAdvancedConfiguration = featuresLookup.GetFeature("AllowAdvancedConfiguration", false);
             allowCustomObdPids = featuresLookup.GetFeature("AllowCustomObdPids", true);
             enableObdVinCapture = featuresLookup.GetFeature("EnableObdVinCapture", true);
