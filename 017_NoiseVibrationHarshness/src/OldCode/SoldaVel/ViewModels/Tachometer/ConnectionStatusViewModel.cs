@@ -62,7 +62,7 @@ public sealed partial class ConnectionStatusViewModel : ObservableObject, IDispo
 		tachController.TachInputChanged += tachController_TachInputChanged;
 		tachController.RpmCaptured += tachController_RpmCaptured;
 		tachController.VciCommunicationHandlerChanged += tachController_VciCommunicationHandlerChanged;
-		UpdateConnectionStatus(tachController.VciCommunicationHandler);
+		tachController_VciCommunicationHandlerChanged(tachController, EventArgs.Empty);
 	}
 
 	private ITachController GetTachController()
