@@ -53,6 +53,10 @@ public sealed partial class PanelPowertrainEditorViewModel : ObservableObject, I
         var powertrain = serviceProvider.GetRequiredService<IPowertrain>();
         powertrain.Engine.SettingChanged += OnEngineConfigurationChanged;
         powertrain.Transmission.SettingChanged += OnTransmissionConfigurationChanged;
+        if (powertrain.Engine is Engine currentEngine)
+            EnginePosition = currentEngine.Position;
+        if (powertrain.Transmission is Transmission currentTransmission)
+            DriveType = currentTransmission.DriveType;
 
         var options = serviceProvider.GetRequiredService<AdvancedOptions>();
         Advanced = options.DisplayAdvancedPowertrainConfiguration;
