@@ -108,7 +108,7 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 			}
 			var parts = dim.Split(SplitChars);
 			var temp = decimal.Parse(parts[0], NumberFormatInfo.InvariantInfo) *
-			decimal.Parse(parts[1], NumberFormatInfo.InvariantInfo) / 100 * 2 +
+			decimal.Parse(parts[1], NumberFormatInfo.InvariantInfo) / 100 * 2 / 25.4m +
 			decimal.Parse(parts[2], NumberFormatInfo.InvariantInfo);
 			return string.Format(null, TireDiameterFormat,
 			decimal.Round(temp, 2));
@@ -153,7 +153,7 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 				_powertrain.FrontTire = newTire;
 			else
 				_powertrain.RearTire = newTire;
-			OnPropertyChanged(nameof(Transmission)); // Trigger Correction factor update
+			OnPropertyChanged(nameof(CorrectionFactor)); // Trigger Correction factor update
 		}
 		private void OnTransmissionSettingChanged(object? sender, SettingChangedEventArgs e)
 		{
