@@ -23,6 +23,8 @@ namespace NoiseVibrationHarshness.ViewModels.PowertrainEditor
 			: this(powertrain, settings)
 		{
 			IsRearTire = isRear;
+			Tire = null;
+			On_TireChanged(this, EventArgs.Empty);
 		}
 
 		[ObservableProperty, NotifyPropertyChangedFor(nameof(DiameterText))]
