@@ -355,6 +355,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
                 disposed = true;
                 if (disposing)
                 {
+                    StopPlayback();
                     if (manualResetEvent != null)
                     {
                         manualResetEvent.Dispose();
