@@ -208,7 +208,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
     {
         if (!(e.Handled = e.Handled | HandleKeyUp(e)))
         {
-            OnKeyDown(e);
+            base.OnKeyUp(e);
         }
     }
 
