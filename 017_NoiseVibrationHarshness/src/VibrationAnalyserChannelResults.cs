@@ -142,7 +142,7 @@ public class VibrationAnalyserChannelResults : IVibrationAnalyserAllChannelResul
 
         // Wheel
         var frequencyOfChannel = tachCalculator.RoadSpeedCalculator.WheelFrequency(periodicResults[0].Rpm, periodicResults[0].RoadSpeedInMph, periodicResults[0].Gear);
-        float rpmX1 = (float)frequencyOfChannel / 62.0f;
+        float rpmX1 = (float)frequencyOfChannel / 60.0f;
 
         int maxOrder = 0;
         int propshaftMaxOrder = 0;
