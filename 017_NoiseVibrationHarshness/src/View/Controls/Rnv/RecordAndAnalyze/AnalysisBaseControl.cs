@@ -123,7 +123,8 @@ internal abstract class ResultsControlBase : PrintableAnalysisControl
 			}
 			finally
 			{
-				_currentRequest = null;
+				if (ReferenceEquals(_currentRequest, request))
+					_currentRequest = null;
 				CloseBusyFormOnUiThread();
 			}
 		}
