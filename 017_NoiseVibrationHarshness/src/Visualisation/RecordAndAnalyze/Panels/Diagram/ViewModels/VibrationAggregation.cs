@@ -140,12 +140,17 @@ public partial class VibrationAggregation
         //take distinct so that each column appears only once
         dataTable.Columns.AddRange(columnNames.Distinct().Select(columnName => new DataColumn(columnName)).ToArray());
 
-        foreach (var rowValues in dataRows)
+        foreach (var (group, rowValues) in aggregation.Zip(dataRows))
         {
             var row = dataTable.NewRow();
-            for (var i = 0; i < rowValues.Count; i++)
+            for (var i = 0; i < 2 && i < rowValues.Count; i++)
             {
                 row[i] = rowValues[i];
+            }
+
+            foreach (var sample in group)
+            {
+                row[sample.ListTitle] = sample.Value;
             }
 
             dataTable.Rows.Add(row);
