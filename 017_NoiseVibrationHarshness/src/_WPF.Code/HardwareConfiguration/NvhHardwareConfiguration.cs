@@ -175,6 +175,7 @@ public class NvhHardwareConfiguration
             {
                 // Add an NVH box configuration for the probe, as long as none exists for its mode
                 var nvhConfig = ModeInterfaceAndSensorToNvhBoxConfiguration(boxParameters, (ScopeChannelIndex)probeStatus.Channel);
+                nvhConfig.NotifySensorChanged += OnNvhBoxConfigurationSensorChanged;
                 newNvhBoxConfiguration.Add(nvhConfig);
                 anyChanges = true;
             }
