@@ -66,7 +66,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
 
         private static short[] GenerateSoundData(List<SignalF> originalSignals, int playbackSampleRate, double prefilteredPeakIntensity)
         {
-            int sampleCount = (int)Math.Ceiling(originalSignals.Max(p => p.Data.Length * p.ScaleX) * playbackSampleRate);
+            int sampleCount = (int)Math.Ceiling(originalSignals.Max(p => (p == null || p.Data == null) ? 0 : p.Data.Length * p.ScaleX) * playbackSampleRate);
             float[] samples = new float[sampleCount];
             foreach (SignalF signalF in originalSignals)
             {
