@@ -236,8 +236,9 @@ public class PassThruConnection : Connection
 		udsIso15765AdvancedConfiguration.CanIdSizeForConnection = CanIdSize;
 		udsIso15765AdvancedConfiguration.UseForInternalCombustionEngines = true;
 		udsIso15765AdvancedConfiguration.UseForElectricVehicles = true;
-		udsIso15765AdvancedConfiguration.DefaultBroadcastAddress = new CanAddress(
-			FunctionalRequestAddress!.CanIdSize, FunctionalRequestAddress!.Address);
+		if (FunctionalRequestAddress != null)
+			udsIso15765AdvancedConfiguration.DefaultBroadcastAddress = new CanAddress(
+				FunctionalRequestAddress.CanIdSize, FunctionalRequestAddress.Address);
 		udsIso15765AdvancedConfiguration.Comments = string.Empty;
 		var udsConfiguration = udsIso15765AdvancedConfiguration;
 
@@ -278,9 +279,10 @@ public class PassThruConnection : Connection
 		iso15765AdvancedConfiguration.CanIdSizeForConnection = CanIdSize;
 		iso15765AdvancedConfiguration.UseForInternalCombustionEngines = true;
 		iso15765AdvancedConfiguration.UseForElectricVehicles = true;
-		iso15765AdvancedConfiguration.DefaultBroadcastAddress =
-			new CanAddress(FunctionalRequestAddress!.CanIdSize,
-				FunctionalRequestAddress.Address);
+		if (FunctionalRequestAddress != null)
+			iso15765AdvancedConfiguration.DefaultBroadcastAddress =
+				new CanAddress(FunctionalRequestAddress.CanIdSize,
+					FunctionalRequestAddress.Address);
 		iso15765AdvancedConfiguration.Comments = string.Empty;
 		var iso15765Configuration = iso15765AdvancedConfiguration;
 
