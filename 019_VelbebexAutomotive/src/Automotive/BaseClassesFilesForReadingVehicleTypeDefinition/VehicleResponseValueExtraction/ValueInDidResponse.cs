@@ -684,6 +684,11 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 				{   // It's probably a string encoded as ASCII
 				endOffsetToUse = responseData.Length - 1;
 				}   // It's probably a string encoded as ASCII
+			if (endOffsetToUse >= responseData.Length)
+				return new EvaluatedDidResponse(
+					null,
+					DidEvaluationError.SizeOfReceivedResponseDataInsufficient,
+					valueInResponse: this);
 			StringBuilder retval = new StringBuilder(
 				endOffsetToUse - this.StartByteOffset + 1); // Plus 1 for conversion from count to length
 			for (int byteOffset = this.StartByteOffset;
@@ -765,17 +770,18 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 					string infixFunctionName =
 						this.IsSignedValue.Value
 						?
-							"sbv"
+							"BitsToSignedInteger"
 						:
-							"ubv";
+							"BitsToUnsignedInteger";
 					StringBuilder sbParameter =
 						new StringBuilder(
 							).Append(infixFunctionName
+							).Append('('
 							).Append(bitPositionForFormula.ToString(formatCulture)
 							).Append(cListSep
 							).Append(numberOfBits.ToString(formatCulture));
-					if (byteOrder == QuavoRix.ByteOrder.MSBFirst)
-						{   // forward direction
+					if (byteOrder == QuavoRix.ByteOrder.LSBFirst)
+						{   // forward direction: the bit functions take the least significant byte first
 						for (int i = 0; i < localSizeInBytes.Value; i++)
 							{   // Append a letter as a variable name in the octet
 							sbParameter.Append(cListSep);
@@ -784,15 +790,15 @@ namespace Velbebex.Automotive.VehicleTypeDefinitions.UnifiedDiagnosticServices
 							}   // Append a letter as a variable name
 						}   // forward direction
 					else
-						{   // LSB first, ergo go backwards
+						{   // MSB first, ergo go backwards
 						for (int i = localSizeInBytes.Value - 1; i >= 0; i--)
 							{   // Append a letter as a variable name in the octet
 							sbParameter.Append(cListSep);
 							sbParameter.Append(CharTools.UppercaseLetterFromZeroBasedIndex(
 								i));
 							}   // Append a letter as a variable name
-						}   // LSB first, ergo go backwards
-					sbParameter.Append('%');   // '%' is the short 'SelectAll' token for formulas
+						}   // MSB first, ergo go backwards
+					sbParameter.Append(')');   // Close the argument list of the function
 					retval =
 						sbParameter.ToString();
 					}   // Set the advanced formula to decode the variables sent back to us
