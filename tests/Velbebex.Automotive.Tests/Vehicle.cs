@@ -43,12 +43,12 @@ internal static class Vehicle
     }
 
     /// <summary>
-    /// Registers the J2534 stand-in as an interface vendor does and lets the program's detector find it. The 64-bit
-    /// libraries are the ones J2534InterfaceApi reads below WOW6432Node of PassThruSupport.04.04.
+    /// Registers the J2534 stand-in as an interface vendor does and lets the program's detector find it. In a 64-bit
+    /// process, J2534InterfaceApi reads the 64-bit libraries from PassThruSupport.04.04 itself.
     /// </summary>
     internal static J2534InterfaceDescriptor FindJ2534Interface()
     {
-        using (var vendor = Registry.LocalMachine.CreateSubKey(@"Software\PassThruSupport.04.04\WOW6432Node\VENDORS\Velbebex"))
+        using (var vendor = Registry.LocalMachine.CreateSubKey(@"Software\PassThruSupport.04.04\VENDORS\Velbebex"))
         {
             vendor.SetValue("DEVICE_ID", J2534DeviceName);
             vendor.SetValue("DEVICE_NAME", "Velbebex");

@@ -47,20 +47,20 @@ internal sealed class J2534InterfaceApi : IVehicleCommunicationInterfaceApi
                 RegistryKey localMachine = Registry.LocalMachine;
                 if (localMachine is not null) 
                 {
-                    // search for interface DLLs which have a 32-bit version of the API
+                    // search for interface DLLs which have a version of the API matching the process bitness
                     RegistryKey registry32 = localMachine.OpenSubKey(@"Software\PassThruSupport.04.04");
                     if (registry32 is not null)
                     {
-                        EnumerateDevicesInRegistryNode(newDescriptorList, registry32, true);
+                        EnumerateDevicesInRegistryNode(newDescriptorList, registry32, !Environment.Is64BitProcess);
+                    }
 
-                        // if running on a 64-bit process then also search for interface DLLs which have a 64-bit version of the API
-                        if (Environment.Is64BitProcess)
+                    // if running on a 64-bit process then also search for interface DLLs which have a 32-bit version of the API
+                    if (Environment.Is64BitProcess)
+                    {
+                        RegistryKey registry64 = localMachine.OpenSubKey(@"Software\WOW6432Node\PassThruSupport.04.04");
+                        if (registry64 is not null)
                         {
-                            RegistryKey registry64 = registry32.OpenSubKey("WOW6432Node");
-                            if (registry64 is not null)
-                            {
-                                EnumerateDevicesInRegistryNode(newDescriptorList, registry64, false);
-                            }
+                            EnumerateDevicesInRegistryNode(newDescriptorList, registry64, true);
                         }
                     }
                 }
