@@ -201,6 +201,10 @@ public static class AdditionalFunctionsAvailableInDidResponseAdvancedFormulas
         bool b => b ? 1 : 0,
         uint n => n,
         ulong n => (long)n,
+        short s => s,
+        ushort u => u,
+        byte y => y,
+        sbyte sb => sb,
         _ => 0L
     };
     private static byte[] InvertedBytes(this double[] a)
