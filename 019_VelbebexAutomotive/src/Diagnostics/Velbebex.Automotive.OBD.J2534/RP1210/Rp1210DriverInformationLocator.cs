@@ -34,7 +34,7 @@ public static class Rp1210DriverInformationLocator
 
         var iniSections = ReadIniSections(CollapseWhitespace(NormalizeLineContinuations(File.ReadAllText(masterIniFilename))));
 
-        if (iniSections.TryGetValue("VENDORS", out var vendorSection)
+        if (iniSections.TryGetValue("[VENDORS]", out var vendorSection)
             || iniSections.TryGetValue(string.Empty, out vendorSection))
         {
             vendors = GetVendorFiles(vendorSection, expectedVendorIniLocation, expectedVendorDllLocations)
