@@ -37,6 +37,9 @@ namespace Velbebex.Automotive.SignalMeasurements
                 //crossing indexes
                 int[] crossings = Velbebex.Automotive.DSP.CrossingPoints.Crossings(signal);
 
+                //keep only the crossings inside the requested range
+                crossings = Array.FindAll(crossings, c => Math.Abs(c) >= start && Math.Abs(c) <= end);
+
                 //make sure at least one value has been found
                 if (crossings.Length == 0)
                 {
