@@ -35,7 +35,10 @@ namespace Velbebex.Automotive.VehicleCommunicationInterfaceApi
                         apiDescriptors.Add(compositeInterfaceSelector);
                     }
 
-                    apiDescriptors.AddRange(DpduApiProvider.DiscoverApis(UnsupportedIso22900ModuleTypeIds));
+                    if (DpduVciDetectionEnabled)
+                    {
+                        apiDescriptors.AddRange(DpduApiProvider.DiscoverApis(UnsupportedIso22900ModuleTypeIds));
+                    }
 
                     _apiDescriptors = apiDescriptors;
                 }
