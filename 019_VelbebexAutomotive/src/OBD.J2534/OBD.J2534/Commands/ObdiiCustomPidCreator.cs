@@ -72,7 +72,7 @@ public static partial class ObdiiCustomPidCreator
     }
 
     /// <param name="pid"> Decimal based. </param>
-    public static bool ValidatePidSize(string pid) => pid.Length == 8;
+    public static bool ValidatePidSize(string pid) => pid.Length is >= 1 and <= 2;
 
     public static bool ValidateDescriptionSize(string description) => description.Length > 0;
 
