@@ -143,7 +143,7 @@ namespace Velbebex.Automotive.OBD.J2534
             var outVal = this._api.InvokeMember("PassThruGetLastError", BindingFlags, null, this._instance, null, CultureInfo.InvariantCulture);
             if (outVal is null)
             {
-                outVal = PassThruError.ERR_NOT_SUPPORTED;
+                outVal = PassThruError.ERR_NOT_SUPPORTED.ToString();
             }
 
             return (string)outVal;
@@ -479,8 +479,8 @@ namespace Velbebex.Automotive.OBD.J2534
 
             var retVal = (PassThruError)outVal;
 
-            input = PassThruMessage.FromXml(mask);
-            result = PassThruMessage.FromXml(gotMsg);
+            input = PassThruMessage.FromXml((string)tmp[2]);
+            result = PassThruMessage.FromXml((string)tmp[3]);
             return retVal;
 #endregion
         }
