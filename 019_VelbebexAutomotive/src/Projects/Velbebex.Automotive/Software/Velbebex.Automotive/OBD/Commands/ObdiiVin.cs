@@ -45,12 +45,12 @@ namespace Velbebex.Automotive.OBD.Commands
                     int count0 = 0;
                     for (int i0 = 0; i0 < response.Length; i0++)
                     {
-                        if (response[i0] == 0x00)
+                        if (i0 % 5 > 2 && response[i0] != 0x00)
                         {
                             count0++;
                         }
                     }
-                    var trimmed0 = new byte[response.Length - 30 - count0];
+                    var trimmed0 = new byte[count0];
                     int count = 0;
                     for (int i = 0; i < response.Length; i++)
                     {
