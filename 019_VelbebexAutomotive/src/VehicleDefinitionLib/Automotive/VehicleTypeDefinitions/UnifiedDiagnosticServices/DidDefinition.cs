@@ -73,7 +73,7 @@ public partial class DidDefinition
 			for (r = 0; r < whenToSendRequestsSplit.Length; r++)
 			{
 				string entryToTest = whenToSendRequestsSplit[r];
-				entryToTest = entryToTest.RemoveAllWhere(character => CharTools.IsNotAToZ(character));
+				entryToTest = entryToTest.RemoveAllWhere(character => CharTools.IsNotAToZ(character) && character != '_' && (character < '0' || character > '9'));
 
 				if (entryToTest == "ALWAYS")
 				{
