@@ -97,12 +97,12 @@ namespace Velbebex.Automotive.DSP
             averageDeviation = 0;
 
             /* First pass to get the data’s mean. */
-            average = CalculateMean(data, 0, data.Length);
+            average = CalculateMean(data, start, end);
 
             /* Second pass to calculate the average deviation, variance, skewness, and
             kurtosis. */
             skew = variance = curt = 0;
-            for (j = 0; j < n; j++) {
+            for (j = start; j < end; j++) {
                 s = data[j] - average;
                 averageDeviation += Math.Abs(s);
                 p = s * s;                  // Second power
