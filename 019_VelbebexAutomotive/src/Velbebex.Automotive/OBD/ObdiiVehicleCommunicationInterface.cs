@@ -48,6 +48,11 @@ public abstract class ObdiiVehicleCommunicationInterface : IVehicleCommunication
         try
         {
             responseBytes = SendPidRequest(request);
+
+            if (responseBytes is not null)
+            {
+                _connectionFailedResponseCount = 0;
+            }
         }
         catch (VehicleMessagingException x)
         {
