@@ -260,7 +260,7 @@ sealed class VehicleConnection : IConnectedVehicleCommunicationInterface, IVehic
                         case AcceptanceId.VehicleIdentificationNumber:
                             this.VehicleIdentificationNumber =
                                 ((AsciiParameterIdentifier)parameterIdentifier).Converter(readOnlySpan);
-                            return;
+                            continue;
 
                         case AcceptanceId.RoadSpeed:
                             EventHandler<ValueCapturedEventArgs<double>> rdspdhandler = this.RoadSpeedCaptured;
@@ -277,16 +277,16 @@ sealed class VehicleConnection : IConnectedVehicleCommunicationInterface, IVehic
                             EventHandler<ValueCapturedEventArgs<double>> rupmchandler = this.EngineSpeedCaptured;
                             if (rupmchandler == null)
                             {
-                                return;
+                                continue;
                             }
 
                             rupmchandler(this,
                                 new ValueCapturedEventArgs<double>(((NumericParameterIdentifier)parameterIdentifier).Converter(readOnlySpan)));
-                            return;
+                            continue;
 
                         default:
                             Tracer.WriteError("Encountered an invalid ISO 22900 Parameter Id.");
-                            return;
+                            continue;
                     }
                 }
 
