@@ -15,13 +15,13 @@ namespace Velbebex.Automotive.OBD.J2534.UnifiedDiagnosticServices
         UdsServiceId.TesterPresent => true,
         UdsServiceId.ControlDtcSetting => true,
         UdsServiceId.SecurityAccess => true,
-        UdsServiceId.ReadDataByIdentifier => true,
-        UdsServiceId.InputOutputControlByIdentifier => true,
+        UdsServiceId.ReadDataByIdentifier => false,
+        UdsServiceId.InputOutputControlByIdentifier => false,
         UdsServiceId.DynamicallyDefineDataIdentifier => true,
-        UdsServiceId.WriteDataByIdentifier => true,
-        UdsServiceId.ReadMemoryByAddress => true,
+        UdsServiceId.WriteDataByIdentifier => false,
+        UdsServiceId.ReadMemoryByAddress => false,
         UdsServiceId.RoutineControl => true,
-        UdsServiceId.WriteMemoryByAddress => true,
+        UdsServiceId.WriteMemoryByAddress => false,
         _ => false
       };
     }
