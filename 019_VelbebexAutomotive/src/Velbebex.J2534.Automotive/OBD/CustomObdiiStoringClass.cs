@@ -110,7 +110,10 @@ public class CustomObdiiStoringClass
             return;
         }
 
-        this.activeCommandList.LoadFromXml(dataCommandList, ObdiiPropertySet.Package);
+        lock (this.activeCommandListLock)
+        {
+            this.activeCommandList.LoadFromXml(dataCommandList, ObdiiPropertySet.Package);
+        }
 
         Action? capturingListUpdated = this.delegateForCapturingListUpdated;
         capturingListUpdated?.Invoke();
@@ -264,7 +267,7 @@ public class CustomObdiiStoringClass
     /// <param name="pid">The pid to update in the command list.</param>
     public void SetPidVisibility(ObdiiCustom pid)
     {
-        lock (this.activeCommandList)
+        lock (this.activeCommandListLock)
         {
             var indexInCommandList = this.activeCommandList.FindIndex(a => a.Equals(pid));
             if (indexInCommandList >= 0 && this.activeCommandList[indexInCommandList] is ObdiiCustom)
@@ -282,11 +285,14 @@ public class CustomObdiiStoringClass
         ObdiiRpm newRpmCommand = new();
         ObdiiVehicleSpeed newSpeedCommand = new(global::TorleLia.BrivaVik.Core.Units.RoadSpeedUnits.Kph);
 
-        this.activeCommandList.AddRange(
-        [
-            newRpmCommand,
-            newSpeedCommand,
-        ]);
+        lock (this.activeCommandListLock)
+        {
+            this.activeCommandList.AddRange(
+            [
+                newRpmCommand,
+                newSpeedCommand,
+            ]);
+        }
     }
 
     /// <summary>
