@@ -65,7 +65,7 @@ namespace Velbebex.Automotive.DSP
             for (int i = size / 2; i < data.Length - size / 2; i++)
             {
                 float sum = 0.0F;
-                for (int j = -size / 2; j <= size / 2; j++)
+                for (int j = -size / 2; j <= (size - 1) / 2; j++)
                 {
                     sum += data[i + j];
                 }
@@ -82,7 +82,7 @@ namespace Velbebex.Automotive.DSP
             for (int i = size / 2; i < signal.Length - size / 2; i++)
             {
                 float sum = 0.0F;
-                for (int j = -size / 2; j <= size / 2; j++)
+                for (int j = -size / 2; j <= (size - 1) / 2; j++)
                 {
                     sum += signal.Data[i + j];
                 }
