@@ -18,7 +18,7 @@ namespace Velbebex.Automotive.DSP
 
         public static double ConvertTa144VoltsToDecibels(double volts)
         {
-            return 20.0 * Math.Log10(volts / 20E-6);
+            return ConvertPascalsToDecibels(ConvertTa144VoltsToPascals(volts));
         }
 
         public static double ConvertPascalsToDecibels(double pascals)
