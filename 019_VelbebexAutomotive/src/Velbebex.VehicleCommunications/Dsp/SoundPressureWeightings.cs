@@ -105,8 +105,9 @@ namespace Velbebex.Automotive.DSP
 
         private float[] CalculateAWeighting(int size, double scaleX)
         {
-            if (this.aWeighting == null || this.aWeighting.Length < size)
+            if (this.aWeighting == null || this.aWeighting.Length < size || this.aScaleX != scaleX)
             {
+                this.aScaleX = scaleX;
                 this.aWeighting = new float[size];
                 for (var i = 0; i < size; ++i)
                 {
@@ -119,8 +120,9 @@ namespace Velbebex.Automotive.DSP
 
         private float[] CalculateBWeighting(int size, double scaleX)
         {
-            if (this.bWeighting == null || this.bWeighting.Length < size)
+            if (this.bWeighting == null || this.bWeighting.Length < size || this.bScaleX != scaleX)
             {
+                this.bScaleX = scaleX;
                 this.bWeighting = new float[size];
                 for (var i = 0; i < size; ++i)
                 {
@@ -133,8 +135,9 @@ namespace Velbebex.Automotive.DSP
 
         private float[] CalculateCWeighting(int size, double scaleX)
         {
-            if (this.cWeighting == null || this.cWeighting.Length < size)
+            if (this.cWeighting == null || this.cWeighting.Length < size || this.cScaleX != scaleX)
             {
+                this.cScaleX = scaleX;
                 this.cWeighting = new float[size];
                 for (var i = 0; i < size; ++i)
                 {
@@ -148,5 +151,8 @@ namespace Velbebex.Automotive.DSP
         private float[] aWeighting;
         private float[] bWeighting;
         private float[] cWeighting;
+        private double aScaleX;
+        private double bScaleX;
+        private double cScaleX;
     }
 }
