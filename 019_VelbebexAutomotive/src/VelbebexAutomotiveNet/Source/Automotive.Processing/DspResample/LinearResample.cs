@@ -18,8 +18,8 @@ public class LinearResample
                 continue;
             index = floor + 1;
             if (index >= signal.Length)
-                continue;
-            result[i] = InterpolatePoint(signal[floor], signal[floor + 1], mu);
+                index = signal.Length - 1;
+            result[i] = InterpolatePoint(signal[floor], signal[index], mu);
         }
         result[result.Length - 1] = result[result.Length - 2];
         result[0] = result[1];
