@@ -51,7 +51,6 @@ namespace Velbebex.Automotive.OBD.J2534.WwhObd
                 Tracer.WriteInfo($"FindSupportedPids found {detectedEcus.Count} ECUs");
 
                 Did firstDidForNewBatch = default;
-                GetFirstDidForNewBatch(ref firstDidForNewBatch);
                 detectedEcusBatch = detectedEcus.ToList();
                 startDid = firstDidForNewBatch;
             }
@@ -61,8 +60,7 @@ namespace Velbebex.Automotive.OBD.J2534.WwhObd
                 Did nextDid = lastDidStarted.Value;
                 if (detectedEcusBatch.Count == 0)
                 {
-                    nextDid += 18 * 3;
-                    if ((int)nextDid > 168)
+                    if ((int)nextDid + 18 * 3 > 168)
                     {
                         Tracer.WriteInfo($"Ending DetectMoreSupportedPids since all DIDs has been detected");
                         PidDetectionComplete = true;
@@ -84,7 +82,7 @@ namespace Velbebex.Automotive.OBD.J2534.WwhObd
             {
                 Tracer.WriteInfo($"All DIDs detected");
                 PidDetectionComplete = true;
-                PidDetectionFailed = true;
+                PidDetectionFailed = false;
             }
 
             return moreSupportedPidsDetected;
