@@ -18,12 +18,12 @@ public class PidRedirection
 
         if (actualTransmittedPidRequestNode != null)
         {
-            standardPidRequest = new PidRequest(actualTransmittedPidRequestNode);
+            actualTransmittedPidRequest = new PidRequestWithOptionalBroadcastAddress(actualTransmittedPidRequestNode);
         }
 
         if (standardPidRequestNode != null)
         {
-            actualTransmittedPidRequest = new PidRequestWithOptionalBroadcastAddress(standardPidRequestNode);
+            standardPidRequest = new PidRequest(standardPidRequestNode);
         }
     }
 
