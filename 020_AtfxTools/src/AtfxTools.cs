@@ -114,7 +114,7 @@ namespace AtfxTools.AtfxElements
 
         public static string FormatDoubleForXml(double value, int maxDecimalPlaces = 8)
         {
-            string valueToReturn = value.ToString("0." + maxDecimalPlaces.ToString(), CultureInfo.InvariantCulture);
+            string valueToReturn = value.ToString("F" + maxDecimalPlaces.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
             int indexOfFirstDecimalPoint = valueToReturn.IndexOf('.');
 
             if (indexOfFirstDecimalPoint > 0)
