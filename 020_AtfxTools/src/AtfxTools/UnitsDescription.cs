@@ -41,7 +41,7 @@ public class UnitsDescription : IEquatable<UnitsDescription>
 
         if (ReferenceEquals(this, other))
             return true;
-        return UnitType == other.UnitType && ObdiiPid == other.ObdiiPid;
+        return UnitType == other.UnitType && ObdiiPid == other.ObdiiPid && UnitsSymbol == other.UnitsSymbol;
     }
 
     public override bool Equals(object? obj)
