@@ -69,9 +69,7 @@ namespace GarraRio.Wpf.Controls
         
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            this.Loaded -= OnLoaded;
             DataObject.RemovePastingHandler(this, OnPaste);
-            this.Unloaded -= OnUnloaded;
         }
 
         protected override void OnTextInput(TextCompositionEventArgs e)
