@@ -55,7 +55,6 @@ internal sealed partial class ValidationConfirmationView : DismissableDialogWind
         }
 
         closed = true;
-        Close();
         DialogResult = true;
     }
 
