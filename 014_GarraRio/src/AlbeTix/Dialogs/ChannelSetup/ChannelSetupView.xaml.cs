@@ -49,7 +49,6 @@ namespace GarraRio.Wpf.Dialogs.ChannelSetup;
             }
 
             _isClosing = true;
-            Close();
             DialogResult = false;
         }
 
