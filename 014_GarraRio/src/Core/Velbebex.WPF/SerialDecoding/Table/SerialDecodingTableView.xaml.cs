@@ -175,7 +175,7 @@ internal sealed partial class SerialDecodingTableView
         var headerHeight = 3.5 / 2 * rectangleHeight;//Added half due to the 10% additional space between header and rows
         var heightRatio = (headerHeight + subjectedHeight) / ActualHeight;
 
-        if (_viewModel is null) return;
+        if (_viewModel is null || ActualHeight <= 0) return;
 
         _viewModel.RatioChangeRequest.Execute(heightRatio);
     }
