@@ -38,6 +38,15 @@ public class NumericRangeTests
     }
 
     [Fact]
+    public void Range_IntersectsARangeThatEnclosesIt()
+    {
+        var range = new NumericRange<double>(1.5, 4.0);
+
+        Assert.True(range.Intersects(new NumericRange<double>(0.0, 9.0)));
+        Assert.False(range.Intersects(new NumericRange<double>(4.5, 9.0)));
+    }
+
+    [Fact]
     public void Comparers_OrderByStartEndAndLength()
     {
         var a = new NumericRange<int>(0, 10);
