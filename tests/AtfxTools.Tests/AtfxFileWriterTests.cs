@@ -95,6 +95,27 @@ namespace AtfxTools.Tests
             }
         }
 
+        [Fact]
+        public void SaveWritesTheVehiclesRatiosWithTheirDecimals()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "atfx-" + Guid.NewGuid());
+            var names = new AtfxFilenames(Path.Combine(dir, "test.atfx"), Path.Combine(dir, "test.bin"));
+            try
+            {
+                AtfxFileWriter.Save(names, MakeNvhData(), new AtfxFileMetaData("user", "tool", "1.0", "short", "long"));
+
+                XElement instances = XDocument.Load(names.AftxFilename).Root.Element(Ods + "atfxFile");
+                XElement vehicle = instances.Elements(Ods + "Vehicle").Single();
+                Assert.Equal("3.55", (string)vehicle.Element(Ods + "RearDiffRatio"));
+                Assert.Equal("1", (string)vehicle.Element(Ods + "TireCorrectionFactor"));
+                Assert.Equal(new[] { "3.5", "2.1", "1.4" }, instances.Elements(Ods + "GearRatio").Select(g => (string)g.Element(Ods + "ratio")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static T[] ReadColumn<T>(XElement column, byte[] component, Func<byte[], int, T> read)
         {
             XElement values = column.Element(Ods + "values").Element(Ods + "component");
