@@ -72,7 +72,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
         _model.TireChanged += OnTireChanged;
 
         _makes.AddRange(PowertrainDatabase.GetMakes());
-        SelectedMake = Makes[0];
+        SelectedMake = Makes.FirstOrDefault();
     }
 
     public PowertrainCollection PowertrainDatabase
@@ -277,7 +277,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
         if (SelectedEngineCode != null && SelectedModelCode != null)
         {
             _transmissionCodes.AddRange(PowertrainDatabase.GetTransmissionCodes(SelectedEngineCode, SelectedModelCode));
-            SelectedTransmissionCode = TransmissionCodes[0];
+            SelectedTransmissionCode = TransmissionCodes.FirstOrDefault();
         }
 
         SearchForModelInDatabase();
@@ -290,7 +290,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
         if (SelectedModelCode != null && SelectedModel != null)
         {
             _engineCodes.AddRange(PowertrainDatabase.GetEngineCodes(SelectedModelCode, SelectedModel));
-            SelectedEngineCode = EngineCodes[0];
+            SelectedEngineCode = EngineCodes.FirstOrDefault();
         }
 
         SearchForModelInDatabase();
@@ -310,7 +310,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
             SelectedModel != null)
         {
             _modelCodes.AddRange(PowertrainDatabase.GetModelCodes(SelectedMake, SelectedModel));
-            SelectedModelCode = ModelCodes[0];
+            SelectedModelCode = ModelCodes.FirstOrDefault();
         }
         SearchForModelInDatabase();
     }
@@ -328,7 +328,7 @@ public partial class AdvancedPowertrainEditorViewModel : ObservableObject
         if (SelectedMake != null)
         {
             _models.AddRange(PowertrainDatabase.GetModels(SelectedMake));
-            SelectedModel = Models[0];
+            SelectedModel = Models.FirstOrDefault();
         }
         SearchForModelInDatabase();
     }
