@@ -44,7 +44,7 @@ namespace NoiseVibrationHarshness.Tests
 
             var cursor = host.Ui(() =>
             {
-                typeof(FftLineGraph).GetMethod("OnMouseMove", Private).Invoke(graph, new object[] { new MouseEventArgs(MouseButtons.None, 0, plot.Left - 10, plot.Bottom - 5, 0) });
+                typeof(FftLineGraph).GetMethod("OnMouseMove", Private).Invoke(graph, new object[] { new MouseEventArgs(MouseButtons.None, 0, plot.Left, plot.Bottom + 9, 0) });
                 return graph.Cursor;
             });
             Assert.Equal(Cursors.VSplit, cursor);
