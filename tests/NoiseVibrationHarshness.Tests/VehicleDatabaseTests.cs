@@ -104,5 +104,76 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("225/40 R18", loaded.FrontTire.ToString());
             Assert.Equal(Tire.Create("31x10.5R15", settings.TireCorrectionFactorLookup).ToString(), loaded.RearTire.ToString());
         }
+
+        // N8: the advanced editor follows the vehicle to a make that is not in the database (the make's empty model
+        // list was indexed, which threw).
+        [Fact]
+        public void N08_TheAdvancedEditorTakesAMakeNotInTheDatabase()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var settings = services.GetRequiredService<VibrationSettings>();
+            var (viewModel, current) = host.Ui(() =>
+            {
+                var database = new PowertrainCollection(settings);
+                var vehicle = new Powertrain(settings);
+                vehicle.CopyFrom(database.First());
+                return (ActivatorUtilities.CreateInstance<AdvancedPowertrainEditorViewModel>(services, database, vehicle), vehicle);
+            });
+
+            host.Ui(() => current.Model.Make = "Nodbmake");
+
+            Assert.Equal("Nodbmake", viewModel.SelectedMake);
+        }
+
+        // N8: the powertrain editor shows the vehicle's drive type and differential ratio as it opens (it showed the
+        // defaults, with no drive-type button checked, until the transmission changed).
+        [Fact]
+        public void N08_TheEditorShowsTheVehiclesDriveType()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var powertrain = services.GetRequiredService<IPowertrain>();
+            var (before, ratio) = host.Ui(() => (powertrain.Transmission.DriveType, powertrain.Transmission.DifferentialRatio));
+            try
+            {
+                var (viewModel, checkedButton) = host.Ui(() =>
+                {
+                    powertrain.Transmission.DriveType = TransmissionDriveType.AllWheelDrive;
+                    powertrain.Transmission.DifferentialRatio = 3.7;
+                    var model = ActivatorUtilities.CreateInstance<PowertrainEditorViewModel>(services);
+                    using var view = (Control)ActivatorUtilities.CreateInstance(services, typeof(VibrationAnalyser).Assembly.GetType("PowertrainEditorView"), model);
+                    model.Dispose();
+                    return (model, Host.All(view).OfType<RadioButton>().SingleOrDefault(b => b.Checked)?.Name);
+                });
+
+                Assert.Equal(TransmissionDriveType.AllWheelDrive, viewModel.TransmissionDriveType);
+                Assert.Equal(3.7, viewModel.DifferentialRatio);
+                Assert.Equal("_driveTranmissionAwd", checkedButton);
+            }
+            finally
+            {
+                host.Ui(() => { powertrain.Transmission.DriveType = before; powertrain.Transmission.DifferentialRatio = ratio; });
+            }
+        }
+
+        // N8: the powertrain editor's rear tyre editor edits the rear tyre (it was given the front one as it was made).
+        [Fact]
+        public void N08_TheRearTyreEditorShowsTheRearTyre()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var powertrain = services.GetRequiredService<IPowertrain>();
+            var lookup = new DataTypes.TireCorrectionFactorsLookup(1.0);
+            var viewModel = host.Ui(() =>
+            {
+                powertrain.FrontTire = new Tire(205, 55, 16, lookup);
+                powertrain.RearTire = new Tire(245, 35, 19, lookup);
+                return ActivatorUtilities.CreateInstance<PowertrainEditorViewModel>(services);
+            });
+
+            Assert.Equal("245/35 R19", viewModel.RearTireEditorViewModel.Tire.ToString());
+            host.Ui(viewModel.Dispose);
+        }
     }
 }
