@@ -64,5 +64,18 @@ namespace NoiseVibrationHarshness.Tests
             Assert.False(host.Ui(() => Host.Manager(plugIn).Capturing));
             Assert.Equal(before, wanted());
         }
+
+        // N3: a capture controller with no scope (none connected yet, or unplugged) answers Start and Stop
+        // (its loop skipped setting the stop event that Start waits on, which hung the caller).
+        [Fact]
+        public void N03_StartWithoutAScopeReturns()
+        {
+            var plugIn = host.OpenPlugIn();
+            var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+            var capture = new CaptureController(_ => { }, settings);
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => { capture.Start(); capture.Stop(); }).Wait(10000));
+            capture.Dispose();
+        }
     }
 }
