@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using Velbebex.Automotive.Configuration;
 using Velbebex.Automotive.Configuration.Iso15765;
@@ -31,6 +32,18 @@ public sealed class DefinitionTests
         .SelectMany(type => type.Connections).OfType<PassThruConnection>().SelectMany(c => c.Protocols).OfType<UdsProtocol>()
         .SelectMany(p => p.DidDefinitions).Single(d => d.Name == name);
 
+    private static string DefaultDefinitionsXml()
+    {
+        using var stream = typeof(VehicleTypes).Assembly.GetManifestResourceStream("Velbebex.Automotive.VehicleTypeDefinitions.xml")!;
+        return new StreamReader(stream).ReadToEnd();
+    }
+
+    private static VehicleTypes LoadDefinitions(string xml)
+    {
+        var bytes = Encoding.UTF8.GetBytes(xml);
+        return VehicleTypes.Load(new MemoryStream(bytes), new MemoryStream(bytes));
+    }
+
     [Fact]
     public void LoadsTheVehicleTypesWithTheirConnectionsInTheChosenLanguage()
     {
@@ -47,6 +60,34 @@ public sealed class DefinitionTests
         var obd = (PassThruConnection)category.VehicleTypes[0].Connections.Single();
         Assert.Equal(Enumerable.Range(0, 8).Select(i => (0x7E8 + i, 0x7E0 + i)), obd.MessageFilters.Select(f => (f.AcceptedResponseAddress, f.FlowControlAddress)));
         Assert.Single(obd.ConvertToAdvancedConfiguration().Iso15765Configurations);
+    }
+
+    [Fact]
+    public void AConnectionWithoutAFunctionalRequestAddressUsesTheStandardBroadcastAddress()
+    {
+        var xml = Regex.Replace(DefaultDefinitionsXml(), "<FunctionalRequestAddress>.*?</FunctionalRequestAddress>", string.Empty, RegexOptions.Singleline);
+        var types = LoadDefinitions(xml).Categories.Single().VehicleTypes;
+        var obd = (PassThruConnection)types[0].Connections.Single();
+        var uds = (PassThruConnection)types[1].Connections.Single();
+
+        Assert.Null(obd.FunctionalRequestAddress);
+        Assert.Equal(0x7DF, obd.ConvertToAdvancedConfiguration().Iso15765Configurations.Single().DefaultBroadcastAddress.Address);
+        Assert.Equal(0x7DF, uds.ConvertToAdvancedConfiguration().UdsIso15765AdvancedConfigurations.Single().DefaultBroadcastAddress.Address);
+    }
+
+    [Fact]
+    public void APidRedirectionSendsItsActualRequestForTheStandardOne()
+    {
+        var xml = DefaultDefinitionsXml().Replace("<Name>OBDII</Name>", "<Name>OBDII</Name><PidRedirection>" +
+            "<Actual><ServiceNumber>0x22</ServiceNumber><Pid>0xF40C</Pid></Actual>" +
+            "<Standard><ServiceNumber>0x01</ServiceNumber><Pid>0x0C</Pid></Standard></PidRedirection>");
+        var obd = (PassThruConnection)LoadDefinitions(xml).Categories.Single().VehicleTypes[0].Connections.Single();
+
+        var redirection = obd.ConvertToAdvancedConfiguration().Iso15765Configurations.Single().PidRedirections.Single();
+
+        Assert.Equal((0x22, 0xF40C), (redirection.ActualTransmittedPidRequest.ServiceNumber, redirection.ActualTransmittedPidRequest.Pid));
+        Assert.Equal(0x7DF, redirection.ActualTransmittedPidRequest.BroadcastAddress.Address);
+        Assert.Equal((0x01, 0x0C), (redirection.StandardPidRequest.ServiceNumber, redirection.StandardPidRequest.Pid));
     }
 
     [Fact]
@@ -79,6 +120,7 @@ public sealed class DefinitionTests
     [InlineData("<Formula>C</Formula><SizeInBytes>2</SizeInBytes>", new byte[] { 1, 2, 3 }, DidEvaluationError.SizeOfReceivedResponseDataInsufficient)]
     [InlineData("<Formula>A +* 2</Formula>", new byte[] { 1 }, DidEvaluationError.ExpressionNotUnderstood)]
     [InlineData("<Formula>A</Formula><ScalingFormula>X /</ScalingFormula>", new byte[] { 1 }, DidEvaluationError.ScalingExpressionNotUnderstood)]
+    [InlineData("<SizeInBytes>4</SizeInBytes>", new byte[] { 0x41, 0x42 }, DidEvaluationError.SizeOfReceivedResponseDataInsufficient)]
     public void ADidResponseThatDoesNotFitItsDefinitionGivesTheError(string elements, byte[] response, DidEvaluationError error)
     {
         var value = new ValueInDidResponse(Node($"<DidResponse><Name>Value</Name>{elements}</DidResponse>"));
@@ -87,6 +129,29 @@ public sealed class DefinitionTests
 
         Assert.False(result.EvaluatedSuccessfully);
         Assert.Equal(error, result.Error);
+    }
+
+    [Theory]
+    [InlineData("<IsSignedValue>false</IsSignedValue>", 0x1AF8)]
+    [InlineData("<IsSignedValue>true</IsSignedValue><ByteOrder>LittleEndian</ByteOrder>", -2022)]
+    [InlineData("<IsSignedValue>false</IsSignedValue><BitPosition>4</BitPosition><NumberOfBits>4</NumberOfBits>", 0xF)]
+    public void AValueGivenOnlyBySizeAndSignednessIsDecoded(string elements, double expected)
+    {
+        var value = new ValueInDidResponse(Node($"<DidResponse><Name>Value</Name><SizeInBytes>2</SizeInBytes>{elements}</DidResponse>"));
+
+        var result = value.EvaluateDidResponse(new byte[] { 0x1A, 0xF8 });
+
+        Assert.True(result.EvaluatedSuccessfully);
+        Assert.Equal(expected, result.AsNumericValue);
+    }
+
+    [Theory]
+    [InlineData("ALWAYS", WhenToSendDidRequest.Always)]
+    [InlineData("AFTER_MODE_22", WhenToSendDidRequest.AfterMode22)]
+    [InlineData("After_Finished_Coding_Job + ALWAYS", WhenToSendDidRequest.AfterFinishedCodingJob | WhenToSendDidRequest.Always)]
+    public void ReadsWhenADidIsToBeRequested(string text, WhenToSendDidRequest expected)
+    {
+        Assert.Equal(expected, DidDefinition.WhenToSendDidRequestFromString(text));
     }
 
     [Theory]
