@@ -67,6 +67,33 @@ public sealed class DspTests
     }
 
     [Fact]
+    public void OnePascalAtTheMicrophoneIsNinetyFourDecibels()
+    {
+        double volts = SoundPressureConverter.ConvertPascalsToTa144Volts(1.0);
+
+        Assert.Equal(94.0, SoundPressureConverter.ConvertTa144VoltsToDecibels(volts), 0);
+        Assert.Equal(94.0, SoundPressureWeightings.ApplyWeighting(volts, 1000, SPLWeighting.A), 0);
+    }
+
+    [Fact]
+    public void EachSpectrumIsWeightedAtItsOwnFrequencies()
+    {
+        var weightings = new SoundPressureWeightings();
+        var spectrumAt10Hz = new SignalF(64, new RangeD(0, 640));
+        var spectrumAt100Hz = new SignalF(64, new RangeD(0, 6400));
+        for (int i = 0; i < 64; i++)
+        {
+            spectrumAt10Hz.Data[i] = spectrumAt100Hz.Data[i] = SoundPressureWeightings.VRef;
+        }
+
+        weightings.ApplyWeighting(spectrumAt10Hz, SPLWeighting.A);
+        weightings.ApplyWeighting(spectrumAt100Hz, SPLWeighting.A);
+
+        Assert.Equal(-19.1, spectrumAt10Hz.Data[10], 0);
+        Assert.Equal(0.0, spectrumAt100Hz.Data[10], 0);
+    }
+
+    [Fact]
     public void ResamplingARampKeepsItLinear()
     {
         float[] ramp = Enumerable.Range(0, 11).Select(i => (float)i).ToArray();
@@ -79,6 +106,14 @@ public sealed class DspTests
         }
 
         Assert.Equal(0.5f, CosineResample.InterpolatePoint(0f, 1f, 0.5f), 6);
+    }
+
+    [Fact]
+    public void UpsamplingKeepsTheLastSamples()
+    {
+        float[] resampled = LinearResample.Resample(new float[] { 0, 1, 2, 3 }, 8);
+
+        Assert.Equal(new float[] { 1.5f, 2, 2.5f, 3, 3 }, resampled.Skip(3));
     }
 
     [Fact]
