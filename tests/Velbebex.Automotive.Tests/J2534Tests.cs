@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Velbebex.Automotive.Configuration;
 using Velbebex.Automotive.Configuration.Iso15765;
 using Velbebex.Automotive.OBD;
 using Velbebex.Automotive.OBD.J2534.Protocols;
+using Velbebex.Automotive.RP1210;
 using Xunit;
 
 namespace Velbebex.Automotive.Tests;
@@ -24,6 +26,26 @@ public sealed class J2534Tests : IDisposable
         Assert.Equal(Vehicle.StandIn("libpassthruvehicle.so"), descriptor.DriverDllFilename);
         Assert.False(descriptor.RequiresOutOfProcessCom);
         Assert.Contains("ISO15765", descriptor.SelectableProtocols);
+    }
+
+    [Fact]
+    public void FindsTheRp1210VendorsTheMasterIniListsUnderItsVendorsSection()
+    {
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        try
+        {
+            File.WriteAllText(Path.Combine(folder, "API.ini"), "[VENDORS]\r\nNAMES=Velbebex\r\n");
+            File.WriteAllText(Path.Combine(folder, "Velbebex32.ini"), string.Empty);
+            File.WriteAllText(Path.Combine(folder, "Velbebex32.dll"), string.Empty);
+
+            var vendor = Rp1210DriverInformationLocator.FindVendorFiles(Path.Combine(folder, "API.ini"), folder, new[] { folder }).Single();
+
+            Assert.Equal(Path.Combine(folder, "Velbebex32.dll"), vendor.DriverDllFilename);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 
     [Fact]
