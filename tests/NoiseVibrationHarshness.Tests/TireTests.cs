@@ -32,6 +32,16 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal((width, profile, rim), (tire.Width, tire.Profile, tire.RimDiameter));
         }
 
+        // N8: a size typed without one of its numbers is no tyre size (the pattern took it, and Create threw reading the
+        // missing number)
+        [Theory]
+        [InlineData("225/40 R")]
+        [InlineData("R18")]
+        public void IncompleteTyreSizesAreNotValid(string size)
+        {
+            Assert.False(Tire.Validate(size));
+        }
+
         [Fact]
         public void TyreSizesWithoutACorrectionTakeTheDefaultFactor()
         {
