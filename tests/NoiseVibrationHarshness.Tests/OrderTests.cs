@@ -40,5 +40,38 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(100, engine / 60, 6);
             Assert.Equal(3000.0 / (4 * 2) / 60, wheel / 60, 6);
         }
+
+        // N4: a four-stroke engine fires half its cylinders each turn: the plug-in enables the engine order of a
+        // 4-cylinder engine's firing (the second) besides the first (cylinders / 6 gave no order)
+        [Fact]
+        public void N04_TheEnginesFiringOrderIsEnabled()
+        {
+            var plugIn = host.OpenPlugIn();
+            var enabled = host.Ui(() =>
+            {
+                var powertrain = (IPowertrain)typeof(VibrationAnalyser).GetField("_powertrain", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn);
+                var controller = (VibrationController)typeof(VibrationAnalyser).GetMethod("GetVibrationController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+                powertrain.Engine.CylinderCount = 4;
+                typeof(VibrationAnalyser).GetMethod("UpdateVibrationEnabledStates", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+                return controller.AllVibrations().Where(v => v.GetType().Name == "EngineOrderVibration" && v.Enabled).Select(v => v.Order).ToArray();
+            });
+
+            Assert.Contains(2f, enabled);
+        }
+
+        // N4: a custom vibration of a fixed frequency (100 Hz) lies at that frequency: the orders are reckoned per minute,
+        // as the analysis reads them (divided by 60), and the fixed frequency was taken times 2 pi
+        [Fact]
+        public void N04_ACustomVibrationOfAFixedFrequencyLiesAtIt()
+        {
+            var plugIn = host.OpenPlugIn();
+            var custom = host.Ui(() =>
+            {
+                var controller = (VibrationController)typeof(VibrationAnalyser).GetMethod("GetVibrationController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+                return new CustomVibration(controller, null, 1, "Fixed", "F", 0, 100).Calculate(3000, 0, 2);
+            });
+
+            Assert.Equal(100, custom / 60, 6);
+        }
     }
 }
