@@ -50,6 +50,31 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(Cursors.VSplit, cursor);
         }
 
+        // N4: the frequency graph with its zoom button pressed (zoom selection on) paints its buttons inside the graph:
+        // the pressed button's colour had components above 255 (an exception in the paint), and the unzoom button lay
+        // past the graph's right edge.
+        [Fact]
+        public void N04_TheGraphPaintsItsPressedZoomButtonsInsideIt()
+        {
+            var (graph, _) = Spectrum(host, host.OpenPlugIn(), 100);
+
+            var (unzoom, size) = host.Ui(() =>
+            {
+                graph.ToggleZoom();
+                try
+                {
+                    using var image = new Bitmap(graph.Width, graph.Height);
+                    graph.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+                    return ((Rectangle)typeof(FftLineGraph).GetField("UnzoomButtonArea", Private).GetValue(graph), graph.Size);
+                }
+                finally
+                {
+                    graph.ToggleZoom();
+                }
+            });
+            Assert.True(new Rectangle(Point.Empty, size).Contains(unzoom), $"unzoom button {unzoom} off the graph {size}");
+        }
+
         // N16: the frequency view's graph lays its plot area out inside the control, and the control painted into a
         // bitmap shows the microphone's spectrum in its plot area near the recorded tone's frequency.
         [Fact]
