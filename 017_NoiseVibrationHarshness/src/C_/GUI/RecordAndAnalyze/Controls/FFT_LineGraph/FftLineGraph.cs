@@ -273,7 +273,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
             return index;
         }
 
-        for (var offset = -1; offset < 1; offset++)
+        for (var offset = -1; offset <= 1; offset++)
         {
             if (channel.Data.Data[index + offset] > peakValue)
             {
