@@ -46,6 +46,22 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("245/35 R19", loaded.RearTire.ToString());
         }
 
+        // N8: a vehicle with no drive type has the plug-in ask for it (SelectDriveTypeForm): each of the four drivetrain
+        // buttons lies whole inside the choice and none covers another, so each can be clicked.
+        [Fact]
+        public void N08_EachDrivetrainOfTheChoiceCanBeClicked()
+        {
+            var (area, buttons) = host.Ui(() =>
+            {
+                using var choice = new Gui.SelectDrivetrain();
+                return (choice.ClientRectangle, choice.Controls.OfType<Button>().Select(b => b.Bounds).ToArray());
+            });
+
+            Assert.Equal(4, buttons.Length);
+            Assert.All(buttons, b => Assert.True(area.Contains(b), $"{b} lies outside {area}"));
+            Assert.All(buttons, b => Assert.Single(buttons, other => other.IntersectsWith(b)));
+        }
+
         // N8, the editor the OEM flag UseAdvancedPowertrainEditor chooses: a new vehicle entered through its "new vehicle"
         // button is saved in the user database, with no "already exists" message.
         [Fact]
