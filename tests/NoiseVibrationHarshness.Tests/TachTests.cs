@@ -1,11 +1,16 @@
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
+using MelnoZa.Common.Interfaces;
+using MelnoZa.Common.Options;
 using NoiseVibrationHarshness.Tach;
 using QuavoRix.EventTypes;
+using TorleLia.BrivaVik.Core.Units;
+using Velbebex.Automotive.OBD;
 using Velbebex.Automotive.VehicleCommunicationInterface;
 using Xunit;
 
@@ -40,6 +45,39 @@ namespace NoiseVibrationHarshness.Tests
                     host.Ui(() => tach.RpmCaptured -= captured);
                 }
             });
+        }
+
+        // N9: the road speed a D-PDU (ISO 22900) vehicle interface reads is OBD-II 01 0D, in km/h (87 km/h of the D-PDU
+        // stand-in reads back as 87 in Velbebex.VehicleCommunications.Tests); the tacho reports it in the road speed unit chosen.
+        [Fact]
+        public void N09_TheTachoReportsTheRoadSpeedOfTheVehicleInterfaceInTheChosenUnit()
+        {
+            var plugIn = host.OpenPlugIn();
+            var tach = (ITachController)typeof(VibrationAnalyser).GetMethod("GetTachController", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var received = typeof(TachController).GetMethod("OnIso22900DataReceived", BindingFlags.NonPublic | BindingFlags.Instance);
+            var unit = Velbebex.SimpleIoC.Current.Resolve<ICommonOptions>().Option(OptionConstants.MeasuredValues.RoadSpeedUnit);
+            var chosen = unit.Value;
+            var speeds = new ConcurrentQueue<VehicleSpeed>();
+            EventHandler<ValueCapturedEventArgs<VehicleSpeed>> captured = (_, e) => speeds.Enqueue(e.Data);
+            host.Ui(() =>
+            {
+                tach.RoadSpeedCaptured += captured;
+                try
+                {
+                    foreach (var roadSpeedUnit in new[] { RoadSpeedUnits.Kph, RoadSpeedUnits.Mph })
+                    {
+                        unit.Value = roadSpeedUnit;
+                        received.Invoke(tach, new object[] { null, new Iso22900MessageUpdateEventArgs(87, Iso22900MessageUpdateEventArgs.DataType.RoadSpeed) });
+                    }
+                }
+                finally
+                {
+                    tach.RoadSpeedCaptured -= captured;
+                    unit.Value = chosen;
+                }
+            });
+
+            Assert.Equal(new[] { "87.00 km/h", "54.06 mph" }, speeds.Select(s => s.Value.ToString("F2", CultureInfo.InvariantCulture) + " " + (s.UnitsAreMilesPerHour ? "mph" : "km/h")).ToArray());
         }
 
         /// <summary>
