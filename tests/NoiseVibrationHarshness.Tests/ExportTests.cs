@@ -84,6 +84,24 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(rangeB.Data, loaded.Data);
         }
 
+        // N16: a PDDATA range selected from 0.5 s, before the recording (an audio file's, from 1 s) starts: the range's
+        // recording starts 0.5 s into it, as its rpm, road speed and markers are kept from the selection's start.
+        [Fact]
+        public void N16_APddataRangeKeepsWhereTheRecordingStarts()
+        {
+            var plugIn = host.OpenPlugIn();
+            var manager = Host.Manager(plugIn);
+            var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", Private).GetValue(plugIn);
+            SaveLoadTests.HandRecording(host, plugIn, 251, 3);
+            var recorded = (SignalS)manager.SignalHistory.Signals[1];
+            host.Ui(() => manager.ScrollData(recorded.RangeX.Low - 0.5, 2));
+
+            var range = new PddataDataRangeExporter(manager, settings).GetSavableSignalHistoryForSelectedRegion(CancellationToken.None);
+            var rangeB = (SignalS)range.Signals[1];
+            Assert.Equal(0.5, rangeB.OffsetX, 6);
+            Assert.Equal(recorded.Data.Take(100), rangeB.Data.Take(100));
+        }
+
         // N16: the time view's menu "To CSV" on the selected range, through its save dialog: the export ends with no
         // alert and the file holds a row per sample (the export task started before the progress window had a handle,
         // so the exporter's first progress report to it threw, and the file kept its header alone)
