@@ -7,7 +7,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using MelnoZa.Common.Interfaces;
 using MelnoZa.Common.Options;
+using Microsoft.Extensions.DependencyInjection;
 using NoiseVibrationHarshness.Tach;
+using NoiseVibrationHarshness.ViewModels.Tachometer;
 using QuavoRix.EventTypes;
 using TorleLia.BrivaVik.Core.Units;
 using Velbebex.Automotive.OBD;
@@ -45,6 +47,26 @@ namespace NoiseVibrationHarshness.Tests
                     host.Ui(() => tach.RpmCaptured -= captured);
                 }
             });
+        }
+
+        // N9: in the tacho's ECU data page (its WPF view cannot load under Mono), unticking "protocol connection" chooses
+        // the vehicle type selection instead, and it stays chosen.
+        [Fact]
+        public void N09_TheEcuDataPageSwitchesToVehicleTypeSelection()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var (protocolConnection, vehicleTypeSelection) = host.Ui(() =>
+            {
+                using var page = ActivatorUtilities.CreateInstance<EcuDataConfigurationViewModel>(services);
+                page.ProtocolConnectionSelected = false;
+                var chosen = (page.ProtocolConnectionSelected, page.TachController.UseVehicleTypeSelection);
+                page.ProtocolConnectionSelected = true;
+                return chosen;
+            });
+
+            Assert.False(protocolConnection);
+            Assert.True(vehicleTypeSelection);
         }
 
         // N9: the road speed a D-PDU (ISO 22900) vehicle interface reads is OBD-II 01 0D, in km/h (87 km/h of the D-PDU
