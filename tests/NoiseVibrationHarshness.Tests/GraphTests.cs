@@ -75,6 +75,27 @@ namespace NoiseVibrationHarshness.Tests
             Assert.True(new Rectangle(Point.Empty, size).Contains(unzoom), $"unzoom button {unzoom} off the graph {size}");
         }
 
+        // N4: the key beside the spectrum gives each channel shown a row of its own, so the control it sizes for them
+        // is as tall as their rows (the rows advanced by a fifth of a line, and the names lay over one another).
+        [Fact]
+        public void N04_TheChannelKeyGivesEachChannelARow()
+        {
+            var plugIn = host.OpenPlugIn();
+            var settings = (Settings.VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", Private).GetValue(plugIn);
+            var (lineHeight, height) = host.Ui(() =>
+            {
+                using var key = new Gui.RecordAndAnalyze.ChannelsOnScreenKey(settings) { Size = new Size(10, 10) };
+                key.CreateControl();
+                // three channels shown, whichever the other tests left configured
+                key.GetType().GetField("_channelColorsAndNames", Private).SetValue(key, new System.Collections.Generic.List<(Color, string)> { (Color.Blue, "1"), (Color.Red, "2"), (Color.Green, "3") });
+                using var image = new Bitmap(10, 10);
+                key.DrawToBitmap(image, new Rectangle(Point.Empty, image.Size));
+                return (TextRenderer.MeasureText("ABCDEF 12", key.Font).Height, key.Height);
+            });
+
+            Assert.True(height >= 3 * lineHeight, $"3 rows of {lineHeight} pixels in {height}");
+        }
+
         // N16: the frequency view's graph lays its plot area out inside the control, and the control painted into a
         // bitmap shows the microphone's spectrum in its plot area near the recorded tone's frequency.
         [Fact]
