@@ -4,6 +4,7 @@ using System.Reflection;
 using BrivaVik.Signals;
 using MelnoZa.Common.Interfaces;
 using NoiseVibrationHarshness.ViewModels.Dialogs;
+using Velbebex.Collections.Generic.SparseArrayTools;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -47,6 +48,26 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(16000, host.Ui(history.GetPeakTotalMicrophoneIntensity), 0);
         }
     
+        // N3: a triaxial box's demultiplexed channels (a sample each 0.2 ms) are resampled, block by block, to the scope's
+        // shorter sample interval (1/12 ms here): over many blocks they keep the time recorded, as the scope's channel does
+        // (each block's fraction of a sample was dropped, so they fell behind).
+        [Fact]
+        public void N03_ResampledChannelsKeepTheTimeOfTheirBlocks()
+        {
+            CaptureControllerSampleRateNormalizer.SignalCaptureHasBeenReset();
+            int resampled = 0;
+            for (int block = 0; block < 50; block++)
+            {
+                var signals = new SparseArray<SignalS>(null, 2);
+                signals[0] = new SignalS(new short[1203], 1 / 12000.0, 1);
+                signals[1] = new SignalS(new short[501], 2e-4, 1);
+                resampled += CaptureControllerSampleRateNormalizer.Normalize(signals)[1].Length;
+            }
+            CaptureControllerSampleRateNormalizer.SignalCaptureHasBeenReset();
+
+            Assert.InRange(resampled, 50 * 501 * 2.4 - 2, 50 * 501 * 2.4);
+        }
+
         // N3: with the host's (unlicensed) scope stand-in connected, Record is refused by the licence check: no capture starts.
         [Fact]
         public void N03_RecordingIsRefusedOnAnUnlicensedScope()
