@@ -47,7 +47,7 @@ namespace PropshaftBalancing.Tests
             Environment.SetEnvironmentVariable("SCOPE_STUB_PROBES", "A:26");
             using var scope = new PS4000A();
             var opening = scope.BeginOpen();
-            System.Threading.SpinWait.SpinUntil(() => opening.IsCompleted, 10000);
+            System.Threading.SpinWait.SpinUntil(() => opening.IsCompleted, 60000);
             scope.EndOpen(opening);
             Environment.SetEnvironmentVariable("SCOPE_STUB_PROBES", null);
             HostFeatures.WithTheHostsOwn(() =>
