@@ -16,7 +16,6 @@ namespace NoiseVibrationHarshness.Gui;
 
 public class ChannelsOnScreenKey : Control
 {
-	private static bool isUpdateRqueeted;
 	private static int updateRequestCount;
 	private int handledRequestCount;
 
@@ -61,7 +60,6 @@ public class ChannelsOnScreenKey : Control
 
 	public static void RequestUpdate()
 	{
-		isUpdateRqueeted  =  true;
 		++updateRequestCount;
 	}
 

@@ -100,7 +100,7 @@ public class WheelVibration(float order, VibrationController vibrationController
 
         double finalDrive = GetDrivenSideFinalDriveRatio(controller.Powertrain);
 
-        double wheelRatio = gearRatios[gearIndex] == 1 ? rpm / finalDrive : rpm / (finalDrive * gearRatios[gearIndex]);
+        double wheelRatio = rpm / (finalDrive * gearRatios[gearIndex]);
 
         double wheelFrequency = wheelRatio * order;
 

@@ -376,9 +376,10 @@ internal sealed partial class VibrationReportPanel : ResultsControlBase
 
         var combinedVibrationLists = Generate_Known_And_Unknown_VibrationGroupList( fftResultsForCurrentDisplayModeArray, true ).ToArray();
         var groupCount = combinedVibrationLists.Length;
+        var unknownVibrationLists = Generate_Known_And_Unknown_VibrationGroupList( fftResultsForCurrentDisplayModeArray, false ).ToArray();
 
         doTable( listViewKnown, groupCount );
-        doTable( listViewUnknown, Generate_Known_And_Unknown_VibrationGroupList( fftResultsForCurrentDisplayModeArray, false ).Count() );
+        doTable( listViewUnknown, unknownVibrationLists.Length );
 
         if ( combinedUnitBaseList.Length > 0 )
         {
@@ -389,7 +390,7 @@ internal sealed partial class VibrationReportPanel : ResultsControlBase
         }
 
         addDataToBars( combinedVibrationLists, graphControlKnown, listViewKnown, firstResult );
-        addDataToBars( Generate_Known_And_Unknown_VibrationGroupList( fftResultsForCurrentDisplayModeArray, false ), graphControlUnknown, listViewUnknown, firstResult );
+        addDataToBars( unknownVibrationLists, graphControlUnknown, listViewUnknown, firstResult );
     }
 
     #region Helper Methods

@@ -159,8 +159,8 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
 		if (!area.Contains(PointToClient(MousePosition)) && !pressed) return;
 		pressed |= (int)MouseButtons > 0;
 		using (Brush brush = new SolidBrush(pressed
-				? Color.FromArgb(151, Math.Min(429, 255), Math.Min(332, 255))
-				: Color.FromArgb(Math.Min(461, 255), Math.Min(531, 255), Math.Min(332, 255))))
+				? Color.FromArgb(151, 255, 255)
+				: Color.FromArgb(255, 255, 255)))
 			graphics.FillRectangle(
 					brush,
 					area);
