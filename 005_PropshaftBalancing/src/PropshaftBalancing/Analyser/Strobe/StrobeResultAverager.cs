@@ -38,7 +38,8 @@ public static class StrobeResultAverager
         while (!CalculateAveragePhase(results, tolerance, out phase))
         {
             // sort by deviation from the average phase
-            results.Sort((x, y) => y.PhaseDifference(Vector.PolarVector(phase, 1)).CompareTo(x.PhaseDifference(Vector.PolarVector(phase, 1))));
+            var averagePhase = Vector.PolarVector(phase, 1);
+            results.Sort((x, y) => y.PhaseDifference(averagePhase).CompareTo(x.PhaseDifference(averagePhase)));
 
             // remove the protruding edge
             results.RemoveAt(0);
