@@ -53,7 +53,7 @@ internal sealed class EnvironmentElement : ElementBase
 
     protected override XElement GetXmlForInstance()
     {
-        XElement envElement = NewXElement("ao_environment",
+        XElement envElement = NewXElement(ElementName,
                                            NewXElement("id", Id.ToString(CultureInfo.InvariantCulture)),
                                            NewXElement("kindOfEnvironment", kindOfEnvironment),
                                            NewXElement("ao_environment_ref", "#" + AoEnvironmentElement.RelationAndElementBaseName.ToLowerInvariant() + "_" + "ao_environment".ToLowerInvariant()),
