@@ -39,7 +39,7 @@ internal sealed class NvhTestElement(string templateCode, IdTracker idTracker)
         return NewXElement("element",
             NewXElement("Element", ElementName),
             NewXElement("Base", BaseType),
-            GetApplicationAttribute(ElementName, dm, ac, "template_code", "AoTest.template_code"),
+            GetApplicationAttribute(ElementName, dm, ac, "name", "AoTest.name"),
             GetApplicationAttribute(ElementName, dm, ac, "status", "Element"),
             GetApplicationAttribute(ElementName, dm, ac, "id", "AoTest.id"),
             GetApplicationAttribute(ElementName, dm, ac, "template_code", null, ObligatoryStatus.Optional, null, OdsDataType.STRING),
