@@ -101,8 +101,8 @@ internal sealed class ObdiiPidElement : ElementBase
             NewXElement("odf_element_id",
                 $"{BaseType}.{BaseType.ToLowerInvariant()}_1_{ElementName.ToLowerInvariant()}"),
 
-            NewXElement("hex_pid", Convert.ToString(_pidId, 10)),
-            NewXElement("name", Convert.ToString(_pidId, 16).ToUpperInvariant().PadLeft(2, '0')),
+            NewXElement("hex_pid", Convert.ToString(_pidId, 16).ToUpperInvariant().PadLeft(2, '0')),
+            NewXElement("name", Convert.ToString(_pidId, 10)),
             NewXElement("pid_description", _description),
             NewXElement("pid_formula", _formula),
             NewXElement("lower_bound", GetLowerBound()),
