@@ -411,7 +411,7 @@ public sealed class Module : EventManager<ModuleEventItem>, IEquatable<Module>, 
             return;
         }
 
-        if (IsConnected)
+        if (IsConnected || _receiveEventCallbacks.Count > 0)
         {
             try
             {
@@ -472,7 +472,7 @@ public sealed class Module : EventManager<ModuleEventItem>, IEquatable<Module>, 
     {
         ObjectDisposedException.ThrowIf(_isDisposed, this);
 
-        if (!IsConnected)
+        if (!IsConnected && _receiveEventCallbacks.Count == 0)
         {
             return;
         }
