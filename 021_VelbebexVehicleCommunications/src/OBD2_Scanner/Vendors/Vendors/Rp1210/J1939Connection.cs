@@ -197,7 +197,7 @@ public sealed class J1939Connection : IDisposable
          var success = result == Rp1210ErrorCode.ERR_NO_ERRORS;
 
          if (!success && result != Rp1210ErrorCode.ERR_INVALID_CLIENT_ID &&
-             result != Rp1210ErrorCode.ERR_HARDWARE_OPERATION_OR_BYTE_COUNT)
+             result == Rp1210ErrorCode.ERR_HARDWARE_OPERATION_OR_BYTE_COUNT)
          {
             remainingBytesToRead -= 2;
             retry = remainingBytesToRead > 0;
@@ -224,7 +224,7 @@ public sealed class J1939Connection : IDisposable
          bytesRead = library.ReadMessage(connectionId, messageInputBuffer,
             (short)messageInputBuffer.Length, 0);
 
-         if (bytesRead != (int)Rp1210ErrorCode.ERR_ADDRESS_LOST)
+         if (bytesRead != -(int)Rp1210ErrorCode.ERR_ADDRESS_LOST)
          {
             break;
          }
