@@ -121,7 +121,7 @@ public sealed class CanLinkManager : IDisposable
                 0,
                 false,
                 1);
-        activeComPrimitives.Add(AcceptanceId.VehicleIdentificationNumber, comPrimitive);
+        activeComPrimitives[AcceptanceId.VehicleIdentificationNumber] = comPrimitive;
         
         return true;
     }
@@ -142,6 +142,7 @@ public sealed class CanLinkManager : IDisposable
             parameterId.Service, 
             new[] { parameterId.UniqueResponseIdentifier });
         
+        StopEngineSpeedPoll();
         var comPrimitive = comLogicalLinks[AcceptanceId.EngineRoadSpeed].StartCommunication(
                 parameterId.RequestMessage,
                 expectedResponses,
@@ -151,7 +152,7 @@ public sealed class CanLinkManager : IDisposable
                 (uint)scanInterval.TotalMilliseconds,
                 false,
                 (uint)AcceptanceId.EngineRoadSpeed);
-        activeComPrimitives.Add(AcceptanceId.EngineRoadSpeed, comPrimitive);
+        activeComPrimitives[AcceptanceId.EngineRoadSpeed] = comPrimitive;
         
         return true;
     }
@@ -172,6 +173,7 @@ public sealed class CanLinkManager : IDisposable
             parameterId.Service, 
             new[] { parameterId.UniqueResponseIdentifier });
         
+        StopRoadSpeedPoll();
         var comPrimitive = comLogicalLinks[AcceptanceId.VehicleRoadSpeed].StartCommunication(
                 parameterId.RequestMessage,
                 expectedResponses,
@@ -181,7 +183,7 @@ public sealed class CanLinkManager : IDisposable
                 (uint)scanInterval.TotalMilliseconds,
                 false,
                 (uint)AcceptanceId.VehicleRoadSpeed);
-        activeComPrimitives.Add(AcceptanceId.VehicleRoadSpeed, comPrimitive);
+        activeComPrimitives[AcceptanceId.VehicleRoadSpeed] = comPrimitive;
         
         return true;
     }
@@ -202,7 +204,7 @@ public sealed class CanLinkManager : IDisposable
     {
         if (activeComPrimitives.TryGetValue(AcceptanceId.VehicleRoadSpeed, out var activeComPrimitive))
         {
-            if (comLogicalLinks.TryGetValue(AcceptanceId.EngineRoadSpeed, out var link))
+            if (comLogicalLinks.TryGetValue(AcceptanceId.VehicleRoadSpeed, out var link))
             {
                 link.StopCommunication(activeComPrimitive);
                 activeComPrimitives.Remove(AcceptanceId.VehicleRoadSpeed);
