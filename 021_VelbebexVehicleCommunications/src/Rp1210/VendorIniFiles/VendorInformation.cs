@@ -44,7 +44,7 @@ public class VendorInformation
         var ini = new Ini(iniPath);
 
         {
-            var s = ini.GetValue("MessagesAddressed", "VendorInformation", string.Empty);
+            var s = ini.GetValue("ISO15765FormatsSupported", "VendorInformation", string.Empty);
             this.iso15765FormatsSupported = ValueParser.ParseIntList(s).ToList().AsReadOnly();
         }
         this.address1 = ini.GetValue("Address1", "VendorInformation", string.Empty);
@@ -54,7 +54,7 @@ public class VendorInformation
             this.autoDetectCapable = ValueParser.ParseBooleanText(s);
         }
         {
-            var s = ini.GetValue("RTSCTManaged", "VendorInformation", string.Empty);
+            var s = ini.GetValue("CANAutoBaud", "VendorInformation", string.Empty);
             this.canAutoBaud = ValueParser.ParseAlternateBooleanText(s).GetValueOrDefault();
         }
         {
