@@ -22,7 +22,7 @@ internal static class ValueParser // Purpose: parsing of values read from .ini f
 
         if (input != string.Empty)
         {
-            r = string.Equals(input.Trim(), "False", StringComparison.OrdinalIgnoreCase);
+            r = !string.Equals(input.Trim(), "False", StringComparison.OrdinalIgnoreCase);
         }
 
         return r;
