@@ -28,7 +28,7 @@ public enum ModuleEventType
     /// <summary>
     /// The trouble codes of the Module have changed.
     /// </summary>
-    DTCChange
+    DTCChange = Error + 1
 }
 
 /// <summary>
