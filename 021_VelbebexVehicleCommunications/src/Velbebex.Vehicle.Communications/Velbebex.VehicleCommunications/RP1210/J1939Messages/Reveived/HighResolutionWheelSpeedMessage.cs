@@ -77,7 +77,7 @@ public class HighResolutionWheelSpeedMessage : ReceivedJ1939Message, IPreferredS
     {
 
         var pgn = RawJ1939MessageTools.GetParameterGroupNumber(messageInputBuffer, numberOfBytesUsedInMessageBuffer, echoModeIsOn);
-        return (pgn is not null) && (pgn.Value == 0xFEF3) ? (new HighResolutionWheelSpeedMessage(messageInputBuffer, numberOfBytesUsedInMessageBuffer, echoModeIsOn)) : (null);
+        return (pgn is not null) && (pgn.Value == 0xFE6E) ? (new HighResolutionWheelSpeedMessage(messageInputBuffer, numberOfBytesUsedInMessageBuffer, echoModeIsOn)) : (null);
     }
 
     #endregion Public Methods
