@@ -58,7 +58,7 @@ public class ProductIdentificationMessage : ReceivedJ1939Message
             {
                 var characterAsString = RawValueEncoding.GetString(rawBitsDataToConvert, index, 1);
 
-                if (characterAsString == @"ÿ")
+                if (rawBitsDataToConvert[index] == 0xFF)
                     {
                         break;
                     }
