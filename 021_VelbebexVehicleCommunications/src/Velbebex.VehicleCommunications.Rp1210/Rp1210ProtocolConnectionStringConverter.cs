@@ -42,7 +42,7 @@ public static class Rp1210ProtocolConnectionStringConverter
 			result = "J2284";
 			break;
 		case Rp1210ProtocolConnection.KWP2000:
-			result = "KW2000";
+			result = "KWP2000";
 			break;
 		case Rp1210ProtocolConnection.PLC:
 			result = "PLC";
