@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Flee.PublicTypes;
 
 namespace Velbebex.VehicleCommunications.Iso22900.Can.ParameterIdentifiers;
@@ -6,7 +7,7 @@ public partial record NumericParameterIdentifier
 {
     private static readonly string[] ByteVariableNames = ["a", "b", "c", "d", "e", "f", "g", "h"];
 
-    private IGenericExpression<double>? scalingExpression;
+    private static readonly Dictionary<string, IGenericExpression<double>> ScalingExpressions = new();
 
     /// <summary>
     /// Converts the response bytes with the scaling formula, whose variables a, b, c, ... are the bytes in order;
@@ -27,7 +28,7 @@ public partial record NumericParameterIdentifier
 
         lock (ByteVariableNames)
         {
-            if (scalingExpression is null)
+            if (!ScalingExpressions.TryGetValue(ScalingFormula, out var scalingExpression))
             {
                 var context = new ExpressionContext();
                 context.Options.IntegersAsDoubles = true;
@@ -37,6 +38,7 @@ public partial record NumericParameterIdentifier
                 }
 
                 scalingExpression = context.CompileGeneric<double>(ScalingFormula);
+                ScalingExpressions[ScalingFormula] = scalingExpression;
             }
 
             var variables = scalingExpression.Context.Variables;
