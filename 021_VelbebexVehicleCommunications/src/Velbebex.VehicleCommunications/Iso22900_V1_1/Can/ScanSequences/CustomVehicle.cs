@@ -270,11 +270,9 @@ public static class CustomVehicle
         // Find the rxinfo with the first acceptance ID
         vehicleRxInfo.TryGetValue((AcceptanceId)1, out IParameterIdentifier? paramInfo);
 
-        if (paramInfo is not null)
+        if (paramInfo is not null && resourceLinks.TryGetValue((AcceptanceId)1, out ComLogicalLink? link))
         {
             DateTime startTime = DateTime.Now;
-
-            ComLogicalLink link = resourceLinks[(AcceptanceId)1];
 
             link.ClearEventQueue();
 
@@ -303,7 +301,7 @@ public static class CustomVehicle
             }
         }
         // Cannot find rxinfo with a valid acceptance ID
-        return true;
+        return paramInfo is null;
     }
 
     private sealed class ExpectedResponseProtocol(IEnumerable<VehiclePduDefinitionsFile.ExpectedResponse> expectedResponses) : IIso22900Protocol
