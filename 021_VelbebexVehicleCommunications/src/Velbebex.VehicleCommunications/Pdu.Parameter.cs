@@ -200,6 +200,7 @@ internal sealed class TypedPduParameter<T0>
 					_ => Array.Empty<ITimingData>(),
 				};
 				PassedValue = (T0)Convert.ChangeType(structs, typeof(T0), System.Globalization.CultureInfo.InvariantCulture);
+				SetSize(s.GetIndex());
 				break;
 			}
 			default:
