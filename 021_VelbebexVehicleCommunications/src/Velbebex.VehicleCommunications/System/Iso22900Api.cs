@@ -81,6 +81,9 @@ public sealed class Iso22900Api : EventManager<GlobalEventItem>, IDisposable
 	/// <returns>Module description file.</returns>
 	public Files.ModuleDescriptionFile.ModuleDescriptionFile? GetModuleDescriptionFile()
 	{
+		if (moduleDescriptionFile is null)
+			return null;
+
 		if (moduleDescriptionFileParsed is null)
 		{
 			XmlSerializer x = new XmlSerializer(typeof(Files.ModuleDescriptionFile.ModuleDescriptionFile));
@@ -90,7 +93,7 @@ public sealed class Iso22900Api : EventManager<GlobalEventItem>, IDisposable
 				if (x.Deserialize(y) is Files.ModuleDescriptionFile.ModuleDescriptionFile a)
 					moduleDescriptionFileParsed = a;
 			}
-			catch (XmlException e)
+			catch (Exception e) when (e is XmlException || e is InvalidOperationException)
 			{
 				Tracer.WriteWarning($"Read module description file \"{moduleDescriptionFile!.LocalPath}\" failed.");
 				Tracer.WriteExceptionAsWarning(e);
@@ -116,7 +119,7 @@ public sealed class Iso22900Api : EventManager<GlobalEventItem>, IDisposable
 				if (x.Deserialize(y) is Files.CableDescriptionFile.CableDescriptionFile a)
 					cableDescriptionFileParsed = a;
 			}
-			catch (XmlException e)
+			catch (Exception e) when (e is XmlException || e is InvalidOperationException)
 			{
 				Tracer.WriteWarning($"Read cable description file \"{cableDescriptionFile.LocalPath}\" failed.");
 				Tracer.WriteExceptionAsWarning(e);
