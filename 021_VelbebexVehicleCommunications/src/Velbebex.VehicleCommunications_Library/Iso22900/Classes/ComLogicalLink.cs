@@ -626,6 +626,11 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
                         break;
                 }
             }
+            catch (PduApiException e)
+            {
+                Tracer.WriteException(e);
+                break;
+            }
             finally
             {
                 this.pduApi?.ReleaseHandle(eventItemPtr, "EventItem");
@@ -650,9 +655,10 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
             if (!this.IsDestroyed)
             {
                 this.IsDestroyed = true;
-                PduApiException.ThrowIfError(this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.RegisterEventCallback>(true).Invoke(this.moduleId, this.GetLinkId(), IntPtr.Zero));
-                PduApiException.ThrowIfError(this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.DestroyComLogicalLink>(true).Invoke(this.moduleId, this.GetLinkId()));
             }
+
+            PduApiException.ThrowIfError(this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.RegisterEventCallback>(true).Invoke(this.moduleId, this.GetLinkId(), IntPtr.Zero));
+            PduApiException.ThrowIfError(this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.DestroyComLogicalLink>(true).Invoke(this.moduleId, this.GetLinkId()));
         }
         catch (PduApiException e)
         {
