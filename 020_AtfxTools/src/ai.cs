@@ -45,7 +45,7 @@ internal sealed class EngineRpmElement : ElementBase
 
     protected override XElement GetXmlForInstance()
     {
-        XElement engineRpm = NewXElement("ao_testdevice",
+        XElement engineRpm = NewXElement(ElementName,
                                           NewXElement("id", testDeviceElementId),
                                           NewXElement("eventType", eventType),
                                           NewXElement("ao_testdevice_ref", $"#{AoTestDeviceElement.RelationAndElementBaseName.ToLowerInvariant()}_{"ao_testdevice".ToLowerInvariant()}"),
