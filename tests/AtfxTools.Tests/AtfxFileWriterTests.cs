@@ -116,6 +116,30 @@ namespace AtfxTools.Tests
             }
         }
 
+        [Fact]
+        public void SaveWritesInstancesUnderTheirElementNamesAndPidsInHex()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "atfx-" + Guid.NewGuid());
+            var names = new AtfxFilenames(Path.Combine(dir, "test.atfx"), Path.Combine(dir, "test.bin"));
+            try
+            {
+                AtfxFileWriter.Save(names, MakeNvhData(), new AtfxFileMetaData("user", "tool", "1.0", "short", "long"));
+
+                XElement root = XDocument.Load(names.AftxFilename).Root;
+                XElement instances = root.Element(Ods + "atfxFile");
+                Assert.Single(instances.Elements(Ods + "Environment"));
+                Assert.Single(instances.Elements(Ods + "EngineRpm"));
+                XElement rpmPid = instances.Elements(Ods + "ObdiiPid").Single(p => (string)p.Element(Ods + "description") == "rpm");
+                Assert.Equal("9F", (string)rpmPid.Element(Ods + "hex_pid"));
+                XElement nvhTest = root.Element(Ods + "ExporterVersion").Elements().Single(e => (string)e.Element(Ods + "Element") == "NvhTest");
+                Assert.Contains(nvhTest.Elements(Ods + "a"), a => (string)a.Element(Ods + "name") == "name");
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
         private static T[] ReadColumn<T>(XElement column, byte[] component, Func<byte[], int, T> read)
         {
             XElement values = column.Element(Ods + "values").Element(Ods + "component");
