@@ -41,6 +41,7 @@ public class J1939DecodingTests
         Assert.Equal(100.5f, Assert.IsType<CruiseControlAndVehicleSpeed>(Decode(Frame(0xFEF1, new byte[] { 0, 0x80, 0x64, 0, 0, 0, 0, 0 }))).PreferredVehicleSpeedInKph);
         Assert.Equal(50f, Assert.IsType<TachographMessage>(Decode(Frame(0xFE6C, new byte[] { 0, 0, 0, 0, 0, 0, 0x00, 0x32 }))).PreferredVehicleSpeedInKph);
         Assert.Equal(20f, Assert.IsType<WheelSpeedInformationMessage>(Decode(Frame(0xFEBF, new byte[] { 0x00, 0x14, 0, 0, 0, 0, 0, 0 }))).PreferredVehicleSpeedInKph);
+        Assert.Equal(20f, Assert.IsType<HighResolutionWheelSpeedMessage>(Decode(Frame(0xFE6E, new byte[] { 0x00, 0x0A, 0x00, 0x0A, 0, 0, 0, 0 }))).PreferredVehicleSpeedInKph);
         var vin = Assert.IsType<VehicleIdentificationMessage>(Decode(Frame(0xFEEC, Encoding.ASCII.GetBytes("1VBTEST0000000001*padding"))));
         Assert.Equal("1VBTEST0000000001", vin.VehicleIdentificationNumber);
     }
