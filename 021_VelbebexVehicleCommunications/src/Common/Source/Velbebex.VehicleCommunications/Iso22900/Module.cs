@@ -570,6 +570,11 @@ public sealed class Module : EventManager<ModuleEventItem>, IEquatable<Module>, 
                         break;
                 }
             }
+            catch (PduApiException e)
+            {
+                Tracer.WriteException(e);
+                break;
+            }
             finally
             {
                 api.ReleaseHandle(eventItem, nameof(Iso22900Api.GetEventItem));
