@@ -326,6 +326,11 @@ public sealed class Iso22900Api : EventManager<GlobalEventItem>, IDisposable
 						break;
 				}
 			}
+			catch (PduApiException e)
+			{
+				Tracer.WriteException(e);
+				break;
+			}
 			finally
 			{
 				ReleaseHandle(intPtr);
