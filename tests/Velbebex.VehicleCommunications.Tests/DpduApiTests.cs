@@ -49,7 +49,10 @@ public sealed class DpduApiTests : IDisposable
         var results = Collect(manager);
         Assert.True(manager.StartVinRequest());
         Assert.Equal("1VBTEST4567890123", Read(results, manager.Protocol, AcceptanceId.VehicleIdentificationNumber));
-        Assert.True(manager.StartEngineSpeedPoll(TimeSpan.FromMilliseconds(20)));
+        Assert.True(manager.StartVinRequest()); // asked a second time
+        Assert.Equal("1VBTEST4567890123", Read(results, manager.Protocol, AcceptanceId.VehicleIdentificationNumber));
+        Assert.True(manager.StartEngineSpeedPoll(TimeSpan.FromMilliseconds(50)));
+        Assert.True(manager.StartEngineSpeedPoll(TimeSpan.FromMilliseconds(20))); // restarted without a stop
         Assert.Equal(2104.25, Read(results, manager.Protocol, AcceptanceId.EngineSpeed));
         Assert.Equal(2104.25, Read(results, manager.Protocol, AcceptanceId.EngineSpeed));
         manager.StopEngineSpeedPoll();
