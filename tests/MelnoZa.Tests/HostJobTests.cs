@@ -40,7 +40,7 @@ public sealed class HostJobTests
         var descriptor = PlugInLoader.PluginDescriptors.Single(d => d.GetType().Name == descriptorType);
         var button = PlugInButton(descriptor);
         var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
-        try { host.CloseDialogsUntil(() => host.PlugIn?.Descriptor.Name == descriptor.Name && host.ActivationDone); }
+        try { host.CloseDialogsUntil(() => clicked.IsCompleted && host.PlugIn?.Descriptor.Name == descriptor.Name && host.ActivationDone); }
         catch (TimeoutException) { if (clicked.IsCompleted) host.Form.EndInvoke(clicked); throw; }
         return descriptor;
     }
@@ -70,8 +70,8 @@ public sealed class HostJobTests
     {
         var descriptor = PlugInLoader.PluginDescriptors.First();
         var button = PlugInButton(descriptor);
-        host.Form.BeginInvoke(new Action(button.PerformClick));
-        host.CloseDialogsUntil(() => host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone);
+        var clicked = host.Form.BeginInvoke(new Action(button.PerformClick));
+        host.CloseDialogsUntil(() => clicked.IsCompleted && host.PlugIn.Descriptor.Name == descriptor.Name && host.ActivationDone);
 
         var plugIn = host.PlugIn;
         host.Ui(() =>
