@@ -43,6 +43,22 @@ namespace CylinderBalance.Tests
         }
 
         [Fact]
+        public void IgnitionTriggerGivesEachCylinderItsOwnPushInFiringOrder()
+        {
+            // cylinder 1's ignition starts each cycle, no firing order given: the third cylinder pushes less than half as hard
+            double[] push = { 0.12, 0.12, 0.05, 0.12 };
+            var result = new CylinderBalanceAnalyzer(InputSignal.CrankSensor, 4)
+                .Analyze(new CylinderBalanceAnalyzeArgs(CrankSignals.Make(250, push, 12, -1), CrankSignals.Ignition(250, push, 12), TriggerTypes.InductiveIgnition, 4));
+
+            Assert.Null(result.Exception);
+            Assert.NotNull(result.TriggerEvents);
+            for (int i = 0; i < 4; i++)
+            {
+                Assert.True(i == 2 || result.Cylinder[2].Average < result.Cylinder[i].Average / 2, string.Join(" ", result.Cylinder.Select(c => c.Average)));
+            }
+        }
+
+        [Fact]
         public void EvenTwelveCylinderRippleGivesTwelveEvenBarsAndNoWarning()
         {
             // the tracker shows an analysis only if its balance score (crossings of the engine speed's slope) reaches 0.1

@@ -39,6 +39,28 @@ namespace CylinderBalance.Tests
             return SignalS.Convert(signal);
         }
 
+        /// <summary>
+        /// The ignition signal of cylinder 1 of the engine <see cref="Make"/> makes (without misfire): it falls as the
+        /// cylinder fires, at the start of each engine cycle.
+        /// </summary>
+        public static SignalS Ignition(double rpm, double[] push, int cycles)
+        {
+            int cylinders = push.Length;
+            double baseRevs = rpm / 60.0;
+            var data = new float[(int)(cycles * 2.0 / baseRevs * SampleRate)];
+            double revs = 0.0;
+            for (int i = 0; i < data.Length; i++)
+            {
+                double firing = revs * cylinders / 2.0;
+                double rise = Math.Sin(Math.PI * (firing - (int)firing));
+                data[i] = revs % 2.0 < 0.1 ? 0f : 5f;
+                revs += baseRevs * (1.0 + push[(int)firing % cylinders] * rise * rise) / SampleRate;
+            }
+            var signal = new SignalF { Data = data, ScaleX = 1.0 / SampleRate };
+            signal.Invalidate();
+            return SignalS.Convert(signal);
+        }
+
         /// <summary>The scope stand-in's rows (sample interval, then volts) of a signal <see cref="Make"/> made.</summary>
         public static IEnumerable<string> Rows(SignalS signal) =>
             new[] { (1.0 / SampleRate).ToString(CultureInfo.InvariantCulture) }
