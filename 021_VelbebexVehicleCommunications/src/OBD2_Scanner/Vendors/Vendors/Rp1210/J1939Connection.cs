@@ -194,10 +194,7 @@ public sealed class J1939Connection : IDisposable
 
          var result = (Rp1210ErrorCode)protocolConnectionStatusCode;
 
-         var success = result == Rp1210ErrorCode.ERR_NO_ERRORS;
-
-         if (!success && result != Rp1210ErrorCode.ERR_INVALID_CLIENT_ID &&
-             result == Rp1210ErrorCode.ERR_HARDWARE_OPERATION_OR_BYTE_COUNT)
+         if (result == Rp1210ErrorCode.ERR_HARDWARE_OPERATION_OR_BYTE_COUNT)
          {
             remainingBytesToRead -= 2;
             retry = remainingBytesToRead > 0;
