@@ -76,13 +76,7 @@ internal sealed class AddGroup : ContentControl
 	public override void OnApplyTemplate()
 	{
 		base.OnApplyTemplate();
-		if (UpCommand is not null)
-		{
-			Button button = VisualTreeQueries.FindDescendantByName<Button>(this, UpButtonName);
-			upButtonWrapper?.Dispose();
-			upButtonWrapper = new ClickCommandBehavior(button, () => UpCommand, () => UpCommandParameter);
-			upButtonWrapper.AttachHandlers();
-		}
+		OnCommandChanged(this, new DependencyPropertyChangedEventArgs(UpCommandProperty, null, UpCommand));   // the button exists once the template is applied
 	}
 
 	public void ReleaseBinding()
