@@ -4,6 +4,10 @@ using Velbebex.Numerics;
 using Velbebex.Numerics.RollingWindow;
 using Xunit;
 
+// One CI run under Mono failed every case with "Method has zero rva" as the classes first reached the library together
+// (not seen again here): as in the other test projects, the cases run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Velbebex.Numerics.Tests;
 
 public class NumericRangeTests
