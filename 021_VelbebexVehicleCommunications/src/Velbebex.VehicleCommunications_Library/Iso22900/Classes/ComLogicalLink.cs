@@ -537,7 +537,8 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
 
     unsafe void OnCallback(VciLinkType sender, uint moduleId, uint logicalLinkId, IntPtr data1, IntPtr data2)
     {
-        if (this.IsDestroyed || this.objectHasBeenDisposed)
+        var pduApi = this.pduApi; // Dispose, on another thread, clears the field while an event may still be handled
+        if (this.IsDestroyed || this.objectHasBeenDisposed || pduApi is null)
         {
             return;
         }
@@ -546,7 +547,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
         do
         {
             // An IntPtr of the event data is passed by PDU API.
-            result = this.pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.GetEventItem>(true).Invoke(this.moduleId, this.GetLinkId(), out var eventItemPtr);
+            result = pduApi.GetFunctionLibrary().GetDelegate<Iso22900Api.GetEventItem>(true).Invoke(this.moduleId, this.GetLinkId(), out var eventItemPtr);
             try
             {
                 if (result == DpduErrorCode.EndOfSequence)
