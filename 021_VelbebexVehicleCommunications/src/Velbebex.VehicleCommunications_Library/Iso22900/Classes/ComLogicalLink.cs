@@ -537,7 +537,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
 
     unsafe void OnCallback(VciLinkType sender, uint moduleId, uint logicalLinkId, IntPtr data1, IntPtr data2)
     {
-        var pduApi = this.pduApi; // Dispose, on another thread, clears the field while an event may still be handled
+        var pduApi = this.pduApi; // Dispose, on another thread, clears the field while an event may still be handled: the loop keeps this one
         if (this.IsDestroyed || this.objectHasBeenDisposed || pduApi is null)
         {
             return;
@@ -634,7 +634,7 @@ public sealed partial class ComLogicalLink : EventManager<ComLogicalLinkEventIte
             }
             finally
             {
-                this.pduApi?.ReleaseHandle(eventItemPtr, "EventItem");
+                pduApi.ReleaseHandle(eventItemPtr, "EventItem");
             }
         } while (result != DpduErrorCode.EndOfSequence);
     }
