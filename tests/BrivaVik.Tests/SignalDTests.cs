@@ -3,7 +3,7 @@ using Xunit;
 
 namespace BrivaVik.Tests
 {
-    // SignalD (src/AltaVan/SNSsignals/SignalD.cs) drawn as SignalF is in SignalFTests.
+    // SignalD (src/Signals/SignalD.cs) drawn as SignalF is in SignalFTests.
     public class SignalDTests
     {
         public SignalDTests() => Ipp.Register();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BrivaVik.Tests
 {
-    // SignalExport (src/BrivaVik_Developers/source/Common/Signals/SignalExport.cs): the host's export of signals to delimited text.
+    // SignalExport (src/Signals/SignalExport.cs): the host's export of signals to delimited text.
     public class SignalExportTests
     {
         public SignalExportTests() => Ipp.Register();

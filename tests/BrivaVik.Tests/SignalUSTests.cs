@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BrivaVik.Tests
 {
-    // The two SignalUS.cs files: src/Common (SignalI) and src/PelleRia/Programs/System/Signals (SignalUS).
+    // The two SignalUS.cs files: src/Common (SignalI) and src/Signals (SignalUS).
     public class SignalUSTests
     {
         public SignalUSTests() => Ipp.Register();
