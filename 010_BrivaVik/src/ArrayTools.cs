@@ -13,7 +13,7 @@ public static partial class ArrayTools
 
     // only here to make it easier to checkout different/optimized implementations
     // and see the execution time of the results calculated by the current implmentation
-    public static ArrayToolsImpl Implemetation { get => implementation; set => implementation = value; }
+    public static ArrayToolsImpl Implementation { get => implementation; set => implementation = value; }
 
     #region Print and field related functions
     #region template arguments

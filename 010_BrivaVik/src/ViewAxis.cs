@@ -64,7 +64,7 @@ namespace BrivaVik
             set { unit = value; }
         }
 
-        private EventHandler he;
+        private EventHandler autoScaleNow;
         /// <summary>
         /// Event to be fired when auto scale should display the entire signal
         /// </summary>
@@ -73,22 +73,22 @@ namespace BrivaVik
             add
             {
                 EventHandler eh, eh2;
-                eh = he;
+                eh = autoScaleNow;
                 do
                 {
                     eh2 = eh;
-                    eh = System.Threading.Interlocked.CompareExchange<EventHandler>(ref he, eh2 + value, eh);
+                    eh = System.Threading.Interlocked.CompareExchange<EventHandler>(ref autoScaleNow, eh2 + value, eh);
                 }
                 while (eh != eh2);
             }
             remove
             {
                 EventHandler eh, eh2;
-                eh = he;
+                eh = autoScaleNow;
                 do
                 {
                     eh2 = eh;
-                    eh = System.Threading.Interlocked.CompareExchange<EventHandler>(ref he, eh2 - value, eh);
+                    eh = System.Threading.Interlocked.CompareExchange<EventHandler>(ref autoScaleNow, eh2 - value, eh);
                 }
                 while (eh != eh2);
             }
@@ -98,9 +98,9 @@ namespace BrivaVik
         {
             try
             {
-                if (he != null)
+                if (autoScaleNow != null)
                 {
-                    he(this, args);
+                    autoScaleNow(this, args);
                 }
             }
             catch (Exception) { }

@@ -906,8 +906,8 @@ namespace BrivaVik.Controls
             
             for (int number = low; number <= high; number = number + 1)
             {
-                var num1 = number * interval;
-                if (!range.Includes(num1))
+                var tick = number * interval;
+                if (!range.Includes(tick))
                     continue;
                 results.Add(number * interval);
             }

@@ -14,51 +14,51 @@ namespace BrivaVik.Ranges;
 [TypeConverter(typeof(RangeSbTypeConverter))]
 public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
 {
-  private sbyte ki;
+  private sbyte low;
 
-  private sbyte kj;
+  private sbyte high;
 
   public static bool operator ==(RangeSB r0, RangeSB r1)
   {
     if (!object.Equals(r0, r1))
       return false;
-    if (r0.ki != r1.ki)
+    if (r0.low != r1.low)
       return false;
-    return r0.kj == r1.kj;
+    return r0.high == r1.high;
   }
 
   public static bool operator !=(RangeSB r0, RangeSB r1)
   {
     if (!object.Equals(r0, r1))
       return true;
-    if (r0.ki != r1.ki)
+    if (r0.low != r1.low)
       return true;
-    return r0.kj != r1.kj;
+    return r0.high != r1.high;
   }
 
-  public static RangeSB operator +(RangeSB r, sbyte i) => new RangeSB(r.ki + i, r.kj + i);
+  public static RangeSB operator +(RangeSB r, sbyte i) => new RangeSB(r.low + i, r.high + i);
 
-  public static RangeSB operator +(sbyte i, RangeSB r) => new RangeSB(r.ki + i, r.kj + i);
+  public static RangeSB operator +(sbyte i, RangeSB r) => new RangeSB(r.low + i, r.high + i);
 
-  public static RangeSB operator -(RangeSB r, sbyte i) => new RangeSB(r.ki - i, r.kj - i);
+  public static RangeSB operator -(RangeSB r, sbyte i) => new RangeSB(r.low - i, r.high - i);
 
-  public static RangeSB operator *(RangeSB r, sbyte i) => new RangeSB(r.ki * i, r.kj * i);
+  public static RangeSB operator *(RangeSB r, sbyte i) => new RangeSB(r.low * i, r.high * i);
 
-  public static RangeSB operator *(sbyte i, RangeSB r) => new RangeSB(r.ki * i, r.kj * i);
+  public static RangeSB operator *(sbyte i, RangeSB r) => new RangeSB(r.low * i, r.high * i);
 
-  public static RangeSB operator /(RangeSB r, sbyte i) => new RangeSB(r.ki / i, r.kj / i);
+  public static RangeSB operator /(RangeSB r, sbyte i) => new RangeSB(r.low / i, r.high / i);
 
-  public static RangeD operator +(RangeSB r, double d) => new RangeD(r.ki + d, r.kj + d);
+  public static RangeD operator +(RangeSB r, double d) => new RangeD(r.low + d, r.high + d);
 
-  public static RangeD operator +(double d, RangeSB r) => new RangeD(r.ki + d, r.kj + d);
+  public static RangeD operator +(double d, RangeSB r) => new RangeD(r.low + d, r.high + d);
 
-  public static RangeD operator -(RangeSB r, double d) => new RangeD(r.ki - d, r.kj - d);
+  public static RangeD operator -(RangeSB r, double d) => new RangeD(r.low - d, r.high - d);
 
-  public static RangeD operator *(RangeSB r, double d) => new RangeD(r.ki * d, r.kj * d);
+  public static RangeD operator *(RangeSB r, double d) => new RangeD(r.low * d, r.high * d);
 
-  public static RangeD operator *(double d, RangeSB r) => new RangeD(r.ki * d, r.kj * d);
+  public static RangeD operator *(double d, RangeSB r) => new RangeD(r.low * d, r.high * d);
 
-  public static RangeD operator /(RangeSB r, double d) => new RangeD(r.ki / d, r.kj / d);
+  public static RangeD operator /(RangeSB r, double d) => new RangeD(r.low / d, r.high / d);
 
   public static explicit operator RangeSB(RangeS r) => new RangeSB((sbyte) r.Low, (sbyte) r.High);
 
@@ -97,41 +97,41 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
 
   [Browsable(true)]
   [Description("Low limit of the range")]
-  public sbyte Low => this.ki;
+  public sbyte Low => this.low;
 
   [Browsable(true)]
   [Description("High limit of the range")]
-  public sbyte High => this.kj;
+  public sbyte High => this.high;
 
   [Browsable(true)]
   [Description("Length of the range")]
-  public byte Length => (byte) (this.kj - this.ki);
+  public byte Length => (byte) (this.high - this.low);
 
   public RangeSB(RangeSB r)
   {
-    this.ki = r.ki;
-    this.kj = r.kj;
+    this.low = r.low;
+    this.high = r.high;
   }
 
   public RangeSB(IRange r)
   {
     if (r == null)
       throw new ArgumentNullException(nameof (r));
-    this.ki = (sbyte) r.Low;
-    this.kj = (sbyte) r.High;
+    this.low = (sbyte) r.Low;
+    this.high = (sbyte) r.High;
   }
 
   public RangeSB(sbyte low, sbyte high)
   {
     if (high > low)
     {
-      this.ki = low;
-      this.kj = high;
+      this.low = low;
+      this.high = high;
     }
     else
     {
-      this.ki = high;
-      this.kj = low;
+      this.low = high;
+      this.high = low;
     }
   }
 
@@ -143,49 +143,49 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
       throw new ArgumentOutOfRangeException(nameof (high));
     if (high > low)
     {
-      this.ki = (sbyte) low;
-      this.kj = (sbyte) high;
+      this.low = (sbyte) low;
+      this.high = (sbyte) high;
     }
     else
     {
-      this.ki = (sbyte) high;
-      this.kj = (sbyte) low;
+      this.low = (sbyte) high;
+      this.high = (sbyte) low;
     }
   }
 
   private RangeSB(BinaryReader br)
   {
-    sbyte num1 = br.ReadSByte();
-    sbyte num2 = br.ReadSByte();
-    if (num1 > num2)
+    sbyte low = br.ReadSByte();
+    sbyte high = br.ReadSByte();
+    if (low > high)
       throw new Exception("Lower limit equal to/greater higher limit!");
-    this.ki = num1;
-    this.kj = num2;
+    this.low = low;
+    this.high = high;
   }
 
   public RangeSB Clone() => new RangeSB(this);
 
   public bool Includes(sbyte i)
   {
-    if (this.kj < i)
+    if (this.high < i)
       return false;
-    return i >= this.ki;
+    return i >= this.low;
   }
 
   public bool Excludes(sbyte i) => !this.Includes(i);
 
   public bool Includes(RangeSB r)
   {
-    if (r.kj > this.kj)
+    if (r.high > this.high)
       return false;
-    return r.ki >= this.ki;
+    return r.low >= this.low;
   }
 
   public bool Includes(IRange<sbyte> r)
   {
-    if (r.High > this.kj)
+    if (r.High > this.high)
       return false;
-    return r.Low >= this.ki;
+    return r.Low >= this.low;
   }
 
   public bool Excludes(RangeSB r) => !this.Includes(r);
@@ -194,12 +194,12 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
 
   public sbyte Limit(sbyte i)
   {
-    if (i > this.kj)
-      return this.kj;
-    return i < this.ki ? this.ki : i;
+    if (i > this.high)
+      return this.high;
+    return i < this.low ? this.low : i;
   }
 
-  public bool Intersects(RangeSB r) => this.Includes(r.ki) || this.Includes(r.kj) || r.Includes(this);
+  public bool Intersects(RangeSB r) => this.Includes(r.low) || this.Includes(r.high) || r.Includes(this);
 
   public bool Intersects(IRange<sbyte> r) => this.Includes(r.Low) || this.Includes(r.High) || r.Includes((IRange<sbyte>) this);
 
@@ -211,98 +211,98 @@ public struct RangeSB : IRange<sbyte>, IRange, IComparable<RangeSB>, IComparable
   {
     if (strict && !this.Intersects(r))
       throw new NoIntersectionException();
-    return new RangeSB(Math.Min(this.ki, r.ki), Math.Max(this.kj, r.kj));
+    return new RangeSB(Math.Min(this.low, r.low), Math.Max(this.high, r.high));
   }
 
   public IRange<sbyte> Union(IRange<sbyte> r, bool strict)
   {
     if (strict && !this.Intersects(r))
       throw new NoIntersectionException();
-    return new RangeSB(Math.Min(this.ki, r.Low), Math.Max(this.kj, r.High));
+    return new RangeSB(Math.Min(this.low, r.Low), Math.Max(this.high, r.High));
   }
 
-  public RangeSB Intersection(RangeSB r) => this.Intersects(r) ? new RangeSB(Math.Max(this.ki, r.ki), Math.Min(this.kj, r.kj)) : throw new NoIntersectionException();
+  public RangeSB Intersection(RangeSB r) => this.Intersects(r) ? new RangeSB(Math.Max(this.low, r.low), Math.Min(this.high, r.high)) : throw new NoIntersectionException();
 
-  public IRange<sbyte> Intersection(IRange<sbyte> r) => this.Intersects(r) ? new RangeSB(Math.Max(this.ki, r.Low), Math.Min(this.kj, r.High)) : throw new NoIntersectionException();
+  public IRange<sbyte> Intersection(IRange<sbyte> r) => this.Intersects(r) ? new RangeSB(Math.Max(this.low, r.Low), Math.Min(this.high, r.High)) : throw new NoIntersectionException();
 
   public int CompareTo(RangeSB other)
   {
-    if (this.kj == other.kj && this.ki == other.ki)
+    if (this.high == other.high && this.low == other.low)
       return 0;
-    if (this.kj > other.kj && this.ki > other.ki)
+    if (this.high > other.high && this.low > other.low)
       return 1;
-    if (this.kj >= other.kj || this.ki >= other.ki)
+    if (this.high >= other.high || this.low >= other.low)
       throw new InvalidOperationException("Overlapping ranges cannot be ordered.");
     return -1;
   }
 
-  public override bool Equals(object obj) => obj is RangeSB b && b.ki == this.ki && b.kj == this.kj;
+  public override bool Equals(object obj) => obj is RangeSB b && b.low == this.low && b.high == this.high;
 
-  public override int GetHashCode() => this.ki * this.kj;
+  public override int GetHashCode() => this.low * this.high;
 
-  public override string ToString() => $"[{this.ki},{this.kj}]";
+  public override string ToString() => $"[{this.low},{this.high}]";
 
-  public string ToString(string format) => $"[{this.ki.ToString(format)},{this.kj.ToString(format)}]";
+  public string ToString(string format) => $"[{this.low.ToString(format)},{this.high.ToString(format)}]";
 
-  double IRange.Low => this.ki;
+  double IRange.Low => this.low;
 
-  double IRange.High => this.kj;
+  double IRange.High => this.high;
 
-  double IRange.Length => this.kj - this.ki;
+  double IRange.Length => this.high - this.low;
 
   IRange IRange.Clone() => new RangeSB(this);
 
   bool IRange.Includes(double a)
   {
-    if (a < this.ki)
+    if (a < this.low)
       return false;
-    return a <= this.kj;
+    return a <= this.high;
   }
 
   bool IRange.Includes(IRange a)
   {
-    if (a.Low < this.ki || a.Low > this.kj || a.High < this.ki)
+    if (a.Low < this.low || a.Low > this.high || a.High < this.low)
       return false;
-    return a.High <= this.kj;
+    return a.High <= this.high;
   }
 
-  bool IRange.Excludes(double a) => a < this.ki || a > this.kj;
+  bool IRange.Excludes(double a) => a < this.low || a > this.high;
 
-  bool IRange.Excludes(IRange a) => a.Low > this.kj || a.High < this.ki;
+  bool IRange.Excludes(IRange a) => a.Low > this.high || a.High < this.low;
 
   double IRange.Limit(double a)
   {
-    if (a > this.kj)
-      return this.kj;
-    return a < this.ki ? this.ki : a;
+    if (a > this.high)
+      return this.high;
+    return a < this.low ? this.low : a;
   }
 
-  bool IRange.Intersects(IRange a) => a.Low <= this.kj && a.High >= this.ki;
+  bool IRange.Intersects(IRange a) => a.Low <= this.high && a.High >= this.low;
 
-  IRange IRange.Intersection(IRange a) => a.Low <= this.kj && a.High >= this.ki ? new RangeSB((sbyte) Math.Max(this.ki, a.Low), (sbyte) Math.Min(this.kj, a.High)) : throw new ArgumentOutOfRangeException("r.Intersection(a)", "Intersection is empty.");
+  IRange IRange.Intersection(IRange a) => a.Low <= this.high && a.High >= this.low ? new RangeSB((sbyte) Math.Max(this.low, a.Low), (sbyte) Math.Min(this.high, a.High)) : throw new ArgumentOutOfRangeException("r.Intersection(a)", "Intersection is empty.");
 
   IRange IRange.Union(IRange a)
   {
     if (Range.UseStrictUnion)
     {
-      if (a.Low > this.kj)
+      if (a.Low > this.high)
         throw new ArgumentOutOfRangeException("a", "Range passed has no intersection with this range.");
-      if (a.High < this.ki)
+      if (a.High < this.low)
         throw new ArgumentOutOfRangeException("a", "Range passed has no intersection with this range.");
     }
-    return new RangeSB((sbyte) Math.Min(this.ki, a.Low), (sbyte) Math.Max(this.kj, a.High));
+    return new RangeSB((sbyte) Math.Min(this.low, a.Low), (sbyte) Math.Max(this.high, a.High));
   }
 
   IRange IRange.Union(IRange a, bool strict)
   {
     if (strict)
     {
-      if (a.High < this.ki)
+      if (a.High < this.low)
         throw new ArgumentOutOfRangeException("a", "Range passed has no intersection with this range.");
-      if (a.Low > this.kj)
+      if (a.Low > this.high)
         throw new ArgumentOutOfRangeException("a", "Range passed has no intersection with this range.");
     }
-    return new RangeSB((sbyte) Math.Min(this.ki, a.Low), (sbyte) Math.Max(this.kj, a.High));
+    return new RangeSB((sbyte) Math.Min(this.low, a.Low), (sbyte) Math.Max(this.high, a.High));
   }
 
   int IComparable.CompareTo(object a) => a is RangeSB range ? this.CompareTo(range) : throw new ArgumentException("Type '" + this.GetType().ToString(), nameof (a));

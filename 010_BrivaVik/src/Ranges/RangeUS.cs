@@ -16,8 +16,8 @@ namespace BrivaVik.Ranges
 		{
 			if (!Object.Equals(r0, r1))
 			{
-				if (r0.kl != r1.kl) return false;
-				if (r0.km != r1.km) return false;
+				if (r0.lowLimit != r1.lowLimit) return false;
+				if (r0.highLimit != r1.highLimit) return false;
 
 				return false;
 			}
@@ -33,8 +33,8 @@ namespace BrivaVik.Ranges
 		{
 			if (!Object.Equals(r0, r1))
 			{
-				if (r0.kl != r1.kl) return true;
-				if (r0.km != r1.km) return true;
+				if (r0.lowLimit != r1.lowLimit) return true;
+				if (r0.highLimit != r1.highLimit) return true;
 
 				return true;
 			}
@@ -48,7 +48,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator +(RangeUS r, double d)
 		{
-			return new RangeD(r.kl + d, r.km + d);
+			return new RangeD(r.lowLimit + d, r.highLimit + d);
 		}
 		/// <summary>
 		/// Add range to value operator
@@ -58,7 +58,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator +(double d, RangeUS r)
 		{
-			return new RangeD(r.kl + d, r.km + d);
+			return new RangeD(r.lowLimit + d, r.highLimit + d);
 		}
 		/// <summary>
 		/// Subtract value from range operator
@@ -68,7 +68,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator -(RangeUS r, double d)
 		{
-			return new RangeD(r.kl - d, r.km - d);
+			return new RangeD(r.lowLimit - d, r.highLimit - d);
 		}
 		/// <summary>
 		/// Multiply range by scalar operator
@@ -78,7 +78,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator *(RangeUS r, double d)
 		{
-			return new RangeD(r.kl * d, r.km * d);
+			return new RangeD(r.lowLimit * d, r.highLimit * d);
 		}
 		/// <summary>
 		/// Multiply scalar by range operator
@@ -88,7 +88,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator *(double d, RangeUS r)
 		{
-			return new RangeD(r.kl * d, r.km * d);
+			return new RangeD(r.lowLimit * d, r.highLimit * d);
 		}
 		/// <summary>
 		/// Divide range by scalar operator
@@ -98,7 +98,7 @@ namespace BrivaVik.Ranges
 		/// <returns>The new range</returns>
 		public static RangeD operator /(RangeUS r, double d)
 		{
-			return new RangeD(r.kl / d, r.km / d);
+			return new RangeD(r.lowLimit / d, r.highLimit / d);
 		}
 		/// <summary>
 		/// Explicit conversion operator
@@ -168,37 +168,37 @@ namespace BrivaVik.Ranges
 		public static RangeUS Round(IRange range)
 		{	return new RangeUS((UInt16)Math.Round(range.Low), (UInt16)Math.Round(range.High));
 		}
-		private UInt16 kl;
-		private UInt16 km;
+		private UInt16 lowLimit;
+		private UInt16 highLimit;
 
 		/// <summary>
 		/// Lowest range value
 		/// </summary>
 		public UInt16 Low
-		{	get{return kl;}
-			set{kl=value;}
+		{	get{return lowLimit;}
+			set{lowLimit=value;}
 		}
 		/// <summary>
 		/// Highest range value
 		/// </summary>
 		public UInt16 High
-		{	get{return km;}
-			set{km=value;}
+		{	get{return highLimit;}
+			set{highLimit=value;}
 		}
 		/// <summary>
 		/// The high value minus the low value
 		/// </summary>
 		public UInt16 Length
-		{	get{return (UInt16)(km-kl);}
-			set{km=(UInt16)(kl+value);}
+		{	get{return (UInt16)(highLimit-lowLimit);}
+			set{highLimit=(UInt16)(lowLimit+value);}
 		}
 		/// <summary>
 		/// Copy constructor
 		/// </summary>
 		/// <param name="r">The range to copy</param>
 		public RangeUS(RangeUS r)
-		{	kl=r.kl;
-			km=r.km;
+		{	lowLimit=r.lowLimit;
+			highLimit=r.highLimit;
 		}
 		/// <summary>
 		/// Constructor
@@ -206,10 +206,10 @@ namespace BrivaVik.Ranges
 		/// <param name="low">The lowest value in the range</param>
 		/// <param name="high">The highest value in the range</param>
 		public RangeUS(UInt16 low, UInt16 high)
-		{	kl=low;
-			km=high;
+		{	lowLimit=low;
+			highLimit=high;
 			
-			if (km<kl) {var temp=km; km=kl; kl=temp;}
+			if (highLimit<lowLimit) {var temp=highLimit; highLimit=lowLimit; lowLimit=temp;}
 		}
 		/// <summary>
 		/// Return a copy of the range
@@ -224,8 +224,8 @@ namespace BrivaVik.Ranges
 		/// <param name="i">The value to check</param>
 		/// <returns>True if the range includes the value</returns>
 		public Boolean Includes(UInt16 i)
-		{	if (km<i) return false;
-			if (i<kl) return false;
+		{	if (highLimit<i) return false;
+			if (i<lowLimit) return false;
 			
 			return true;
 		}
@@ -243,8 +243,8 @@ namespace BrivaVik.Ranges
 		/// <param name="r">The range to check</param>
 		/// <returns>True if the range includes the range</returns>
 		public Boolean Includes(RangeUS r)
-		{	if (r.km>km) return false;
-			if (r.kl<kl) return false;
+		{	if (r.highLimit>highLimit) return false;
+			if (r.lowLimit<lowLimit) return false;
 
 			return true;
 		}
@@ -262,8 +262,8 @@ namespace BrivaVik.Ranges
 		/// <param name="i">The value to restrict</param>
 		/// <returns>The value or the nearest limit of the range</returns>
 		public UInt16 Limit(UInt16 i)
-		{	if (i>km) return km;
-			if (i<kl) return kl;
+		{	if (i>highLimit) return highLimit;
+			if (i<lowLimit) return lowLimit;
 			return i;
 		}
 		/// <summary>
@@ -272,7 +272,7 @@ namespace BrivaVik.Ranges
 		/// <param name="r">The sample to compare with</param>
 		/// <returns>True if the ranges intersect</returns>
 		public Boolean Intersects(RangeUS r)
-		{	return Includes(r.kl) || Includes(r.km) || r.Includes(this);
+		{	return Includes(r.lowLimit) || Includes(r.highLimit) || r.Includes(this);
 		}
 		/// <summary>
 		/// Generates a new range that includes both ranges
@@ -280,7 +280,7 @@ namespace BrivaVik.Ranges
 		/// <param name="r">The range</param>
 		/// <returns>The union of the ranges</returns>
 		public RangeUS Union(RangeUS r)
-		{	if (Intersects(r)==true) return new RangeUS(Math.Min(kl, r.kl), Math.Max(km, r.km));
+		{	if (Intersects(r)==true) return new RangeUS(Math.Min(lowLimit, r.lowLimit), Math.Max(highLimit, r.highLimit));
 			else throw new ArgumentOutOfRangeException("this and r", "this range does not intersect range r");
 		}
 		/// <summary>
@@ -289,7 +289,7 @@ namespace BrivaVik.Ranges
 		/// <param name="r">The range</param>
 		/// <returns>The intersection of the ranges</returns>
 		public RangeUS Intersection(RangeUS r)
-		{	if (Intersects(r)==true) return new RangeUS(Math.Max(kl, r.kl), Math.Min(km, r.km));
+		{	if (Intersects(r)==true) return new RangeUS(Math.Max(lowLimit, r.lowLimit), Math.Min(highLimit, r.highLimit));
 			else throw new ArgumentOutOfRangeException("this and r", "this range does not intersect range r");
 		}
 		/// <summary>
@@ -300,8 +300,8 @@ namespace BrivaVik.Ranges
 		public override bool Equals(Object obj)
 		{	if (obj is RangeUS)
 			{	RangeUS r=(RangeUS)obj;
-				if (r.kl!=kl) return false;
-				if (r.km!=km) return false;
+				if (r.lowLimit!=lowLimit) return false;
+				if (r.highLimit!=highLimit) return false;
 
 				return true;
 			}
@@ -312,14 +312,14 @@ namespace BrivaVik.Ranges
 		/// </summary>
 		/// <returns>The hash</returns>
 		public override int GetHashCode()
-		{	return kl*km;
+		{	return lowLimit*highLimit;
 		}
 		/// <summary>
 		/// Converts the current xxxRange to a string
 		/// </summary>
 		/// <returns>A string describing the range</returns>
 		public override String ToString()
-		{	return "["+kl+","+km+"]";
+		{	return "["+lowLimit+","+highLimit+"]";
 		}
 		/// <summary>
 		/// Converts the current xxxRange to a string
@@ -327,13 +327,13 @@ namespace BrivaVik.Ranges
 		/// <param name="format">The format string. Each number will be formatted using this string</param>
 		/// <returns>A string describing the xxxRange</returns>
 		public String ToString(String format)
-		{	return "["+kl.ToString(format)+","+km.ToString(format)+"]";
+		{	return "["+lowLimit.ToString(format)+","+highLimit.ToString(format)+"]";
 		}
 		double IRange.Low
-		{	get{return (double)kl;}
+		{	get{return (double)lowLimit;}
 		}
 		double IRange.High
-		{	get{return (double)km;}
+		{	get{return (double)highLimit;}
 		}
 		double IRange.Length
 		{	get{return (double)Length;}
@@ -342,62 +342,62 @@ namespace BrivaVik.Ranges
 		{	return new RangeUS(this);
 		}
 		Boolean IRange.Includes(double a)
-		{	if (a<kl) return false;
-			if (a>km) return false;
+		{	if (a<lowLimit) return false;
+			if (a>highLimit) return false;
 			
 			return true;
 		}
 		Boolean IRange.Includes(IRange a)
-		{	if (a.Low<kl) return false;
-			if (a.Low>km) return false;
-			if (a.High<kl) return false;
-			if (a.High>km) return false;
+		{	if (a.Low<lowLimit) return false;
+			if (a.Low>highLimit) return false;
+			if (a.High<lowLimit) return false;
+			if (a.High>highLimit) return false;
 			
 			return true;
 		}
 		Boolean IRange.Excludes(double a)
-		{	if (a<kl) return true;
-			if (a>km) return true;
+		{	if (a<lowLimit) return true;
+			if (a>highLimit) return true;
 			
 			return false;
 		}
 		Boolean IRange.Excludes(IRange a)
-		{	if (a.Low>km) return true;
-			if (a.High<kl) return true;
+		{	if (a.Low>highLimit) return true;
+			if (a.High<lowLimit) return true;
 			
 			return false;
 		}
 		double IRange.Limit(double a)
-		{	if (a>km) return (double)km;
-			if (a<kl) return (double)kl;
+		{	if (a>highLimit) return (double)highLimit;
+			if (a<lowLimit) return (double)lowLimit;
 			
 			return a;
 		}
 		Boolean IRange.Intersects(IRange a)
-		{	if (a.Low>km) return false;
-			if (a.High<kl) return false;
+		{	if (a.Low>highLimit) return false;
+			if (a.High<lowLimit) return false;
 			
 			return true;
 		}
 		IRange IRange.Intersection(IRange a)
-		{	if (a.Low<=km && a.High>=kl) return new RangeUS((UInt16)Math.Max((double)kl, a.Low), (UInt16)Math.Min((double)km, a.High));
+		{	if (a.Low<=highLimit && a.High>=lowLimit) return new RangeUS((UInt16)Math.Max((double)lowLimit, a.Low), (UInt16)Math.Min((double)highLimit, a.High));
 			else throw new ArgumentOutOfRangeException("this and a", "this range does not intersect range r");
 		}
 		IRange IRange.Union(IRange a)
 		{	if (Range.UseStrictUnion==false)
-			{	return new RangeUS((UInt16)Math.Min((double)kl, a.Low), (UInt16)Math.Max((double)km, a.High));
+			{	return new RangeUS((UInt16)Math.Min((double)lowLimit, a.Low), (UInt16)Math.Max((double)highLimit, a.High));
 			}
 			else
-			{	if (a.High>=kl && a.Low<=km) return new RangeUS((UInt16)Math.Min((double)kl, a.Low), (UInt16)Math.Max((double)km, a.High));
+			{	if (a.High>=lowLimit && a.Low<=highLimit) return new RangeUS((UInt16)Math.Min((double)lowLimit, a.Low), (UInt16)Math.Max((double)highLimit, a.High));
 				else throw new ArgumentOutOfRangeException("this and a", "this range does not intersect range a using strict union assumptions");
 			}
 		}
 		IRange IRange.Union(IRange a, Boolean isStrictUnion)
 		{	if (isStrictUnion==false)
-			{	return new RangeUS((UInt16)Math.Min((double)kl, a.Low), (UInt16)Math.Max((double)km, a.High));
+			{	return new RangeUS((UInt16)Math.Min((double)lowLimit, a.Low), (UInt16)Math.Max((double)highLimit, a.High));
 			}
 			else
-			{	if (a.High>=kl && a.Low<=km) return new RangeUS((UInt16)Math.Min((double)kl, a.Low), (UInt16)Math.Max((double)km, a.High));
+			{	if (a.High>=lowLimit && a.Low<=highLimit) return new RangeUS((UInt16)Math.Min((double)lowLimit, a.Low), (UInt16)Math.Max((double)highLimit, a.High));
 				else throw new ArgumentOutOfRangeException("this and a", "this range does not intersect range a using strict union assumptions");
 			}
 		}

@@ -371,10 +371,10 @@ namespace BrivaVik.Ranges
             str = str.Trim();
             if (str[0] == '[' && str[str.Length - 1] == ']')
             {
-                string str0 = TrimBrackets(str);
-                int separator = str0.Length > 1 ? str0.IndexOf('-', 1) : -1;
+                string inner = TrimBrackets(str);
+                int separator = inner.Length > 1 ? inner.IndexOf('-', 1) : -1;
                 if (separator > 0)
-                    return new RangeI(int.Parse(str0.Substring(0, separator)), int.Parse(str0.Substring(separator + 1)));
+                    return new RangeI(int.Parse(inner.Substring(0, separator)), int.Parse(inner.Substring(separator + 1)));
             }
             throw new Exception(string.Concat(new string[]
             {
