@@ -362,11 +362,11 @@ namespace BrivaVik.Signals
 			if (s.Data != null)
 			{
 				dataArray = ( data = new float[s.Data.Length] );
-				double num = s.ScaleY;
-				double num2 = s.OffsetY;
-				for ( int num3 = 0; num3 < s.Data.Length; num3 += 1 )
+				double scaleY = s.ScaleY;
+				double offsetY = s.OffsetY;
+				for ( int i = 0; i < s.Data.Length; i += 1 )
 				{
-					data[num3] = (float)(num2 + s.Data[num3] * num);
+					data[i] = (float)(offsetY + s.Data[i] * scaleY);
 				}
 
 				min = s.RangeY.Low;
@@ -382,11 +382,11 @@ namespace BrivaVik.Signals
 			if (s.Data != null)
 			{
 				dataArray = ( data = new float[s.Data.Length] );
-				double num = s.ScaleY;
-				double num2 = s.OffsetY;
-				for ( int num3 = 0; num3 < s.Data.Length; num3 += 1 )
+				double scaleY = s.ScaleY;
+				double offsetY = s.OffsetY;
+				for ( int i = 0; i < s.Data.Length; i += 1 )
 				{
-					data[num3] = (float)(num2 + s.Data[num3] * num);
+					data[i] = (float)(offsetY + s.Data[i] * scaleY);
 				}
 
 				min = s.RangeY.Low;
@@ -402,11 +402,11 @@ namespace BrivaVik.Signals
 			if (s.Data != null)
 			{
 				dataArray = ( data = new float[s.Data.Length] );
-				double num = s.ScaleY;
-				double num2 = s.OffsetY;
-				for ( int num3 = 0; num3 < s.Data.Length; num3 += 1 )
+				double scaleY = s.ScaleY;
+				double offsetY = s.OffsetY;
+				for ( int i = 0; i < s.Data.Length; i += 1 )
 				{
-					data[num3] = (float)(num2 + s.Data[num3] * num);
+					data[i] = (float)(offsetY + s.Data[i] * scaleY);
 				}
 
 				min = s.RangeY.Low;
@@ -441,14 +441,14 @@ namespace BrivaVik.Signals
 			}
 			
 			dataArray = ( data = new float[s.Data.Length] );
-			double num = s.ScaleY;
-			double num2 = s.OffsetY;
+			double scaleY = s.ScaleY;
+			double offsetY = s.OffsetY;
 			if (s.Data.Length >> 1 > 65535)
 			{
 				float[] array = new float[65536];
 				for ( int i = 0; i <= 65535; i += 1 )
 				{
-					array[i] = (float)(num2 + i * num);
+					array[i] = (float)(offsetY + i * scaleY);
 				}
 
 				for ( int j = 0; j < s.Data.Length; j += 1 )
@@ -460,7 +460,7 @@ namespace BrivaVik.Signals
 			{
 				for ( int k = 0; k < s.Data.Length; k += 1 )
 				{
-					data[k] = (float)(num2 + s.Data[k] * num);
+					data[k] = (float)(offsetY + s.Data[k] * scaleY);
 				}
 			}
 
@@ -474,11 +474,11 @@ namespace BrivaVik.Signals
 			: base( s )
 		{
 			dataArray = ( data = new float[s.Data.Length] );
-			double num = s.ScaleY;
-			double num2 = s.OffsetY;
+			double scaleY = s.ScaleY;
+			double offsetY = s.OffsetY;
 			for ( int i = 0; i < s.Data.Length; i += 1 )
 			{
-				data[i] = (float)(num2 + s.Data[i] * num);
+				data[i] = (float)(offsetY + s.Data[i] * scaleY);
 			}
 
 			RangeD rangeY = s.RangeY;
@@ -578,8 +578,8 @@ namespace BrivaVik.Signals
 			y.Offset = s.y.Offset;
 			y.Scale = s.y.Scale;
 
-			int num = end - start;
-			dataArray = ( data = new float[num] );
+			int length = end - start;
+			dataArray = ( data = new float[length] );
 			Array.Copy( s.data, start, data, 0, end - start );
 		}
 
@@ -596,36 +596,36 @@ namespace BrivaVik.Signals
 			}
 
 			x.Offset = start;
-			int num = s.ConvertX( start );
-			int num2 = s.ConvertX( end ) + 1;
-			if (num < 0)
+			int startIndex = s.ConvertX( start );
+			int endIndex = s.ConvertX( end ) + 1;
+			if (startIndex < 0)
 			{
 				throw new ArgumentOutOfRangeException( Locale.GetText( "start" ) );
 			}
 
 			x.Scale = s.x.Scale;
-			if (num2 == s.data.Length)
+			if (endIndex == s.data.Length)
 			{
-				num2 -= 1;
+				endIndex -= 1;
 			}
 
-			if (num2 >= s.data.Length)
+			if (endIndex >= s.data.Length)
 			{
 				throw new ArgumentOutOfRangeException( Locale.GetText( "end" ) );
 			}
 
-			data = new float[num2 - num];
+			data = new float[endIndex - startIndex];
 			dataArray = data;
-			int num3 = 0;
-			min = (max = s.data[num]);
+			int j = 0;
+			min = (max = s.data[startIndex]);
 			try
 			{
-				for ( int i = num; i < num2; i += 1 )
+				for ( int i = startIndex; i < endIndex; i += 1 )
 				{
-					data[num3] = s.data[i];
-					max = System.Math.Max( max, data[num3] );
-					min = System.Math.Min( min, data[num3] );
-					num3 += 1;
+					data[j] = s.data[i];
+					max = System.Math.Max( max, data[j] );
+					min = System.Math.Min( min, data[j] );
+					j += 1;
 				}
 			}
 			catch (IndexOutOfRangeException)
@@ -793,29 +793,29 @@ namespace BrivaVik.Signals
 					}
 
 					rangeY.Intersection( RangeY );
-					double num = (double)(canvas.Top - canvas.Bottom) / rangeY.Length;
-					double num2 = (double)canvas.Bottom - rangeY.Low * num;
-					if (double.IsNaN( num ) || double.IsInfinity( num ))
+					double scaleY = (double)(canvas.Top - canvas.Bottom) / rangeY.Length;
+					double offsetY = (double)canvas.Bottom - rangeY.Low * scaleY;
+					if (double.IsNaN( scaleY ) || double.IsInfinity( scaleY ))
 					{
 						throw new BrivaVikException( "Internal error: range_y.Length < 0" );
 					}
 
-					if (double.IsNaN( num2 ) || double.IsInfinity( num2 ))
+					if (double.IsNaN( offsetY ) || double.IsInfinity( offsetY ))
 					{
 						throw new BrivaVikException( "Internal error: (double.IsNaN(offset) || double.IsInfinity(offset))" );
 					}
 					
 					if (rangeI.Length > rangeI2.Length)
 					{
-						float num3 = (float)rangeI.Length / (float)rangeI2.Length;
+						float samplesPerPixel = (float)rangeI.Length / (float)rangeI2.Length;
 						if (method == DrawingMethods.MinMax)
 						{
-							int num4 = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI2.Length * rangeI.Length);
+							int lastSample = (int)(rangeI.Low + (double)(rangeI3.Low - rangeI2.Low) / rangeI2.Length * rangeI.Length);
 							for ( int i = rangeI3.Low; i <= rangeI3.High; i += 1 )
 							{
-								int num5 = num4;
-								num4 = System.Math.Min( (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI2.Length * rangeI.Length), data.Length - 1 );
-								RangeD rangeD = num2 + ArrayTools.Range( data, num5, num4 ) * num;
+								int firstSample = lastSample;
+								lastSample = System.Math.Min( (int)(rangeI.Low + (double)(i + 1 - rangeI2.Low) / rangeI2.Length * rangeI.Length), data.Length - 1 );
+								RangeD rangeD = offsetY + ArrayTools.Range( data, firstSample, lastSample ) * scaleY;
 								int low = (int)rangeD.Low;
 								int high = (int)rangeD.High;
 								if (high - low >= 2 || high - low <= -1)
@@ -831,15 +831,15 @@ namespace BrivaVik.Signals
 						}
 						if (method == DrawingMethods.Average)
 						{
-							int num4 = (int)(num3 / 2f);
+							int lastSample = (int)(samplesPerPixel / 2f);
 							int previous = 0;
-							int current = (int)(num2 + ArrayTools.Average( data, 0, num4 ) * num);
+							int current = (int)(offsetY + ArrayTools.Average( data, 0, lastSample ) * scaleY);
 							for ( int i = 1; i <= canvas.Width; i += 1 )
 							{
-								int num5 = System.Math.Min( num4, data.Length - 1 );
-								num4 = System.Math.Min( (int)(((float)i + 0.5f) * num3), data.Length - 1 );
+								int firstSample = System.Math.Min( lastSample, data.Length - 1 );
+								lastSample = System.Math.Min( (int)(((float)i + 0.5f) * samplesPerPixel), data.Length - 1 );
 								previous = current;
-								current = (int)(num2 + ArrayTools.Average( data, num5, num4 ) * num);
+								current = (int)(offsetY + ArrayTools.Average( data, firstSample, lastSample ) * scaleY);
 								g.DrawLine( pen, canvas.Left + i - 1, previous, canvas.Left + i, current );
 							}
 							return;
@@ -847,25 +847,25 @@ namespace BrivaVik.Signals
 						throw new BrivaVikException( Locale.GetText( "DrawingMethods.Best is required but not yet implemented" ) );
 					}
 					
-					double num6 = (double)canvas.Width / rangeX.Length;
-					float num7 = (float)(num6 * x.Scale);
-					int left = canvas.Left + (int)System.Math.Round( (ConvertX( rangeI.Low ) - rangeX.Low) * num6 );
+					double pixelsPerX = (double)canvas.Width / rangeX.Length;
+					float pixelsPerSample = (float)(pixelsPerX * x.Scale);
+					int left = canvas.Left + (int)System.Math.Round( (ConvertX( rangeI.Low ) - rangeX.Low) * pixelsPerX );
 					if (left > canvas.Left && rangeI.Low > 0)
 					{
 						rangeI.Low -= 1;
-						left = canvas.Left + (int)System.Math.Round( (ConvertX( rangeI.Low ) - rangeX.Low) * num6 );
+						left = canvas.Left + (int)System.Math.Round( (ConvertX( rangeI.Low ) - rangeX.Low) * pixelsPerX );
 					}
 
 					rangeI.High = System.Math.Min( data.Length - 1, rangeI.High + 1 );
-					int num8 = left;
-					int num9 = (int)(num2 + data[rangeI.Low] * num);
+					int xPixel = left;
+					int yPixel = (int)(offsetY + data[rangeI.Low] * scaleY);
 					for ( int i = 1; i < (long)rangeI.Length + 1L; i += 1 )
 					{
-						int num10 = num8;
-						num8 = left + (int)((float)i * num7);
-						int num11 = num9;
-						num9 = (int)(num2 + data[rangeI.Low + i] * num);
-						g.DrawLine( pen, num10, num11, num8, num9 );
+						int previousX = xPixel;
+						xPixel = left + (int)((float)i * pixelsPerSample);
+						int previousY = yPixel;
+						yPixel = (int)(offsetY + data[rangeI.Low + i] * scaleY);
+						g.DrawLine( pen, previousX, previousY, xPixel, yPixel );
 					}
 				}
 			}
