@@ -127,15 +127,15 @@ public class WwhObdSupportedDids
 		{
 			DetectedEcu key = item.Key;
 			stringBuilder.AppendLine(FormattableString.Invariant($"\"ECU {key.CanIdForOutgoingMessages:X3}/R{key.CanIdForIncomingMessages:X3}\""));
-			bool flag = false;
-			foreach (KeyValuePair<Did, bool> item2 in item.Value)
+			bool anyDidSupported = false;
+			foreach (KeyValuePair<Did, bool> didSupport in item.Value)
 			{
-				int key2 = (int)item2.Key;
-				if (!item2.Value)
+				int did = (int)didSupport.Key;
+				if (!didSupport.Value)
 				{
 					continue;
 				}
-				if (flag)
+				if (anyDidSupported)
 				{
 					stringBuilder.Append(", 0x");
 				}
@@ -143,10 +143,10 @@ public class WwhObdSupportedDids
 				{
 					stringBuilder.Append("0x");
 				}
-				stringBuilder.Append(FormattableString.Invariant($"{key2:X3}"));
-				flag = true;
+				stringBuilder.Append(FormattableString.Invariant($"{did:X3}"));
+				anyDidSupported = true;
 			}
-			if (flag)
+			if (anyDidSupported)
 			{
 				stringBuilder.AppendLine();
 			}
@@ -170,23 +170,23 @@ public class WwhObdSupportedDids
 
 	internal void RemoveEcusWithAllDidsSupported(List<DetectedEcu> ecusToCheck, int lastDidSupportDidToSend)
 	{
-		int num = ecusToCheck.Count - 1;
-		while (num >= 0)
+		int index = ecusToCheck.Count - 1;
+		while (index >= 0)
 		{
-			DetectedEcu detectedEcu = ecusToCheck[num];
+			DetectedEcu detectedEcu = ecusToCheck[index];
 			if (AllDidsSupported(detectedEcu, (Did)lastDidSupportDidToSend))
 			{
-				ecusToCheck.RemoveAt(num);
+				ecusToCheck.RemoveAt(index);
 			}
-			num--;
+			index--;
 		}
 	}
 
 	internal bool AllDidsSupported(DetectedEcu ecu, Did didSupportGroupZeroDid)
 	{
-		int num = (int)didSupportGroupZeroDid + 1;
-		int num2 = (int)didSupportGroupZeroDid + 32;
-		for (Did did = (Did)num; (int)did <= num2; did = (Did)((int)did + 1))
+		int firstDid = (int)didSupportGroupZeroDid + 1;
+		int lastDid = (int)didSupportGroupZeroDid + 32;
+		for (Did did = (Did)firstDid; (int)did <= lastDid; did = (Did)((int)did + 1))
 		{
 			if (this[ecu, did] == DidSupport.CheckingNotYetComplete)
 			{
@@ -202,13 +202,13 @@ public class WwhObdSupportedDids
 		{
 			return true;
 		}
-		for (int num = 62464; num <= lastDidSupportDidToSend; num += 32)
+		for (int didSupportGroupZeroDid = 62464; didSupportGroupZeroDid <= lastDidSupportDidToSend; didSupportGroupZeroDid += 32)
 		{
-			List<DetectedEcu> list = ecusToCheck.ToList();
-			RemoveEcusWithAllDidsSupported(list, num);
-			while (list.Count > 0)
+			List<DetectedEcu> ecusLeftToCheck = ecusToCheck.ToList();
+			RemoveEcusWithAllDidsSupported(ecusLeftToCheck, didSupportGroupZeroDid);
+			while (ecusLeftToCheck.Count > 0)
 			{
-				if (!DetectAvailableDidsForEcusUsingSupportForSameDid(list, num))
+				if (!DetectAvailableDidsForEcusUsingSupportForSameDid(ecusLeftToCheck, didSupportGroupZeroDid))
 				{
 					return false;
 				}
@@ -225,17 +225,17 @@ public class WwhObdSupportedDids
 		}
 		try
 		{
-			List<DetectedEcu> list2 = ecusToCheckThatAreSupportedTheseDidsUnknown.ToList();
+			List<DetectedEcu> requestedEcus = ecusToCheckThatAreSupportedTheseDidsUnknown.ToList();
 			_selectedProtocol.ClearIncomingMessageQueue();
-			List<PassThruMessage> list = new List<PassThruMessage>();
-			bool flag = false;
-			while (ecusToCheckThatAreSupportedTheseDidsUnknown.Count > 0 && !flag)
+			List<PassThruMessage> receivedMessages = new List<PassThruMessage>();
+			bool bufferFull = false;
+			while (ecusToCheckThatAreSupportedTheseDidsUnknown.Count > 0 && !bufferFull)
 			{
-				int num = ecusToCheckThatAreSupportedTheseDidsUnknown.Count - 1;
-				DetectedEcu detectedEcu = ecusToCheckThatAreSupportedTheseDidsUnknown[num];
+				int index = ecusToCheckThatAreSupportedTheseDidsUnknown.Count - 1;
+				DetectedEcu detectedEcu = ecusToCheckThatAreSupportedTheseDidsUnknown[index];
 				if (this[detectedEcu, (Did)didSupportGroupZeroDid] != DidSupport.Supported && didSupportGroupZeroDid != 62464)
 				{
-					ecusToCheckThatAreSupportedTheseDidsUnknown.RemoveAt(num);
+					ecusToCheckThatAreSupportedTheseDidsUnknown.RemoveAt(index);
 					continue;
 				}
 				CanAddress txAddress = new CanAddress(detectedEcu.IdSize, detectedEcu.CanIdForOutgoingMessages);
@@ -243,17 +243,17 @@ public class WwhObdSupportedDids
 				try
 				{
 					_selectedProtocol.SendMessage(requestMessage, 156u, false);
-					ecusToCheckThatAreSupportedTheseDidsUnknown.RemoveAt(num);
-					list2.Add(detectedEcu);
+					ecusToCheckThatAreSupportedTheseDidsUnknown.RemoveAt(index);
+					requestedEcus.Add(detectedEcu);
 				}
 				catch (J2534BufferFullException)
 				{
-					flag = true;
+					bufferFull = true;
 				}
-				CaptureReceivedMessages(list);
+				CaptureReceivedMessages(receivedMessages);
 			}
-			ReadRemainingMessages(list);
-			ParseMessagesReceived(list2, list, didSupportGroupZeroDid);
+			ReadRemainingMessages(receivedMessages);
+			ParseMessagesReceived(requestedEcus, receivedMessages, didSupportGroupZeroDid);
 			return true;
 		}
 		catch (Exception e)
@@ -286,8 +286,8 @@ public class WwhObdSupportedDids
 	private void ReadRemainingMessages(List<PassThruMessage> allReceivedMessagesInProtocol)
 	{
 		J2534MessageReader messageReader = _selectedProtocol.GetMessageReader(156u);
-		bool flag = false;
-		while (!flag)
+		bool noMoreMessages = false;
+		while (!noMoreMessages)
 		{
 			PassThruMessage? passThruMessage = messageReader.ReadMessage();
 			if (passThruMessage.HasValue)
@@ -296,54 +296,54 @@ public class WwhObdSupportedDids
 			}
 			else
 			{
-				flag = true;
+				noMoreMessages = true;
 			}
 		}
 	}
 
 	private void ParseMessagesReceived(List<DetectedEcu> ecusToCheckThatAreSupportedTheseDidsUnknown, List<PassThruMessage> allReceivedMessagesInProtocol, int didSupportGroupZeroDid)
 	{
-		foreach (PassThruMessage passThruMessage2 in allReceivedMessagesInProtocol)
+		foreach (PassThruMessage message in allReceivedMessagesInProtocol)
 		{
-			if (passThruMessage2.Data.Length < 11)
+			if (message.Data.Length < 11)
 			{
 				continue;
 			}
-			byte serviceId = passThruMessage2.Data[4];
-			int num = passThruMessage2.Data[5] * 256 + passThruMessage2.Data[6];
+			byte serviceId = message.Data[4];
+			int respondedDid = message.Data[5] * 256 + message.Data[6];
 			if (serviceId != 0x62)
 			{
 				continue;
 			}
-			if (num != didSupportGroupZeroDid)
+			if (respondedDid != didSupportGroupZeroDid)
 			{
 				continue;
 			}
-			uint? value = passThruMessage2.ReceivedMessageCanId;
-			DetectedEcu detectedEcu = ecusToCheckThatAreSupportedTheseDidsUnknown.Find((DetectedEcu ecu) => ecu.IdSize == passThruMessage2.ReceivedMessageCanIdSize && ecu.CanIdForIncomingMessages == value);
+			uint? value = message.ReceivedMessageCanId;
+			DetectedEcu detectedEcu = ecusToCheckThatAreSupportedTheseDidsUnknown.Find((DetectedEcu ecu) => ecu.IdSize == message.ReceivedMessageCanIdSize && ecu.CanIdForIncomingMessages == value);
 			if (detectedEcu != null)
 			{
-				byte[] array = new byte[4];
-				Array.Copy(passThruMessage2.Data, 7, array, 0, array.Length);
-				MarkDidsInGroupAsSupportedByNow(detectedEcu, (Did)didSupportGroupZeroDid, array);
+				byte[] diagnosticSupportBytes = new byte[4];
+				Array.Copy(message.Data, 7, diagnosticSupportBytes, 0, diagnosticSupportBytes.Length);
+				MarkDidsInGroupAsSupportedByNow(detectedEcu, (Did)didSupportGroupZeroDid, diagnosticSupportBytes);
 			}
 		}
 	}
 
 	private void MarkDidsInGroupAsSupportedByNow(DetectedEcu detectedEcu, Did didSupportGroupZeroDid, byte[] diagnosticSupportBytes)
 	{
-		int num = (int)didSupportGroupZeroDid + 1;
-		int num2 = (int)didSupportGroupZeroDid + 32;
-		int num3 = 0;
-		for (Did did = (Did)num; (int)did <= num2; did = (Did)((int)did + 1))
+		int firstDid = (int)didSupportGroupZeroDid + 1;
+		int lastDid = (int)didSupportGroupZeroDid + 32;
+		int bitIndex = 0;
+		for (Did did = (Did)firstDid; (int)did <= lastDid; did = (Did)((int)did + 1))
 		{
-			bool num4 = ByteExtensions.BitIsSet(diagnosticSupportBytes, num3, BitOrder.Bit0IsHighBitOfIndex0);
-			this[detectedEcu, did] = ((!num4) ? DidSupport.Unsupported : DidSupport.Supported);
-			if (IsSupportCheckingDid(did) && !num4)
+			bool isSupported = ByteExtensions.BitIsSet(diagnosticSupportBytes, bitIndex, BitOrder.Bit0IsHighBitOfIndex0);
+			this[detectedEcu, did] = ((!isSupported) ? DidSupport.Unsupported : DidSupport.Supported);
+			if (IsSupportCheckingDid(did) && !isSupported)
 			{
 				SetSupportRange(detectedEcu, (Did)((int)did + 1), (Did)LastSupportCheckingDid, DidSupport.Unsupported);
 			}
-			num3++;
+			bitIndex++;
 		}
 	}
 }
