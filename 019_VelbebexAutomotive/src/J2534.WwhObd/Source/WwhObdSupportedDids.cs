@@ -202,7 +202,7 @@ public class WwhObdSupportedDids
 		{
 			return true;
 		}
-		for (int didSupportGroupZeroDid = 62464; didSupportGroupZeroDid <= lastDidSupportDidToSend; didSupportGroupZeroDid += 32)
+		for (int didSupportGroupZeroDid = FirstSupportCheckingDid; didSupportGroupZeroDid <= lastDidSupportDidToSend; didSupportGroupZeroDid += GapBetweenSupportCheckingDids)
 		{
 			List<DetectedEcu> ecusLeftToCheck = ecusToCheck.ToList();
 			RemoveEcusWithAllDidsSupported(ecusLeftToCheck, didSupportGroupZeroDid);
@@ -233,7 +233,7 @@ public class WwhObdSupportedDids
 			{
 				int index = ecusToCheckThatAreSupportedTheseDidsUnknown.Count - 1;
 				DetectedEcu detectedEcu = ecusToCheckThatAreSupportedTheseDidsUnknown[index];
-				if (this[detectedEcu, (Did)didSupportGroupZeroDid] != DidSupport.Supported && didSupportGroupZeroDid != 62464)
+				if (this[detectedEcu, (Did)didSupportGroupZeroDid] != DidSupport.Supported && didSupportGroupZeroDid != FirstSupportCheckingDid)
 				{
 					ecusToCheckThatAreSupportedTheseDidsUnknown.RemoveAt(index);
 					continue;
