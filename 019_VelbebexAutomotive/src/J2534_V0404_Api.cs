@@ -96,30 +96,26 @@ internal sealed class J2534InterfaceApi : IVehicleCommunicationInterfaceApi
                 using RegistryKey vendorNode = vendorsNode.OpenSubKey(vendorKeyName);
                 if (vendorNode is not null)
                 {
-                    string text = Convert.ToString(vendorNode.GetValue("DEVICE_ID"), CultureInfo.InvariantCulture);
-                    if (text is null)
+                    string deviceId = Convert.ToString(vendorNode.GetValue("DEVICE_ID"), CultureInfo.InvariantCulture);
+                    if (deviceId is null)
                     {
-                        text = string.Empty;
+                        deviceId = string.Empty;
                     }
-                    string deviceId = text;
-                    string text2 = Convert.ToString(vendorNode.GetValue("DEVICE_NAME"), CultureInfo.InvariantCulture);
-                    if (text2 is null)
+                    string deviceName = Convert.ToString(vendorNode.GetValue("DEVICE_NAME"), CultureInfo.InvariantCulture);
+                    if (deviceName is null)
                     {
-                        text2 = string.Empty;
+                        deviceName = string.Empty;
                     }
-                    string deviceName = text2;
-                    string text3 = Convert.ToString(vendorNode.GetValue("FUNCTION_LIBRARY"), CultureInfo.InvariantCulture);
-                    if (text3 is null)
+                    string functionLibrary = Convert.ToString(vendorNode.GetValue("FUNCTION_LIBRARY"), CultureInfo.InvariantCulture);
+                    if (functionLibrary is null)
                     {
-                        text3 = string.Empty;
+                        functionLibrary = string.Empty;
                     }
-                    string functionLibrary = text3;
-                    string text4 = Convert.ToString(vendorNode.GetValue("VENDOR"), CultureInfo.InvariantCulture);
-                    if (text4 is null)
+                    string vendor = Convert.ToString(vendorNode.GetValue("VENDOR"), CultureInfo.InvariantCulture);
+                    if (vendor is null)
                     {
-                        text4 = string.Empty;
+                        vendor = string.Empty;
                     }
-                    string vendor = text4;
                     J2534InterfaceDescriptor descriptor = 
                         new J2534InterfaceDescriptor(
                             vendorKeyName, deviceId, deviceName, functionLibrary, vendor, devicesAt32BitHive);

@@ -18,20 +18,17 @@ public class Iso15765AdvancedConfiguration : Iso15765ConfigurationBase
 		OtherRequestsToConfirmVehicleConnection = new List<CustomConnectionConfirmationPidRequest>(source.OtherRequestsToConfirmVehicleConnection.Count);
 		foreach (var item in source.OtherRequestsToConfirmVehicleConnection)
 		{
-			CustomConnectionConfirmationPidRequest customConnectionConfirmationPidRequest = new CustomConnectionConfirmationPidRequest(item);
-			OtherRequestsToConfirmVehicleConnection.Add(customConnectionConfirmationPidRequest);
+			OtherRequestsToConfirmVehicleConnection.Add(new CustomConnectionConfirmationPidRequest(item));
 		}
 		AcceptedMessages = new List<AcceptedMessagesFilter>(source.AcceptedMessages.Count);
 		foreach (var acceptedMessage in source.AcceptedMessages)
 		{
-			AcceptedMessagesFilter item2 = new AcceptedMessagesFilter(acceptedMessage);
-			AcceptedMessages.Add(item2);
+			AcceptedMessages.Add(new AcceptedMessagesFilter(acceptedMessage));
 		}
 		PidRedirections = new List<PidRequestRedirection>(source.PidRedirections.Count);
 		foreach (var pidRedirection in source.PidRedirections)
 		{
-			PidRequestRedirection item3 = new PidRequestRedirection(pidRedirection);
-			PidRedirections.Add(item3);
+			PidRedirections.Add(new PidRequestRedirection(pidRedirection));
 		}
 	}
 
