@@ -47,8 +47,8 @@ public static class SignalExtensions
     float[] data = dataSignal.Data;
     for (int index1 = 0; index1 < data.Length; ++index1)
     {
-      float num1 = dataSignal.Data[index1];
-      if ((double) num1 > 0.0)
+      float sectionStartValue = dataSignal.Data[index1];
+      if ((double) sectionStartValue > 0.0)
       {
         int index2 = -1;
         for (int index3 = index1 + 1; index3 < data.Length; ++index3)
@@ -61,18 +61,18 @@ public static class SignalExtensions
         }
         if (index2 == -1)
           index2 = data.Length - 1;
-        int num2 = index2 - index1;
-        if (num2 > 0)
+        int gapLength = index2 - index1;
+        if (gapLength > 0)
         {
-          float num3 = 1f / num2;
-          float low = num1;
+          float step = 1f / gapLength;
+          float low = sectionStartValue;
           float high = data[index2];
-          for (int index4 = 0; index4 < num2; ++index4)
+          for (int index4 = 0; index4 < gapLength; ++index4)
           {
-            float inv = num3 * index4;
+            float inv = step * index4;
             data[index1 + index4] = resampleMethod(low, high, inv);
           }
-          index1 += num2 - 1;
+          index1 += gapLength - 1;
         }
       }
     }
