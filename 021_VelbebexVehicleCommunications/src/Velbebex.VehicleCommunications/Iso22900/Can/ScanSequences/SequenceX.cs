@@ -356,13 +356,13 @@ internal sealed class ProtocolDeterminer : IScanSequence
         }
 
         var number = BitConverter.ToInt32(comparison);
-        var num1 = (number & device.ParameterIdentifiers[AcceptanceId.ResponseId].IdentifierMask) > 0;
-        var num2 = (number & device.ParameterIdentifiers[AcceptanceId.Iso27145RelatedResponseId].IdentifierMask) > 0;
+        var matchesResponseIdMask = (number & device.ParameterIdentifiers[AcceptanceId.ResponseId].IdentifierMask) > 0;
+        var matchesIso27145RelatedMask = (number & device.ParameterIdentifiers[AcceptanceId.Iso27145RelatedResponseId].IdentifierMask) > 0;
         var ret = false;
 
         var j1939 = device.ParameterIdentifiers[AcceptanceId.ResponseId];
         
-        if (j1939.UniqueResponseIdentifier == uint.MaxValue && num1)
+        if (j1939.UniqueResponseIdentifier == uint.MaxValue && matchesResponseIdMask)
         {
             j1939.UniqueResponseIdentifier = id;
             ret = true;
@@ -370,7 +370,7 @@ internal sealed class ProtocolDeterminer : IScanSequence
 
         var i27145Related = device.ParameterIdentifiers[AcceptanceId.Iso27145RelatedResponseId];
 
-        if (i27145Related.UniqueResponseIdentifier == uint.MaxValue && num2)
+        if (i27145Related.UniqueResponseIdentifier == uint.MaxValue && matchesIso27145RelatedMask)
         {
             i27145Related.UniqueResponseIdentifier = id;
             ret = true;
@@ -396,9 +396,9 @@ internal sealed class ProtocolDeterminer : IScanSequence
         }
 
         var number = BitConverter.ToInt32(comparison);
-        var num = (number & device.ParameterIdentifiers[AcceptanceId.J1939ResponseId].IdentifierMask) > 0;
+        var matchesJ1939ResponseIdMask = (number & device.ParameterIdentifiers[AcceptanceId.J1939ResponseId].IdentifierMask) > 0;
 
-        if (device.ParameterIdentifiers[AcceptanceId.J1939ResponseId].UniqueResponseIdentifier != uint.MaxValue || !num)
+        if (device.ParameterIdentifiers[AcceptanceId.J1939ResponseId].UniqueResponseIdentifier != uint.MaxValue || !matchesJ1939ResponseIdMask)
         {
             return false;
         }
