@@ -66,15 +66,15 @@ namespace Velbebex.Automotive.OBD.Commands
                 case ObdiiProtocol.Iso15765_29bit:
                     try
                     {
-                        int flag = 0;
+                        int byteIndex = 0;
                         var list = new List<byte>();
                         var resp = response;
                         for (int i = 0; i < resp.Length; i++)
                         {
                             var b = resp[i];
-                            if (flag > 1)
+                            if (byteIndex > 1)
                             {
-                                if (flag == 2)
+                                if (byteIndex == 2)
                                 {
                                     if (b != 1)
                                         list.Add(b);
@@ -84,7 +84,7 @@ namespace Velbebex.Automotive.OBD.Commands
                                     list.Add(b);
                                 }
                             }
-                            flag++;
+                            byteIndex++;
                         }
                         var str = Encoding.ASCII.GetString(list.ToArray());
                         Result = str;
