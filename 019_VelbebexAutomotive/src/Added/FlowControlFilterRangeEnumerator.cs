@@ -13,14 +13,14 @@ public sealed partial class FlowControlFilterRangeEnumerator
     }
 
     // Makes the filter of the sequences' present addresses the current one.
-    private bool avx()
+    private bool SetCurrentFromSequences()
     {
         Current = new AcceptedMessagesFilter(acceptedResponseSequence.GetCounter(), flowControlSequence.GetCounter(), canIdSize);
         return true;
     }
 
     // Moves both sequences to their next address; false once either is past its end.
-    private bool avy()
+    private bool AdvanceSequences()
     {
         return acceptedResponseSequence.Advance() & flowControlSequence.Advance();
     }

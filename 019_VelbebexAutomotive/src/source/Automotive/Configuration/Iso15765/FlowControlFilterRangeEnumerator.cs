@@ -58,22 +58,22 @@ public sealed partial class FlowControlFilterRangeEnumerator : global::System.Co
         {
             do
             {
-                if (this.avx())
+                if (this.SetCurrentFromSequences())
                 {
                     return true;
                 }
             }
-            while (this.avy());
+            while (this.AdvanceSequences());
             return false;
         }
         do
         {
-            if (!this.avy())
+            if (!this.AdvanceSequences())
             {
                 return false;
             }
         }
-        while (!this.avx());
+        while (!this.SetCurrentFromSequences());
         return true;
     }
 
