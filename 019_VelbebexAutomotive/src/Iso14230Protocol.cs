@@ -33,10 +33,10 @@ internal sealed partial class Iso14230Protocol : J2534Protocol
         Connection vehicleTypeConnection)
     {
         var error = passThruApi.Connect(
-            (uint)deviceId,
+            deviceId,
             (uint)J2534ProtocolId.Iso14230,
             (uint)0,
-            (uint)0U, out uint channelId);
+            0U, out uint channelId);
 
         if ((int)error != 0)
             return new J2534VciProtocolConnection(null, error);

@@ -33,7 +33,7 @@ internal sealed partial class Iso9141Protocol : J2534Protocol
         Connection vehicleTypeConnection)
     {
         var error = passThruApi.Connect(
-            (uint)deviceId,
+            deviceId,
             (uint)J2534ProtocolId.Iso9141,
             (uint)0,
             (uint)IntTable.bai(191), out uint channelId);

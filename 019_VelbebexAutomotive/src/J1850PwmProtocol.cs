@@ -33,7 +33,7 @@ internal sealed partial class J1850PwmProtocol : J2534Protocol
         Connection vehicleTypeConnection)
     {
         var error = passThruApi.Connect(
-            (uint)deviceId,
+            deviceId,
             (uint)J2534ProtocolId.J1850Pwm,
             (uint)0,
             (uint)IntTable.bai(191), out uint channelId);

@@ -57,7 +57,7 @@ namespace Velbebex.Automotive.DSP
             Array.Copy(values, output, values.Length);
             for (i = 0; i < output.Length; i++)
             {
-                output[i] = (float)Math.Abs(values[i]);
+                output[i] = Math.Abs(values[i]);
             }
             return output;
         }

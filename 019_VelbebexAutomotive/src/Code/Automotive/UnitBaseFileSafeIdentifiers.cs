@@ -196,7 +196,7 @@ public static class UnitBaseFileSafeIdentifiers
     /// <returns>True if the unit type has been properly registered and can be identified, false if it has not.</returns>
     public static bool IdentifierExistsForType(Type type)
     {
-        return ((int?)GetIdentifierForType(type)).HasValue;
+        return GetIdentifierForType(type).HasValue;
     }
 
     /// <summary>
