@@ -1211,10 +1211,10 @@ internal sealed partial class FloatingContainer
                 {
                     if (CanResize)
                     {
-                        var num = Body.ActualWidth + newSize.Width - ActualWidth;
-                        num = num < BodyMinWidth ? BodyMinWidth : num;
-                        bodyPreviousWidth = num;
-                        Body.Width = num;
+                        var bodyWidth = Body.ActualWidth + newSize.Width - ActualWidth;
+                        bodyWidth = bodyWidth < BodyMinWidth ? BodyMinWidth : bodyWidth;
+                        bodyPreviousWidth = bodyWidth;
+                        Body.Width = bodyWidth;
                     }
 
                     left = Origin;
@@ -1238,10 +1238,10 @@ internal sealed partial class FloatingContainer
                 {
                     if (CanResize)
                     {
-                        var num2 = Body.ActualHeight + newSize.Height - ActualHeight;
-                        num2 = num2 < BodyMinHeight ? BodyMinHeight : num2;
-                        bodyPreviousHeight = num2;
-                        Body.Height = num2;
+                        var bodyHeight = Body.ActualHeight + newSize.Height - ActualHeight;
+                        bodyHeight = bodyHeight < BodyMinHeight ? BodyMinHeight : bodyHeight;
+                        bodyPreviousHeight = bodyHeight;
+                        Body.Height = bodyHeight;
                     }
 
                     top = Origin;
@@ -1294,10 +1294,10 @@ internal sealed partial class FloatingContainer
                 {
                     if (CanResize)
                     {
-                        var num = Body.ActualWidth + _parent.ActualWidth - ActualWidth;
-                        num = num < BodyMinWidth ? BodyMinWidth : num;
-                        bodyPreviousWidth = num;
-                        Body.Width = num;
+                        var bodyWidth = Body.ActualWidth + _parent.ActualWidth - ActualWidth;
+                        bodyWidth = bodyWidth < BodyMinWidth ? BodyMinWidth : bodyWidth;
+                        bodyPreviousWidth = bodyWidth;
+                        Body.Width = bodyWidth;
                     }
 
                     _x = Origin;
@@ -1307,10 +1307,10 @@ internal sealed partial class FloatingContainer
                 {
                     if (CanResize)
                     {
-                        var num2 = Body.ActualHeight + _parent.ActualHeight - ActualHeight;
-                        num2 = num2 < BodyMinHeight ? BodyMinHeight : num2;
-                        bodyPreviousHeight = num2;
-                        Body.Height = num2;
+                        var bodyHeight = Body.ActualHeight + _parent.ActualHeight - ActualHeight;
+                        bodyHeight = bodyHeight < BodyMinHeight ? BodyMinHeight : bodyHeight;
+                        bodyPreviousHeight = bodyHeight;
+                        Body.Height = bodyHeight;
                     }
 
                     _y = Origin;
@@ -1356,10 +1356,10 @@ internal sealed partial class FloatingContainer
                         {
                             if (CanResize)
                             {
-                                var num = Body.ActualWidth + _parent.ActualWidth - ActualWidth;
-                                num = num < BodyMinWidth ? BodyMinWidth : num;
-                                bodyPreviousWidth = num;
-                                Body.Width = num;
+                                var bodyWidth = Body.ActualWidth + _parent.ActualWidth - ActualWidth;
+                                bodyWidth = bodyWidth < BodyMinWidth ? BodyMinWidth : bodyWidth;
+                                bodyPreviousWidth = bodyWidth;
+                                Body.Width = bodyWidth;
                             }
 
                             left = Origin;
@@ -1386,10 +1386,10 @@ internal sealed partial class FloatingContainer
                     {
                         if (CanResize)
                         {
-                            var num = Body.ActualHeight + _parent.ActualHeight - ActualHeight;
-                            num = num < BodyMinHeight ? BodyMinHeight : num;
-                            bodyPreviousHeight = num;
-                            Body.Height = num;
+                            var bodyHeight = Body.ActualHeight + _parent.ActualHeight - ActualHeight;
+                            bodyHeight = bodyHeight < BodyMinHeight ? BodyMinHeight : bodyHeight;
+                            bodyPreviousHeight = bodyHeight;
+                            Body.Height = bodyHeight;
                         }
 
                         top = Origin;
@@ -1596,21 +1596,21 @@ internal sealed partial class FloatingContainer
 
         var x = Margin;
         var marginTop = x.Top;
-        var num = Body.ActualHeight;
+        var bodyHeight = Body.ActualHeight;
 
         if (a.VerticalChange >= Origin)
         {
-            num -= a.VerticalChange;
+            bodyHeight -= a.VerticalChange;
 
-            if (num < BodyMinHeight)
+            if (bodyHeight < BodyMinHeight)
             {
-                _verticalOverflow = BodyMinHeight - num;
-                num = BodyMinHeight;
+                _verticalOverflow = BodyMinHeight - bodyHeight;
+                bodyHeight = BodyMinHeight;
             }
             else
                 _verticalOverflow = Origin;
 
-            marginTop += Body.ActualHeight - num;
+            marginTop += Body.ActualHeight - bodyHeight;
         }
         else
         {
@@ -1624,15 +1624,15 @@ internal sealed partial class FloatingContainer
                 _verticalOverflow = Origin;
             var minimumTop = Math.Max(TopMargin - TopMarginOffset, -1);
             marginTop = marginTop > minimumTop ? marginTop : minimumTop;
-            var num2 = num;
+            var previousBodyHeight = bodyHeight;
             x = Margin;
-            num = num2 + (x.Top - marginTop);
+            bodyHeight = previousBodyHeight + (x.Top - marginTop);
         }
 
         x = Margin;
         Margin = new Thickness(x.Left, marginTop, Origin, Origin);
-        bodyPreviousHeight = num;
-        Body.Height = num;
+        bodyPreviousHeight = bodyHeight;
+        Body.Height = bodyHeight;
     }
 
     /// <summary>
@@ -1656,7 +1656,7 @@ internal sealed partial class FloatingContainer
             return;
         }
 
-        var num = Body.ActualWidth + a.HorizontalChange;
+        var bodyWidth = Body.ActualWidth + a.HorizontalChange;
 
         if (a.HorizontalChange >= Origin)
         {
@@ -1667,22 +1667,22 @@ internal sealed partial class FloatingContainer
             {
                 x = Margin;
                 var available = _parent.ActualWidth - x.Left - ActualWidth;
-                num = Body.ActualWidth + available;
+                bodyWidth = Body.ActualWidth + available;
                 _horizontalOverflow = a.HorizontalChange - available;
             }
             else
                 _horizontalOverflow = Origin;
         }
-        else if (num < BodyMinWidth)
+        else if (bodyWidth < BodyMinWidth)
         {
-            _horizontalOverflow = a.HorizontalChange + num - BodyMinWidth;
-            num = BodyMinWidth;
+            _horizontalOverflow = a.HorizontalChange + bodyWidth - BodyMinWidth;
+            bodyWidth = BodyMinWidth;
         }
         else
             _horizontalOverflow = Origin;
 
-        bodyPreviousWidth = num;
-        Body.Width = num;
+        bodyPreviousWidth = bodyWidth;
+        Body.Width = bodyWidth;
     }
 
     /// <summary>
@@ -1706,7 +1706,7 @@ internal sealed partial class FloatingContainer
             return;
         }
 
-        var num = Body.ActualHeight + a.VerticalChange;
+        var bodyHeight = Body.ActualHeight + a.VerticalChange;
 
         if (a.VerticalChange >= Origin)
         {
@@ -1717,22 +1717,22 @@ internal sealed partial class FloatingContainer
             {
                 x = Margin;
                 var available = _parent.ActualHeight - x.Top - ActualHeight;
-                num = Body.ActualHeight + available;
+                bodyHeight = Body.ActualHeight + available;
                 _verticalOverflow = a.VerticalChange - available;
             }
             else
                 _verticalOverflow = Origin;
         }
-        else if (num < BodyMinHeight)
+        else if (bodyHeight < BodyMinHeight)
         {
-            _verticalOverflow = a.VerticalChange + num - BodyMinHeight;
-            num = BodyMinHeight;
+            _verticalOverflow = a.VerticalChange + bodyHeight - BodyMinHeight;
+            bodyHeight = BodyMinHeight;
         }
         else
             _verticalOverflow = Origin;
 
-        bodyPreviousHeight = num;
-        Body.Height = num;
+        bodyPreviousHeight = bodyHeight;
+        Body.Height = bodyHeight;
     }
 
     /// <summary>
@@ -1755,21 +1755,21 @@ internal sealed partial class FloatingContainer
 
         var x = Margin;
         var marginLeft = x.Left;
-        var num = Body.ActualWidth;
+        var bodyWidth = Body.ActualWidth;
 
         if (a.HorizontalChange >= Origin)
         {
-            num -= a.HorizontalChange;
+            bodyWidth -= a.HorizontalChange;
 
-            if (num < BodyMinWidth)
+            if (bodyWidth < BodyMinWidth)
             {
-                _horizontalOverflow = BodyMinWidth - num;
-                num = BodyMinWidth;
+                _horizontalOverflow = BodyMinWidth - bodyWidth;
+                bodyWidth = BodyMinWidth;
             }
             else
                 _horizontalOverflow = Origin;
 
-            marginLeft += Body.ActualWidth - num;
+            marginLeft += Body.ActualWidth - bodyWidth;
         }
         else
         {
@@ -1782,16 +1782,16 @@ internal sealed partial class FloatingContainer
             else
                 _horizontalOverflow = Origin;
 
-            var num2 = num;
+            var previousBodyWidth = bodyWidth;
             x = Margin;
-            num = num2 + (x.Left - marginLeft);
+            bodyWidth = previousBodyWidth + (x.Left - marginLeft);
         }
 
         _x = _x > Unset ? marginLeft : Unset;
         x = Margin;
         Margin = new Thickness(marginLeft, x.Top, Origin, Origin);
-        bodyPreviousWidth = num;
-        Body.Width = num;
+        bodyPreviousWidth = bodyWidth;
+        Body.Width = bodyWidth;
     }
 
     /// <summary>

@@ -96,19 +96,19 @@ internal static class TextEllipsis
 	/// <returns>The shortened content of the original text to fit the control</returns>
 	public static string TrimTextToWidth(string aLabelContent, double aLabelWidth, Typeface aLabelTypefaceSettings, double aLabelFontSize, EllipsisPosition anEllipsisPosition, CultureInfo aCurrentCulture)
 	{
-		string text = aLabelContent + StringTable.GetString(57201);
-		double num = aLabelWidth + ValueTable.GetDouble(3);
-		while (num > aLabelWidth && aLabelContent != text)
+		string previousContent = aLabelContent + StringTable.GetString(57201);
+		double textWidth = aLabelWidth + ValueTable.GetDouble(3);
+		while (textWidth > aLabelWidth && aLabelContent != previousContent)
 		{
-			text = aLabelContent;
-			string text2 = StringExtension.RemoveCharsFromString(aLabelContent, anEllipsisPosition, ValueTable.GetInt(4));
-			aLabelContent = text2 == null ? null : text2.Trim();
+			previousContent = aLabelContent;
+			string shortenedContent = StringExtension.RemoveCharsFromString(aLabelContent, anEllipsisPosition, ValueTable.GetInt(4));
+			aLabelContent = shortenedContent == null ? null : shortenedContent.Trim();
 			FormattedText formattedText = new FormattedText(aLabelContent, aCurrentCulture, (FlowDirection)ValueTable.GetInt(1), aLabelTypefaceSettings, aLabelFontSize, Brushes.Black, new NumberSubstitution(), (TextFormattingMode)ValueTable.GetInt(1), ValueTable.GetDouble(3))
 			{
 				MaxLineCount = ValueTable.GetInt(4)
 			};
 			formattedText.SetFontSize(aLabelFontSize);
-			num = formattedText.Width;
+			textWidth = formattedText.Width;
 		}
 		return aLabelContent;
 	}

@@ -319,20 +319,20 @@ internal sealed partial class ViewportGridView : Canvas
     private Point CalculateSplitterPosition(ViewportGridSplitterView splitterView)
     {
         bool isHorizontal = splitterView.IsHorizontal;
-        int num = (isHorizontal ? CanvasSize.Width : CanvasSize.Height);
-        double num2 = ViewportSizeConverter.Map(ValueTable.GetDouble(3), num, splitterView.AxisRatio);
-        double num3 = (isHorizontal ? num2 : ValueTable.GetDouble(2));
-        double num4 = (isHorizontal ? ValueTable.GetDouble(2) : num2);
+        int canvasLength = (isHorizontal ? CanvasSize.Width : CanvasSize.Height);
+        double splitterOffset = ViewportSizeConverter.Map(ValueTable.GetDouble(3), canvasLength, splitterView.AxisRatio);
+        double x = (isHorizontal ? splitterOffset : ValueTable.GetDouble(2));
+        double y = (isHorizontal ? ValueTable.GetDouble(2) : splitterOffset);
         if (isHorizontal)
         {
-            num3 -= SplitSizeOffset;
+            x -= SplitSizeOffset;
         }
         else
         {
-            num4 -= SplitSizeOffset;
+            y -= SplitSizeOffset;
         }
 
-        return new Point(num3, num4);
+        return new Point(x, y);
     }
 
     private static void RelocateOnCanvas(UIElement elem, Point p)
@@ -362,20 +362,20 @@ internal sealed partial class ViewportGridView : Canvas
 
     private void RenderViewports(IEnumerable? viewportVms)
     {
-        ViewportViewModel[]? array = viewportVms?.OfType<ViewportViewModel>().ToArray();
-        if (array == null || array.Length < ValueTable.GetInt(4))
+        ViewportViewModel[]? viewModels = viewportVms?.OfType<ViewportViewModel>().ToArray();
+        if (viewModels == null || viewModels.Length < ValueTable.GetInt(4))
         {
             return;
         }
 
-        ViewportViewModel[] array2 = array;
-        ViewportView[] array3 = array2.Select((ViewportViewModel datacontext) => new ViewportView
+        ViewportViewModel[] array2 = viewModels;
+        ViewportView[] views = array2.Select((ViewportViewModel datacontext) => new ViewportView
         {
             DataContext = datacontext
         }).ToArray();
-        for (int i = ValueTable.GetInt(1); i < array3.Length; i += ValueTable.GetInt(4))
+        for (int i = ValueTable.GetInt(1); i < views.Length; i += ValueTable.GetInt(4))
         {
-            ViewportView viewportView = array3[i];
+            ViewportView viewportView = views[i];
             base.Children.Add(viewportView);
             Panel.SetZIndex(viewportView, ValueTable.GetInt(4));
         }
@@ -410,54 +410,54 @@ internal sealed partial class ViewportGridView : Canvas
             .ToArray();
         Velbebex.Common.Types.Drawing.Point lm = fitted.Location;
         Size ll = fitted.Span;
-        int[] array = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.Y).ToArray();
-        int[] array2 = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.X).ToArray();
-        int[] array3 = _dataContext.VerticalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
-        int[] array4 = _dataContext.HorizontalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
+        int[] rowsOfViewports = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.Y).ToArray();
+        int[] columnsOfViewports = base.Children.OfType<ViewportView>().Select((ViewportView x) => x.Location.X).ToArray();
+        int[] draggableVerticalSplitters = _dataContext.VerticalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
+        int[] draggableHorizontalSplitters = _dataContext.HorizontalSplitters.Where((ViewportGridSplitterViewModel x) => x.CanDrag).Select((ViewportGridSplitterViewModel x) => x.Index).ToArray();
         Velbebex.Common.Types.Drawing.Point viewport = fitted.Location;
-        bool flag = ViewportSplitterHelper.IsSplitterAbove(viewport.Y, array, array3);
+        bool isSplitAbove = ViewportSplitterHelper.IsSplitterAbove(viewport.Y, rowsOfViewports, draggableVerticalSplitters);
         viewport = fitted.Location;
-        bool isSplitBelow = ViewportSplitterHelper.IsSplitterBelow(viewport.Y, array, array3);
+        bool isSplitBelow = ViewportSplitterHelper.IsSplitterBelow(viewport.Y, rowsOfViewports, draggableVerticalSplitters);
         viewport = fitted.Location;
-        bool isSplitLeft = ViewportSplitterHelper.IsSplitterToLeft(viewport.X, array2, array4);
+        bool isSplitLeft = ViewportSplitterHelper.IsSplitterToLeft(viewport.X, columnsOfViewports, draggableHorizontalSplitters);
         viewport = fitted.Location;
-        bool isSplitRight = ViewportSplitterHelper.IsSplitterToRight(viewport.X, array2, array4);
-        double num11 = Math.Min(GetOffsetValue(lm.X, ll.Width, splitterPositions), ValueTable.GetDouble(3));
-        double num12 = Math.Max(GetValueAtIndex(lm.X, splitterPositions), ValueTable.GetDouble(2));
-        double num13 = Math.Max(GetValueAtIndex(lm.Y, splitterPositions2), ValueTable.GetDouble(2));
-        double num14 = Math.Min(GetOffsetValue(lm.Y, ll.Height, splitterPositions2), ValueTable.GetDouble(3));
-        double num15 = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Width, num12);
-        double num16 = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Height, num13);
-        double num17 = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Width, num11 - num12);
-        double num18 = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Height, num14 - num13);
-        double num19 = (isSplitLeft ? SplitSizeOffset : ValueTable.GetDouble(2));
-        double num20 = (flag ? SplitSizeOffset : ValueTable.GetDouble(2));
-        Canvas.SetLeft(fitted, num15 + num19);
-        Canvas.SetTop(fitted, num16 + num20);
-        double num21 = ValueTable.GetDouble(2);
-        double num22 = ValueTable.GetDouble(2);
-        if (flag)
+        bool isSplitRight = ViewportSplitterHelper.IsSplitterToRight(viewport.X, columnsOfViewports, draggableHorizontalSplitters);
+        double right = Math.Min(GetOffsetValue(lm.X, ll.Width, splitterPositions), ValueTable.GetDouble(3));
+        double left = Math.Max(GetValueAtIndex(lm.X, splitterPositions), ValueTable.GetDouble(2));
+        double top = Math.Max(GetValueAtIndex(lm.Y, splitterPositions2), ValueTable.GetDouble(2));
+        double bottom = Math.Min(GetOffsetValue(lm.Y, ll.Height, splitterPositions2), ValueTable.GetDouble(3));
+        double canvasLeft = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Width, left);
+        double canvasTop = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Height, top);
+        double canvasWidth = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Width, right - left);
+        double canvasHeight = ViewportSizeConverter.Map(ValueTable.GetDouble(3), CanvasSize.Height, bottom - top);
+        double leftOffset = (isSplitLeft ? SplitSizeOffset : ValueTable.GetDouble(2));
+        double topOffset = (isSplitAbove ? SplitSizeOffset : ValueTable.GetDouble(2));
+        Canvas.SetLeft(fitted, canvasLeft + leftOffset);
+        Canvas.SetTop(fitted, canvasTop + topOffset);
+        double heightAdjustment = ValueTable.GetDouble(2);
+        double widthAdjustment = ValueTable.GetDouble(2);
+        if (isSplitAbove)
         {
-            num21 -= SplitSizeOffset;
+            heightAdjustment -= SplitSizeOffset;
         }
 
         if (isSplitBelow)
         {
-            num21 -= SplitSizeOffset;
+            heightAdjustment -= SplitSizeOffset;
         }
 
         if (isSplitLeft)
         {
-            num22 -= SplitSizeOffset;
+            widthAdjustment -= SplitSizeOffset;
         }
 
         if (isSplitRight)
         {
-            num22 -= SplitSizeOffset;
+            widthAdjustment -= SplitSizeOffset;
         }
 
-        fitted.Width = Math.Abs(num17 + num22);
-        fitted.Height = Math.Abs(num18 + num21);
+        fitted.Width = Math.Abs(canvasWidth + widthAdjustment);
+        fitted.Height = Math.Abs(canvasHeight + heightAdjustment);
     }
 
     private void RemoveViewports(IEnumerable? viewportVms)
