@@ -368,8 +368,7 @@ internal sealed partial class ViewportGridView : Canvas
             return;
         }
 
-        ViewportViewModel[] array2 = viewModels;
-        ViewportView[] views = array2.Select((ViewportViewModel datacontext) => new ViewportView
+        ViewportView[] views = viewModels.Select((ViewportViewModel datacontext) => new ViewportView
         {
             DataContext = datacontext
         }).ToArray();
