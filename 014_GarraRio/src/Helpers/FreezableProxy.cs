@@ -49,14 +49,14 @@ internal sealed class FreezableProxy : Freezable
 	static FreezableProxy()
 	{
 		ParameterExpression parameterExpression = Expression.Parameter(typeof(FreezableProxy), StringTable.GetString(53254));
-		MemberExpression body = Expression.Property((Expression)(object)parameterExpression, typeof(FreezableProxy).GetMethod("get_Data0", Type.EmptyTypes));
+		MemberExpression body = Expression.Property(parameterExpression, typeof(FreezableProxy).GetMethod("get_Data0", Type.EmptyTypes));
 		ParameterExpression[] array = new ParameterExpression[ValueTable.GetInt(4)];
 		array[ValueTable.GetInt(1)] = parameterExpression;
-		Data0Property = DependencyProperty.Register(Velbebex.MVVM.Extensions.ExpressionExtensions.GetPropertyNameFromTypedExpression<FreezableProxy>(Expression.Lambda<Func<FreezableProxy, object>>((Expression)(object)body, array)), typeof(object), typeof(FreezableProxy), new PropertyMetadata((PropertyChangedCallback)null));
+		Data0Property = DependencyProperty.Register(Velbebex.MVVM.Extensions.ExpressionExtensions.GetPropertyNameFromTypedExpression<FreezableProxy>(Expression.Lambda<Func<FreezableProxy, object>>(body, array)), typeof(object), typeof(FreezableProxy), new PropertyMetadata((PropertyChangedCallback)null));
 		ParameterExpression parameterExpression2 = Expression.Parameter(typeof(FreezableProxy), StringTable.GetString(53254));
-		MemberExpression body2 = Expression.Property((Expression)(object)parameterExpression2, typeof(FreezableProxy).GetMethod("get_Data1", Type.EmptyTypes));
+		MemberExpression body2 = Expression.Property(parameterExpression2, typeof(FreezableProxy).GetMethod("get_Data1", Type.EmptyTypes));
 		ParameterExpression[] array2 = new ParameterExpression[ValueTable.GetInt(4)];
 		array2[ValueTable.GetInt(1)] = parameterExpression2;
-		Data1Property = DependencyProperty.Register(Velbebex.MVVM.Extensions.ExpressionExtensions.GetPropertyNameFromTypedExpression<FreezableProxy>(Expression.Lambda<Func<FreezableProxy, object>>((Expression)(object)body2, array2)), typeof(object), typeof(FreezableProxy), new PropertyMetadata((PropertyChangedCallback)null));
+		Data1Property = DependencyProperty.Register(Velbebex.MVVM.Extensions.ExpressionExtensions.GetPropertyNameFromTypedExpression<FreezableProxy>(Expression.Lambda<Func<FreezableProxy, object>>(body2, array2)), typeof(object), typeof(FreezableProxy), new PropertyMetadata((PropertyChangedCallback)null));
 	}
 }
