@@ -434,9 +434,9 @@ namespace Velbebex.Devices
                 {
                     if (RateLimits.Excludes(value))
                         throw new ArgumentOutOfRangeException("value", "value cannot be excluded from RateLimits");
-                    short num = RateToIndex(value);
-                    if (GetRateCode() != num)
-                        SetRateIndex(num);
+                    short index = RateToIndex(value);
+                    if (GetRateCode() != index)
+                        SetRateIndex(index);
                 }
             }
 
@@ -476,9 +476,9 @@ namespace Velbebex.Devices
                 return rateIndex;
             }
 
-            private void SetRateIndex(short _rateIndex)
+            private void SetRateIndex(short index)
             {
-                rateIndex = _rateIndex;
+                rateIndex = index;
             }
 
             private RangeI GetAggregationLimits()
@@ -488,16 +488,16 @@ namespace Velbebex.Devices
 
             private RangeS GetTimebase()
             {
-                int num = 0;
+                int enabledChannelCount = 0;
                 if (device.channels.Length != 0 && device.channels[0].Enabled)
-                    num++;
+                    enabledChannelCount++;
                 if (device.channels.Length > 1 && device.channels[1].Enabled)
-                    num++;
+                    enabledChannelCount++;
                 if (device.channels.Length > 2 && device.channels[2].Enabled)
-                    num++;
+                    enabledChannelCount++;
                 if (device.channels.Length > 3 && device.channels[3].Enabled)
-                    num++;
-                short num2 = num switch
+                    enabledChannelCount++;
+                short fastestTimebase = enabledChannelCount switch
                 {
                     0 => 0,
                     1 => 0,
@@ -506,8 +506,8 @@ namespace Velbebex.Devices
                     4 => 2,
                     _ => throw new InvalidOperationException()
                 };
-                short num3 = 31;
-                return new RangeS(num2, num3);
+                short slowestTimebase = 31;
+                return new RangeS(fastestTimebase, slowestTimebase);
             }
 
             public void Set(double sampleRateInHz, long count)
@@ -526,12 +526,12 @@ namespace Velbebex.Devices
 
             private short RateToIndex(double rate)
             {
-                short num = (short)Math.Round(Math.Log(device.capabilities.MaxSamplingRateBlock / rate, 2.0));
+                short index = (short)Math.Round(Math.Log(device.capabilities.MaxSamplingRateBlock / rate, 2.0));
                 if (double.IsNaN(rate))
                     return GetTimebase().Low;
-                if (num < GetTimebase().Low)
+                if (index < GetTimebase().Low)
                     return GetTimebase().Low;
-                return num;
+                return index;
             }
         }
 
@@ -722,8 +722,8 @@ namespace Velbebex.Devices
         {
             get
             {
-                TryGetUnitInfo(new DriverHandle(0), out string text, UnitInfoKey.Driver);
-                return VersionUtilities.ParseVersion(text);
+                TryGetUnitInfo(new DriverHandle(0), out string versionText, UnitInfoKey.Driver);
+                return VersionUtilities.ParseVersion(versionText);
             }
         }
 
@@ -798,11 +798,11 @@ namespace Velbebex.Devices
 
         private int GetEnabledChannelCount()
         {
-            int num = 0;
+            int enabledCount = 0;
             for (int i = 0; i < channels.Length; i++)
                 if (channels[i].Enabled)
-                    num++;
-            return num;
+                    enabledCount++;
+            return enabledCount;
         }
 
         public AsyncOpenResult<PS3000> BeginOpen()
@@ -832,8 +832,8 @@ namespace Velbebex.Devices
             try
             {
                 model = int.Parse(DriverGetNodeComponent(UnitInfoKey.Calibration), CultureInfo.InvariantCulture);
-                string[] array = DriverGetNodeComponent(UnitInfoKey.Variant2).Split('/');
-                info = new VelbebexDeviceInformation("Velbebex Technology", model.ToString(CultureInfo.InvariantCulture), string.Empty, array[0], array[1], "Velbebex PS" + model.ToString());
+                string[] batchAndSerial = DriverGetNodeComponent(UnitInfoKey.Variant2).Split('/');
+                info = new VelbebexDeviceInformation("Velbebex Technology", model.ToString(CultureInfo.InvariantCulture), string.Empty, batchAndSerial[0], batchAndSerial[1], "Velbebex PS" + model.ToString());
             }
             catch (Exception)
             {
@@ -892,12 +892,12 @@ namespace Velbebex.Devices
                 return;
             try
             {
-                bool flag = false;
+                bool responding = false;
                 lock (BaseDevice.DriverLock)
                 {
-                    flag = (bool)NativeMethods.FlashLed(Handle);
+                    responding = (bool)NativeMethods.FlashLed(Handle);
                 }
-                if (!flag)
+                if (!responding)
                     State = DeviceStates.Offline;
             }
             catch (Exception ex)
@@ -1114,9 +1114,9 @@ namespace Velbebex.Devices
             CheckAndSetDriverResultData();
             if (_state == DeviceStates.Running)
                 throw new ConverterBusyException();
-            int num = channels.Length;
+            int channelCount = channels.Length;
             short[][] buffers = new short[4][];
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < channelCount; i++)
             {
                 if (channels[i].Enabled)
                     buffers[i] = new short[tb.Count];
@@ -1149,20 +1149,20 @@ namespace Velbebex.Devices
                 }
                 Tracer.WriteWarning($"Probably something went wrong while acquiring data. Driver status: {status}");
             }
-            SignalS[] array = new SignalS[channels.Length];
-            double num3 = 1.0 / tb.Rate;
-            for (int j = 0; j < num; j++)
+            SignalS[] signals = new SignalS[channels.Length];
+            double sampleInterval = 1.0 / tb.Rate;
+            for (int j = 0; j < channelCount; j++)
             {
                 if (channels[j].Enabled)
                 {
-                    SignalS signalS = new SignalS(received, num3, channels[j].Range.Length / 65534.0, buffers[j]);
+                    SignalS signalS = new SignalS(received, sampleInterval, channels[j].Range.Length / 65534.0, buffers[j]);
                     ((Signal)signalS).UnitX = StaticUnits.Time;
                     ((Signal)signalS).UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalS);
-                    array[j] = signalS;
+                    signals[j] = signalS;
                 }
             }
-            return array;
+            return signals;
         }
 
         [Obsolete("Used only by Modes.LegacyStreaming, which is obsolete.")]
@@ -1171,8 +1171,8 @@ namespace Velbebex.Devices
             CheckHandlePresence();
             if (mode != StreamingMode.Legacy)
                 throw new ConverterException("Unexpected call to RetrieveLegacyStreamedData");
-            int num = channels.Length;
-            for (int i = 0; i < num; i++)
+            int channelCount = channels.Length;
+            for (int i = 0; i < channelCount; i++)
             {
                 if (channels[i].Enabled)
                     streamingDataA[i] = new short[tb.Count];
@@ -1191,19 +1191,19 @@ namespace Velbebex.Devices
             {
                 HandleException(ex);
             }
-            SignalS[] array = new SignalS[num];
-            double num3 = 1.0 / tb.Rate;
-            for (int j = 0; j < num; j++)
+            SignalS[] signals = new SignalS[channelCount];
+            double sampleInterval = 1.0 / tb.Rate;
+            for (int j = 0; j < channelCount; j++)
             {
                 if (channels[j].Enabled)
                 {
-                    SignalS signalS = new SignalS(received, num3, channels[j].Range.Length / 65534.0, streamingDataA[j]);
+                    SignalS signalS = new SignalS(received, sampleInterval, channels[j].Range.Length / 65534.0, streamingDataA[j]);
                     ((Signal)signalS).UnitX = StaticUnits.Time;
                     ((Signal)signalS).UnitY = StaticUnits.Voltage;
-                    array[j] = signalS;
+                    signals[j] = signalS;
                 }
             }
-            return array;
+            return signals;
         }
 
         private Signal[] RetrieveStreamedDataV2()
@@ -1211,13 +1211,13 @@ namespace Velbebex.Devices
             CheckAndSetDriverResultData();
             if (mode != StreamingMode.Streaming)
                 throw new ConverterException("Invalid call to RetrieveStreamedDataV2");
-            short num = 0;
-            Signal[] array = new Signal[channels.Length];
+            short lastValuesResult = 0;
+            Signal[] signals = new Signal[channels.Length];
             try
             {
                 lock (BaseDevice.DriverLock)
                 {
-                    num = NativeMethods.GetStreamingLastValues(Handle, callbackStreamingNoAggregation);
+                    lastValuesResult = NativeMethods.GetStreamingLastValues(Handle, callbackStreamingNoAggregation);
                 }
             }
             catch (Exception ex)
@@ -1228,61 +1228,61 @@ namespace Velbebex.Devices
                 StopCapture();
             if (tb.Aggregation == 1)
             {
-                double num2 = 1.0 / tb.Rate;
-                for (int i = 0; i < array.Length; i++)
+                double sampleInterval = 1.0 / tb.Rate;
+                for (int i = 0; i < signals.Length; i++)
                 {
                     if (!channels[i].Enabled)
                         continue;
                     SignalS signalS;
                     short[] streamingDataA0 = null;
-                    if (num > 0)
+                    if (lastValuesResult > 0)
                         streamingDataA0 = streamingDataA[i];
                     if (streamingDataA0 != null)
                     {
-                        signalS = new SignalS(streamingDataA0, num2, channels[i].Range.Length / 65534.0);
+                        signalS = new SignalS(streamingDataA0, sampleInterval, channels[i].Range.Length / 65534.0);
                         streamingDataA[i] = null;
                     }
                     else
-                        signalS = new SignalS(Array.Empty<short>(), num2, channels[i].Range.Length / 65534.0);
+                        signalS = new SignalS(Array.Empty<short>(), sampleInterval, channels[i].Range.Length / 65534.0);
                     ((Signal)signalS).UnitX = StaticUnits.Time;
                     ((Signal)signalS).UnitY = StaticUnits.Voltage;
                     channels[i].Probe?.ConvertI(signalS);
-                    array[i] = signalS;
+                    signals[i] = signalS;
                 }
             }
             else
             {
-                double num3 = 1.0 / tb.Rate * tb.Aggregation;
-                for (int j = 0; j < array.Length; j++)
+                double sampleInterval = 1.0 / tb.Rate * tb.Aggregation;
+                for (int j = 0; j < signals.Length; j++)
                 {
                     if (!channels[j].Enabled)
                         continue;
                     SignalRS signalRS;
                     RangeS[] streamingDataR0 = null;
-                    if (num > 0)
+                    if (lastValuesResult > 0)
                         streamingDataR0 = streamingDataR[j];
                     if (streamingDataR0 != null)
                     {
-                        signalRS = new SignalRS(streamingDataR0, num3, channels[j].Range.Length / 65534.0);
+                        signalRS = new SignalRS(streamingDataR0, sampleInterval, channels[j].Range.Length / 65534.0);
                         streamingDataR[j] = null;
                     }
                     else
-                        signalRS = new SignalRS(Array.Empty<RangeS>(), num3, channels[j].Range.Length / 65534.0);
+                        signalRS = new SignalRS(Array.Empty<RangeS>(), sampleInterval, channels[j].Range.Length / 65534.0);
                     ((Signal)signalRS).UnitX = StaticUnits.Time;
                     ((Signal)signalRS).UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalRS);
-                    array[j] = signalRS;
+                    signals[j] = signalRS;
                 }
             }
-            return array;
+            return signals;
         }
 
         private Signal[] RetrieveSingleBufferedData()
         {
             CheckHandlePresence();
-            int num = channels.Length;
+            int channelCount = channels.Length;
             short[][] buffers = new short[4][];
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < channelCount; i++)
             {
                 if (channels[i].Enabled)
                     buffers[i] = new short[tb.Count];
@@ -1290,32 +1290,32 @@ namespace Velbebex.Devices
             while (_state == DeviceStates.Running)
                 Thread.Sleep(0);
             uint received = 0u;
-            double num2 = trigger.Source is NoTriggerTriggerSource ? 0.0 : trigger.Delay * 30000.0;
+            double startTime = trigger.Source is NoTriggerTriggerSource ? 0.0 : trigger.Delay * 30000.0;
             try
             {
                 lock (BaseDevice.DriverLock)
                 {
-                    received = NativeMethods.GetStreamingValuesNoAggregation(Handle, ref num2, buffers[0], buffers[1], buffers[2], buffers[3], out _, out _, out _, (uint)tb.Count);
+                    received = NativeMethods.GetStreamingValuesNoAggregation(Handle, ref startTime, buffers[0], buffers[1], buffers[2], buffers[3], out _, out _, out _, (uint)tb.Count);
                 }
             }
             catch (Exception ex)
             {
                 HandleException(ex);
             }
-            double num3 = 1.0 / tb.Rate;
-            SignalS[] array = new SignalS[channels.Length];
+            double sampleInterval = 1.0 / tb.Rate;
+            SignalS[] signals = new SignalS[channels.Length];
             for (int j = 0; j < channels.Length; j++)
             {
                 if (channels[j].Enabled)
                 {
-                    SignalS signalS = new SignalS((int)Math.Min((long)received, tb.Count), num3, channels[j].Range.High / 32767.0, buffers[j]);
+                    SignalS signalS = new SignalS((int)Math.Min((long)received, tb.Count), sampleInterval, channels[j].Range.High / 32767.0, buffers[j]);
                     ((Signal)signalS).UnitX = StaticUnits.Time;
                     ((Signal)signalS).UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalS);
-                    array[j] = signalS;
+                    signals[j] = signalS;
                 }
             }
-            return array;
+            return signals;
         }
 
         private unsafe void PS3000_GetStreamingValuesNoAggregation(short** overviewBuffers, short overflow, uint triggeredAt, short triggered, short autoStop, uint valueCount)
@@ -1392,9 +1392,9 @@ namespace Velbebex.Devices
                         value = (bool)NativeMethods.SetChannel(Handle, Definitions.Channel.ChannelB, (BOOL)channels[1].Enabled, (BOOL)(channels[1].GetCouplings() == ChannelCouplings.DcCoupling), channels[1].GetChannelRange());
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    HandleException(ex2);
+                    HandleException(ex);
                 }
                 if (!value)
                     throw new ConverterException("Unexpected error while configuring the probe");
@@ -1407,9 +1407,9 @@ namespace Velbebex.Devices
                             value = (bool)NativeMethods.SetChannel(Handle, Definitions.Channel.ChannelC, (BOOL)channels[2].Enabled, (BOOL)(channels[2].GetCouplings() == ChannelCouplings.DcCoupling), channels[2].GetChannelRange());
                         }
                     }
-                    catch (Exception ex3)
+                    catch (Exception ex)
                     {
-                        HandleException(ex3);
+                        HandleException(ex);
                     }
                     if (!value)
                         throw new ConverterException("Unexpected error while configuring the probe");
@@ -1422,9 +1422,9 @@ namespace Velbebex.Devices
                                 value = (bool)NativeMethods.SetChannel(Handle, Definitions.Channel.ChannelD, (BOOL)channels[3].Enabled, (BOOL)(channels[3].GetCouplings() == ChannelCouplings.DcCoupling), channels[3].GetChannelRange());
                             }
                         }
-                        catch (Exception ex4)
+                        catch (Exception ex)
                         {
-                            HandleException(ex4);
+                            HandleException(ex);
                         }
                         if (!value)
                             throw new ConverterException("Unexpected error while configuring the probe");
@@ -1441,9 +1441,9 @@ namespace Velbebex.Devices
                         timebaseValue = (bool)NativeMethods.GetTimebase(Handle, tb.GetRateCode(), (int)tb.Count, out _, out _, 1, out _);
                     }
                 }
-                catch (Exception ex5)
+                catch (Exception ex)
                 {
-                    HandleException(ex5);
+                    HandleException(ex);
                 }
                 if (!timebaseValue)
                     throw new ConverterException("Unexpected error while invoking PS3000_GetTimebase");
@@ -1457,9 +1457,9 @@ namespace Velbebex.Devices
                     value = (bool)NativeMethods.SetTrigger(Handle, PS3000TriggerIndex(), PS3000TriggerThreshold(), direction, delay, (short)(trigger.AutoTrigger * 1000.0));
                 }
             }
-            catch (Exception ex6)
+            catch (Exception ex)
             {
-                HandleException(ex6);
+                HandleException(ex);
             }
             if (!value)
                 throw new ConverterException("Unexpected error while invoking PS3000_Trigger");
@@ -1467,12 +1467,12 @@ namespace Velbebex.Devices
 
         private short TriggerDelayCompensation()
         {
-            double num = -(100.0 * trigger.Delay / (tb.Count / tb.Rate));
-            if (num < -100.0)
+            double delayPercent = -(100.0 * trigger.Delay / (tb.Count / tb.Rate));
+            if (delayPercent < -100.0)
                 throw new ConverterException("trigger delay is out of range");
-            if (num > 100.0)
+            if (delayPercent > 100.0)
                 throw new ConverterException("trigger delay is out of range");
-            return (short)num;
+            return (short)delayPercent;
         }
 
         private short PS3000TriggerThreshold()
@@ -1541,7 +1541,7 @@ namespace Velbebex.Devices
 
         private void PS3000RunStreaming()
         {
-            bool flag = false;
+            bool started = false;
             try
             {
                 stopUnsafely = false;
@@ -1567,14 +1567,14 @@ namespace Velbebex.Devices
                 bool autoStop = captureMode == CaptureMode.OnePass || !(trigger.Source is NoTriggerTriggerSource);
                 lock (BaseDevice.DriverLock)
                 {
-                    flag = (bool)NativeMethods.RunStreamingNs(Handle, sampleInterval, units, (uint)tb.Count, (BOOL)autoStop, (uint)(captureMode == CaptureMode.OnePass ? tb.Count : tb.Aggregation), (uint)Math.Max(1, captureMode == CaptureMode.OnePass ? 1 : tb.Count / tb.Aggregation));
+                    started = (bool)NativeMethods.RunStreamingNs(Handle, sampleInterval, units, (uint)tb.Count, (BOOL)autoStop, (uint)(captureMode == CaptureMode.OnePass ? tb.Count : tb.Aggregation), (uint)Math.Max(1, captureMode == CaptureMode.OnePass ? 1 : tb.Count / tb.Aggregation));
                 }
             }
             catch (Exception ex)
             {
                 HandleException(ex);
             }
-            if (!flag)
+            if (!started)
             {
                 CheckAndSetDriverResultData();
                 throw new ArgumentOutOfRangeException();

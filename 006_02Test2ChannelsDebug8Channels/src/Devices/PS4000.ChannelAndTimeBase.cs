@@ -21,10 +21,10 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
     /// </summary>
     public sealed partial class PS4000Channel : IChannel, ITriggerSource, IProbeSource
     {
-        internal PS4000Channel(PS4000 @this, int dalChannel, String aChannelName)
+        internal PS4000Channel(PS4000 device, int dalChannel, String aChannelName)
         {
             builtInProbes = Array.Empty<IProbe>();
-            this.owner = @this;
+            this.owner = device;
             channelIndex = dalChannel;
             this.name = aChannelName;
             availableRanges = voltageRanges;
@@ -39,17 +39,17 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
             {
                 try
                 {
-                    StandardDriverStatusCode dalCallResult = DriverApi.HasCurrentSource(@this.Handle, (Channel)dalChannel, out short enum1);
+                    StandardDriverStatusCode dalCallResult = DriverApi.HasCurrentSource(device.Handle, (Channel)dalChannel, out short hasCurrentSource);
                     if (dalCallResult != VELBEBEX_OK && dalCallResult != LOG_CHANNEL_DISABLED)
                     {
                         Tracer.WriteError(
-                            $"PS4000.PS4000Channel({@this}, channel={dalChannel}) - PS4000_SetHardwareTrigger(handle, channel, &maxEnum) = {dalCallResult} ({(int)dalCallResult})");
+                            $"PS4000.PS4000Channel({device}, channel={dalChannel}) - PS4000_SetHardwareTrigger(handle, channel, &maxEnum) = {dalCallResult} ({(int)dalCallResult})");
                     }
 
-                    if (enum1 != 0)
+                    if (hasCurrentSource != 0)
                     {
                         Tracer.WriteInfo(
-                            $"PS4000.PS4000Channel({@this}, channel={dalChannel}) - Found Built In Probes (Optical and Value)");
+                            $"PS4000.PS4000Channel({device}, channel={dalChannel}) - Found Built In Probes (Optical and Value)");
                         builtInProbes = new IProbe[]
                         {
                             new BuiltInProbe(PS4000Probes.VibrationSensor),

@@ -14,17 +14,17 @@ public sealed unsafe partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEP
         EnsureHandleValid();
         try
         {
-            int bs = 0;
+            int timeIndisposed = 0;
             lock (DriverLock)
             {
-                State = CheckStatus(DriverApi.RunBlock(Handle, timeBase.GetPreTriggerSamples(), timeBase.GetPostTriggerSamples(), timeBase.GetRateCode(), timeBase.GetUnitCode(), out bs, DriverParameter, channelSettings, IntPtr.Zero)) == StandardDriverStatusCode.Ok ? DeviceStates.Running : DeviceStates.Ready;
+                State = CheckStatus(DriverApi.RunBlock(Handle, timeBase.GetPreTriggerSamples(), timeBase.GetPostTriggerSamples(), timeBase.GetRateCode(), timeBase.GetUnitCode(), out timeIndisposed, DriverParameter, channelSettings, IntPtr.Zero)) == StandardDriverStatusCode.Ok ? DeviceStates.Running : DeviceStates.Ready;
             }
         }
         catch (ConverterException)
         {
             throw;
         }
-        catch (Exception at) { HandleDriverException(at); }
+        catch (Exception ex) { HandleDriverException(ex); }
     }
 }
 
