@@ -101,22 +101,22 @@ public static class ControlExtensions {
         }
     }
 
-    private static IEnumerable<T> GetAllControls<T>(Control a, List<Control>? b = null) where T : Control {
-        b ??= [];
-        foreach(Control control in a.Controls) {
+    private static IEnumerable<T> GetAllControls<T>(Control parent, List<Control>? found = null) where T : Control {
+        found ??= [];
+        foreach(Control control in parent.Controls) {
             if(control is T) {
-                b.Add(control);
+                found.Add(control);
             }
             if(control.Controls.Count > 0) {
-                GetAllControls<T>(control, b);
+                GetAllControls<T>(control, found);
             }
         }
 
-        return b.Cast<T>();
+        return found.Cast<T>();
     }
 
-    private static object? GetPropertyValueOrNull(object? a, string b) {
-        var propInfo = a!.GetType().GetProperty(b);
-        return propInfo is null ? null : propInfo.GetValue(a, null);
+    private static object? GetPropertyValueOrNull(object? instance, string propertyName) {
+        var propInfo = instance!.GetType().GetProperty(propertyName);
+        return propInfo is null ? null : propInfo.GetValue(instance, null);
     }
 }
