@@ -11,8 +11,8 @@ public readonly struct LineNumber
     public static LineNumber operator -(LineNumber left, LineNumber right) => new(left.Value - right.Value);
     public static LineNumber operator -(LineNumber value) => new(-value.Value);
     public static bool operator !=(LineNumber left, LineNumber right) => left.Value != right.Value;
-    public static LineNumber operator %(LineNumber left, int right) => (int)(left.Value % right);
-    public static LineNumber operator %(LineNumber left, LineNumber right) => (int)(left.Value % right.Value);
+    public static LineNumber operator %(LineNumber left, int right) => left.Value % right;
+    public static LineNumber operator %(LineNumber left, LineNumber right) => left.Value % right.Value;
     public static LineNumber operator *(LineNumber left, LineNumber right) => new(left.Value * right.Value);
     public static LineNumber operator /(LineNumber value, int divisor) => new(value.Value / divisor);
     public static LineNumber operator +(LineNumber value) => new(value.Value);

@@ -11,8 +11,8 @@ public readonly struct ManagedThreadId
     public static ManagedThreadId operator -(ManagedThreadId left, ManagedThreadId right) => new(left.Value - right.Value);
     public static ManagedThreadId operator -(ManagedThreadId value) => new(-value.Value);
     public static bool operator !=(ManagedThreadId left, ManagedThreadId right) => left.Value != right.Value;
-    public static ManagedThreadId operator %(ManagedThreadId left, int right) => (int)(left.Value % right);
-    public static ManagedThreadId operator %(ManagedThreadId left, ManagedThreadId right) => (int)(left.Value % right.Value);
+    public static ManagedThreadId operator %(ManagedThreadId left, int right) => left.Value % right;
+    public static ManagedThreadId operator %(ManagedThreadId left, ManagedThreadId right) => left.Value % right.Value;
     public static ManagedThreadId operator *(ManagedThreadId left, ManagedThreadId right) => new(left.Value * right.Value);
     public static ManagedThreadId operator /(ManagedThreadId value, int divisor) => new(value.Value / divisor);
     public static ManagedThreadId operator +(ManagedThreadId value) => new(value.Value);

@@ -11,8 +11,8 @@ public readonly struct TimeStampTicks
     public static TimeStampTicks operator -(TimeStampTicks left, TimeStampTicks right) => new(left.Value - right.Value);
     public static TimeStampTicks operator -(TimeStampTicks value) => new(-value.Value);
     public static bool operator !=(TimeStampTicks left, TimeStampTicks right) => left.Value != right.Value;
-    public static TimeStampTicks operator %(TimeStampTicks left, long right) => (long)(left.Value % right);
-    public static TimeStampTicks operator %(TimeStampTicks left, TimeStampTicks right) => (long)(left.Value % right.Value);
+    public static TimeStampTicks operator %(TimeStampTicks left, long right) => left.Value % right;
+    public static TimeStampTicks operator %(TimeStampTicks left, TimeStampTicks right) => left.Value % right.Value;
     public static TimeStampTicks operator *(TimeStampTicks left, TimeStampTicks right) => new(left.Value * right.Value);
     public static TimeStampTicks operator /(TimeStampTicks value, long divisor) => new(value.Value / divisor);
     public static TimeStampTicks operator +(TimeStampTicks value) => new(value.Value);
