@@ -14,6 +14,6 @@ public class BooleanComparisonConverter : IValueConverter
 
   public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
   {
-    return !(value is bool flag && flag) ? (object)Binding.DoNothing : parameter;
+    return !(value is bool flag && flag) ? Binding.DoNothing : parameter;
   }
 }
