@@ -1156,8 +1156,8 @@ namespace Velbebex.Devices
                 if (channels[j].Enabled)
                 {
                     SignalS signalS = new SignalS(received, sampleInterval, channels[j].Range.Length / 65534.0, buffers[j]);
-                    ((Signal)signalS).UnitX = StaticUnits.Time;
-                    ((Signal)signalS).UnitY = StaticUnits.Voltage;
+                    signalS.UnitX = StaticUnits.Time;
+                    signalS.UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalS);
                     signals[j] = signalS;
                 }
@@ -1198,8 +1198,8 @@ namespace Velbebex.Devices
                 if (channels[j].Enabled)
                 {
                     SignalS signalS = new SignalS(received, sampleInterval, channels[j].Range.Length / 65534.0, streamingDataA[j]);
-                    ((Signal)signalS).UnitX = StaticUnits.Time;
-                    ((Signal)signalS).UnitY = StaticUnits.Voltage;
+                    signalS.UnitX = StaticUnits.Time;
+                    signalS.UnitY = StaticUnits.Voltage;
                     signals[j] = signalS;
                 }
             }
@@ -1244,8 +1244,8 @@ namespace Velbebex.Devices
                     }
                     else
                         signalS = new SignalS(Array.Empty<short>(), sampleInterval, channels[i].Range.Length / 65534.0);
-                    ((Signal)signalS).UnitX = StaticUnits.Time;
-                    ((Signal)signalS).UnitY = StaticUnits.Voltage;
+                    signalS.UnitX = StaticUnits.Time;
+                    signalS.UnitY = StaticUnits.Voltage;
                     channels[i].Probe?.ConvertI(signalS);
                     signals[i] = signalS;
                 }
@@ -1268,8 +1268,8 @@ namespace Velbebex.Devices
                     }
                     else
                         signalRS = new SignalRS(Array.Empty<RangeS>(), sampleInterval, channels[j].Range.Length / 65534.0);
-                    ((Signal)signalRS).UnitX = StaticUnits.Time;
-                    ((Signal)signalRS).UnitY = StaticUnits.Voltage;
+                    signalRS.UnitX = StaticUnits.Time;
+                    signalRS.UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalRS);
                     signals[j] = signalRS;
                 }
@@ -1309,8 +1309,8 @@ namespace Velbebex.Devices
                 if (channels[j].Enabled)
                 {
                     SignalS signalS = new SignalS((int)Math.Min((long)received, tb.Count), sampleInterval, channels[j].Range.High / 32767.0, buffers[j]);
-                    ((Signal)signalS).UnitX = StaticUnits.Time;
-                    ((Signal)signalS).UnitY = StaticUnits.Voltage;
+                    signalS.UnitX = StaticUnits.Time;
+                    signalS.UnitY = StaticUnits.Voltage;
                     channels[j].Probe?.ConvertI(signalS);
                     signals[j] = signalS;
                 }
@@ -1547,7 +1547,7 @@ namespace Velbebex.Devices
                 stopUnsafely = false;
                 SIUnit interval = new SIUnit(1.0 / tb.Rate);
                 Definitions.ReportedTimeUnits units = Definitions.ReportedTimeUnits.NanoSeconds;
-                uint sampleInterval = (uint)Math.Round(((Unit)interval).Value * interval.Prefix.InvScale * 1000.0);
+                uint sampleInterval = (uint)Math.Round(interval.Value * interval.Prefix.InvScale * 1000.0);
                 if (interval.Prefix != SIPrefix.Micro)
                 {
                     if (interval.Prefix == SIPrefix.Nano)

@@ -163,7 +163,7 @@ namespace Velbebex.Devices
 			{
 				try
 				{
-					((VelbebexEvent)deviceSeriesEvent).Dispose();
+					deviceSeriesEvent.Dispose();
 					deviceSeriesEvent = null;
 				}
 				catch (global::System.Exception)

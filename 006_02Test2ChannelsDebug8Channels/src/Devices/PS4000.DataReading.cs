@@ -52,7 +52,7 @@ namespace Velbebex.Devices
 		        }
 
 		        SIUnit interval = new SIUnit(IntegerLookup.aar(3) / timeBase.Rate);
-		        sampleInterval = (uint)Math.Round(((Unit)interval).Value * interval.Prefix.InvScale * IntegerLookup.aar(6));
+		        sampleInterval = (uint)Math.Round(interval.Value * interval.Prefix.InvScale * IntegerLookup.aar(6));
 		        if (interval.Prefix == SIPrefix.Micro)
 		        {
 		            timeUnits = Definitions.ReportedTimeUnits.NanoSeconds;
@@ -295,7 +295,7 @@ namespace Velbebex.Devices
 		            if (shortBuffers[i].First != null)
 		                s = new SignalS(shortBuffers[i].First, sampleInterval, resolution);
 		            else
-		                s = new SignalS((int) 0, sampleInterval, resolution);
+		                s = new SignalS(0, sampleInterval, resolution);
 		            s.UnitX = StaticUnits.Time;
 		            s.UnitY = StaticUnits.Voltage;
 		            var probe = channels[i].Probe;
@@ -325,7 +325,7 @@ namespace Velbebex.Devices
 		                s = new SignalRS(r, sampleInterval, resolution);
 		            }
 		            else
-		                s = new SignalRS((int) 0, sampleInterval, resolution);
+		                s = new SignalRS(0, sampleInterval, resolution);
 		            s.UnitX = StaticUnits.Time;
 		            s.UnitY = StaticUnits.Voltage;
 		            var probe = channels[i].Probe;

@@ -106,23 +106,23 @@ namespace Velbebex.Devices
                 if (range.Prefix == SIPrefix.Micro)
                 {
                     sampleInterval =
-                        (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale * ActiveMicroSeconds);
+                        (uint)Math.Round(range.Value * range.Prefix.InvScale * ActiveMicroSeconds);
                     unit = ReportedTimeUnits.NanoSeconds;
                 }
                 else if (range.Prefix == SIPrefix.Nano)
                 {
-                    sampleInterval = (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale);
+                    sampleInterval = (uint)Math.Round(range.Value * range.Prefix.InvScale);
                     unit = ReportedTimeUnits.NanoSeconds;
                 }
                 else if (range.Prefix == SIPrefix.Milli)
                 {
                     sampleInterval =
-                        (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale * ActiveMicroSeconds);
+                        (uint)Math.Round(range.Value * range.Prefix.InvScale * ActiveMicroSeconds);
                     unit = ReportedTimeUnits.MicroSeconds;
                 }
                 else if (range.Prefix == SIPrefix.NoPrefix)
                 {
-                    sampleInterval = (uint)Math.Round(((Unit)range).Value * range.Prefix.InvScale);
+                    sampleInterval = (uint)Math.Round(range.Value * range.Prefix.InvScale);
                     unit = ReportedTimeUnits.Seconds;
                 }
                 else if (range.Prefix == SIPrefix.Kilo)

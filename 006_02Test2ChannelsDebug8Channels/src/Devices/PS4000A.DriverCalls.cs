@@ -69,7 +69,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
         DeviceProbeModel model = probeModel;
         probeSubscription = model == null
             ? null
-            : ((IObservable<VelbebexConnectStatusUpdate>)model.Probes).Subscribe(UpdateProbeStatuses);
+            : model.Probes.Subscribe(UpdateProbeStatuses);
     }
 
     private void HandleBlockReady(DriverHandle handle, StandardDriverStatusCode status, nint parameter)
