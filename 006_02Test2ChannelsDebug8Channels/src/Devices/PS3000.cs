@@ -329,8 +329,7 @@ namespace Velbebex.Devices
 
             public IProbe GetBuiltInProbe(string name)
             {
-                IProbe[] array = builtInProbes;
-                foreach (IProbe probe in array)
+                foreach (IProbe probe in builtInProbes)
                 {
                     if (probe.Name == name)
                         return probe;
@@ -340,14 +339,11 @@ namespace Velbebex.Devices
 
             private ChannelRange GetBestMatchingChannelRange(RangeD range)
             {
-                RangeD[] array;
                 if (Probe == null)
                 {
-                    array = AvailableRanges;
-                    return RangeTable.FindIncludingRange(array[^1].Intersection(range));
+                    return RangeTable.FindIncludingRange(AvailableRanges[^1].Intersection(range));
                 }
-                array = AvailableRanges;
-                return RangeTable.FindChannelRange(array[^1].Intersection(Probe.InvConvert(range)));
+                return RangeTable.FindChannelRange(AvailableRanges[^1].Intersection(Probe.InvConvert(range)));
             }
 
             private void OnProbeChanged()
