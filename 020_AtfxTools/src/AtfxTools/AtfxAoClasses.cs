@@ -6,13 +6,13 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Linq;
 
-internal sealed class ScanToolElement(string name, IdTracker ifa) : ElementBase
+internal sealed class ScanToolElement(string name, IdTracker idTracker) : ElementBase
 {
     private                    string _name = name;
     public new const           string     ElementName     = @"ObdiiScanTool";
     public const               string PidsElementName = @"ObdiiPids";
     public const               string BaseType       = @"AoTestEquipment";
-    private readonly           int _id   = ifa.GetNextId(nameof(ScanToolElement));
+    private readonly           int _id   = idTracker.GetNextId(nameof(ScanToolElement));
     private                    IEnumerable<int> obdiiPidIds = [];
     private                    int _instanceCount;
     public override            int          Id => _id;
@@ -47,9 +47,9 @@ internal sealed class ScanToolElement(string name, IdTracker ifa) : ElementBase
     }
 }
 
-internal sealed class ParameterElement(string iname, OdsDataType dataType, string unit, IdTracker ifa) : ElementBase
+internal sealed class ParameterElement(string name, OdsDataType dataType, string unit, IdTracker idTracker) : ElementBase
 {
-    private string _name = iname;
+    private string _name = name;
 
     private OdsDataType _dataType = dataType;
 
@@ -58,7 +58,7 @@ internal sealed class ParameterElement(string iname, OdsDataType dataType, strin
     public new const string ElementName = @"Parameter";
     public const    string BaseType             = @"AoParameter";
 
-    private readonly int _id = ifa.GetNextId(nameof(ParameterElement));
+    private readonly int _id = idTracker.GetNextId(nameof(ParameterElement));
 
     private int _listPosition;
 
@@ -116,9 +116,9 @@ internal sealed class ParameterElement(string iname, OdsDataType dataType, strin
 /// <summary>
 /// aggregates AoParameter elements.
 /// </summary>
-internal sealed class ParameterSetElement(string iname, IdTracker ifa, string unit) : ElementBase
+internal sealed class ParameterSetElement(string name, IdTracker idTracker, string unit) : ElementBase
 {
-    private string _name = iname;
+    private string _name = name;
 
     private string _unitCode = unit;
 
@@ -126,7 +126,7 @@ internal sealed class ParameterSetElement(string iname, IdTracker ifa, string un
     public const    string       BaseType             = @"AoParameterSet";
     internal const string ParameterElementName = ParameterElement.ElementName;
 
-    private readonly int _id = ifa.GetNextId(nameof(ParameterSetElement));
+    private readonly int _id = idTracker.GetNextId(nameof(ParameterSetElement));
 
     private IEnumerable<int> paramIds = [];
 
@@ -185,14 +185,14 @@ internal sealed class ParameterSetElement(string iname, IdTracker ifa, string un
 /// <summary>
 /// Further details about a physical unit.
 /// </summary>
-internal sealed class PhysicalDimensionElement(string name, IdTracker ifa,
+internal sealed class PhysicalDimensionElement(string name, IdTracker idTracker,
     int L = 0, int M = 0, int T = 0, int I = 0, int Th = 0, int N = 0, int J = 0,
     int A = 0) : ElementBase
 {
     private                    string physDimName       = name;
     public new const           string ElementName       = @"PhysicalDimension";
     public const               string BaseType          = @"AoPhysicalDimension";
-    private readonly           int    _id               = ifa.GetNextId(nameof(PhysicalDimensionElement));
+    private readonly           int    _id               = idTracker.GetNextId(nameof(PhysicalDimensionElement));
     public override            int    Id                => _id;
 
     public int GetLengthExponent() => L;
