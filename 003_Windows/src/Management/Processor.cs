@@ -35,7 +35,7 @@ public class Processor
    /// <summary>
    ///   Gets the availablity and status of the device.
    /// </summary>
-   public Availablity Availability => (Availablity)(ushort)_managementObject.Properties["Availability"].Value;
+   public Availability Availability => (Availability)(ushort)_managementObject.Properties["Availability"].Value;
 
    /// <summary>
    ///   Gets a short description of the object.

@@ -3,7 +3,7 @@ namespace Velbebex.Windows.Management;
 /// <summary>
 ///   The availability and status of a device, as the Availability property of Win32_Processor reports it.
 /// </summary>
-public enum Availablity : ushort
+public enum Availability : ushort
 {
    Other = 1,
    Unknown = 2,
