@@ -25,7 +25,7 @@ namespace Velbebex.Devices
             private uint timebaseIndex;
 
             [DllImport("ps4000a.dll", EntryPoint = "ps4000aGetTimebase2")]
-            private static extern StandardDriverStatusCode GetTimebase2(DriverHandle p0, uint p1, int p2, out float p3, out int p4, uint p5);
+            private static extern StandardDriverStatusCode GetTimebase2(DriverHandle handle, uint timebase, int noSamples, out float timeIntervalNanoseconds, out int maxSamples, uint segmentIndex);
 
             public PS4000ATimeBase(PS4000A device)
             {
@@ -473,88 +473,88 @@ namespace Velbebex.Devices
             public static extern StandardDriverStatusCode ApplyFixEx(DriverHandle p0, uint p1, ushort p2);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetUnitInfo", CharSet = CharSet.Ansi, BestFitMapping = false)]
-            public static extern StandardDriverStatusCode GetUnitInfo(DriverHandle p0, StringBuilder p1, short p2, out short p3, InfoType p4);
+            public static extern StandardDriverStatusCode GetUnitInfo(DriverHandle handle, StringBuilder info, short infoLength, out short requiredSize, InfoType infoType);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aFlashLed")]
-            public static extern StandardDriverStatusCode FlashLed(DriverHandle p0, short p1);
+            public static extern StandardDriverStatusCode FlashLed(DriverHandle handle, short start);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetValues")]
-            public static extern StandardDriverStatusCode GetValues(DriverHandle p0, uint p1, ref uint p2, uint p3, DownSamplingMode p4, uint p5, out short p6);
+            public static extern StandardDriverStatusCode GetValues(DriverHandle handle, uint startIndex, ref uint noOfSamples, uint downSampleRatio, DownSamplingMode downSampleRatioMode, uint segmentIndex, out short overflow);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetValuesAsync")]
-            public static extern StandardDriverStatusCode GetValuesAsync(DriverHandle p0, uint p1, uint p2, uint p3, DownSamplingMode p4, uint p5, ChannelSetupCallback p6, IntPtr p7);
+            public static extern StandardDriverStatusCode GetValuesAsync(DriverHandle handle, uint startIndex, uint noOfSamples, uint downSampleRatio, DownSamplingMode downSampleRatioMode, uint segmentIndex, ChannelSetupCallback callback, IntPtr parameter);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aOpenUnitProgress")]
-            public static extern StandardDriverStatusCode OpenUnitProgress(out DriverHandle p0, out short p1, out BOOL p2);
+            public static extern StandardDriverStatusCode OpenUnitProgress(out DriverHandle handle, out short progressPercent, out BOOL complete);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aRunStreaming")]
-            public static extern StandardDriverStatusCode RunStreaming(DriverHandle p0, ref uint p1, ReportedTimeUnits p2, uint p3, uint p4, short p5, uint p6, DownSamplingMode p7, uint p8);
+            public static extern StandardDriverStatusCode RunStreaming(DriverHandle handle, ref uint sampleInterval, ReportedTimeUnits sampleIntervalTimeUnits, uint maxPreTriggerSamples, uint maxPostTriggerSamples, short autoStop, uint downSampleRatio, DownSamplingMode downSampleRatioMode, uint overviewBufferSize);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetChannel")]
-            public static extern StandardDriverStatusCode SetChannel(DriverHandle p0, Channel p1, BOOL p2, short p3, ChannelRange p4, float p5);
+            public static extern StandardDriverStatusCode SetChannel(DriverHandle handle, Channel channel, BOOL enabled, short type, ChannelRange range, float analogueOffset);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetBandwidthFilter")]
-            public static extern StandardDriverStatusCode SetBandwidthFilter(DriverHandle p0, Channel p1, BandwidthLimiter p2);
+            public static extern StandardDriverStatusCode SetBandwidthFilter(DriverHandle handle, Channel channel, BandwidthLimiter bandwidth);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetProbeInteractionCallback")]
-            public static extern StandardDriverStatusCode SetProbeInteractionCallback2(DriverHandle p0, Common.Dal.DeviceProbes.ProbeInteractions p1);
+            public static extern StandardDriverStatusCode SetProbeInteractionCallback2(DriverHandle handle, Common.Dal.DeviceProbes.ProbeInteractions callback);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aCalibrateProbe")]
-            public static extern StandardDriverStatusCode CalibrateProbe2(DriverHandle p0, PS4000A_Channel p1, ushort[] p2);
+            public static extern StandardDriverStatusCode CalibrateProbe2(DriverHandle handle, PS4000A_Channel channel, ushort[] calibrationData);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetAccelerometerProbeAxis")]
-            public static extern StandardDriverStatusCode SetAccelerometerProbeAxis2(DriverHandle p0, PS4000A_Channel p1, AccelerometerAxis p2);
+            public static extern StandardDriverStatusCode SetAccelerometerProbeAxis2(DriverHandle handle, PS4000A_Channel channel, AccelerometerAxis axis);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetTriggerChannelConditions")]
-            public static extern StandardDriverStatusCode SetTriggerChannelConditions(DriverHandle p0, Common.DalDefinitions.TriggerConditionBlock.TriggerCondition[] p1, short p2, ConditionKind p3);
+            public static extern StandardDriverStatusCode SetTriggerChannelConditions(DriverHandle handle, Common.DalDefinitions.TriggerConditionBlock.TriggerCondition[] conditions, short nConditions, ConditionKind info);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetTriggerChannelProperties")]
-            public static extern StandardDriverStatusCode SetTriggerChannelProperties(DriverHandle p0, TriggerChannelProperties[] p1, short p2, BOOL p3, int p4);
+            public static extern StandardDriverStatusCode SetTriggerChannelProperties(DriverHandle handle, TriggerChannelProperties[] channelProperties, short nChannelProperties, BOOL auxOutputEnable, int autoTriggerMilliseconds);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aCloseUnit")]
-            public static extern StandardDriverStatusCode CloseUnit4(DriverHandle p0);
+            public static extern StandardDriverStatusCode CloseUnit4(DriverHandle handle);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetStreamingLatestValues")]
-            public static extern StandardDriverStatusCode GetStreamingLatestValues(DriverHandle p0, ChannelSetupCallback p1, IntPtr p2);
+            public static extern StandardDriverStatusCode GetStreamingLatestValues(DriverHandle handle, ChannelSetupCallback callback, IntPtr parameter);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetTimebase")]
-            public static extern StandardDriverStatusCode GetTimebase(DriverHandle p0, uint p1, int p2, out int p3, out int p4, uint p5);
+            public static extern StandardDriverStatusCode GetTimebase(DriverHandle handle, uint timebase, int noSamples, out int timeIntervalNanoseconds, out int maxSamples, uint segmentIndex);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetTriggerTimeOffset64")]
-            public static extern StandardDriverStatusCode GetTriggerTimeOffset64(DriverHandle p0, out long p1, out ReportedTimeUnits p2, uint p3);
+            public static extern StandardDriverStatusCode GetTriggerTimeOffset64(DriverHandle handle, out long time, out ReportedTimeUnits timeUnits, uint segmentIndex);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aMemorySegments")]
-            public static extern StandardDriverStatusCode GetMemorySegments(DriverHandle p0, uint p1, out int p2);
+            public static extern StandardDriverStatusCode GetMemorySegments(DriverHandle handle, uint nSegments, out int nMaxSamples);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aOpenUnitAsync", CharSet = CharSet.Ansi, BestFitMapping = false)]
-            public static extern StandardDriverStatusCode OpenUnitAsync4(out short p0, StringBuilder p1);
+            public static extern StandardDriverStatusCode OpenUnitAsync4(out short status, StringBuilder serial);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aRunBlock")]
-            public static extern StandardDriverStatusCode RunBlock(DriverHandle p0, int p1, int p2, uint p3, out int p4, uint p5, BlockReadyCallback p6, IntPtr p7);
+            public static extern StandardDriverStatusCode RunBlock(DriverHandle handle, int noOfPreTriggerSamples, int noOfPostTriggerSamples, uint timebase, out int timeIndisposedMs, uint segmentIndex, BlockReadyCallback ready, IntPtr parameter);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetDataBuffer")]
-            public static extern StandardDriverStatusCode SetDataBuffer(DriverHandle p0, Channel p1, short[] p2, int p3, uint p4, DownSamplingMode p5);
+            public static extern StandardDriverStatusCode SetDataBuffer(DriverHandle handle, Channel channel, short[] buffer, int bufferLength, uint segmentIndex, DownSamplingMode mode);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetDataBuffers")]
-            public static extern StandardDriverStatusCode SetDataBuffers(DriverHandle p0, Channel p1, short[] p2, short[] p3, int p4, uint p5, DownSamplingMode p6);
+            public static extern StandardDriverStatusCode SetDataBuffers(DriverHandle handle, Channel channel, short[] bufferMax, short[] bufferMin, int bufferLength, uint segmentIndex, DownSamplingMode mode);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetTriggerChannelDirections")]
-            public static extern StandardDriverStatusCode SetTriggerChannelDirections(DriverHandle p0, ChannelThresholdSettings[] p1, short p2);
+            public static extern StandardDriverStatusCode SetTriggerChannelDirections(DriverHandle handle, ChannelThresholdSettings[] directions, short nDirections);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetTriggerDelay")]
-            public static extern StandardDriverStatusCode SetTriggerDelay(DriverHandle p0, uint p1);
+            public static extern StandardDriverStatusCode SetTriggerDelay(DriverHandle handle, uint delay);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aStop")]
-            public static extern StandardDriverStatusCode Stop(DriverHandle p0);
+            public static extern StandardDriverStatusCode Stop(DriverHandle handle);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aChangePowerSource")]
-            public static extern StandardDriverStatusCode ChangePowerSource(DriverHandle p0, StandardDriverStatusCode p1);
+            public static extern StandardDriverStatusCode ChangePowerSource(DriverHandle handle, StandardDriverStatusCode powerState);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aRegisterProbeLedColour")]
-            public static extern StandardDriverStatusCode RegisterProbeLedColour2(DriverHandle p0, VelbebexConnectProbe p1, ProbeLedColour[] p2, ushort p3);
+            public static extern StandardDriverStatusCode RegisterProbeLedColour2(DriverHandle handle, VelbebexConnectProbe probe, ProbeLedColour[] colours, ushort colourCount);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetProbeLedDefaults")]
-            public static extern StandardDriverStatusCode SetProbeLedDefaults2(DriverHandle p0, BOOL p1);
+            public static extern StandardDriverStatusCode SetProbeLedDefaults2(DriverHandle handle, BOOL enabled);
         }
     }
 }
