@@ -41,7 +41,7 @@ namespace Velbebex.Devices
             public static extern BOOL GetTimebase(DriverHandle handle, short timebase, int size, out int timeIntervalNanoseconds, out Definitions.ReportedTimeUnits reportedTimeUnits, short oversample, out int maxDataPoints);
 
             [DllImport(LibraryName, EntryPoint = "ps3000_open_unit_async")]
-            public static extern BOOL OpenUnitAsync2();
+            public static extern BOOL OpenUnitAsync();
 
             [DllImport(LibraryName, EntryPoint = "ps3000_open_unit_progress")]
             public static extern BOOL OpenUnitProgress(out DriverHandle handle, out short progressPercent);
@@ -62,7 +62,7 @@ namespace Velbebex.Devices
             public static extern BOOL SetTrigger(DriverHandle handle, TriggerChannel source, short threshold, TriggerThresholdDirection direction, short delay, short autoTrigger);
 
             [DllImport(LibraryName, EntryPoint = "ps3000_close_unit")]
-            public static extern void CloseUnit2(DriverHandle handle);
+            public static extern void CloseUnit(DriverHandle handle);
 
             [DllImport(LibraryName, EntryPoint = "ps3000_get_values")]
             public static extern int GetValues(DriverHandle handle, short[] bufferAChannelA, short[] bufferAChannelB, short[] bufferAChannelC, short[] bufferAChannelD, out short overflows, int noOfValues);
@@ -148,7 +148,7 @@ namespace Velbebex.Devices
 
             protected override OpenResult OpenUnitAsync()
             {
-                NativeMethods.OpenUnitAsync2();
+                NativeMethods.OpenUnitAsync();
                 return OpenResult.PendingCall;
             }
 
@@ -930,7 +930,7 @@ namespace Velbebex.Devices
         {
             lock (BaseDevice.DriverLock)
             {
-                NativeMethods.CloseUnit2(Handle);
+                NativeMethods.CloseUnit(Handle);
             }
         }
 

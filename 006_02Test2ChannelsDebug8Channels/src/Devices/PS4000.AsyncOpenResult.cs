@@ -20,7 +20,7 @@ namespace Velbebex.Devices
             }
             protected override OpenResult OpenUnitAsync()
             {
-                var result = StandardDriverStatusCode.Success == DriverApi.OpenUnitAsync3(out short handle) ? OpenResult.Complete : OpenResult.Busy;
+                var result = StandardDriverStatusCode.Success == DriverApi.OpenUnitAsync(out short handle) ? OpenResult.Complete : OpenResult.Busy;
                 return result;
             }
         }

@@ -528,7 +528,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
     public override void CloseUnit()
     {
         lock (BaseDevice.DriverLock)
-            DriverApi.CloseUnit3(Handle);
+            DriverApi.CloseUnit(Handle);
     }
 
     /// <summary>

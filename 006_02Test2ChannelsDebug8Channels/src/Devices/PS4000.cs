@@ -111,7 +111,7 @@ namespace Velbebex.Devices
                 int autoTriggerMilliseconds);
 
             [DllImport("ps4000", EntryPoint = "ps4000CloseUnit")]
-            public static extern StandardDriverStatusCode CloseUnit3(DriverHandle handle);
+            public static extern StandardDriverStatusCode CloseUnit(DriverHandle handle);
 
             [DllImport("ps4000", EntryPoint = "ps4000GetStreamingLatestValues")]
             public static extern StandardDriverStatusCode GetStreamingLatestValues(
@@ -137,7 +137,7 @@ namespace Velbebex.Devices
                 ushort segmentCount, out int samplesPerSegment);
 
             [DllImport("ps4000", EntryPoint = "ps4000OpenUnitAsync")]
-            public static extern StandardDriverStatusCode OpenUnitAsync3(out short status);
+            public static extern StandardDriverStatusCode OpenUnitAsync(out short status);
 
             [DllImport("ps4000", EntryPoint = "ps4000RunBlock")]
             public static extern StandardDriverStatusCode RunBlock(DriverHandle handle,

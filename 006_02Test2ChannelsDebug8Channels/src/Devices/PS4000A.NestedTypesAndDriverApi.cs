@@ -497,13 +497,13 @@ namespace Velbebex.Devices
             public static extern StandardDriverStatusCode SetBandwidthFilter(DriverHandle handle, Channel channel, BandwidthLimiter bandwidth);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetProbeInteractionCallback")]
-            public static extern StandardDriverStatusCode SetProbeInteractionCallback2(DriverHandle handle, Common.Dal.DeviceProbes.ProbeInteractions callback);
+            public static extern StandardDriverStatusCode SetProbeInteractionCallback(DriverHandle handle, Common.Dal.DeviceProbes.ProbeInteractions callback);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aCalibrateProbe")]
-            public static extern StandardDriverStatusCode CalibrateProbe2(DriverHandle handle, PS4000A_Channel channel, ushort[] calibrationData);
+            public static extern StandardDriverStatusCode CalibrateProbe(DriverHandle handle, PS4000A_Channel channel, ushort[] calibrationData);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetAccelerometerProbeAxis")]
-            public static extern StandardDriverStatusCode SetAccelerometerProbeAxis2(DriverHandle handle, PS4000A_Channel channel, AccelerometerAxis axis);
+            public static extern StandardDriverStatusCode SetAccelerometerProbeAxis(DriverHandle handle, PS4000A_Channel channel, AccelerometerAxis axis);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetTriggerChannelConditions")]
             public static extern StandardDriverStatusCode SetTriggerChannelConditions(DriverHandle handle, Common.DalDefinitions.TriggerConditionBlock.TriggerCondition[] conditions, short nConditions, ConditionKind info);
@@ -512,7 +512,7 @@ namespace Velbebex.Devices
             public static extern StandardDriverStatusCode SetTriggerChannelProperties(DriverHandle handle, TriggerChannelProperties[] channelProperties, short nChannelProperties, BOOL auxOutputEnable, int autoTriggerMilliseconds);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aCloseUnit")]
-            public static extern StandardDriverStatusCode CloseUnit4(DriverHandle handle);
+            public static extern StandardDriverStatusCode CloseUnit(DriverHandle handle);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aGetStreamingLatestValues")]
             public static extern StandardDriverStatusCode GetStreamingLatestValues(DriverHandle handle, ChannelSetupCallback callback, IntPtr parameter);
@@ -527,7 +527,7 @@ namespace Velbebex.Devices
             public static extern StandardDriverStatusCode GetMemorySegments(DriverHandle handle, uint nSegments, out int nMaxSamples);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aOpenUnitAsync", CharSet = CharSet.Ansi, BestFitMapping = false)]
-            public static extern StandardDriverStatusCode OpenUnitAsync4(out short status, StringBuilder serial);
+            public static extern StandardDriverStatusCode OpenUnitAsync(out short status, StringBuilder serial);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aRunBlock")]
             public static extern StandardDriverStatusCode RunBlock(DriverHandle handle, int noOfPreTriggerSamples, int noOfPostTriggerSamples, uint timebase, out int timeIndisposedMs, uint segmentIndex, BlockReadyCallback ready, IntPtr parameter);
@@ -551,10 +551,10 @@ namespace Velbebex.Devices
             public static extern StandardDriverStatusCode ChangePowerSource(DriverHandle handle, StandardDriverStatusCode powerState);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aRegisterProbeLedColour")]
-            public static extern StandardDriverStatusCode RegisterProbeLedColour2(DriverHandle handle, VelbebexConnectProbe probe, ProbeLedColour[] colours, ushort colourCount);
+            public static extern StandardDriverStatusCode RegisterProbeLedColour(DriverHandle handle, VelbebexConnectProbe probe, ProbeLedColour[] colours, ushort colourCount);
 
             [DllImport("ps4000a", EntryPoint = "ps4000aSetProbeLedDefaults")]
-            public static extern StandardDriverStatusCode SetProbeLedDefaults2(DriverHandle handle, BOOL enabled);
+            public static extern StandardDriverStatusCode SetProbeLedDefaults(DriverHandle handle, BOOL enabled);
         }
     }
 }

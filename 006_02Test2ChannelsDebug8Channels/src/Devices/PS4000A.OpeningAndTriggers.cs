@@ -62,7 +62,7 @@ namespace Velbebex.Devices
                 lock (DriverLock)
                 {
                     short handle;
-                    if (DriverApi.OpenUnitAsync4(out handle, null) == StandardDriverStatusCode.NoErrors)
+                    if (DriverApi.OpenUnitAsync(out handle, null) == StandardDriverStatusCode.NoErrors)
                     {
                         return OpenResult.Started;
                     }

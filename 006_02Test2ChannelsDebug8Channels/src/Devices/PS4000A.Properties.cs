@@ -308,7 +308,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
 
 			RegisterProbeLedColour();
 
-			return DriverApi.SetProbeInteractionCallback2(Handle, callback);
+			return DriverApi.SetProbeInteractionCallback(Handle, callback);
 		}
 	}
 
@@ -335,7 +335,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
 					setProbeColour.AddRange(probeColours);
 				}
 
-				statusCode = DriverApi.RegisterProbeLedColour2(Handle, probe, setProbeColour.ToArray(),
+				statusCode = DriverApi.RegisterProbeLedColour(Handle, probe, setProbeColour.ToArray(),
 					(ushort)setProbeColour.Count);
 
 				if (statusCode != StandardDriverStatusCode.VELBEBEX_OK)
@@ -352,7 +352,7 @@ public sealed partial class PS4000A : BaseDevice, IVelbebexDevice, IProbeInterac
 		{
 			using var __ = new FunctionLog(nameof(SetProbeLedDefaults));
 
-			return DriverApi.SetProbeLedDefaults2(Handle, (BOOL)enabled);
+			return DriverApi.SetProbeLedDefaults(Handle, (BOOL)enabled);
 		}
 	}
 

@@ -37,7 +37,7 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
             using var log = new FunctionLog("channel =", channel);
             var requires = new ushort[1];
             var statusCode =
-                DriverApi.CalibrateProbe2(
+                DriverApi.CalibrateProbe(
                     this.Handle,
                     Definitions.TranslateToPS4000AChannel(channel),
                     requires);
@@ -53,7 +53,7 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
         {
             using var log = new FunctionLog("channel =", channel);
             return
-                DriverApi.CalibrateProbe2(
+                DriverApi.CalibrateProbe(
                     this.Handle,
                     Definitions.TranslateToPS4000AChannel(channel),
                     null);
@@ -75,7 +75,7 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
         {
             using var log = new FunctionLog($"channel = {channel}, axis = {axis}");
             return
-                DriverApi.SetAccelerometerProbeAxis2(
+                DriverApi.SetAccelerometerProbeAxis(
                     this.Handle,
                     Definitions.TranslateToPS4000AChannel(channel),
                     axis);
@@ -182,7 +182,7 @@ public sealed partial class PS4000A : BaseDevice, IDeviceDriver, IProbeInteracti
     {
         lock (DriverLock)
         {
-            DriverApi.CloseUnit4(Handle);
+            DriverApi.CloseUnit(Handle);
         }
     }
 
