@@ -45,10 +45,10 @@ namespace Velbebex.Devices
 				throw new ConverterException(LocalizedStrings.GetString(40258));
 			}
 			ConfigureDevice();
-			DataReady2 = false;
+			dataReady = false;
 			if (captureMode == CaptureMode.Block)
 			{
-				OpenDevice();
+				StartBlockCapture();
 				return;
 			}
 			if (captureMode == CaptureMode.Streaming)
@@ -61,7 +61,7 @@ namespace Velbebex.Devices
 				{
 					throw new ConverterException(LocalizedStrings.GetString(40119));
 				}
-				StartCapture2();
+				StartStreamingCapture();
 				return;
 			}
 			throw new ConverterException(LocalizedStrings.GetString(40461));
@@ -111,9 +111,9 @@ namespace Velbebex.Devices
 		{
 			if (HardwareVersion != 0)
 			{
-				return $"{LocalizedStrings.GetString(40776)}{Variant3}{LocalizedStrings.GetString(39001)}{HardwareVersion}{LocalizedStrings.GetString(40718)}{deviceInfo.Batch}{LocalizedStrings.GetString(39001)}{deviceInfo.Serial}{LocalizedStrings.GetString(39138)}";
+				return $"{LocalizedStrings.GetString(40776)}{model}{LocalizedStrings.GetString(39001)}{HardwareVersion}{LocalizedStrings.GetString(40718)}{deviceInfo.Batch}{LocalizedStrings.GetString(39001)}{deviceInfo.Serial}{LocalizedStrings.GetString(39138)}";
 			}
-			return $"{LocalizedStrings.GetString(40776)}{Variant3}{LocalizedStrings.GetString(40718)}{deviceInfo.Batch}{LocalizedStrings.GetString(39001)}{deviceInfo.Serial}{LocalizedStrings.GetString(39138)}";
+			return $"{LocalizedStrings.GetString(40776)}{model}{LocalizedStrings.GetString(40718)}{deviceInfo.Batch}{LocalizedStrings.GetString(39001)}{deviceInfo.Serial}{LocalizedStrings.GetString(39138)}";
 		}
 
 		protected override void Dispose(bool disposing)
@@ -148,9 +148,9 @@ namespace Velbebex.Devices
 			}
 		}
 
-		private static void OnDataReady2(object sender, EventArgs e)
+		private static void OnDeviceRemoved(object sender, EventArgs e)
 		{
-			EventHandler eventHandler = dataReady;
+			EventHandler eventHandler = onRemovalHandler;
 			if (eventHandler != null)
 			{
 				eventHandler(sender, e);

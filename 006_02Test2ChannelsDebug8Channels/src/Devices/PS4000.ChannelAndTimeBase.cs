@@ -35,7 +35,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
             fullScaleValue =
                 owner.Settings.DeviceProperties!.HardwareTriggerThresholdHysteresisPercent.Find(channelIndex);
 
-            if (owner.Variant3 != IntegerLookup.GetInt(1209) || dalChannel != MapRangeCode(owner.HardwareVersion))
+            if (owner.model != IntegerLookup.GetInt(1209) || dalChannel != MapRangeCode(owner.HardwareVersion))
             {
                 try
                 {

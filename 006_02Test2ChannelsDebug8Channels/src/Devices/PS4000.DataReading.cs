@@ -16,7 +16,7 @@ namespace Velbebex.Devices
 	{
 		#region Private Methods
 
-		private void StartCapture2()
+		private void StartStreamingCapture()
 		{
 		    uint sampleInterval = 0;
 		    Definitions.ReportedTimeUnits timeUnits = Definitions.ReportedTimeUnits.FemtoSeconds;
@@ -342,7 +342,7 @@ namespace Velbebex.Devices
 
 		private void UpdateState()
 		{
-		    if (DataReady2)
+		    if (dataReady)
 		    {
 		        State = DeviceStates.DeviceReady;
 		    }
@@ -350,7 +350,7 @@ namespace Velbebex.Devices
 
 		private void OnBlockReady(DriverHandle handle, StandardDriverStatusCode status, IntPtr par)
 		{
-		    DataReady2 = true;
+		    dataReady = true;
 		    OnDataReady(this, EventArgs.Empty);
 		}
 
@@ -443,11 +443,11 @@ namespace Velbebex.Devices
 		{
 		    try
 		    {
-		        Variant3 = ReadFirstInfoInt();
+		        model = ReadFirstInfoInt();
 		        HardwareVersion = ReadSecondInfoInt();
 		        string[] days = ReadInfoParts();
-		        deviceInfo = new VelbebexDeviceInformation("GarraRio", Variant3.ToString(CultureInfo.InvariantCulture),
-		            HardwareVersion.ToString(StringLookup.aai(33724), CultureInfo.InvariantCulture), days[0], days[1], "DriverVersion: " + Variant3);
+		        deviceInfo = new VelbebexDeviceInformation("GarraRio", model.ToString(CultureInfo.InvariantCulture),
+		            HardwareVersion.ToString(StringLookup.aai(33724), CultureInfo.InvariantCulture), days[0], days[1], "DriverVersion: " + model);
 		    }
 		    catch (Exception)
 		    {
@@ -458,13 +458,13 @@ namespace Velbebex.Devices
 		    long maxSize = IntegerLookup.aao(1071);
 		    long maxTrigger = IntegerLookup.aao(1208);
 		    int noOfChannels;
-		    if (Variant3 == IntegerLookup.aao(1209) && HardwareVersion == 2)
+		    if (model == IntegerLookup.aao(1209) && HardwareVersion == 2)
 		    {
 		        noOfChannels = 4;
 		    }
 		    else
 		    {
-		        char digit = Variant3.ToString(CultureInfo.InvariantCulture)[1];
+		        char digit = model.ToString(CultureInfo.InvariantCulture)[1];
 		        noOfChannels = int.Parse(digit.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 		    }
 

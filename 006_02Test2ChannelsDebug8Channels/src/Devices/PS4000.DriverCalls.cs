@@ -79,7 +79,7 @@ namespace Velbebex.Devices
 					// the driver lock ensures no other function disturbs the driver while we configure it
 					lock (DriverLock)
 					{
-						if (Variant3 == 3 && i == MapRangeCode(HardwareVersion))
+						if (model == 3 && i == MapRangeCode(HardwareVersion))
 						{
 							PS4000Channel channel = channels[i];
 							if (channel.Enabled)

@@ -28,7 +28,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
     private static readonly Version? installedDriverVersion;
     private static VelbebexEvent? deviceSeriesEvent;
     private static EventHandler? onConnectionHandler;
-    private static EventHandler? dataReady;
+    private static EventHandler? onRemovalHandler;
 
     #region Class initializer
 
@@ -103,7 +103,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
         {
             deviceSeriesEvent = new(new SingleElementList<DeviceSeries>(DeviceSeries.PS4000));
             deviceSeriesEvent.Connect += OnStatusChanged;
-            deviceSeriesEvent.Remove += OnDataReady2;
+            deviceSeriesEvent.Remove += OnDeviceRemoved;
         }
         catch (COMException)
         {
@@ -162,7 +162,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
     {
         add
         {
-            var current = dataReady;
+            var current = onRemovalHandler;
             EventHandler? observed;
 
             do
@@ -171,7 +171,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
                 var combined = (EventHandler?)Delegate.Combine(observed,
                                                                value
                                                               );
-                current = Interlocked.CompareExchange(ref dataReady,
+                current = Interlocked.CompareExchange(ref onRemovalHandler,
                                                       combined,
                                                       observed
                                                      );
@@ -180,7 +180,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 
         remove
         {
-            var current = dataReady;
+            var current = onRemovalHandler;
             EventHandler? observed;
 
             do
@@ -189,7 +189,7 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
                 var reduced = (EventHandler?)Delegate.Remove(observed,
                                                              value
                                                             );
-                current = Interlocked.CompareExchange(ref dataReady,
+                current = Interlocked.CompareExchange(ref onRemovalHandler,
                                                       reduced,
                                                       observed
                                                      );
@@ -270,11 +270,11 @@ public sealed partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 
     private CaptureMode captureMode = CaptureMode.Block;
     private volatile bool isBusy;
-    private int Variant3;
+    private int model;
     private int HardwareVersion;
     private ChannelBuffers<PinnedArray<short>>[] pinnedBuffers = null!;
     private ChannelBuffers<short[]>[] shortBuffers = null!;
-    private bool DataReady2;
+    private bool dataReady;
     private bool isDisposed;
     private EventHandler? captureModeHandler;
 

@@ -9,7 +9,7 @@ namespace Velbebex.Devices;
 
 public sealed unsafe partial class PS4000 : BaseDevice, IDeviceSeriesSupportsIEPE
 {
-    private void OpenDevice()
+    private void StartBlockCapture()
     {
         EnsureHandleValid();
         try
