@@ -87,7 +87,7 @@ namespace Velbebex.Devices
 
         private unsafe delegate void StreamingCallback(short** overviewBuffers, short overflow, uint triggeredAt, short triggered, short autoStop, uint valueCount);
 
-        private enum DriverStatus2 : short
+        private enum DriverStatus : short
         {
             Faulted = 6,
             Busy = 4,
@@ -1132,13 +1132,13 @@ namespace Velbebex.Devices
             if (received != tb.Count)
             {
                 Tracer.WriteWarning($"Probably something went wrong while acquiring data. Received {received} of {tb.Count} samples");
-                DriverStatus2 status = DriverGetStatus();
-                if (status == DriverStatus2.Overheated)
+                DriverStatus status = DriverGetStatus();
+                if (status == DriverStatus.Overheated)
                 {
                     State = DeviceStates.Offline;
                     throw new ConverterDisconnectedException();
                 }
-                if (status == DriverStatus2.Ok)
+                if (status == DriverStatus.Ok)
                 {
                     State = DeviceStates.Offline;
                     throw new ConverterDisconnectedException();
@@ -1523,8 +1523,8 @@ namespace Velbebex.Devices
             }
             if (!value)
             {
-                DriverStatus2 status = DriverGetStatus();
-                if (status == DriverStatus2.Overheated)
+                DriverStatus status = DriverGetStatus();
+                if (status == DriverStatus.Overheated)
                 {
                     State = DeviceStates.Offline;
                     throw new ConverterDisconnectedException();
@@ -1620,11 +1620,11 @@ namespace Velbebex.Devices
             return value;
         }
 
-        private DriverStatus2 DriverGetStatus()
+        private DriverStatus DriverGetStatus()
         {
             try
             {
-                return (DriverStatus2)(short)int.Parse(DriverGetNodeComponent(UnitInfoKey.BatchAndSerial), CultureInfo.InvariantCulture);
+                return (DriverStatus)(short)int.Parse(DriverGetNodeComponent(UnitInfoKey.BatchAndSerial), CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -1713,19 +1713,19 @@ namespace Velbebex.Devices
         {
             switch (DriverGetStatus())
             {
-                case DriverStatus2.Overheated:
+                case DriverStatus.Overheated:
                     if (State == DeviceStates.Running)
                         StopCapture();
                     State = DeviceStates.Offline;
                     break;
-                case DriverStatus2.Idle:
-                case DriverStatus2.Disconnected:
-                case DriverStatus2.Busy:
-                case DriverStatus2.Faulted:
-                case DriverStatus2.Unknown:
+                case DriverStatus.Idle:
+                case DriverStatus.Disconnected:
+                case DriverStatus.Busy:
+                case DriverStatus.Faulted:
+                case DriverStatus.Unknown:
                     Close();
                     break;
-                case DriverStatus2.Missing:
+                case DriverStatus.Missing:
                     Close();
                     break;
             }
