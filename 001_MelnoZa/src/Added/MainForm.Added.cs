@@ -46,9 +46,9 @@ public partial class MainForm
 	/// <summary>Splits a comma or semicolon list into its trimmed, non-empty items.</summary>
 	private static IEnumerable<string> SplitAndFilterTokens(string text)
 	{
-		ProbeFilters.TrimLineCache ??= ProbeFilters.Instance.TrimText;
-		ProbeFilters.IsBlankLineCache ??= ProbeFilters.Instance.IsNullOrEmptyText;
-		return text.Split(',', ';').Select(ProbeFilters.TrimLineCache).Where(ProbeFilters.IsBlankLineCache).ToArray();
+		ProbeFilters.TrimTextCache ??= ProbeFilters.Instance.TrimText;
+		ProbeFilters.IsNotEmptyTextCache ??= ProbeFilters.Instance.IsNotEmptyText;
+		return text.Split(',', ';').Select(ProbeFilters.TrimTextCache).Where(ProbeFilters.IsNotEmptyTextCache).ToArray();
 	}
 
 	/// <summary>

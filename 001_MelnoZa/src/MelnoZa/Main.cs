@@ -278,7 +278,7 @@ public partial class MainForm
 						Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) ==
 				    DialogResult.Yes)
 				{
-					OnVirtualScopeClick(this, EventArgs.Empty);
+					OnVehicleDetailsClick(this, EventArgs.Empty);
 				}
 			}
 

@@ -216,14 +216,14 @@ public partial class MainForm : Form, IFileSavable
 		FileCloseItem.Name = StringResources.GetString(53342);
 		resources.ApplyResources(FileCloseItem, StringResources.GetString(53342));
 		FileCloseItem.Text = MelnoZa.Properties.Resources.LocalizedString056();
-		FileCloseItem.Click += KkMenuClick;
+		FileCloseItem.Click += OnPrintClick;
 		// 
 		// FileExitItem
 		// 
 		FileExitItem.Name = StringResources.GetString(53356);
 		resources.ApplyResources(FileExitItem, StringResources.GetString(53356));
 		FileExitItem.Text = MelnoZa.Properties.Resources.LocalizedString058();
-		FileExitItem.Click += KiMenuClick;
+		FileExitItem.Click += OnPrintPreviewClick;
 		// 
 		// FileSeparatorThree
 		// 
@@ -273,7 +273,7 @@ public partial class MainForm : Form, IFileSavable
 		DeviceConnectItem.Name = StringResources.GetString(55041);
 		resources.ApplyResources(DeviceConnectItem, StringResources.GetString(55041));
 		DeviceConnectItem.Text = MelnoZa.Properties.Resources.LocalizedString024();
-		DeviceConnectItem.Click += OnVirtualScopeClick;
+		DeviceConnectItem.Click += OnVehicleDetailsClick;
 		// 
 		// DeviceSettingsMenu
 		// 
@@ -324,7 +324,7 @@ public partial class MainForm : Form, IFileSavable
 		ScopeSettingsItem.Name = StringResources.GetString(54952);
 		resources.ApplyResources(ScopeSettingsItem, StringResources.GetString(54952));
 		ScopeSettingsItem.Text = MelnoZa.Properties.Resources.LocalizedString007();
-		ScopeSettingsItem.Click += OnSettingsClick;
+		ScopeSettingsItem.Click += OnAboutClick;
 		// 
 		// LayoutPanel
 		// 

@@ -17,13 +17,13 @@ public partial class MainForm : Form, IFileSavable
 	{
 		public static readonly ProbeFilters Instance = new ProbeFilters();
 
-		public static Func<string, bool> IsBlankLineCache;
+		public static Func<string, bool> IsNotEmptyTextCache;
 
-		public static Func<string, string> TrimLineCache;
+		public static Func<string, string> TrimTextCache;
 
-		public static Func<string, bool> StartsWithPrefixACache;
+		public static Func<string, bool> StartsWithSlashCache;
 
-		public static Func<string, bool> StartsWithPrefixBCache;
+		public static Func<string, bool> StartsWithDashCache;
 
 		public static Action ThrowAfterDelayCache;
 
@@ -31,9 +31,9 @@ public partial class MainForm : Form, IFileSavable
 
 		public static Func<IDeviceProbeStatus, bool> HasComponentErrorCache;
 
-		public static Func<IDeviceProbeStatus, bool> IsReadyToUseCache;
+		public static Func<IDeviceProbeStatus, bool> NeedsPowerCache;
 
-		internal bool IsNullOrEmptyText(string e)
+		internal bool IsNotEmptyText(string e)
 		{
 			return string.IsNullOrEmpty(e) == false;
 		}
@@ -43,12 +43,12 @@ public partial class MainForm : Form, IFileSavable
 			return e.Trim();
 		}
 
-		internal bool StartsWithPrefixA(string e)
+		internal bool StartsWithSlash(string e)
 		{
 			return e.StartsWith('/');
 		}
 
-		internal bool StartsWithPrefixB(string e)
+		internal bool StartsWithDash(string e)
 		{
 			return e.StartsWith('-');
 		}
@@ -69,7 +69,7 @@ public partial class MainForm : Form, IFileSavable
 			return e.ProbeComponentErrorOccurred;
 		}
 
-		internal bool IsReadyToUse(IDeviceProbeStatus e)
+		internal bool NeedsPower(IDeviceProbeStatus e)
 		{
 			if (e is not null)
 			{

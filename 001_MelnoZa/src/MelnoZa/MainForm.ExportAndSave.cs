@@ -238,7 +238,7 @@ namespace MelnoZa
             {
                 Application.DoEvents();
 
-                if (!forceSaveCurrent) { this.OnVirtualScopeClick(this, EventArgs.Empty); }
+                if (!forceSaveCurrent) { this.OnVehicleDetailsClick(this, EventArgs.Empty); }
 
                 var classification = string.Empty;
 
@@ -349,12 +349,12 @@ namespace MelnoZa
             }
         }
 
-        private void KiMenuClick(object sender, EventArgs e)
+        private void OnPrintPreviewClick(object sender, EventArgs e)
         {
             this.ShowPrintPreview();
         }
 
-        private void KkMenuClick(object sender, EventArgs e)
+        private void OnPrintClick(object sender, EventArgs e)
         {
             this.PrintData();
         }

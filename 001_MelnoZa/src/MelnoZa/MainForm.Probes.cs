@@ -247,7 +247,7 @@ namespace MelnoZa
                 intelligentProbeErrorMessage = string.Format(CultureInfo.CurrentCulture, message, QuavoRix.CharTools.UppercaseLetterFromZeroBasedIndex(intelligentProbe.Channel));
                 useWarningIcon = false;
             }
-            else if (hasIntelligentProbes.WhereNotNull().FirstOrDefault(ProbeFilters.Instance.IsReadyToUse) is null)
+            else if (hasIntelligentProbes.WhereNotNull().FirstOrDefault(ProbeFilters.Instance.NeedsPower) is null)
             {
                 intelligentProbeErrorMessage = plugIn?.GetIntelligentProbeErrorMessage(hasIntelligentProbes, plugIn.Descriptor.Title, GetActiveDevice());
             }

@@ -146,12 +146,12 @@ namespace MelnoZa.ExceptionReporting
         {
             try
             {
-                var filename = GetFileNameWithMiddleno(basePath, basename, 0, ext);
+                var filename = GetFileNameWithMiddleNo(basePath, basename, 0, ext);
                 int middleNo = 1;
                 while (File.Exists(filename))
                 {
                     middleNo++;
-                    filename = GetFileNameWithMiddleno(basePath, basename, middleNo, ext);
+                    filename = GetFileNameWithMiddleNo(basePath, basename, middleNo, ext);
                 }
                 return filename;
             }
@@ -164,7 +164,7 @@ namespace MelnoZa.ExceptionReporting
         // e.g. GarraRio6CrashReport-2016-01-15-101.zip/tmp
         private static readonly System.Text.CompositeFormat FormatWithMiddleNo = System.Text.CompositeFormat.Parse("{0}-{1:0000}-{2:00}-{3:00}-{4:000}");
         private static readonly System.Text.CompositeFormat FormatWithoutMiddleNo = System.Text.CompositeFormat.Parse("{0}-{1:0000}-{2:00}-{3:00}");
-        private static string GetFileNameWithMiddleno(string basePath, string basename, int middleNo, string ext)
+        private static string GetFileNameWithMiddleNo(string basePath, string basename, int middleNo, string ext)
         {
             var now = DateTime.Now; // using local time
             var format = middleNo > 0 ? FormatWithMiddleNo : FormatWithoutMiddleNo; // don't show 000

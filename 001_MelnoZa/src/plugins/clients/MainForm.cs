@@ -20,7 +20,7 @@ namespace MelnoZa
 
       #region File Menu Event Handlers
 
-      private void OnVirtualScopeClick(object sender, EventArgs e)
+      private void OnVehicleDetailsClick(object sender, EventArgs e)
       {
          EditVehicleDetails();
       }
@@ -30,7 +30,7 @@ namespace MelnoZa
          HellCatHelp.ShowHelp(HelpNavigator.TableOfContents);
       }
 
-      private void OnSettingsClick(object sender, EventArgs e)
+      private void OnAboutClick(object sender, EventArgs e)
       {
          var m = new AboutForm(GetActiveDevice(), VirtualScope) ;
          try
