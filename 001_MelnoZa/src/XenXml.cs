@@ -440,14 +440,14 @@ internal sealed partial class ExceptionLogEntry : LogEntry
         var lineCount = 0;
         string[] tokens = NewLineRegex().Split(exception.StackTrace);
 
-        for (var num = 0; num < tokens.Length; num++)
+        for (var index = 0; index < tokens.Length; index++)
         {
-            string line = tokens[num];
-            string text;
+            string line = tokens[index];
+            string key;
 
             lineCount++;
-            text = LogEntry.StackTraceKey + lineCount.ToString().PadLeft(2);
-            GetMutableAttributes().Add(text, line);
+            key = LogEntry.StackTraceKey + lineCount.ToString().PadLeft(2);
+            GetMutableAttributes().Add(key, line);
         }
     }
 

@@ -24,12 +24,12 @@ public static class VehicleIdHashCreator
 	/// <remarks>This must always return the same value given the same input regardless of running instance.</remarks>
 	private static int CalculateHash(string input)
 	{
-		int num1 = -2128831035;
+		int hash = -2128831035;
 		if (input != null)
 		{
 			foreach (char ch in input)
-				num1 = num1 * 16777619 + (int) ch;
+				hash = hash * 16777619 + (int) ch;
 		}
-		return num1;
+		return hash;
 	}
 }

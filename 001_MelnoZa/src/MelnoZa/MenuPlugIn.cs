@@ -58,9 +58,9 @@ public class MenuPlugIn : MelnoZa.Common.HellCatPlugIn
 				}
 			}
 			Size clientSize = base.ClientSize;
-			int num = (int)Math.Round((double)(clientSize.Width - image.Width) / 2.0);
+			int left = (int)Math.Round((double)(clientSize.Width - image.Width) / 2.0);
 			Rectangle clientRectangle = base.ClientRectangle;
-			rect = new Rectangle(num, (int)Math.Round((double)(clientRectangle.Bottom - image.Height) / 2.0), image.Width, image.Height);
+			rect = new Rectangle(left, (int)Math.Round((double)(clientRectangle.Bottom - image.Height) / 2.0), image.Width, image.Height);
 			graphics.DrawImage(image, rect);
 		}
 		finally

@@ -109,16 +109,16 @@ namespace MelnoZa
 
         protected void UpdateSigViews()
         {
-            int num;
+            int allSelected;
             if ((this.selectedIndex ^ 0) == 0)
             {
-                num = 1;
+                allSelected = 1;
             }
             else
             {
-                num = 0;
+                allSelected = 0;
             }
-            this.sigAll.ForeColor = ((num != 0) ? Color.Blue : Color.Black);
+            this.sigAll.ForeColor = ((allSelected != 0) ? Color.Blue : Color.Black);
             this.sigAll.Invalidate();
 
             this.sigAll2.ForeColor = ((this.selectedIndex == 1) ? Color.Blue : Color.Black);
