@@ -10,9 +10,9 @@ public static class FormExtensionMethods
 
 	public static void CenterWithin(this Form form, Form formToCenterWithin)
 	{
-		var num = (formToCenterWithin.Width - form.Width) / 2 + formToCenterWithin.Left;
-		var num2 = (formToCenterWithin.Height - form.Height) / 2 + formToCenterWithin.Top;
-		form.SetBounds(num, num2, form.Width, form.Height);
+		var left = (formToCenterWithin.Width - form.Width) / 2 + formToCenterWithin.Left;
+		var top = (formToCenterWithin.Height - form.Height) / 2 + formToCenterWithin.Top;
+		form.SetBounds(left, top, form.Width, form.Height);
 	}
 
 	public static void CenterWithin(this Form form, Screen screen)

@@ -115,17 +115,17 @@ namespace MelnoZa.Common.Audio
 
 		static short[] BytesToShorts(byte[] bytes,int channelCount)
 		{
-			short[] array = null;
+			short[] samples = null;
 			int sourceBufferIndex, destBufferIndex;
 			int sampleSize = sizeof(short) * channelCount;
-			array = new short[bytes.Length / sampleSize];
+			samples = new short[bytes.Length / sampleSize];
 			destBufferIndex = 0;
 			for (sourceBufferIndex = 0; sourceBufferIndex < bytes.Length; sourceBufferIndex += sampleSize)
 			{
-				array[destBufferIndex] = (short)((bytes[sourceBufferIndex + 1] << 8) | bytes[sourceBufferIndex]);
+				samples[destBufferIndex] = (short)((bytes[sourceBufferIndex + 1] << 8) | bytes[sourceBufferIndex]);
 				destBufferIndex++;
 			}
-			return array;
+			return samples;
 		}
 
 		static WaveStream CreateWaveProvider(string filename)

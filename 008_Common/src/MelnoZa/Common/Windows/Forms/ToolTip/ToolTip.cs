@@ -89,34 +89,34 @@ public class ToolTip : Component, IExtenderProvider
                 Rectangle src = new Rectangle(source.Right - right, source.Bottom - bottom, right, bottom);
                 graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
             }
-            int num = top + bottom;
+            int topAndBottom = top + bottom;
             if (left > 0)
             {
-                Rectangle dest = new Rectangle(target.Left, target.Top + top, left, target.Height - num);
-                Rectangle src = new Rectangle(source.Left, source.Top + top, left, source.Height - num);
+                Rectangle dest = new Rectangle(target.Left, target.Top + top, left, target.Height - topAndBottom);
+                Rectangle src = new Rectangle(source.Left, source.Top + top, left, source.Height - topAndBottom);
                 graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
             }
             if (right > 0)
             {
-                Rectangle dest = new Rectangle(target.Right - right, target.Top + top, right, target.Height - num);
-                Rectangle src = new Rectangle(source.Right - right, source.Top + top, right, source.Height - num);
+                Rectangle dest = new Rectangle(target.Right - right, target.Top + top, right, target.Height - topAndBottom);
+                Rectangle src = new Rectangle(source.Right - right, source.Top + top, right, source.Height - topAndBottom);
                 graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
             }
-            int num2 = left + right;
+            int leftAndRight = left + right;
             if (top > 0)
             {
-                Rectangle dest = new Rectangle(target.Left + left, target.Top, target.Width - num2, top);
-                Rectangle src = new Rectangle(source.Left + left, source.Top, source.Width - num2, top);
+                Rectangle dest = new Rectangle(target.Left + left, target.Top, target.Width - leftAndRight, top);
+                Rectangle src = new Rectangle(source.Left + left, source.Top, source.Width - leftAndRight, top);
                 graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
             }
             if (bottom > 0)
             {
-                Rectangle dest = new Rectangle(target.Left + left, target.Bottom - bottom, target.Width - num2, bottom);
-                Rectangle src = new Rectangle(source.Left + left, source.Bottom - bottom, source.Width - num2, bottom);
+                Rectangle dest = new Rectangle(target.Left + left, target.Bottom - bottom, target.Width - leftAndRight, bottom);
+                Rectangle src = new Rectangle(source.Left + left, source.Bottom - bottom, source.Width - leftAndRight, bottom);
                 graphics.DrawImage(image, dest, src, GraphicsUnit.Pixel);
             }
-            Rectangle dest2 = new Rectangle(target.Left + left, target.Top + top, target.Width - num2, target.Height - num);
-            Rectangle src2 = new Rectangle(source.Left + left, source.Top + top, source.Width - num2, source.Height - num);
+            Rectangle dest2 = new Rectangle(target.Left + left, target.Top + top, target.Width - leftAndRight, target.Height - topAndBottom);
+            Rectangle src2 = new Rectangle(source.Left + left, source.Top + top, source.Width - leftAndRight, source.Height - topAndBottom);
             graphics.DrawImage(image, dest2, src2, GraphicsUnit.Pixel);
         }
 
@@ -420,7 +420,7 @@ public class ToolTip : Component, IExtenderProvider
         {
             return;
         }
-        bool flag = true;
+        bool cursorInside = true;
         Control control = this.current as Control;
         ToolStripControlHost host = this.current as ToolStripControlHost;
         if (host != null)
@@ -430,9 +430,9 @@ public class ToolTip : Component, IExtenderProvider
         if (control != null)
         {
             Point point = control.PointToClient(Cursor.Position);
-            flag &= control.ClientRectangle.Contains(point);
+            cursorInside &= control.ClientRectangle.Contains(point);
         }
-        if (!this.dropDown.Visible && flag)
+        if (!this.dropDown.Visible && cursorInside)
         {
             this.ShowTip();
         }
