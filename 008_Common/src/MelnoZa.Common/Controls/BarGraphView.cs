@@ -1073,9 +1073,7 @@ public partial class BarGraphView<T> : Control, ISimpleContainer, IPrintable
         rectX2 = new(r.X + r.Width, (int)(r.Y + r.Height - sizeX2.Height / 2), (int)d.MeasureString(strX, _legendStringFont).Width,
                      (int)d.MeasureString(strX, _legendStringFont).Height);
 
-        var flag2 = rectX.IntersectsWith(rectX2);
-
-        if (flag2)
+        if (rectX.IntersectsWith(rectX2))
         {
             rectX2 = new Rectangle(rectX.X, rectX.Y + rectX.Height, rectX2.Width, rectX2.Height);
         }

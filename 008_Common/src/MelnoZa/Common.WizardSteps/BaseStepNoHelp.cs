@@ -56,8 +56,7 @@ namespace MelnoZa.Common.WizardSteps
         {
             if (disposing)
             {
-                var num = this.components != null;
-                if (num)
+                if (this.components != null)
                 {
                     this.components.Dispose();
                 }

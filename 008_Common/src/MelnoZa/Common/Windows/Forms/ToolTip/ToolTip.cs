@@ -128,8 +128,7 @@ public class ToolTip : Component, IExtenderProvider
                 this.headingLabel.Size = Size.Empty;
                 this.bodyLabel.Top = 3;
             }
-            Size result = new Size(Math.Max(this.headingLabel.Right, this.bodyLabel.Right) + 4, this.bodyLabel.Bottom);
-            return result;
+            return new Size(Math.Max(this.headingLabel.Right, this.bodyLabel.Right) + 4, this.bodyLabel.Bottom);
         }
 
         protected override void OnPaint(PaintEventArgs e)
