@@ -97,14 +97,14 @@ namespace MelnoZa.Common
                 char tmp = html[x];
                 if (x > 0)
                 {
-                    if (testString2("<title", html, x - 1))
+                    if (MatchesEndingAt("<title", html, x - 1))
                         insideTitleTag = true;
                     else if (insideTitleTag && html[x - 1] == '>')
                     {
                         insideTitleTag = false;
                         insideTitle = true;
                     }
-                    if (insideTitle && testString("</title>", html, x))
+                    if (insideTitle && MatchesAt("</title>", html, x))
                         insideTitle = false;
                     if (insideTitle)
                         retVal += tmp;
@@ -115,7 +115,7 @@ namespace MelnoZa.Common
             return retVal;
         }
 
-        private static bool testString(string test, string in_str, int start)
+        private static bool MatchesAt(string test, string in_str, int start)
         {
             bool match = false;
             string newStr = "";
@@ -136,7 +136,7 @@ namespace MelnoZa.Common
             return match;
         }
 
-        private static bool testString2(string pattern, string str, int start)
+        private static bool MatchesEndingAt(string pattern, string str, int start)
         {
             int j = 0;
             int i;

@@ -111,7 +111,7 @@ namespace MelnoZa.Common.Options
         public override Control CreateControl()
         {
             Control = new TextBox() { };
-            ((TextBox)Control).LostFocus += eventHandler;
+            ((TextBox)Control).LostFocus += ControlLostFocus;
             UpdateControl();
             return Control;
         }
@@ -130,7 +130,7 @@ namespace MelnoZa.Common.Options
             base.OnEnabledChanged();    // let the rest to be done
         }
 
-        private void eventHandler(object? _, EventArgs e)
+        private void ControlLostFocus(object? _, EventArgs e)
         {
             string? s = Control?.Text;
             if (int.TryParse(s, out int val))
