@@ -150,7 +150,7 @@ internal sealed class AboutForm : Form
         var productName = AppResources.GetString("SoftwareName", true, false);
         if (productName is null)
         {
-            productName = (string)FeaturesLookup.GetInstance().GetFeature<string>("SoftwareName", Resources.LocalizedString003());
+            productName = FeaturesLookup.GetInstance().GetFeature<string>("SoftwareName", Resources.LocalizedString003());
         }
 
         /////////
