@@ -53,7 +53,7 @@ public class SharedDrawFunctions
   /// <param name="selectedRegion"> selected region in DEVICE COORDINATE (pixel), must be in fall in data region</param>
   /// <param name="dataRegion">the data region that the data range is corresponded to in device</param>
   /// <returns>the new range</returns>
-  public static RangeF RangeOFRegionY(RangeF range, Rectangle selectedRegion, Rectangle dataRegion)
+  public static RangeF RangeOfRegionY(RangeF range, Rectangle selectedRegion, Rectangle dataRegion)
   {
     // data goes from high going down, rect y is from top going down
     var startInRegion = selectedRegion.Y - dataRegion.Y;

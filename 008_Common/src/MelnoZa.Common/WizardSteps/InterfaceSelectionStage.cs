@@ -151,12 +151,12 @@ namespace MelnoZa.Common.WizardSteps
             base.OnShowStep(e);
         }
 
-        private void THREE_BUTTON_NOISE_Click(object sender, EventArgs e)
+        private void btnThreeChannelInterface_Click(object sender, EventArgs e)
         {
             ReportSelection(InterfaceSelection.ThreeButton);
         }
 
-        private void RADIO_BUTTON_NOISE_Click(object sender, EventArgs e)
+        private void btnSingleChannelInterface_Click(object sender, EventArgs e)
         {
             ReportSelection(InterfaceSelection.SingleButton);
         }
@@ -229,7 +229,7 @@ namespace MelnoZa.Common.WizardSteps
             this.btnSingleChannelInterface.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
             this.btnSingleChannelInterface.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.btnSingleChannelInterface.UseVisualStyleBackColor = false;
-            this.btnSingleChannelInterface.Click += new System.EventHandler(this.RADIO_BUTTON_NOISE_Click);
+            this.btnSingleChannelInterface.Click += new System.EventHandler(this.btnSingleChannelInterface_Click);
             // 
             // btnThreeChannelInterface
             // 
@@ -243,7 +243,7 @@ namespace MelnoZa.Common.WizardSteps
             this.btnThreeChannelInterface.TextAlign = System.Drawing.ContentAlignment.BottomCenter;
             this.btnThreeChannelInterface.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.btnThreeChannelInterface.UseVisualStyleBackColor = false;
-            this.btnThreeChannelInterface.Click += new System.EventHandler(this.THREE_BUTTON_NOISE_Click);
+            this.btnThreeChannelInterface.Click += new System.EventHandler(this.btnThreeChannelInterface_Click);
             // 
             // lblStandardAccelerometerInstructions
             // 
