@@ -32,26 +32,26 @@ internal sealed class WelcomeStep : BaseStepNoHelp, IMoveToTabNotifier
         SetTargetStep(step.Name);
     }
 
-    public void AddFinishedHandler(FinishedHandler a)
+    public void AddFinishedHandler(FinishedHandler handler)
     {
         FinishedHandler handler2 = finishedHandler;
         FinishedHandler handler3;
         do
         {
             handler3 = handler2;
-            handler2 = global::System.Threading.Interlocked.CompareExchange(ref finishedHandler, (FinishedHandler)global::System.Delegate.Combine(handler3, a), handler3);
+            handler2 = global::System.Threading.Interlocked.CompareExchange(ref finishedHandler, (FinishedHandler)global::System.Delegate.Combine(handler3, handler), handler3);
         }
         while (handler2 != handler3);
     }
 
-    public void RemoveFinishedHandler(FinishedHandler a)
+    public void RemoveFinishedHandler(FinishedHandler handler)
     {
         FinishedHandler handler2 = finishedHandler;
         FinishedHandler handler3;
         do
         {
             handler3 = handler2;
-            handler2 = global::System.Threading.Interlocked.CompareExchange(ref finishedHandler, (FinishedHandler)global::System.Delegate.Remove(handler3, a), handler3);
+            handler2 = global::System.Threading.Interlocked.CompareExchange(ref finishedHandler, (FinishedHandler)global::System.Delegate.Remove(handler3, handler), handler3);
         }
         while (handler2 != handler3);
     }
@@ -87,9 +87,9 @@ internal sealed class WelcomeStep : BaseStepNoHelp, IMoveToTabNotifier
         return targetStep;
     }
 
-    public void SetTargetStep(string a)
+    public void SetTargetStep(string stepName)
     {
-        targetStep = a;
+        targetStep = stepName;
     }
 
     protected override global::System.Windows.Forms.CreateParams CreateParams
@@ -187,13 +187,13 @@ internal sealed class WelcomeStep : BaseStepNoHelp, IMoveToTabNotifier
     }
 
 
-    protected override void Dispose(bool flag)
+    protected override void Dispose(bool disposing)
     {
-        if (flag && this.components != null)
+        if (disposing && this.components != null)
         {
             this.components.Dispose();
         }
-        base.Dispose(flag);
+        base.Dispose(disposing);
     }
 
     private void InitializeComponent()

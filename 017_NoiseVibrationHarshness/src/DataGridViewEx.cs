@@ -64,12 +64,12 @@ internal sealed class ColumnFilterGrid : DataGridView
         return _customPaint;
     }
 
-    public void SetCustomPaint(bool a)
+    public void SetCustomPaint(bool enabled)
     {
-        if (_customPaint == a)
+        if (_customPaint == enabled)
             return;
-        _customPaint = a;
-        SetStyle(ControlStyles.EnableNotifyMessage, a);
+        _customPaint = enabled;
+        SetStyle(ControlStyles.EnableNotifyMessage, enabled);
     }
 
     public bool GetKeepMinimumWidth()
@@ -77,9 +77,9 @@ internal sealed class ColumnFilterGrid : DataGridView
         return _keepMinimumWidth;
     }
 
-    public void SetKeepMinimumWidth(bool a)
+    public void SetKeepMinimumWidth(bool keepMinimumWidth)
     {
-        _keepMinimumWidth = a;
+        _keepMinimumWidth = keepMinimumWidth;
     }
 
     #endregion

@@ -25,7 +25,7 @@ namespace NoiseVibrationHarshness
     {
         #region LoadXml & OldLoadMethod
 
-        private void ReadFileSection(BinaryReader a, int b, NvhFileVersion c, AppendedFileDataReader d)
+        private void ReadFileSection(BinaryReader binaryReader, int fileVersionMinor, NvhFileVersion nvhFileVersion, AppendedFileDataReader appendedFileDataReader)
         {
             SignalHistory signalHistory = null;
             IPowertrain loadedPowertrain = null;
@@ -37,15 +37,15 @@ namespace NoiseVibrationHarshness
 
                 var unitBase = unit.Base;
 
-                signalHistory = FileLoader.LoadSignalHistory(vibrationSettings, a, b, GetTachController(), unitBase, d);
+                signalHistory = FileLoader.LoadSignalHistory(vibrationSettings, binaryReader, fileVersionMinor, GetTachController(), unitBase, appendedFileDataReader);
                 channelOptions.MaximumSignalHistory = signalHistory.MaximumSignalTimeInSeconds;
                 SetSignalHistory(signalHistory);
                 channelOptions.MaximumSignalHistory = signalHistory.MaximumSignalTimeInSeconds;
 
-                if (b < 5)
+                if (fileVersionMinor < 5)
                 {
-                    int iPowertrainId = a.ReadInt32();
-                    a.ReadInt32(); // This is the wheel diameter that was previously saved in the Nvh file which seems to be redundant at this stage (considering that the powertrain is saved as well).
+                    int iPowertrainId = binaryReader.ReadInt32();
+                    binaryReader.ReadInt32(); // This is the wheel diameter that was previously saved in the Nvh file which seems to be redundant at this stage (considering that the powertrain is saved as well).
                     var powertrain = GetPowertrainCollection()?.Find(iPowertrainId);
 
                     if (powertrain != null)
@@ -55,10 +55,10 @@ namespace NoiseVibrationHarshness
                 }
                 else
                 {
-                    loadedPowertrain = new Powertrain(a, b, c, vibrationSettings.TireCorrectionFactorLookup);
-                    a.ReadInt32();
+                    loadedPowertrain = new Powertrain(binaryReader, fileVersionMinor, nvhFileVersion, vibrationSettings.TireCorrectionFactorLookup);
+                    binaryReader.ReadInt32();
 
-                    if (!c.SupportsFractionalWheelSizes)
+                    if (!nvhFileVersion.SupportsFractionalWheelSizes)
                     {
                         if (GetPowertrainCollection() != null && !GetPowertrainCollection().Contains(loadedPowertrain))
                         {
@@ -70,9 +70,9 @@ namespace NoiseVibrationHarshness
                     }
                 }
 
-                if (b >= 11)
+                if (fileVersionMinor >= 11)
                 {
-                    pulleyValues = new PulleyValues(a, c);
+                    pulleyValues = new PulleyValues(binaryReader, nvhFileVersion);
 
                     try
                     {
@@ -86,7 +86,7 @@ namespace NoiseVibrationHarshness
                     }
                 }
 
-                analyserDisplay.Load(a, vibrationSettings, c, d);
+                analyserDisplay.Load(binaryReader, vibrationSettings, nvhFileVersion, appendedFileDataReader);
 
             }
             catch (PowertrainNotFoundException e)
@@ -104,11 +104,11 @@ namespace NoiseVibrationHarshness
             }
         }
 
-        private void ReadXmlSection(BinaryReader a, int b, NvhFileVersion c, AppendedFileDataReader d)
+        private void ReadXmlSection(BinaryReader binaryReader, int fileVersionMinor, NvhFileVersion nvhFileVersion, AppendedFileDataReader appendedFileDataReader)
         {
             try
             {
-                var xmlString = a.ReadString();
+                var xmlString = binaryReader.ReadString();
                 var xmlDocument = new XmlDocument();
                 Action lastSelectChartDataChanged;
 
@@ -117,8 +117,8 @@ namespace NoiseVibrationHarshness
                 lastSelectChartDataChanged = deferredInitialisation;
                 deferredInitialisation = null;
                 vibrationSettings.FileLoadingBehavior = new FileLoadingBehaviour();
-                ReadSettingsFromXml(xmlDocument, LoadedXmlFileSource.Archive, c);
-                ReadChannelSettingsFromXml(xmlDocument, LoadedXmlFileSource.Archive, c);
+                ReadSettingsFromXml(xmlDocument, LoadedXmlFileSource.Archive, nvhFileVersion);
+                ReadChannelSettingsFromXml(xmlDocument, LoadedXmlFileSource.Archive, nvhFileVersion);
                 deferredInitialisation = lastSelectChartDataChanged;
                 vibrationSettings.FileLoadingBehavior.CanFreeUpTachChannel = true;
             }
@@ -129,7 +129,7 @@ namespace NoiseVibrationHarshness
                 Tracer.WriteException(e);
                 throw;
             }
-            ReadFileSection(a, b, c, d);
+            ReadFileSection(binaryReader, fileVersionMinor, nvhFileVersion, appendedFileDataReader);
         }
 
         #endregion
@@ -165,7 +165,7 @@ namespace NoiseVibrationHarshness
             }
         }
 
-        private void OnBufferingCancelled(object a, EventArgs b)
+        private void OnBufferingCancelled(object sender, EventArgs e)
         {
             Tracer.WriteInfo(
                 Resources.VibrationAnalyzer_Pre_Capture_Waiting_For_Trigger_Cancelled);
@@ -173,13 +173,13 @@ namespace NoiseVibrationHarshness
             Stop(false);
         }
 
-        private void SetUpDevice(DeviceSetUpParameters a)
+        private void SetUpDevice(DeviceSetUpParameters deviceSetUpParameters)
         {
             try
             {
                 if (captureController.ScopeDevice != null)
                 {
-                    ScopeDeviceController.ConfigureDevice(captureController, a);
+                    ScopeDeviceController.ConfigureDevice(captureController, deviceSetUpParameters);
                 }
             }
             catch (IncompatibleDeviceException)
@@ -189,9 +189,9 @@ namespace NoiseVibrationHarshness
 
             }
         }
-        private void UpdateVibrationQualities(SparseArray<Signal> a)
+        private void UpdateVibrationQualities(SparseArray<Signal> signals)
         {
-            if (a == null || captureController.ScopeDevice == null)
+            if (signals == null || captureController.ScopeDevice == null)
             {
                 return;
             }
@@ -208,10 +208,10 @@ namespace NoiseVibrationHarshness
                 var chnTag = ChannelTag.FromNumber(channel);
                 var chnIdx = channelConfiguration.GetChannelIndexFromChannelTag(chnTag);
 
-                if ((int)chnIdx >= a.Length)
+                if ((int)chnIdx >= signals.Length)
                     continue;
 
-                var signal = a[(int)chnIdx];
+                var signal = signals[(int)chnIdx];
 
                 if (signal != null)
                 {
@@ -235,7 +235,7 @@ namespace NoiseVibrationHarshness
 
                 if (GetWizardForm() != null)
                 {
-                    if (a != null
+                    if (signals != null
                         && vibrationSettings.NvhHardwareConfiguration.NvhBoxConfigurations.Count > 0
                         && vibrationSettings.NvhHardwareConfiguration.NvhBoxConfigurations[0] != null)
                     {
@@ -260,8 +260,8 @@ namespace NoiseVibrationHarshness
                 return;
             }
 
-            var signalFromChannel = a != null 
-                ? a[(int)channelIndex] 
+            var signalFromChannel = signals != null 
+                ? signals[(int)channelIndex] 
                 : null;
 
             if (signalFromChannel == null || signalFromChannel.Data == null)
@@ -271,11 +271,11 @@ namespace NoiseVibrationHarshness
             var averageValue = Signal.Average(signalFromChannel);
             calibrationWizard.SetVibrationSignalQuality(averageValue);
         }
-        private void ProcessSignalBlock(SparseArray<Signal> a)
+        private void ProcessSignalBlock(SparseArray<Signal> signals)
         {
             var capture = new ChannelCapture();
             capture.Owner = this;
-            capture.Signals = a;
+            capture.Signals = signals;
 
             if (capture.Signals != null)
             {
@@ -333,7 +333,7 @@ namespace NoiseVibrationHarshness
             }
         }
 
-        private void OnScopeConnectionChanged(object a, EventArgs b)
+        private void OnScopeConnectionChanged(object sender, EventArgs e)
         {
             ActiveScope = null;
 

@@ -207,15 +207,15 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
 
         var list = new List<IPrintable>();
         int y = boundingBox.Y;
-        int num2 = CalculatedValueForScalingFactor(boundingBox.Height);
-        if (num2 == 0)
+        int graphCount = CalculatedValueForScalingFactor(boundingBox.Height);
+        if (graphCount == 0)
         {
             return;
         }
 
-        if (gears.Count > num2)
+        if (gears.Count > graphCount)
         {
-            list.AddRange(gears.Take(num2).Cast<IPrintable>());
+            list.AddRange(gears.Take(graphCount).Cast<IPrintable>());
         }
         else
         {
@@ -348,28 +348,28 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
 
     public void ReadChannelRange(XmlNode xmlNode)
     {
-        var xmlNode2 = xmlNode.SelectSingleNode("Index");
-        int num;
-        if (xmlNode2 == null || !int.TryParse(xmlNode2.InnerText.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture.NumberFormat, out num))
+        var indexNode = xmlNode.SelectSingleNode("Index");
+        int index;
+        if (indexNode == null || !int.TryParse(indexNode.InnerText.Trim(), NumberStyles.Any, CultureInfo.InvariantCulture.NumberFormat, out index))
         {
             return;
         }
-        var xmlNode3 = xmlNode.SelectSingleNode("Low");
-        double num2;
-        if (xmlNode3 == null || !double.TryParse(xmlNode3.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out num2))
+        var lowNode = xmlNode.SelectSingleNode("Low");
+        double low;
+        if (lowNode == null || !double.TryParse(lowNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out low))
         {
             return;
         }
-        var xmlNode4 = xmlNode.SelectSingleNode("High");
-        double num3;
-        if (xmlNode4 == null || !double.TryParse(xmlNode4.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out num3))
+        var highNode = xmlNode.SelectSingleNode("High");
+        double high;
+        if (highNode == null || !double.TryParse(highNode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out high))
         {
             return;
         }
-        if (num < gears.Count)
+        if (index < gears.Count)
         {
-            var yrange = new RangeD(num2, num3);
-            gears[num].SetFirstChannelRange(yrange);
+            var yrange = new RangeD(low, high);
+            gears[index].SetFirstChannelRange(yrange);
         }
     }
 
@@ -820,9 +820,9 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
         RangeD range = null;
         if (interfaceManager != null && interfaceManager.CurrentSelection != null && !interfaceManager.Capturing)
         {
-            var num = Math.Max(0.0, interfaceManager.CurrentSelection.Time);
-            var num2 = interfaceManager.CurrentSelection.Time + interfaceManager.CurrentSelection.Duration;
-            var rangeD = new RangeD(num, num2);
+            var start = Math.Max(0.0, interfaceManager.CurrentSelection.Time);
+            var end = interfaceManager.CurrentSelection.Time + interfaceManager.CurrentSelection.Duration;
+            var rangeD = new RangeD(start, end);
             range = new RangeD(rangeD.Low, rangeD.High);
         }
         return range;
@@ -911,9 +911,9 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
 
             for (var j = first; j < last; j++)
             {
-                var num4 = signal.Data[j].Y * 32768.0;
-                min = Math.Min(min, num4);
-                max = Math.Max(max, num4);
+                var scaledValue = signal.Data[j].Y * 32768.0;
+                min = Math.Min(min, scaledValue);
+                max = Math.Max(max, scaledValue);
             }
 
             current.SetFirstChannelRange(new RangeD(min, max));
@@ -953,19 +953,19 @@ internal sealed partial class TimeDomainGraph : ResultsControlBase, ITimeDomainG
     {
         if (labels == null || labels.Count == 0) return;
         var size = Size;
-        var num = (size.Height - 27) / (labels.Count + pids.Count);
-        var num2 = 0;
+        var rowHeight = (size.Height - 27) / (labels.Count + pids.Count);
+        var rowIndex = 0;
         var enumerator = tableLayout.Controls.GetEnumerator();
         try
         {
             while (enumerator.MoveNext())
             {
                 var gearChange = (Control)enumerator.Current!;
-                tableLayout.RowStyles[num2++] = new RowStyle(SizeType.Percent, 100f / tableLayout.RowCount);
+                tableLayout.RowStyles[rowIndex++] = new RowStyle(SizeType.Percent, 100f / tableLayout.RowCount);
 
                 size = Size;
                 var width = size.Width;
-                gearChange.Size = new Size(width - 27, num);
+                gearChange.Size = new Size(width - 27, rowHeight);
             }
         }
         finally

@@ -287,9 +287,9 @@ namespace NoiseVibrationHarshness.Gui
       while (startInclusive < items.Count)
       {
         int index = items.Count - 1;
-        T obj = items[index];
+        T item = items[index];
         items.RemoveAt(index);
-        obj.Dispose();
+        item.Dispose();
       }
     }
 
@@ -329,63 +329,63 @@ namespace NoiseVibrationHarshness.Gui
     private void PerformLayoutItems()
     {
       int count = GearRatios.Count;
-      int num1 = 0;
-      int num2 = 0;
+      int rowCount = 0;
+      int columnWidth = 0;
       bool hasItems = count > 0;
       if (hasItems)
       {
-        num1 = count / columnCount + (count % columnCount <= 0 ? 0 : 1);
-        num2 = NumericUpDownX + NumericUpDownWidth + InterColumnGap;
+        rowCount = count / columnCount + (count % columnCount <= 0 ? 0 : 1);
+        columnWidth = NumericUpDownX + NumericUpDownWidth + InterColumnGap;
         if (ratioHeadingLabels.Count > 0)
-          num2 = Math.Max(num2, RatioHeadingX + ratioHeadingLabels[0].Width + InterColumnGap);
+          columnWidth = Math.Max(columnWidth, RatioHeadingX + ratioHeadingLabels[0].Width + InterColumnGap);
       }
-      int num5 = 0;
+      int headingsHeight = 0;
       if (HeadingsVisible)
       {
-        int num6 = 0;
+        int headingLabelHeight = 0;
         for (int index = 0; index < gearHeadingLabels2.Count; ++index)
         {
           Label gearHeadingLabel = gearHeadingLabels2[index];
-          num6 = Math.Max(num6, gearHeadingLabel.Height);
-          gearHeadingLabel.Location = new Point(num2 * index, 0);
+          headingLabelHeight = Math.Max(headingLabelHeight, gearHeadingLabel.Height);
+          gearHeadingLabel.Location = new Point(columnWidth * index, 0);
           gearHeadingLabel.Visible = hasItems;
         }
         for (int index = 0; index < ratioHeadingLabels.Count; ++index)
         {
           Label label = ratioHeadingLabels[index];
-          num6 = Math.Max(num6, label.Height);
-          label.Location = new Point(num2 * index + RatioHeadingX, 0);
+          headingLabelHeight = Math.Max(headingLabelHeight, label.Height);
+          label.Location = new Point(columnWidth * index + RatioHeadingX, 0);
           label.Visible = hasItems;
         }
-        num5 = num6 + GapBelowHeadings;
+        headingsHeight = headingLabelHeight + GapBelowHeadings;
       }
-      int val2 = 0;
+      int itemHeight = 0;
       foreach (Label gearHeadingLabel in gearHeadingLabels)
-        val2 = Math.Max(val2, gearHeadingLabel.Height);
+        itemHeight = Math.Max(itemHeight, gearHeadingLabel.Height);
       foreach (NumericUpDown gearNumericUpDown in gearNumericUpDowns)
-        val2 = Math.Max(val2, gearNumericUpDown.Height);
-      int num3 = val2 + VerticalGapBetweenGears;
+        itemHeight = Math.Max(itemHeight, gearNumericUpDown.Height);
+      int rowHeight = itemHeight + VerticalGapBetweenGears;
       for (int index = 0; index < gearHeadingLabels.Count; ++index)
       {
         Label gearHeadingLabel = gearHeadingLabels[index];
-        GetPositionOfGearRatioItem(index, num1, out int out1, out int out2);
-        int x = out2 * num2;
-        int y = num5 + num3 * out1 + (val2 - gearHeadingLabel.Height) / 5;
+        GetPositionOfGearRatioItem(index, rowCount, out int row, out int column);
+        int x = column * columnWidth;
+        int y = headingsHeight + rowHeight * row + (itemHeight - gearHeadingLabel.Height) / 5;
         gearHeadingLabel.Location = new Point(x, y);
       }
       for (int index = 0; index < gearNumericUpDowns.Count; ++index)
       {
         NumericUpDown gearNumericUpDown = gearNumericUpDowns[index];
-        GetPositionOfGearRatioItem(index, num1, out int out1, out int out2);
-        int num7 = num3 * out1 + num5;
-        int num8 = out2 * num2;
-        int y = num7 + (val2 - gearNumericUpDown.Height) / 5;
-        gearNumericUpDown.Location = new Point(num8 + NumericUpDownX, y);
+        GetPositionOfGearRatioItem(index, rowCount, out int row, out int column);
+        int rowTop = rowHeight * row + headingsHeight;
+        int columnLeft = column * columnWidth;
+        int y = rowTop + (itemHeight - gearNumericUpDown.Height) / 5;
+        gearNumericUpDown.Location = new Point(columnLeft + NumericUpDownX, y);
         gearNumericUpDown.Width = NumericUpDownWidth;
       }
-      int num9 = num2 * ColumnCount - InterColumnGap;
-      int num10 = num5 + num3 * (num1 - 1) + (num1 > 0 ? val2 : 0);
-      mainPanel.ClientSize = new Size(num9, num10);
+      int panelWidth = columnWidth * ColumnCount - InterColumnGap;
+      int panelHeight = headingsHeight + rowHeight * (rowCount - 1) + (rowCount > 0 ? itemHeight : 0);
+      mainPanel.ClientSize = new Size(panelWidth, panelHeight);
     }
 
     private void GetPositionOfGearRatioItem(int i, int rows, out int row, out int column)
