@@ -225,7 +225,7 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
         if (GetViewModel() is null) return Array.Empty<BaseStep>();
         _tach = tachController;
 
-        _tach.TachInputChanged += OnTachnNputChanged;
+        _tach.TachInputChanged += OnTachInputChanged;
         _tach.GearChanged += OnTachGearChanged;
 
         _vehicleInfoStage = new VehicleInformationStep(GetViewModel().VehicleInformationStageViewModel);
@@ -257,7 +257,7 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
         comboBox.SelectedIndex = selectedIndex != -1 && comboBox.Items.Count > selectedIndex ? selectedIndex : 0;
     }
 
-    private void OnTachnNputChanged(object sender, EventArgs e)
+    private void OnTachInputChanged(object sender, EventArgs e)
     {
         if (sender is not ITachController tachController) return;
         if (GetViewModel() is null) return;
@@ -403,7 +403,7 @@ internal sealed class AdvancedPowertrainEditorView : UserControl, IWizardStages,
         {
             if (_tach is not null)
             {
-                _tach.TachInputChanged -= OnTachnNputChanged;
+                _tach.TachInputChanged -= OnTachInputChanged;
                 _tach.GearChanged -= OnTachGearChanged;
             }
             _tireStage?.Dispose();

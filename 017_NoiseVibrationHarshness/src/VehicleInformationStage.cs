@@ -11,7 +11,7 @@ using NoiseVibrationHarshness.Properties;
 
 internal sealed class EngineInformationStep : BaseStepNoHelp, IMoveToTabNotifier
 {
-    private IContainer zombieSpies;
+    private IContainer components;
 
     private Label _promptLabel;
     private Label _description;
@@ -67,9 +67,9 @@ internal sealed class EngineInformationStep : BaseStepNoHelp, IMoveToTabNotifier
     /// <param name="disposing"><c>true</c> to release both managed and unmanaged resources; <c>false</c> to release only unmanaged resources.</param>
     protected override void Dispose(bool disposing)
     {
-        if (disposing && zombieSpies != null)
+        if (disposing && components != null)
         {
-            zombieSpies.Dispose();
+            components.Dispose();
         }
         base.Dispose(disposing);
     }

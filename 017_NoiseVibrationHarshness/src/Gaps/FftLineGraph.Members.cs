@@ -7,9 +7,9 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph;
 public partial class FftLineGraph
 {
     /// <summary>The number of labels on the frequency axis (<see cref="SetHorizontalSpacing"/>).</summary>
-    private int gap = 10;
+    private int horizontalLabelCount = 10;
 
-    private int _dataLength => System.Math.Max(2, gap);
+    private int _dataLength => System.Math.Max(2, horizontalLabelCount);
 
     /// <summary>The filter that ends the file dialogs' filter lists.</summary>
     private static class AtfLoaderConstants

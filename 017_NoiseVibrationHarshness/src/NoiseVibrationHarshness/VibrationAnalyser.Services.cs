@@ -74,7 +74,7 @@ namespace NoiseVibrationHarshness
 
         private sealed partial class ConfigurationContext
         {
-            internal void ConfigureServices2(HostBuilderContext context, IServiceCollection services)
+            internal void ConfigureServices(HostBuilderContext context, IServiceCollection services)
             {
                 services.AddSingleton(Features);
 

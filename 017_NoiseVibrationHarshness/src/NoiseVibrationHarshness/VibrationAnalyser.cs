@@ -34,7 +34,7 @@ public partial class VibrationAnalyser : HellCatPlugIn, IVibrationAnalyserPlugin
         context.Features = new FeaturesLookup();
         context.OemSettings = new NoiseVibrationHarshness.Settings.OemFeatures(context.Features);
 
-        SetHost(Host.CreateDefaultBuilder().ConfigureServices(context.ConfigureServices2).Build());
+        SetHost(Host.CreateDefaultBuilder().ConfigureServices(context.ConfigureServices).Build());
         GetHost().Start();
     }
 

@@ -52,7 +52,7 @@ public partial class FftLineGraph : Control, IPrintable, ISavable, ILoadable
         Invalidate();
     }
 
-    public void SetHorizontalSpacing(int count) => gap = count;
+    public void SetHorizontalSpacing(int count) => horizontalLabelCount = count;
 
     public void ResetUserMarkers()
     {
