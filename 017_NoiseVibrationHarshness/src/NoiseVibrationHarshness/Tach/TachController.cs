@@ -211,8 +211,8 @@ public class TachController : ITachController, IDisposable
 			Tracer.WriteInfo($"Tach Input Type set to {(int)value}", value.ToString());
 			vibrationSettings.TachInputType = value;
 			TachInputChanged?.Invoke(this, EventArgs.Empty);
-			double num = ((value != TachInputType.StaticRpm) ? 0.0 : StaticRpm);
-			RpmCaptured?.Invoke(this, new ValueCapturedEventArgs<double>(num));
+			double rpm = ((value != TachInputType.StaticRpm) ? 0.0 : StaticRpm);
+			RpmCaptured?.Invoke(this, new ValueCapturedEventArgs<double>(rpm));
 			using (signalLock.EnterScope())
 			{
 				tachSignal = null;
@@ -449,7 +449,7 @@ public class TachController : ITachController, IDisposable
 			{
 				break;
 			}
-			double num2;
+			double rpm;
 			using (signalLock.EnterScope())
 			{
 				if (tachSignal != null && tachSignal.ScaleX != optronicSignal.ScaleX)
@@ -458,24 +458,24 @@ public class TachController : ITachController, IDisposable
 				}
 				if (tachSignal == null)
 				{
-					int nump = (int)(20.0 / optronicSignal.ScaleX);
-					tachSignal = optronicSignal.CloneEmpty(nump);
+					int sampleCount = (int)(20.0 / optronicSignal.ScaleX);
+					tachSignal = optronicSignal.CloneEmpty(sampleCount);
 					tachSignal.Start = 0;
 					tachSignal.Length = 0;
 				}
 				((Signal1)tachSignal).WriteC(optronicSignal.Data);
 				((Signal1)tachSignal).UnwrapC();
-				double num = ((tachSignal.RangeY.Length < 20) ? 0.0 : Velbebex.Automotive.SignalMeasurements.Frequency.Measurement(SignalF.Convert(tachSignal)));
-				num2 = 60.0 * num / PulsesPerRevolution;
-				if (double.IsNaN(num2))
+				double frequency = ((tachSignal.RangeY.Length < 20) ? 0.0 : Velbebex.Automotive.SignalMeasurements.Frequency.Measurement(SignalF.Convert(tachSignal)));
+				rpm = 60.0 * frequency / PulsesPerRevolution;
+				if (double.IsNaN(rpm))
 				{
-					num2 = 0.0;
+					rpm = 0.0;
 				}
-				RpmCaptured?.Invoke(this, new ValueCapturedEventArgs<double>(num2));
+				RpmCaptured?.Invoke(this, new ValueCapturedEventArgs<double>(rpm));
 			}
 			if (!IsGearless())
 			{
-				RaiseRoadSpeedCaptured(CalculateRoadSpeed(num2));
+				RaiseRoadSpeedCaptured(CalculateRoadSpeed(rpm));
 			}
 			break;
 		}
@@ -534,24 +534,24 @@ public class TachController : ITachController, IDisposable
 
 	public void LoadFromXml(XmlNode channelOptionsNode)
 	{
-		int num = XmlDocumentTools.ReadElement<int>(channelOptionsNode, "RpmTachInputType", 0);
-		if (!EnumTools.CastsToValidEnumValue<TachInputType>(num))
+		int inputTypeValue = XmlDocumentTools.ReadElement<int>(channelOptionsNode, "RpmTachInputType", 0);
+		if (!EnumTools.CastsToValidEnumValue<TachInputType>(inputTypeValue))
 		{
 			throw new System.IO.InvalidDataException("RpmTachInputType has a corrupt integer value.");
 		}
-		TachInputType tachInputType = (TachInputType)num;
+		TachInputType tachInputType = (TachInputType)inputTypeValue;
 		if (tachInputType == TachInputType.VehicleCommunicationInterface)
 		{
 			tachInputType = TachInputType.OBDScan;
 		}
-		double num2 = XmlDocumentTools.ReadElement(channelOptionsNode, "PulsesPerRevolution", 0.0);
-		double num3 = XmlDocumentTools.ReadElement(channelOptionsNode, "StaticRpm", 3400);
+		double savedPulsesPerRevolution = XmlDocumentTools.ReadElement(channelOptionsNode, "PulsesPerRevolution", 0.0);
+		double savedStaticRpm = XmlDocumentTools.ReadElement(channelOptionsNode, "StaticRpm", 3400);
 		bool flag = false;
 		try
 		{
 			TachometerInputType = tachInputType;
-			StaticRpm = num3;
-			PulsesPerRevolution = num2;
+			StaticRpm = savedStaticRpm;
+			PulsesPerRevolution = savedPulsesPerRevolution;
 			flag = true;
 		}
 		catch (Exception e)
@@ -622,20 +622,20 @@ public class TachController : ITachController, IDisposable
 		return false;
 	}
 
-	private static VehicleSpeed ConvertToDisplayUnits(VehicleSpeed a)
+	private static VehicleSpeed ConvertToDisplayUnits(VehicleSpeed speed)
 	{
 		object value = SimpleIoC.Current.Resolve<ICommonOptions>().Option(MelnoZa.Common.Options.OptionConstants.MeasuredValues.RoadSpeedUnit).Value;
-		bool num = value is RoadSpeedMph;
-		bool flag = value is RoadSpeedKph;
-		if (a.UnitsAreKilometersPerHour && num)
+		bool displayInMph = value is RoadSpeedMph;
+		bool displayInKph = value is RoadSpeedKph;
+		if (speed.UnitsAreKilometersPerHour && displayInMph)
 		{
-			a = a.AsMilesPerHour;
+			speed = speed.AsMilesPerHour;
 		}
-		if (a.UnitsAreMilesPerHour && flag)
+		if (speed.UnitsAreMilesPerHour && displayInKph)
 		{
-			a = a.AsKilometersPerHour;
+			speed = speed.AsKilometersPerHour;
 		}
-		return a;
+		return speed;
 	}
 
 	private static void LogVinCaptureSettings(bool obdiiEnabled, bool udsOnCanEnabled, bool j1939Enabled, bool udsPinEnabled, bool kwp2000Enabled)

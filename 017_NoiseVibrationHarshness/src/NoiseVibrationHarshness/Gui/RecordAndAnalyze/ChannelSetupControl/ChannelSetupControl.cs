@@ -343,9 +343,9 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
             };
         }
 
-        private void NvhBoxSensorInputChangedFromSettings(int arg1, SensorInput arg2)
+        private void NvhBoxSensorInputChangedFromSettings(int boxIndex, SensorInput sensorInput)
         {
-            nvhBoxContainer.NvhBoxConfigurationSensorChanged(arg1, arg2);
+            nvhBoxContainer.NvhBoxConfigurationSensorChanged(boxIndex, sensorInput);
         }
 
         private void IntelligentProbesConnectionChanged(object? sender, EventArgs e)
@@ -376,50 +376,50 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze
             }
         }
 
-        private void NvhBoxSensorNotesChange(string? arg1, int arg2)
+        private void NvhBoxSensorNotesChange(string? notes, int boxIndex)
         {
             if (nvhBoxConfiguration == null) return;
 
-            nvhBoxConfiguration.NvhBoxConfigurations[arg2].Sensor.Notes = arg1;
+            nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Sensor.Notes = notes;
         }
 
-        private void NvhBoxSensorOrientationChange(SensorOrientation arg1, int arg2)
+        private void NvhBoxSensorOrientationChange(SensorOrientation orientation, int boxIndex)
         {
             if (nvhBoxConfiguration == null) return;
 
-            nvhBoxConfiguration.NvhBoxConfigurations[arg2].Sensor.SensorOrientation = arg1;
+            nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Sensor.SensorOrientation = orientation;
         }
 
-        private void NvhBoxSensorInputChanged(SensorInput arg1, int arg2)
+        private void NvhBoxSensorInputChanged(SensorInput sensorInput, int boxIndex)
         {
             if (nvhBoxConfiguration == null) return;
 
-            if (!nvhBoxConfiguration.NvhBoxConfigurations[arg2].Sensor.Equals(arg1))
+            if (!nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Sensor.Equals(sensorInput))
             {
-                nvhBoxConfiguration.NvhBoxConfigurations[arg2].Sensor = arg1.DeepCopy();
-                nvhBoxContainer.ApplyConfigurationToBox(nvhBoxConfiguration.NvhBoxConfigurations[arg2], arg2);
+                nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Sensor = sensorInput.DeepCopy();
+                nvhBoxContainer.ApplyConfigurationToBox(nvhBoxConfiguration.NvhBoxConfigurations[boxIndex], boxIndex);
                 configurationChanged?.Invoke(this, EventArgs.Empty);
                 sensorChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
-        private void NvhBoxInterfaceChanged(Interface arg1, int arg2)
+        private void NvhBoxInterfaceChanged(Interface sensorInterface, int boxIndex)
         {
             if (nvhBoxConfiguration == null) return;
 
-            if (!nvhBoxConfiguration.NvhBoxConfigurations[arg2].Interface.Equals(arg1))
+            if (!nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Interface.Equals(sensorInterface))
             {
-                nvhBoxConfiguration.NvhBoxConfigurations[arg2].Interface = arg1.DeepCopy();
-                nvhBoxContainer.ApplyConfigurationToBox(nvhBoxConfiguration.NvhBoxConfigurations[arg2], arg2);
+                nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].Interface = sensorInterface.DeepCopy();
+                nvhBoxContainer.ApplyConfigurationToBox(nvhBoxConfiguration.NvhBoxConfigurations[boxIndex], boxIndex);
             }
         }
 
-        private void NvhBoxVoltageRangeChange(IVoltageRange arg1, int arg2)
+        private void NvhBoxVoltageRangeChange(IVoltageRange voltageRange, int boxIndex)
         {
             if (nvhBoxConfiguration == null)
                 return;
 
-            nvhBoxConfiguration.NvhBoxConfigurations[arg2].VoltageRange = arg1;
+            nvhBoxConfiguration.NvhBoxConfigurations[boxIndex].VoltageRange = voltageRange;
             configurationChanged?.Invoke(this, EventArgs.Empty);
             setupChanged?.Invoke(this, EventArgs.Empty);
         }
