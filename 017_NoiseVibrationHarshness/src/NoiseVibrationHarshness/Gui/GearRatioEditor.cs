@@ -417,7 +417,7 @@ namespace NoiseVibrationHarshness.Gui
           Name = "Gear" + count.ToString(),
           Text = count.ToString(CultureInfo.CurrentCulture),
           AutoSize = true,
-          Parent = (Control) mainPanel
+          Parent = mainPanel
         });
       }
     }
@@ -429,7 +429,7 @@ namespace NoiseVibrationHarshness.Gui
         int num = gearNumericUpDowns.Count + 1;
         NumericUpDown numericUpDown = new NumericUpDown()
         {
-          Tag = (object) gearNumericUpDowns.Count,
+          Tag = gearNumericUpDowns.Count,
           Name = "Upd" + num.ToString(),
           Minimum = MinimumGearRatioValue,
           Maximum = MaximumGearRatioValue,
@@ -437,7 +437,7 @@ namespace NoiseVibrationHarshness.Gui
           DecimalPlaces = GearRatioDecimalPlaces,
           ThousandsSeparator = false,
           Value = MinimumGearRatioValue,
-          Parent = (Control) mainPanel
+          Parent = mainPanel
         };
         numericUpDown.ValueChanged += new EventHandler(GearUpDown_ValueChanged);
         numericUpDown.KeyPress += new KeyPressEventHandler(GearUpDown_KeyPress);
@@ -455,7 +455,7 @@ namespace NoiseVibrationHarshness.Gui
           Name = "GearHeadingText" + count.ToString(),
           Text = GearHeadingText,
           AutoSize = true,
-          Parent = (Control) mainPanel
+          Parent = mainPanel
         });
       }
     }
@@ -470,7 +470,7 @@ namespace NoiseVibrationHarshness.Gui
           Name = "RatioHeadingTextUpDown" + count.ToString(),
           Text = RatioHeadingText,
           AutoSize = true,
-          Parent = (Control) mainPanel
+          Parent = mainPanel
         });
       }
     }
@@ -560,7 +560,7 @@ namespace NoiseVibrationHarshness.Gui
     private void InitializeComponent()
     {
       mainPanel = new Panel();
-      ((Control) this).SuspendLayout();
+      this.SuspendLayout();
       this.mainPanel.Location = new Point(31, 118);
       this.mainPanel.Name = "mainPanel";
       this.mainPanel.Size = new Size(186, 17);
@@ -568,10 +568,10 @@ namespace NoiseVibrationHarshness.Gui
       this.AutoScaleDimensions = new SizeF(6F, 13F);
       this.AutoScaleMode = AutoScaleMode.Font;
       this.AutoScroll = true;
-      this.Controls.Add((Control) mainPanel);
+      this.Controls.Add(mainPanel);
       this.Name = nameof (GearRatioEditor);
       this.Size = new Size(44, 306);
-      ((Control) this).ResumeLayout(false);
+      this.ResumeLayout(false);
     }
   }
 }
