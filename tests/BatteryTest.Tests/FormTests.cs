@@ -74,7 +74,7 @@ public sealed class FormTests : IDisposable
     public void ACaptureThroughTheControllerReachesTheAnalysisWithOrWithoutTheExtendedDrop()
     {
         // a 1.8 s crank of a 12.4 V, 10 mOhm battery, then charging at 14.4 V, 12 A with 0.08 V of ripple: the ripple's
-        // 1 s window cut from the voltage holds a sample more than the one cut from its low-pass (issue 41)
+        // 1 s window cut from the voltage holds a sample more than the one cut from its low-pass, so the ripple is the difference of two windows of unequal length
         var scoped = new CrankingProfile
         {
             Interval = 0.0005, Emf = 12.4, Resistance = 0.010, CrankStart = 3.3, CrankStop = 5.1,
