@@ -7,20 +7,20 @@ namespace CylinderCompression.Analyser
 {
 	public class CompressionTestArguments
 	{
-		private SignalS mh;
-		private SignalS mi;
-		private int mj;
-		private double mk;
-		private double ml;
-		private FiringOrder mm;
-		private bool mn;
-		private int mo;
-		private bool mp;
-		private double mq;
-		private bool mr;
-		private int ms;
-		private float mt;
-		private DateTime mu;
+		private SignalS channelA;
+		private SignalS channelB;
+		private int cylinderCount;
+		private double cylinderDisplacement;
+		private double compressionRatio;
+		private FiringOrder firingOrder;
+		private bool usePressureSensor;
+		private int sensorCylinder;
+		private bool compensateForSensor;
+		private double sensorVolume;
+		private bool isOem;
+		private int oemSelectionNumber;
+		private float fudgeFactor;
+		private DateTime timeOfCapture;
 		public CompressionTestArguments()
 		{
 			CompensateForSensor = EmbeddedData.GetInt32(1) != 0;
@@ -36,144 +36,144 @@ namespace CylinderCompression.Analyser
 		{
 			get
 			{
-				return mh;
+				return channelA;
 			}
 			set
 			{
-				mh = value;
+				channelA = value;
 			}
 		}
 		public SignalS ChannelB
 		{
 			get
 			{
-				return mi;
+				return channelB;
 			}
 			set
 			{
-				mi = value;
+				channelB = value;
 			}
 		}
 		public int CylinderCount
 		{
 			get
 			{
-				return mj;
+				return cylinderCount;
 			}
 			set
 			{
-				mj = value;
-				FiringOrder = new FiringOrder(mj);
+				cylinderCount = value;
+				FiringOrder = new FiringOrder(cylinderCount);
 			}
 		}
 		public double CylinderDisplacement
 		{
 			get
 			{
-				return mk;
+				return cylinderDisplacement;
 			}
 			set
 			{
-				mk = value;
+				cylinderDisplacement = value;
 			}
 		}
 		public double CompressionRatio
 		{
 			get
 			{
-				return ml;
+				return compressionRatio;
 			}
 			set
 			{
-				ml = value;
+				compressionRatio = value;
 			}
 		}
 		public FiringOrder FiringOrder
 		{
 			get
 			{
-				return mm;
+				return firingOrder;
 			}
 			set
 			{
-				mm = value;
+				firingOrder = value;
 			}
 		}
 		public bool UsePressureSensor
 		{
 			get
 			{
-				return mn;
+				return usePressureSensor;
 			}
 			set
 			{
-				mn = value;
+				usePressureSensor = value;
 			}
 		}
 		public int SensorCylinder
 		{
 			get
 			{
-				return mo;
+				return sensorCylinder;
 			}
 			set
 			{
-				mo = value;
+				sensorCylinder = value;
 			}
 		}
 		public bool CompensateForSensor
 		{
 			get
 			{
-				return mp;
+				return compensateForSensor;
 			}
 			set
 			{
-				mp = value;
+				compensateForSensor = value;
 			}
 		}
 		public double SensorVolume
 		{
 			get
 			{
-				return mq;
+				return sensorVolume;
 			}
 			set
 			{
-				mq = value;
+				sensorVolume = value;
 			}
 		}
 		public bool IsOem
 		{
 			get
 			{
-				return mr;
+				return isOem;
 			}
 			set
 			{
-				mr = value;
+				isOem = value;
 			}
 		}
 		public int OemSelectionNumber
 		{
 			get
 			{
-				return ms;
+				return oemSelectionNumber;
 			}
 			set
 			{
-				ms = value;
+				oemSelectionNumber = value;
 			}
 		}
 		public float FudgeFactor
 		{
 			get
 			{
-				return mt;
+				return fudgeFactor;
 			}
 			set
 			{
-				mt = value;
+				fudgeFactor = value;
 			}
 		}
 		public bool CaptureValid
@@ -187,11 +187,11 @@ namespace CylinderCompression.Analyser
 		{
 			get
 			{
-				return mu;
+				return timeOfCapture;
 			}
 			set
 			{
-				mu = value;
+				timeOfCapture = value;
 			}
 		}
 	}

@@ -6,281 +6,281 @@ namespace CylinderCompression.Analyser
 {
 	public class CompressionTestResult
 	{
-		private readonly CompressionTestArguments mv;
-		private SignalS mw;
-		private SignalS mx;
-		private SignalF my;
-		private SignalF mz;
-		private SignalF na;
-		private SignalF nb;
-		private SignalF nc;
-		private SignalF nd;
-		private SignalF ne;
-		private double[] nh;
-		private double ni;
-		private TurningPoint[] nj;
-		private double nk;
-		private int nl;
-		private int nm;
-		private RangeD nf = RangeD.NaN;
-		private RangeD ng = RangeD.NaN;
-		private CylinderResult[] nn;
-		private double[] no;
-		private double[] np;
-		private bool nq;
-		private int nr;
+		private readonly CompressionTestArguments arguments;
+		private SignalS channelA;
+		private SignalS channelB;
+		private SignalF filteredSignal;
+		private SignalF slightlyLessFiltered;
+		private SignalF truncatedSignal;
+		private SignalF slowBatteryDrop;
+		private SignalF slowDVdt;
+		private SignalF compressionSignal;
+		private SignalF pressureSignal;
+		private double[] times;
+		private double averageCylinderTime;
+		private TurningPoint[] turningPoints;
+		private double rpm;
+		private int cycleCount;
+		private int pressureEventIndex;
+		private RangeD crankingRange = RangeD.NaN;
+		private RangeD validEventsRange = RangeD.NaN;
+		private CylinderResult[] cylinder;
+		private double[] relativeCylinderValues;
+		private double[] absoluteCylinderValues;
+		private bool passed;
+		private int indicatedCylinderCount;
 		internal CompressionTestResult(CompressionTestArguments arguments)
 		{
-			mv = arguments;
+			this.arguments = arguments;
 			PressureEventIndex = -1;
 		}
 		public CompressionTestArguments Arguments
 		{
 			get
 			{
-				return mv;
+				return arguments;
 			}
 		}
 		public SignalS ChannelA
 		{
 			get
 			{
-				return mw;
+				return channelA;
 			}
 			set
 			{
-				mw = value;
+				channelA = value;
 			}
 		}
 		public SignalS ChannelB
 		{
 			get
 			{
-				return mx;
+				return channelB;
 			}
 			set
 			{
-				mx = value;
+				channelB = value;
 			}
 		}
 		public SignalF FilteredSignal
 		{
 			get
 			{
-				return my;
+				return filteredSignal;
 			}
 			set
 			{
-				my = value;
+				filteredSignal = value;
 			}
 		}
 		public SignalF SlightlyLessFiltered
 		{
 			get
 			{
-				return mz;
+				return slightlyLessFiltered;
 			}
 			set
 			{
-				mz = value;
+				slightlyLessFiltered = value;
 			}
 		}
 		public SignalF TruncatedSignal
 		{
 			get
 			{
-				return na;
+				return truncatedSignal;
 			}
 			set
 			{
-				na = value;
+				truncatedSignal = value;
 			}
 		}
 		public SignalF SlowBatteryDrop
 		{
 			get
 			{
-				return nb;
+				return slowBatteryDrop;
 			}
 			set
 			{
-				nb = value;
+				slowBatteryDrop = value;
 			}
 		}
 		public SignalF SlowDVdt
 		{
 			get
 			{
-				return nc;
+				return slowDVdt;
 			}
 			set
 			{
-				nc = value;
+				slowDVdt = value;
 			}
 		}
 		public SignalF CompressionSignal
 		{
 			get
 			{
-				return nd;
+				return compressionSignal;
 			}
 			set
 			{
-				nd = value;
+				compressionSignal = value;
 			}
 		}
 		public SignalF PressureSignal
 		{
 			get
 			{
-				return ne;
+				return pressureSignal;
 			}
 			set
 			{
-				ne = value;
+				pressureSignal = value;
 			}
 		}
 		public RangeD CrankingRange
 		{
 			get
 			{
-				return nf;
+				return crankingRange;
 			}
 			set
 			{
-				nf = value;
+				crankingRange = value;
 			}
 		}
 		public RangeD ValidEventsRange
 		{
 			get
 			{
-				return ng;
+				return validEventsRange;
 			}
 			set
 			{
-				ng = value;
+				validEventsRange = value;
 			}
 		}
 		public double[] Times
 		{
 			get
 			{
-				return nh;
+				return times;
 			}
 			set
 			{
-				nh = value;
+				times = value;
 			}
 		}
 		public double AverageCylinderTime
 		{
 			get
 			{
-				return ni;
+				return averageCylinderTime;
 			}
 			set
 			{
-				ni = value;
+				averageCylinderTime = value;
 			}
 		}
 		public TurningPoint[] TurningPoints
 		{
 			get
 			{
-				return nj;
+				return turningPoints;
 			}
 			set
 			{
-				nj = value;
+				turningPoints = value;
 			}
 		}
 		public double Rpm
 		{
 			get
 			{
-				return nk;
+				return rpm;
 			}
 			set
 			{
-				nk = value;
+				rpm = value;
 			}
 		}
 		public int CycleCount
 		{
 			get
 			{
-				return nl;
+				return cycleCount;
 			}
 			set
 			{
-				nl = value;
+				cycleCount = value;
 			}
 		}
 		public int PressureEventIndex
 		{
 			get
 			{
-				return nm;
+				return pressureEventIndex;
 			}
 			set
 			{
-				nm = value;
+				pressureEventIndex = value;
 			}
 		}
 		public CylinderResult[] Cylinder
 		{
 			get
 			{
-				return nn;
+				return cylinder;
 			}
 			set
 			{
-				nn = value;
+				cylinder = value;
 			}
 		}
 		public double[] RelativeCylinderValues
 		{
 			get
 			{
-				return no;
+				return relativeCylinderValues;
 			}
 			set
 			{
-				no = value;
+				relativeCylinderValues = value;
 			}
 		}
 		public double[] AbsoluteCylinderValues
 		{
 			get
 			{
-				return np;
+				return absoluteCylinderValues;
 			}
 			set
 			{
-				np = value;
+				absoluteCylinderValues = value;
 			}
 		}
 		public bool Passed
 		{
 			get
 			{
-				return nq;
+				return passed;
 			}
 			set
 			{
-				nq = value;
+				passed = value;
 			}
 		}
 		public int IndicatedCylinderCount
 		{
 			get
 			{
-				return nr;
+				return indicatedCylinderCount;
 			}
 			set
 			{
-				nr = value;
+				indicatedCylinderCount = value;
 			}
 		}
 	}
