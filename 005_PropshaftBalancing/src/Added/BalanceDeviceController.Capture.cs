@@ -8,7 +8,7 @@ namespace PropshaftBalancing.Device
         /// Starts the next block capture once the data of the last one has been handed on (queued by the
         /// converter's DataReady).
         /// </summary>
-        private void xa(object state)
+        private void StartNextCapture(object state)
         {
             lock (syncRoot)
             {

@@ -226,7 +226,7 @@ namespace PropshaftBalancing.Device
 
 		private void QueueDataReadyWork()
 		{
-			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(xa), "ConverterDataReady", (object)null);
+			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(StartNextCapture), "ConverterDataReady", (object)null);
 		}
 
 		private void PublishData(BrivaVik.Signals.Signal e, BrivaVik.Signals.Signal r, BrivaVik.Signals.Signal v)
@@ -250,18 +250,17 @@ namespace PropshaftBalancing.Device
 				if (index >= 0)
 				{
 					IDeviceProbeStatus deviceProbeStatus = channelProbeStatuses[index];
-					bool flag;
+					bool isAccelerometer;
 					if (deviceProbeStatus == null)
 					{
-						flag = false;
+						isAccelerometer = false;
 					}
 					else
 					{
 						var probeName = deviceProbeStatus.ProbeName;
-						int num = 33;
-						flag = (int)probeName.GetValueOrDefault() == num;
+						isAccelerometer = probeName.GetValueOrDefault() == Velbebex.Interfaces.DalDefinitions.VelbebexConnectProbe.Accelerometer;
 					}
-					if (flag)
+					if (isAccelerometer)
 						e[index].UnitY = (UnitBase)VelbebexAuto.DSP.GForceBase.Instance;
 				}
 			}

@@ -193,13 +193,13 @@ namespace PropshaftBalancing.Analyser.NoPhase
                 },
                 FinishedStep = delegate
                 {
-                    var num3 = currentAmplitude * scaleFactor;
-                    CurrentPhasePoints[BalancingVectorType.FixedAngleImbalance] = new BalancingVector(BalancingVectorType.FixedAngleImbalance, ToPhaselessVector(num3), false, null);
-                    finalImbalanceVector = new PhaselessVector(num3);
-                    var num4 = imbalanceVector.Magnitude - num3;
-                    Tracer.WriteInfo($"{au.amv(44232)}{num3}", "", true, false);
-                    Tracer.WriteInfo($"{au.amv(44924)}{num4}", "", true, false);
-                    noPhaseControl.ShowRotation(WeightPlacement.FormatImbalance(num3), WeightPlacement.FormatImbalance(Math.Abs(num4)), num4 < ax.anf(6));
+                    var fixedAngleImbalance = currentAmplitude * scaleFactor;
+                    CurrentPhasePoints[BalancingVectorType.FixedAngleImbalance] = new BalancingVector(BalancingVectorType.FixedAngleImbalance, ToPhaselessVector(fixedAngleImbalance), false, null);
+                    finalImbalanceVector = new PhaselessVector(fixedAngleImbalance);
+                    var remainingImbalance = imbalanceVector.Magnitude - fixedAngleImbalance;
+                    Tracer.WriteInfo($"{au.amv(44232)}{fixedAngleImbalance}", "", true, false);
+                    Tracer.WriteInfo($"{au.amv(44924)}{remainingImbalance}", "", true, false);
+                    noPhaseControl.ShowRotation(WeightPlacement.FormatImbalance(fixedAngleImbalance), WeightPlacement.FormatImbalance(Math.Abs(remainingImbalance)), remainingImbalance < ax.anf(6));
                     return true;
                 },
                 ClearResult = delegate { CurrentPhasePoints.Remove(BalancingVectorType.FixedAngleImbalance); }
@@ -257,19 +257,19 @@ namespace PropshaftBalancing.Analyser.NoPhase
 
             list.Sort();
 
-            var num = list[list.Count / 2];
+            var medianPeriod = list[list.Count / 2];
 
-            if (num == 0 || (Math.Abs((trigger.Length / num) - (crossings.Length / 2)) > 3))
+            if (medianPeriod == 0 || (Math.Abs((trigger.Length / medianPeriod) - (crossings.Length / 2)) > 3))
             {
                 return false;
             }
 
-            var num2 = list[Math.Min(3, list.Count / 3)];
-            var num3 = list[list.Count - 3];
-            var num4 = Math.Abs((num3 - num2) / (num3 * num2 * trigger.ScaleX));
-            var num5 = (ax.anf(15) / (trigger.ScaleX * ax.anf(18) * trigger.Length));
+            var shortPeriod = list[Math.Min(3, list.Count / 3)];
+            var longPeriod = list[list.Count - 3];
+            var frequencySpread = Math.Abs((longPeriod - shortPeriod) / (longPeriod * shortPeriod * trigger.ScaleX));
+            var allowedSpread = (ax.anf(15) / (trigger.ScaleX * ax.anf(18) * trigger.Length));
 
-            return (num4 < scale * num5);
+            return (frequencySpread < scale * allowedSpread);
         }
 
         /// <summary>
