@@ -239,7 +239,7 @@ namespace CylinderBalance
                     scope = value;
                     scope.Disconnected += new EventHandler(scope_Disconnected);
                     cylinderSelector.ButtonStartStopUpdate(mode, scope);
-                    converterController.mf(scope);
+                    converterController.SetConverter(scope);
                     captureController.Converter = scope;
                     captureControllerStart.Start();
                     captureController.UpdateInterval = ConstantTables.GetInt(7);
@@ -1741,15 +1741,15 @@ namespace CylinderBalance
                         string label = tracker.GetTriggerType() == default
                             ? string.Format(Resources.ResourceText105(), (char)(ConstantTables.GetInt(38) + cylinder))
                             : string.Format(Resources.ResourceText105(), cylinder + 1);
-                        RangeD range = displayMinMax ? minMaxRecorder.CheckAndUpdate(cylinder, cylinders[cylinder].mt().Average) : null;
+                        RangeD range = displayMinMax ? minMaxRecorder.CheckAndUpdate(cylinder, cylinders[cylinder].GetCylinder().Average) : null;
                         barGraphView.DisplayMinMax = displayMinMax;
                         if (displayMisfire)
                         {
-                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].mt().Average, ConstantTables.GetDouble(12), cylinders[cylinder].mt().MisfireFactor, (RangeD)cylinders[cylinder].mt().Variation, label, GetAverageColor(cylinders[cylinder].mt().Average), GetMisfireColor(cylinders[cylinder].mt().MisfireFactor), range, cylinders[cylinder].mv(), cylinders[cylinder].mu()));
+                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].GetCylinder().Average, ConstantTables.GetDouble(12), cylinders[cylinder].GetCylinder().MisfireFactor, (RangeD)cylinders[cylinder].GetCylinder().Variation, label, GetAverageColor(cylinders[cylinder].GetCylinder().Average), GetMisfireColor(cylinders[cylinder].GetCylinder().MisfireFactor), range, cylinders[cylinder].GetCumulativeCount(), cylinders[cylinder].GetMisfireCount()));
                         }
                         else
                         {
-                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].mt().Average, (RangeD)cylinders[cylinder].mt().Variation, label, GetAverageColor(cylinders[cylinder].mt().Average), range, cylinders[cylinder].mv(), cylinders[cylinder].mu()));
+                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].GetCylinder().Average, (RangeD)cylinders[cylinder].GetCylinder().Variation, label, GetAverageColor(cylinders[cylinder].GetCylinder().Average), range, cylinders[cylinder].GetCumulativeCount(), cylinders[cylinder].GetMisfireCount()));
                         }
                     }
                     processed = true;
@@ -1768,17 +1768,17 @@ namespace CylinderBalance
                         string label = tracker.GetTriggerType() != default
                             ? Resources.ResourceText105() + StringResources.LookupString(17875) + (cylinder + 1)
                             : Resources.ResourceText105() + StringResources.LookupString(17875) + (char)(ConstantTables.GetInt(38) + cylinder);
-                        RangeD range = minMaxRecorder.CheckAndUpdate(cylinder, cylinders[cylinder].mt().Average);
+                        RangeD range = minMaxRecorder.CheckAndUpdate(cylinder, cylinders[cylinder].GetCylinder().Average);
                         if (displayMisfire)
                         {
-                            float misfire = cylinders[cylinder].mw();
-                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].mt().Average, ConstantTables.GetDouble(12), misfire, label, GetAverageColor(cylinders[cylinder].mt().Average), GetMisfireColor(cylinders[cylinder].mt().MisfireFactor), range, cylinders[cylinder].mv(), cylinders[cylinder].mu()));
+                            float misfire = cylinders[cylinder].GetAverage();
+                            barGraphView.Data.Add(new BarGraphData(cylinders[cylinder].GetCylinder().Average, ConstantTables.GetDouble(12), misfire, label, GetAverageColor(cylinders[cylinder].GetCylinder().Average), GetMisfireColor(cylinders[cylinder].GetCylinder().MisfireFactor), range, cylinders[cylinder].GetCumulativeCount(), cylinders[cylinder].GetMisfireCount()));
                         }
                         else
                         {
-                            BarGraphData data = new BarGraphData(cylinders[cylinder].mt().Average, label, GetAverageColor(cylinders[cylinder].mt().Average), range, cylinders[cylinder].mv(), cylinders[cylinder].mu());
+                            BarGraphData data = new BarGraphData(cylinders[cylinder].GetCylinder().Average, label, GetAverageColor(cylinders[cylinder].GetCylinder().Average), range, cylinders[cylinder].GetCumulativeCount(), cylinders[cylinder].GetMisfireCount());
                             barGraphView.Data.Add(data);
-                            barGraphView.AccelRangeY.High = Math.Max(barGraphView.AccelRangeY.High, cylinders[cylinder].mt().Average);
+                            barGraphView.AccelRangeY.High = Math.Max(barGraphView.AccelRangeY.High, cylinders[cylinder].GetCylinder().Average);
                         }
                     }
                     processed = true;
@@ -1827,7 +1827,7 @@ namespace CylinderBalance
                     Signal[] signals = new Signal[cylinders.Length];
                     for (int i = 0; i < cylinders.Length; i++)
                     {
-                        signals[i] = cylinders[i].mt().Signal;
+                        signals[i] = cylinders[i].GetCylinder().Signal;
                     }
 
                     signalView.ChannelCount = signals.Length;

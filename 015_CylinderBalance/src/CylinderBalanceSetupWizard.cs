@@ -87,21 +87,21 @@ internal sealed class CylinderBalanceWizard : BaseWizard
 
 	public void ApplyConverter(Velbebex.Devices.IConverter converter)
 	{
-		_converterController.mf(converter);
+		_converterController.SetConverter(converter);
 		_voltageCaptureStep.PrepareCapture();
 	}
 
 	private void OnLoadSteps(object sender, EventArgs e)
 	{
-		int num = ConstantTables.GetInt(10);
-		List<BaseStep> list = new List<BaseStep>(num);
-		CollectionsMarshal.SetCount(list, num);
-		Span<BaseStep> span = CollectionsMarshal.AsSpan(list);
+		int stepCount = ConstantTables.GetInt(10);
+		List<BaseStep> steps = new List<BaseStep>(stepCount);
+		CollectionsMarshal.SetCount(steps, stepCount);
+		Span<BaseStep> span = CollectionsMarshal.AsSpan(steps);
 		span[ConstantTables.GetInt(0)] = _warningStage;
 		span[ConstantTables.GetInt(1)] = _voltageCaptureStep;
 		span[ConstantTables.GetInt(3)] = _cylinderBalanceStep;
 		span[ConstantTables.GetInt(2)] = _captureStep;
-		this.InitializeWizardSteps(list, null);
+		this.InitializeWizardSteps(steps, null);
 		_captureStep.AddCompletedHandler(OnCaptureCompleted);
 	}
 

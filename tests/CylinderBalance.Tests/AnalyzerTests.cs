@@ -71,7 +71,7 @@ namespace CylinderBalance.Tests
             Assert.Null(tracker.GetWarning());
             Assert.InRange(tracker.GetRpm(), 200, 225);
             Assert.Equal(12, tracker.GetResults().Length);
-            Assert.All(tracker.GetResults(), c => Assert.InRange(c.mt().Average, 0.8, 1.0));
+            Assert.All(tracker.GetResults(), c => Assert.InRange(c.GetCylinder().Average, 0.8, 1.0));
         }
 
         [Fact]

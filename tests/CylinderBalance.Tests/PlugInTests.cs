@@ -307,9 +307,9 @@ namespace CylinderBalance.Tests
             Assert.Equal(4, after.Length);
             for (int i = 0; i < 4; i++)
             {
-                Assert.Equal(before[i].mw(), after[i].mw());
-                Assert.Equal(before[i].mv(), after[i].mv());
-                Assert.Equal(before[i].mt().Events, after[i].mt().Events);
+                Assert.Equal(before[i].GetAverage(), after[i].GetAverage());
+                Assert.Equal(before[i].GetCumulativeCount(), after[i].GetCumulativeCount());
+                Assert.Equal(before[i].GetCylinder().Events, after[i].GetCylinder().Events);
             }
         }
 

@@ -61,14 +61,14 @@ namespace CylinderBalance.Tests
             Assert.Equal(saved.Length, read.Length);
             for (int i = 0; i < saved.Length; i++)
             {
-                Assert.Equal(saved[i].mw(), read[i].mw());
-                Assert.Equal(saved[i].mu(), read[i].mu());
-                Assert.Equal(saved[i].mv(), read[i].mv());
-                Assert.Equal(saved[i].mt().Events, read[i].mt().Events);
-                Assert.Equal(saved[i].mt().Signal.Data, read[i].mt().Signal.Data);
+                Assert.Equal(saved[i].GetAverage(), read[i].GetAverage());
+                Assert.Equal(saved[i].GetMisfireCount(), read[i].GetMisfireCount());
+                Assert.Equal(saved[i].GetCumulativeCount(), read[i].GetCumulativeCount());
+                Assert.Equal(saved[i].GetCylinder().Events, read[i].GetCylinder().Events);
+                Assert.Equal(saved[i].GetCylinder().Signal.Data, read[i].GetCylinder().Signal.Data);
             }
-            Assert.Equal(0.3f, read[2].mw());
-            Assert.Equal(3, read[2].mv());
+            Assert.Equal(0.3f, read[2].GetAverage());
+            Assert.Equal(3, read[2].GetCumulativeCount());
         }
 
         [Fact]
@@ -80,10 +80,10 @@ namespace CylinderBalance.Tests
 
             tracker.SetCycleCount(-1);
             Assert.True(tracker.TryBuildResults());
-            Assert.Equal(0.5f, tracker.GetResults()[1].mw());
+            Assert.Equal(0.5f, tracker.GetResults()[1].GetAverage());
             Assert.True(tracker.TryBuildResults());
-            Assert.Equal(1f, tracker.GetResults()[1].mw());
-            Assert.Equal(2, tracker.GetResults()[0].mv());
+            Assert.Equal(1f, tracker.GetResults()[1].GetAverage());
+            Assert.Equal(2, tracker.GetResults()[0].GetCumulativeCount());
             Assert.False(tracker.TryBuildResults());
         }
     }

@@ -47,9 +47,9 @@ sealed class BalanceReportPrintDocument : HellCatPrintDocument
         Point pt = rootControl.Location;
         int x = pt.X;
         pt = rootControl.Location;
-        int num2 = pt.Y;
+        int rootTop = pt.Y;
         pt = subTitle.PointToRoot(new Point(0, subTitle.Size.Height));
-        int y = num2 + pt.Y;
+        int y = rootTop + pt.Y;
         Rectangle boundingRect = new Rectangle(x, y, rootControl.Size.Width, rootControl.Size.Height - pt.Y);
 
         // contents

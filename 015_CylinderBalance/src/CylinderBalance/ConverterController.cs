@@ -15,7 +15,7 @@ internal sealed class ConverterController
 		return converter;
 	}
 
-	public void mf(Velbebex.Devices.IConverter value)
+	public void SetConverter(Velbebex.Devices.IConverter value)
 	{
 		converter = value;
 	}

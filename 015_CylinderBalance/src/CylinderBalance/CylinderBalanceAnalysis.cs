@@ -35,8 +35,8 @@ internal static class CylinderBalanceAnalysis
 			}
 			try
 			{
-				double[] array = CalculateCylinderRawResult(rawResult);
-				analysisOutput.SetCylinderVariation((array.Length != 0) ? StatsClass.CalculateMean(CommonFilteringOpertions.ConvertDataToFloat(array), ConstantTables.GetInt(0), array.Length) : ConstantTables.GetFloat(4));
+				double[] cylinderCenters = CalculateCylinderRawResult(rawResult);
+				analysisOutput.SetCylinderVariation((cylinderCenters.Length != 0) ? StatsClass.CalculateMean(CommonFilteringOpertions.ConvertDataToFloat(cylinderCenters), ConstantTables.GetInt(0), cylinderCenters.Length) : ConstantTables.GetFloat(4));
 			}
 			catch (Exception exception2)
 			{
@@ -51,9 +51,9 @@ internal static class CylinderBalanceAnalysis
 		return analysisOutput;
 	}
 
-	public static double ComputeBalanceScore(CylinderBalanceAnalyzeResult a)
+	public static double ComputeBalanceScore(CylinderBalanceAnalyzeResult result)
 	{
-		AnalysisOutput analysisOutput = Analyze(a);
+		AnalysisOutput analysisOutput = Analyze(result);
 		double variationScore = ConstantTables.GetDouble(10) - Math.Abs(ConstantTables.GetDouble(10) - analysisOutput.GetCylinderVariation());
 		double meanValue = analysisOutput.GetMetrics().MeanValue;
 		double filteredMean = analysisOutput.GetFilteredMean();
@@ -81,50 +81,50 @@ internal static class CylinderBalanceAnalysis
 		return standardDeviation / mean;
 	}
 
-	private static double[] CalculateCylinderRawResult(CylinderBalanceAnalyzeResult a)
+	private static double[] CalculateCylinderRawResult(CylinderBalanceAnalyzeResult result)
 	{
-		double[] array = new double[a.CylinderCount];
-		if (a.Cylinder == null)
+		double[] centers = new double[result.CylinderCount];
+		if (result.Cylinder == null)
 		{
-			return array;
+			return centers;
 		}
-		for (int i = ConstantTables.GetInt(0); i < a.CylinderCount; i += ConstantTables.GetInt(1))
+		for (int i = ConstantTables.GetInt(0); i < result.CylinderCount; i += ConstantTables.GetInt(1))
 		{
-			Cylinder item = a.Cylinder[i];
+			Cylinder item = result.Cylinder[i];
 			double center = item.Variation.Low + item.Variation.Length / ConstantTables.GetFloat(10);
-			array[i] = center;
+			centers[i] = center;
 		}
-		return array;
+		return centers;
 	}
 
-	private static BalanceMetrics CalculateCylinderPurity(CylinderBalanceAnalyzeResult a)
+	private static BalanceMetrics CalculateCylinderPurity(CylinderBalanceAnalyzeResult result)
 	{
-		if (a.Times == null || a.Times.Length == 0)
+		if (result.Times == null || result.Times.Length == 0)
 		{
 			return default(BalanceMetrics);
 		}
 		BalanceMetrics metrics = default(BalanceMetrics);
-		float[] array = SharedFunctions.ArrayDelta(a.Times);
-		metrics.DeltaMean = StatsClass.CalculateMean(array, ConstantTables.GetInt(0), array.Length);
-		metrics.DeltaStdDev = StatsClass.CalculateSD(array, ConstantTables.GetInt(0), array.Length);
+		float[] deltas = SharedFunctions.ArrayDelta(result.Times);
+		metrics.DeltaMean = StatsClass.CalculateMean(deltas, ConstantTables.GetInt(0), deltas.Length);
+		metrics.DeltaStdDev = StatsClass.CalculateSD(deltas, ConstantTables.GetInt(0), deltas.Length);
 		metrics.VariationCoefficient = metrics.DeltaStdDev / metrics.DeltaMean * ConstantTables.GetDouble(8);
-		double[] times = a.Times;
-		float[] crossings = GetEngineSpeedInBetweenRippleTimes(a.EngineSpeed, a.Times);
+		double[] times = result.Times;
+		float[] crossings = GetEngineSpeedInBetweenRippleTimes(result.EngineSpeed, result.Times);
 		metrics.MeanValue = StatsClass.CalculateMean(crossings, ConstantTables.GetInt(0), crossings.Length);
 		metrics.MeanValue = StatsClass.CalculateMediumValue(crossings);
-		StatsClass.MinMax(array, out float min, out float max, ConstantTables.GetInt(0));
+		StatsClass.MinMax(deltas, out float min, out float max, ConstantTables.GetInt(0));
 		RangeD range = new RangeD(min, max);
-		float[] normalized = new float[array.Length];
-		for (int i = ConstantTables.GetInt(0); i < array.Length; i += ConstantTables.GetInt(1))
+		float[] normalized = new float[deltas.Length];
+		for (int i = ConstantTables.GetInt(0); i < deltas.Length; i += ConstantTables.GetInt(1))
 		{
-			normalized[i] = (float)(array[i] / range.High);
+			normalized[i] = (float)(deltas[i] / range.High);
 		}
 		float[] swings = new float[times.Length];
 		for (int j = ConstantTables.GetInt(0); j < times.Length - ConstantTables.GetInt(1); j += ConstantTables.GetInt(1))
 		{
 			try
 			{
-				SignalF engineSpeed = a.EngineSpeed;
+				SignalF engineSpeed = result.EngineSpeed;
 				double start = times[j];
 				double end = times[j + ConstantTables.GetInt(1)];
 				RangeI samples = new RangeI(engineSpeed.ConvertX(start), engineSpeed.ConvertX(end));
@@ -139,11 +139,11 @@ internal static class CylinderBalanceAnalysis
 		return metrics;
 	}
 
-	private static double CalculateFilteredSignalMean(CylinderBalanceAnalyzeResult a)
+	private static double CalculateFilteredSignalMean(CylinderBalanceAnalyzeResult result)
 	{
-		if (a.FilteredSignal is not null && a.RippleTimes != null)
+		if (result.FilteredSignal is not null && result.RippleTimes != null)
 		{
-			float[] crossings = GetEngineSpeedInBetweenRippleTimes(a.FilteredSignal, a.RippleTimes);
+			float[] crossings = GetEngineSpeedInBetweenRippleTimes(result.FilteredSignal, result.RippleTimes);
 			return StatsClass.CalculateMean(crossings, ConstantTables.GetInt(0), crossings.Length);
 		}
 		return ConstantTables.GetDouble(9);
@@ -218,9 +218,9 @@ internal static class CylinderBalanceAnalysis
 			return _filteredMean;
 		}
 
-		public void SetFilteredMean(double a)
+		public void SetFilteredMean(double value)
 		{
-			_filteredMean = a;
+			_filteredMean = value;
 		}
 
 		public double GetRippleRatio()
@@ -228,9 +228,9 @@ internal static class CylinderBalanceAnalysis
 			return _rippleRatio;
 		}
 
-		public void SetRippleRatio(double a)
+		public void SetRippleRatio(double value)
 		{
-			_rippleRatio = a;
+			_rippleRatio = value;
 		}
 
 		public BalanceMetrics GetMetrics()
@@ -238,9 +238,9 @@ internal static class CylinderBalanceAnalysis
 			return _metrics;
 		}
 
-		public void SetMetrics(BalanceMetrics a)
+		public void SetMetrics(BalanceMetrics value)
 		{
-			_metrics = a;
+			_metrics = value;
 		}
 
 		public double GetCylinderVariation()
@@ -248,9 +248,9 @@ internal static class CylinderBalanceAnalysis
 			return _cylinderVariation;
 		}
 
-		public void SetCylinderVariation(double a)
+		public void SetCylinderVariation(double value)
 		{
-			_cylinderVariation = a;
+			_cylinderVariation = value;
 		}
 
 		public static string GetLabel()

@@ -16,22 +16,22 @@ internal readonly struct CylinderSpec
 		cylinder = ((history.Count() != 0) ? history.GetCylinders()[index] : default(CylinderBalance.Cylinder));
 	}
 
-	public CylinderBalance.Cylinder mt()
+	public CylinderBalance.Cylinder GetCylinder()
 	{
 		return cylinder;
 	}
 
-	public int mu()
+	public int GetMisfireCount()
 	{
 		return misfireCount;
 	}
 
-	public int mv()
+	public int GetCumulativeCount()
 	{
 		return cumulativeCount;
 	}
 
-	public float mw()
+	public float GetAverage()
 	{
 		return average;
 	}

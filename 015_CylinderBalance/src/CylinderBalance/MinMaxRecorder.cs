@@ -25,14 +25,13 @@ namespace CylinderBalance
 		{
 			get
 			{
-				MinMaxEntry[] array = entries;
-				double num = -999.999;
-				for (int i = 0; i < array.Length; i++)
+				double max = -999.999;
+				for (int i = 0; i < entries.Length; i++)
 				{
-					MinMaxEntry entry = array[i];
-					num = ((entry.GetRange().High <= num) ? num : entry.GetRange().High);
+					MinMaxEntry entry = entries[i];
+					max = ((entry.GetRange().High <= max) ? max : entry.GetRange().High);
 				}
-				return num;
+				return max;
 			}
 		}
 
