@@ -28,7 +28,7 @@ namespace BatteryTest
                     reader.ReadInt32();
                     reader.ReadInt32();
                     var voltageCbsCount = reader.ReadInt32();
-                    for (var num = 0; num < voltageCbsCount; num++)
+                    for (var i = 0; i < voltageCbsCount; i++)
                     {
                         reader.ReadString();
                         reader.ReadString();
@@ -41,11 +41,11 @@ namespace BatteryTest
             {
                 throw new Exception(string.Format(MelnoZa.Common.Properties.Resources.CouldNotLoadFromStream, FileHeader));
             }
-            var num2 = reader.ReadInt32();
+            var fileVersion = reader.ReadInt32();
             var argsVersion = reader.ReadInt32();
-            if (num2 != 1)
+            if (fileVersion != 1)
             {
-                throw new Exception(string.Format(Resources.ResourceText076(), num2, argsVersion));
+                throw new Exception(string.Format(Resources.ResourceText076(), fileVersion, argsVersion));
             }
             return LoadArgs(reader, argsVersion);
         }
@@ -68,7 +68,7 @@ namespace BatteryTest
 
         private static BatteryTestArgs LoadArgs(BinaryReader reader, int version)
         {
-            var num = 0;
+            var extraVoltageIndex = 0;
             if (version > 6)
             {
                 throw new Exception(string.Format(Resources.ResourceText076(), "VoltageBroken", version));
@@ -91,10 +91,10 @@ namespace BatteryTest
             }
             if (version >= 3)
             {
-                var num2 = reader.ReadInt32();
+                var ratingUnitNumber = reader.ReadInt32();
                 foreach (var batteryRatingUnit in BatteryFixtures.GetRatingUnits())
                 {
-                    if (batteryRatingUnit.LegacyNumber == num2)
+                    if (batteryRatingUnit.LegacyNumber == ratingUnitNumber)
                     {
                         batteryTestArgs.BatteryRatingUnit = batteryRatingUnit;
                     }
@@ -130,33 +130,33 @@ namespace BatteryTest
             batteryTestArgs.ExtraVoltage = Array.Empty<Signal>();
             if (version >= 1 && reader.BaseStream.Position < reader.BaseStream.Length)
             {
-                var num3 = reader.ReadInt32();
-                if (num3 < 0 || num3 > reader.BaseStream.Length - reader.BaseStream.Position)
+                var extraVoltageCount = reader.ReadInt32();
+                if (extraVoltageCount < 0 || extraVoltageCount > reader.BaseStream.Length - reader.BaseStream.Position)
                 {
                     throw new Exception(string.Format(Resources.ResourceText076(), "ExtraVoltage", version));
                 }
-                batteryTestArgs.ExtendedDrop = num3 > 0;
-                batteryTestArgs.ExtraVoltage = new Signal[num3];
-                while (num < batteryTestArgs.ExtraVoltage.Length)
+                batteryTestArgs.ExtendedDrop = extraVoltageCount > 0;
+                batteryTestArgs.ExtraVoltage = new Signal[extraVoltageCount];
+                while (extraVoltageIndex < batteryTestArgs.ExtraVoltage.Length)
                 {
                     try
                     {
-                        batteryTestArgs.ExtraVoltage[num] = Signal.LoadOne(reader);
-                        if (version < 6 && batteryTestArgs.ExtraVoltage[num].Data.Length == 0 && reader.ReadBoolean())
+                        batteryTestArgs.ExtraVoltage[extraVoltageIndex] = Signal.LoadOne(reader);
+                        if (version < 6 && batteryTestArgs.ExtraVoltage[extraVoltageIndex].Data.Length == 0 && reader.ReadBoolean())
                         {
-                            var num4 = reader.ReadInt32();
-                            reader.BaseStream.Position += num4;
+                            var skippedLength = reader.ReadInt32();
+                            reader.BaseStream.Position += skippedLength;
                         }
-                        if (batteryTestArgs.ExtraVoltage[num].Data == null || batteryTestArgs.ExtraVoltage[num].Data.Length == 0)
+                        if (batteryTestArgs.ExtraVoltage[extraVoltageIndex].Data == null || batteryTestArgs.ExtraVoltage[extraVoltageIndex].Data.Length == 0)
                         {
-                            batteryTestArgs.ExtraVoltage[num] = null;
+                            batteryTestArgs.ExtraVoltage[extraVoltageIndex] = null;
                         }
                     }
                     catch (Exception)
                     {
                         Tracer.WriteInfo(Velbebex.Properties.Resources.WriteInfo, "", file: true, false);
                     }
-                    num++;
+                    extraVoltageIndex++;
                 }
             }
             return batteryTestArgs;
@@ -164,7 +164,7 @@ namespace BatteryTest
 
         private static void WriteArgs(BinaryWriter writer, BatteryTestArgs args, bool compress)
         {
-            var flag = false;
+            var reservedFlag = false;
             writer.Write(FileHeader);   // the leading block Load skips: header, two numbers, no voltage names
             writer.Write(1);
             writer.Write(6);
@@ -181,7 +181,7 @@ namespace BatteryTest
             writer.Write(isPrimaryBattery);
             for (var i = 0; i < ReservedFlagCount; i++)
             {
-                writer.Write(flag);
+                writer.Write(reservedFlag);
             }
             writer.Write(args.CaptureTime.ToBinary());
             if (args.BatteryVoltage is ICompressibleSave compressibleSave)

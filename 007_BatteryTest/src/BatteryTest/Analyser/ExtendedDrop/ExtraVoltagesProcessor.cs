@@ -57,16 +57,16 @@ namespace BatteryTest.Analyser.ExtendedDrop
       ExtraVoltage = Array.Empty<BrivaVik.Signals.SignalF>();
       if (analyzer.Args.ExtraVoltage != null)
       {
-        bool flag = true;
+        bool allPresent = true;
         for (int index = 0; index < analyzer.Args.ExtraVoltage.Length; ++index)
         {
           if (analyzer.Args.ExtraVoltage[index] == null)
           {
-            flag = false;
+            allPresent = false;
             break;
           }
         }
-        if (flag)
+        if (allPresent)
           ExtraVoltage = new BrivaVik.Signals.SignalF[analyzer.Args.ExtraVoltage.Length];
         else
         {
