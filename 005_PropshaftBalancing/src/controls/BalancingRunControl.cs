@@ -468,8 +468,8 @@ namespace PropshaftBalancing.Controls
                 int A = 0;
                 int B = (int)(this.rectangle_BackGround.Height * 0.66);
                 double angle = B - A;
-                double num3 = Math.Log(this.FlowerDesiredLimit - this.CurrentRPM) / Math.Log(this.FlowerDesiredLimit);
-                length = (int)(B - (angle * num3));
+                double logFraction = Math.Log(this.FlowerDesiredLimit - this.CurrentRPM) / Math.Log(this.FlowerDesiredLimit);
+                length = (int)(B - (angle * logFraction));
             }
             else if (this.CurrentRPM > this.FupperDesiredLimit)
             {

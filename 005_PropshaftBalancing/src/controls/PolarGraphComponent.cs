@@ -508,15 +508,15 @@ public partial class PolarGraphComponent : Control
                         : 0f;
 
                     // Initialize the polygon points.
-                    PointF[] tmp53 = new PointF[tmpSpan + 1];
+                    PointF[] polygon = new PointF[tmpSpan + 1];
 
                     // Calculate all polygon points.
                     for (int tmpi = 0; tmpi <= tmpSpan; tmpi++)
-                        tmp53[tmpi] = new((float)(x + (thicknessFactor * Math.Sin(tmpAngle + (tmpi * 2 * Math.PI / tmpSpan)))), (float)(y + (thicknessFactor * Math.Cos(tmpAngle + (tmpi * 2 * Math.PI / tmpSpan)))));
+                        polygon[tmpi] = new((float)(x + (thicknessFactor * Math.Sin(tmpAngle + (tmpi * 2 * Math.PI / tmpSpan)))), (float)(y + (thicknessFactor * Math.Cos(tmpAngle + (tmpi * 2 * Math.PI / tmpSpan)))));
 
                     // Draw the polygon.
                     using SolidBrush tmpbrush = new(colorOfWeight);
-                    g.FillPolygon(tmpbrush, tmp53);
+                    g.FillPolygon(tmpbrush, polygon);
                     break;
                 }
         }
@@ -858,13 +858,13 @@ public partial class PolarGraphComponent : Control
                 PointF pLabel = GetPolarCoordinate(_oX, _oY, radius * 1.08, tmpphase);
 
                 // Concerning the direction of rotation.
-                var tmp54 = $"{(DirectionOfRotation == NumberingDirection.CounterClockwise ? -j : j)}°";
+                var angleLabel = $"{(DirectionOfRotation == NumberingDirection.CounterClockwise ? -j : j)}°";
 
                 // Determine the size of the text.
-                SizeF tmpLabelSize = g.MeasureString(tmp54, _fontSmall);
+                SizeF tmpLabelSize = g.MeasureString(angleLabel, _fontSmall);
 
                 // Draw the label.
-                g.DrawString(tmp54, _fontSmall, greyBrush, pLabel.X - ((tmpLabelSize.Width * (_oX - pLabel.X) / _oX) + (tmpLabelSize.Width / 2)), pLabel.Y - ((tmpLabelSize.Height * (_oY - pLabel.Y) / _oY) + (tmpLabelSize.Height / 2)));
+                g.DrawString(angleLabel, _fontSmall, greyBrush, pLabel.X - ((tmpLabelSize.Width * (_oX - pLabel.X) / _oX) + (tmpLabelSize.Width / 2)), pLabel.Y - ((tmpLabelSize.Height * (_oY - pLabel.Y) / _oY) + (tmpLabelSize.Height / 2)));
                 continue;
             }
 
