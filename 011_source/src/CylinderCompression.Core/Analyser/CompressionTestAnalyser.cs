@@ -675,13 +675,13 @@ public class CompressionTestAnalyser
         var minimums = new List<TurningPoint>(1) { response[first] };
         for (int n = first + 1; n < response.Count; n += 1)
         {
-            var obj = response[n];
-            if (obj.Type == TurningPointType.Minimum)
+            var point = response[n];
+            if (point.Type == TurningPointType.Minimum)
             {
                 var old = minimums[minimums.Count - 1];
-                if (obj.X - old.X > EmbeddedData.GetDouble(37))
+                if (point.X - old.X > EmbeddedData.GetDouble(37))
                 {
-                    minimums.Add(obj);
+                    minimums.Add(point);
                 }
             }
         }
