@@ -30,12 +30,12 @@ internal sealed class ConverterController
 		Velbebex.Devices.IConverter e = GetConverter();
 		e.StopCapture();
 		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
 		if (s != null)
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
@@ -60,12 +60,12 @@ internal sealed class ConverterController
 	{
 		Velbebex.Devices.IConverter e = GetConverter();
 		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
 		if (s != null)
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, (Velbebex.Common.DalDefinitions.ChannelCouplings)0);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = Velbebex.Devices.CaptureMode.Streaming;
 		e.TimeBase.Rate = ConstantTables.GetDouble(45);
@@ -89,7 +89,7 @@ internal sealed class ConverterController
 	{
 		Velbebex.Devices.IConverter e = GetConverter();
 		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0] as Velbebex.Devices.Probes.IProbeSource;
+		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
 		if (s != null)
 		{
 			s.Probe = null;

@@ -156,8 +156,8 @@ internal static class CylinderBalanceAnalysis
 		{
 			try
 			{
-				int start = ((Signal)engineSpeed).ConvertX(times[i]);
-				RangeI region = new RangeI(start, ((Signal)engineSpeed).ConvertX(times[i + ConstantTables.GetInt(1)]));
+				int start = engineSpeed.ConvertX(times[i]);
+				RangeI region = new RangeI(start, engineSpeed.ConvertX(times[i + ConstantTables.GetInt(1)]));
 				float[] segment = new float[(int)region.Length];
 				Array.Copy(engineSpeed.Data, start, segment, ConstantTables.GetInt(0), segment.Length);
 				float[] vector = new float[ConstantTables.GetInt(3)];

@@ -11,15 +11,15 @@ namespace CylinderBalance
 		/// <param name="signal"> The signal. </param>
 		public static double[] GetEvents(BrivaVik.Signals.SignalS signal)
 		{
-			BrivaVik.Signals.SignalF signalF = BrivaVik.Signals.SignalF.Convert((BrivaVik.Signals.Signal)signal);
-			if (((BrivaVik.Signals.Signal)signal).RangeY.Length < 7)
+			BrivaVik.Signals.SignalF signalF = BrivaVik.Signals.SignalF.Convert(signal);
+			if (signal.RangeY.Length < 7)
 			{
 				throw new NoTriggerFoundException(TriggerTypes.InjectorPulses);
 			}
 			Velbebex.Automotive.DSP.ProcessingFunctions.AverageFilterI(signalF, 11);
 			BrivaVik.ArrayTools.AbsI(signalF.Data);
 			signalF.Invalidate();
-			double[] peaks = SignalPeakDetector.Detect(signalF, (float)(((BrivaVik.Signals.Signal)signalF).RangeY.High * 0.25));
+			double[] peaks = SignalPeakDetector.Detect(signalF, (float)(signalF.RangeY.High * 0.25));
 			List<float> intervalList = new List<float>();
 			for (int i = 0; i < peaks.Length - 1; i++)
 			{

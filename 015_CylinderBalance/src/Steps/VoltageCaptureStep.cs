@@ -55,7 +55,7 @@ namespace CylinderBalance {
             get {
                 CreateParams parms = base.CreateParams;
                 unchecked {
-                    parms.ExStyle |= (int)0x02000000; //WS_EX_COMPOSITED
+                    parms.ExStyle |= 0x02000000; //WS_EX_COMPOSITED
                 }
                 return parms;
             }
