@@ -312,7 +312,7 @@ sealed partial class RealtimeCaptureController : IDisposable
         {
             Tracer.WriteInfo(Resources.ResourceText073(), "", true, false);
             Tracer.WriteExceptionAsInfo(e, true);
-            MessageBox.Show((IWin32Window)this.form, Resources.ResourceText073());
+            MessageBox.Show(this.form, Resources.ResourceText073());
             Stop();
             if (converter != null)
                 converter.Close();

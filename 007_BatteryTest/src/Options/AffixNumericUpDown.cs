@@ -41,12 +41,12 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 			ParseEditText();
 		}
 		ChangingText = true;
-		((Control)this).Text = $"{GetPrefix()}{((NumericUpDown)this).Value}{GetSuffix()}";
+		this.Text = $"{GetPrefix()}{this.Value}{GetSuffix()}";
 	}
 
 	private void RemoveAffixesFromText()
 	{
-		string original = ((Control)this).Text ?? string.Empty;
+		string original = this.Text ?? string.Empty;
 		string text = original;
 		string prefix = GetPrefix();
 		string suffix = GetSuffix();
@@ -61,7 +61,7 @@ internal sealed class AffixNumericUpDown : NumericUpDown
 		if (text != original)
 		{
 			ChangingText = true;
-			((Control)this).Text = text;
+			this.Text = text;
 		}
 	}
 }

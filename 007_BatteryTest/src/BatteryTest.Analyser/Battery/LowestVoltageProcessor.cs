@@ -60,7 +60,7 @@ namespace BatteryTest.Analyser.Battery
 
                     double sum = 0.0;
                     for (int y = 0; y < nsamples; y++)
-                        sum += (double)analyzer.Signals.BatteryVoltageLP.Data[offset++];
+                        sum += analyzer.Signals.BatteryVoltageLP.Data[offset++];
 
                     sample_mins.Add(sum / nsamples);
                 }

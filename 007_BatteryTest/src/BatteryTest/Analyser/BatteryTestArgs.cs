@@ -24,7 +24,7 @@ namespace BatteryTest.Analyser
 			{
 				return new BatteryTestArgs()
 				{
-					BatteryRatingUnit = BatteryFixtures.GetRatingUnits()[(int)BatteryRatingUnits.CCA],
+					BatteryRatingUnit = BatteryFixtures.GetRatingUnits()[BatteryRatingUnits.CCA],
 					BatteryType = BatteryFixtures.PrimaryBattery,
 					BatterySystemVoltage = SystemVoltage.V12,
 					CurrentTemperature = 22,
@@ -229,7 +229,7 @@ namespace BatteryTest.Analyser
 		  if (signal is SignalS)
 		  {
 				var signalS = (SignalS)signal;
-				((Signal1)signalS).UnwrapC();
+				signalS.UnwrapC();
 
 				var start = 0;
 				for (; start < signal.Length; ++start)
@@ -250,7 +250,7 @@ namespace BatteryTest.Analyser
 		  if (signal is SignalS)
 		  {
 				var signalS = (SignalS)signal;
-				((Signal1)signalS).UnwrapC();
+				signalS.UnwrapC();
 
 				var start = 0;
 				for (; start < signal.Length; ++start)

@@ -56,7 +56,7 @@ namespace BatteryTest.Analyser
         return;
       SignalF resistance = analyzer.Signals.BatteryVoltageLP / analyzer.Signals.BatteryCurrentLP;
 
-      Value = SignalF.Range(resistance, ((BrivaVik.Units.Unit)analyzer.CrankingTimes.Start).Value, ((BrivaVik.Units.Unit)analyzer.CrankingTimes.Start).Value + ConstantData.GetDouble(54)).Low;
+      Value = SignalF.Range(resistance, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Start.Value + ConstantData.GetDouble(54)).Low;
       if (Value > ConstantData.GetDouble(48) && Value < ConstantData.GetDouble(55))
         Result = TestResult.NOTGOOD;
       else if (Value < ConstantData.GetDouble(56) || Value > ConstantData.GetDouble(57))

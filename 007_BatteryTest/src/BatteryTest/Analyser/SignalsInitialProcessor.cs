@@ -57,16 +57,16 @@ namespace BatteryTest.Analyser
         analyzer.Args.BatteryCurrent.Invert();
       BatteryVoltage = BrivaVik.Signals.SignalF.Convert(analyzer.Args.BatteryVoltage);
       BatteryCurrent = BrivaVik.Signals.SignalF.Convert(analyzer.Args.BatteryCurrent);
-      if (((BrivaVik.Ranges.Range)((BrivaVik.Signals.Signal)BatteryVoltage).RangeX).Union((BrivaVik.Ranges.IRange)((BrivaVik.Signals.Signal)BatteryCurrent).RangeX).Length < ConstantData.GetDouble(0))
+      if (BatteryVoltage.RangeX.Union(BatteryCurrent.RangeX).Length < ConstantData.GetDouble(0))
         throw new NotEnoughDataException();
 
       BrivaVik.Signals.SignalF offsetWindow = new BrivaVik.Signals.SignalF(BatteryCurrent, 0, 1);
       float offset = BrivaVik.ArrayTools.Average(offsetWindow.Data);
       for (int index = 0; index < BatteryCurrent.Data.Length; ++index)
         BatteryCurrent.Data[index] -= offset;
-      ((BrivaVik.Signals.Signal)BatteryCurrent).Invalidate();
+      BatteryCurrent.Invalidate();
 
-      if (((BrivaVik.Signals.Signal)BatteryVoltage).RangeY.Length < ConstantData.GetDouble(9) && ((BrivaVik.Signals.Signal)BatteryCurrent).RangeY.Length < ConstantData.GetDouble(10))
+      if (BatteryVoltage.RangeY.Length < ConstantData.GetDouble(9) && BatteryCurrent.RangeY.Length < ConstantData.GetDouble(10))
         throw new CheckConnectionsException();
 
       BrivaVik.Filters.FilterF lowPass = FilterF.LowPass(ConstantData.GetDouble(19), ConstantData.GetDouble(14) / analyzer.Args.BatteryVoltage.ScaleX);

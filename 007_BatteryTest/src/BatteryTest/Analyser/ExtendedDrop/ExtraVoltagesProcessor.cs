@@ -93,10 +93,10 @@ namespace BatteryTest.Analyser.ExtendedDrop
       else
         return;
       groundPath = ExtraVoltageLP[1];
-      BatteryVoltageDuringCrankingLP = new BrivaVik.Signals.SignalF(analyzer.Signals.BatteryVoltageLP, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Stop).Value);
-      BatteryCurrentDuringCrankingLP = new BrivaVik.Signals.SignalF(analyzer.Signals.BatteryCurrentLP, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Stop).Value);
-      StarterMotorPositiveDuringCranking = new BrivaVik.Signals.SignalF(starterMotorPositive, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Stop).Value);
-      GroundPathVoltage = new BrivaVik.Signals.SignalF(groundPath, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Stop).Value);
+      BatteryVoltageDuringCrankingLP = new BrivaVik.Signals.SignalF(analyzer.Signals.BatteryVoltageLP, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Stop.Value);
+      BatteryCurrentDuringCrankingLP = new BrivaVik.Signals.SignalF(analyzer.Signals.BatteryCurrentLP, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Stop.Value);
+      StarterMotorPositiveDuringCranking = new BrivaVik.Signals.SignalF(starterMotorPositive, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Stop.Value);
+      GroundPathVoltage = new BrivaVik.Signals.SignalF(groundPath, analyzer.CrankingTimes.Start.Value, analyzer.CrankingTimes.Stop.Value);
     }
   }
 }

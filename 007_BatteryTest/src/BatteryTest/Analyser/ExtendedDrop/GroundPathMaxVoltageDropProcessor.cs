@@ -44,7 +44,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
 
     public void Run(BatteryTestAnalyser analyzer)
     {
-      Value = ((BrivaVik.Signals.Signal) analyzer.ExtraVoltages.GroundPathVoltage).RangeY.High;
+      Value = analyzer.ExtraVoltages.GroundPathVoltage.RangeY.High;
       Error = false;
     }
   }

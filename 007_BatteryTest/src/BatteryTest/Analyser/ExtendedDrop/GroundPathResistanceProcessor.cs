@@ -46,7 +46,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
     public void Run(BatteryTestAnalyser analyser)
     {
       SignalF grResistance = analyser.ExtraVoltages.GroundPathVoltage / analyser.ExtraVoltages.BatteryCurrentDuringCrankingLP;
-      Value = SignalF.Average(grResistance, ((BrivaVik.Units.Unit) analyser.CrankingTimes.Start).Value + ConstantData.GetDouble(60), ((BrivaVik.Units.Unit) analyser.CrankingTimes.Start).Value + ConstantData.GetDouble(61));
+      Value = SignalF.Average(grResistance, analyser.CrankingTimes.Start.Value + ConstantData.GetDouble(60), analyser.CrankingTimes.Start.Value + ConstantData.GetDouble(61));
       Error = false;
     }
   }

@@ -40,7 +40,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
     public void Run(BatteryTestAnalyser analyzer)
     {
       SignalF signalF = analyzer.ExtraVoltages.BatteryVoltageDuringCrankingLP - analyzer.ExtraVoltages.StarterMotorPositiveDuringCranking;
-      Value = ((BrivaVik.Signals.Signal) signalF).RangeY.High;
+      Value = signalF.RangeY.High;
       Error = false;
     }
   }

@@ -46,7 +46,7 @@ namespace BatteryTest.Analyser.ExtendedDrop
     public void Run(BatteryTestAnalyser analyzer)
     {
       SignalF signalF = (analyzer.ExtraVoltages.BatteryVoltageDuringCrankingLP - analyzer.ExtraVoltages.StarterMotorPositiveDuringCranking) / analyzer.ExtraVoltages.BatteryCurrentDuringCrankingLP;
-      Value = SignalF.Average(signalF, ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value + ConstantData.GetDouble(60), ((BrivaVik.Units.Unit) analyzer.CrankingTimes.Start).Value + ConstantData.GetDouble(61));
+      Value = SignalF.Average(signalF, analyzer.CrankingTimes.Start.Value + ConstantData.GetDouble(60), analyzer.CrankingTimes.Start.Value + ConstantData.GetDouble(61));
       Error = false;
     }
   }
