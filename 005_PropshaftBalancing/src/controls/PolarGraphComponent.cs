@@ -619,10 +619,10 @@ public partial class PolarGraphComponent : Control
                 SizeF tmplabelsize = g.MeasureString(currentpoint.Label, _fontBold);
 
                 // Adjust the left position if outside the control's bounds.
-                tmplabx = (int)Math.Max(1f, Math.Min(Width - 1 - tmplabelsize.Width, (float)tmplabx));
+                tmplabx = (int)Math.Max(1f, Math.Min(Width - 1 - tmplabelsize.Width, tmplabx));
 
                 // Adjust the top position if outside the control's bounds.
-                tmplaby = (int)Math.Max(1f, Math.Min(Height - 1 - tmplabelsize.Height, (float)tmplaby));
+                tmplaby = (int)Math.Max(1f, Math.Min(Height - 1 - tmplabelsize.Height, tmplaby));
 
                 // Display the label.
                 g.DrawString(currentpoint.Label, _fontBold, _foreBrush, tmplabx, tmplaby);

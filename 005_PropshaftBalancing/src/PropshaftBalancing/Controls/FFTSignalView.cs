@@ -15,29 +15,29 @@ public class FFTSignalView : SignalView
 	{
 		get
 		{
-			return (SignalF)(object)((SignalView)this).Channel[0].Signal;
+			return (SignalF)(object)this.Channel[0].Signal;
 		}
 		set
 		{
-			((SignalView)this).AutoScaleX = true;
-			((SignalView)this).Channel[0].Signal = (Signal)value;
+			this.AutoScaleX = true;
+			this.Channel[0].Signal = value;
 			autoScaleNow();
-			((SignalView)this).AutoScale = true;
+			this.AutoScale = true;
 		}
 	}
 
 	public FFTSignalView()
 	{
-		((SignalView)this).AxesY.Add(visible: true, LeftRightAlignment.Left, SystemFonts.DefaultFont, Color.Blue, ContentAlignment.MiddleLeft);
-		((SignalView)this).MouseMode = MouseModes.MeasureDistance;
-		((SignalView)this).Channel[0].Visible = true;
-		((SignalView)this).Channel[0].AxisYIndex = 0;
-		((SignalView)this).ChannelCount = 1;
-		((Control)this).Text = Resources.FftViewTitle;
-		((SignalView)this).Channel[0].Pen.Color = Color.Blue;
-		((SignalView)this).AxesY.Add(visible: true, LeftRightAlignment.Right, SystemFonts.DefaultFont, Color.Red, ContentAlignment.MiddleRight);
-		((SignalView)this).MouseZooming = ScrollBars.Both;
-		((SignalView)this).AutoScale = true;
-		((SignalView)this).AutoScaleX = true;
+		this.AxesY.Add(visible: true, LeftRightAlignment.Left, SystemFonts.DefaultFont, Color.Blue, ContentAlignment.MiddleLeft);
+		this.MouseMode = MouseModes.MeasureDistance;
+		this.Channel[0].Visible = true;
+		this.Channel[0].AxisYIndex = 0;
+		this.ChannelCount = 1;
+		this.Text = Resources.FftViewTitle;
+		this.Channel[0].Pen.Color = Color.Blue;
+		this.AxesY.Add(visible: true, LeftRightAlignment.Right, SystemFonts.DefaultFont, Color.Red, ContentAlignment.MiddleRight);
+		this.MouseZooming = ScrollBars.Both;
+		this.AutoScale = true;
+		this.AutoScaleX = true;
 	}
 }

@@ -16,17 +16,17 @@ namespace PropshaftBalancing.Device
 	public partial class BalanceDeviceController : BaseDeviceController
 	{
 		private static int instanceCount = 0;
-		private readonly Action<IConverter> setupConverter = (Action<IConverter>)null;
+		private readonly Action<IConverter> setupConverter = null;
 		private readonly Func<IConverter, bool> checkLicence = (Func<IConverter, bool>)null;
 		private readonly object syncRoot = new object();
 		private readonly System.Windows.Forms.Timer pollTimer = new System.Windows.Forms.Timer();
-		private StreamedDataBuffer<Signal1> signalBuffer = (StreamedDataBuffer<Signal1>)null;
-		private StreamedDataBuffer<Signal1> referenceBuffer = (StreamedDataBuffer<Signal1>)null;
-		private StreamedDataBuffer<Signal1> auxiliaryBuffer = (StreamedDataBuffer<Signal1>)null;
+		private StreamedDataBuffer<Signal1> signalBuffer = null;
+		private StreamedDataBuffer<Signal1> referenceBuffer = null;
+		private StreamedDataBuffer<Signal1> auxiliaryBuffer = null;
 		private bool probeStateChanged = false;
 		private readonly Semaphore pollSemaphore = new Semaphore(1, 1);
 		private bool disposed = false;
-		private IConverter converter = (IConverter)null;
+		private IConverter converter = null;
 
 		public BalanceDeviceController(Action<IConverter> setup, Func<IConverter, bool> licenceCheck)
 		{
@@ -99,7 +99,7 @@ namespace PropshaftBalancing.Device
 				}
 				catch (ConverterException e)
 				{
-					Velbebex.Common.Tracer.WriteException((Exception)e, true);
+					Velbebex.Common.Tracer.WriteException(e, true);
 					ScheduleConverterClose();
 				}
 			}
@@ -119,7 +119,7 @@ namespace PropshaftBalancing.Device
 		public override void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize((object)this);
+			GC.SuppressFinalize(this);
 		}
 
 		protected virtual void Dispose(bool disposing)
@@ -131,7 +131,7 @@ namespace PropshaftBalancing.Device
 			Interlocked.Decrement(ref instanceCount);
 			if (disposing)
 			{
-				Converter = (IConverter)null;
+				Converter = null;
 				pollTimer.Dispose();
 				pollSemaphore.Dispose();
 			}
@@ -221,12 +221,12 @@ namespace PropshaftBalancing.Device
 
 		private void ScheduleConverterClose()
 		{
-			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(CloseConverter), "CloseConverter", (object)null);
+			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(CloseConverter), "CloseConverter", null);
 		}
 
 		private void QueueDataReadyWork()
 		{
-			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(StartNextCapture), "ConverterDataReady", (object)null);
+			Velbebex.Common.ThreadPool.StartNew(new WaitCallback(StartNextCapture), "ConverterDataReady", null);
 		}
 
 		private void PublishData(BrivaVik.Signals.Signal e, BrivaVik.Signals.Signal r, BrivaVik.Signals.Signal v)
@@ -261,7 +261,7 @@ namespace PropshaftBalancing.Device
 						isAccelerometer = probeName.GetValueOrDefault() == Velbebex.Interfaces.DalDefinitions.VelbebexConnectProbe.Accelerometer;
 					}
 					if (isAccelerometer)
-						e[index].UnitY = (UnitBase)VelbebexAuto.DSP.GForceBase.Instance;
+						e[index].UnitY = VelbebexAuto.DSP.GForceBase.Instance;
 				}
 			}
 		}
@@ -295,7 +295,7 @@ namespace PropshaftBalancing.Device
 				IConverter converter = this.Converter;
 				if (converter != null)
 					converter.Close();
-				Converter = (IConverter)null;
+				Converter = null;
 			}
 		}
 	}

@@ -61,7 +61,7 @@ namespace PropshaftBalancing.Device
                 a.Probe = a.GetBuiltInProbe(Resources.Lanneza.Strings.PROBE_B);
 
                 if (a.Probe == null)
-                    ((IChannel)a).SetInputRangeAndCoupling(new RangeD(2.0, 5.0), ChannelCouplings.DC);
+                    a.SetInputRangeAndCoupling(new RangeD(2.0, 5.0), ChannelCouplings.DC);
             }
 
             if (b != null)

@@ -60,7 +60,7 @@ namespace PropshaftBalancing.Device
                 converter.CaptureMode = CaptureMode.Auto;
                 converter.TimeBase.Rate = 62500;
                 converter.TimeBase.Count = 262144;
-                converter.Trigger.Source = (!useTrigger || trigger == null) ? (ITriggerSource)new NoTriggerTriggerSource() : trigger;
+                converter.Trigger.Source = (!useTrigger || trigger == null) ? new NoTriggerTriggerSource() : trigger;
 
                 converter.Trigger.Value = triggerValue;
                 converter.Trigger.AutoTrigger = 5.0;

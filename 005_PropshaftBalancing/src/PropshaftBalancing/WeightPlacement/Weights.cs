@@ -102,7 +102,7 @@ namespace PropshaftBalancing.WeightPlacement {
             public int CompareTo(Weights.WeightCombination other) {
                 double total = GetTotal();
                 double? otherTotal = other == null ? default(double?) : other.GetTotal();
-                return total.CompareTo((object)otherTotal);
+                return total.CompareTo(otherTotal);
             }
         }
     }

@@ -266,10 +266,10 @@ namespace PropshaftBalancing.Analyser.Strobe
             foreach (var item in samples)
             {
                 var subCycle = item.SubCycle;
-                ((IMathsArray) SimpleIoC.Current.Resolve<IMaths>()).Add(subCycle, avgSignal.Data);
+                SimpleIoC.Current.Resolve<IMaths>().Add(subCycle, avgSignal.Data);
             }
 
-            ((IMathsConstant) SimpleIoC.Current.Resolve<IMaths>()).DivideByConstant(avgSignal.Data, (float) samples.Count);
+            SimpleIoC.Current.Resolve<IMaths>().DivideByConstant(avgSignal.Data, samples.Count);
             return avgSignal;
         }
 

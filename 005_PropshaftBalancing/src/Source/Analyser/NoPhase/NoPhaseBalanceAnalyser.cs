@@ -335,7 +335,7 @@ namespace PropshaftBalancing.Analyser.NoPhase
 
                     double result = magnitude.Data[binOfInterest];
 
-                    FFTSignal = BrivaVik.FFT.ToDecibel(magnitude, (float)magnitude.Data[binOfInterest]);
+                    FFTSignal = BrivaVik.FFT.ToDecibel(magnitude, magnitude.Data[binOfInterest]);
                     return result;
                 }
 
