@@ -593,7 +593,7 @@ public class CompressionTestAnalyser
     /// <returns>Subset signal with scale and range adjusted.</returns>
     private static SignalS Decimate(SignalS signal, int decimation)
     {
-        var response = (SignalS)signal.CloneEmpty((int)(signal.Length / decimation));
+        var response = (SignalS)signal.CloneEmpty(signal.Length / decimation);
         int target = 0;
         int source = 0;
 
