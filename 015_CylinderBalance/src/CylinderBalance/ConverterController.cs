@@ -94,7 +94,7 @@ internal sealed class ConverterController
 		{
 			s.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), (Velbebex.Common.DalDefinitions.ChannelCouplings)1);
+		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), Velbebex.Common.DalDefinitions.ChannelCouplings.DC);
 		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
 		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
 		e.TimeBase.Rate = 2E+06;
