@@ -36,7 +36,7 @@ internal static class CylinderBalanceAnalysis
 			try
 			{
 				double[] cylinderCenters = CalculateCylinderRawResult(rawResult);
-				analysisOutput.SetCylinderVariation((cylinderCenters.Length != 0) ? StatsClass.CalculateMean(CommonFilteringOpertions.ConvertDataToFloat(cylinderCenters), ConstantTables.GetInt(0), cylinderCenters.Length) : ConstantTables.GetFloat(4));
+				analysisOutput.SetCylinderVariation((cylinderCenters.Length != 0) ? StatsClass.CalculateMean(CommonFilteringOperations.ConvertDataToFloat(cylinderCenters), ConstantTables.GetInt(0), cylinderCenters.Length) : ConstantTables.GetFloat(4));
 			}
 			catch (Exception exception2)
 			{

@@ -974,7 +974,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
         {
             double[] result = ArrayTools.Diff(triggerT);
             double avg = ArrayTools.Average(result);
-            double sD = StatsClass.CalculateSD(CommonFilteringOpertions.ConvertDataToFloat(result),0,result.Length);
+            double sD = StatsClass.CalculateSD(CommonFilteringOperations.ConvertDataToFloat(result),0,result.Length);
             for (var index = 1; index < result.Length; index++)
             {
                 if (result[index] > ConstantTables.GetDouble(34) * result[index - 1]) 

@@ -5,7 +5,7 @@ namespace Velbebex.Common.Dsp
     /// <summary>
     /// Array helpers of the signal processing.
     /// </summary>
-    public static class CommonFilteringOpertions
+    public static class CommonFilteringOperations
     {
         public static float[] ConvertDataToFloat(double[] data)
         {
