@@ -35,7 +35,7 @@ namespace BatteryTest
     private static bool? s_didLoad;
     private static int? s_cachedIntSetting;
     private readonly ICommonOptions _icommon;
-    private OptionsForm _co;
+    private OptionsForm _captureOptionsForm;
     private RealtimeCaptureController _captureManager;
     private BatteryTestAnalyser _displayedAnalyser;
     private int _uploadId;
@@ -109,7 +109,7 @@ namespace BatteryTest
       ClearResult();
 
       _captureArgs = BatteryTestArgs.Default;
-      _captureArgs.ExtendedDrop = (bool)_co.Options[0].Value;
+      _captureArgs.ExtendedDrop = (bool)_captureOptionsForm.Options[0].Value;
 
       _batteryChemComboBox.Items.AddRange(BatteryFixtures.GetBatteries().ToArray());
       _ratingUnitComboBox.Items.AddRange(BatteryFixtures.GetRatingUnits().ToArray());
@@ -851,10 +851,10 @@ namespace BatteryTest
 
     private void CreateOptions()
     {
-      Option[] co = new Option[2];
-      co[0] = new BoolOption(Resources.ResourceText041(), false, true);
-      co[1] = new UnitOption(Resources.ResourceText029(), new Time(), ConstantData.GetDouble(14), ConstantData.GetDouble(26));
-      _co = new OptionsForm(string.Format(Resources.ResourceText101(), Descriptor.Title), co);
+      Option[] captureOptions = new Option[2];
+      captureOptions[0] = new BoolOption(Resources.ResourceText041(), false, true);
+      captureOptions[1] = new UnitOption(Resources.ResourceText029(), new Time(), ConstantData.GetDouble(14), ConstantData.GetDouble(26));
+      _captureOptionsForm = new OptionsForm(string.Format(Resources.ResourceText101(), Descriptor.Title), captureOptions);
     }
 
     private BatteryReportPrintDocument CreatePrintDocument()
@@ -915,20 +915,20 @@ namespace BatteryTest
       }
 
       int index = 0;
-      _co.Options[index++].Value = _captureArgs.ExtendedDrop;
+      _captureOptionsForm.Options[index++].Value = _captureArgs.ExtendedDrop;
       if (_captureManager != null)
       {
-        _co.Options[index++].Value = _captureManager.GetMinimumSpan();
+        _captureOptionsForm.Options[index++].Value = _captureManager.GetMinimumSpan();
       }
 
-      if (_co.ShowDialog(this) == DialogResult.OK)
+      if (_captureOptionsForm.ShowDialog(this) == DialogResult.OK)
       {
         Application.DoEvents();
         index = 0;
-        _captureArgs.ExtendedDrop = (bool)(_co.Options[index++].Value);
+        _captureArgs.ExtendedDrop = (bool)(_captureOptionsForm.Options[index++].Value);
         if (_captureManager != null)
         {
-          _captureManager.SetMinimumSpan(((Time)_co.Options[index++].Value).Value);
+          _captureManager.SetMinimumSpan(((Time)_captureOptionsForm.Options[index++].Value).Value);
         }
         UpdateControlState();
       }
