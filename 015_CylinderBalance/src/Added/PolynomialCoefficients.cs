@@ -3,5 +3,5 @@
 /// </summary>
 internal static class PolynomialCoefficients
 {
-    public static readonly double[] kh = { 1.0, 0.0 };
+    public static readonly double[] Contribution = { 1.0, 0.0 };
 }

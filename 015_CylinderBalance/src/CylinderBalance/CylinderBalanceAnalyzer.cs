@@ -634,7 +634,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
         var mapped = new float[averages.Length];
         for (int i = 0; i < averages.Length; i++)
         {
-            var value = (float)ProcessingFunctions.EvaluatePolynomial(averages[i], PolynomialCoefficients.kh, PolynomialCoefficients.kh.Length - 1);
+            var value = (float)ProcessingFunctions.EvaluatePolynomial(averages[i], PolynomialCoefficients.Contribution, PolynomialCoefficients.Contribution.Length - 1);
             mapped[i] = value < ConstantTables.GetDouble(24) ? ConstantTables.GetFloat(4) : value;
             mapped[i] = mapped[i] > ConstantTables.GetFloat(6) ? ConstantTables.GetFloat(6) : mapped[i];
         }
@@ -934,7 +934,7 @@ internal sealed class CylinderBalanceAnalyzer(InputSignal signalType, int squirt
             result.CoeffSignal=new SignalF(ConstantTables.GetInt(47)) { ScaleX=ConstantTables.GetDouble(38) };
             for(int i = 0; i < ConstantTables.GetInt(47); i++)
             {
-                result.CoeffSignal.Data[i]=(float)ProcessingFunctions.EvaluatePolynomial(i*ConstantTables.GetDouble(38),PolynomialCoefficients.kh,PolynomialCoefficients.kh.Length-1);
+                result.CoeffSignal.Data[i]=(float)ProcessingFunctions.EvaluatePolynomial(i*ConstantTables.GetDouble(38),PolynomialCoefficients.Contribution,PolynomialCoefficients.Contribution.Length-1);
             }
             result.CoeffSignal.Invalidate();
         }

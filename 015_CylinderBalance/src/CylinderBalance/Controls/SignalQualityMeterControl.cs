@@ -14,7 +14,7 @@ namespace CylinderBalance.Controls
         {
             this.colours = new List<ColourRanges>();
             this.range = 10;
-            lm = true;
+            linearMode = true;
             this.SetStyle(ControlStyles.UserPaint | ControlStyles.OptimizedDoubleBuffer, true);
 
             colours.Add(new ColourRanges(Color.Orange, 4));
@@ -49,7 +49,7 @@ namespace CylinderBalance.Controls
             set { this.value = value; Invalidate(); }
         }
 
-        private bool lm;
+        private bool linearMode;
 
         [Browsable(true)]
         [Category("Appearance")]
@@ -57,8 +57,8 @@ namespace CylinderBalance.Controls
         [Description("Use linear mode")]
         public bool LinearMode
         {
-            get { return this.lm; }
-            set { this.lm = value; }
+            get { return this.linearMode; }
+            set { this.linearMode = value; }
         }
 
         protected override void OnPaint(PaintEventArgs e)
