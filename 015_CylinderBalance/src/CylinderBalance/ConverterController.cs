@@ -27,78 +27,78 @@ internal sealed class ConverterController
 
 	public void ConfigureCapture(double duration)
 	{
-		Velbebex.Devices.IConverter e = GetConverter();
-		e.StopCapture();
-		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
-		if (s != null)
+		Velbebex.Devices.IConverter scope = GetConverter();
+		scope.StopCapture();
+		scope.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource probeSource = MelnoZa.Common.ConverterExtensions.Channels(scope)[0];
+		if (probeSource != null)
 		{
-			s.Probe = null;
+			probeSource.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
-		e.TimeBase.Rate = ConstantTables.GetDouble(45);
-		double count = Math.Ceiling(e.TimeBase.Rate * duration);
-		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].Enable();
+		scope.CaptureMode = Velbebex.Devices.CaptureMode.Block;
+		scope.TimeBase.Rate = ConstantTables.GetDouble(45);
+		double count = Math.Ceiling(scope.TimeBase.Rate * duration);
+		BrivaVik.Ranges.RangeL countLimits = scope.TimeBase.CountLimits;
 		if (count <= countLimits.High)
 		{
-			e.TimeBase.Count = (long)Math.Ceiling(e.TimeBase.Rate * duration);
+			scope.TimeBase.Count = (long)Math.Ceiling(scope.TimeBase.Rate * duration);
 		}
 		else
 		{
-			Velbebex.Devices.ITimeBase timeBase = e.TimeBase;
-			countLimits = e.TimeBase.CountLimits;
+			Velbebex.Devices.ITimeBase timeBase = scope.TimeBase;
+			countLimits = scope.TimeBase.CountLimits;
 			timeBase.Count = countLimits.High;
-			e.TimeBase.Rate = e.TimeBase.Count / duration;
+			scope.TimeBase.Rate = scope.TimeBase.Count / duration;
 		}
-		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
-		e.StartCapture();
+		scope.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+		scope.StartCapture();
 	}
 
 	public void ConfigureStreamingCapture(double duration)
 	{
-		Velbebex.Devices.IConverter e = GetConverter();
-		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
-		if (s != null)
+		Velbebex.Devices.IConverter scope = GetConverter();
+		scope.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource probeSource = MelnoZa.Common.ConverterExtensions.Channels(scope)[0];
+		if (probeSource != null)
 		{
-			s.Probe = null;
+			probeSource.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = Velbebex.Devices.CaptureMode.Streaming;
-		e.TimeBase.Rate = ConstantTables.GetDouble(45);
-		double count = Math.Ceiling(e.TimeBase.Rate * duration);
-		BrivaVik.Ranges.RangeL countLimits = e.TimeBase.CountLimits;
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].SetInputRangeAndCoupling(InputRange, Velbebex.Common.DalDefinitions.ChannelCouplings.AC);
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].Enable();
+		scope.CaptureMode = Velbebex.Devices.CaptureMode.Streaming;
+		scope.TimeBase.Rate = ConstantTables.GetDouble(45);
+		double count = Math.Ceiling(scope.TimeBase.Rate * duration);
+		BrivaVik.Ranges.RangeL countLimits = scope.TimeBase.CountLimits;
 		if (count <= countLimits.High)
 		{
-			e.TimeBase.Count = (long)Math.Ceiling(e.TimeBase.Rate * duration);
+			scope.TimeBase.Count = (long)Math.Ceiling(scope.TimeBase.Rate * duration);
 		}
 		else
 		{
-			Velbebex.Devices.ITimeBase timeBase = e.TimeBase;
-			countLimits = e.TimeBase.CountLimits;
+			Velbebex.Devices.ITimeBase timeBase = scope.TimeBase;
+			countLimits = scope.TimeBase.CountLimits;
 			timeBase.Count = countLimits.High;
-			e.TimeBase.Rate = e.TimeBase.Count / duration;
+			scope.TimeBase.Rate = scope.TimeBase.Count / duration;
 		}
-		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+		scope.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
 	}
 
 	public void ConfigureProbeCheck()
 	{
-		Velbebex.Devices.IConverter e = GetConverter();
-		e.DisableAllChannels();
-		Velbebex.Devices.Probes.IProbeSource s = MelnoZa.Common.ConverterExtensions.Channels(e)[0];
-		if (s != null)
+		Velbebex.Devices.IConverter scope = GetConverter();
+		scope.DisableAllChannels();
+		Velbebex.Devices.Probes.IProbeSource probeSource = MelnoZa.Common.ConverterExtensions.Channels(scope)[0];
+		if (probeSource != null)
 		{
-			s.Probe = null;
+			probeSource.Probe = null;
 		}
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), Velbebex.Common.DalDefinitions.ChannelCouplings.DC);
-		MelnoZa.Common.ConverterExtensions.Channels(e)[0].Enable();
-		e.CaptureMode = Velbebex.Devices.CaptureMode.Block;
-		e.TimeBase.Rate = 2E+06;
-		e.TimeBase.Count = 50L;
-		e.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].SetInputRangeAndCoupling(new BrivaVik.Ranges.RangeD(-1450.0, 1430.0), Velbebex.Common.DalDefinitions.ChannelCouplings.DC);
+		MelnoZa.Common.ConverterExtensions.Channels(scope)[0].Enable();
+		scope.CaptureMode = Velbebex.Devices.CaptureMode.Block;
+		scope.TimeBase.Rate = 2E+06;
+		scope.TimeBase.Count = 50L;
+		scope.Trigger.Source = new Velbebex.Devices.Triggers.NoTriggerTriggerSource();
 	}
 }
