@@ -197,40 +197,40 @@ namespace AtfxTools
             if (!string.IsNullOrWhiteSpace(inputData.ObdiiScanTool))
             {
                 obdiiScanTool = new ScanToolElement(inputData.ObdiiScanTool, idTracker);
-                testEquipment.SetReference(obdiiScanTool.Id);
+                testEquipment.SetDerivedFrom(obdiiScanTool.Id);
                 obdiiScanTool.SetInstanceCount(testEquipment.Id);
             }
 
             var recordedDataSetEntry = GetRecordedDataSetEntry(
                 GetDistinctUnitsDescriptionsFromRecordedData(inputData.RecordedDataSets), inputData, idTracker);
 
-            vehicle.SetRelatedIds(gears.Select(x => x.Id));
+            vehicle.SetRecEngUnitUutIds(gears.Select(x => x.Id));
 
-            environment.SetLinkedId(vehicle.Id);
+            environment.SetAoEnvironmentRef(vehicle.Id);
             measurement.SetOrdinal(vehicle.Id);
 
-            vehicle.SetOrdinal(measurement.Id);
-            testEquipment.SetChannel(measurement.Id);
-            subMatrix.SetRank(measurement.Id);
+            vehicle.SetRecEngUnitTeImportedUutId(measurement.Id);
+            testEquipment.SetOwner(measurement.Id);
+            subMatrix.SetLength(measurement.Id);
             parameterSet.SetParameterCount(measurement.Id);
-            channelGroup.SetChildIds(new SingleItemList<int>(measurement.Id));
+            channelGroup.SetNvhBoxIds(new SingleItemList<int>(measurement.Id));
 
-            channelGroup.SetSampleCount(customerDetails.Id);
+            channelGroup.SetNvhSorId(customerDetails.Id);
 
             customerDetails.SetLevel(channelGroup.Id);
             measurement.SetSequenceNumber(channelGroup.Id);
 
-            vehicle.SetSequence(environment.Id);
+            vehicle.SetRecEngUnitTeCustomUutId(environment.Id);
 
-            testEquipment.SetOrder(engineRpm.Id);
+            testEquipment.SetDepartment(engineRpm.Id);
 
             measurement.SetIdListThree(new SingleItemList<int>(parameterSet.Id));
 
-            engineRpm.SetLinkedId(testEquipment.Id);
-            tsrElement.SetOrder(testEquipment.Id);
+            engineRpm.SetDirectTestRunRef(testEquipment.Id);
+            tsrElement.SetExternalComponent(testEquipment.Id);
             measurement.SetRevision(testEquipment.Id);
 
-            testEquipment.SetPosition(tsrElement.Id);
+            testEquipment.SetResponsible(tsrElement.Id);
 
             parameterSet.SetParameterIds(parameters.Select(x => x.Id));
 
@@ -280,7 +280,7 @@ namespace AtfxTools
                     measurementQuantity.SetMaximumValue(recordedSensor.Id);
                 }
 
-                recordedSensor.SetReferencedIds(dataSetMeasurementQuantities.Select(x => x.Id));
+                recordedSensor.SetMeasurementIds(dataSetMeasurementQuantities.Select(x => x.Id));
 
                 measurementQuantities.AddRange(dataSetMeasurementQuantities);
 
@@ -292,9 +292,9 @@ namespace AtfxTools
                         channel.SetStatus(nvhBox.Id);
                     }
 
-                    nvhBox.SetSequenceNumber(tsrElement.Id);
-                    nvhBox.SetRelatedIds(dataSetChannels.Select(x => x.Id));
-                    nvhBox.SetChannelIndex(testEquipment.Id);
+                    nvhBox.SetTransformationMatrixSorIndex(tsrElement.Id);
+                    nvhBox.SetSensorSettingIds(dataSetChannels.Select(x => x.Id));
+                    nvhBox.SetRefLocationSorIndex(testEquipment.Id);
 
                     nvhBoxes.Add(nvhBox);
                 }
@@ -320,11 +320,11 @@ namespace AtfxTools
 
             var nvhBoxIds = nvhBoxes.Select(x => x.Id);
             testEquipment.SetDeviceIds(nvhBoxIds);
-            tsrElement.SetChannelIds(nvhBoxIds);
-            tsrElement.SetSensorIds(channels.Select(x => x.Id));
+            tsrElement.SetMeasurementIds(nvhBoxIds);
+            tsrElement.SetOrderSequenceIds(channels.Select(x => x.Id));
 
-            subMatrix.SetPosition(localColumns.Select(x => x.GetDataItemCount()).Max() - 1);
-            subMatrix.SetReferencedIds(localColumns.Select(x => x.Id));
+            subMatrix.SetStartIndex(localColumns.Select(x => x.GetDataItemCount()).Max() - 1);
+            subMatrix.SetQuantityIds(localColumns.Select(x => x.Id));
 
             var measurementQuantityIds = measurementQuantities.Select(x => x.Id);
             measurement.SetIdListOne(measurementQuantityIds);

@@ -25,9 +25,9 @@ internal sealed class EngineRpmElement : ElementBase
 
     public override int Id => testDeviceElementId;
 
-    public int GetLinkedId() => directTestRunRef;
+    public int GetDirectTestRunRef() => directTestRunRef;
 
-    public void SetLinkedId(int value) => directTestRunRef = value;
+    public void SetDirectTestRunRef(int value) => directTestRunRef = value;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -50,7 +50,7 @@ internal sealed class EngineRpmElement : ElementBase
                                           NewXElement("eventType", eventType),
                                           NewXElement("ao_testdevice_ref", $"#{AoTestDeviceElement.RelationAndElementBaseName.ToLowerInvariant()}_{"ao_testdevice".ToLowerInvariant()}"),
                                           NewXElement("tachInputType", AtfxHelper.GetAtfxName(tachInputType)),
-                                          NewXElement("directTestRunRef", GetLinkedId()));
+                                          NewXElement("directTestRunRef", GetDirectTestRunRef()));
 
         return engineRpm;
     }

@@ -27,9 +27,9 @@ internal sealed class EnvironmentElement : ElementBase
 
     public override int Id => envElementId;
 
-    public int GetLinkedId() => aoEnvironmentRef;
+    public int GetAoEnvironmentRef() => aoEnvironmentRef;
 
-    public void SetLinkedId(int value) => aoEnvironmentRef = value;
+    public void SetAoEnvironmentRef(int value) => aoEnvironmentRef = value;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {

@@ -27,12 +27,12 @@ internal sealed class QuantityElement : ElementBase
         measurements = [];
     }
 
-    public IEnumerable<int> GetReferencedIds()
+    public IEnumerable<int> GetMeasurementIds()
     {
         return measurements;
     }
 
-    public void SetReferencedIds(IEnumerable<int> ids)
+    public void SetMeasurementIds(IEnumerable<int> ids)
     {
         measurements = ids;
     }
@@ -68,7 +68,7 @@ internal sealed class QuantityElement : ElementBase
                 NewXElement("Name", name),
                 NewXElement("MimeType", string.Concat("application/x-asam.", ElementName.ToLowerInvariant(), ".", BaseType.ToLowerInvariant())),
                 NewXElement("Unit", unit ),
-                NewXElement("Measurements", GetSpaceDelimitedIdList(GetReferencedIds()))
+                NewXElement("Measurements", GetSpaceDelimitedIdList(GetMeasurementIds()))
             });
     }
 }

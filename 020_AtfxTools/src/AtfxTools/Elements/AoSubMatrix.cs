@@ -34,32 +34,32 @@ internal sealed class SubMatrixElement : ElementBase
         get { return id; }
     }
 
-    public IEnumerable<int> GetReferencedIds()
+    public IEnumerable<int> GetQuantityIds()
     {
         return quantities;
     }
 
-    public void SetReferencedIds(IEnumerable<int> ids)
+    public void SetQuantityIds(IEnumerable<int> ids)
     {
         quantities = ids;
     }
 
-    public int GetPosition()
+    public int GetStartIndex()
     {
         return startIndex;
     }
 
-    public void SetPosition(int i)
+    public void SetStartIndex(int i)
     {
         startIndex = i;
     }
 
-    public int GetRank()
+    public int GetLength()
     {
         return length;
     }
 
-    public void SetRank(int l)
+    public void SetLength(int l)
     {
         length = l;
     }
@@ -91,7 +91,7 @@ internal sealed class SubMatrixElement : ElementBase
                 NewXElement("Name", name),
                 NewXElement("MimeType", string.Concat("application/x-asam.", ElementName.ToLowerInvariant(), ".", submatrix.ToLowerInvariant())),
                 NewXElement("StartIndex", startIndex),
-                NewXElement("i_AoSubmatrix_r_Quantity", GetSpaceDelimitedIdList(GetReferencedIds())),
+                NewXElement("i_AoSubmatrix_r_Quantity", GetSpaceDelimitedIdList(GetQuantityIds())),
                 NewXElement("Length", length)
             });
     }

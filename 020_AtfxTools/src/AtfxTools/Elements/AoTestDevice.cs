@@ -15,7 +15,7 @@ internal sealed class ScopeElement : ElementBase
 
     private IEnumerable<int> measurements;
     private IEnumerable<int> orderSequences;
-    private int mtsId;
+    private int externalComponent;
 
     public const string ElementName = "Scope";
     public const string BaseType = "AoTestDevice";
@@ -35,34 +35,34 @@ internal sealed class ScopeElement : ElementBase
         get { return id; }
     }
 
-    public IEnumerable<int> GetChannelIds()
+    public IEnumerable<int> GetMeasurementIds()
     {
         return measurements;
     }
 
-    public void SetChannelIds(IEnumerable<int> ids)
+    public void SetMeasurementIds(IEnumerable<int> ids)
     {
         measurements = ids;
     }
 
-    public IEnumerable<int> GetSensorIds()
+    public IEnumerable<int> GetOrderSequenceIds()
     {
         return orderSequences;
     }
 
-    public void SetSensorIds(IEnumerable<int> ids)
+    public void SetOrderSequenceIds(IEnumerable<int> ids)
     {
         orderSequences = ids;
     }
 
-    public int GetOrder()
+    public int GetExternalComponent()
     {
-        return mtsId;
+        return externalComponent;
     }
 
-    public void SetOrder(int id)
+    public void SetExternalComponent(int id)
     {
-        mtsId = id;
+        externalComponent = id;
     }
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
@@ -90,9 +90,9 @@ internal sealed class ScopeElement : ElementBase
                 NewXElement("AoTestDevice", id),
                 NewXElement("Name", name),
                 NewXElement("MimeType", string.Concat("application/x-asam.", ElementName.ToLowerInvariant(), ".", BaseType.ToLowerInvariant())),
-                NewXElement("i_AoTestDevice_r_Measurements", GetSpaceDelimitedIdList(this.GetChannelIds())),
-                NewXElement("i_AoTestDevice_r_OrderSequences", GetSpaceDelimitedIdList(this.GetSensorIds())),
-                NewXElement("i_AoTestDevice_r_ExternalComponent", GetOrder())
+                NewXElement("i_AoTestDevice_r_Measurements", GetSpaceDelimitedIdList(this.GetMeasurementIds())),
+                NewXElement("i_AoTestDevice_r_OrderSequences", GetSpaceDelimitedIdList(this.GetOrderSequenceIds())),
+                NewXElement("i_AoTestDevice_r_ExternalComponent", GetExternalComponent())
             });
     }
 }

@@ -43,39 +43,39 @@ internal sealed class TestEquipmentElement : ElementBase
         testDevices = ids;
     }
 
-    public int GetChannel()
+    public int GetOwner()
     {
         return owner;
     }
 
-    public void SetChannel(int owner)
+    public void SetOwner(int owner)
     {
         this.owner = owner;
     }
 
-    public int GetPosition()
+    public int GetResponsible()
     {
         return responsible;
     }
 
-    public void SetPosition(int p)
+    public void SetResponsible(int p)
     {
         responsible = p;
     }
 
-    public int GetOrder()
+    public int GetDepartment()
     {
         return department;
     }
 
-    public void SetOrder(int d)
+    public void SetDepartment(int d)
     {
         department = d;
     }
 
-    public int? GetReference() => derivedFrom;
+    public int? GetDerivedFrom() => derivedFrom;
 
-    public void SetReference(int? id) => derivedFrom = id;
+    public void SetDerivedFrom(int? id) => derivedFrom = id;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -110,8 +110,8 @@ internal sealed class TestEquipmentElement : ElementBase
                 NewXElement("i_AoTestEquipment_r_Department", department),
                 NewXElement("i_AoTestEquipment_r_Part", GetSpaceDelimitedIdList(GetDeviceIds()))
             });
-        if (GetReference().HasValue)
-            result.Add(NewXElement("i_AoTestEquipment_r_DerivedFrom", GetReference()));
+        if (GetDerivedFrom().HasValue)
+            result.Add(NewXElement("i_AoTestEquipment_r_DerivedFrom", GetDerivedFrom()));
         return result;
     }
 

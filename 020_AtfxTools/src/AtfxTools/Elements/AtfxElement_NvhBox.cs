@@ -24,27 +24,27 @@ internal sealed class NvhBoxElement(RecordedDataSet recordedDataSet, IdTracker i
     private int _transformationMatrixSorIndex;
     private int _refLocationSorIndex;
 
-    public IEnumerable<int> GetRelatedIds()
+    public IEnumerable<int> GetSensorSettingIds()
     {
         return _sensorSettingIds;
     }
 
-    public void SetRelatedIds(IEnumerable<int> sensorSettingIds)
+    public void SetSensorSettingIds(IEnumerable<int> sensorSettingIds)
     {
         _sensorSettingIds = sensorSettingIds;
     }
 
     public override int Id => _id;
-    public int GetSequenceNumber() => _transformationMatrixSorIndex;
+    public int GetTransformationMatrixSorIndex() => _transformationMatrixSorIndex;
 
-    public void SetSequenceNumber(int id)
+    public void SetTransformationMatrixSorIndex(int id)
     {
         _transformationMatrixSorIndex = id;
     }
 
-    public int GetChannelIndex() => _refLocationSorIndex;
+    public int GetRefLocationSorIndex() => _refLocationSorIndex;
 
-    public void SetChannelIndex(int id)
+    public void SetRefLocationSorIndex(int id)
     {
         _refLocationSorIndex = id;
     }
@@ -96,7 +96,7 @@ internal sealed class NvhBoxElement(RecordedDataSet recordedDataSet, IdTracker i
         }
         nvhBox.Add(NewXElement("related_transformation_matrix_ss", _transformationMatrixSorIndex));
         nvhBox.Add(NewXElement("related_reference_location_ss", _refLocationSorIndex));
-        nvhBox.Add(NewXElement("sensor_setting_list", GetSpaceDelimitedIdList(GetRelatedIds())));
+        nvhBox.Add(NewXElement("sensor_setting_list", GetSpaceDelimitedIdList(GetSensorSettingIds())));
 
         return nvhBox;
     }

@@ -12,22 +12,22 @@ internal sealed class NvhTestElement(string templateCode, IdTracker idTracker)
     private readonly int _id = idTracker.GetNextId(ElementName);
     private IEnumerable<int> _nvhBoxIds = [];
     private int _nvhSorId;
-    public IEnumerable<int> GetChildIds()
+    public IEnumerable<int> GetNvhBoxIds()
     {
         return _nvhBoxIds;
     }
 
-    public void SetChildIds(IEnumerable<int> nvhBoxIds)
+    public void SetNvhBoxIds(IEnumerable<int> nvhBoxIds)
     {
         _nvhBoxIds = nvhBoxIds;
     }
 
-    public int GetSampleCount()
+    public int GetNvhSorId()
     {
         return _nvhSorId;
     }
 
-    public void SetSampleCount(int i)
+    public void SetNvhSorId(int i)
     {
         _nvhSorId = i;
     }
@@ -58,8 +58,8 @@ internal sealed class NvhTestElement(string templateCode, IdTracker idTracker)
             NewXElement("odf_element_id",
                 $"{BaseType}.{BaseType.ToLowerInvariant()}_1_{ElementName.ToLowerInvariant()}"),
             NewXElement("template_code", templateCode),
-            NewXElement("NvhBox_list", GetSpaceDelimitedIdList(GetChildIds())),
-            NewXElement(nameof(_nvhSorId), GetSampleCount()));
+            NewXElement("NvhBox_list", GetSpaceDelimitedIdList(GetNvhBoxIds())),
+            NewXElement(nameof(_nvhSorId), GetNvhSorId()));
 
         return nvhTest;
     }

@@ -35,17 +35,17 @@ internal sealed class VehicleElement : ElementBase
 
     public override int Id { get { return id; } }
 
-    public IEnumerable<int> GetRelatedIds() { return recEngUnitUutIds; }
+    public IEnumerable<int> GetRecEngUnitUutIds() { return recEngUnitUutIds; }
 
-    public void SetRelatedIds(IEnumerable<int> value) { this.recEngUnitUutIds = value; }
+    public void SetRecEngUnitUutIds(IEnumerable<int> value) { this.recEngUnitUutIds = value; }
 
-    public int GetOrdinal() { return this.recEngUnitTeImportedUutId; }
+    public int GetRecEngUnitTeImportedUutId() { return this.recEngUnitTeImportedUutId; }
 
-    public void SetOrdinal(int value) { this.recEngUnitTeImportedUutId = value; }
+    public void SetRecEngUnitTeImportedUutId(int value) { this.recEngUnitTeImportedUutId = value; }
 
-    public int GetSequence() { return this.recEngUnitTeCustomUutId; }
+    public int GetRecEngUnitTeCustomUutId() { return this.recEngUnitTeCustomUutId; }
 
-    public void SetSequence(int value) { this.recEngUnitTeCustomUutId = value; }
+    public void SetRecEngUnitTeCustomUutId(int value) { this.recEngUnitTeCustomUutId = value; }
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -119,8 +119,8 @@ internal sealed class VehicleElement : ElementBase
                         NewXElement("PowerSteeringPulleyRatio", FormatDoubleForXml(_input.PowerSteeringPulleyRatio, 8)),
                         NewXElement("ACCompressorPulleyRatio", FormatDoubleForXml(_input.AcCompressorPulleyRatio, 8)),
                         NewXElement("PulleyRatioType", AtfxHelper.GetAtfxName(_input.PulleyRatioType)),
-                        NewXElement("RecEngUnitUutIds", GetSpaceDelimitedIdList(GetRelatedIds())),
-                        NewXElement("RecEngUnitTeImportedUutId", this.GetOrdinal())
+                        NewXElement("RecEngUnitUutIds", GetSpaceDelimitedIdList(GetRecEngUnitUutIds())),
+                        NewXElement("RecEngUnitTeImportedUutId", this.GetRecEngUnitTeImportedUutId())
                         );
 
         AddPulleyIfPresent(fragment, 1, this._input.CustomPulleyRatio1, this._input.CustomPulleyRatio1Description, this._input.CustomPulleyRatio1ShortDescription);
