@@ -207,7 +207,7 @@ namespace AtfxTools
             vehicle.SetRecEngUnitUutIds(gears.Select(x => x.Id));
 
             environment.SetAoEnvironmentRef(vehicle.Id);
-            measurement.SetOrdinal(vehicle.Id);
+            measurement.SetUnitsUnderTest(vehicle.Id);
 
             vehicle.SetRecEngUnitTeImportedUutId(measurement.Id);
             testEquipment.SetOwner(measurement.Id);
@@ -218,17 +218,17 @@ namespace AtfxTools
             channelGroup.SetNvhSorId(customerDetails.Id);
 
             customerDetails.SetLevel(channelGroup.Id);
-            measurement.SetSequenceNumber(channelGroup.Id);
+            measurement.SetNvhTest(channelGroup.Id);
 
             vehicle.SetRecEngUnitTeCustomUutId(environment.Id);
 
             testEquipment.SetDepartment(engineRpm.Id);
 
-            measurement.SetIdListThree(new SingleItemList<int>(parameterSet.Id));
+            measurement.SetParameterSetIds(new SingleItemList<int>(parameterSet.Id));
 
             engineRpm.SetDirectTestRunRef(testEquipment.Id);
             tsrElement.SetExternalComponent(testEquipment.Id);
-            measurement.SetRevision(testEquipment.Id);
+            measurement.SetTestEquipment(testEquipment.Id);
 
             testEquipment.SetResponsible(tsrElement.Id);
 
@@ -275,9 +275,9 @@ namespace AtfxTools
 
                 foreach (var measurementQuantity in dataSetMeasurementQuantities)
                 {
-                    measurementQuantity.SetChannelIds(new SingleItemList<int>(parameterSet.Id));
-                    measurementQuantity.SetRevision(measurement.Id);
-                    measurementQuantity.SetMaximumValue(recordedSensor.Id);
+                    measurementQuantity.SetParameterSetIds(new SingleItemList<int>(parameterSet.Id));
+                    measurementQuantity.SetMeasurement(measurement.Id);
+                    measurementQuantity.SetQuantity(recordedSensor.Id);
                 }
 
                 recordedSensor.SetMeasurementIds(dataSetMeasurementQuantities.Select(x => x.Id));
@@ -327,15 +327,15 @@ namespace AtfxTools
             subMatrix.SetQuantityIds(localColumns.Select(x => x.Id));
 
             var measurementQuantityIds = measurementQuantities.Select(x => x.Id);
-            measurement.SetIdListOne(measurementQuantityIds);
+            measurement.SetMeasurementQuantityIds(measurementQuantityIds);
             parameterSet.SetChildIds(measurementQuantityIds);
-            measurement.SetIdListTwo(new SingleItemList<int>(subMatrix.Id));
+            measurement.SetSubMatrixIds(new SingleItemList<int>(subMatrix.Id));
 
             foreach (var unit in recordedDataSetEntry.GetFirstItems())
             {
                 var unitId = unit.Id;
                 unit.SetSecondIdList(channels.Where(x => x.GetVersion() == unitId).Select(x => x.Id));
-                unit.SetReferenceIds(measurementQuantities.Where(x => x.GetMinimumValue() == unitId).Select(x => x.Id));
+                unit.SetReferenceIds(measurementQuantities.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
                 unit.SetFirstIdList(obdiiPids.Where(x => x.GetLowerBound() == unitId).Select(x => x.Id));
             }
 
@@ -490,31 +490,31 @@ namespace AtfxTools
                     throw new AtfxException("No Matching units from aps xml");
                 }
 
-                measurementQuantity.SetMinimumValue(unitInfo.Id);
+                measurementQuantity.SetUnit(unitInfo.Id);
 
                 if (componentData.ObdiiPidId != null)
                 {
-                    measurementQuantity.SetIsScalar(true);
+                    measurementQuantity.SetIsObdiiPid(true);
 
                     var obdiiPid = new ObdiiPidElement(componentData, idTracker);
                     obdiiPid.SetLowerBound(unitInfo.Id);
                     obdiiPidList.Add(obdiiPid);
                     obdiiPid.SetScale(measurementQuantity.Id);
-                    measurementQuantity.SetPrecision(obdiiPid.Id);
+                    measurementQuantity.SetChannelOrObdiiPid(obdiiPid.Id);
                 }
                 else if (!componentData.IsTimeData)
                 {
-                    measurementQuantity.SetIsScalar(false);
+                    measurementQuantity.SetIsObdiiPid(false);
 
                     var channel = new ChannelElement(componentData.Name, idTracker);
                     channel.SetVersion(unitInfo.Id);
-                    measurementQuantity.SetPrecision(channel.Id);
+                    measurementQuantity.SetChannelOrObdiiPid(channel.Id);
                     channel.SetKind(measurementQuantity.Id);
                     channelList.Add(channel);
                 }
 
                 localColumn.SetOrdinal(measurementQuantity.Id);
-                measurementQuantity.SetSequenceLength(localColumn.Id);
+                measurementQuantity.SetLocalColumns(localColumn.Id);
                 localColumnList.Add(localColumn);
                 measurementList.Add(measurementQuantity);
             }

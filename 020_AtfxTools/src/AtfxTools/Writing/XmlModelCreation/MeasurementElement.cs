@@ -9,43 +9,43 @@ internal sealed class MeasurementElement : AtfxTools.AtfxElements.ElementBase
     public const string ElementName = "Measurement";
     public const string BaseType = "AoMeasurement";
     private readonly int id;
-    private System.Collections.Generic.IEnumerable<int> idListOne, idListTwo, idListThree;
-    private int ordinal, sequenceNumber, revision;
+    private System.Collections.Generic.IEnumerable<int> measurementQuantityIds, subMatrixIds, parameterSetIds;
+    private int unitsUnderTest, nvhTest, testEquipment;
 
     public MeasurementElement(string name, AtfxTools.IdTracker idTracker)
     {
         this.name = name;
         id = idTracker.GetNextId(StringTable.acb(7625));
-        idListOne = System.Array.Empty<int>();
-        idListTwo = System.Array.Empty<int>();
-        idListThree = System.Array.Empty<int>();
+        measurementQuantityIds = System.Array.Empty<int>();
+        subMatrixIds = System.Array.Empty<int>();
+        parameterSetIds = System.Array.Empty<int>();
     }
 
     public override int Id { get { return id; } }
 
-    public System.Collections.Generic.IEnumerable<int> GetIdListOne() { return idListOne; }
+    public System.Collections.Generic.IEnumerable<int> GetMeasurementQuantityIds() { return measurementQuantityIds; }
 
-    public void SetIdListOne(System.Collections.Generic.IEnumerable<int> value) { idListOne = value; }
+    public void SetMeasurementQuantityIds(System.Collections.Generic.IEnumerable<int> value) { measurementQuantityIds = value; }
 
-    public System.Collections.Generic.IEnumerable<int> GetIdListTwo() { return idListTwo; }
+    public System.Collections.Generic.IEnumerable<int> GetSubMatrixIds() { return subMatrixIds; }
 
-    public void SetIdListTwo(System.Collections.Generic.IEnumerable<int> value) { idListTwo = value; }
+    public void SetSubMatrixIds(System.Collections.Generic.IEnumerable<int> value) { subMatrixIds = value; }
 
-    public System.Collections.Generic.IEnumerable<int> GetIdListThree() { return idListThree; }
+    public System.Collections.Generic.IEnumerable<int> GetParameterSetIds() { return parameterSetIds; }
 
-    public void SetIdListThree(System.Collections.Generic.IEnumerable<int> value) { idListThree = value; }
+    public void SetParameterSetIds(System.Collections.Generic.IEnumerable<int> value) { parameterSetIds = value; }
 
-    public int GetOrdinal() { return ordinal; }
+    public int GetUnitsUnderTest() { return unitsUnderTest; }
 
-    public void SetOrdinal(int value) { ordinal = value; }
+    public void SetUnitsUnderTest(int value) { unitsUnderTest = value; }
 
-    public int GetSequenceNumber() { return sequenceNumber; }
+    public int GetNvhTest() { return nvhTest; }
 
-    public void SetSequenceNumber(int value) { sequenceNumber = value; }
+    public void SetNvhTest(int value) { nvhTest = value; }
 
-    public int GetRevision() { return revision; }
+    public int GetTestEquipment() { return testEquipment; }
 
-    public void SetRevision(int value) { revision = value; }
+    public void SetTestEquipment(int value) { testEquipment = value; }
 
     public static System.Xml.Linq.XElement GetElementDefinition(AtfxTools.AtfxDeclarationsManager dm, AtfxTools.RelationsAndAttributes.AttributeChecker ac)
     {
@@ -71,11 +71,11 @@ internal sealed class MeasurementElement : AtfxTools.AtfxElements.ElementBase
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4452), id),
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4480), name),
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4497), string.Concat(StringTable.acb(4514), StringTable.acb(4581).ToLowerInvariant(), StringTable.acb(4127))),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4136), GetSequenceNumber()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4170), GetRevision()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4201), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetIdListOne())),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4211), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetIdListTwo())),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4239), GetOrdinal()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4253), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetIdListThree())));
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4136), GetNvhTest()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4170), GetTestEquipment()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4201), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetMeasurementQuantityIds())),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4211), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetSubMatrixIds())),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4239), GetUnitsUnderTest()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(4253), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetParameterSetIds())));
     }
 }

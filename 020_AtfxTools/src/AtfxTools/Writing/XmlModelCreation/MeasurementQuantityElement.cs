@@ -11,9 +11,9 @@ internal sealed class MeasurementQuantityElement : AtfxTools.AtfxElements.Elemen
     private readonly int id;
     private readonly string name;
     private readonly bool isTimeData;
-    private bool isScalar;
-    private int precision, minimumValue, maximumValue, sequenceLength, revision;
-    private System.Collections.Generic.IEnumerable<int> channelIds;
+    private bool isObdiiPid;
+    private int channelOrObdiiPid, unit, quantity, localColumns, measurement;
+    private System.Collections.Generic.IEnumerable<int> parameterSetIds;
 
     public MeasurementQuantityElement(AtfxTools.IComponentData componentData, AtfxTools.IdTracker idTracker)
     {
@@ -21,36 +21,36 @@ internal sealed class MeasurementQuantityElement : AtfxTools.AtfxElements.Elemen
         id = idTracker.GetNextId(StringTable.acb(4317));
         name = componentData.Name;
         isTimeData = componentData.IsTimeData;
-        channelIds = System.Array.Empty<int>();
+        parameterSetIds = System.Array.Empty<int>();
     }
 
-    public bool GetIsScalar() { return isScalar; }
+    public bool GetIsObdiiPid() { return isObdiiPid; }
 
-    public void SetIsScalar(bool value) { isScalar = value; }
+    public void SetIsObdiiPid(bool value) { isObdiiPid = value; }
 
-    public int GetPrecision() { return precision; }
+    public int GetChannelOrObdiiPid() { return channelOrObdiiPid; }
 
-    public void SetPrecision(int value) { precision = value; }
+    public void SetChannelOrObdiiPid(int value) { channelOrObdiiPid = value; }
 
-    public int GetMinimumValue() { return minimumValue; }
+    public int GetUnit() { return unit; }
 
-    public void SetMinimumValue(int value) { minimumValue = value; }
+    public void SetUnit(int value) { unit = value; }
 
-    public int GetMaximumValue() { return maximumValue; }
+    public int GetQuantity() { return quantity; }
 
-    public void SetMaximumValue(int value) { maximumValue = value; }
+    public void SetQuantity(int value) { quantity = value; }
 
-    public int GetSequenceLength() { return sequenceLength; }
+    public int GetLocalColumns() { return localColumns; }
 
-    public void SetSequenceLength(int value) { sequenceLength = value; }
+    public void SetLocalColumns(int value) { localColumns = value; }
 
-    public int GetRevision() { return revision; }
+    public int GetMeasurement() { return measurement; }
 
-    public void SetRevision(int value) { revision = value; }
+    public void SetMeasurement(int value) { measurement = value; }
 
-    public System.Collections.Generic.IEnumerable<int> GetChannelIds() { return channelIds; }
+    public System.Collections.Generic.IEnumerable<int> GetParameterSetIds() { return parameterSetIds; }
 
-    public void SetChannelIds(System.Collections.Generic.IEnumerable<int> value) { channelIds = value; }
+    public void SetParameterSetIds(System.Collections.Generic.IEnumerable<int> value) { parameterSetIds = value; }
 
     public override int Id { get { return id; } }
 
@@ -81,15 +81,15 @@ internal sealed class MeasurementQuantityElement : AtfxTools.AtfxElements.Elemen
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(5258), name),
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(5288), string.Concat(StringTable.acb(5306), StringTable.acb(5317).ToLowerInvariant(), StringTable.acb(5363))),
             AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2825), AtfxTools.AtfxTypeConversion.ConvertOdsDataTypeToString(odsDataType)),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2816), GetMinimumValue()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2843), GetMaximumValue()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2834), GetSequenceLength()),
-            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2862), GetRevision()));
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2816), GetUnit()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2843), GetQuantity()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2834), GetLocalColumns()),
+            AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2862), GetMeasurement()));
         if (!isTimeData)
         {
-            element.Add(AtfxTools.AtfxElements.ElementBase.NewXElement(GetIsScalar() ? StringTable.acb(2882) : StringTable.acb(2874), GetPrecision()));
+            element.Add(AtfxTools.AtfxElements.ElementBase.NewXElement(GetIsObdiiPid() ? StringTable.acb(2882) : StringTable.acb(2874), GetChannelOrObdiiPid()));
         }
-        element.Add(AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2911), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetChannelIds())));
+        element.Add(AtfxTools.AtfxElements.ElementBase.NewXElement(StringTable.acb(2911), AtfxTools.AtfxElements.ElementBase.GetSpaceDelimitedIdList(GetParameterSetIds())));
         return element;
     }
 }
