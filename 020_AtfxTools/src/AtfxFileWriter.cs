@@ -288,8 +288,8 @@ namespace AtfxTools
                 {
                     foreach (var channel in dataSetChannels)
                     {
-                        channel.SetFlags(tsrElement.Id);
-                        channel.SetStatus(nvhBox.Id);
+                        channel.SetScope(tsrElement.Id);
+                        channel.SetIndependent(nvhBox.Id);
                     }
 
                     nvhBox.SetTransformationMatrixSorIndex(tsrElement.Id);
@@ -334,7 +334,7 @@ namespace AtfxTools
             foreach (var unit in recordedDataSetEntry.GetFirstItems())
             {
                 var unitId = unit.Id;
-                unit.SetSecondIdList(channels.Where(x => x.GetVersion() == unitId).Select(x => x.Id));
+                unit.SetSecondIdList(channels.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
                 unit.SetReferenceIds(measurementQuantities.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
                 unit.SetFirstIdList(obdiiPids.Where(x => x.GetLowerBound() == unitId).Select(x => x.Id));
             }
@@ -507,9 +507,9 @@ namespace AtfxTools
                     measurementQuantity.SetIsObdiiPid(false);
 
                     var channel = new ChannelElement(componentData.Name, idTracker);
-                    channel.SetVersion(unitInfo.Id);
+                    channel.SetUnit(unitInfo.Id);
                     measurementQuantity.SetChannelOrObdiiPid(channel.Id);
-                    channel.SetKind(measurementQuantity.Id);
+                    channel.SetMeasurementQuantity(measurementQuantity.Id);
                     channelList.Add(channel);
                 }
 

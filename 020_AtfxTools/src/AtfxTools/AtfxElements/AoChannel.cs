@@ -10,10 +10,10 @@ internal sealed class ChannelElement : ElementBase
     public const string ElementName = "Channel";
     public const string BaseType = "AoTestDevice";
     private readonly int _id;
-    private int _global_flag;
+    private int _scope;
     private int _independent;
-    private int _maximum_quantisation;
-    private int _sequence_representation;
+    private int _measurementQuantity;
+    private int _unit;
 
     public ChannelElement(string name, IdTracker idTracker)
     {
@@ -22,14 +22,14 @@ internal sealed class ChannelElement : ElementBase
     }
 
     public override int Id => _id;
-    public int GetFlags() => _global_flag;
-    public void SetFlags(int value) => _global_flag = value;
-    public int GetStatus() => _independent;
-    public void SetStatus(int value) => _independent = value;
-    public int GetKind() => _maximum_quantisation;
-    public void SetKind(int value) => _maximum_quantisation = value;
-    public int GetVersion() => _sequence_representation;
-    public void SetVersion(int value) => _sequence_representation = value;
+    public int GetScope() => _scope;
+    public void SetScope(int value) => _scope = value;
+    public int GetIndependent() => _independent;
+    public void SetIndependent(int value) => _independent = value;
+    public int GetMeasurementQuantity() => _measurementQuantity;
+    public void SetMeasurementQuantity(int value) => _measurementQuantity = value;
+    public int GetUnit() => _unit;
+    public void SetUnit(int value) => _unit = value;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -37,12 +37,12 @@ internal sealed class ChannelElement : ElementBase
                 NewXElement(Attributes.Name, ElementNames.AoChannel),
                 NewXElement(Attributes.InstanceName, Attributes.nvalue),
                 GetApplicationAttribute(ElementNames.AoChannel,dm, ac, Attributes.Independent, Attributes.r_long),
-                GetApplicationAttribute(ElementNames.AoChannel,dm, ac, Attributes.Maximum_quantisation, Attributes.n),
-                GetApplicationAttribute(ElementNames.AoChannel,dm, ac, Attributes.Global_flag, Attributes.r_long),
-                GetRelationAttribute(Attributes.AoSubmatrix_relation, Attributes.AoSubmatrix_relation, Attributes.AoLocal_column, 1, Attributes.AoUnit, Attributes.InverseRelation, ElementNames.AoChannel,ac),
-                GetRelationAttribute(Attributes.Ao_physical_dimension_relation, Attributes.Ao_physical_dimension_relation, null, 1, Attributes.AoUnit, Attributes.InverseRelation, ElementNames.AoChannel, ac),
-                GetRelationAttribute(Attributes.Ao_axis_relation, Attributes.Ao_axis_relation, null, 1, Attributes.AoUnit, Attributes.InverseRelation, ElementNames.AoChannel, ac),
-                GetRelationAttribute(Attributes.Ao_unit_relation, Attributes.Ao_unit_relation, null, 0, Attributes.AoUnit, ElementNames.AoChannel, ElementNames.AoChannel, ac));
+                GetApplicationAttribute(ElementNames.AoChannel,dm, ac, Attributes.Unit, Attributes.n),
+                GetApplicationAttribute(ElementNames.AoChannel,dm, ac, Attributes.Scope, Attributes.r_long),
+                GetRelationAttribute(Attributes.ScopeRelation, Attributes.ScopeRelation, Attributes.ScopeBaseRelation, 1, Attributes.Unlimited, Attributes.InverseRelation, ElementNames.AoChannel,ac),
+                GetRelationAttribute(Attributes.IndependentRelation, Attributes.IndependentRelation, null, 1, Attributes.Unlimited, Attributes.InverseRelation, ElementNames.AoChannel, ac),
+                GetRelationAttribute(Attributes.MeasurementQuantityRelation, Attributes.MeasurementQuantityRelation, null, 1, Attributes.Unlimited, Attributes.InverseRelation, ElementNames.AoChannel, ac),
+                GetRelationAttribute(Attributes.UnitRelation, Attributes.UnitRelation, null, 0, Attributes.Unlimited, ElementNames.AoChannel, ElementNames.AoChannel, ac));
 
 
     }
@@ -53,10 +53,10 @@ internal sealed class ChannelElement : ElementBase
                     NewXElement(Attributes.id, Id),
                     NewXElement(Attributes.Name, Name),
                     NewXElement(Attributes.aggregates, $"{Attributes.AggregatesPrefix}{Attributes.AoStructureComponent.ToLowerInvariant()}{Attributes.ModelAccess}{Attributes.AoChannel.ToLowerInvariant()}"),
-                    NewXElement(Attributes.Global_flag, GetFlags()),
-                    NewXElement(Attributes.Independent, GetStatus()),
-                    NewXElement(Attributes.Maximum_quantisation, GetVersion()),
-                    NewXElement(Attributes.Sequence_representation, GetKind())
+                    NewXElement(Attributes.Scope, GetScope()),
+                    NewXElement(Attributes.Independent, GetIndependent()),
+                    NewXElement(Attributes.Unit, GetUnit()),
+                    NewXElement(Attributes.MeasurementQuantity, GetMeasurementQuantity())
             );
     }
 }

@@ -32,18 +32,18 @@ namespace AtfxTools.AtfxElements
         public const string NullifyNonNullable = "comment";
 
         public const string Independent = "independent";
-        public const string Maximum_quantisation = "unit";
-        public const string Global_flag = "scope";
-        public const string Sequence_representation = "MeasurementQuantity";
+        public const string Unit = "unit";
+        public const string Scope = "scope";
+        public const string MeasurementQuantity = "MeasurementQuantity";
 
         // The relations name the child that holds the related instance's id; a null base relation is an application relation.
-        public const string AoSubmatrix_relation = Global_flag;
-        public const string AoLocal_column = null;
-        public const string Ao_physical_dimension_relation = Independent;
-        public const string Ao_axis_relation = Sequence_representation;
-        public const string Ao_unit_relation = Maximum_quantisation;
+        public const string ScopeRelation = Scope;
+        public const string ScopeBaseRelation = null;
+        public const string IndependentRelation = Independent;
+        public const string MeasurementQuantityRelation = MeasurementQuantity;
+        public const string UnitRelation = Unit;
         public const string AoUnit_relation = Common;
-        public const string AoUnit = "n";
+        public const string Unlimited = "n";
         public const string InverseRelation = "Channel";
     }
 

@@ -38,7 +38,7 @@ internal sealed class CustomerDetailsElement : ElementBase
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Specification, null, null, null, OdsDataType.DT_STRING),
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Description, null, null, null, OdsDataType.DT_STRING),
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.NullifyNonNullable, null, null, null, OdsDataType.DT_STRING),
-                GetRelationAttribute(Attributes.AoUnit_relation, Attributes.AoUnit_relation, null, 1, Attributes.AoUnit, ElementNames.CustomerDetails, ElementNames.CustomerDetails, ac));
+                GetRelationAttribute(Attributes.AoUnit_relation, Attributes.AoUnit_relation, null, 1, Attributes.Unlimited, ElementNames.CustomerDetails, ElementNames.CustomerDetails, ac));
     }
 
     protected override XElement GetXmlForInstance()
