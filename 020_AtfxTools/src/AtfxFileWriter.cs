@@ -334,9 +334,9 @@ namespace AtfxTools
             foreach (var unit in recordedDataSetEntry.GetFirstItems())
             {
                 var unitId = unit.Id;
-                unit.SetSecondIdList(channels.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
-                unit.SetReferenceIds(measurementQuantities.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
-                unit.SetFirstIdList(obdiiPids.Where(x => x.GetLowerBound() == unitId).Select(x => x.Id));
+                unit.SetEngUnitsUsedInRawDataIds(channels.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
+                unit.SetEngUnitsUsedInSubmatrixIds(measurementQuantities.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
+                unit.SetEngUnitsUsedInXyDataIds(obdiiPids.Where(x => x.GetLowerBound() == unitId).Select(x => x.Id));
             }
 
             var validElementsXml = new List<ElementBase>(9)
@@ -457,7 +457,7 @@ namespace AtfxTools
                     continue;
 
                 physicalDimension1.SetUnitIds(new SingleItemList<int>(unitInfo1.Id));
-                unitInfo1.SetFlags(unitInfo1.Id);
+                unitInfo1.SetBaseUnitId(unitInfo1.Id);
 
                 unitInfo.Add(unitInfo1);
                 physicalDimensions.Add(physicalDimension1);

@@ -14,10 +14,10 @@ internal sealed class UnitElement : ElementBase
     private double _conversionFactorB;
     private readonly int _id;
     private readonly UnitsDescription _unitsDescription;
+    private IEnumerable<int> _engUnitsUsedInSubmatrixIds;
     private IEnumerable<int> _engUnitsUsedInXyDataIds;
     private IEnumerable<int> _engUnitsUsedInRawDataIds;
-    private IEnumerable<int> _engUnitUsedInCalculatedDataIds;
-    private IEnumerable<int> _engUnitUsedInSubmatrixIds;
+    private IEnumerable<int> _engUnitsUsedInCalcDataIds;
     private int _baseUnitId;
 
     public UnitElement(string sName, double dbl, double dblB, UnitsDescription egUnitsDescription, IdTracker outIdTracker)
@@ -27,32 +27,32 @@ internal sealed class UnitElement : ElementBase
         _conversionFactorB = dblB;
         _id = outIdTracker.GetNextId(ElementName);
         _unitsDescription = egUnitsDescription;
+        _engUnitsUsedInSubmatrixIds = [];
         _engUnitsUsedInXyDataIds = [];
         _engUnitsUsedInRawDataIds = [];
-        _engUnitUsedInCalculatedDataIds = [];
-        _engUnitUsedInSubmatrixIds = [];
+        _engUnitsUsedInCalcDataIds = [];
     }
     public UnitsDescription GetUnitsDescription() => _unitsDescription;
 
-    public IEnumerable<int> GetReferenceIds() => _engUnitsUsedInXyDataIds;
+    public IEnumerable<int> GetEngUnitsUsedInSubmatrixIds() => _engUnitsUsedInSubmatrixIds;
 
-    public void SetReferenceIds(IEnumerable<int> value) => _engUnitsUsedInXyDataIds = value;
+    public void SetEngUnitsUsedInSubmatrixIds(IEnumerable<int> value) => _engUnitsUsedInSubmatrixIds = value;
 
-    public IEnumerable<int> GetFirstIdList() => _engUnitsUsedInRawDataIds;
+    public IEnumerable<int> GetEngUnitsUsedInXyDataIds() => _engUnitsUsedInXyDataIds;
 
-    public void SetFirstIdList(IEnumerable<int> value) => _engUnitsUsedInRawDataIds = value;
+    public void SetEngUnitsUsedInXyDataIds(IEnumerable<int> value) => _engUnitsUsedInXyDataIds = value;
 
-    public IEnumerable<int> GetSecondIdList() => _engUnitUsedInCalculatedDataIds;
+    public IEnumerable<int> GetEngUnitsUsedInRawDataIds() => _engUnitsUsedInRawDataIds;
 
-    public void SetSecondIdList(IEnumerable<int> value) => _engUnitUsedInCalculatedDataIds = value;
+    public void SetEngUnitsUsedInRawDataIds(IEnumerable<int> value) => _engUnitsUsedInRawDataIds = value;
 
-    public IEnumerable<int> GetThirdIdList() => _engUnitUsedInSubmatrixIds;
+    public IEnumerable<int> GetEngUnitsUsedInCalcDataIds() => _engUnitsUsedInCalcDataIds;
 
-    public void SetThirdIdList(IEnumerable<int> value) => _engUnitUsedInSubmatrixIds = value;
+    public void SetEngUnitsUsedInCalcDataIds(IEnumerable<int> value) => _engUnitsUsedInCalcDataIds = value;
 
-    public int GetFlags() => _baseUnitId;
+    public int GetBaseUnitId() => _baseUnitId;
 
-    public void SetFlags(int value) => _baseUnitId = value;
+    public void SetBaseUnitId(int value) => _baseUnitId = value;
 
     /// <summary>
     /// "A unique identifier for an element instance."
@@ -86,11 +86,11 @@ internal sealed class UnitElement : ElementBase
         NewXElement("LongNameId", $"{ElementName}_" + ElementName.ToLowerInvariant()),
         NewXElement("conversion_factor_a", _conversionFactorA),
         NewXElement("conversion_factor_b", _conversionFactorB),
-        GetFirstIdList() != null && GetFirstIdList().Any() ? NewXElement("engUnitsUsedInXydataIids", GetSpaceDelimitedIdList(GetFirstIdList())) : null,
-        GetSecondIdList() != null && GetSecondIdList().Any() ? NewXElement("engUnitsUsedInRawdataIids", GetSpaceDelimitedIdList(GetSecondIdList())) : null,
-        NewXElement("engUnitsUsedInSubmatrixIids", GetSpaceDelimitedIdList(GetReferenceIds())),
-        NewXElement("base_unit", GetFlags()),
-        GetThirdIdList() != null && GetThirdIdList().Any() ? NewXElement("engUnitsUsedInCalcdataIids", GetSpaceDelimitedIdList(GetThirdIdList())) : null
+        GetEngUnitsUsedInXyDataIds() != null && GetEngUnitsUsedInXyDataIds().Any() ? NewXElement("engUnitsUsedInXydataIids", GetSpaceDelimitedIdList(GetEngUnitsUsedInXyDataIds())) : null,
+        GetEngUnitsUsedInRawDataIds() != null && GetEngUnitsUsedInRawDataIds().Any() ? NewXElement("engUnitsUsedInRawdataIids", GetSpaceDelimitedIdList(GetEngUnitsUsedInRawDataIds())) : null,
+        NewXElement("engUnitsUsedInSubmatrixIids", GetSpaceDelimitedIdList(GetEngUnitsUsedInSubmatrixIds())),
+        NewXElement("base_unit", GetBaseUnitId()),
+        GetEngUnitsUsedInCalcDataIds() != null && GetEngUnitsUsedInCalcDataIds().Any() ? NewXElement("engUnitsUsedInCalcdataIids", GetSpaceDelimitedIdList(GetEngUnitsUsedInCalcDataIds())) : null
     );
 
 }
