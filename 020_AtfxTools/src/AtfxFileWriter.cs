@@ -171,17 +171,17 @@ namespace AtfxTools
             var parameterSet = new ParameterSetElement("parameter_set", idTracker, exporterVersion);
 
             var parameter1 = new ParameterElement("parameter_1", OdsDataType.DT_STRING, "value_1", idTracker);
-            parameter1.SetListPosition(parameterSet.Id);
+            parameter1.SetParameterSetId(parameterSet.Id);
             var parameter2 = new ParameterElement("parameter_2", OdsDataType.DT_STRING, "value_2", idTracker);
-            parameter2.SetListPosition(parameterSet.Id);
+            parameter2.SetParameterSetId(parameterSet.Id);
             var parameter3 = new ParameterElement("parameter_3", OdsDataType.DT_BOOLEAN, "value_3", idTracker);
-            parameter3.SetListPosition(parameterSet.Id);
+            parameter3.SetParameterSetId(parameterSet.Id);
             var parameter4 = new ParameterElement("parameter_4", OdsDataType.DT_STRING, "value_4", idTracker);
-            parameter4.SetListPosition(parameterSet.Id);
+            parameter4.SetParameterSetId(parameterSet.Id);
             var parameter5 = new ParameterElement("parameter_5", OdsDataType.DT_STRING, "value_5", idTracker);
-            parameter5.SetListPosition(parameterSet.Id);
+            parameter5.SetParameterSetId(parameterSet.Id);
             var parameter6 = new ParameterElement("parameter_6", OdsDataType.DT_STRING, "value_6", idTracker);
-            parameter6.SetListPosition(parameterSet.Id);
+            parameter6.SetParameterSetId(parameterSet.Id);
 
             var parameters = new List<ElementBase>(6)
             {
@@ -198,7 +198,7 @@ namespace AtfxTools
             {
                 obdiiScanTool = new ScanToolElement(inputData.ObdiiScanTool, idTracker);
                 testEquipment.SetDerivedFrom(obdiiScanTool.Id);
-                obdiiScanTool.SetInstanceCount(testEquipment.Id);
+                obdiiScanTool.SetValidPidId(testEquipment.Id);
             }
 
             var recordedDataSetEntry = GetRecordedDataSetEntry(
@@ -258,7 +258,7 @@ namespace AtfxTools
 
                 foreach (var localColumn in dataSetLocalColumns)
                 {
-                    localColumn.SetRelatedIds(new SingleItemList<int>(subMatrix.Id));
+                    localColumn.SetSubmatrixIds(new SingleItemList<int>(subMatrix.Id));
                 }
 
                 localColumns.AddRange(dataSetLocalColumns);
@@ -513,7 +513,7 @@ namespace AtfxTools
                     channelList.Add(channel);
                 }
 
-                localColumn.SetOrdinal(measurementQuantity.Id);
+                localColumn.SetAoeColumnsId(measurementQuantity.Id);
                 measurementQuantity.SetLocalColumns(localColumn.Id);
                 localColumnList.Add(localColumn);
                 measurementList.Add(measurementQuantity);
@@ -534,7 +534,7 @@ namespace AtfxTools
                 var shortNamei = shortName + (i+1).ToString();
                 var value = gearRatiosArray[i];
                 var gear = new GearRatioElement(shortNamei, i + 1, value, idTracker);
-                gear.SetFlags(parentId);
+                gear.SetAouAnyId(parentId);
                 gears.Add(gear);
             }
 

@@ -14,12 +14,12 @@ internal sealed class ScanToolElement(string name, IdTracker idTracker) : Elemen
     public const               string BaseType       = @"AoTestEquipment";
     private readonly           int _id   = idTracker.GetNextId(nameof(ScanToolElement));
     private                    IEnumerable<int> obdiiPidIds = [];
-    private                    int _instanceCount;
+    private                    int _validPidId;
     public override            int          Id => _id;
     public                     IEnumerable<int> GetPidIds() => obdiiPidIds;
     public void SetPidIds(IEnumerable<int> value) => obdiiPidIds = value;
-    public int GetInstanceCount() => _instanceCount;
-    public void SetInstanceCount(int value) => _instanceCount = value;
+    public int GetValidPidId() => _validPidId;
+    public void SetValidPidId(int value) => _validPidId = value;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -41,7 +41,7 @@ internal sealed class ScanToolElement(string name, IdTracker idTracker) : Elemen
             NewXElement("IDENTIFIER", _id),
             NewXElement("NAME", _name),
             NewXElement("ssl", BaseType.ToLowerInvariant() + "." + instanceTag.ToLowerInvariant()),
-            NewXElement("VLD_PID", GetInstanceCount()),
+            NewXElement("VLD_PID", GetValidPidId()),
             NewXElement("OBD_II_PIDS", GetSpaceDelimitedIdList(GetPidIds()))
         ]);
     }
@@ -60,19 +60,19 @@ internal sealed class ParameterElement(string name, OdsDataType dataType, string
 
     private readonly int _id = idTracker.GetNextId(nameof(ParameterElement));
 
-    private int _listPosition;
+    private int _parameterSetId;
 
-    private int _subIndex;
-    public int GetListPosition() => _listPosition;
+    private int _physicalDimensionId;
+    public int GetParameterSetId() => _parameterSetId;
 
-    public void SetListPosition(int value)
+    public void SetParameterSetId(int value)
     {
-        _listPosition = value;
+        _parameterSetId = value;
     }
 
-    public int GetSubIndex() => _subIndex;
+    public int GetPhysicalDimensionId() => _physicalDimensionId;
 
-    public void SetSubIndex(int value) => _subIndex = value;
+    public void SetPhysicalDimensionId(int value) => _physicalDimensionId = value;
 
     public override  int Id => _id;
 
@@ -104,11 +104,11 @@ internal sealed class ParameterElement(string name, OdsDataType dataType, string
             NewXElement("DATA_TYPE", AtfxTypeConversion.ConvertOdsDataTypeToString(_dataType)),
             NewXElement("UNIT_NAME", _unit),
             NewXElement("ssl", BaseType.ToLowerInvariant() + "." + instanceTag.ToLowerInvariant()),
-            NewXElement("ParameterSetID", GetListPosition().ToString(CultureInfo.InvariantCulture))
+            NewXElement("ParameterSetID", GetParameterSetId().ToString(CultureInfo.InvariantCulture))
 
         ]);
-        if (GetSubIndex() != 0)
-            xEle.Add(NewXElement("PHYSICAL_DIMENSION_ID", GetSubIndex().ToString(CultureInfo.InvariantCulture)));
+        if (GetPhysicalDimensionId() != 0)
+            xEle.Add(NewXElement("PHYSICAL_DIMENSION_ID", GetPhysicalDimensionId().ToString(CultureInfo.InvariantCulture)));
         return xEle;
     }
 }

@@ -42,9 +42,9 @@ internal sealed class GearRatioElement : ElementBase
         private readonly int _GearRatioId;
 
         /// <summary>
-        /// Application attribute AoSubmatrix attribute Id.
+        /// Relation aou_any: id of the gear's parent (the vehicle).
         /// </summary>
-        private int _AoSubmatrixId;
+        private int _AouAnyId;
 
         #endregion ENUMS, CONSTANTS AND MEMBERS
 
@@ -75,21 +75,21 @@ internal sealed class GearRatioElement : ElementBase
         public override int Id => _GearRatioId;
 
         /// <summary>
-        /// Gets the AoSubmatrix attribute id.
+        /// Gets the id of the aou_any relation.
         /// </summary>
         /// <returns></returns>
-        public int GetFlags()
+        public int GetAouAnyId()
         {
-            return _AoSubmatrixId;
+            return _AouAnyId;
         }
 
         /// <summary>
-        /// Sets the AoSubmatrix attribute id.
+        /// Sets the id of the aou_any relation.
         /// </summary>
         /// <param name="id"></param>
-        public void SetFlags(int id)
+        public void SetAouAnyId(int id)
         {
-            _AoSubmatrixId = id;
+            _AouAnyId = id;
         }
 
         #endregion GETTER AND SETTER
@@ -139,7 +139,7 @@ internal sealed class GearRatioElement : ElementBase
                         NewXElement("gear_row_id", _GearRowId),
                         NewXElement("ratio", FormatDoubleForXml(_Ratio, 8)),
 
-                /*AoSubmatrixId*/     NewXElement("aou_any", GetFlags()));
+                /*AouAnyId*/     NewXElement("aou_any", GetAouAnyId()));
 
             return xElement;
         }

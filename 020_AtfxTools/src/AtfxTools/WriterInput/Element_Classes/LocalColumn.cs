@@ -50,9 +50,9 @@ internal sealed class LocalColumnElement : ElementBase
         private readonly int _LocalColumnId;
 
         /// <summary>
-        /// Application attribute AoSubmatrix attribute Id.
+        /// Relation aoe_columns: id of the column's measurement quantity.
         /// </summary>
-        private int _AoSubmatrixId;
+        private int _AoeColumnsId;
 
         /// <summary>
         /// Submatrix Ids of submatrixes that use this column.
@@ -97,28 +97,28 @@ internal sealed class LocalColumnElement : ElementBase
         }
 
         /// <summary>
-        /// Gets the AoSubmatrix attribute id.
+        /// Gets the id of the aoe_columns relation.
         /// </summary>
         /// <returns></returns>
-        public int GetOrdinal()
+        public int GetAoeColumnsId()
         {
-            return _AoSubmatrixId;
+            return _AoeColumnsId;
         }
 
         /// <summary>
-        /// Sets the AoSubmatrix attribute id.
+        /// Sets the id of the aoe_columns relation.
         /// </summary>
         /// <param name="id"></param>
-        public void SetOrdinal(int id)
+        public void SetAoeColumnsId(int id)
         {
-            _AoSubmatrixId = id;
+            _AoeColumnsId = id;
         }
 
         /// <summary>
         /// Gets the submatrix ids that use this instance.
         /// </summary>
         /// <returns></returns>
-        public IEnumerable<int> GetRelatedIds()
+        public IEnumerable<int> GetSubmatrixIds()
         {
             return _SubmatrixIds;
         }
@@ -127,7 +127,7 @@ internal sealed class LocalColumnElement : ElementBase
         /// Sets the submatrix ids.
         /// </summary>
         /// <param name="ids"></param>
-        public void SetRelatedIds(IEnumerable<int> ids)
+        public void SetSubmatrixIds(IEnumerable<int> ids)
         {
             _SubmatrixIds = ids;
         }
@@ -222,8 +222,8 @@ internal sealed class LocalColumnElement : ElementBase
                 xElement.Add(NewXElement("time_string", _ColumnComponentData.TimeString));
             }
 
-            xElement.Add(NewXElement("aoe_LocalColumn_submatrices", GetSpaceDelimitedIdList(GetRelatedIds())));
-            xElement.Add(NewXElement("aoe_columns", GetOrdinal()));
+            xElement.Add(NewXElement("aoe_LocalColumn_submatrices", GetSpaceDelimitedIdList(GetSubmatrixIds())));
+            xElement.Add(NewXElement("aoe_columns", GetAoeColumnsId()));
             xElement.Add(NewXElement("source_type", AtfxHelper.GetAtfxName(_AxisType)));
 
             xElement.Add(NewXElement("source_value", 15));
