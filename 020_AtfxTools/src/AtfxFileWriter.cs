@@ -217,7 +217,7 @@ namespace AtfxTools
 
             channelGroup.SetNvhSorId(customerDetails.Id);
 
-            customerDetails.SetLevel(channelGroup.Id);
+            customerDetails.SetTest(channelGroup.Id);
             measurement.SetNvhTest(channelGroup.Id);
 
             vehicle.SetRecEngUnitTeCustomUutId(environment.Id);

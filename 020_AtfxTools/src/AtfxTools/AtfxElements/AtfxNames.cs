@@ -26,10 +26,10 @@ namespace AtfxTools.AtfxElements
 
         public const string Address = "address";
         public const string PhoneNumber = "phone_number";
-        public const string Common = "test";
+        public const string Test = "test";
         public const string Type_Specification = "type_specification";
         public const string Type_Description = "type_description";
-        public const string NullifyNonNullable = "comment";
+        public const string Comment = "comment";
 
         public const string Independent = "independent";
         public const string Unit = "unit";
@@ -42,7 +42,7 @@ namespace AtfxTools.AtfxElements
         public const string IndependentRelation = Independent;
         public const string MeasurementQuantityRelation = MeasurementQuantity;
         public const string UnitRelation = Unit;
-        public const string AoUnit_relation = Common;
+        public const string TestRelation = Test;
         public const string Unlimited = "n";
         public const string InverseRelation = "Channel";
     }

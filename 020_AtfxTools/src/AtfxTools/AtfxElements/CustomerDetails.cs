@@ -14,7 +14,7 @@ internal sealed class CustomerDetailsElement : ElementBase
     public const string ElementName = "CustomerDetails";
     public const string BaseType = "AoAny";
     private readonly int _id;
-    private int _common;
+    private int _test;
 
     public CustomerDetailsElement(string name, AtfxTools.WriterInput.CustomerDetails inputProject, IdTracker idTracker)
     {
@@ -24,8 +24,8 @@ internal sealed class CustomerDetailsElement : ElementBase
     }
 
     public override int Id => _id;
-    public int GetLevel() => _common;
-    public void SetLevel(int value) => _common = value;
+    public int GetTest() => _test;
+    public void SetTest(int value) => _test = value;
 
     public static XElement GetElementDefinition(AtfxDeclarationsManager dm, AttributeChecker ac)
     {
@@ -37,8 +37,8 @@ internal sealed class CustomerDetailsElement : ElementBase
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Name, Attributes.sval, ObligatoryStatus.Obligatory),
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Specification, null, null, null, OdsDataType.DT_STRING),
                 GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Type_Description, null, null, null, OdsDataType.DT_STRING),
-                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.NullifyNonNullable, null, null, null, OdsDataType.DT_STRING),
-                GetRelationAttribute(Attributes.AoUnit_relation, Attributes.AoUnit_relation, null, 1, Attributes.Unlimited, ElementNames.CustomerDetails, ElementNames.CustomerDetails, ac));
+                GetApplicationAttribute(ElementNames.CustomerDetails,dm, ac, Attributes.Comment, null, null, null, OdsDataType.DT_STRING),
+                GetRelationAttribute(Attributes.TestRelation, Attributes.TestRelation, null, 1, Attributes.Unlimited, ElementNames.CustomerDetails, ElementNames.CustomerDetails, ac));
     }
 
     protected override XElement GetXmlForInstance()
@@ -50,7 +50,7 @@ internal sealed class CustomerDetailsElement : ElementBase
                     NewXElement(Attributes.Name, InputProject.Name),
                     NewXElement(Attributes.PhoneNumber, InputProject.PhoneNumber),
                     NewXElement(Attributes.Address, InputProject.Address),
-                    NewXElement(Attributes.Common, GetLevel())
+                    NewXElement(Attributes.Test, GetTest())
             );
     }
 }
