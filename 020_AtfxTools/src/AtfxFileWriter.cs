@@ -245,16 +245,16 @@ namespace AtfxTools
                 {
                     var distinctUnitsDescription = distinctUnitsDescriptions[i];
 
-                    if (recordedDataSetEntry.GetFirstItems().Any(x => x.GetUnitsDescription() == distinctUnitsDescription))
+                    if (recordedDataSetEntry.GetUnits().Any(x => x.GetUnitsDescription() == distinctUnitsDescription))
                         continue;
 
                     throw new AtfxException("UnitsDescription is missing from the required list");
                 }
 
-                var dataSetLocalColumns = compDataContainers.GetPrimaryItems();
-                var dataSetMeasurementQuantities = compDataContainers.GetSecondaryItems();
-                var dataSetChannels = compDataContainers.GetTertiaryItems();
-                var dataSetObdiiPids = compDataContainers.GetQuaternaryItems();
+                var dataSetLocalColumns = compDataContainers.GetLocalColumns();
+                var dataSetMeasurementQuantities = compDataContainers.GetMeasurementQuantities();
+                var dataSetChannels = compDataContainers.GetChannels();
+                var dataSetObdiiPids = compDataContainers.GetObdiiPids();
 
                 foreach (var localColumn in dataSetLocalColumns)
                 {
@@ -331,7 +331,7 @@ namespace AtfxTools
             parameterSet.SetChildIds(measurementQuantityIds);
             measurement.SetSubMatrixIds(new SingleItemList<int>(subMatrix.Id));
 
-            foreach (var unit in recordedDataSetEntry.GetFirstItems())
+            foreach (var unit in recordedDataSetEntry.GetUnits())
             {
                 var unitId = unit.Id;
                 unit.SetEngUnitsUsedInRawDataIds(channels.Where(x => x.GetUnit() == unitId).Select(x => x.Id));
@@ -364,8 +364,8 @@ namespace AtfxTools
             validElementsXml.Add(subMatrix);
             validElementsXml.AddRange(measurementQuantities);
             validElementsXml.AddRange(quantities);
-            validElementsXml.AddRange(recordedDataSetEntry.GetFirstItems());
-            validElementsXml.AddRange(recordedDataSetEntry.GetSecondItems());
+            validElementsXml.AddRange(recordedDataSetEntry.GetUnits());
+            validElementsXml.AddRange(recordedDataSetEntry.GetPhysicalDimensions());
             validElementsXml.AddRange(gears);
             validElementsXml.AddRange(parameters);
             
@@ -482,7 +482,7 @@ namespace AtfxTools
                 var measurementQuantity = new MeasurementQuantityElement(componentData, idTracker);
 
                 var unitsDescription = componentData.GetUnitsDescription(unitOfRecordedDataObject);
-                var unitInfo = unitInfoApsAndObdiiPid.GetFirstItems().FirstOrDefault(unitInfo1 =>
+                var unitInfo = unitInfoApsAndObdiiPid.GetUnits().FirstOrDefault(unitInfo1 =>
                     unitInfo1.GetUnitsDescription() == unitsDescription);
 
                 if (unitInfo == null)

@@ -18,11 +18,11 @@ internal sealed class ItemCollections
         this.obdiiPids = obdiiPids;
     }
 
-    public List<LocalColumnElement> GetPrimaryItems() => localColumns;
+    public List<LocalColumnElement> GetLocalColumns() => localColumns;
 
-    public List<MeasurementQuantityElement> GetSecondaryItems() => measurementQuantities;
+    public List<MeasurementQuantityElement> GetMeasurementQuantities() => measurementQuantities;
 
-    public List<ChannelElement> GetTertiaryItems() => channels;
+    public List<ChannelElement> GetChannels() => channels;
 
-    public List<ObdiiPidElement> GetQuaternaryItems() => obdiiPids;
+    public List<ObdiiPidElement> GetObdiiPids() => obdiiPids;
 }

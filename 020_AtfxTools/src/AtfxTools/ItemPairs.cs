@@ -11,7 +11,7 @@ internal sealed class ItemPairs
         this.physicalDimensions = physicalDimensions;
     }
 
-    public List<UnitElement> GetFirstItems() => units;
+    public List<UnitElement> GetUnits() => units;
 
-    public List<PhysicalDimensionElement> GetSecondItems() => physicalDimensions;
+    public List<PhysicalDimensionElement> GetPhysicalDimensions() => physicalDimensions;
 }
