@@ -16,7 +16,7 @@ namespace AtfxTools.AtfxElements
         public static XElement GetApplicationAttribute(string elementTypeToWhichThisRelationBelongs, AtfxDeclarationsManager declarationsManager, AttributeChecker attributeChecker, string name = null, string baseAttributeName = null, ObligatoryStatus? obligatory = null, int? length = null, OdsDataType? dataType = null, Type enumType = null)
         {
             MemberBinding binding = AtfxDeclarationsManager.FindDescriptorByElementName(elementTypeToWhichThisRelationBelongs);
-            string ownerTypeName = binding != null ? binding.GetSecondaryName() : null;
+            string ownerTypeName = binding != null ? binding.GetBaseName() : null;
             AttributeEntry foundAttributeDef = null;
             if (ownerTypeName != null && !string.IsNullOrEmpty(baseAttributeName))
             {

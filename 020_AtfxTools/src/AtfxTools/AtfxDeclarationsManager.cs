@@ -35,7 +35,7 @@ public class AtfxDeclarationsManager
     {
         if (AtfxDeclarationsManager.declarationInformation.TryGetValue(elementClass, out var matchingDeclarationInformation))
         {
-            return matchingDeclarationInformation.GetPrimaryName();
+            return matchingDeclarationInformation.GetElementName();
         }
 
         return null;
@@ -88,7 +88,7 @@ assembly to build up declaration information correctly using {nameof(AtfxDeclara
     {
         foreach (var item in AtfxDeclarationsManager.declarationInformation)
         {
-            if (item.Value.GetPrimaryName() == elementName)
+            if (item.Value.GetElementName() == elementName)
             {
                 return item.Value;
             }
@@ -137,8 +137,8 @@ assembly to build up declaration information correctly using {nameof(AtfxDeclara
 
                 var declaration = new MemberBinding();
                 declaration.SetTargetType(elementType);
-                declaration.SetPrimaryName(elementName);
-                declaration.SetSecondaryName(baseName);
+                declaration.SetElementName(elementName);
+                declaration.SetBaseName(baseName);
                 declaration.SetMethod(declarationMethod);
                 AtfxDeclarationsManager.declarationInformation[elementType] = declaration;
             }

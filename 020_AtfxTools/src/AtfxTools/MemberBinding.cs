@@ -4,14 +4,14 @@ using System.Reflection;
 using System.Text;
 
 /// <summary>
-/// Binds a method to a target type, together with two associated names.
+/// Binds a method to a target type, together with its element name and base type name.
 /// </summary>
 internal sealed class MemberBinding : IEquatable<MemberBinding>
 {
     private Type? targetType;
     private MethodInfo? method;
-    private string? primaryName;
-    private string? secondaryName;
+    private string? elementName;
+    private string? baseName;
 
     public MemberBinding()
     {
@@ -22,8 +22,8 @@ internal sealed class MemberBinding : IEquatable<MemberBinding>
     {
         targetType = original.targetType;
         method = original.method;
-        primaryName = original.primaryName;
-        secondaryName = original.secondaryName;
+        elementName = original.elementName;
+        baseName = original.baseName;
     }
 
     private Type OfType => typeof(MemberBinding);
@@ -36,13 +36,13 @@ internal sealed class MemberBinding : IEquatable<MemberBinding>
 
     internal void SetMethod(MethodInfo? value) => method = value;
 
-    internal string? GetPrimaryName() => primaryName;
+    internal string? GetElementName() => elementName;
 
-    internal void SetPrimaryName(string? value) => primaryName = value;
+    internal void SetElementName(string? value) => elementName = value;
 
-    internal string? GetSecondaryName() => secondaryName;
+    internal string? GetBaseName() => baseName;
 
-    internal void SetSecondaryName(string? value) => secondaryName = value;
+    internal void SetBaseName(string? value) => baseName = value;
 
     public override string ToString()
     {
@@ -75,12 +75,12 @@ internal sealed class MemberBinding : IEquatable<MemberBinding>
                 && OfType == other.OfType
                 && targetType == other.targetType
                 && method == other.method
-                && primaryName == other.primaryName
-                && secondaryName == other.secondaryName);
+                && elementName == other.elementName
+                && baseName == other.baseName);
     }
 
     public override int GetHashCode() =>
-        HashCode.Combine(OfType, targetType, method, primaryName, secondaryName);
+        HashCode.Combine(OfType, targetType, method, elementName, baseName);
 
     public static bool operator ==(MemberBinding? left, MemberBinding? right) => left?.Equals(right) ?? right is null;
     public static bool operator !=(MemberBinding? left, MemberBinding? right) => !(left == right);

@@ -75,7 +75,7 @@ namespace AtfxTools.RelationsAndAttributes
             minOccurs ??= baseRelation.GetMinOccurs();
             if (string.IsNullOrEmpty(maxOccurs))
             {
-                maxOccurs = baseRelation.GetQualifier();
+                maxOccurs = baseRelation.GetMaxOccurs();
             }
         }
     }

@@ -67,8 +67,8 @@ namespace AtfxTools.RelationsAndAttributes
         public void CheckElementInstanceAgainstAttributeDefinitions(XElement elementInstance, AtfxDeclarationsManager declarationsManager, Type elementClass, List<string> instanceErrors)
         {
             MemberBinding? elementDeclaration = AtfxDeclarationsManager.FindDescriptorByType(elementClass);
-            string? elementName = elementDeclaration?.GetPrimaryName();
-            string? baseElementName = elementDeclaration?.GetSecondaryName();
+            string? elementName = elementDeclaration?.GetElementName();
+            string? baseElementName = elementDeclaration?.GetBaseName();
 
             CheckChildElements(elementInstance, instanceErrors, elementName, baseElementName);
             CheckAttributesForElement(elementInstance, instanceErrors, elementName);
@@ -93,7 +93,7 @@ namespace AtfxTools.RelationsAndAttributes
 
         private void CheckRelationsForEntityType(string entityType)
         {
-            string? derivedType = AtfxDeclarationsManager.FindDescriptorByElementName(entityType)?.GetSecondaryName();
+            string? derivedType = AtfxDeclarationsManager.FindDescriptorByElementName(entityType)?.GetBaseName();
             foreach (ModelRelation baseRelation in BaseModelLoader.Relations.Where(e => e.GetElementName() == derivedType && e.GetMandatoryFlag() == default))
             {
                 if (relationsToCheck.Any(e => e.ElementTypeToWhichThisRelationBelongs == entityType && e.BaseRelationName == baseRelation.GetRelationName()))
@@ -116,8 +116,8 @@ namespace AtfxTools.RelationsAndAttributes
 
         private void CheckAttributesForEntityType(string entityType)
         {
-            string? derivedType = AtfxDeclarationsManager.FindDescriptorByElementName(entityType)?.GetSecondaryName();
-            foreach (AttributeEntry baseAttribute in BaseModelLoader.Attributes.Where(e => e.GetElementType() == derivedType && e.GetOrigin() == default))
+            string? derivedType = AtfxDeclarationsManager.FindDescriptorByElementName(entityType)?.GetBaseName();
+            foreach (AttributeEntry baseAttribute in BaseModelLoader.Attributes.Where(e => e.GetElementType() == derivedType && e.GetMandatory() == default))
             {
                 AttributeToCheck? attributeToCheck = attributesToCheck.FirstOrDefault(e => e.ElementTypeToWhichThisRelationBelongs == entityType && e.BaseAttributeName == baseAttribute.GetBaseAttributeName());
                 if (attributeToCheck is not null)
@@ -149,7 +149,7 @@ namespace AtfxTools.RelationsAndAttributes
         private void CheckRelationNameOfBaseElement(RelationToCheck relationNameToCheck, MemberBinding elementDeclaration)
         {
             List<ModelRelation> relations = BaseModelLoader.Relations;
-            string elementName = elementDeclaration.GetSecondaryName();
+            string elementName = elementDeclaration.GetBaseName();
             string baseRelationName = relationNameToCheck.BaseRelationName;
             ModelRelation? specificRelation = relations.FirstOrDefault(e => e.GetElementName() == elementName && e.GetRelationName() == baseRelationName);
             if (specificRelation is null)
@@ -163,7 +163,7 @@ namespace AtfxTools.RelationsAndAttributes
                 AddError(relationNameToCheck, @"Invalid element type referred to: " + relationNameToCheck.RefTo);
                 return;
             }
-            string refTo = refToDeclaration.GetSecondaryName();
+            string refTo = refToDeclaration.GetBaseName();
             if (specificRelation.GetRefTargets().Contains(refTo))
             {
                 return;
@@ -175,10 +175,10 @@ namespace AtfxTools.RelationsAndAttributes
         {
             if (specificRelation.GetRefTargets().Length == 1)
             {
-                AddError(relationNameToCheck, $"Relation refers to {relationNameToCheck.RefTo} (renamed to {refTo}), whereas on {elementDeclaration.GetSecondaryName()} the relation {baseRelationName} defined in legacy atfx references {specificRelation.GetRefTargets()[0]}.");
+                AddError(relationNameToCheck, $"Relation refers to {relationNameToCheck.RefTo} (renamed to {refTo}), whereas on {elementDeclaration.GetBaseName()} the relation {baseRelationName} defined in legacy atfx references {specificRelation.GetRefTargets()[0]}.");
                 return;
             }
-            AddError(relationNameToCheck, $"Relation refers to {relationNameToCheck.RefTo} (renamed to {refTo}), whereas on {elementDeclaration.GetSecondaryName()} the relation {baseRelationName} defined in legacy atfx references one of {String.Join('|', specificRelation.GetRefTargets())}.");
+            AddError(relationNameToCheck, $"Relation refers to {relationNameToCheck.RefTo} (renamed to {refTo}), whereas on {elementDeclaration.GetBaseName()} the relation {baseRelationName} defined in legacy atfx references one of {String.Join('|', specificRelation.GetRefTargets())}.");
         }
 
         private void NotifyInexistentRelationName(RelationToCheck relationNameToCheck, MemberBinding elementDeclaration, List<ModelRelation> relations, string elementName, string baseRelationName)
@@ -186,7 +186,7 @@ namespace AtfxTools.RelationsAndAttributes
             if (relations.Any(e => e.GetElementName() == elementName))
             {
                 AddError(relationNameToCheck,
-                        $"Inexistent relation name {baseRelationName} on element type {elementDeclaration.GetSecondaryName()}.");
+                        $"Inexistent relation name {baseRelationName} on element type {elementDeclaration.GetBaseName()}.");
                 return;
             }
             AddError(relationNameToCheck,
@@ -352,7 +352,7 @@ namespace AtfxTools.RelationsAndAttributes
                 MemberBinding? elementDeclaration = relationNameToCheck is not null ? AtfxDeclarationsManager.FindDescriptorByElementName(relationNameToCheck.ElementTypeToWhichThisRelationBelongs) : null;
                 if (elementDeclaration != null)
                 {
-                    errors.AppendLine(@"Checking relation on " + relationNameToCheck!.ElementTypeToWhichThisRelationBelongs + " (renamed to " + elementDeclaration.GetSecondaryName() + ", content: ");
+                    errors.AppendLine(@"Checking relation on " + relationNameToCheck!.ElementTypeToWhichThisRelationBelongs + " (renamed to " + elementDeclaration.GetBaseName() + ", content: ");
                 }
             }
             errors.AppendLine(@"    " + errorMessage);

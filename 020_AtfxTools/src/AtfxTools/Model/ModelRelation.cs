@@ -1,37 +1,37 @@
 // ReSharper disable once CheckNamespace
 internal sealed class ModelRelation
 {
-    readonly string _table1Name;
-    readonly string _table2Name;
-    readonly string[] _expectedTable2Names;
+    readonly string _elementName;
+    readonly string _relationName;
+    readonly string[] _refTargets;
     readonly DataType _type;
     readonly AttributeOrigin _mandatory;
-    readonly int _column1StartIndex;
-    readonly string _column1EndIndex;
+    readonly int _minOccurs;
+    readonly string _maxOccurs;
 
-    internal ModelRelation(string table1, string role, DataType type, int min, string max, 
-        AttributeOrigin mandatory, params string[] table2)
+    internal ModelRelation(string elementName, string relationName, DataType type, int min, string max, 
+        AttributeOrigin mandatory, params string[] refTargets)
     {
-        _table1Name = table1;
-        _table2Name = role;
+        _elementName = elementName;
+        _relationName = relationName;
         _type = type;
-        _column1StartIndex = min;
-        _column1EndIndex = max;
+        _minOccurs = min;
+        _maxOccurs = max;
         _mandatory = mandatory;
         
-        _expectedTable2Names = table2;
+        _refTargets = refTargets;
     }
 
     public string GetElementName() {
-        return _table1Name;
+        return _elementName;
     }
 
     public string GetRelationName() {
-        return _table2Name;
+        return _relationName;
     }
 
     public string[] GetRefTargets() {
-        return _expectedTable2Names;
+        return _refTargets;
     }
 
     public DataType GetDataType() {
@@ -43,10 +43,10 @@ internal sealed class ModelRelation
     }
 
     public int GetMinOccurs() {
-        return _column1StartIndex;
+        return _minOccurs;
     }
 
-    public string GetQualifier() {
-        return _column1EndIndex;
+    public string GetMaxOccurs() {
+        return _maxOccurs;
     }
 }
