@@ -161,12 +161,12 @@ namespace AtfxTools
             var vehicle = new VehicleElement("vehicle", inputData.Vehicle, idTracker);
             var engineRpm = new EngineRpmElement(AtfxHelper.GetAtfxName(inputData.TachInputType), inputData.TachInputType,
                 idTracker);
-            var tsrElement = new ScopeElement(inputData.Scope, idTracker);
+            var scope = new ScopeElement(inputData.Scope, idTracker);
             var testEquipment = new TestEquipmentElement("test_equipment", idTracker);
             var measurement = new MeasurementElement("measurement", idTracker);
             var customerDetails = new CustomerDetailsElement("customer_details", inputData.CustomerDetails, idTracker);
             var gears = GenerateGearsDescription(inputData.Vehicle.GearRatios, vehicle.Id, idTracker);
-            var channelGroup = new NvhTestElement(inputData.TestNotes, idTracker);
+            var nvhTest = new NvhTestElement(inputData.TestNotes, idTracker);
             var subMatrix = new SubMatrixElement("sub_matrix", idTracker);
             var parameterSet = new ParameterSetElement("parameter_set", idTracker, exporterVersion);
 
@@ -213,12 +213,12 @@ namespace AtfxTools
             testEquipment.SetOwner(measurement.Id);
             subMatrix.SetLength(measurement.Id);
             parameterSet.SetParameterCount(measurement.Id);
-            channelGroup.SetNvhBoxIds(new SingleItemList<int>(measurement.Id));
+            nvhTest.SetNvhBoxIds(new SingleItemList<int>(measurement.Id));
 
-            channelGroup.SetNvhSorId(customerDetails.Id);
+            nvhTest.SetNvhSorId(customerDetails.Id);
 
-            customerDetails.SetTest(channelGroup.Id);
-            measurement.SetNvhTest(channelGroup.Id);
+            customerDetails.SetTest(nvhTest.Id);
+            measurement.SetNvhTest(nvhTest.Id);
 
             vehicle.SetRecEngUnitTeCustomUutId(environment.Id);
 
@@ -227,10 +227,10 @@ namespace AtfxTools
             measurement.SetParameterSetIds(new SingleItemList<int>(parameterSet.Id));
 
             engineRpm.SetDirectTestRunRef(testEquipment.Id);
-            tsrElement.SetExternalComponent(testEquipment.Id);
+            scope.SetExternalComponent(testEquipment.Id);
             measurement.SetTestEquipment(testEquipment.Id);
 
-            testEquipment.SetResponsible(tsrElement.Id);
+            testEquipment.SetResponsible(scope.Id);
 
             parameterSet.SetParameterIds(parameters.Select(x => x.Id));
 
@@ -263,7 +263,7 @@ namespace AtfxTools
 
                 localColumns.AddRange(dataSetLocalColumns);
 
-                var recordedSensor = new QuantityElement(recordedDataSet.QuantityName,
+                var quantity = new QuantityElement(recordedDataSet.QuantityName,
                     recordedDataSet.QuantityDescription, idTracker);
 
                 NvhBoxElement nvhBox = null;
@@ -277,10 +277,10 @@ namespace AtfxTools
                 {
                     measurementQuantity.SetParameterSetIds(new SingleItemList<int>(parameterSet.Id));
                     measurementQuantity.SetMeasurement(measurement.Id);
-                    measurementQuantity.SetQuantity(recordedSensor.Id);
+                    measurementQuantity.SetQuantity(quantity.Id);
                 }
 
-                recordedSensor.SetMeasurementIds(dataSetMeasurementQuantities.Select(x => x.Id));
+                quantity.SetMeasurementIds(dataSetMeasurementQuantities.Select(x => x.Id));
 
                 measurementQuantities.AddRange(dataSetMeasurementQuantities);
 
@@ -288,11 +288,11 @@ namespace AtfxTools
                 {
                     foreach (var channel in dataSetChannels)
                     {
-                        channel.SetScope(tsrElement.Id);
+                        channel.SetScope(scope.Id);
                         channel.SetIndependent(nvhBox.Id);
                     }
 
-                    nvhBox.SetTransformationMatrixSorIndex(tsrElement.Id);
+                    nvhBox.SetTransformationMatrixSorIndex(scope.Id);
                     nvhBox.SetSensorSettingIds(dataSetChannels.Select(x => x.Id));
                     nvhBox.SetRefLocationSorIndex(testEquipment.Id);
 
@@ -310,7 +310,7 @@ namespace AtfxTools
                 }
 
                 obdiiPids.AddRange(dataSetObdiiPids);
-                quantities.Add(recordedSensor);
+                quantities.Add(quantity);
             }
 
             if (obdiiScanTool is not null)
@@ -320,8 +320,8 @@ namespace AtfxTools
 
             var nvhBoxIds = nvhBoxes.Select(x => x.Id);
             testEquipment.SetDeviceIds(nvhBoxIds);
-            tsrElement.SetMeasurementIds(nvhBoxIds);
-            tsrElement.SetOrderSequenceIds(channels.Select(x => x.Id));
+            scope.SetMeasurementIds(nvhBoxIds);
+            scope.SetOrderSequenceIds(channels.Select(x => x.Id));
 
             subMatrix.SetStartIndex(localColumns.Select(x => x.GetDataItemCount()).Max() - 1);
             subMatrix.SetQuantityIds(localColumns.Select(x => x.Id));
@@ -342,13 +342,13 @@ namespace AtfxTools
             var validElementsXml = new List<ElementBase>(9)
             {
                 environment,
-                channelGroup,
+                nvhTest,
                 measurement,
                 vehicle,
                 customerDetails,
                 testEquipment,
                 engineRpm,
-                tsrElement,
+                scope,
                 parameterSet
             };
 
