@@ -1624,9 +1624,8 @@ internal sealed partial class FloatingContainer
                 _verticalOverflow = Origin;
             var minimumTop = Math.Max(TopMargin - TopMarginOffset, -1);
             marginTop = marginTop > minimumTop ? marginTop : minimumTop;
-            var previousBodyHeight = bodyHeight;
             x = Margin;
-            bodyHeight = previousBodyHeight + (x.Top - marginTop);
+            bodyHeight += x.Top - marginTop;
         }
 
         x = Margin;
@@ -1782,9 +1781,8 @@ internal sealed partial class FloatingContainer
             else
                 _horizontalOverflow = Origin;
 
-            var previousBodyWidth = bodyWidth;
             x = Margin;
-            bodyWidth = previousBodyWidth + (x.Left - marginLeft);
+            bodyWidth += x.Left - marginLeft;
         }
 
         _x = _x > Unset ? marginLeft : Unset;
