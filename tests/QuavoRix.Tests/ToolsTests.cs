@@ -2,8 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Resources;
 using System.Text;
+using System.Threading;
 using System.Xml;
 using QuavoRix.Globalization;
 using QuavoRix.Streams;
@@ -97,6 +99,40 @@ public class ToolsTests
 
         Assert.False(File.Exists(names[0]));
         Assert.False(Directory.Exists(TemporaryFileManager.TemporaryFilesDirectory));
+    }
+
+    [Fact]
+    public void TemporaryFilesFolder_StaysThisInstances_WhenTheThreadThatFirstUsedItHasEnded()
+    {
+        var instance = AppDomain.CreateDomain("instance", null, AppDomain.CurrentDomain.SetupInformation);
+        string folder = null;
+        try
+        {
+            instance.DoCallBack(FirstUseFromAWorkerThread);
+            folder = (string)instance.GetData("folder");
+            var name = typeof(TemporaryFileManager).GetMethod("CreateMutexName", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { long.Parse(Path.GetFileName(folder), CultureInfo.InvariantCulture) });
+
+            // as another instance's clean-up tries to take the folder's lock before it deletes the folder
+            var taken = (IDisposable)typeof(TemporaryFileManager).GetMethod("TryAcquireMutex", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new[] { name });
+            taken?.Dispose();
+
+            Assert.Null(taken);
+        }
+        finally
+        {
+            AppDomain.Unload(instance);
+            if (folder != null)
+                Directory.Delete(folder, true);
+        }
+    }
+
+    private static void FirstUseFromAWorkerThread()
+    {
+        var worker = new Thread(() => AppDomain.CurrentDomain.SetData("folder", TemporaryFileManager.TemporaryFilesDirectory));
+        worker.Start();
+        worker.Join();
     }
 
     [Fact]

@@ -31,9 +31,10 @@ namespace QuavoRix
         private static readonly string s_userTemporaryDirectory;
 
         /// <summary>
-        /// Owns the mutex entry for this process' temporary files directory.
+        /// Owns the mutex entry for this process' temporary files directory: a one-count <see cref="Semaphore"/>,
+        /// which (unlike a <see cref="Mutex"/>) stays held when the thread that took it ends.
         /// </summary>
-        private static Mutex? s_temporaryFilesDirectoryMutex;
+        private static Semaphore? s_temporaryFilesDirectoryMutex;
 
         /// <summary>
         /// Set when a named mutex could not be opened or created.
@@ -245,14 +246,14 @@ namespace QuavoRix
                             continue;
                         }
 
-                        Mutex? checkMutex = TryAcquireMutex(CreateMutexName(candidateId));
+                        Semaphore? checkMutex = TryAcquireMutex(CreateMutexName(candidateId));
 
                         try
                         {
                             if (checkMutex is not null)
                             {
                                 TryDeleteDirectoryWithRetry(d);
-                                checkMutex.ReleaseMutex();
+                                checkMutex.Release();
                             }
                         }
                         finally
@@ -337,19 +338,19 @@ namespace QuavoRix
         /// We attempt to lock a mutex with this name.
         /// </param>
         /// <returns>
-        /// The <see cref="Mutex" /> lock object is returned if we were successfully able to acquire it.
+        /// The <see cref="Semaphore" /> lock object is returned if we were successfully able to acquire it.
         /// <see langword="null" /> is returned if someone else has already acquired this mutex in another process
         /// (so they're already in use).
         /// </returns>
-        private static Mutex? TryAcquireMutex(string name)
+        private static Semaphore? TryAcquireMutex(string name)
         {
             bool createdNew = false;
 
-            Mutex? result = null;
+            Semaphore? result = null;
 
             try
             {
-                result = new Mutex(/* initiallyOwned */ false, name, out _);
+                result = new Semaphore(/* initialCount */ 1, /* maximumCount */ 1, name, out _);
             }
             catch (Exception)
             {
@@ -397,7 +398,7 @@ namespace QuavoRix
         }
 
         /// <summary>
-        /// Acquires a temporary files folder unique to this application instance, guarded by a named <see cref="Mutex" />
+        /// Acquires a temporary files folder unique to this application instance, guarded by a named <see cref="Semaphore" />
         /// that is held while the folder is in use. Falls back to the user's temporary folder if the folder can't be created.
         /// </summary>
         private static void AcquireUniqueTemporaryFilesDirectory()
@@ -458,7 +459,7 @@ namespace QuavoRix
                             /////
                             if (!success)
                             {
-                                s_temporaryFilesDirectoryMutex?.ReleaseMutex();
+                                s_temporaryFilesDirectoryMutex?.Release();
                                 s_temporaryFilesDirectoryMutex?.Dispose();
                                 s_temporaryFilesDirectoryMutex = null;
                             }
