@@ -112,6 +112,19 @@ namespace PropshaftBalancing.Tests
         }
 
         [Fact]
+        public void OpticalSensorSignalStepCallsAFlatStrobeUnsatisfactoryAndAPulsingOneSatisfactory()
+        {
+            using var stage = new OptoSignalStrengthStage();
+            var status = stage.Controls.Find("label11", true).Single();
+
+            stage.ProcessNewData(null, null, new BrivaVik.Signals.SignalF(new float[65536]) { ScaleX = 1 / Shaft.SampleRate });   // the sensor sees no tape
+            Assert.Equal(System.Drawing.Color.Red, status.ForeColor);
+
+            stage.ProcessNewData(null, null, new Shaft().Strobe(65536));
+            Assert.Equal(System.Drawing.Color.Green, status.ForeColor);
+        }
+
+        [Fact]
         public void WizardTakesTheWeightStagesOfTheConfigurationAndSetsItsSpeed()
         {
             var nuts = (NutStrobeBalancingConfig)StandardBalancingConfigurations.M156Prop;

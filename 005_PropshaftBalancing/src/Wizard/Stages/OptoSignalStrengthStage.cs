@@ -5,6 +5,7 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using MelnoZa.Common.WizardSteps;
 using Velbebex.Devices;
+using PropshaftBalancing.Analyser.Common;
 using PropshaftBalancing.Controls;
 using PropshaftBalancing.Device;
 using PropshaftBalancing.Properties;
@@ -65,7 +66,7 @@ namespace PropshaftBalancing.Wizard.Stages
         {
             if (strobe != null)
             {
-                SetIndicatorOpto(true);
+                SetIndicatorOpto(CircularBufferRPMEstimator.IsStrobeSignalValid(strobe));
                 SetIndicatorOpto(strobe);
             }
             else
