@@ -165,6 +165,21 @@ namespace PropshaftBalancing.Tests
             Assert.Equal(DialogResult.OK, editor.DialogResult);
         }
 
+        [Fact]
+        public void ConfigurationEditorKeepsTheSecondPlanesNumberingDirectionOfLagPhaseDualNuts()
+        {
+            using var editor = new BalanceSelection(StandardBalancingConfigurations.Default);
+            editor.Show();
+            Find<RadioButton>(editor, "rbLagPhaseBalancing").Checked = true;
+            Find<RadioButton>(editor, "rbDualNut").Checked = true;
+            Find<ComboBox>(editor, "cbNumberingDirection2").SelectedIndex = 1;
+
+            Find<Button>(editor, "btnOk").PerformClick();
+
+            var config = Assert.IsType<DualNutStrobeBalancingConfig>(editor.Config);
+            Assert.Equal(NumberingDirection.CounterClockwise, config.NumberingDirection2);
+        }
+
         private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
         [Fact]

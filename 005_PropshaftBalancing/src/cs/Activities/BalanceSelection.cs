@@ -197,7 +197,8 @@ public partial class BalanceSelection : Form, BalanceSelectionStrategy
                     StartNumber = 1,
                     MaxNumberOfNutsToStack = (int)nupdMaxNuts.Value,
                     NumberOfPositions2 = (int)nupdNumberOfLocations2.Value,
-                    StartNumber2 = 1
+                    StartNumber2 = 1,
+                    NumberingDirection2 = cbNumberingDirection2.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise
                 };
             }
             else if (this.rbFreeStartingPoint.Checked)
