@@ -180,6 +180,20 @@ namespace PropshaftBalancing.Tests
             Assert.Equal(NumberingDirection.CounterClockwise, config.NumberingDirection2);
         }
 
+        [Fact]
+        public void ConfigurationEditorNumbersTheSecondPlaneOfStrobeDualNutsFromOneAsTheFirst()
+        {
+            using var editor = new BalanceSelection(StandardBalancingConfigurations.Default);
+            editor.Show();
+            Find<RadioButton>(editor, "rbStrobeBalancing").Checked = true;
+            Find<RadioButton>(editor, "rbDualNut").Checked = true;
+
+            Find<Button>(editor, "btnOk").PerformClick();
+
+            var config = Assert.IsType<DualNutStrobeBalancingConfig>(editor.Config);
+            Assert.Equal(config.StartNumber, config.StartNumber2);
+        }
+
         private static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true).Single();
 
         [Fact]

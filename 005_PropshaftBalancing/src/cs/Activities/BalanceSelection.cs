@@ -161,6 +161,7 @@ public partial class BalanceSelection : Form, BalanceSelectionStrategy
                     NumberingDirection = cbNumberingDirection.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise,
                     MaxNumberOfNutsToStack = (int)nupdMaxNuts.Value,
                     NumberOfPositions2 = (int)nupdNumberOfLocations2.Value,
+                    StartNumber2 = 1,
                     NumberingDirection2 = cbNumberingDirection2.SelectedIndex == 0 ? NumberingDirection.Clockwise : NumberingDirection.CounterClockwise
                 };
             }
