@@ -136,6 +136,18 @@ public class ToolsTests
     }
 
     [Fact]
+    public void ZxRandom_GivesDifferentValuesFromZeroToBelowOne()
+    {
+        var random = new ZxRandom(1);
+        var values = new double[10];
+        for (int i = 0; i < values.Length; i++)
+            values[i] = random.NextDouble();
+
+        Assert.All(values, value => Assert.True(value >= 0 && value < 1, value.ToString(CultureInfo.InvariantCulture)));
+        Assert.Equal(values.Length, new System.Collections.Generic.HashSet<double>(values).Count);
+    }
+
+    [Fact]
     public void BitRanges_ReadInEitherByteOrder_WithTheSign()
     {
         var bytes = new byte[] { 0x34, 0x12, 0xF0 };

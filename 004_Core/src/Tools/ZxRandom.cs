@@ -6,8 +6,8 @@ namespace QuavoRix
     /// A pseudo-random number generator.
     /// </summary>
     /// <remarks>
-    /// This is an implementation of the Random Number Generator function from the 1983 ZX Spectrum User Guide.
-    /// It is a multiplicative congruential generator.
+    /// This is a multiplicative congruential generator, like the Random Number Generator function from the 1983 ZX Spectrum User Guide,
+    /// with the multiplier 16807 and the prime modulus 2^31 - 1, so that every allowed seed gives a long sequence.
     /// </remarks>
     public class ZxRandom
     {
@@ -62,13 +62,12 @@ namespace QuavoRix
         /// </returns>
         public double NextDouble()
         {
-            const long LCG_Z = 1 << 15;
-            const long LCG_SQ = LCG_Z * LCG_Z;
-            const long LCG_N = LCG_SQ * LCG_Z;
+            const long LCG_Z = 16807;
+            const long LCG_N = int.MaxValue;
 
             this.InternalState = (int)((this.InternalState * LCG_Z) % LCG_N);
 
-            return this.InternalState / (double)LCG_SQ;
+            return this.InternalState / (double)LCG_N;
         }
 
         /// <summary>
