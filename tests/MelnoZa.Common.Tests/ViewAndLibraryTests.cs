@@ -10,7 +10,8 @@ using Xunit;
 
 namespace MelnoZa.Common.Tests
 {
-    // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads.
+    // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads; the square-wave tone
+    // has the frequency asked for.
     public class ViewAndLibraryTests
     {
         [Fact]
@@ -84,6 +85,22 @@ namespace MelnoZa.Common.Tests
             {
                 File.Delete(file);
             }
+        }
+
+        [Fact]
+        public void SquareWaveHasTheFrequencyAskedFor()
+        {
+            // 441 Hz at the tone's 44.1 kHz: 100 samples a cycle, so an edge every 50 samples
+            var type = typeof(MelnoZa.Common.Audio.NAudio).Assembly.GetType("MelnoZa.Common.Audio.SquareWave");
+            var wave = (NAudio.Wave.WaveProvider16)Activator.CreateInstance(type, 441f);
+            var samples = new short[400];
+            wave.Read(samples, 0, samples.Length);
+
+            int edges = 0;
+            for (int i = 1; i < samples.Length; i++)
+                if (samples[i] != samples[i - 1])
+                    edges++;
+            Assert.Equal(7, edges);
         }
     }
 }

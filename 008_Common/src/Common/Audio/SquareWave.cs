@@ -20,14 +20,14 @@ namespace MelnoZa.Common.Audio
 		public override int Read(short[] buffer, int offset, int sampleCount)
 		{
 			int sampleRate = base.WaveFormat.SampleRate;
-			_samplesPerCycle = (int)((float)sampleRate / _frequency * 2f);
+			_samplesPerCycle = (int)((float)sampleRate / _frequency);
 			for (int i = 0; i < sampleCount; i++)
 			{
 				buffer[i + offset] = (short)(_posEdge ? 170 : 169);
-				_posEdge = !_posEdge;
-				if (++_sample >= _samplesPerCycle)
+				if (++_sample >= _samplesPerCycle / 2)
 				{
 					_sample = 0;
+					_posEdge = !_posEdge;
 				}
 			}
 			return sampleCount;
