@@ -51,6 +51,19 @@ public sealed class ElmTests : IDisposable
         Assert.Equal(new byte[] { 0x49, 0x02, 0x01 }.Concat(Encoding.ASCII.GetBytes(Vehicle.Vin)), answer);
     }
 
+    // a "NO DATA" answer (a PID the vehicle lacks, or a VIN it does not give) keeps the adapter's port: the next request is answered
+    [Fact]
+    public void TheAdapterStaysConnectedAfterANoDataAnswer()
+    {
+        var descriptor = new ElmInterfaceDescriptor(port);
+        using var elm = ElmInterface.ConnectToVehicleCommunicationInterface(new VciAndProtocol(descriptor, descriptor.SelectableProtocols.Single()));
+
+        var noData = Assert.ThrowsAny<Exception>(() => elm.SendPidRequest(new Velbebex.Automotive.OBD.Commands.ObdiiPidsSupportedRequest(0x40)));
+
+        Assert.Equal("ElmProtocolException", noData.GetType().Name);
+        Assert.Equal(new byte[] { 0x49, 0x02, 0x01 }.Concat(Encoding.ASCII.GetBytes(Vehicle.Vin)), elm.SendPidRequest(new Velbebex.Automotive.OBD.Commands.ObdiiVin()));
+    }
+
     [DllImport("libelm327adapter")]
     private static extern int elm327_start(StringBuilder port, int size);
 

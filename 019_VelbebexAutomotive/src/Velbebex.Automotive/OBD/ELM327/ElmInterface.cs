@@ -450,9 +450,9 @@ public sealed class ElmInterface : ObdiiVehicleCommunicationInterface
             catch (Exception exception)
             {
                 VciCommunicationHandler.TraceException("ELM Interface: SendRequest Exception:", exception);
-                ReleaseSerialPort();
                 if (exception is ElmProtocolException)
                     throw;
+                ReleaseSerialPort();
             }
 
             return null;
