@@ -41,8 +41,8 @@ internal sealed partial class TestAndMeasurementDialogComponentView : UserContro
 
             var rect = default(Int32Rect);
 
-            this.writeableBitmap.WritePixels(rect, image.GetPixelData(), image.Width * 4, 0, 0);
             rect = new Int32Rect(0, 0, this.writeableBitmap.PixelWidth, this.writeableBitmap.PixelHeight);
+            this.writeableBitmap.WritePixels(rect, image.GetPixelData(), image.Width * 4, 0, 0);
             this.writeableBitmap.Unlock();
 
             synchronizer.InvokeInBackground(image.Dispose);
