@@ -851,7 +851,7 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 			float factor = (float)data.Length / (float)numSamples;
 			s.data[0] = ArrayTools.Average(data, 0, (int)(factor / 4));
 			s.max = s.min = s.data[0];
-			for (int i = 0; i < numSamples; i++)
+			for (int i = 1; i < numSamples; i++)
 			{
 				s.data[i] = ArrayTools.Average(data, (int)((i - 0.25) * factor), (int)((i + 0.25) * factor));
 				s.min = Math.Min(s.min, s.data[i]);
