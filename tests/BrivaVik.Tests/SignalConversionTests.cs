@@ -10,6 +10,17 @@ namespace BrivaVik.Tests
         public SignalConversionTests() => Ipp.Register();
 
         [Fact]
+        public void UnsignedSignalConvertsToShortWithItsValues()
+        {
+            var us = new SignalUS(0, 1, 1, 0.5, new ushort[] { 0, 65535 });
+
+            SignalS s = (SignalS)us;
+
+            Assert.Equal(1.0, s.GetValue(0), 6);
+            Assert.Equal(32768.5, s.GetValue(1), 6);
+        }
+
+        [Fact]
         public void ShortSignalResampledToAQuarterAveragesAroundEachNewSample()
         {
             var s = new SignalS(Enumerable.Range(0, 16).Select(i => (short)(2 * i)).ToArray(), 1, 1);

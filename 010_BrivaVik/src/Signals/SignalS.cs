@@ -301,7 +301,7 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 
 	public SignalS(SignalUS s) : base(s)
 	{
-		y.Offset -= 32768 * y.Scale;
+		y.Offset += 32768 * y.Scale;
 		int i;
 		this.dataArray = this.data = new short[s.Data.Length];
 		for (i = 0; i < s.Data.Length; i++)
