@@ -10,6 +10,19 @@ namespace BrivaVik.Tests
         public SignalConversionTests() => Ipp.Register();
 
         [Fact]
+        public void ByteAndUnsignedSignalsConvertToSignedByteWithTheirValues()
+        {
+            var b = new SignalB(0, 1, -1, 0.5, new byte[] { 0, 128, 255 });
+            var us = new SignalUS(0, 1, 0, 1, new ushort[] { 0, 32768, 65535 });
+
+            SignalSB fromB = (SignalSB)b;
+            SignalSB fromUS = (SignalSB)us;
+
+            Assert.Equal(new[] { -1.0, 63.0, 126.5 }, Enumerable.Range(0, 3).Select(fromB.GetValue));
+            Assert.Equal(new[] { 0.0, 32768.0, 65280.0 }, Enumerable.Range(0, 3).Select(fromUS.GetValue));
+        }
+
+        [Fact]
         public void UnsignedSignalConvertsToShortWithItsValues()
         {
             var us = new SignalUS(0, 1, 1, 0.5, new ushort[] { 0, 65535 });

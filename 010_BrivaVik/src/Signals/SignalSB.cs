@@ -93,7 +93,9 @@ namespace BrivaVik.Signals
     public static SignalSB Convert(Signal s) {
       if (s == null) throw new ArgumentNullException($"Our argument is not supposed to be null.");
       if (s is SignalSB) return new SignalSB((SignalSB)s);
+      if (s is SignalB) return new SignalSB((SignalB)s);
       if (s is SignalS) return new SignalSB((SignalS)s);
+      if (s is SignalUS) return new SignalSB(new SignalS((SignalUS)s));
       if (s is SignalI) return new SignalSB((SignalI)s);
       if (s is SignalF) return new SignalSB((SignalF)s);
       if (s is SignalD) return new SignalSB((SignalD)s);
@@ -156,6 +158,16 @@ namespace BrivaVik.Signals
       } else {
         updated = false;
       }
+    }
+    public SignalSB(SignalB s) : base(s) {
+      y.Offset = s.OffsetY + 128*s.ScaleY;
+
+      data = new sbyte[s.Data.Length];
+      dataArray = data;
+      for(int i = 0; i < s.Data.Length; i++) {
+        data[i] = (sbyte)(s.Data[i] - 128);
+      }
+      updated = false;
     }
     public SignalSB(SignalS s) : base(s) {
       y.Scale = s.ScaleY*Math.Pow(2,8);
