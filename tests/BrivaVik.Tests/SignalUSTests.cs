@@ -46,5 +46,20 @@ namespace BrivaVik.Tests
             Assert.Equal(12, r.GetValue(1), 2);
             Assert.Equal(-29, r.GetValue(2), 2);
         }
+
+        [Fact]
+        public void ByteAndSignedByteSignalsConvertToUnsignedWithTheirValues()
+        {
+            var b = new SignalB(0, 1, -1, 0.5, new byte[] { 0, 255 });
+            var sb = new SignalSB(0, 1, 2, 0.25, new sbyte[] { -128, 127 });
+
+            SignalUS fromB = (SignalUS)b;
+            SignalUS fromSB = (SignalUS)sb;
+
+            Assert.Equal(-1, fromB.GetValue(0), 6);
+            Assert.Equal(126.5, fromB.GetValue(1), 6);
+            Assert.Equal(-30, fromSB.GetValue(0), 6);
+            Assert.Equal(33.75, fromSB.GetValue(1), 6);
+        }
     }
 }

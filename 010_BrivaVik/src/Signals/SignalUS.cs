@@ -154,6 +154,8 @@ namespace BrivaVik.Signals
             if (s == null)
                 throw new ArgumentNullException("s");
 
+            if (s is SignalSB) return new SignalUS(new SignalS((SignalSB)s));
+            if (s is SignalB) return new SignalUS(new SignalS((SignalB)s));
             if (s is SignalS) return new SignalUS((SignalS)s);
             if (s is SignalUS) return (SignalUS)s;
             if (s is SignalI) return new SignalUS((SignalI)s);
