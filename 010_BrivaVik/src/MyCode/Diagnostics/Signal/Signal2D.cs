@@ -286,13 +286,13 @@ namespace BrivaVik.Signals
             }
         }
 
-        public Signal2D Clone()
+        public Signal2F Clone()
         {
-            return (Signal2D)clone();
+            return (Signal2F)clone();
         }
-        public Signal2D CloneEmpty()
+        public Signal2F CloneEmpty()
         {
-            return (Signal2D)cloneEmpty();
+            return (Signal2F)cloneEmpty();
         }
 
         public override void Update()
