@@ -206,13 +206,13 @@ internal sealed class AveragedSpectrumAnalysis(IEnumerable<IVibrationAnalyserAll
             }
 
             channelUnitBase ??= point.UnitBase;
-            ++divisor;
             var spectrum = getSpectrumFunction(point);
             if (spectrum is null)
             {
                 continue;
             }
 
+            ++divisor;
             if (reduction is null)
             {
                 reduction = spectrum.CloneEmpty();

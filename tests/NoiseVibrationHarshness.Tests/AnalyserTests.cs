@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using BrivaVik.Signals;
+using BrivaVik.Units;
+using MelnoZa.Common;
+using Microsoft.Extensions.DependencyInjection;
+using NoiseVibrationHarshness.AnalyserUnit;
+using Velbebex.Numerics;
+using Xunit;
+
+namespace NoiseVibrationHarshness.Tests
+{
+    [Collection("host")]
+    public sealed class AnalyserTests
+    {
+        private readonly Host host;
+
+        public AnalyserTests(Host host) => this.host = host;
+
+        // N4: the Signal chain view averages the spectra of a group's channels over the channels that gave a spectrum: a
+        // channel of 2 beside a channel without a spectrum averages to 2 (the divisor counted both, which halved it).
+        [Fact]
+        public void N04_TheAveragedSpectrumCountsOnlyChannelsWithASpectrum()
+        {
+            var results = new List<IVibrationAnalyserAllChannelResults> { new ChannelResults(new SignalF(new float[] { 2, 2, 2 })), new ChannelResults(null) };
+            var average = (IVibrationAnalyserAllChannelResults)Activator.CreateInstance(typeof(VibrationAnalyser).Assembly.GetType("AveragedSpectrumAnalysis"), results, null);
+
+            Assert.Equal(new float[] { 2, 2, 2 }, average.UnscaledSpectrum.Data);
+        }
+
+        /// <summary>A channel's analysis with only its spectrum.</summary>
+        private sealed class ChannelResults(SignalF spectrum) : IVibrationAnalyserAllChannelResults
+        {
+            public ScopeChannelIndex ChannelIndex => ScopeChannelIndex.ChannelA;
+            public string ListViewTitle => "A";
+            public string TooltipHeader => "A";
+            public NumericRange<double> DataRange => default;
+            public UnitBase FrequencyUnit => null;
+            public SIUnitBase UnitBase => null;
+            public SignalF Spectrum => spectrum;
+            public SignalF UnscaledSpectrum => spectrum;
+            public SpectrumMarkerPoints[] MarkerPoints => Array.Empty<SpectrumMarkerPoints>();
+            public string Notes => string.Empty;
+            public SignalF NormalizedRoadSpeedDisplay => null;
+            public SignalF NormalizedRpmDisplay => null;
+            public int Gear => -1;
+            public IEnumerable<VibrationResultSet> ReportResults => Array.Empty<VibrationResultSet>();
+        }
+    }
+}
