@@ -89,17 +89,17 @@ internal sealed class EngineInformationStep : BaseStepNoHelp, IMoveToTabNotifier
         // 
         // _promptLabel
         // 
-        this._promptLabel.Location = new System.Drawing.Point(0, 0);
+        this._promptLabel.Location = new System.Drawing.Point(24, 0);
         this._promptLabel.Name = "_promptLabel";
-        this._promptLabel.Size = new System.Drawing.Size(20, 138);
+        this._promptLabel.Size = new System.Drawing.Size(280, 22);
         this._promptLabel.TabIndex = 6;
         this._promptLabel.Text = "TBD - Prompt text";
         // 
         // _description
         // 
-        this._description.Location = new System.Drawing.Point(0, 0);
+        this._description.Location = new System.Drawing.Point(24, 22);
         this._description.Name = "_description";
-        this._description.Size = new System.Drawing.Size(20, 138);
+        this._description.Size = new System.Drawing.Size(280, 138);
         this._description.TabIndex = 5;
         // 
         // _powertrainEditor

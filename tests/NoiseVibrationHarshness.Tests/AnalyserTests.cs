@@ -31,6 +31,24 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal(new float[] { 2, 2, 2 }, average.UnscaledSpectrum.Data);
         }
 
+        // N2: the set-up wizard's engine step shows its prompt and its description each on its own, wide enough for the
+        // text (both labels were 20 pixels wide at the same place: their words lay over one another, a few letters a line).
+        [Fact]
+        public void N02_TheEngineStepsPromptAndDescriptionAreReadable()
+        {
+            var plugIn = host.OpenPlugIn();
+            var labels = host.Ui(() =>
+            {
+                var services = (IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+                using var step = (Control)services.GetRequiredService(typeof(VibrationAnalyser).Assembly.GetType("EngineInformationStep"));
+                Label Label(string name) => (Label)step.Controls[name];
+                return new[] { Label("_promptLabel"), Label("_description") }.Select(l => (l.Bounds, TextRenderer.MeasureText(l.Text, l.Font).Width)).ToArray();
+            });
+
+            Assert.False(labels[0].Bounds.IntersectsWith(labels[1].Bounds), $"{labels[0].Bounds} over {labels[1].Bounds}");
+            Assert.All(labels, l => Assert.True(l.Width <= l.Bounds.Width, $"{l.Width} pixels of text in {l.Bounds}"));
+        }
+
         /// <summary>A channel's analysis with only its spectrum.</summary>
         private sealed class ChannelResults(SignalF spectrum) : IVibrationAnalyserAllChannelResults
         {
