@@ -171,5 +171,48 @@ namespace NoiseVibrationHarshness.Tests
             Assert.NotEmpty(threads);
             Assert.All(threads, t => Assert.Equal(host.Thread.ManagedThreadId, t));
         }
+
+        // N5: the spectrum graph's markers come back as the test was saved: the settings XML holds them all, and the
+        // binary part's older form of them (which has no vertical markers) no longer replaces them after the XML load
+        // (its flag was reset at the end of that load): a vertical marker placed stays placed.
+        [Fact]
+        public void N05_TheSpectrumGraphsMarkersComeBackFromASave()
+        {
+            var plugIn = host.OpenPlugIn();
+            var graph = host.Ui(() => Host.All(plugIn).OfType<FftLineGraph>().Single(g => g.Name == "fftLineGraph"));
+            UserDefinedMarkers Markers() => (UserDefinedMarkers)typeof(FftLineGraph).GetField("userMarkers", Private).GetValue(graph);
+
+            var placed = host.Ui(() =>
+            {
+                try
+                {
+                    Markers().VerticalMarkers[0].Active = true;
+                    var xml = new System.Text.StringBuilder();
+                    using (var writer = System.Xml.XmlWriter.Create(xml))
+                    {
+                        writer.WriteStartElement("AllChannelOrderTrackGraph");
+                        graph.SaveXml(writer);
+                        writer.WriteEndElement();
+                    }
+
+                    var binary = new System.IO.MemoryStream();
+                    graph.Save(new System.IO.BinaryWriter(binary), new System.Collections.Generic.Dictionary<string, byte[]>());
+                    graph.ResetUserMarkers();
+
+                    var document = new System.Xml.XmlDocument();
+                    document.LoadXml(xml.ToString());
+                    graph.LoadFromXml(document.DocumentElement);
+                    var saved = new System.IO.MemoryStream(binary.ToArray());
+                    graph.LoadObject(new System.IO.BinaryReader(saved), new MelnoZa.Common.AppendedFileDataReader(saved));
+                    return Markers().VerticalMarkers[0].Active;
+                }
+                finally
+                {
+                    graph.ResetUserMarkers();
+                }
+            });
+
+            Assert.True(placed);
+        }
     }
 }

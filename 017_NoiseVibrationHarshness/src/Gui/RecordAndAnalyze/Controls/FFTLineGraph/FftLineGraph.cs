@@ -376,8 +376,6 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
                     markersLoaded = true;
                 }
             }
-
-            markersLoaded = false;
         }
 
         public void Save(BinaryWriter writer, Dictionary<string, byte[]> filesToEmbed)
@@ -395,6 +393,7 @@ namespace NoiseVibrationHarshness.Gui.RecordAndAnalyze.Controls.FFTLineGraph
                 userMarkers = markers;
             }
 
+            markersLoaded = false;
             LoadFrequencyMask(appendedFileDataReader);
         }
 
