@@ -214,5 +214,22 @@ namespace NoiseVibrationHarshness.Tests
 
             Assert.True(placed);
         }
+
+        // N4: the time view's selection marker paints its bar at the selection's start across the graph's height (its
+        // axis range was never set, and painting it threw).
+        [Fact]
+        public void N04_TheSelectionMarkerPaintsItsBar()
+        {
+            var marker = (BrivaVik.Controls.Marker)System.Activator.CreateInstance(typeof(VibrationAnalyser).Assembly.GetType("SelectionMarker"), 1.0);
+            marker.GetType().GetMethod("SetForeColor").Invoke(marker, new object[] { Color.Yellow });
+            using var image = new Bitmap(100, 50);
+            using (var graphics = Graphics.FromImage(image))
+            {
+                var screen = new BrivaVik.Controls.MarkerScreenArgs(new Rectangle(0, 0, 100, 50), new BrivaVik.Ranges.RangeD(0, 2), new BrivaVik.Ranges.RangeD(-1, 1));
+                typeof(BrivaVik.Controls.Marker).GetMethod("RaisePaint", Private).Invoke(marker, new object[] { new PaintEventArgs(graphics, new Rectangle(0, 0, 100, 50)), screen });
+            }
+
+            Assert.Equal(Color.Yellow.ToArgb(), image.GetPixel(49, 25).ToArgb());
+        }
     }
 }

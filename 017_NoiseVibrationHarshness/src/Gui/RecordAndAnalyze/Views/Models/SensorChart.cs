@@ -18,6 +18,7 @@ internal sealed class SelectionMarker : VerticalLine, IVisible, IDisposable
     public SelectionMarker(double dbValue) : base(dbValue)
     {
         this.dbValue = dbValue;
+        this.axisRange = this.rangeY;
         this.foreColor = base.foreColor;
         this.pen = new Pen(this.foreColor);
         this.brush = new SolidBrush(this.foreColor);
