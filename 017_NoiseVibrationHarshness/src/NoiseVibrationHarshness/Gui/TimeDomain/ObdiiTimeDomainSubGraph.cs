@@ -253,11 +253,11 @@ namespace NoiseVibrationHarshness.Gui.TimeDomain
                         j
                         );
 
+            var w = GetFirstChannelRange();
             var r = SetFirstChannelRange(y);
 
             if (r != null)
             {
-                var w = GetFirstChannelRange();
                 if (w == null || w.Low != r.Low || w.High != r.High)
                 {
                     OnUserAdjustedYScale();
