@@ -7,8 +7,12 @@ using System.Windows.Forms;
 using BrivaVik.Signals;
 using MelnoZa.Common.Interfaces;
 using NAudio.Wave;
+using NoiseVibrationHarshness.AnalyserUnit;
 using NoiseVibrationHarshness.Gui;
+using NoiseVibrationHarshness.Gui.Diagram.ViewModels;
 using NoiseVibrationHarshness.Gui.RecordAndAnalyze;
+using NoiseVibrationHarshness.Settings;
+using NoiseVibrationHarshness.Vibrations;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -53,6 +57,25 @@ namespace NoiseVibrationHarshness.Tests
             {
                 Assert.Equal(Math.Sin(2 * Math.PI * 200 * i / 44100), played[i], 0.01); // the 8 kHz tone, interpolated
             }
+        }
+
+        // N4: the diagram's detailed table of the vibration the user picked takes the results that arrive after the pick
+        // (the pick stopped its updates, and closing the table started them again).
+        [Fact]
+        public void N04_ThePickedVibrationsTableTakesNewResults()
+        {
+            var plugIn = host.OpenPlugIn();
+            var settings = host.Ui(() => (VibrationSettings)typeof(VibrationAnalyser).GetField("vibrationSettings", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plugIn));
+            var table = host.Ui(() =>
+            {
+                var diagram = new DiagramViewModel();
+                diagram.ShowDetailedView(VibrationType.EngineSpeed);
+                diagram.Update(new VibrationAnalyserAllChannelResults(new IVibrationAnalyserAllChannelResults[0], null, settings));
+                var detail = typeof(DiagramViewModel).GetMethod("GetViewCoordinator", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(diagram, null);
+                return detail.GetType().GetProperty("DetailedTableData").GetValue(detail);
+            });
+
+            Assert.NotNull(table);
         }
     }
 }

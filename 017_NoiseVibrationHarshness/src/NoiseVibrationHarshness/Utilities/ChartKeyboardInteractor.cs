@@ -130,13 +130,13 @@ internal sealed class VibrationTableViewModel : INotifyPropertyChanged, IDisposa
     internal void SelectVibrationType(VibrationType vibrationType)
     {
         ChangeVibrationType(vibrationType);
-        DisableUpdateCalls = true;
+        DisableUpdateCalls = false;
         UpdateForVisibility();
     }
 
     internal void Deactivate()
     {
-        DisableUpdateCalls = false;
+        DisableUpdateCalls = true;
         Visible = false;
     }
     internal void UpdateResults(VibrationAnalyserAllChannelResults resultsSet)
