@@ -191,5 +191,32 @@ namespace NoiseVibrationHarshness.Tests
             Assert.Equal("245/35 R19", viewModel.RearTireEditorViewModel.Tire.ToString());
             host.Ui(viewModel.Dispose);
         }
+
+        // N8: the powertrain editor's engine panel shows the engine's cylinder count as it opens (the engine's
+        // configuration, taken after the count, replaced it by the configuration's first count).
+        [Fact]
+        public void N08_TheEnginePanelShowsTheEnginesCylinderCount()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (System.IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugIn, null);
+            var engine = services.GetRequiredService<IPowertrain>().Engine;
+            var (count, configuration) = host.Ui(() => (engine.CylinderCount, engine.Configuration));
+            try
+            {
+                var shown = host.Ui(() =>
+                {
+                    engine.CylinderCount = 8;
+                    engine.Configuration = EngineConfiguration.VConfiguration;
+                    using var viewModel = ActivatorUtilities.CreateInstance<InternalCombustionEnginePanelViewModel>(services);
+                    return viewModel.CylinderCount;
+                });
+
+                Assert.Equal(8, shown);
+            }
+            finally
+            {
+                host.Ui(() => { engine.CylinderCount = count; engine.Configuration = configuration; });
+            }
+        }
     }
 }

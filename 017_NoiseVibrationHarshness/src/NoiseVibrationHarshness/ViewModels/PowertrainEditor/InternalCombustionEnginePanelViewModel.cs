@@ -116,8 +116,8 @@ public sealed partial class InternalCombustionEnginePanelViewModel : ObservableO
         engine = powertrain.Engine;
         pulleyValues = engine.PulleyValues;
 
-        CylinderCount = engine.CylinderCount;
         Configuration = engine.Configuration;
+        CylinderCount = engine.CylinderCount;
         Position = engine.Position;
 
         PulleyMeasurementType = pulleyValues.PulleyValuesMeasurementType;
