@@ -26,13 +26,13 @@ internal sealed class GearingStageStep : BaseStepNoHelp, IDifferentialStageView
 
       gearCountUpDown.Maximum = VibrationAnalyser.MaximumNumberOfGearsSupported;
 
+      // To match prior behavior showing all supported transmission types.
+      transTypeComboBox.Items.AddRange(Enum.GetValues<TransmissionGearType>().Cast<object>().ToArray());
+
       SetViewModel(viewModel);
 
       gearRatioEditor.MinimumGearRatioValue = 0;
       gearRatioEditor.MaximumGearRatioValue = 20;
-
-      // To match prior behavior showing all supported transmission types.
-      transTypeComboBox.Items.AddRange(Enum.GetValues<TransmissionGearType>().Cast<object>().ToArray());
 
       gearHeadingLabel.Font = ratioHeadingLabel.Font = gearRatioDescLabel.Font;
    }

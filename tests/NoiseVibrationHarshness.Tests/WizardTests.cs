@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Extensions.DependencyInjection;
+using NoiseVibrationHarshness.ViewModels.PowertrainEditor.Wizard;
 using Xunit;
 
 namespace NoiseVibrationHarshness.Tests
@@ -70,6 +72,23 @@ namespace NoiseVibrationHarshness.Tests
             Host.WaitUntil(() => host.Ui(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm")) is { } files
                 && host.Form.BeginInvoke(new Action(files.Close)) != null);
             Host.WaitUntil(() => shown.IsCompleted, 10);
+        }
+
+        // N2: the gearing step shows the vehicle's transmission type selected as it opens (the type was selected before
+        // the list had its types, so none showed).
+        [Fact]
+        public void N02_TheGearingStepShowsTheTransmissionType()
+        {
+            var plugIn = host.OpenPlugIn();
+            var services = (IServiceProvider)typeof(VibrationAnalyser).GetMethod("GetServiceProvider", Inner).Invoke(plugIn, null);
+            var (selected, type) = host.Ui(() =>
+            {
+                using var step = (Control)ActivatorUtilities.CreateInstance(services, typeof(VibrationAnalyser).Assembly.GetType("GearingStageStep"));
+                var viewModel = (GearingStageViewModel)step.GetType().GetField("viewModel", Inner).GetValue(step);
+                return (((ComboBox)step.GetType().GetField("transTypeComboBox", Inner).GetValue(step)).SelectedItem, viewModel.TransmissionGearType);
+            });
+
+            Assert.Equal(type, selected);
         }
     }
 }
