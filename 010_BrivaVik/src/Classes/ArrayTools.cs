@@ -27,15 +27,15 @@ namespace BrivaVik
                 }
                 while (i < a.Length - num)
                 {
-                    num2 -= a[i - number];
                     num2 += a[i + num];
                     array[i] = (short)Math.Round((double)num2 / (double)avgCount);
+                    num2 -= a[i - number];
                     i++;
                 }
                 while (i < a.Length)
                 {
-                    num2 -= a[i - number];
                     array[i] = (short)Math.Round((double)num2 / (double)(a.Length - i + number));
+                    num2 -= a[i - number];
                     i++;
                 }
                 return array;
@@ -60,15 +60,15 @@ namespace BrivaVik
                 }
                 while (i < a.Length - num)
                 {
-                    num2 -= a[i - number];
                     num2 += a[i + num];
                     array[i] = (int)Math.Round((double)num2 / (double)avgCount);
+                    num2 -= a[i - number];
                     i++;
                 }
                 while (i < a.Length)
                 {
-                    num2 -= a[i - number];
                     array[i] = (int)Math.Round((double)num2 / (double)(a.Length - i + number));
+                    num2 -= a[i - number];
                     i++;
                 }
                 return array;
@@ -93,15 +93,15 @@ namespace BrivaVik
                 }
                 while (i < a.Length - num)
                 {
-                    num2 -= a[i - number];
                     num2 += a[i + num];
                     array[i] = (float)(num2 / (double)avgCount);
+                    num2 -= a[i - number];
                     i++;
                 }
                 while (i < a.Length)
                 {
-                    num2 -= a[i - number];
                     array[i] = (float)(num2 / (double)(a.Length - i + number));
+                    num2 -= a[i - number];
                     i++;
                 }
                 return array;
@@ -131,8 +131,8 @@ namespace BrivaVik
                 while (i < a.Length - num)
                 {
                     num2 += a[i + num];
-                    num2 -= a[i - number];
                     array[i] = num2 / (double)avgCount;
+                    num2 -= a[i - number];
                     i++;
                 }
                 while (i < a.Length)
