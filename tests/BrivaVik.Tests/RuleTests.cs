@@ -140,6 +140,15 @@ namespace BrivaVik.Tests
         }
 
         [Fact]
+        public void CrossingsAskedUpAreTheRisingOnes()
+        {
+            var a = new float[] { -1, 1, 1, -1, -1, 1 };
+
+            Assert.Equal(new[] { 0, 4 }, ArrayTools.Crossings(a, 0, ArrayTools.CrossingTypes.Up));
+            Assert.Equal(new[] { 2 }, ArrayTools.Crossings(a, 0, ArrayTools.CrossingTypes.Down));
+        }
+
+        [Fact]
         public void RangeSamplesGiveTheirExtremesAndRuns()
         {
             var ranges = new[] { new RangeS(-2, 3), new RangeS(-9, 1), new RangeS(0, 8), new RangeS(4, 6) };

@@ -10,9 +10,8 @@ public static partial class ArrayTools
         Positive = 0x1,
         Negative = 0x2,
         Both = Positive | Negative,
-        // Crossings(float[]) tests Up where the samples fall below the value and Down where they rise above it.
-        Up = Negative,
-        Down = Positive,
+        Up = Positive,
+        Down = Negative,
     }
 
     public delegate T ForEachProcessFunction<T>(T value);

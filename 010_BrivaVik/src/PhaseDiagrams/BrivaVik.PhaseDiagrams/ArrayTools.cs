@@ -228,7 +228,7 @@ public double Rms(double[] a, int offset, int count)
 				{
 					if (a[i] < value)
 					{
-						if ((types & CrossingTypes.Up) == CrossingTypes.Up)
+						if ((types & CrossingTypes.Down) == CrossingTypes.Down)
 							if (ub > lb)
 								list.Add((i + ub) / 2);
 
@@ -236,7 +236,7 @@ public double Rms(double[] a, int offset, int count)
 					}
 					else if (a[i] > value)
 					{
-						if ((types & CrossingTypes.Down) == CrossingTypes.Down)
+						if ((types & CrossingTypes.Up) == CrossingTypes.Up)
 							if (lb > ub)
 								list.Add((i + lb) / 2);
 
