@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BrivaVik.Controls;
+using BrivaVik.Ranges;
 using BrivaVik.Signals;
 using BrivaVik.Units;
 using SimpleControls;
@@ -50,6 +51,37 @@ namespace BrivaVik.Tests
             form.Close();
 
             Assert.True(CountPixels(bmp, Color.Red) > 100, "the channel's signal was not drawn");
+        }
+
+        [Fact]
+        public void FastDrawingDrawsASignalThatStartsMidViewWhereItStarts()
+        {
+            var data = new float[5000];
+            for (int i = 0; i < data.Length; i++)
+                data[i] = (float)Math.Sin(i / 200.0);
+            var signal = new SignalF(data.Length, 0.001, data) { UnitX = StaticUnits.Time, UnitY = StaticUnits.Voltage };
+
+            using var form = new Form { Size = new Size(500, 400) };
+            var view = new SignalView { Dock = DockStyle.Fill };
+            form.Controls.Add(view);
+            view.AxesY.Add(visible: true, LeftRightAlignment.Left, SystemFonts.DefaultFont, Color.Blue, ContentAlignment.MiddleLeft);
+            view.ChannelCount = 1;
+            view.Channel[0].Signal = signal;
+            view.Channel[0].Visible = true;
+            view.Channel[0].AxisYIndex = 0;
+            view.Channel[0].Pen.Color = Color.Red;
+            view.Channel[0].DrawingMethod = DrawingMethods.Fast;
+            view.AutoScale = true;
+            view.RangeX = new RangeD(-5.0, 5.0);                               // the signal (0 to 5 s) fills the right half
+            form.Show();
+            Application.DoEvents();
+
+            using var bmp = new Bitmap(view.Width, view.Height);
+            view.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+            form.Close();
+            using var rightHalf = bmp.Clone(new Rectangle(bmp.Width / 2 + 20, 0, bmp.Width / 2 - 40, bmp.Height), bmp.PixelFormat);
+
+            Assert.True(CountPixels(rightHalf, Color.Red) > 100, "the signal was not drawn where it starts");
         }
 
         [Fact]

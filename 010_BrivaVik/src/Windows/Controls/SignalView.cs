@@ -825,7 +825,7 @@ namespace BrivaVik.Controls
                         {
                             int i1 = r1.Low + (int)(ppu / 4.0);
                             int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                            for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                            for (int i = 1; i <= rr2.Length; i++)
                             {
                                 var j = Math.Min(i1, s.Data.Length - 1);
                                 i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
@@ -952,7 +952,7 @@ namespace BrivaVik.Controls
                         {
                             int i1 = r1.Low + (int)(ppu / 4.0);
                             int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                            for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                            for (int i = 1; i <= rr2.Length; i++)
                             {
                                 var j = Math.Min(i1, s.Data.Length - 1);
                                 i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
@@ -1079,7 +1079,7 @@ namespace BrivaVik.Controls
                         {
                             int i1 = r1.Low + (int)(ppu / 4.0);
                             int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                            for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                            for (int i = 1; i <= rr2.Length; i++)
                             {
                                 var j = Math.Min(i1, s.Data.Length - 1);
                                 i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
@@ -1206,7 +1206,7 @@ namespace BrivaVik.Controls
                         {
                             int i1 = r1.Low + (int)(ppu / 4.0);
                             int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                            for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                            for (int i = 1; i <= rr2.Length; i++)
                             {
                                 var j = Math.Min(i1, s.Data.Length - 1);
                                 i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
@@ -1337,7 +1337,7 @@ namespace BrivaVik.Controls
                             {
                                 int i1 = r1.Low + (int)(ppu / 4.0);
                                 int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                                for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                                for (int i = 1; i <= rr2.Length; i++)
                                 {
                                     var j = Math.Min(i1, s.Data.Length - 1);
                                     i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
@@ -1465,7 +1465,7 @@ namespace BrivaVik.Controls
                             {
                                 int i1 = r1.Low + (int)(ppu / 4.0);
                                 int ys = (int)(offset + ArrayTools.Average(s.Data, r1.Low, i1) * scale);
-                                for (int i = rr2.Low + 1; i <= rr2.High; i++)
+                                for (int i = 1; i <= rr2.Length; i++)
                                 {
                                     var j = Math.Min(i1, s.Data.Length - 1);
                                     i1 = Math.Min(r1.Low + (int)((i + 0.5f) * ppu), s.Data.Length - 1);
