@@ -25,12 +25,15 @@ namespace BrivaVik.Tests
             return n;
         }
 
-        [Fact]
-        public void SignalViewDrawsItsChannel()
+        /// <summary>
+        /// Draws a sine of <paramref name="length"/> samples, 1 ms apart, as the red channel of a signal view on a form,
+        /// with the view auto-scaled and then set up by <paramref name="setUp"/>.
+        /// </summary>
+        private static Bitmap DrawSine(int length, double samplesPerRadian, Action<SignalView> setUp)
         {
-            var data = new float[500];
+            var data = new float[length];
             for (int i = 0; i < data.Length; i++)
-                data[i] = (float)Math.Sin(i / 20.0);
+                data[i] = (float)Math.Sin(i / samplesPerRadian);
             var signal = new SignalF(data.Length, 0.001, data) { UnitX = StaticUnits.Time, UnitY = StaticUnits.Voltage };
 
             using var form = new Form { Size = new Size(500, 400) };
@@ -43,12 +46,20 @@ namespace BrivaVik.Tests
             view.Channel[0].AxisYIndex = 0;
             view.Channel[0].Pen.Color = Color.Red;
             view.AutoScale = true;
+            setUp(view);
             form.Show();
             Application.DoEvents();
 
-            using var bmp = new Bitmap(view.Width, view.Height);
+            var bmp = new Bitmap(view.Width, view.Height);
             view.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
             form.Close();
+            return bmp;
+        }
+
+        [Fact]
+        public void SignalViewDrawsItsChannel()
+        {
+            using var bmp = DrawSine(500, 20.0, view => { });
 
             Assert.True(CountPixels(bmp, Color.Red) > 100, "the channel's signal was not drawn");
         }
@@ -56,29 +67,11 @@ namespace BrivaVik.Tests
         [Fact]
         public void FastDrawingDrawsASignalThatStartsMidViewWhereItStarts()
         {
-            var data = new float[5000];
-            for (int i = 0; i < data.Length; i++)
-                data[i] = (float)Math.Sin(i / 200.0);
-            var signal = new SignalF(data.Length, 0.001, data) { UnitX = StaticUnits.Time, UnitY = StaticUnits.Voltage };
-
-            using var form = new Form { Size = new Size(500, 400) };
-            var view = new SignalView { Dock = DockStyle.Fill };
-            form.Controls.Add(view);
-            view.AxesY.Add(visible: true, LeftRightAlignment.Left, SystemFonts.DefaultFont, Color.Blue, ContentAlignment.MiddleLeft);
-            view.ChannelCount = 1;
-            view.Channel[0].Signal = signal;
-            view.Channel[0].Visible = true;
-            view.Channel[0].AxisYIndex = 0;
-            view.Channel[0].Pen.Color = Color.Red;
-            view.Channel[0].DrawingMethod = DrawingMethods.Fast;
-            view.AutoScale = true;
-            view.RangeX = new RangeD(-5.0, 5.0);                               // the signal (0 to 5 s) fills the right half
-            form.Show();
-            Application.DoEvents();
-
-            using var bmp = new Bitmap(view.Width, view.Height);
-            view.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
-            form.Close();
+            using var bmp = DrawSine(5000, 200.0, view =>
+            {
+                view.Channel[0].DrawingMethod = DrawingMethods.Fast;
+                view.RangeX = new RangeD(-5.0, 5.0);                           // the signal (0 to 5 s) fills the right half
+            });
             using var rightHalf = bmp.Clone(new Rectangle(bmp.Width / 2 + 20, 0, bmp.Width / 2 - 40, bmp.Height), bmp.PixelFormat);
 
             Assert.True(CountPixels(rightHalf, Color.Red) > 100, "the signal was not drawn where it starts");
