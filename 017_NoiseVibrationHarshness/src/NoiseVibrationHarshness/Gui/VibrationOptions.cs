@@ -117,6 +117,10 @@ public class VibrationOptions : Form
 	{
 		if (disposing)
 		{
+			settings.RemoveAdvancedModeListener(AdvancedModeChanged);
+			settings.RemoveEnableNvhWizardListener(EnableWizardNvh);
+			settings.CalculateRoadSpeedChanged -= SettingsOnCalculateRoadSpeedChanged;
+			settings.AdvancedOptions.AdvancedOptionsChanged -= AdvancedOptionsChanged;
 			components?.Dispose();
 		}
 
