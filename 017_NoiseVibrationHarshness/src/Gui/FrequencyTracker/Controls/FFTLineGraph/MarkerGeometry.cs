@@ -89,9 +89,9 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph
                 RenderLabel(label, LabelBrush);
         }
 
-        private static float HarmonicHandleWidth(RectangleF graphArea) => (2f - 0.75f) * graphArea.Height;
+        private static float HarmonicHandleWidth(RectangleF graphArea) => 12.0f + 30;
 
-        private static float HarmonicHandleHeight(RectangleF graphArea) => 0.75f * graphArea.Height;
+        private static float HarmonicHandleHeight(RectangleF graphArea) => 0.1f * graphArea.Height;
 
         private static int HarmonicHandleCount(RectangleF graphArea) => (int)((graphArea.Bottom - HarmonicHandleHeight(graphArea) - (graphArea.Top + HarmonicHandleWidth(graphArea))) / (2f - 1f / 8f));
 
