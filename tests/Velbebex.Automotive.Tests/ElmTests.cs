@@ -64,6 +64,19 @@ public sealed class ElmTests : IDisposable
         Assert.Equal(new byte[] { 0x49, 0x02, 0x01 }.Concat(Encoding.ASCII.GetBytes(Vehicle.Vin)), elm.SendPidRequest(new Velbebex.Automotive.OBD.Commands.ObdiiVin()));
     }
 
+    // the adapter's battery voltage answer ("12.6V") is read as its number: the battery check passes at 12.6 V and fails at 4 V
+    [Fact]
+    public void TheBatteryCheckReadsTheAdaptersVoltage()
+    {
+        var descriptor = new ElmInterfaceDescriptor(port);
+        using var elm = ElmInterface.ConnectToVehicleCommunicationInterface(new VciAndProtocol(descriptor, descriptor.SelectableProtocols.Single()));
+
+        elm.CheckVehicleBattery();
+
+        Environment.SetEnvironmentVariable("VCI_STUB_VBATT_MV", "4000");
+        Assert.Throws<ObdiiVehicleNotConnectedException>(() => elm.CheckVehicleBattery());
+    }
+
     [DllImport("libelm327adapter")]
     private static extern int elm327_start(StringBuilder port, int size);
 

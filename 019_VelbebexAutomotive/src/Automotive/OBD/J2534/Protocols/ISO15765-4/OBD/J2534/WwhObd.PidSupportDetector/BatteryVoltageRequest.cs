@@ -2,7 +2,7 @@ using Velbebex.Automotive.OBD.ELM327;
 
 /// <summary>
 ///     ELM 327 battery voltage request.
-///     The last response line is parsed as a floating-point value.
+///     The last response line (such as "12.6V") is parsed as a floating-point value, without its volt sign.
 /// </summary>
 /// <seealso cref="Velbebex.Automotive.OBD.ELM327.IElmOutputRequest{System.Single}" />
 internal sealed class BatteryVoltageRequest : IElmOutputRequest<float>
@@ -28,12 +28,11 @@ internal sealed class BatteryVoltageRequest : IElmOutputRequest<float>
     {
         if (text.Length is > 0 and <= 8)
         {
-            if (float.TryParse(text, out var resultOfParse))
+            if (float.TryParse(text.TrimEnd('V'), out var resultOfParse))
             {
                 this.Result = resultOfParse;
+                return true;
             }
-
-            return true;
         }
 
         return false;
