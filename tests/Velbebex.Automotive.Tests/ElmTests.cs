@@ -77,6 +77,18 @@ public sealed class ElmTests : IDisposable
         Assert.Throws<ObdiiVehicleNotConnectedException>(() => elm.CheckVehicleBattery());
     }
 
+    // a request left unanswered (here the adapter's connection cancelled) fails PidRequest when the caller does not catch timeouts
+    [Fact]
+    public void AnUnansweredPidRequestFailsWhenTimeoutsAreNotCaught()
+    {
+        var descriptor = new ElmInterfaceDescriptor(port);
+        using var elm = ElmInterface.ConnectToVehicleCommunicationInterface(new VciAndProtocol(descriptor, descriptor.SelectableProtocols.Single()));
+
+        ElmInterface.CancellationSource.Cancel();
+
+        Assert.Throws<VehicleMessagingException>(() => elm.PidRequest(new Velbebex.Automotive.OBD.Commands.ObdiiPidsSupportedRequest(), false));
+    }
+
     [DllImport("libelm327adapter")]
     private static extern int elm327_start(StringBuilder port, int size);
 

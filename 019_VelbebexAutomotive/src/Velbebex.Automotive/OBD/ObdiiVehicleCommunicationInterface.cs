@@ -67,6 +67,10 @@ public abstract class ObdiiVehicleCommunicationInterface : IVehicleCommunication
                     throw;
                 }
             }
+            else
+            {
+                throw;
+            }
         }
 
         if (catchTimeoutException && responseBytes is null && !_previousRequestReceivedAResponse)
