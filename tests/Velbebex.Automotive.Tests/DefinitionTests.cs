@@ -242,6 +242,14 @@ public sealed class DefinitionTests
     }
 
     [Fact]
+    public void ADeepClonedIso15765ConfigurationKeepsItsMaximumEcuDetectionCount()
+    {
+        var configuration = new Iso15765AdvancedConfiguration { Name = "11-bit CAN-Bus", MaximumEcuDetectionCount = 2 };
+
+        Assert.Equal(2, configuration.DeepClone().MaximumEcuDetectionCount);
+    }
+
+    [Fact]
     public void AConfigurationWithAnUnknownCanIdSizeIsRejected()
     {
         var json = AdvancedConfiguration.GetStandardConfiguration().ToJson().Replace("\"ExtendedId\"", "\"Twelve bits\"");

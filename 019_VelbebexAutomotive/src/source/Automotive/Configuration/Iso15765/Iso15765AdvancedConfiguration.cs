@@ -102,7 +102,8 @@ public class Iso15765AdvancedConfiguration : Iso15765ConfigurationBase
 			UseForInternalCombustionEngines = UseForInternalCombustionEngines,
 			UseForElectricVehicles = UseForElectricVehicles,
 			DefaultBroadcastAddress = DefaultBroadcastAddress.DeepClone(),
-			ConfirmVehicleConnectionByCheckingService01PidSupport = ConfirmVehicleConnectionByCheckingService01PidSupport
+			ConfirmVehicleConnectionByCheckingService01PidSupport = ConfirmVehicleConnectionByCheckingService01PidSupport,
+			MaximumEcuDetectionCount = MaximumEcuDetectionCount
 		};
 		clone.OtherRequestsToConfirmVehicleConnection = OtherRequestsToConfirmVehicleConnection.Select(input => new CustomConnectionConfirmationPidRequest(input)).ToList();
 		clone.Comments = Comments;
