@@ -1,7 +1,8 @@
 using System;
+using System.Runtime.InteropServices;
 using QuavoRix;
 
-internal struct NativeItemArray : IIoCtlSource
+internal struct NativeItemArray : IIoCtlSource, IDisposable
 {
     private readonly PduIoCtlId _ItemHandle;
     private uint _NumEntries;
@@ -27,4 +28,6 @@ internal struct NativeItemArray : IIoCtlSource
         this._pEntries = value.ToPtr();
         this._NumEntries = (uint)value.Length;
     }
+
+    public readonly void Dispose() => Marshal.FreeHGlobal(this._pEntries);
 }
