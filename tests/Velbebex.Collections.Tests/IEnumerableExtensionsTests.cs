@@ -26,4 +26,21 @@ public class IEnumerableExtensionsTests
 
         Assert.Throws<FormatException>(() => values.ToList());
     }
+
+    [Fact]
+    public void Catch_EndsWhenTheSourceIsModifiedWhileEnumerated()
+    {
+        var source = new List<int> { 1, 2, 3 };
+        var caught = new List<Exception>();
+        var values = new List<int>();
+
+        foreach (var value in source.Catch(ex => { caught.Add(ex); Assert.Single(caught); }))
+        {
+            values.Add(value);
+            source.Add(value);
+        }
+
+        Assert.Equal(new[] { 1 }, values);
+        Assert.IsType<InvalidOperationException>(Assert.Single(caught));
+    }
 }

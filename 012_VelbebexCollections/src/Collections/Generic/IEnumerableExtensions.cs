@@ -20,7 +20,8 @@ namespace Velbebex.Collections.Generic
         }
         /// <summary>
         /// Enumerates values, catching exceptions of a certain type thrown while advancing.
-        /// A caught exception is passed to the action and enumeration continues.
+        /// A caught exception is passed to the action and enumeration continues,
+        /// except after an InvalidOperationException (such as a source modified while enumerated), which ends it.
         ///     When no exception types are provided, all exceptions are caught.
         ///     Specify one or more exception types with params of Type;
         ///     only the exact types are caught.
@@ -52,6 +53,7 @@ namespace Velbebex.Collections.Generic
                             throw;
                         }
                         action?.Invoke(ex);
+                        moved = ex is not InvalidOperationException;
                         continue;
                     }
 
