@@ -181,9 +181,9 @@ namespace NoiseVibrationHarshness.Gui.FrequencyTracker.Controls.FFTLineGraph
 
 			g.DrawImageUnscaled(Bitmap, 0, 0);
 
-			DrawToBitmap(Bitmap, new Rectangle(0, 0, Width, Height));
-
 			Graphics.FromImage(Bitmap).Clear(SystemColors.Control);
+
+			DrawToBitmap(Bitmap, new Rectangle(0, 0, Width, Height));
 
 			return Bitmap;
 		}
