@@ -1,3 +1,4 @@
+using System.IO;
 using System.Threading;
 using BrivaVik.Signals;
 using MelnoZa.Common.Capture;
@@ -6,7 +7,8 @@ using Xunit;
 
 namespace MelnoZa.Common.Tests
 {
-    // Job H16: the capture controller captures from the scope (the scope stand-in's simulated unit).
+    // Job H16: the capture controller captures from the scope (the scope stand-in's simulated unit); its time signal loops
+    // come back from a save.
     public class CaptureTests
     {
         [Fact]
@@ -44,6 +46,22 @@ namespace MelnoZa.Common.Tests
             Assert.True(filled, "no history was captured");
             Assert.True(captured[0].RangeX.Length >= 0.08);
             Assert.True(controller.IsTimeSignalLoopActive());
+        }
+
+        [Fact]
+        public void TimeSignalLoopsComeBackFromASaveWithAChannelThatGotNoData()
+        {
+            var loops = new TimeSignalLoops(2, 0.01, 0.01);
+            loops.Append(1, new SignalS(new short[] { 1, 2, 3, 4 }, 0.001, 1));
+            using var stream = new MemoryStream();
+            loops.Save(new BinaryWriter(stream));
+            stream.Position = 0;
+
+            var loaded = TimeSignalLoops.Load(new BinaryReader(stream));
+
+            Assert.Equal(2, loaded.ActiveChannels);
+            Assert.Null(loaded.History(0));
+            Assert.Equal(new short[] { 1, 2, 3, 4 }, loaded.History(1).Data);
         }
     }
 }

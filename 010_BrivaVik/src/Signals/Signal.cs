@@ -580,7 +580,10 @@ namespace BrivaVik.Signals
 			string typeName = br.ReadString();
 			br.BaseStream.Position = pos;
 			if(typeName == "NULLSIG")
+			{
+				br.ReadString();
 				return null;
+			}
 			if(typeName == "TorleLia0" || typeName == "SignalS")
 				return new SignalS(br);
 			else if(typeName == typeof(SignalUS).FullName)

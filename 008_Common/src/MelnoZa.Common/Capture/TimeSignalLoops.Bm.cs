@@ -65,6 +65,10 @@ namespace MelnoZa.Common.Capture
                     Signal.Invalidate();
                     Signal.Save(bw);
                 }
+                else
+                {
+                    BrivaVik.Signals.Signal.Save(bw, (BrivaVik.Signals.Signal?)null);
+                }
             }
 
             public void Reset() => SetSignal(null);
