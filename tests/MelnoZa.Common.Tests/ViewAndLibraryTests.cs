@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MelnoZa.Common.Tests
 {
-    // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads; the square-wave tone
+    // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads, engines too; the square-wave tone
     // has the frequency asked for.
     public class ViewAndLibraryTests
     {
@@ -80,6 +80,31 @@ namespace MelnoZa.Common.Tests
                 Assert.True(Task.Run(() => VehicleLibrary.Load(file, false)).Wait(10000), "loading hangs");
                 Assert.NotNull(VehicleLibrary.FindModel("Oldmake Saloon"));
                 Assert.NotNull(VehicleLibrary.FindModel("Othermake Estate"));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void VehicleLibraryKeepsItsEnginesThroughASave()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(file, "<?xml version=\"1.0\"?>\n<VehicleLibrary Version=\"2.0.0.0\">\n  <Makes>\n    <Make Name=\"Testmake\">\n      <Models>\n"
+                    + "        <Model Name=\"Roadster\">\n          <Engine Name=\"V8\" />\n        </Model>\n      </Models>\n      <Engines>\n        <Engine Name=\"V8\">\n"
+                    + "          <Attribute Name=\"Capacity\" type=\"double\" Value=\"4.2\" />\n        </Engine>\n      </Engines>\n    </Make>\n  </Makes>\n</VehicleLibrary>\n");
+                VehicleLibrary.Load(file, false);
+                VehicleLibrary.Save(file);
+
+                VehicleLibrary.Load(file, false);
+
+                Assert.Equal(1, VehicleLibrary.FindModel("Testmake Roadster")?.Engines.Count);
+                Assert.Equal("V8", VehicleLibrary.Make.Parse("Testmake").Engines[0].Name);
+                VehicleLibrary.Save(file);
+                Assert.Contains("<Attribute Name=\"Capacity\" type=\"double\" Value=\"4.2\" />", File.ReadAllText(file));
             }
             finally
             {

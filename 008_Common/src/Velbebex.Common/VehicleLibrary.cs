@@ -109,7 +109,7 @@ namespace Velbebex.Common {
         public static void Save(string filename) {
             if (!Readonly) {
                 try {
-                    save(filename);
+                    save2(filename);
                 }
                 catch (Exception ex) {
                     throw new FileWriteException(Resources.ExceptionMessage_CouldNotSaveVehicleLib + Environment.NewLine + filename, ex);
@@ -1519,8 +1519,8 @@ namespace Velbebex.Common {
 
                                     xtw.WriteEndAttribute();
 
-                                    xtw.WriteStartAttribute("value");
-                                    xtw.WriteString(attribute.Value.ToString());
+                                    xtw.WriteStartAttribute("Value");
+                                    xtw.WriteString(Convert.ToString(attribute.Value, CultureInfo.InvariantCulture));
                                     xtw.WriteEndAttribute();
 
                                     xtw.WriteEndElement();
