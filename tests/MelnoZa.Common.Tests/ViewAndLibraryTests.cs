@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BrivaVik.Signals;
@@ -11,7 +12,7 @@ using Xunit;
 namespace MelnoZa.Common.Tests
 {
     // Job H16: the simple signal view draws (under Xvfb); the vehicle library saves and loads, engines too; the square-wave tone
-    // has the frequency asked for.
+    // has the frequency asked for; a loaded stereo wave plays as long as its file.
     public class ViewAndLibraryTests
     {
         [Fact]
@@ -126,6 +127,29 @@ namespace MelnoZa.Common.Tests
                 if (samples[i] != samples[i - 1])
                     edges++;
             Assert.Equal(7, edges);
+        }
+
+        [Fact]
+        public void LoadedStereoWavePlaysAsLongAsItsFile()
+        {
+            string file = Path.GetTempFileName();
+            try
+            {
+                using (var writer = new NAudio.Wave.WaveFileWriter(file, new NAudio.Wave.WaveFormat(8000, 16, 2)))
+                    writer.WriteSamples(new short[2 * 8000], 0, 2 * 8000);
+                using var audio = new MelnoZa.Common.Audio.NAudio();
+                var data = audio.CreateSignalFromFile(file);
+
+                var createRawSource = typeof(MelnoZa.Common.Audio.NAudio).GetMethod("CreateRawSource", BindingFlags.NonPublic | BindingFlags.Static);
+                using var source = (NAudio.Wave.WaveStream)createRawSource.Invoke(null, new object[] { data });
+
+                Assert.Equal(TimeSpan.FromSeconds(1), data.TotalTime);
+                Assert.Equal(data.TotalTime, source.TotalTime);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

@@ -145,7 +145,7 @@ namespace MelnoZa.Common.Audio
 			{
 				list.AddRange(item);
 			}
-			return new RawSourceWaveStream(new MemoryStream(list.ToArray()), new WaveFormat(data.SampleRate, 16, data.Channels));
+			return new RawSourceWaveStream(new MemoryStream(list.ToArray()), new WaveFormat(data.SampleRate, 16, 1)); // the data holds the first channel alone
 		}
 	}
 }
