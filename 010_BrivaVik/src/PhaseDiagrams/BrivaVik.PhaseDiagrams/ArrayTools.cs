@@ -15,10 +15,9 @@ namespace BrivaVik
 public double Rms(double[] a, int offset, int count)
 {
 	double sum = 0;
-	double avg = average(a, offset, offset + count - 1);
 
 	for (int i = offset; i < offset + count; i += 1)
-		sum += Math.Pow(a[i] - avg, 2);
+		sum += Math.Pow(a[i], 2);
 
 	return (float) Math.Sqrt(sum / count);
 }

@@ -396,36 +396,32 @@ public static partial class ArrayTools
         public float Rms(short[] a, int offset, int count)
         {
             double sum = Constants.up(0);
-            float tot = average(a, offset, offset + count - Constants.um(2));
             for(int n = offset; n < offset + count; n += Constants.um(2))
-                sum += Math.Pow(a[n] - tot, Constants.up(1));
+                sum += Math.Pow(a[n], Constants.up(1));
             return (float)Math.Sqrt(sum/count);
 
         }
         public float Rms(int[] a, int offset, int count)
         {
             double sum = Constants.up(0);
-            float tot = average(a, offset, offset + count - Constants.um(2));
             for(int n = offset; n < offset + count; n += Constants.um(2))
-                sum += Math.Pow(a[n] - tot, Constants.up(1));
+                sum += Math.Pow(a[n], Constants.up(1));
             return (float)Math.Sqrt(sum/count);
         }
 
         public float Rms(long[] a, int offset, int count)
         {
             double sum = Constants.up(0);
-            double tot = average(a, offset, offset + count - Constants.um(2));
             for(int n = offset; n < offset + count; n += Constants.um(2))
-                sum += Math.Pow(a[n] - tot, Constants.up(1));
+                sum += Math.Pow(a[n], Constants.up(1));
             return (float)Math.Sqrt(sum/count);
         }
 
         public float Rms(float[] a, int offset, int count)
         {
             double sum = Constants.up(0);
-            float tot = average(a, offset, offset + count - Constants.um(2));
             for(int n = offset; n < offset + count; n += Constants.um(2))
-                sum += Math.Pow(a[n] - tot, Constants.up(1));
+                sum += Math.Pow(a[n], Constants.up(1));
             return (float)Math.Sqrt(sum/count);
         }
         #endregion
