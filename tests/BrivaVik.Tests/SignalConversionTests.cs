@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BrivaVik.Tests
 {
-    // SignalS.cs and SignalSB.cs: conversions between the signal types, and SignalS's Resample.
+    // SignalS.cs and SignalSB.cs: conversions between the signal types, and SignalS's (and SignalF's) Resample.
     public class SignalConversionTests
     {
         public SignalConversionTests() => Ipp.Register();
@@ -41,6 +41,21 @@ namespace BrivaVik.Tests
             SignalS r = s.Resample(4);
 
             Assert.Equal(new short[] { 1, 8, 16, 24 }, r.Data);
+        }
+
+        [Fact]
+        public void ResampledSignalKeepsItsOffsetsAndSpansTheSameTime()
+        {
+            var s = new SignalS(Enumerable.Range(0, 16).Select(i => (short)(2 * i)).ToArray(), 0.001, 0.5) { OffsetX = 2, OffsetY = 10 };
+            var f = new SignalF(16, 0.001, new float[16]) { OffsetX = 2 };
+
+            SignalS r = s.Resample(4);
+
+            Assert.Equal(2, r.OffsetX, 9);
+            Assert.Equal(0.004, r.ScaleX, 9);
+            Assert.Equal(10.5, r.GetValue(0), 6);
+            Assert.Equal(0.004, f.Resample(4).ScaleX, 9);
+            Assert.Equal(0.0005, f.Resample(32).ScaleX, 9);
         }
     }
 }

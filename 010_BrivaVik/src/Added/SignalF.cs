@@ -964,7 +964,7 @@ namespace BrivaVik.Signals
 			}
 
 			SignalF signalD = new SignalF( numPoints );
-			signalD.x.Scale = x.Scale;
+			signalD.x.Scale = x.Scale * data.Length / numPoints;
 			signalD.x.Offset = x.Offset;
 			signalD.Data = new float[numPoints];
 			if (numPoints == data.Length)

@@ -921,7 +921,7 @@ namespace BrivaVik.Signals
 			}
 
 			SignalD signalD = new SignalD( numPoints );
-			signalD.x.Scale = x.Scale;
+			signalD.x.Scale = x.Scale * data.Length / numPoints;
 			signalD.x.Offset = x.Offset;
 			signalD.Data = new double[numPoints];
 			if (numPoints == data.Length)

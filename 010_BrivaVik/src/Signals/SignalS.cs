@@ -820,7 +820,9 @@ public class SignalS : Signal1, ISerializable, ICompressibleSave
 			throw new ArgumentOutOfRangeException();
 		}
 
-		var s = new SignalS(numSamples, x.Scale, y.Scale);
+		var s = new SignalS(numSamples, x.Scale * data.Length / numSamples, y.Scale);
+		s.x.Offset = x.Offset;
+		s.y.Offset = y.Offset;
 
 		if (numSamples == data.Length)
 		{
