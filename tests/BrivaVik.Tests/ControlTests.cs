@@ -78,6 +78,22 @@ namespace BrivaVik.Tests
         }
 
         [Fact]
+        public void AChannelGivenAnAxisPlotsAgainstItsRange()
+        {
+            using var view = new SignalView();
+            view.AxesY.Add(LeftRightAlignment.Left, Color.Blue);
+            view.AxesY.Add(LeftRightAlignment.Right, Color.Green);
+            view.ChannelCount = 1;
+            var channel = (SignalViewChannel)view.Channel[0];
+
+            channel.AxisY = view.AxesY[1];
+            view.AxesY[1].RangeY.Set(-5.0, 5.0);
+
+            Assert.Equal(-5.0, channel.RangeY.Low);
+            Assert.Equal(5.0, channel.RangeY.High);
+        }
+
+        [Fact]
         public void SimpleControlsLayOutAndDrawALabel()
         {
             using var bmp = new Bitmap(200, 60);

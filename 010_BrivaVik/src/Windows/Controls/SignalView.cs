@@ -172,7 +172,11 @@ namespace BrivaVik.Controls
                     if (!signalView.yAxis.Contains(value))
                         throw new Exception("The specified axis did not belong to this " + signalView.GetType().Name + ".");
 
+                    if (yRange != null) yRange.Changed -= rangeYChanged;
+
                     axisY = value;
+                    yRange = axisY.AxisControl.Range;
+                    yRange.Changed += rangeYChanged;
                     OnAxisYChanged(null);
                 }
             }
