@@ -67,6 +67,17 @@ public sealed class AnalyserTests
         Assert.False(analyser.CapacityEric.Error);
     }
 
+    [Fact]
+    public void A24VoltBatteryIsGradedAgainstItsOwnLowestVoltageLimits()
+    {
+        // two 12.72 V batteries sagging through 20 mOhm: about 17 V at the peak, below 18 V (twice 9 V)
+        BatteryTestAnalyser analyser = Analyse(new CrankingProfile { Emf = 25.44, Resistance = 0.02 }, 800, false, null,
+            args => args.BatterySystemVoltage = SystemVoltage.Volts24);
+
+        Assert.InRange(analyser.LowestVoltage.Value, 10.0, 18.0);
+        Assert.Equal(TestResult.Bad, analyser.LowestVoltage.Result);
+    }
+
     [Theory]
     [InlineData(12.72, 0.008, 800, BatteryCondition.Good, TestResult.Good)]         // 86 % of its rating, 78 % charged
     [InlineData(12.72, 0.020, 800, BatteryCondition.Replace, TestResult.Bad)]       // 276 A: 34 % of its rating

@@ -72,9 +72,9 @@ namespace BatteryTest.Analyser.Battery
 
             this.Result = TestResult.Good;
 
-            if (this.Value < 9.0)
+            if (this.Value < 9.0 * (double)analyzer.Args.BatterySystemVoltage/12.0)
                 this.Result = TestResult.Bad;
-            else if (this.Value < 10.0)
+            else if (this.Value < 10.0 * (double)analyzer.Args.BatterySystemVoltage/12.0)
                 this.Result = TestResult.Marginal;
 
             this.Error = false;
